@@ -1,0 +1,46 @@
+using System.Collections.Specialized;
+
+#region usings
+
+using Arction.Wpf.ChartingMVVM.Views.ViewXY;
+
+#endregion
+
+namespace Arction.Wpf.ChartingMVVM.Axes
+{
+	/// <summary>
+	/// Cover class for Y axis list
+	/// </summary>
+    public class AxisYCollection : ChildObjectCollection<AxisY>
+    {
+		#region constructors
+
+	    public AxisYCollection()
+	    {
+		    // Property changes matching this mask bit are not forwarded through the collection.
+		    IgnorePropertyMask = 1024;
+	    }
+
+		#endregion
+
+		#region public virtual methods
+
+		/// <summary>
+		/// The owner is captured before the base handler runs. The Y axis panel and margin are
+		/// recomputed only after the base has processed the change. With no ViewXY owner, the cast
+		/// gives null and the view calls throw.
+		/// </summary>
+		internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			var view = m_owner.Target as ViewXY;
+
+			base.OnCollectionChanged(sender, e);
+
+			view.UpdateYAxisPanelVisibility();
+			view.CalculateAxisYMargin();
+		}
+
+		#endregion
+
+    }
+}

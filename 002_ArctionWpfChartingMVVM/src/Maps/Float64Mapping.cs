@@ -1,0 +1,3 @@
+namespace Arction.Wpf.ChartingMVVM.Maps
+{
+}

@@ -1,0 +1,35 @@
+using System.ComponentModel;
+
+namespace Arction.Wpf.ChartingMVVM
+{
+	/// <summary>
+	/// Polygon title horizontal alignment.
+	/// </summary>
+	[Description("Polygon title horizontal alignment.")]
+	public enum PolygonTitleAlignmentHorizontal
+	{
+		/// <summary>
+		/// Align left.
+		/// </summary>
+		[Description("Align left.")]
+		Left = 1,
+
+		/// <summary>
+		/// Align center.
+		/// </summary>
+		[Description("Align center.")]
+		Center = 2,
+
+		/// <summary>
+		/// Align to center of gravity.
+		/// </summary>
+		[Description("Align to center of gravity.")]
+		CenterOfGravity = 5,
+
+		/// <summary>
+		/// Align right.
+		/// </summary>
+		[Description("Align right.")]
+		Right = 3,
+	}
+}

@@ -1,0 +1,19 @@
+using Arction.Wpf.ChartingMVVM;
+using Arction.Wpf.ChartingMVVM.Shapes;
+using Arction.Wpf.ChartingMVVM.SeriesXY;
+
+namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
+{
+    /// <summary>
+    /// Collection class for ConstantLine.
+    /// </summary>
+    public class ConstantLineCollection : ChildObjectCollection<ConstantLine>
+    {
+        /// <summary>
+        /// Create a new instance of the collection.
+        /// </summary>
+        public ConstantLineCollection()
+        {
+        }
+    }
+}

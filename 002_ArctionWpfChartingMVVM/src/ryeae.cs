@@ -1,0 +1,5 @@
+using Arction.RenderingEngine;
+using Arction.RenderingDefinitions;
+namespace Arction.Wpf.ChartingMVVM
+{
+}

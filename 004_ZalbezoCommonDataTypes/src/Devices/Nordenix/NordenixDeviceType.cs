@@ -1,0 +1,50 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Zalbezo.Common.DataTypes.Devices.Nordenix
+{
+    [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "byte")]
+    public enum NordenixDeviceType : byte
+    {
+        Host = 0x00,
+        X1000RevA = 0x01,
+        X1000RevB = 0x02,
+        X1000RevC = 0x03,
+        X1000RevA5V = 0x04,
+        X1000RevB5V = 0x05,
+        X3000PRevC = 0x06,
+
+        Octavia = 0x21,
+
+        Q20SigGen = 0x41,
+
+        tDCS = 0x60,
+        tDCSRevA = 0x61,
+        tDCSRevB = 0x62,
+
+        Genesis = 0x63,
+        Photon = 0x70,
+
+        HRVRevA = 0x80,
+        HRVRevB = 0x81,
+
+        EEG08RevC = 0xA0,
+
+        EEG20RevA = 0xA1,
+        EEG20RevB = 0xA2,
+        EEG21 = 0xA3,
+        EEG21RevA = 0xA4,
+        EEG21RevK = 0xA5,
+        EEG21RevM = 0xA6,
+
+        Neuron4EEGHRV = 0xB0,
+
+        QCheck = 0xB8,
+        QCheckPolyCase = 0xB9,
+
+        X2000HRVRevA = 0xC0,
+        X2000HRVRevB = 0xC1,
+        X2000HRVRevC = 0xC2,
+
+        Ralvidor = 0xD0
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zalbezo.Common.DataTypes.Enums
+{
+    /// <summary>
+    /// Cap connector, A or B.
+    /// </summary>
+    public enum NordenixCapConnector
+    {
+        A,
+        B
+    }
+}

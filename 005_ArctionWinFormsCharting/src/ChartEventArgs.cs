@@ -1,0 +1,11 @@
+using System;
+
+namespace Arction.WinForms.Charting
+{
+    /// <summary>
+    /// Base class of chart generated event arguments.
+    /// </summary>
+    public class ChartEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,52 @@
+namespace Nordenix.Common.WPF.Models.Events
+{
+    /// <summary>
+    /// Event kinds exchanged between components; Dummy is the default value 0.
+    /// </summary>
+    public enum CommonInterComponentEventType
+    {
+        Dummy,
+        CloseApp,
+        WindowLoaded,
+        WindowUnLoaded,
+        HardwareConfigUpdated,
+        SelectedDeviceChanged,
+        FilteringAndMontageOptionsChanged,
+        RenderingComplete,
+        ChartStyleUpdated,
+        FeedbackChartStyleUpdated,
+        RefreshAnnotations,
+        ChangeChannelVisibility,
+        GetChannelVisibilities,
+        UpdateEEGPlotScrollOptions,
+        UpdateEEGChannelOptions,
+        /// <summary>
+        /// Channel visibility and the Media values form request and notification pairs, so raise
+        /// and handle them together.
+        /// </summary>
+        EEGPLotFileOpened,
+        MediaFilePosition,
+        MediaReplayed,
+        MediaPlayed,
+        MediaStopped,
+        MoveToNextInterval,
+        MediaTimeSlider,
+        MediaChanged,
+        StopMedia,
+        Navigate,
+        NavigationComplete
+    }
+
+    /// <summary>
+    /// Events raised when patient data or the workspace changes.
+    /// </summary>
+    public enum PatientInterComponentEventType
+    {
+        ImportPatients,
+        UpdatedPatient,
+        UpdatedRecordingPatientInformation,
+        AddedPatient,
+        DeletedPatient,
+        ChangedWorkspace
+    }
+}

@@ -1,0 +1,33 @@
+namespace Nordenix.Common.WPF.Views.Reports
+{
+    using System.Windows;
+    using Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison.ClinicianFeedback;
+
+    /// <summary>
+    /// Interaction logic for ClinicianFeedbackEntryWindow.xaml
+    /// </summary>
+    public partial class ClinicianFeedbackEntryWindow : Window
+    {
+        public ClinicianFeedbackEntryWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            // Cancel leaves IsOkClicked unchanged, so the caller reads it as not confirmed.
+            this.Close();
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            // The flag is set before Close so the caller sees it once the window has closed.
+            if (this.DataContext is ClinicianFeedbackEntryViewModel viewModel)
+            {
+                viewModel.IsOkClicked = true;
+            }
+
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Nordenix.Common.WPF.Models.ExportDtos;
+using Nordenix.Common.WPF.Models.ViewEventArgs.Controls;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MelroTor.WPF.Controls;
+
+/// <summary>
+/// Interaction logic for ExportWindow.xaml
+/// </summary>
+public partial class ExportWindow : Window
+{
+    /// <summary>
+    /// Shows an empty grid; the window has no content of its own.
+    /// </summary>
+    public ExportWindow()
+    {
+        InitializeComponent();
+    }
+}

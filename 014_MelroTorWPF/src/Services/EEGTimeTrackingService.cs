@@ -1,0 +1,32 @@
+using Zalbezo.CoreUtils.Services.Implementation;
+using Zalbezo.CoreUtils.Services.Interfaces;
+using System;
+
+namespace MelroTor.WPF.Services
+{
+    /// <summary>
+    /// The base class is given 20. Its meaning is defined there.
+    /// </summary>
+    public class EEGTimeTrackingService : TimeTrackingServiceBase, ITimeTracker
+    {
+        public EEGTimeTrackingService() : base(20)
+        {
+        }
+        /// <summary>
+        /// The offline duration is not initialised here, so it holds whatever a caller assigns.
+        /// </summary>
+        public override TimeSpan OfflineDuration { get; set; }
+
+        void ITimeTracker.Reset() => base.Reset();
+
+        void ITimeTracker.Start() => base.Start();
+
+        void ITimeTracker.Stop() => base.Stop();
+
+        TimeSpan ITimeTracker.TimeLeft() => base.TimeLeft();
+
+        bool ITimeTracker.OfflineTimeLimitExpired() => base.OfflineTimeLimitExpired();
+
+        bool ITimeTracker.OfflineTimeLimitExpired(int updatedHoursLimit) => base.OfflineTimeLimitExpired(updatedHoursLimit);
+    }
+}

@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Controls;
+using MelroTor.WPF.ViewModels.Spectrums;
+
+namespace MelroTor.WPF.Views.Spectrums;
+
+/// <summary>
+/// Interaction logic for RealTimeSpectrum.xaml
+/// </summary>
+public partial class RealtimeSpectrum
+{
+    /// <summary>
+    /// Builds the live spectrum view; InitializeComponent loads the XAML markup and its named
+    /// elements.
+    /// </summary>
+    public RealtimeSpectrum()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Toggles selection of every channel at once through the live spectrum view model.
+    /// </summary>
+    private void SelectDeselect(object sender, RoutedEventArgs e)
+    {
+        (DataContext as SpectrumLiveViewModel).SelectDeselectAllChannels();
+    }
+}

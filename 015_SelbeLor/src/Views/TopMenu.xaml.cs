@@ -1,0 +1,14 @@
+namespace SelbeLor.Views
+{
+    /// <summary>
+    /// Interaction logic for TopMenu.xaml
+    /// </summary>
+    public partial class TopMenu
+    {
+        public TopMenu()
+        {
+            // Loads the XAML-defined layout.
+            InitializeComponent();
+        }
+    }
+}

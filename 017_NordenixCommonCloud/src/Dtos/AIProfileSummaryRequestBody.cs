@@ -1,0 +1,14 @@
+using Nordenix.Common.Cloud.Enums;
+
+namespace Nordenix.Common.Cloud.Dtos
+{
+    /// <summary>
+    /// Holds one entry per profile to summarize.
+    /// </summary>
+    public class AIProfileSummaryRequestBody
+    {
+        public string FileURL { get; set; }
+
+        public List<ProfileProcessRequestDto> ProfileProcessesDto { get; set; }
+    }
+}

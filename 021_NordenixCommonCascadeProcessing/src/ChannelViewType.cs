@@ -1,0 +1,13 @@
+namespace Nordenix.Common.CascadeProcessing
+{
+    /// <summary>
+    /// Lists which channel views can be displayed.
+    /// </summary>
+    public enum ChannelViewType
+    {
+        ViewA,
+        ViewB,
+        ViewAAndB,
+        ViewRaw
+    }
+}

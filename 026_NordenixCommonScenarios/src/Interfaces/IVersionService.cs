@@ -1,0 +1,7 @@
+namespace Nordenix.Common.Scenarios.Interfaces
+{
+    public interface IVersionService
+    {
+        string VersionNumber { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Nordenix.Common.Scenarios.Models.Enums
+{
+    public enum StimType
+    {
+        Wait,
+        NoGo,
+        Go,
+    }
+}

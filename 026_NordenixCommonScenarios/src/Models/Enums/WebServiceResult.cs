@@ -1,0 +1,9 @@
+namespace Nordenix.Common.Scenarios.Models.Enums
+{
+    public enum WebServiceResult
+    {
+        Continue,
+        Close,
+        SendLicense
+    }
+}

@@ -1,0 +1,67 @@
+using Nordenix.CoreUtils.NFFile;
+using Zalbezo.CoreUtils.Helpers;
+using System;
+
+namespace Nordenix.CoreUtils.DataProcessing
+{
+    public class SeazonedDataOptions : IEquatable<SeazonedDataOptions>
+    {
+        /// <summary>
+        /// No selected marker labels means the whole recording is used.
+        /// </summary>
+        public bool AllData => CollectionHelper.IsNullOrEmpty(MarkerLabelIndices);
+        public EquatableList<int> MarkerLabelIndices { get; set; }
+        public BasicFilteringOptions FilteringOptions { get; set; }
+        public MontageOptions MontageSettings { get; set; }
+
+        public bool DataFlipped { get; set; } = false;
+
+        public GetMarkerDataSetting Convert2MarkerSetting()
+        {
+            return new GetMarkerDataSetting
+            {
+                FilterSettings = FilteringOptions,
+                MontageOutput = MontageSettings.OutputSetting,
+                Montage = MontageSettings.MontageType,
+                AverageReferenceExcludedChannels = MontageSettings.AverageReferenceExcludedChannels,
+                selectedMarkerLabels = MarkerLabelIndices
+            };
+        }
+        public SeazonedDataOptions DeepCopy()
+        {
+            // DataFlipped is not copied, so the copy has it set to false.
+            return new SeazonedDataOptions
+            {
+                MontageSettings = MontageSettings?.DeepCopy(),
+                FilteringOptions = FilteringOptions?.DeepCopy(),
+                MarkerLabelIndices = MarkerLabelIndices?.DeepCopy()
+            };
+        }
+        // Equatable
+        public bool Equals(SeazonedDataOptions other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            if (object.ReferenceEquals(this, other))
+            {
+                return true;
+            }
+            // Each of these three values must be non-null on this instance, or the comparison
+            // throws.
+            bool montageEqual = MontageSettings.Equals(other.MontageSettings);
+            bool filterOptionsEqual = FilteringOptions.Equals(other.FilteringOptions);
+            bool markerLabelEqual = MarkerLabelIndices.Equals(other.MarkerLabelIndices);
+            // DataFlipped takes no part in equality.
+            return montageEqual && filterOptionsEqual & markerLabelEqual;
+        }
+
+        public override bool Equals(object obj) => Equals(obj as SeazonedDataOptions);
+
+        /// <summary>
+        /// Throws if any of the three parts is null, and, like Equals, leaves DataFlipped out.
+        /// </summary>
+        public override int GetHashCode() => MarkerLabelIndices.GetHashCode() + FilteringOptions.GetHashCode() + MontageSettings.GetHashCode();
+    }
+}

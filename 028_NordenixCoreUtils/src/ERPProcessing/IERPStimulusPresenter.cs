@@ -1,0 +1,15 @@
+namespace Nordenix.CoreUtils.ERPProcessing
+{
+    public interface IERPStimulusPresenter
+    {
+        void Initialize();
+        void SendWarning(bool visual, int warningStimIndex);
+        void SendStim(bool go, bool visual, int stimIndex);
+
+        /// <summary>
+        /// Ends a warning or stimulus begun by SendWarning or SendStim.
+        /// </summary>
+        void CeaseWarningOrStim();
+
+    }
+}

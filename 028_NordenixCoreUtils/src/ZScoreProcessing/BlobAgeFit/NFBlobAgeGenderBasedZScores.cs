@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
+{
+    public class NFBlobAgeGenderBasedZScores : NFBlobBasedZScoresBase
+    {
+        private static readonly List<MontageStats> FemaleECStats;
+        private static readonly List<MontageStats> FemaleEOStats;
+
+        protected override List<MontageStats> GetConditionStats(ZScoreCondition condition, bool isFemale)
+        {
+            if (isFemale)
+            {
+                if (condition == ZScoreCondition.EyesClosed)
+                {
+                    return FemaleECStats;
+                }
+
+                return FemaleEOStats;
+            }
+
+            return base.GetConditionStats(condition, false);
+        }
+
+        static NFBlobAgeGenderBasedZScores()
+        {
+            using (FileStream fs = File.Open(@"Data\BlobAgeGenderFit.bin", FileMode.Open))
+            {
+                using (var reader = new BinaryReader(fs , Encoding.Default,false))
+                {
+                    for (int genderIndex = 0; genderIndex < 2; genderIndex++)
+                    {
+                        for (int iCondition = 0; iCondition < 2; iCondition++)
+                        {
+                            var stats = ReadAConditionStats(reader);
+                            if (iCondition == 0)
+                            {
+                                if (genderIndex == 0)
+                                {
+                                    ECStats = stats;
+                                }
+                                else
+                                {
+                                    FemaleECStats = stats;
+                                }
+                            }
+                            else if (genderIndex == 0)
+                            {
+                                EOStats = stats;
+                            }
+                            else
+                            {
+                                FemaleEOStats = stats;
+                            }
+                        }    
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
+{
+    public class PolyFitMontage : List<PolyFitQEEG>
+    {
+        public PolyFitMontage(int size) : base(size) { }
+    }
+}

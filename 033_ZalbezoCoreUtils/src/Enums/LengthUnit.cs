@@ -1,0 +1,11 @@
+namespace Zalbezo.CoreUtils.Enums
+{
+    /// <summary>
+    /// Unit used when expressing a length.
+    /// </summary>
+    public enum LengthUnit
+    {
+        Centimeter,
+        Inch
+    }
+}

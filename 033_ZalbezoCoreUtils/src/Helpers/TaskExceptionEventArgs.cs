@@ -1,0 +1,9 @@
+using System;
+
+namespace Zalbezo.CoreUtils.Helpers
+{
+    public class TaskExceptionEventArgs : EventArgs
+    {
+        public Exception Ex;
+    }
+}

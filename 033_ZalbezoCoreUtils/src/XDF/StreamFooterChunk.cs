@@ -1,0 +1,43 @@
+using System.IO;
+
+namespace Zalbezo.CoreUtils.XDF
+{
+    public class StreamFooterChunk : XDFChunk
+    {
+        private static readonly ulong fixedPartSize = 0 + 6;
+
+        public  int StreamID;
+        private string chunkData;
+
+        public StreamFooterChunk(BinaryReader br, ulong chunkLength) : base(ChunkTag.StreamFooter, chunkLength)
+        {
+            StreamID = br.ReadInt32();
+            var c = new char[chunkLength - fixedPartSize];
+            br.Read(c, 0, c.Length);
+            chunkData = new string(c);
+        }
+
+        public StreamFooterChunk() : base(ChunkTag.StreamFooter)
+        {
+        }
+
+        public override string GetText()
+        {
+            return chunkData;
+        }
+
+        public override void SetText(string text)
+        {
+            chunkData = text;
+            ChunkLength = (ulong)chunkData.Length + fixedPartSize;
+        }
+
+        public override void WriteChunk(BinaryWriter bw)
+        {
+            base.WriteChunk(bw);
+            bw.Write(StreamID);
+            var temp = chunkData.ToCharArray();
+            bw.Write(temp, 0, temp.Length);
+        }
+    }
+}

@@ -1,0 +1,80 @@
+namespace Ralvidor.Essentials
+{
+    using System.Diagnostics;
+
+    /// <summary>
+    /// Варианты измерения абсолютного времени
+    /// </summary>
+    public enum ProvidedTimeMode
+    {
+        /// <summary>
+        /// высокоточный счетчик
+        /// </summary>
+        PerfomanceCounter,
+
+        /// <summary>
+        /// счетчик от старта записи
+        /// </summary>
+        Counter,
+
+        /// <summary>
+        /// абсолютное системное время
+        /// </summary>
+        SystemTime
+    }
+
+    /// <summary>
+    /// Provides both absolute and high-precision time
+    /// </summary>
+    public class IndiferentTimeProvider
+    {
+        /// <summary>
+        /// Created only in Start. Calling Stop or GetTime with PerfomanceCounter before Start would
+        /// dereference null.
+        /// </summary>
+        Stopwatch watch;
+
+        /// <summary>
+        /// Record start date and time
+        /// </summary>
+        public System.DateTime StartDateTime { get; private set; }
+
+        public IndiferentTimeProvider()
+        {
+        }
+
+        /// <summary>
+        /// Start DateTime provider
+        /// </summary>
+        public void Start(System.DateTime StartDateTime)
+        {
+            this.StartDateTime = StartDateTime;
+            watch = new Stopwatch();
+            watch.Restart();
+        }
+
+        /// <summary>
+        /// Stop recording
+        /// </summary>
+        public void Stop()
+        {
+            watch.Stop();
+        }
+
+        /// <summary>
+        /// Recorded elapsed time
+        /// </summary>
+        public System.DateTime GetTime(ProvidedTimeMode Mode)
+        {
+            // Only PerfomanceCounter adds elapsed time. Counter and SystemTime both return the
+            // start time.
+            switch (Mode)
+            {
+                case ProvidedTimeMode.PerfomanceCounter:
+                    return StartDateTime.AddMilliseconds(watch.ElapsedMilliseconds);
+                default:
+                    return StartDateTime;
+            }
+        }
+    }
+}

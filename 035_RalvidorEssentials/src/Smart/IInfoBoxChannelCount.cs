@@ -1,0 +1,10 @@
+namespace Ralvidor.Essentials.Smart
+{
+	public interface IInfoBoxChannelCount
+	{
+		/// <summary>
+		/// Shown alone, nothing here bounds the returned count.
+		/// </summary>
+		int GetNumberOfChannels();
+	}
+}

@@ -1,0 +1,11 @@
+namespace MelroTor.Scenarios.CascadeProcessing.Models
+{
+    public enum PlayStopCommand
+    {
+        StartPlaying,
+        Pause,
+        Resume,
+        Stop,
+        
+    }
+}

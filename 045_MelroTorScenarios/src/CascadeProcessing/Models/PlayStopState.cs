@@ -1,0 +1,9 @@
+namespace MelroTor.Scenarios.CascadeProcessing.Models
+{
+    public enum PlayStopState
+    {
+        Playing,
+        Paused,
+        ReadyToPlay,
+    }
+}

@@ -1,0 +1,12 @@
+namespace MelroTor.Scenarios.Models
+{
+    /// <summary>
+    /// Playback states; ReadyToPlay is the idle state before playing starts.
+    /// </summary>
+    public enum PlayStopState
+    {
+        Playing,
+        Paused,
+        ReadyToPlay
+    }
+}
