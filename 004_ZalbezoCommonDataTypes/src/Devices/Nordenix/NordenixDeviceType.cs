@@ -36,6 +36,13 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         EEG21RevK = 0xA5,
         EEG21RevM = 0xA6,
 
+        Eeg4Channel = 0xA8,
+        Eeg8Channel = 0xA9,
+        Eeg10Channel = 0xAA,
+        Eeg12Channel = 0xAB,
+        Eeg13Channel = 0xAC,
+        Eeg15Channel = 0xAD,
+
         Neuron4EEGHRV = 0xB0,
 
         QCheck = 0xB8,
