@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CascadeProcessing.LSL
 {

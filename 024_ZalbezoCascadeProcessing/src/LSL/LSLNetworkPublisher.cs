@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CascadeProcessing.LSL
 {

@@ -2,7 +2,7 @@ using System.IO;
 using System.Xml.Serialization;
 using Nordenix.CoreUtils.Lsl.MetaData;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 using Zalbezo.CoreUtils.Lsl.MetaData;
 
 namespace Nordenix.CoreUtils.Lsl

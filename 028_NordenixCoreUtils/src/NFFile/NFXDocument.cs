@@ -22,7 +22,7 @@ using Zalbezo.CoreUtils.Services.Interfaces;
 using Zalbezo.CoreUtils.XDF;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 using Nordenix.CoreUtils.EEGProcessing.Montage;
 using Nordenix.CoreUtils.PowerProcessing;
 

@@ -4,7 +4,7 @@ using System.IO;
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 using Zalbezo.CoreUtils.Recording;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
 using Nordenix.CoreUtils.Neurofeedback.Protocol;

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using static liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CoreUtils.Lsl
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.Common.DataTypes.Results;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CoreUtils.XDF
 {

@@ -8,7 +8,7 @@ using Ralvidor.Essentials;
 using Ralvidor.Hardware;
 using VelneVel;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 using Zalbezo.CoreUtils.Lsl.MetaData;
 using Zalbezo.Common.DataTypes.Devices.Ralvidor;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
 {

@@ -6,7 +6,7 @@ using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CascadeProcessing.Settings.Sources;
 using Zalbezo.Common.DataTypes.Devices.Nordenix;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using Zalbezo.CoreUtils.Lsl;
 
 namespace Zalbezo.CascadeProcessing.Engines.Sources
 {

@@ -1,5 +1,5 @@
 using System.Xml.Serialization;
-using Zalbezo.CoreUtils.Lsl.liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 using Zalbezo.CoreUtils.Lsl.MetaData;
 
 namespace Nordenix.CoreUtils.Lsl.MetaData

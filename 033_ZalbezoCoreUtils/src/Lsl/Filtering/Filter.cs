@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 
-using liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CoreUtils.Lsl.Filtering
 {

@@ -8,7 +8,7 @@ using Zalbezo.CoreUtils.Exceptions;
 using System.Xml.Serialization;
 using System.Xml;
 
-using liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CoreUtils.Lsl.MetaData
 {
