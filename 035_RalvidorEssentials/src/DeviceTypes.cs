@@ -33,7 +33,7 @@ namespace Ralvidor.Essentials
         /// Accepts either "," or "." as the decimal separator; a comma anywhere makes it the
         /// separator. Returns null for null, empty or unparsable input.
         /// </summary>
-        public static double? StringToDoubleUniversal(string svalue)
+        public static double? StringToDoubleUniversal(this string svalue)
         {
             if (String.IsNullOrEmpty(svalue)) return null;
             string Separator = ".";
@@ -156,7 +156,7 @@ namespace Ralvidor.Essentials
         {
             // Every legacy protocol needs the FTDI library; SMART_LOWLEVEL_SILABS is the one
             // non-legacy protocol that also needs it.
-            return ((protocolClass & ProtocolClassID.LEGACY_MASK_) > 0) || (protocolClass == ProtocolClassID.SMART_LOWLEVEL_SILABS);
+            return ((protocolClass & ProtocolClassID.FTDI_MASK_) > 0) || (protocolClass == ProtocolClassID.SMART_LOWLEVEL_SILABS);
         }
 
         public static bool RequiresNVXLibrary(this ProtocolClassID protocolClass)

@@ -145,7 +145,7 @@ namespace Ralvidor.Essentials
             {
                 Coords = new Coordinate();
 
-                if ((subtype & USTID.EEG1020) == USTID.EEG1020 || (subtype & USTID.EEGSphereOuter) == USTID.EEGSphereOuter)
+                if ((subtype & USTID.EEGBase) == USTID.EEGBase || (subtype & USTID.EEGSphereOuter) == USTID.EEGSphereOuter)
                 {
                     Coords.Phi = LogicalUID.GetPhi();
                     Coords.Theta = LogicalUID.GetTheta();
@@ -169,7 +169,7 @@ namespace Ralvidor.Essentials
 
                 }
 
-                if ((subtype & USTID.EEGExtended) == USTID.EEGExtended && subtype != USTID.EEGSup)
+                if ((subtype & USTID.EEGExt) == USTID.EEGExt && subtype != USTID.EEGSup)
                 {
                     if (Coords.Phi < 0 || Coords.Phi > 360) Coords.Phi = 90;
                     if (Coords.Theta < 0 || Coords.Theta > 360) Coords.Theta = 90;
@@ -260,7 +260,7 @@ namespace Ralvidor.Essentials
         /// own, it maps to itself, unless another entry on that device already claims that UID as
         /// its logical UID; then the logical UID becomes INVALID.
         /// </summary>
-        public static Electrode GetElectrodeInstance(List<Electrode> Electrodes, UID PhysicalUID, int DeviceIndex, bool ValidateParameters)
+        public static Electrode GetElectrodeInstance(List<Electrode> Electrodes, UID PhysicalUID, int DeviceIndex = 0, bool ValidateParameters = false)
         {
             Electrode electrode = null;
 

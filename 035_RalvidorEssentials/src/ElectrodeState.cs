@@ -9,6 +9,7 @@ namespace Ralvidor.Essentials
         /// Disabled is 0, so a newly created or default ElectrodeState is Disabled.
         /// </summary>
         Enabled = 1,
-        Disabled = 0
+        Disabled = 0,
+        Undetermined = -1
     }
 }

@@ -387,10 +387,10 @@ namespace Ralvidor.Essentials
     new SoftFilter(60 ,5,  FilterFlags.Order_4),   
     new SoftFilter(60 ,10, FilterFlags.Order_4), 
 
-    new SoftFilter(50 ,5 , FilterFlags.Order_4 | FilterFlags.First_Harmonic),
-    new SoftFilter(50, 10, FilterFlags.Order_4 | FilterFlags.First_Harmonic),
-    new SoftFilter(60 ,5,  FilterFlags.Order_4 | FilterFlags.First_Harmonic),   
-    new SoftFilter(60 ,10, FilterFlags.Order_4 | FilterFlags.First_Harmonic), 
+    new SoftFilter(50 ,5 , FilterFlags.Order_4 | FilterFlags.SecondaryComponent),
+    new SoftFilter(50, 10, FilterFlags.Order_4 | FilterFlags.SecondaryComponent),
+    new SoftFilter(60 ,5,  FilterFlags.Order_4 | FilterFlags.SecondaryComponent),   
+    new SoftFilter(60 ,10, FilterFlags.Order_4 | FilterFlags.SecondaryComponent), 
     new SoftFilter(50 ,0 , FilterFlags.Order_1),
   };
 
@@ -909,7 +909,7 @@ public class EmitterMeasureValueSet
    public bool ScopeFir
    {
    get {
-        return (scope & EmitterMeasureSetScope.FIR_Active) > 0;
+        return (scope & EmitterMeasureSetScope.Fir) > 0;
        }
    }
 
@@ -933,7 +933,7 @@ public class EmitterMeasureValueSet
 
    public void SetFirCoefficients(float[] firCoeff)
    {
-    if ((scope & EmitterMeasureSetScope.FIR_Active) > 0)
+    if ((scope & EmitterMeasureSetScope.Fir) > 0)
     {
         this.firCoeff = firCoeff;
     }
@@ -984,7 +984,7 @@ public class EmitterMeasureValueSet
     if ((scope & EmitterMeasureSetScope.Count) > 0)
          Count++;
     
-    if ((scope & EmitterMeasureSetScope.MinMax) > 0)
+    if ((scope & EmitterMeasureSetScope.Spread) > 0)
     {
        // Clear sets Min to float.MaxValue and Max to float.MinValue, so the first value replaces
        // both.
@@ -1000,7 +1000,7 @@ public class EmitterMeasureValueSet
     if ((scope & EmitterMeasureSetScope.SqrSum) > 0)
         SqrSum += value*value;
 
-    if ((scope & EmitterMeasureSetScope.FIR_Active) > 0)
+    if ((scope & EmitterMeasureSetScope.Fir) > 0)
         {
             if (delayline != null)
             AddToDelayLine(value);

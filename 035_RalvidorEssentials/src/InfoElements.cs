@@ -129,15 +129,15 @@ namespace Ralvidor.Essentials
             if (UIDDefaultsEx.IsComplex(uid))
             {
                 // Complex and extra UIDs export as a 1-based offset from their first UID. For
-                // example, CMPX itself exports as X1.
-                int ComplexNumber = ((int)uid) - ((int)UID.CMPX) + 1;
+                // example, COMPLEX0 itself exports as X1.
+                int ComplexNumber = ((int)uid) - ((int)UID.COMPLEX0) + 1;
                 return string.Format("X{0}", ComplexNumber);
             }
             else if (UIDDefaultsEx.IsExtra(uid))
             {
                 // This uses LogicalUID, not the uid parameter, so callers passing any other uid
                 // get a number based on this element.
-                int ExtraNumber = ((int)LogicalUID) - ((int)UID.EXTR) + 1;
+                int ExtraNumber = ((int)LogicalUID) - ((int)UID.X0) + 1;
                 return string.Format("SRV{0}", ExtraNumber);
             }
             else

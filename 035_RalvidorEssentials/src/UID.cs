@@ -605,6 +605,7 @@ namespace Ralvidor.Essentials
         /// </summary>
         NOP = 990,
         NOREF = 991,
+        BAR = 997, // battery charge of the info channel
         SEP = 998,
         INVALID = 999,
     }
@@ -741,6 +742,8 @@ namespace Ralvidor.Essentials
         EEGExtFTP = 0x0000_0020 | EEGSphereInner, // 2nd ring
         EEGExtLo = 0x0000_0040 | EEGSphereInner, // A1/A2
         EEGExtHi = 0x0000_0080 | EEGSphereInner, // F9/F10
+        EEGRef = 0x0000_0200, // may serve as the referent
+        EEGDefRef = 0x0000_0400, // referent by default
         EEGSphereInner = 0x1000_0000, // all what inside the 3D sphere
         EEGSphereOuter = 0x2000_0000, // outer subject part (head)
         /// <summary>
@@ -842,6 +845,7 @@ namespace Ralvidor.Essentials
         /// <summary>Fast mode</summary>
         /// <remarks>[DDBBDDBBDDBBDS/DDBBDDBBDDBBDR]</remarks>
         Fast = 256,
+        Smart = 512, // bit shared by the Smart modes
         /// <summary>Modified for TTL handling (e.g. external hypnocomputer)</summary>
         SmartOriginal = 513,
         /// <summary>Modified for TTL handling (e.g. external hypnocomputer)</summary>
@@ -849,17 +853,6 @@ namespace Ralvidor.Essentials
         /// <summary>Modified for TTL handling (e.g. external hypnocomputer)</summary>
         SmartBFB = 515,
     }
-
-    /// <summary>Настройка устройства опроса при инициализации</summary>
-    public enum ProvidedTimeMode
-    {
-        /// <summary>Начать с номера пакета равного нулю</summary>
-        Start = 0,
-        /// <summary>Начать с времени высокоточного таймера</summary>
-        PerfomanceCounter = 1,
-        /// <summary>Начать с времени отсчитываемого от включения ОС.</summary>
-        UpTime = 2,
-    };
 
     //============================================================================================
 

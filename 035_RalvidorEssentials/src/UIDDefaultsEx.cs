@@ -417,7 +417,7 @@ namespace Ralvidor.Essentials
 			return uidlist[GetIndex(uid)].Type;
         }
 
-        public static USTID GetSubType(UID uid)
+        public static USTID GetSubType(this UID uid)
         {
 			return uidlist[GetIndex(uid)].SubType;
         }
@@ -594,12 +594,12 @@ namespace Ralvidor.Essentials
                 return -1;
         }
 
-        public static float      GetPhi(UID uid)
+        public static float      GetPhi(this UID uid)
         {
 			return uidlist[GetIndex(uid)].fPhi;
         }
 
-		public static float      GetTheta(UID uid)
+		public static float      GetTheta(this UID uid)
         {
 			return uidlist[GetIndex(uid)].fTheta;
         }

@@ -189,8 +189,8 @@ namespace Ralvidor.Essentials.Audio
 								Res = true;
 							}
 							break;
-						case ValidateSlopeNodesMode.AdjustFirst:
-						case ValidateSlopeNodesMode.AdjustLast:
+						case ValidateSlopeNodesMode.AdjustLeft:
+						case ValidateSlopeNodesMode.AdjustRight:
 							if (SlopeNodes[1].Pos < SlopeNodes[0].Pos)
 							{
 								SlopeNodes[1].Pos = SlopeNodes[0].Pos;

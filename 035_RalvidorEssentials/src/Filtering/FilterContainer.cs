@@ -43,7 +43,7 @@ namespace Ralvidor.Essentials.Filtering {
       this.populatedForLowPassMax = -1.0;
 
       LowPassList.Clear();
-      if ((Options & FilterListOptions.LowMask) > 0) {
+      if ((Options & FilterListOptions.LowPassMask) > 0) {
         // A limit of 100 is widened to 150.
         if (LowPassMax == 100.0f) LowPassMax = 150.0f;        //The error in filter specs
         bool FoundBackup = false;
@@ -78,7 +78,7 @@ namespace Ralvidor.Essentials.Filtering {
       }
 
       HighPassList.Clear();
-      if ((Options & FilterListOptions.HighMask) > 0) {
+      if ((Options & FilterListOptions.HighPassMask) > 0) {
         // Indices 0-8; an entry is kept only if it is defined at rate 0 and at FSI.
         for (int Cnt = 0; Cnt < 9; Cnt++) {
           double Temp = FilterCoefficientManager.GetCertifiedHighPass(Cnt, 0);

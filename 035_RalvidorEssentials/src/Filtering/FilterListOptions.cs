@@ -22,5 +22,6 @@ namespace Ralvidor.Essentials.Filtering
         NotchMultipleEnabled = 0b0010_0000_0000_0000,
         NotchWideEnabled = 0b0100_0000_0000_0000,
         NotchMask = 0b1111_1111_0000_0000,
+        Default = LowPassEnabled | HighPassEnabled | NotchEnabled,
     }
 }

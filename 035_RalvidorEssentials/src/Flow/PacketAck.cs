@@ -34,6 +34,10 @@ namespace Ralvidor.Essentials.Flow {
       base.packetdata.header = this.packetdata.header;
     }
 
+    protected override unsafe byte* GetContents() {
+      fixed (byte* p = this.packetdata.Contents) return p;
+    }
+
     public override int GetStructureSize() {
       return Marshal.SizeOf(typeof(PacketAck.PacketAsk_));
     }

@@ -49,6 +49,10 @@ namespace Ralvidor.Essentials.Flow {
       base.packetdata.header = this.packetdata.header;
     }
 
+    protected override unsafe byte* GetContents() {
+      fixed (byte* p = this.packetdata.Contents) return p;
+    }
+
     public override int GetStructureSize() {
       return Marshal.SizeOf(typeof(PacketControl.PacketControl_));
     }

@@ -29,7 +29,7 @@ namespace Ralvidor.Essentials.Smart
 				byte[] buf = new byte[8];
 				// Reads eight bytes starting at the referents field, so that field must be
 				// followed by at least eight bytes in Info64.
-				fixed (byte* _src = &info64__.referents.FixedElementField)
+				fixed (byte* _src = info64__.referents)
 				{
 					for (int i = 0; i < buf.Length; i++)
 						buf[i] = _src[i];

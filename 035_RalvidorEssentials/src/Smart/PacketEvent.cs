@@ -7,13 +7,13 @@ namespace Ralvidor.Essentials.Smart
     /// </summary>
     public class PacketEvent : PacketData
     {
-        InfoState infostate__ = null;
-        InfoStateLight infostatelight__ = null;
-        RecordState recordstate__ = null;
-        InfoStimState infostimstate__ = null;
-        DryElectrode dryElectrode__ = null;
-        Info2Event info2__ = null;
-        Info16Event info16__ = null;
+        InfoState infostate__;
+        InfoStateLight infostatelight__;
+        RecordState recordstate__;
+        InfoStimState infostimstate__;
+        DryElectrode dryElectrode__;
+        Info2Event info2__;
+        Info16Event info16__;
 
         /// <summary>
         /// Set only after the matching parser was built, so every getter that tests it can

@@ -509,7 +509,7 @@ namespace Ralvidor.Essentials.Smart
                 int BaseLength = System.Runtime.InteropServices.Marshal.SizeOf(typeof(SmartFileHeaderEx));
                 // Raw bytes are copied into the fixed buffer of the struct. The buffer must hold
                 // at least Marshal.SizeOf bytes of the struct type.
-                fixed (byte* ptr = &hdrex.Contents.FixedElementField)
+                fixed (byte* ptr = hdrex.Contents)
                 {
                     for (int i = 0; i < BaseLength; i++)
                         ptr[i] = contents[i];
@@ -554,7 +554,7 @@ namespace Ralvidor.Essentials.Smart
             else
             {
                 int StructLength = System.Runtime.InteropServices.Marshal.SizeOf(typeof(SmartFileHeader));
-                fixed (byte* ptr = &hdr.Contents.FixedElementField)
+                fixed (byte* ptr = hdr.Contents)
                 {
                     for (int i = 0; i < StructLength; i++)
                         ptr[i] = contents[i];
