@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -63,9 +64,9 @@ namespace Nordenix.Common.License
                 // Without a parsed local licence, only the server status decides; with one, the
                 // requested feature must also be enabled.
                 if (_nordenixLicense == null)
-                    return LicenseParsed.LicenceValidated.LicenceStatus == LicenceStatus.Ok;
+                    return LicenseParsed.LicenceValidated.LicenceStatus == LicenceStatus.LicenceOk;
 
-                return IsFeatureEnabled && LicenseParsed.LicenceValidated.LicenceStatus == LicenceStatus.Ok;
+                return IsFeatureEnabled && LicenseParsed.LicenceValidated.LicenceStatus == LicenceStatus.LicenceOk;
             }
         }
 
@@ -801,7 +802,7 @@ namespace Nordenix.Common.License
                 var licenceParsed = LicenceHandler.ParseLicenceFromBase64String(typeof(NordenixLicense), activationCode,
                     _commonCertificatePublicKeyData); 
 
-                if (licenceParsed.LicenceValidated.LicenceStatus != LicenceStatus.Ok)
+                if (licenceParsed.LicenceValidated.LicenceStatus != LicenceStatus.LicenceOk)
                     return false;
 
                 //Write to text file
@@ -887,12 +888,12 @@ namespace Nordenix.Common.License
                 WebRequest request = null;
                 // Any response's Date header is enough; on a timeout after 5 seconds or a parse
                 // failure it returns null.
-                request = WebRequest.Create("https://www.google.com");
+                request = WebRequest.Create(ConfigurationManager.AppSettings["InternetCheckUrl"]);
                 request.Timeout = 5000;
 
                 using (var response = request.GetResponse())
                 {
-                    //get today's date from google
+                    //get today's date from the host that the InternetCheckUrl setting names
                     return DateTime.ParseExact(response.Headers["date"],"ddd, dd MMM yyyy HH:mm:ss 'GMT'",
                         CultureInfo.InvariantCulture.DateTimeFormat,
                         DateTimeStyles.AssumeUniversal);

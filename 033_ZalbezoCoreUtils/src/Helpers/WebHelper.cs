@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 
 namespace Zalbezo.CoreUtils.Helpers
@@ -8,10 +9,11 @@ namespace Zalbezo.CoreUtils.Helpers
             public static bool InternetAvailable()
             {
                 // https://stackoverflow.com/questions/2031824/what-is-the-best-way-to-check-for-internet-connectivity-using-net
-                var request = WebRequest.Create("https://www.google.com/");
-                request.Timeout = 5000;
                 try
                 {
+                    // The host is a setting; with none, the machine counts as offline.
+                    var request = WebRequest.Create(ConfigurationManager.AppSettings["InternetCheckUrl"]);
+                    request.Timeout = 5000;
                     using (request.GetResponse())
                     {
                         return true;

@@ -4,6 +4,8 @@ namespace Nordenix.Common.Scenarios.Models.Enums
     {
         Continue,
         Close,
-        SendLicense
+        SendLicense,
+        Success = Continue,
+        OutOfDateOrSuspended = SendLicense
     }
 }

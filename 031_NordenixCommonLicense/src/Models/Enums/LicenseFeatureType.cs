@@ -16,6 +16,10 @@ namespace Nordenix.Common.License.Models.Enums
 
         Assessment ,
 
-        NF64 
+        NF64,
+
+        QEEG = EEG,
+
+        Feedback = Neurofeedback
     }
 }
