@@ -196,7 +196,7 @@ namespace Nordenix.CoreUtils.NFFile
             {
                 ret += "- Recording Information is required.\n";
             }
-            else if (RecordingInfo.ConditionType == ePatientCondition.NotSet)
+            else if (RecordingInfo.ConditionType == EvaluatedCondition.Unknown)
             {
                 ret += "- Condition is required.\n";
             }
