@@ -83,7 +83,7 @@ namespace Zalbezo.Common.Inverse.SourceModel
                 return;
             }
             var dataKernel = M.DenseOfArray(eegData);
-            var sourceActivity = CalculationSettings.VoxelOutput == VoxelOutputType.Entire
+            var sourceActivity = CalculationSettings.VoxelOutput == VoxelOutputType.AllVoxels
                 ? ImagingKernel * dataKernel
                 : _subKernel * dataKernel;
 
@@ -142,13 +142,13 @@ namespace Zalbezo.Common.Inverse.SourceModel
         }
 
         /// <summary>
-        /// Builds the sub-kernel rows for the selected voxels. Entire output and an empty selection
+        /// Builds the sub-kernel rows for the selected voxels. All-voxel output and an empty selection
         /// skip this.
         /// </summary>
         public void Reset(SourceCalculationSettings settings)
         {
             CalculationSettings = settings;
-            if (settings.VoxelOutput == VoxelOutputType.Entire)
+            if (settings.VoxelOutput == VoxelOutputType.AllVoxels)
                 return;
                 
             if (settings.VoxelOutput == VoxelOutputType.SelectedArea &&
@@ -193,7 +193,7 @@ namespace Zalbezo.Common.Inverse.SourceModel
         public double[,] GetSourceMagnitudes()
         {
             // Per-voxel output is returned without aggregation.
-            if (CalculationSettings.VoxelOutput == VoxelOutputType.Entire ||
+            if (CalculationSettings.VoxelOutput == VoxelOutputType.AllVoxels ||
                 CalculationSettings.VoxelOutput == VoxelOutputType.SubVoxels)
                 return SourceMagnitudes;
             
