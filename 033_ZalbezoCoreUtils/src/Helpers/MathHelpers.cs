@@ -45,7 +45,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Rounds up to the next power of 2. If val is already a power of 2, it is returned as it was.
         /// https://stackoverflow.com/questions/449106/fast-way-to-round-an-integer-to-the-next-highest-power-of-two
         /// </summary>
-        public static int RoundToNextPowerof2(int val)
+        public static int RoundToNextPowerof2(this int val)
         {
             val--;
             val |= val >> 1;
