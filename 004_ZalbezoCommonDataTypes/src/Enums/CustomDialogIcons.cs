@@ -10,6 +10,8 @@ namespace Zalbezo.Common.DataTypes.Enums
         Question = 2,
         Exclamation = 3,
         Stop = 4,
-        Warning = 5
+        Error = Stop,
+        Warning = 5,
+        Warn = Warning
     }
 }

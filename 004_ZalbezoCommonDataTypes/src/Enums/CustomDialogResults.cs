@@ -7,6 +7,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         None = 0,
         OK = 1,
+        Ok = OK,
         Cancel = 2,
         Yes = 3,
         No = 4

@@ -8,6 +8,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("Absolute Band Power")] AbsoluteBandPower = 0,
         [Description("Relative Band Power")] RelativeBandPower = 1,
         [Description("Peak Frequency")] PeakFrequency = 2,
-        [Description("Power Ratios")] PowerRatios = 3
+        [Description("Power Ratios")] PowerRatios = 3,
+        [Description("MTDX")] MTDX = 4
     }
 }

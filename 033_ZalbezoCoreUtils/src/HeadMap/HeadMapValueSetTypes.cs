@@ -73,7 +73,7 @@ public class NFDataPoint : PointXY
     /// <summary>
     /// Like GetXY, but it also returns the values, with all three arrays index-aligned.
     /// </summary>
-    public static double[] GetXYV(NFDataPoint[] dataPoints, out double[] x, out double[] y)
+    public static double[] GetXYV(NFDataPoint[] dataPoints, ref double[] x, ref double[] y)
     {
         var n = dataPoints.Length;
         x = new double[n];

@@ -1234,7 +1234,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// fAdd is ignored. Otherwise fAdd accumulates into ocean. The island plus its offsets must
         /// fit inside ocean.
         /// </summary>
-        public static void ArrayPut(double[,] island, double[,] ocean, int offset_i, int offset_j, bool fIgnoreZeros = false, bool fAdd = false)
+        public static void ArrayPut(this double[,] island, double[,] ocean, int offset_i, int offset_j, bool fIgnoreZeros = false, bool fAdd = false)
         {
             int nRow = island.GetLength(0);
             int nCol = island.GetLength(1);
@@ -1356,7 +1356,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Every maximum starts at -1, so a row with no columns reports -1. Any real row reports a
         /// value of at least 0, since absolute values are never negative.
         /// </summary>
-        public static double[] RowAbsMax(double[,] arr)
+        public static double[] RowAbsMax(this double[,] arr)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -1799,7 +1799,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// n=3 the file order is [0,0],[1,0],[0,1],[1,1],[0,2],[1,2]. Swapping the loops would read
         /// the data transposed.
         /// </summary>
-        public static double[,] FromBinaryReader2D(BinaryReader reader)
+        public static double[,] FromBinaryReader2D(this BinaryReader reader)
         {
             int m = reader.ReadInt32();
             int n = reader.ReadInt32();
@@ -1985,7 +1985,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// <summary>
         /// Both ranges are inclusive: rows 1..2 and cols 0..0 give a 2x1 result.
         /// </summary>
-        public static double[,] GetSubArr(double[,] arr, int rowStart, int rowEnd, int colStart, int colEnd)
+        public static double[,] GetSubArr(this double[,] arr, int rowStart, int rowEnd, int colStart, int colEnd)
         {
             double[,] sum = new double[rowEnd - rowStart + 1, colEnd - colStart + 1];
             for (int i = rowStart; i <= rowEnd; i++)
@@ -2132,7 +2132,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// <summary>
         /// NaN compares unequal to 0, so any NaN makes the result false.
         /// </summary>
-        public static bool AllZero(double[,] arr)
+        public static bool AllZero(this double[,] arr)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -2234,9 +2234,9 @@ namespace Zalbezo.CoreUtils.Helpers
             return data;
         }
 
-        public static double[] Constant1DArr(int N, double c)
+        public static T[] Constant1DArr<T>(int N, T c)
         {
-            var data = new double[N];
+            var data = new T[N];
             for (int i = 0; i < N; i++)
                 data[i] = c;
 

@@ -1,5 +1,5 @@
 using System;
-using Zalbezo.Common.DataTypes.FileTypes;
+using MimeTypes;
 using System.IO;
 
 namespace Zalbezo.CoreUtils.Helpers

@@ -10,11 +10,11 @@ namespace Zalbezo.CoreUtils.Interfaces
     /// </summary>
     public class BasicTimer : IZalbezoTimer
     {
-        readonly Timer _timer;
+        readonly System.Timers.Timer _timer;
 
         public BasicTimer()
         {
-            _timer = new Timer();
+            _timer = new System.Timers.Timer();
             _timer.Elapsed += _timer_Elapsed;
         }
 

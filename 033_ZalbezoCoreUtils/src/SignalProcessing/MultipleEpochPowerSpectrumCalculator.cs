@@ -34,7 +34,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
 
     public class MultipleEpochPowerSpectrumCalculator : MultipleEpochSpectrumCalculatorBase
     {
-        public MultipleEpochPowerSpectrumCalculator(IFFT fftEngine, IResampler reSampler) : base(fftEngine, reSampler)
+        public MultipleEpochPowerSpectrumCalculator(IFFT fftEngine, IResampler reSampler = null) : base(fftEngine, reSampler)
         {
         }
 

@@ -86,7 +86,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
         {
             switch (options.VariableType)
             {
-                case PowerSpectralVariableType.RelativePowerSpectrum:
+                case PowerSpectralVariableType.RelativeBandPower:
                     Power = _calcAbsoluteBandPower(options);
                     return _calculateRelativePower();
                 case PowerSpectralVariableType.PeakFrequency:
@@ -95,7 +95,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
                 case PowerSpectralVariableType.MTDX:
                     throw new Exception("Not implemented in the base class.");
 
-                case PowerSpectralVariableType.AbsolutePowerSpectrum:
+                case PowerSpectralVariableType.AbsoluteBandPower:
                 default:                    
                     return Power = _calcAbsoluteBandPower(options);
             }            
@@ -110,7 +110,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
         {
             switch (variableType)
             {
-                case PowerSpectralVariableType.RelativePowerSpectrum:
+                case PowerSpectralVariableType.RelativeBandPower:
                     if (Power == null)                    
                         throw new Exception("calculate MagV first");                  
                     return _calculateRelativePower();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.Exceptions;
 
 using System.Xml.Serialization;
 using System.Xml;

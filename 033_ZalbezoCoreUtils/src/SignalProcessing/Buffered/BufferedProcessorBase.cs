@@ -1,3 +1,4 @@
+using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Helpers;
 
 namespace Zalbezo.CoreUtils.SignalProcessing.Buffered;
@@ -108,7 +109,7 @@ public class BufferedProcessorBase
 
     public double[,] DoProcessing(double[,]inputData)
     {
-        if (Settings.DataFormat == BlockOutputDataFormat.Channel)
+        if (Settings.DataFormat == BlockOutputDataFormat.EachRowIsAChannel)
         {
             return _ChannelProcessing(inputData);
         }

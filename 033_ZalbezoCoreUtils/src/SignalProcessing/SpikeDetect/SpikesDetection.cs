@@ -8,7 +8,6 @@ using Accord.Math;
 
 using Accord.IO;
 using Zalbezo.Common.DataTypes;
-using Zalbezo.Common.DataTypes.CsvFiles;
 using Zalbezo.Common.DataTypes.Events;
 
 namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Diagnostics;
 using Zalbezo.Common.DataTypes.Enums;
-using Zalbezo.Common.DataTypes.Utilities;
 using Zalbezo.Common.ViewModels.Base;
 
 namespace Zalbezo.Common.ViewModels.Controls.Popups;

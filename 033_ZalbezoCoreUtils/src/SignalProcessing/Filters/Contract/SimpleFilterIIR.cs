@@ -67,12 +67,12 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.Contract
 				// The copy keeps the path without a high-pass from returning the caller's array.
 				var d1 = _hpFilter != null ? _hpFilter.Filter(data) : ArrayHelpers.DeepCopy(data);
 				outputBP = _lpFilter != null ? _lpFilter?.Filter(d1) : d1;
-				if (Settings.NotchType != NotchType.Disabled){ outputBP = _notchFilter.Filter(outputBP); }
+				if (Settings.NotchType != NotchType.None){ outputBP = _notchFilter.Filter(outputBP); }
             }
             else
             {
                 // With nothing enabled the input array itself is returned, not a copy.
-                outputBP = (Settings.NotchType != NotchType.Disabled) ? _notchFilter.Filter(data) : data;
+                outputBP = (Settings.NotchType != NotchType.None) ? _notchFilter.Filter(data) : data;
             }
 
             return outputBP;

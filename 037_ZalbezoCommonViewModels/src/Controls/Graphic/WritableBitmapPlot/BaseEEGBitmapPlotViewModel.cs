@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Zalbezo.Common.DataTypes.Constants;
 using Zalbezo.Common.DataTypes.Graphics;
-using Zalbezo.Common.DataTypes.Utilities;
 using Zalbezo.Common.ViewModels.Base;
 
 namespace Zalbezo.Common.ViewModels.Controls.Graphic.WritableBitmapPlot;

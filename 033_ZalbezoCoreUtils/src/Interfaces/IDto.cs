@@ -1,0 +1,9 @@
+namespace Zalbezo.CoreUtils.Interfaces
+{
+    /// <summary>
+    /// A data transfer object of the web services.
+    /// </summary>
+    public interface IDto
+    {
+    }
+}
