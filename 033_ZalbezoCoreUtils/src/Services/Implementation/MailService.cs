@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Net.Mime;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Zalbezo.CoreUtils.Services.Models;
@@ -19,7 +20,8 @@ public class MailService : IMailService
     {
         var options = new RestClientOptions
         {
-            BaseUrl = new Uri(BaseUrl),
+            // The MailgunBaseUrl setting (App.config) points the service at another server, such as the stand-in.
+            BaseUrl = new Uri(ConfigurationManager.AppSettings["MailgunBaseUrl"] ?? BaseUrl),
             Authenticator = new HttpBasicAuthenticator(username: "api", password: ApiKey)
         };
         var client = new RestClient(options);
