@@ -12,7 +12,7 @@ namespace Zalbezo.Common.Devices.Minozo
     /// Runs sleep-mode stimulation on one device and reports the peak absolute output current of
     /// the last 40 readings through NewStimValueEvt.
     /// </summary>
-    public class GenesisSleepAPI : NObject, IGenesisSleepAPI
+    public class GenesisSleepAPI : NObject, IGenesisSleepAPI, IGenesisSleep
     {
         private GenesisAPI _api;
         private Timer _timer;

@@ -14,6 +14,9 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         X3000PRevC = 0x06,
 
         Octavia = 0x21,
+        OctaviaV6p5 = 0x22,
+
+        XPulse_B = 0x31,
 
         Q20SigGen = 0x41,
 
@@ -22,6 +25,10 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         tDCSRevB = 0x62,
 
         Genesis = 0x63,
+        Genesis_A = 0x64,
+        Genesis_B = 0x65,
+        Genesis_C = 0x66,
+        Genesis_D = 0x67,
         Photon = 0x70,
 
         HRVRevA = 0x80,
@@ -35,6 +42,7 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         EEG21RevA = 0xA4,
         EEG21RevK = 0xA5,
         EEG21RevM = 0xA6,
+        Q21 = 0xA7,
 
         Eeg4Channel = 0xA8,
         Eeg8Channel = 0xA9,
@@ -42,8 +50,12 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         Eeg12Channel = 0xAB,
         Eeg13Channel = 0xAC,
         Eeg15Channel = 0xAD,
+        Zalbezo21 = 0xAE,
+        Q21New = 0xAF,
+        Q21_50_Hz = 0xB2,
 
         Neuron4EEGHRV = 0xB0,
+        Neuron4 = 0xB1,
 
         QCheck = 0xB8,
         QCheckPolyCase = 0xB9,
@@ -52,6 +64,12 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         X2000HRVRevB = 0xC1,
         X2000HRVRevC = 0xC2,
 
-        Ralvidor = 0xD0
+        Ralvidor = 0xD0,
+
+        KarmaRx = 0xE0,
+        KarmaRxProton = 0xE1,
+        KarmaRprotonCog = 0xE2,
+
+        AtlantisX_A = 0xE8
     }
 }

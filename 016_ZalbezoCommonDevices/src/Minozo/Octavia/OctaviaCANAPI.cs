@@ -18,7 +18,7 @@ namespace Zalbezo.Common.Devices.Minozo.Octavia
 
         public OctaviaCANAPI(ushort pcanHandle):base(pcanHandle,new List<NordenixDeviceType>{NordenixDeviceType.OctaviaV6p5})
         {
-            _deviceEEPROMData = GetEEPROMData();
+            _deviceEEPROMData = GetEEPROMData(0);
         }
 
         private void _sendSPIDataMessage(byte spiDeviceNum, byte spiDataHighByte, byte spiDataLowByte)
