@@ -4,8 +4,6 @@ using Zalbezo.CascadeProcessing.Settings.SignalManipulation;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.SignalProcessing;
 using Zalbezo.CascadeProcessing.Settings.SignalProcessing;
-using Zalbezo.Common.Features.NumericalTypes.EEG.DiffEntropy.TimeDomain;
-using Zalbezo.Common.Features.NumericalTypes.EEG.DiffEntropy.TimeDomain.Gaussian;
 
 
 namespace Zalbezo.CascadeProcessing.Engines.SignalManipulation

@@ -13,6 +13,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sources
     /// </summary>
     public class SinusoidalSource:ProcessingBlockBase,IPeakCrossing
     {
+        private const int TickDurationMs = 40;
         private readonly IZalbezoTimer _timer;
         private readonly INetworkPublisher _networkPublisher;
         private int _timeIndex;
@@ -38,7 +39,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sources
         {
             var thisSettings = (SinusoidalSourceSettings) Settings;
             _timeIndex = 0;
-            _tickPeriodms = TimingHelpers.CalcTimerAndSamples(thisSettings.SamplingRate, TickDurationMs, ref _samplePerTick);
+            _tickPeriodms = TimingHelpers.CalcTimerAndSamples(thisSettings.SamplingRate, TickDurationMs, out _samplePerTick);
             // Phase step per tick in radians; for example 10 Hz with a 40 ms tick gives 2π·0.4.
             _timeMultiplier = 2 * Math.PI * thisSettings.Frequency * _tickPeriodms / 1000.0;
             _timer.Interval = _tickPeriodms;
