@@ -105,7 +105,7 @@ namespace Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG
                 titles.Add($"Relative {spec.BandDefinitions[i].Label} Power");
             }
 
-            // Its position, 2n, must match where CalculateEpochFeatures writes the global peak.
+            // Its position, 2n + 1, must match where CalculateEpochFeatures writes the global peak.
             titles.Add("Peak Frequency");
             for (var i = 0; i < nbands; i++)
             {
@@ -191,7 +191,7 @@ namespace Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG
 
             featureValues[0] = totalPower;
             // The peak is stored as a frequency in Hz, not a bin index.
-            featureValues[2 * nbands] = (float)(peakIndex * FreqResolutionInfo.DeltaF);
+            featureValues[1 + 2 * nbands] = (float)(peakIndex * FreqResolutionInfo.DeltaF);
 
             var bandPowers = new float[nbands];
             var allBands = new double[nbands][];
