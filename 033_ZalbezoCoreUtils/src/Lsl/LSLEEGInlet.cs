@@ -175,6 +175,8 @@ namespace Zalbezo.CoreUtils.Lsl
                         StreamDisconnected?.Invoke(this, EventArgs.Empty);
                         _inlet.close_stream();
                         _inlet.Dispose();
+                        // The inlet is gone, so the pull loop ends instead of raising the event again.
+                        return;
                     }
                     catch (Exception)
                     {
