@@ -549,7 +549,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Rows [0, irow) are returned and rows [irow, nRow) go to arr2. irow must lie in [0,
         /// nRow].
         /// </summary>
-        public static double[,] SplitVertical(double[,] arr, int irow, out double[,] arr2)
+        public static double[,] SplitVertical(this double[,] arr, int irow, out double[,] arr2)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -571,7 +571,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Stacks arr2 below arr1. The exception type is InvalidEnumArgumentException, and callers
         /// that catch ArgumentException also catch it.
         /// </summary>
-        public static double[,] ConcatVertical(double[,] arr1, double[,] arr2)
+        public static double[,] ConcatVertical(this double[,] arr1, double[,] arr2)
         {
             int nCol1 = arr1.GetLength(1);
             int nCol2 = arr2.GetLength(1);
@@ -758,7 +758,7 @@ namespace Zalbezo.CoreUtils.Helpers
                 arr[i] += arr2[i];
         }
 
-        public static double[,] Reference(double[,] arrA, double[,] arrB)
+        public static double[,] Reference(this double[,] arrA, double[,] arrB)
         {
             int nRow = arrA.GetLength(0);
             int nCol = arrA.GetLength(1);
@@ -771,7 +771,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return res;
         }
 
-        public static double[,] Substract(double[,] arrA, double[,] arrB)
+        public static double[,] Substract(this double[,] arrA, double[,] arrB)
         {
             int nRow = arrA.GetLength(0);
             int nCol = arrA.GetLength(1);
@@ -2350,7 +2350,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return result;
         }
 
-        public static double[,] Transpoze(double[,] arr)
+        public static double[,] Transpoze(this double[,] arr)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);

@@ -9,7 +9,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Narrows each element with a cast, so values beyond float range become infinity and
         /// precision is lost past about seven significant digits.
         /// </summary>
-        public static float[,] ToSinglePrecision(double[,] arr)
+        public static float[,] ToSinglePrecision(this double[,] arr)
         {
             int rows = arr.GetLength(0);
             int cols = arr.GetLength(1);

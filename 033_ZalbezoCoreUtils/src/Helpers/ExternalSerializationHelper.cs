@@ -24,7 +24,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// <summary>
         /// A negative count throws from the List constructor.
         /// </summary>
-        public static List<string> DeserializeStringList(BinaryReader reader)
+        public static List<string> DeserializeStringList(this BinaryReader reader)
         {
             int numStrings = reader.ReadInt32();
             var strings = new List<string>(numStrings);
@@ -36,7 +36,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return strings;
         }
 
-        public static void SerializeString(BinaryWriter writer, string str)
+        public static void SerializeString(this BinaryWriter writer, string str)
         {
             if (str.IsNullOrEmpty())
             {
@@ -64,7 +64,7 @@ namespace Zalbezo.CoreUtils.Helpers
             obj.Serialize(writer);
         }
 
-        public static T Deserialize<T>(BinaryReader reader) where T : class, IExternalSerializable, new()
+        public static T Deserialize<T>(this BinaryReader reader) where T : class, IExternalSerializable, new()
         {
             int isNull = reader.ReadInt32();
             if (isNull <= 0)
