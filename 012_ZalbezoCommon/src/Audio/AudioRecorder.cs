@@ -9,7 +9,7 @@ namespace Zalbezo.Common.Audio
 {
     public class AudioRecorder : IAudioRecorder
     {
-        private WaveIn _waveIn;
+        private WaveInEvent _waveIn;
         private bool _stopping;
         private readonly List<byte> _audioRecording;
 
@@ -24,7 +24,7 @@ namespace Zalbezo.Common.Audio
         {
             try
             {
-                _waveIn = new WaveIn();
+                _waveIn = new WaveInEvent();
                 _waveIn.DataAvailable += WaveIn_DataAvailable;
                 _waveIn.StartRecording();
             }
