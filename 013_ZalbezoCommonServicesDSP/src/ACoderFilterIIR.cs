@@ -43,7 +43,7 @@ namespace Zalbezo.Common.Services.DSP
             if (Settings.NotchType != NotchType.None)
             {
                 _notchFilter = new FilterMCoder.FilterMCoder(fs);
-                _notchFilter.DesignNotchFilter(Settings.NotchType == NotchType.Frequency50 ? 50 : 60, settings.NotchBandwidth, 6);
+                _notchFilter.DesignNotchFilter(Settings.NotchType == NotchType.Notch50Hz ? 50 : 60, settings.NotchBandwidth, 6);
             }
         }
 
