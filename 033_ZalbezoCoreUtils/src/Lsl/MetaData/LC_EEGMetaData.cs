@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.Exceptions;
 
 using System.Xml.Serialization;
 using System.Xml;
 
-using liblsl;
+using static Zalbezo.CoreUtils.Lsl.liblsl;
 
 namespace Zalbezo.CoreUtils.Lsl.MetaData
 {
