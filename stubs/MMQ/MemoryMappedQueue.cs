@@ -84,6 +84,7 @@ namespace MMQ
             private readonly MemoryMappedViewAccessor _view;
             private readonly byte* _memory;
             private readonly long _capacity;
+            private bool _disposed;
 
             private Ring(string path, MemoryMappedFile file, long capacity)
             {
@@ -134,6 +135,7 @@ namespace MMQ
 
             private void WriteLocked(byte[] message)
             {
+                if (_disposed) throw new ObjectDisposedException(nameof(MemoryMappedQueue));
                 var written = Volatile.Read(ref Written);
                 var free = _capacity - (written - Volatile.Read(ref Read));
                 if (4 + message.Length > free) throw new InvalidOperationException("The memory-mapped queue is full.");
@@ -144,6 +146,7 @@ namespace MMQ
 
             private bool TryReadLocked(out byte[] message)
             {
+                if (_disposed) throw new ObjectDisposedException(nameof(MemoryMappedQueue));
                 var read = Volatile.Read(ref Read);
                 if (Volatile.Read(ref Written) == read)
                 {
@@ -170,6 +173,11 @@ namespace MMQ
 
             public void Dispose(bool deleteFile)
             {
+                lock (this)
+                {
+                    if (_disposed) return;
+                    _disposed = true;
+                }
                 _view.SafeMemoryMappedViewHandle.ReleasePointer();
                 _view.Dispose();
                 _file.Dispose();
