@@ -58,9 +58,8 @@ namespace Program.Tests.Signal
             try
             {
                 host.Send(new byte[] { 7, 1, 2, 3 });
-                Assert.Equal(new byte[] { 7, 1, 2, 3 }, Take(toChild));
+                Assert.Equal(new byte[] { 7, 1, 2, 3 }, Take(toChild)); // so the child's end of the channel is open
 
-                Thread.Sleep(300); // the child's channel is open once its loop has started
                 child.SendData(new byte[] { 9, 8 });
                 Assert.Equal(new byte[] { 9, 8 }, Take(host.Received));
 
