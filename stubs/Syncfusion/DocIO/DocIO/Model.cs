@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Syncfusion.DocIO
 {
-    public enum FormatType { Automatic, Doc, Docx, Dotx, Html, Markdown, Txt }
+    public enum FormatType { Automatic, Doc, Docx, Dotx, Word2013, Html, Markdown, Txt }
 }
 
 namespace Syncfusion.DocIO.DLS
@@ -199,7 +199,7 @@ namespace Syncfusion.DocIO.DLS
 
         public void Save(Stream stream, FormatType formatType)
         {
-            if (formatType != FormatType.Docx && formatType != FormatType.Automatic)
+            if (formatType != FormatType.Docx && formatType != FormatType.Automatic && formatType != FormatType.Word2013)
                 throw new NotSupportedException("This stand-in saves only .docx: " + formatType);
             // Saving over the stream that the document was read from replaces its content.
             if (stream.CanSeek) { stream.Position = 0; stream.SetLength(0); }
@@ -216,6 +216,12 @@ namespace Syncfusion.DocIO.DLS
         {
             foreach (var toc in TablesOfContents) toc.Update();
         }
+
+        /// <summary>Field results (page numbers) are worked out when the document is drawn, so there is nothing to refresh here.</summary>
+        public void UpdateDocumentFields() { }
+
+        /// <summary>The stand-in keeps no document statistics, so there is nothing to count here.</summary>
+        public void UpdateWordCount() { }
 
         public void Close() { }
         public void Dispose() { }
@@ -701,6 +707,8 @@ namespace Syncfusion.DocIO.DLS
         WTableRow AddRow();
         void AutoFit(AutoFitType autoFitType);
         void ApplyStyle(BuiltinTableStyle builtinTableStyle);
+        void ApplyHorizontalMerge(int rowIndex, int startCellIndex, int endCellIndex);
+        void ApplyVerticalMerge(int columnIndex, int startRowIndex, int endRowIndex);
     }
 
     public class WTable : TextBodyItem, IWTable
@@ -739,6 +747,20 @@ namespace Syncfusion.DocIO.DLS
         }
 
         public void AutoFit(AutoFitType autoFitType) => AutoFitBehavior = autoFitType;
+
+        /// <summary>Joins the cells of a row from the start to the end cell; the first keeps its content.</summary>
+        public void ApplyHorizontalMerge(int rowIndex, int startCellIndex, int endCellIndex)
+        {
+            for (int c = startCellIndex; c <= endCellIndex; c++)
+                this[rowIndex, c].CellFormat.HorizontalMerge = c == startCellIndex ? CellMerge.Start : CellMerge.Continue;
+        }
+
+        /// <summary>Joins the cells of a column from the start to the end row; the first keeps its content.</summary>
+        public void ApplyVerticalMerge(int columnIndex, int startRowIndex, int endRowIndex)
+        {
+            for (int r = startRowIndex; r <= endRowIndex; r++)
+                this[r, columnIndex].CellFormat.VerticalMerge = r == startRowIndex ? CellMerge.Start : CellMerge.Continue;
+        }
         public void ApplyStyle(BuiltinTableStyle builtinTableStyle) => Style = builtinTableStyle;
 
         internal override Entity CloneTo(WordDocument document)

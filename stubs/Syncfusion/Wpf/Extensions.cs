@@ -1,0 +1,14 @@
+// Stand-in for Syncfusion.Data.Extensions (collection helpers of the Syncfusion controls).
+using System;
+using System.Collections.Generic;
+
+namespace Syncfusion.Data.Extensions
+{
+    public static class EnumerableExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source) action(item);
+        }
+    }
+}

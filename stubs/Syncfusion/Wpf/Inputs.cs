@@ -1,0 +1,61 @@
+// Stand-in for Syncfusion.Windows.Shared and Syncfusion.Windows.Controls.Input (editors, colour palette, range
+// slider): plain controls with the values that the views bind.
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace Syncfusion.Windows.Shared
+{
+    public class IntegerTextBox : TextBox
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(long?), typeof(IntegerTextBox),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBox)d).Text = e.NewValue?.ToString()));
+
+        public long? Value
+        {
+            get => (long?)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+    }
+
+    public class DoubleTextBox : TextBox
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(double?), typeof(DoubleTextBox),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBox)d).Text = e.NewValue?.ToString()));
+
+        public double? Value
+        {
+            get => (double?)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+    }
+
+    public class ColorPickerPalette : Control
+    {
+        public static readonly DependencyProperty ColorProperty = DependencyProperty.Register(nameof(Color), typeof(Color), typeof(ColorPickerPalette),
+            new FrameworkPropertyMetadata(Colors.Black, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public Color Color
+        {
+            get => (Color)GetValue(ColorProperty);
+            set => SetValue(ColorProperty, value);
+        }
+    }
+
+    public static class StringExtensions
+    {
+        public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
+    }
+}
+
+namespace Syncfusion.Windows.Controls.Input
+{
+    public class SfRangeSlider : Control
+    {
+        public double Minimum { get; set; }
+        public double Maximum { get; set; } = 100;
+        public double RangeStart { get; set; }
+        public double RangeEnd { get; set; } = 100;
+        public bool ShowRange { get; set; }
+    }
+}
