@@ -14,7 +14,7 @@ public class EegReportPipeline
     private readonly string _apiKey;
     private readonly HttpClient _http;
     // EEG_REPORT_API_URL points the pipeline at another service (a stand-in on this machine).
-    private static readonly string BaseUrl = Environment.GetEnvironmentVariable("EEG_REPORT_API_URL") ?? "https://api.anthropic.com/v1";
+    private readonly string BaseUrl = Environment.GetEnvironmentVariable("EEG_REPORT_API_URL") ?? "https://api.anthropic.com/v1";
 
     public EegReportPipeline(string apiKey)
     {

@@ -104,5 +104,31 @@ namespace Program.Tests.Reports
             using var read = PdfReader.Open(pdf, PdfDocumentOpenMode.Import);
             Assert.Contains(read.Pages.Cast<PdfSharp.Pdf.PdfPage>(), p => p.Resources.Elements.GetDictionary("/XObject") != null);
         }
+            [Fact]
+        public async System.Threading.Tasks.Task StartRunsThePipelineAgainstTheServiceAndLeavesNoUploadBehind()
+        {
+            using var service = new AnthropicApi.AnthropicApiServer();
+            Environment.SetEnvironmentVariable("EEG_REPORT_API_URL", service.BaseUrl);
+            var report = Path.Combine(_folder, "report.docx");
+            var features = Path.Combine(_folder, "features.json");
+            var output = Path.Combine(_folder, "final.docx");
+            WriteReport(report);
+            File.WriteAllText(features, "{\"Alpha\": {\"O1\": 55, \"O2\": 61}, \"HRV\": {\"SDNN\": 40}}");
+
+            Assert.Equal(0, await global::MelmeRia.Program.Main(new[] { report, features, output }));
+
+            Assert.Empty(service.FileIds);
+            Assert.False(File.Exists(Path.Combine(_folder, "final.upload.pdf")));
+            using (var doc = WordprocessingDocument.Open(output, false))
+            {
+                var body = doc.MainDocumentPart.Document.Body;
+                Assert.Equal(2, body.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Count());
+                Assert.Contains("This chart shows the Alpha percentiles (O1 55, O2 61)", body.InnerText);
+            }
+            var text = PdfText(Path.ChangeExtension(output, ".pdf"));
+            Assert.Contains("Eyes Closed Analysis", text);
+            Assert.Contains("HRV percentiles", text);
+            Assert.DoesNotContain("Jane Roe", text);
+        }
     }
 }
