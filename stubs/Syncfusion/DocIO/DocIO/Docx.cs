@@ -126,14 +126,14 @@ namespace Syncfusion.DocIO.DLS
                     {
                         var part = _main.AddNewPart<HeaderPart>();
                         _part = part;
-                        part.Header = new W.Header(body.ChildEntities.Select(Block));
+                        part.Header = new W.Header(body.ChildEntities.SelectMany(Block));
                         sectPr.Append(new W.HeaderReference { Type = type, Id = _main.GetIdOfPart(part) });
                     }
                     else
                     {
                         var part = _main.AddNewPart<FooterPart>();
                         _part = part;
-                        part.Footer = new W.Footer(body.ChildEntities.Select(Block));
+                        part.Footer = new W.Footer(body.ChildEntities.SelectMany(Block));
                         sectPr.Append(new W.FooterReference { Type = type, Id = _main.GetIdOfPart(part) });
                     }
                     _part = saved;
@@ -173,11 +173,12 @@ namespace Syncfusion.DocIO.DLS
                 return sectPr;
             }
 
-            private OpenXmlElement Block(Entity item) => item switch
+            /// <summary>A paragraph (and the entry paragraphs of a table of contents in it) or a table.</summary>
+            private IEnumerable<OpenXmlElement> Block(Entity item) => item switch
             {
                 WParagraph p => Paragraph(p),
-                WTable t => Table(t),
-                _ => new W.Paragraph()
+                WTable t => new[] { Table(t) },
+                _ => Enumerable.Empty<OpenXmlElement>()
             };
 
             private W.ParagraphProperties ParagraphProperties(WParagraphFormat f, WParagraph p = null)
@@ -282,7 +283,7 @@ namespace Syncfusion.DocIO.DLS
                 return rPr;
             }
 
-            private W.Paragraph Paragraph(WParagraph p)
+            private IEnumerable<OpenXmlElement> Paragraph(WParagraph p)
             {
                 var para = new W.Paragraph();
                 var pPr = ParagraphProperties(p.ParagraphFormat, p);
@@ -313,10 +314,8 @@ namespace Syncfusion.DocIO.DLS
                             break;
                     }
                 }
-                if (extra.Count == 0) return para;
-                // A table of contents spans paragraphs: hand back the first, the rest follow it.
-                foreach (var e in extra) para.InsertAfterSelf(e);
-                return para;
+                // A table of contents spans paragraphs: its entries follow the one that holds it.
+                return extra.Prepend(para);
             }
 
             private static W.Run TextRun(string text, WCharacterFormat format)
@@ -348,7 +347,7 @@ namespace Syncfusion.DocIO.DLS
                 var saved = _part;
                 _part = part;
                 var note = new W.Footnote { Id = id };
-                var blocks = footnote.TextBody.ChildEntities.Select(Block).ToList();
+                var blocks = footnote.TextBody.ChildEntities.SelectMany(Block).ToList();
                 if (blocks.Count == 0) blocks.Add(new W.Paragraph());
                 if (blocks[0] is W.Paragraph first)
                     first.InsertAt(new W.Run(new W.RunProperties(new W.VerticalTextAlignment { Val = W.VerticalPositionValues.Superscript }), new W.FootnoteReferenceMark()),
@@ -492,7 +491,7 @@ namespace Syncfusion.DocIO.DLS
                                 : cf.VerticalAlignment == VerticalAlignment.Bottom ? W.TableVerticalAlignmentValues.Bottom : W.TableVerticalAlignmentValues.Top
                         });
                         var tc = new W.TableCell(tcPr);
-                        tc.Append(cell.ChildEntities.Select(Block));
+                        tc.Append(cell.ChildEntities.SelectMany(Block));
                         // A cell ends with a paragraph.
                         if (tc.LastChild is not W.Paragraph) tc.Append(new W.Paragraph());
                         tr.Append(tc);
