@@ -47,13 +47,13 @@ namespace Nordenix.Arction.Control.Models
             this.LabelsVisible = true;
             this.LabelsFont = new WpfFont("Segoe UI", 12.5);
             this.Alignment = AlignmentHorizontal.Right;
-            this.MajorDivTickStyle.Alignment = Alignment.Near;
+            this.MajorDivTickStyle.Alignment = global::Arction.Wpf.Charting.Alignment.Near;
             this.MajorDivTickStyle.LineLength = 20;
             this.MajorDivTickStyle.Color = Colors.LightGray;
             this.MajorDivTickStyle.Visible = true;
             this.AutoDivSpacing = false;
             this.AutoDivSpacing = false;
-            this.MinorDivTickStyle.Alignment = Alignment.Near;
+            this.MinorDivTickStyle.Alignment = global::Arction.Wpf.Charting.Alignment.Near;
             this.MinorDivTickStyle.Color = Colors.LightGray;
             this.MinorDivTickStyle.Visible = true;
             this.Title.Visible = false;

@@ -463,18 +463,15 @@ namespace Nordenix.Arction.Control.RealtimeSpectrum
                         GradientFill = GradientFillPoint.NoGradient,
                         Color2 = Colors.Transparent,
                         Color3 = Colors.Transparent,
-                        Color1 = Colors.Transparent
+                        Color1 = Colors.Transparent,
+                        Width = 7,
+                        Height = 7
                     },
                     AllowUserInteraction = false,
                     Label = {Visible = false},
                     Visible = _isEnableCursorTracking,
                     XValue = 15,
-                    YValue = 25,
-                    Symbol =
-                    {
-                        Width = 7,
-                        Height = 7
-                    }
+                    YValue = 25
                 };
             }
 
@@ -1026,13 +1023,12 @@ namespace Nordenix.Arction.Control.RealtimeSpectrum
                 var pls = new PointLineSeries
                 {
                     AllowUserInteraction = false,
-                    LineStyle = { Width = 1 },
                     Points = points,
                     Visible = true,
                     IncludeInAutoFit = false,
                     LineVisible = false,
                     PointsVisible = false,
-                    LineStyle = { Color = Colors.Red, AntiAliasing = LineAntialias.None },
+                    LineStyle = { Width = 1, Color = Colors.Red, AntiAliasing = LineAntialias.None },
                     ShowInLegendBox = false,
                     Tag = ChannelNames[channelIndex]
                 };
