@@ -212,7 +212,7 @@ namespace Nordenix.Feedback
 
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledExceptionAsync;
             TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskExceptionAsync;
-            Arction.Wpf.Charting.LightningChart.SetDeploymentKey("YOUR_LIGHTNINGCHART_DEPLOYMENT_KEY");
+            global::Arction.Wpf.Charting.LightningChart.SetDeploymentKey("YOUR_LIGHTNINGCHART_DEPLOYMENT_KEY");
 
             //for custom logging
             LayoutRenderer.Register<BuildConfigLayoutRenderer>("buildConfiguration");

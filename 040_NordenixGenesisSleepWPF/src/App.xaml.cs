@@ -56,7 +56,7 @@ namespace Nordenix.GenesisSleep.WPF
             // Check for another running instance before anything else is initialised.
             _instancePrevent.CheckSecondInstance();
 
-            Arction.Wpf.Charting.LightningChart.SetDeploymentKey("YOUR_LIGHTNINGCHART_DEPLOYMENT_KEY");
+            global::Arction.Wpf.Charting.LightningChart.SetDeploymentKey("YOUR_LIGHTNINGCHART_DEPLOYMENT_KEY");
 
             SyncfusionLicenseProvider.RegisterLicense(SyncfusionLicences.GetActiveLicenseKey());
         }
@@ -91,7 +91,7 @@ namespace Nordenix.GenesisSleep.WPF
 
         void _applicationSetup()
         {
-            Arction.Wpf.Charting.LightningChart.SetDeploymentKey("YOUR_LIGHTNINGCHART_DEPLOYMENT_KEY");
+            global::Arction.Wpf.Charting.LightningChart.SetDeploymentKey("YOUR_LIGHTNINGCHART_DEPLOYMENT_KEY");
 
             // Hooked in the constructor so exceptions raised on the UI thread during shell
             // creation are already caught.
