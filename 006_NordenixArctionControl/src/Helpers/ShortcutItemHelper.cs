@@ -15,10 +15,8 @@ namespace Nordenix.Arction.Control.Helpers
             var shortcutItems = new List<ShortcutItem>();
 
             // Add in desired order
-            AddArea(groupedChannels, ScalpArea.FrontalLeft, "Frontal", shortcutItems);
-            // Only the left-side enum members are looked up for frontal and temporal; the display
-            // name drops the side.
-            AddArea(groupedChannels, ScalpArea.TemporalLeft, "Temporal", shortcutItems);
+            AddArea(groupedChannels, ScalpArea.Frontal, "Frontal", shortcutItems);
+            AddArea(groupedChannels, ScalpArea.Temporal, "Temporal", shortcutItems);
             AddArea(groupedChannels, ScalpArea.Central, "Central", shortcutItems);
             AddArea(groupedChannels, ScalpArea.Parietal, "Parietal", shortcutItems);
             AddArea(groupedChannels, ScalpArea.Occipital, "Occipital", shortcutItems);

@@ -17,7 +17,6 @@ using Arction.Wpf.Charting.Axes;
 using Arction.Wpf.Charting.SeriesXY;
 using Arction.Wpf.Charting.Views;
 using Arction.Wpf.Charting.Views.ViewXY;
-using Nordenix.Arction.Control.Annotations;
 using Nordenix.Arction.Control.Controls;
 using Nordenix.Arction.Control.Helpers;
 using Nordenix.Arction.Control.Markers;
