@@ -93,7 +93,7 @@ namespace RalvidorInterface
 
         public MainWindowViewModel()
         {
-            SelectedRalvidorMode = RalvidorMode.Basic;
+            SelectedRalvidorMode = RalvidorMode.EEG;
             _ralvidorLSL = new RalvidorInterfaceRalvidorDeviceLSL();
             _ralvidorLSL.AddMessageEvent += _addMessageEventHandler;
             _ralvidorLSL.ImpedanceEvent += _impedanceEventHandler;

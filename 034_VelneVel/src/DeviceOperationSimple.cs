@@ -21,7 +21,7 @@ namespace VelneVel
             LookProtocols.Add(ProtocolClassID.IP);
         
             //Add Direct USB (WinUSB) protocol if you have installed only the WinUSB driver (TFP-2 8200 only)
-            LookProtocols.Add(ProtocolClassID.DirectUSB);
+            LookProtocols.Add(ProtocolClassID.USBN);
 
             for (int i = 0; i < LookProtocols.Count; i++)
             {
@@ -48,7 +48,7 @@ namespace VelneVel
                 Console.WriteLine("HAL. Enumerating devices. Interface: " + protocol + "...");
                 List<DeviceDescription> devices = new List<DeviceDescription>();
                 // Enumerate may replace the list, so the null check below is still needed.
-                device.Enumerate(HardwareClassID.Input, protocol, ref devices);
+                device.Enumerate(HardwareClassID.EEG, protocol, ref devices);
 
                 DeviceDescription selectedDevice = null;
 
@@ -104,7 +104,7 @@ namespace VelneVel
                                 // The cast gives null for any other resource type, and the next
                                 // line would then throw.
                                 Resource_MultiChannel resource = device.ActiveDeviceDescription.Resource as Resource_MultiChannel;//Yes it is a multichannel!
-                                resource.DataType = InputDataType.ADC;//Let's see what is that
+                                resource.DataType = InputDataType.DataSignal;//Let's see what is that
                                 resource.TestSignal = false;//Let's turn it off
                                 
                                 List<ReferentOperationMode> opModes = resource.GetReferentOperationModeList();

@@ -280,6 +280,11 @@ namespace Ralvidor.Essentials
 
      #region IEnumerable Members
 
+      public List<EmitterDescription>.Enumerator GetEnumerator()
+      {
+       return list.GetEnumerator();
+      }
+
       System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
       {
        return list.GetEnumerator();

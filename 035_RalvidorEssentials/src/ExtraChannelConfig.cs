@@ -18,6 +18,7 @@ namespace Ralvidor.Essentials
         SyncChannelsEnabled = 0x001 << 2,
         FeedbackChannelEnabled = 0x001 << 3,
         PulseOximeterChannelsEnabled = 0x001 << 4,
+        TestSignal = 0x001 << 5,
         PolyToEEGModeEnabled = 0x0001 << 7,
 
         InfoValue_ImpedancelDataEnabled = 0x001 << 8,

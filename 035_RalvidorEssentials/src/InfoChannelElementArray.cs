@@ -35,6 +35,12 @@ namespace Ralvidor.Essentials
             return Array.IndexOf(aindex, ArrangeIndex);
         }
 
+        /// <summary>The element of this UID, or null.</summary>
+        public T GetElement(UID uid)
+        {
+            return elementList.FirstOrDefault(el => el.LogicalUID == uid);
+        }
+
         protected void UpdateOutData(T el)
         {
             if (outdata != null && el.ArrangeIndex >= 0 && el.ArrangeIndex < outdata.Length)

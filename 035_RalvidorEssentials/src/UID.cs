@@ -605,6 +605,7 @@ namespace Ralvidor.Essentials
         /// </summary>
         NOP = 990,
         NOREF = 991,
+        SmartCheckStand = 992, // the SmartCheck stand itself
         BAR = 997, // battery charge of the info channel
         SEP = 998,
         INVALID = 999,
@@ -803,6 +804,8 @@ namespace Ralvidor.Essentials
         /// family bit.
         /// </summary>
         SMART_BLE = 0x0200_0223,
+        SmartLowLevelC = 0x4000_0224, // SmartLowLevel library over TCP
+        SmartCheck0 = 0x0000_0225, // first SmartCheck stand
         NONIN_LOWLEVEL_BT = 0x2000_0240,
         NONIN_BLE = 0x0200_0241,
         CALIBRI_BLE_LIB = 0x0200_0260,
@@ -907,6 +910,7 @@ namespace Ralvidor.Essentials
         ANY = 0,
         EEG = 0x01, // user electrodes
         BIOFB = 0x02, // BIO channels
+        S24 = 0x04, // S24 amplifier
         REO = 0x08, // emergency REO channel ID(InfoArea)
         PULSE = 0x40, // pulse oxymetria devices
         POLY = 0x80, // user additional electrodes

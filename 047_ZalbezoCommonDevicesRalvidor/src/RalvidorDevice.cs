@@ -134,7 +134,7 @@ namespace Zalbezo.Common.Devices.Ralvidor
                 }
             }
 
-            mResource.DataType = impedanceMode ? InputDataType.Impedance : InputDataType.ExtraC;
+            mResource.DataType = impedanceMode ? InputDataType.ImpedanceSignal : InputDataType.DataSignal;
             mResource.TestSignal = testMode;
             var frequencyList = mResource.GetSamplingFrequencyList(ProtocolClassID.SmartCheck0);
             SamplingRate = (int)frequencyList[0];
@@ -218,7 +218,7 @@ namespace Zalbezo.Common.Devices.Ralvidor
             }
             foreach (var emitterDescription in mResource.EmitterFactory)
             {
-                if (emitterDescription.UID == UID.TestSignal || emitterDescription.UID == UID.Trigger) continue;
+                if (emitterDescription.UID == UID.AADIFF || emitterDescription.UID == UID.EVENT) continue;
                 var hardwareIndex = emitterDescription.HardwareIndex;
                 if (emitterDescription.HardwareIndex < 0) continue;
                 if (!_zalbezoEduChannelsMap.ContainsKey(hardwareIndex)) continue;
@@ -229,7 +229,7 @@ namespace Zalbezo.Common.Devices.Ralvidor
                     // 2 of hardware index 5 is at 2*24+5 = 53.
                     var rawSample = mResource.DataBuffer.DataOut[i * mResource.InputHardwareChannelCountExternal + hardwareIndex];
                     float converted;
-                    if (emitterDescription.CalEntryLink != null && mResource.DataType == InputDataType.ExtraC)
+                    if (emitterDescription.CalEntryLink != null && mResource.DataType == InputDataType.DataSignal)
                     {
                         // Calibrated path: subtract the offset, apply the gain, then scale to
                         // units. For example, raw 1100 with offset 100, gain 0.5 and 2 units per
@@ -243,7 +243,7 @@ namespace Zalbezo.Common.Devices.Ralvidor
                         // Uncalibrated signal values are divided by 400. In impedance mode, each
                         // tick instead holds the emitter's latest impedance result rather than the
                         // raw sample.
-                        converted = (mResource.DataType == InputDataType.ExtraC) ?
+                        converted = (mResource.DataType == InputDataType.DataSignal) ?
                             rawSample * emitterDescription.UnitsPerSample / 400 :
                             (float)emitterDescription.ImpedanceResultValue;
                     }

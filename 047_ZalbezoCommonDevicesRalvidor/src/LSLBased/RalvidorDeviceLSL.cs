@@ -28,7 +28,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
             var converted = new List<ReferenceMode>(modes.Count);
             foreach (var mode in modes)
             {
-                converted.Add(mode);
+                converted.Add((ReferenceMode)mode);
             }
             return converted;
         }
@@ -115,7 +115,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                             _mResource = _device.ActiveDeviceDescription.Resource as Resource_MultiChannel;
                         if (_mResource != null)
                         {
-                            _mResource.DataType = InputDataType.ExtraC;
+                            _mResource.DataType = InputDataType.DataSignal;
                             _mResource.TestSignal = false;
                             List<ReferentOperationMode> refModes = _mResource.GetReferentOperationModeList();
                             if (verbose)
@@ -128,7 +128,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                                 AddMessage(stringBuilder.ToString());
                             }
                             deviceProperties.SupportedReferenceTypes = _toReferenceMode(refModes);
-                            deviceProperties.DefaultReferenceType = _mResource.GetDefaultReferentOperationMode();
+                            deviceProperties.DefaultReferenceType = (ReferenceMode)_mResource.GetDefaultReferentOperationMode();
                             // Assumes the device reports at least one reference mode and at least
                             // one sampling rate; an empty list would throw here or at the freqList
                             // index below.
@@ -203,13 +203,13 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
             }
             Mode = ralvidorMode;
             SamplingRate = samplingFreq;
-            _mResource.DataType = ralvidorMode == RalvidorMode.Impedance ? InputDataType.Impedance : InputDataType.ExtraC;
+            _mResource.DataType = ralvidorMode == RalvidorMode.Impedance ? InputDataType.ImpedanceSignal : InputDataType.DataSignal;
             _mResource.TestSignal = ralvidorMode == RalvidorMode.TestSignal;
-            _mResource.EmitterFactory.RefMode = referenceMode;
+            _mResource.EmitterFactory.RefMode = (ReferentOperationMode)referenceMode;
             _mResource.EmitterFactory.SamplingFrequency = samplingFreq;
             // Trigger and test-signal extra channels are switched on, so they appear among the
             // emitters and their columns are included in the stream.
-            _mResource.EmitterFactory.SetExtraChannelConfigState(ExtraChannelConfig.Trigger1 | ExtraChannelConfig.TestSignal, true);
+            _mResource.EmitterFactory.SetExtraChannelConfigState(ExtraChannelConfig.SyncChannelsEnabled | ExtraChannelConfig.TestSignal, true);
             if (!_device.Start())
             {
                 AddMessage(

@@ -60,15 +60,15 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
             {
                 AddMessage("Version: " + deviceProperties.Version + ", Serial: " + deviceProperties.SerialNumber
                     + ", Firmware: " + deviceProperties.Firmware);
-                AddMessage("Supported referents: " + ReferenceMode.A1A2);
+                AddMessage("Supported referents: " + ReferenceMode.LinkedElectrodes);
             }
 
             deviceProperties.SupportedReferenceTypes = new List<ReferenceMode>
             {
-                ReferenceMode.A1A2,
-                ReferenceMode.Electrodes50
+                ReferenceMode.LinkedElectrodes,
+                ReferenceMode.Joined
             };
-            deviceProperties.DefaultReferenceType = ReferenceMode.A1A2;
+            deviceProperties.DefaultReferenceType = ReferenceMode.LinkedElectrodes;
 
             List<double> freqArr = new List<double>
             {
