@@ -77,18 +77,21 @@ namespace Zalbezo.Common.Devices.Nordenix
         };
 
         /// <summary>
-        /// Starts empty; only StimulationDevice2 is ever inserted.
+        /// Starts with StimulationDevice1, 3 and 4; only StimulationDevice2 is ever inserted.
         /// </summary>
         private readonly NordenixDeviceChainList NordenixStimulationDeviceChains = new NordenixDeviceChainList();
         private readonly NordenixDeviceChainList NordenixDeviceChains = new NordenixDeviceChainList();
 
         /// <summary>
-        /// Simulated EEG list starts with Device1 and Device2.
+        /// Simulated EEG list starts with Device1 and Device2, the stimulation list with three chains.
         /// </summary>
         public NordenixGetSimConnections() 
         {
             NordenixDeviceChains.Add(Device1);
             NordenixDeviceChains.Add(Device2);
+            NordenixStimulationDeviceChains.Add(StimulationDevice1);
+            NordenixStimulationDeviceChains.Add(StimulationDevice3);
+            NordenixStimulationDeviceChains.Add(StimulationDevice4);
         }
 
         public void AddDevice2()
