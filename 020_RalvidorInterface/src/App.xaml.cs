@@ -1,4 +1,5 @@
 using RalvidorInterface.Helpers;
+using System.Text;
 using System.Windows;
 
 namespace RalvidorInterface
@@ -16,6 +17,8 @@ namespace RalvidorInterface
        
         public App()
         {
+            // Device and file texts of Ralvidor.Essentials are in code page 1251.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             _instancePrevent = new RalvidorInterfaceSecondInstancePrevent(
                @"{RalvidorInterfaceGUID1}",
                @"{RalvidorInterfaceGUID2}",
