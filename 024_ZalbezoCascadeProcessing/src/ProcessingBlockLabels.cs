@@ -89,7 +89,7 @@ namespace Zalbezo.CascadeProcessing
         public static ProcessingBlockLabels ConvertFromPage2RowChannel(ProcessingBlockLabels inpLabels)
         {
             // Any format other than RowChannelSamples is accepted as page format here.
-            if (inpLabels.DataFormat == BlockOutputDataFormat.RowChannelSamples)
+            if (inpLabels.DataFormat == BlockOutputDataFormat.EachRowIsAChannel)
                 throw new InvalidEnumArgumentException("InputLabels is not in Page format");
 
             // Row labels are not checked; a null RowLabels fails on the length read below.
@@ -116,7 +116,7 @@ namespace Zalbezo.CascadeProcessing
             // ColumnLabels is left null, so AnyColumn is false on the result.
             return new ProcessingBlockLabels
             {
-                DataFormat = BlockOutputDataFormat.RowChannelSamples,
+                DataFormat = BlockOutputDataFormat.EachRowIsAChannel,
                 RowTitle = inpLabels.RowTitle + "-" + inpLabels.ColumnTitle,
                 RowLabels = labels,
                 ColumnTitle = "Single Sample", // since its an a row channel format->its 1 sample. 

@@ -224,7 +224,7 @@ namespace Zalbezo.CascadeProcessing
             foreach (var block in Blocks.OfType<SaverBlockEngineBase>())
             {
                 // Every saver block is pointed at the same session folder.
-                block.PlayTimePropertyChanged(nameof(SaverBlockEngineBase.RecordingSavePath), SessionFolderPath);
+                block.PlayTimePropertyChanged(SaverBlockEngineBase.SavePathPropertyName, SessionFolderPath);
             }
         }
 

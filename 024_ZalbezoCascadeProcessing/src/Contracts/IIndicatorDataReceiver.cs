@@ -1,5 +1,4 @@
 using Zalbezo.Common.DataTypes;
-using Zalbezo.Common.DataTypes.Helpers;
 
 namespace Zalbezo.CascadeProcessing.Contracts
 {

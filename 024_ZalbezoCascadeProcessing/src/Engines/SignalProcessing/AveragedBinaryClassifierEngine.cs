@@ -66,7 +66,7 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
 
             // Artifact epochs are stored without running the classifier, so they still fill a slot
             // in the averaging window.
-            if (epochArtifactInfo != ArtifactInfo.None)
+            if (epochArtifactInfo != ArtifactInfo.NoArtifact)
             {
                 _epochResults.Add(new SingleEpochResult()
                 {
@@ -82,7 +82,7 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
                 {
                     Score = score,
                     Features = features,
-                    ArtifactInfo = ArtifactInfo.None
+                    ArtifactInfo = ArtifactInfo.NoArtifact
                 });
 
             }
@@ -115,7 +115,7 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
 
             foreach (SingleEpochResult eResult in _epochResults)
             {
-                if (eResult.ArtifactInfo == ArtifactInfo.None)
+                if (eResult.ArtifactInfo == ArtifactInfo.NoArtifact)
                 {
                     allFeatures.Add(eResult.Features);
                     if (eResult.Score)

@@ -4,7 +4,6 @@ using Zalbezo.CascadeProcessing.Settings.SignalProcessing;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.SignalProcessing;
 using Zalbezo.Common.DataTypes.Enums;
-using Zalbezo.Common.Features.SignalManipulation;
 using Zalbezo.Common.DataTypes.Eeg;
 using Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG;
 using Zalbezo.CoreUtils.Interfaces.MachineLearning;
@@ -137,7 +136,7 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
             var epochClassification = new EpochEEGClassification()
             {
                 SamplesPerEpoch = nfft,
-                BandDefinitions = BandDefinition.LexicorBandDefinitions(),
+                BandDefinitions = BandDefinition.GardalorBandDefinitions(),
                 Nfft = MathHelpers.RoundToNextPowerof2(nfft),
                 WindowType = FFTWindowType.None
                 

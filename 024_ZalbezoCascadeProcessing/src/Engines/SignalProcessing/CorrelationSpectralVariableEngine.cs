@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.Common.DataTypes.SpectralData;
 using Zalbezo.CoreUtils.SignalProcessing;
 using Zalbezo.CascadeProcessing.Settings.SignalProcessing;
 using Zalbezo.Common.DataTypes.Enums;
@@ -36,12 +35,12 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
 
             switch (content.VariableType)
             {
-                    case CorrelationSpectralVariableType.SpectralCrossCorrelation:
+                    case CorrelationSpectralVariableType.SCC:
                         return calcSCC(powers);
-                    case CorrelationSpectralVariableType.PhaseLockingIndex:
+                    case CorrelationSpectralVariableType.PH:
                     double[,] phases = dummy;
                         return calcPH(powers, phases);
-                    case CorrelationSpectralVariableType.AmplitudeAsymmetry:
+                    case CorrelationSpectralVariableType.Asymmetry:
                         return calcAsymmetry(powers);
                     default:
                     throw new ArgumentOutOfRangeException();

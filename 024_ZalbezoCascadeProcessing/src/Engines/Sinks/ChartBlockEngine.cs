@@ -4,7 +4,6 @@ using System.Linq;
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CascadeProcessing.Engines.SignalProcessing;
 using Zalbezo.CascadeProcessing.Settings.Sinks;
-using Zalbezo.Common.DataTypes.ChannelInfo;
 using Zalbezo.CoreUtils.Helpers;
 
 namespace Zalbezo.CascadeProcessing.Engines.Sinks

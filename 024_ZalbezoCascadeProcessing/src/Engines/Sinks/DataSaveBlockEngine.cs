@@ -116,7 +116,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                 return inpData;
             }
             // if is ASCII
-            if (((DataSaveBlockSettings)Settings).FileFormat == FileFormat.Txt)
+            if (((DataSaveBlockSettings)Settings).FileFormat == FileFormat.CSV)
             {
                 _doASCIIFileSaveProcessing(inpData);
                 return inpData;
@@ -261,7 +261,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
             }
             // if it is a text file then we will add channel labels to it.
             // otherwise we add a header to xdf file.
-            if (settings.FileFormat == FileFormat.Txt)
+            if (settings.FileFormat == FileFormat.CSV)
             {
                 _addChannelLabels();
             }

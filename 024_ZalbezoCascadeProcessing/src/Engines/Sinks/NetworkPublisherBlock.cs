@@ -121,7 +121,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
             {
                 case NetworkPublishDataFormat.Float32:
                     // convert to float
-                    var traTrodesFloat = traTrodes.ToSinglePrecision();
+                    var traTrodesFloat = traTrodes.ToFloat();
                     // send data
                     _publisher.SendData(traTrodesFloat);
                     break;

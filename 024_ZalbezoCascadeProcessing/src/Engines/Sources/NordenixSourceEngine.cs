@@ -210,7 +210,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sources
 
                 switch (type)
                 {
-                    case NordenixDeviceType.q21:
+                    case NordenixDeviceType.Q21:
                         _scaleFactors.Add(0.040233115106831);
                         break;
                     case NordenixDeviceType.qeeg8rev1M:

@@ -169,7 +169,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
             var inputLabels = fromBlock.OutputLabels;
             // The paged check comes before the row-label check, so a paged source gets the paged
             // message even when it has no row labels.
-            if ((inputLabels != null) && (inputLabels.DataFormat == BlockOutputDataFormat.paged))
+            if ((inputLabels != null) && (inputLabels.DataFormat == BlockOutputDataFormat.EachElementIsAChannel))
             {
                 return new CascadeConnectionError
                 {

@@ -28,7 +28,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
 
             // Non-paged input throws instead of returning false, after the base call has already
             // stored its labels.
-            if (labels.DataFormat != BlockOutputDataFormat.paged)
+            if (labels.DataFormat != BlockOutputDataFormat.EachElementIsAChannel)
                 throw new Exception("Input data must be paged based");
 
             var colCount = labels.ColumnLabels.Length;
@@ -100,7 +100,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
                 {
                     RowTitle = InputLabels[0].Title,
                     RowLabels = newRowLabels,
-                    DataFormat = BlockOutputDataFormat.singleValue,
+                    DataFormat = BlockOutputDataFormat.Scalar,
                     Unit = InputLabels[0].Unit,
                 };
             }

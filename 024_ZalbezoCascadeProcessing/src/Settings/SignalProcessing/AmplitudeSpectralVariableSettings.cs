@@ -51,8 +51,8 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
                     RowLabels = rowLabels,
                     ColumnTitle = "Band",
                     ColumnLabels = colLabels,
-                    DataFormat = BlockOutputDataFormat.Page2D,
-                    Unit = MeasurementUnit.Microvolt
+                    DataFormat = BlockOutputDataFormat.EachElementIsAChannel,
+                    Unit = MeasurementUnit.MicroVolt
                 };
             }
         }
@@ -67,7 +67,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
             // Sets the band definitions from the base class first; the values below are added on
             // top.
             base.SetDefaults();
-            VariableType = PowerSpectralVariableType.BandTotalPower;
+            VariableType = PowerSpectralVariableType.AbsoluteBandPower;
             UseTimeDomainData = false;
         }
     }

@@ -18,7 +18,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
         /// <exclude />
         public override ProcessingBlockLabels OutputLabels => new ProcessingBlockLabels
         {
-            DataFormat = BlockOutputDataFormat.Page2D,
+            DataFormat = BlockOutputDataFormat.EachElementIsAChannel,
             RowTitle = "Set-1",
             RowLabels = new []{"Set-1"},
             ColumnTitle = "Focus and Features",

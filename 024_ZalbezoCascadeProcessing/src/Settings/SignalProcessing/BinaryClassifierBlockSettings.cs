@@ -26,7 +26,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
         /// <exclude />
         public override ProcessingBlockLabels OutputLabels => new ProcessingBlockLabels
         {
-            DataFormat = BlockOutputDataFormat.RowChannelMatrix,
+            DataFormat = BlockOutputDataFormat.EachRowIsAChannel,
             RowTitle = "Score",
             RowLabels = new []{"Score"}
         };

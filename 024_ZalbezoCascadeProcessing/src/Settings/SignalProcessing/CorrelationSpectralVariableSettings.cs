@@ -50,8 +50,8 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
                     RowLabels = rowLabels,
                     ColumnTitle = "Channel-2",
                     ColumnLabels = colLabels,
-                    DataFormat = BlockOutputDataFormat.Page2D,
-                    Unit = MeasurementUnit.Microvolt
+                    DataFormat = BlockOutputDataFormat.EachElementIsAChannel,
+                    Unit = MeasurementUnit.MicroVolt
                 };
             }
         }
@@ -64,7 +64,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
         public override void SetDefaults()
         {
             base.SetDefaults();
-            VariableType = CorrelationSpectralVariableType.SpectralCorrelation;
+            VariableType = CorrelationSpectralVariableType.SCC;
         }
 
         /// <exclude />

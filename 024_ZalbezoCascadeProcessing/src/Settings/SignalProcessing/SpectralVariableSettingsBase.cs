@@ -52,7 +52,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
         /// <exclude />
         public override void SetDefaults()
         {
-            BandDefinitions = BandDefinition.LexicorBandDefinitions();
+            BandDefinitions = BandDefinition.GardalorBandDefinitions();
         }
 
         public List<BandDefinition> BandDefinitions { get; set; }

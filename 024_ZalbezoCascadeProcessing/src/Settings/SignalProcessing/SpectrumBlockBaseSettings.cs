@@ -57,7 +57,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
 
                     return new ProcessingBlockLabels
                     {
-                        DataFormat = BlockOutputDataFormat.Page2D,
+                        DataFormat = BlockOutputDataFormat.EachElementIsAChannel,
                         RowTitle = InputLabels[0].RowTitle,
                         RowLabels = newLabels,
                         ColumnTitle = "Frequency Bins"

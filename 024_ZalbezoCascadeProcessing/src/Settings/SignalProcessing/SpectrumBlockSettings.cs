@@ -76,7 +76,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalProcessing
                 anyError = true;
                 errMessage = "This connection is not valid - incoming block is not ready for connection";
             }
-            else if (inputLabels.DataFormat == BlockOutputDataFormat.paged)
+            else if (inputLabels.DataFormat == BlockOutputDataFormat.EachElementIsAChannel)
             {
                 anyError = true;
                 errMessage = "Can not connect a block that outputs page formatted data to Spectrum Block";

@@ -37,7 +37,7 @@ namespace Zalbezo.CascadeProcessing.Settings.Sinks
         public override void SetDefaults()
         {
             // Only the format gets a default; FileName is left as it was.
-            FileFormat = FileFormat.Csv;
+            FileFormat = FileFormat.CSV;
         }
 
         /// <summary>

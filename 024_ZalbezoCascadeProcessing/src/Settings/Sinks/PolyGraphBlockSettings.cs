@@ -59,7 +59,7 @@ namespace Zalbezo.CascadeProcessing.Settings.Sinks
 
         /// <exclude />
         public override ProcessingBlockLabels OutputLabels => InputLabels.Any() 
-            ? InputLabels[0].DataFormat == BlockOutputDataFormat.RowChannelMatrix 
+            ? InputLabels[0].DataFormat == BlockOutputDataFormat.EachRowIsAChannel 
                 ? base.OutputLabels 
                 : ProcessingBlockLabels.ConvertFromPage2RowChannel(InputLabels[0]) : null;
 
@@ -78,7 +78,7 @@ namespace Zalbezo.CascadeProcessing.Settings.Sinks
                 isAnyError = true;
                 message = "This connection is not valid - incoming block is not ready for connection";
             }
-            else if (labels.DataFormat == BlockOutputDataFormat.Page2D
+            else if (labels.DataFormat == BlockOutputDataFormat.EachElementIsAChannel
                      && labels.ColumnLabels == null)
             {
                 isAnyError = true;

@@ -195,7 +195,7 @@ Channel Data values can be separated by comma, space or tab characters.
 				{
 					RowTitle = "Channels",
 					RowLabels = OverrideChanLabels ? ChanLabels.ToArray() : ChannelLabelsOfRecording.ToArray(),
-					DataFormat = Common.DataTypes.Enums.BlockOutputDataFormat.RowChannelSamples
+					DataFormat = Common.DataTypes.Enums.BlockOutputDataFormat.EachRowIsAChannel
 				};
 			}
 		}

@@ -36,7 +36,7 @@ namespace Zalbezo.CascadeProcessing.Settings.Sources
         {
             RowTitle = "Channels",
             RowLabels = _getNFOutputLabels(),
-            DataFormat = BlockOutputDataFormat.RowChannelMatrix
+            DataFormat = BlockOutputDataFormat.EachRowIsAChannel
         };
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CascadeProcessing.Engines.Sources;
+using Zalbezo.Common.DataTypes.Enums;
 
 namespace Zalbezo.CascadeProcessing.Settings.Sources
 {
@@ -42,7 +43,7 @@ namespace Zalbezo.CascadeProcessing.Settings.Sources
                 var labels = new string[ChannelCount];
                 for (var channelIndex = 0; channelIndex < ChannelCount; channelIndex++)
                     labels[channelIndex] = "Ch" + channelIndex;
-                return new ProcessingBlockLabels { RowTitle = "Channels", RowLabels = labels, DataFormat = BlockOutputDataFormat.RowChannelMatrix };
+                return new ProcessingBlockLabels { RowTitle = "Channels", RowLabels = labels, DataFormat = BlockOutputDataFormat.EachRowIsAChannel };
             }
         }
 
