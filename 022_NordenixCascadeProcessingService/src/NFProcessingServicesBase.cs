@@ -19,6 +19,9 @@ using Zalbezo.CascadeProcessing.Settings;
 using Zalbezo.CascadeProcessing.Settings.Sources;
 using Zalbezo.Common.ComplexOperations;
 using Zalbezo.CoreUtils.HeadMap;
+using Zalbezo.Common.Audio;
+using Zalbezo.Common.DataTypes.Sound;
+using Zalbezo.CoreUtils.Interfaces.MachineLearning;
 
 namespace Nordenix.CascadeProcessingServices
 {
@@ -129,6 +132,52 @@ namespace Nordenix.CascadeProcessingServices
         public IZalbezoTimer CreateTimer()
         {
             return new MultimediaTimer();
+        }
+
+        public IAlienCascadeFunction CreateAlienCascadeFunction()
+        {
+            // Like the stimulus, the user coded function comes from the program; none is provided here.
+            throw new NotSupportedException("Alien cascade function is not provided to Processing Services.");
+        }
+
+        public IEEGDataSource CreateLSLEEGDataReceiver(int chunksizems, string streamname)
+        {
+            return new LSLEEGDataSource(streamname, chunksizems);
+        }
+
+        public IFastEEGTransform CreateFastEEGTransform()
+        {
+            return new FastEEGTransform(new AccordFFT());
+        }
+
+        public IMIDIPlayer CreateMIDIPlayer(MIDIInstruments instrument)
+        {
+            return new MIDITracker(instrument, 1);
+        }
+
+        public IGenericEEGDevice CreateVulcan24(int comPortNo)
+        {
+            throw new Exception("No Vulcan24 device found.");
+        }
+
+        public IVulcanStimulation CreateVulcanStimulation()
+        {
+            throw new Exception("No Vulcan stimulation device found.");
+        }
+
+        public INexis CreateNexis()
+        {
+            throw new Exception("No Nexis device found.");
+        }
+
+        public ISerialPort CreateSerialPort()
+        {
+            throw new Exception("No serial port device found.");
+        }
+
+        public IBinaryClassifier CreateBinaryClassifier()
+        {
+            return new BinaryClassifier();
         }
     }
 }

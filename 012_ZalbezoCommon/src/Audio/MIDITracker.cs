@@ -73,7 +73,7 @@ namespace Zalbezo.Common.Audio
         /// <summary>
         /// Uses channel 9, which the pitch-bend message treats as 1-based.
         /// </summary>
-        public MIDITracker() : this(MIDIInstruments.Violin, 9)
+        public MIDITracker() : this(MIDIInstruments.VIOLIN, 9)
         {
         }
 

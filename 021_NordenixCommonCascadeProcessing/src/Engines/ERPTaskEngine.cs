@@ -140,7 +140,7 @@ namespace Nordenix.Common.CascadeProcessing.Engines
                     // A response to a go stimulus is a hit and a response to a no-go stimulus is a
                     // missed request. Responses during the warning or the wait before the stimulus
                     // are dropped.
-                    _currentModality.Result = _currentModality.Go ? ERPModalityResult.Hit : ERPModalityResult.MissedRequest;
+                    _currentModality.Result = _currentModality.Go ? ERPModalityResult.Correct : ERPModalityResult.False;
 
                     if (_isCurrentStimVisual)
                         _sendMarker(_currentModality.Go ? "VisCorrect34" : "VisFalse35", t);
@@ -336,7 +336,7 @@ namespace Nordenix.Common.CascadeProcessing.Engines
                     case ERPState.Wait4TheNextWarning:
                         {
                             if (_currentModality.ResponseTime <= 0)
-                                _currentModality.Result = _currentModality.Go ? ERPModalityResult.MissedAlert : ERPModalityResult.Hit;
+                                _currentModality.Result = _currentModality.Go ? ERPModalityResult.Missed : ERPModalityResult.Correct;
                             _modalityResults.Add(_currentModality);
                             // The output value is the zero-based index of the trial just stored,
                             // so downstream blocks can look it up in the results.

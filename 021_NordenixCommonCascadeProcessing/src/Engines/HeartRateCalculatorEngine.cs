@@ -54,7 +54,7 @@ namespace Nordenix.Common.CascadeProcessing.Engines
             for (var i = 0; i < heartRateCount; i++)
             {
                 result[0, i] = _stats.Intensity?[i] ?? double.NaN;
-                result[1, i] = _stats.HeartRate[i] ?? double.NaN;
+                result[1, i] = _stats.HeartRate[i];
                 // ULF may be shorter than the other series; missing entries are written as 0.
                 result[2, i] = _stats.ULF.Length <= i ? 0 : _stats.ULF[i];
                 result[3, i] = _stats.VLF[i];

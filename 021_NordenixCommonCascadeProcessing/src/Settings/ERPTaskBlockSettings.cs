@@ -87,7 +87,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
 
             // The cued scheme needs at least two enabled wait stimulations in each modality. The
             // general check only requires one.
-            if (ERPTaskScheme == ERPTaskScheme.Cued)
+            if (ERPTaskScheme == ERPTaskScheme.CuedGoNoGo)
             {
                 if (StimulationEnables.AudioTaskStimEnable.EnabledWaitStimulations.Count(x=>x) <= 1)
                 {

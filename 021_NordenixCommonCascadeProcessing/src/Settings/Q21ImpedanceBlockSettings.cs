@@ -67,7 +67,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings{
                 {
                     RowTitle = "Channels",
                     RowLabels = rowLabels,
-                    DataFormat = BlockOutputDataFormat.TimeValue
+                    DataFormat = BlockOutputDataFormat.EachRowIsAChannel
                 };
             }
         }

@@ -28,7 +28,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
                 {
                     RowTitle = "Channels",
                     RowLabels = ViewAChannels,
-                    DataFormat = BlockOutputDataFormat.TimeValue
+                    DataFormat = BlockOutputDataFormat.EachRowIsAChannel
                 };
             }
         }

@@ -67,7 +67,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
 
                 return new ProcessingBlockLabels()
                 {
-                    DataFormat = BlockOutputDataFormat.Frequency,
+                    DataFormat = BlockOutputDataFormat.EachRowIsAChannel,
                     RowTitle = InputLabels[0].RowTitle,
                     RowLabels = outputLabels,
                     ColumnTitle = "Frequency Bins"
