@@ -6,6 +6,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     public enum BlockOutputDataFormat
     {
         EachRowIsAChannel = 0,
-        EachElementIsAChannel = 1
+        EachElementIsAChannel = 1,
+        Scalar = 2
     }
 }

@@ -6,6 +6,9 @@ namespace Zalbezo.Common.DataTypes.Enums
     public enum NordenixCapConnector
     {
         A,
-        B
+        B,
+        Standard,
+        Magnet,
+        Front10_10
     }
 }

@@ -45,7 +45,7 @@ namespace Zalbezo.CoreUtils.Artifact
         /// Expects at least one test, each holding the same number of samples. An empty list throws
         /// when artifacts[0] is read.
         /// </summary>
-        public static ArtifactInfo SelectMostImportantArtifactInfo(List<ArtifactInfo[]> artifacts)
+        public static ArtifactInfo SelectMostImportantArtifactInfo(this List<ArtifactInfo[]> artifacts)
         {
             var nSamples = artifacts[0].Length;
             var nTests = artifacts.Count;

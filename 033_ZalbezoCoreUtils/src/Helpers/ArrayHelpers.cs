@@ -549,7 +549,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Rows [0, irow) are returned and rows [irow, nRow) go to arr2. irow must lie in [0,
         /// nRow].
         /// </summary>
-        public static double[,] SplitVertical(double[,] arr, int irow, out double[,] arr2)
+        public static double[,] SplitVertical(this double[,] arr, int irow, out double[,] arr2)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -571,7 +571,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Stacks arr2 below arr1. The exception type is InvalidEnumArgumentException, and callers
         /// that catch ArgumentException also catch it.
         /// </summary>
-        public static double[,] ConcatVertical(double[,] arr1, double[,] arr2)
+        public static double[,] ConcatVertical(this double[,] arr1, double[,] arr2)
         {
             int nCol1 = arr1.GetLength(1);
             int nCol2 = arr2.GetLength(1);
@@ -758,7 +758,7 @@ namespace Zalbezo.CoreUtils.Helpers
                 arr[i] += arr2[i];
         }
 
-        public static double[,] Reference(double[,] arrA, double[,] arrB)
+        public static double[,] Reference(this double[,] arrA, double[,] arrB)
         {
             int nRow = arrA.GetLength(0);
             int nCol = arrA.GetLength(1);
@@ -771,7 +771,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return res;
         }
 
-        public static double[,] Substract(double[,] arrA, double[,] arrB)
+        public static double[,] Substract(this double[,] arrA, double[,] arrB)
         {
             int nRow = arrA.GetLength(0);
             int nCol = arrA.GetLength(1);
@@ -784,7 +784,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return res;
         }
 
-        public static double[,] Add(List<double[,]> inputdata)
+        public static double[,] Add(this List<double[,]> inputdata)
         {
             int nRow = inputdata[0].GetLength(0);
             int nCol = inputdata[0].GetLength(1);
@@ -986,7 +986,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// <summary>
         /// Element-wise mean of matrices that share the shape of the first one.
         /// </summary>
-        public static double[,] Mean(List<double[,]> arrList)
+        public static double[,] Mean(this List<double[,]> arrList)
         {
             int nRow = arrList[0].GetLength(0);
             int nCol = arrList[0].GetLength(1);
@@ -1049,7 +1049,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return mean;
         }
 
-        public static double Mean(double[,] arr)
+        public static double Mean(this double[,] arr)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -1446,7 +1446,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Element-wise average of equal-length arrays. This is the same result as
         /// Mean(List&lt;float[]&gt;), computed by accumulating across lists first.
         /// </summary>
-        public static float[] Average(List<float[]> arrlist)
+        public static float[] Average(this List<float[]> arrlist)
         {
             int nRow = arrlist[0].Length;
             int nn = arrlist.Count;
@@ -2350,7 +2350,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return result;
         }
 
-        public static double[,] Transpoze(double[,] arr)
+        public static double[,] Transpoze(this double[,] arr)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -2954,7 +2954,7 @@ namespace Zalbezo.CoreUtils.Helpers
 
             return copy;
         }
-        public static String[] DeepCopy(String[] data)
+        public static String[] DeepCopy(this String[] data)
         {
             if (data == null)
                 return null;

@@ -74,6 +74,9 @@ namespace Zalbezo.CoreUtils.SignalProcessing
                         window[length - 1 - i] = window[i];
                     }
                     break ;
+                case FFTWindowType.None:
+                    window = Generate.Repeat(length, 1.0);
+                    break;
                 default:
                     throw new ArgumentException("Invalid FFT Window type.");
             }

@@ -33,6 +33,9 @@ namespace Zalbezo.CoreUtils.SignalProcessing
         Cosine,
 
         [Description("Cosine")]
-        CosineNG
+        CosineNG,
+
+        [Description("None")]
+        None
     }
 }

@@ -53,6 +53,8 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         Zalbezo21 = 0xAE,
         Q21New = 0xAF,
         Q21_50_Hz = 0xB2,
+        qeeg8rev1M = 0xB3,
+        qeeg8rev1L = 0xB4,
 
         Neuron4EEGHRV = 0xB0,
         Neuron4 = 0xB1,
