@@ -19,6 +19,7 @@ using Zalbezo.CascadeProcessing.Settings;
 using Zalbezo.CascadeProcessing.Settings.Sources;
 using Zalbezo.Common.ComplexOperations;
 using Zalbezo.CoreUtils.HeadMap;
+using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.Audio;
 using Zalbezo.Common.DataTypes.Sound;
 using Zalbezo.CoreUtils.Interfaces.MachineLearning;

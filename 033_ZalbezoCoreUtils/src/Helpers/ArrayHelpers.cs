@@ -766,7 +766,7 @@ namespace Zalbezo.CoreUtils.Helpers
             double[,] res = new double[nRow, nCol];
             for (int i = 0; i < nRow; i++)
                 for (int j = 0; j < nCol; j++)
-                    res[i, j] = arrA[i, j] - arrB[i, j];
+                    res[i, j] = arrA[i, j] - arrB[0, j];
 
             return res;
         }
