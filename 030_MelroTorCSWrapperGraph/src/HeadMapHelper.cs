@@ -7,7 +7,7 @@ namespace MelroTor.CSWrapper.Graph
     {
         /// <summary>
         /// Builds a value grid for a head colour map from electrode points; position arrays are
-        /// filled by NFDataPoint.GetXYV as out arguments.
+        /// filled by NFDataPoint.GetXYV through ref, so null starting values are expected.
         /// </summary>
         public static double[,] GenerateHeadMapValues(NFDataPoint[] dataPoints)
         {
@@ -16,7 +16,7 @@ namespace MelroTor.CSWrapper.Graph
             double[] values;
             double[] xMax = null;
             double[] yMax = null;
-            values = NFDataPoint.GetXYV(dataPoints, out xMax, out yMax);
+            values = NFDataPoint.GetXYV(dataPoints, ref xMax, ref yMax);
                         
             // Head image is 100 units square, with PMin 0 and PMax 95 passed as the value range.
             HeadMapGeneratorBase headmapgenerator = new HeadMapGeneratorBase(gridhelper, dataPoints, new HeadImageInfo() { PMax = 95, PMin = 0, Size = 100 });

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+using Zalbezo.Common.DataTypes.Eeg;
+using Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG;
+using Zalbezo.CoreUtils.Recording;
+using Zalbezo.CoreUtils.SignalProcessing;
+
+namespace Program.Tests.Maths
+{
+    public class EEGFeaturesTests
+    {
+        [Fact]
+        public void FeaturesOfA10HzCosine()
+        {
+            // 64 samples at 64 Hz, Nfft 64: 1 Hz bins. x = 2 cos(2 pi 10 n / 64) times the periodic
+            // Hamming window 0.53836 - 0.46164 cos(2 pi n / 64) is 1.07672 cos at bin 10 and -0.46164 cos
+            // at bins 9 and 11: the single-sided magnitudes are 0.46164, 1.07672, 0.46164 there, else 0.
+            var x = new double[64];
+            for (int n = 0; n < 64; n++)
+                x[n] = 2 * Math.Cos(2 * Math.PI * 10 * n / 64);
+            var calculator = new EpochEEGFeaturesCalculator(new ImportedChannelDefinition { SamplingRate = 64 },
+                new EpochEEGClassification
+                {
+                    SamplesPerEpoch = 64, Nfft = 64, WindowType = FFTWindowType.Hamming,
+                    BandDefinitions = new List<BandDefinition>
+                    {
+                        new BandDefinition { FMinHz = 4, FMaxHz = 8, Label = "Theta" },
+                        new BandDefinition { FMinHz = 8, FMaxHz = 13, Label = "Alpha" }
+                    }
+                });
+
+            var f = calculator.CalculateEpochFeatures(x);
+            var titles = calculator.GetFeatureTitles();
+            Assert.Equal(titles.Count, f.Length);
+            double Feature(string title) => f[titles.IndexOf(title)];
+
+            Assert.Equal(2.0, Feature("Average Total Power"), 4);        // bins 4..13
+            Assert.Equal(0.0, Feature("Average Theta Power"), 4);        // bins 4..7
+            Assert.Equal(2.0, Feature("Average Alpha Power"), 4);        // bins 8..12
+            Assert.Equal(1.0, Feature("Relative Alpha Power"), 4);
+            Assert.Equal(10, Feature("Peak Frequency"), 4);
+            Assert.Equal(10, Feature("Peak Alpha Frequency"), 4);
+            Assert.Equal(0.0, Feature("Ratio Theta/Alpha"), 4);
+            // Sample SDs from the sum of squares: all 32 bins (mean 1/16), and the six alpha slots
+            // 0, 0.46164, 1.07672, 0.46164, 0 and an unused 0 (mean 1/3).
+            double squares = 2 * 0.46164 * 0.46164 + 1.07672 * 1.07672;
+            Assert.Equal(Math.Sqrt((squares - 32 / 256.0) / 31), Feature("Spectral SD"), 4);
+            Assert.Equal(Math.Sqrt((squares - 6 / 9.0) / 5), Feature("Spectral SD Alpha"), 4);
+            // Sample excess kurtosis G2 = (n-1)/((n-2)(n-3)) ((n+1) g2 + 6), g2 = m4/m2^2 - 3, of the
+            // 32 magnitudes: 16.2533.
+            Assert.Equal(16.2533, Feature("Spectral Kurtosis"), 3);
+
+            Assert.Equal(2.0, Feature("Absolute Extreme Raw Value"), 5);
+            Assert.Equal(0.0, Feature("Raw Mean"), 5);
+            Assert.Equal(8 / Math.Tan(Math.PI / 32), Feature("Sum of Absolute Values"), 3);
+            Assert.Equal(Math.Sqrt(2), Feature("RMS"), 5);
+            Assert.Equal(Math.Sqrt(128.0 / 63), Feature("Raw SD"), 5);
+            // Ten whole cycles: g2 = (3A^4/8) / (A^2/2)^2 - 3 = -1.5, so G2 = 63/(62*61) (65 * -1.5 + 6).
+            Assert.Equal(63.0 / (62 * 61) * (65 * -1.5 + 6), Feature("Raw Kurtosis"), 4);
+            Assert.Equal(0.0, Feature("Skewness"), 4);
+        }
+    }
+}
