@@ -1,7 +1,6 @@
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Enums;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.Neurofeedback;
 using Nordenix.Common.Cloud.Consts;
 using Nordenix.Common.Cloud.Dtos;
 using System;

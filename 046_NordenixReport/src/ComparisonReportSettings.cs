@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Nordenix.CoreUtils.Utils;
 
 namespace Nordenix.Report
 {

@@ -1,5 +1,4 @@
 using Nordenix.CoreUtils.DataProcessing;
-using Nordenix.CoreUtils.Utils;
 
 namespace Nordenix.Report
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Accord;
-using Nordenix.CoreUtils.Utils;
 
 namespace Nordenix.Report
 {

@@ -10,6 +10,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         Ok = OK,
         Cancel = 2,
         Yes = 3,
-        No = 4
+        No = 4,
+        Close = Cancel
     }
 }

@@ -26,6 +26,7 @@ namespace Zalbezo.Common.DataTypes.Enums
                  "NoGo image/sound is played at fixed stimulus period and the Go image/sound is played randomly according to the Go probability, making it the 'oddball'.\n" +
                  "When the user hears the oddball they click.\n" +
                  "This method has been shown in the literature to elicit a good P3.\n")]
-        [Description("Oddball")] Oddball = 2
+        [Description("Oddball")] Oddball = 2,
+        NoGoTrial = SimpleGoNoGo
     }
 }

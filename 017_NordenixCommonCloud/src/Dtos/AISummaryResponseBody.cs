@@ -1,4 +1,3 @@
-using Nordenix.CoreUtils.Neurofeedback.EEGGraph.Results;
 using Nordenix.Common.Cloud.Models;
 
 namespace Nordenix.Common.Cloud.Dtos

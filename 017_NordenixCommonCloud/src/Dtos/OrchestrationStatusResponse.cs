@@ -1,4 +1,3 @@
-using Nordenix.CoreUtils.Neurofeedback.EEGGraph.Results;
 
 namespace Nordenix.Common.Cloud.Dtos
 {

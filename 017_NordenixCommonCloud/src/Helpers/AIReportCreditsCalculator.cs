@@ -1,4 +1,3 @@
-using Nordenix.CoreUtils.Extensions;
 
 namespace Nordenix.Common.Cloud.Helpers
 {

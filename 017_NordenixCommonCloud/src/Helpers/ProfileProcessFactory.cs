@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zalbezo.CoreUtils.Enums;
 using Nordenix.Common.Cloud.Dtos;
-using Nordenix.Common.Cloud.Serialization;
 
 namespace Nordenix.Common.Cloud.Helpers
 {

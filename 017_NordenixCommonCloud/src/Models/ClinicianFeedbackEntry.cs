@@ -3,16 +3,6 @@ using System;
 
 namespace Nordenix.Common.Cloud.Models
 {
-    /// <summary>
-    /// The scope decides which groups of fields below apply to an entry.
-    /// </summary>
-    public enum ClinicianFeedbackScope
-    {
-        ClinicianOpinion,
-        FollowUp,
-        MedicationsFollow,
-    }
-
     public class ClinicianFeedbackEntry
     {
         public ClinicianFeedbackScope Scope { get; set; }

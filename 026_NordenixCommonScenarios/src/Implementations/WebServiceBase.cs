@@ -123,7 +123,7 @@ namespace Nordenix.Common.Scenarios.Implementations
                 if (!licenseResult)
                 {
                     var res = _showLicenseSuspendedWarningMessage(showSendLicenseRequest);
-                    if (res == CustomDialogResults.Yes)
+                    if (res == CustomDialogResults.OK)
                     {
                         result = WebServiceResult.SendLicense;
                     }

@@ -14,5 +14,9 @@ namespace Zalbezo.CoreUtils.Enums
         Substance,
         Personality,
         EEGBasedAge,
+        TBIConcussion = TBI,
+        PersonalityDisorders = Personality,
+        Neurodevelopment = Developmental,
+        SUD = Substance,
     }
 }

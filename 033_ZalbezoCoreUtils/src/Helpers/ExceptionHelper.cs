@@ -110,7 +110,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return sb.ToString();
         }
 
-        public static string FlattenException(Exception exception)
+        public static string FlattenException(this Exception exception)
         {
             var sb = new StringBuilder();
             while (exception != null)

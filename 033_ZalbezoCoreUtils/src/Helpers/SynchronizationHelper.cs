@@ -14,7 +14,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// <param name="exceptionAction">action executed if exception is thrown action1 is exception element action2 is description </param>
         /// <param name="mutexName">no special chracters neither \ or /</param>
         /// <param name="timeOut"></param>
-        public static bool AccessSharedResource(Action accessAction, Action<Exception, string> exceptionAction, string mutexName, int timeOut)
+        public static bool AccessSharedResource(Action accessAction, Action<Exception, string> exceptionAction, string mutexName, int timeOut = 2500)
         {
             Mutex access;
             bool createdNew;
