@@ -28,6 +28,7 @@ namespace Zalbezo.Common.DataTypes.Enums
                  "This method has been shown in the literature to elicit a good P3.\n")]
         [Description("Oddball")] Oddball = 2,
         [Description("Fixed Timing Auditory 3x2")] FixedTimingAuditory3x2 = 3,
-        [Description("Oddball Visual 2")] OddballVisual2 = 4
+        [Description("Oddball Visual 2")] OddballVisual2 = 4,
+        NoGoTrial = SimpleGoNoGo
     }
 }
