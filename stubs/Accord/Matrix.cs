@@ -55,13 +55,11 @@ namespace Accord.Math
         }
 
         /// <summary>
-        /// Solves matrix x = rightSide: by LU decomposition for a square matrix, else by least squares (QR).
+        /// Solves matrix x = rightSide (LU decomposition for a square matrix).
         /// </summary>
         public static double[] Solve(double[,] matrix, double[] rightSide, bool leastSquares = false)
         {
-            var a = Matrix<double>.Build.DenseOfArray(matrix);
-            var b = MathNet.Numerics.LinearAlgebra.Vector<double>.Build.DenseOfArray(rightSide);
-            return (leastSquares || a.RowCount != a.ColumnCount ? a.QR().Solve(b) : a.LU().Solve(b)).ToArray();
+            return Matrix<double>.Build.DenseOfArray(matrix).Solve(MathNet.Numerics.LinearAlgebra.Vector<double>.Build.DenseOfArray(rightSide)).ToArray();
         }
 
         public static double Dot(double[] a, double[] b)
