@@ -66,7 +66,7 @@ namespace Zalbezo.CoreUtils.XDF
         /// <summary>
         /// Writes double samples to a <see cref="SamplesChunk{T}"/> chunk.
         /// </summary>
-        public void WriteDoubleChunk(int streamId, double[,] samples, double[] timestamps)
+        public void WriteDoubleChunk(int streamId, double[,] samples, double[] timestamps = null)
         {
             WriteDoubleChunk(streamId, _convertData2SamplesList(samples), timestamps);
         }
