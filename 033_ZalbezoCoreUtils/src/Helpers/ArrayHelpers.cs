@@ -766,7 +766,7 @@ namespace Zalbezo.CoreUtils.Helpers
             double[,] res = new double[nRow, nCol];
             for (int i = 0; i < nRow; i++)
                 for (int j = 0; j < nCol; j++)
-                    res[i, j] = arrA[i, j] - arrB[i, j];
+                    res[i, j] = arrA[i, j] - arrB[0, j];
 
             return res;
         }
@@ -784,7 +784,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return res;
         }
 
-        public static double[,] Add(List<double[,]> inputdata)
+        public static double[,] Add(this List<double[,]> inputdata)
         {
             int nRow = inputdata[0].GetLength(0);
             int nCol = inputdata[0].GetLength(1);
@@ -986,7 +986,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// <summary>
         /// Element-wise mean of matrices that share the shape of the first one.
         /// </summary>
-        public static double[,] Mean(List<double[,]> arrList)
+        public static double[,] Mean(this List<double[,]> arrList)
         {
             int nRow = arrList[0].GetLength(0);
             int nCol = arrList[0].GetLength(1);
@@ -1049,7 +1049,7 @@ namespace Zalbezo.CoreUtils.Helpers
             return mean;
         }
 
-        public static double Mean(double[,] arr)
+        public static double Mean(this double[,] arr)
         {
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -1446,7 +1446,7 @@ namespace Zalbezo.CoreUtils.Helpers
         /// Element-wise average of equal-length arrays. This is the same result as
         /// Mean(List&lt;float[]&gt;), computed by accumulating across lists first.
         /// </summary>
-        public static float[] Average(List<float[]> arrlist)
+        public static float[] Average(this List<float[]> arrlist)
         {
             int nRow = arrlist[0].Length;
             int nn = arrlist.Count;
@@ -2954,7 +2954,7 @@ namespace Zalbezo.CoreUtils.Helpers
 
             return copy;
         }
-        public static String[] DeepCopy(String[] data)
+        public static String[] DeepCopy(this String[] data)
         {
             if (data == null)
                 return null;
