@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Nordenix.Common.Cloud;
+using Nordenix.Common.Cloud.Dtos;
 using Nordenix.Common.Cloud.Helpers;
 using Xunit;
+using Zalbezo.CoreUtils.Enums;
 
 namespace Program.Tests.Licence
 {
@@ -12,6 +14,32 @@ namespace Program.Tests.Licence
     /// </summary>
     public class CloudTests
     {
+        [Fact]
+        public void ProfileProcessesAreMadeForTheRequestedProfiles()
+        {
+            var single = ProfileProcessFactory.Create(new ProfileProcessRequestDto
+            {
+                NFProfileAssistantType = NFProfileAssistantType.PersonalityDisorders, Summary = "prior summary"
+            });
+            Assert.IsType<PersonalityProfileProcess>(single);
+            Assert.Equal("prior summary", single.Summary);
+            Assert.IsType<ComparisonTBIProfileProcess>(ProfileProcessFactory.ComparisonCreate(
+                new ProfileProcessRequestDto { NFProfileAssistantType = NFProfileAssistantType.TBI }));
+            Assert.Throws<NotSupportedException>(() => ProfileProcessFactory.Create(
+                new ProfileProcessRequestDto { NFProfileAssistantType = NFProfileAssistantType.EEGBasedAge }));
+
+            // Each selected flag gives one process, in the same order as the selected types.
+            var profile = new EvaluateProfile { TBI = true, Mood = true, PTSD = true, Personality = true };
+            var processes = ProfileProcessFactory.Create(profile);
+            var types = ProfileProcessFactory.GetSelectedAssistantTypes(profile);
+            Assert.Equal(types.Count, processes.Count);
+            for (var i = 0; i < types.Count; i++)
+                Assert.Equal(types[i], processes[i].NFProfileAssistantType);
+            Assert.Equal(new[] { typeof(ComparisonMoodProfileProcess), typeof(ComparisonPTSDProfileProcess),
+                    typeof(ComparisonPersonalityProfileProcess), typeof(ComparisonTBIProfileProcess) },
+                ProfileProcessFactory.ComparisonCreate(profile).ConvertAll(p => p.GetType()));
+        }
+
         [Fact]
         public void AIReportCreditsCountProfileGroupsAndOneForProtocols()
         {
