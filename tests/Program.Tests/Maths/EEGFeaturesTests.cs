@@ -10,16 +10,8 @@ namespace Program.Tests.Maths
 {
     public class EEGFeaturesTests
     {
-        [Fact]
-        public void FeaturesOfA10HzCosine()
-        {
-            // 64 samples at 64 Hz, Nfft 64: 1 Hz bins. x = 2 cos(2 pi 10 n / 64) times the periodic
-            // Hamming window 0.53836 - 0.46164 cos(2 pi n / 64) is 1.07672 cos at bin 10 and -0.46164 cos
-            // at bins 9 and 11: the single-sided magnitudes are 0.46164, 1.07672, 0.46164 there, else 0.
-            var x = new double[64];
-            for (int n = 0; n < 64; n++)
-                x[n] = 2 * Math.Cos(2 * Math.PI * 10 * n / 64);
-            var calculator = new EpochEEGFeaturesCalculator(new ImportedChannelDefinition { SamplingRate = 64 },
+        private static EpochEEGFeaturesCalculator Calculator() =>
+            new EpochEEGFeaturesCalculator(new ImportedChannelDefinition { SamplingRate = 64 },
                 new EpochEEGClassification
                 {
                     SamplesPerEpoch = 64, Nfft = 64, WindowType = FFTWindowType.Hamming,
@@ -29,6 +21,17 @@ namespace Program.Tests.Maths
                         new BandDefinition { FMinHz = 8, FMaxHz = 13, Label = "Alpha" }
                     }
                 });
+
+        [Fact]
+        public void FeaturesOfA10HzCosine()
+        {
+            // 64 samples at 64 Hz, Nfft 64: 1 Hz bins. x = 2 cos(2 pi 10 n / 64) times the periodic
+            // Hamming window 0.53836 - 0.46164 cos(2 pi n / 64) is 1.07672 cos at bin 10 and -0.46164 cos
+            // at bins 9 and 11: the single-sided magnitudes are 0.46164, 1.07672, 0.46164 there, else 0.
+            var x = new double[64];
+            for (int n = 0; n < 64; n++)
+                x[n] = 2 * Math.Cos(2 * Math.PI * 10 * n / 64);
+            var calculator = Calculator();
 
             var f = calculator.CalculateEpochFeatures(x);
             var titles = calculator.GetFeatureTitles();
@@ -59,6 +62,23 @@ namespace Program.Tests.Maths
             // Ten whole cycles: g2 = (3A^4/8) / (A^2/2)^2 - 3 = -1.5, so G2 = 63/(62*61) (65 * -1.5 + 6).
             Assert.Equal(63.0 / (62 * 61) * (65 * -1.5 + 6), Feature("Raw Kurtosis"), 4);
             Assert.Equal(0.0, Feature("Skewness"), 4);
+        }
+
+        [Fact]
+        public void FlatZeroEpochGivesNumbersNotNaN()
+        {
+            // No spectrum: relative powers and ratios fall back to 0, undefined moments are stored as 0,
+            // and 64 equal samples at 64 Hz are one second of flat signal.
+            var calculator = Calculator();
+            var f = calculator.CalculateEpochFeatures(new double[64]);
+            var titles = calculator.GetFeatureTitles();
+
+            Assert.DoesNotContain(f, float.IsNaN);
+            Assert.Equal(0f, f[titles.IndexOf("Relative Alpha Power")]);
+            Assert.Equal(0f, f[titles.IndexOf("Ratio Alpha/Theta")]);
+            Assert.Equal(0f, f[titles.IndexOf("Raw Kurtosis")]);
+            Assert.Equal(0f, f[titles.IndexOf("Skewness")]);
+            Assert.Equal(1f, f[titles.IndexOf("Longest Flat Signal")]);
         }
     }
 }
