@@ -15,6 +15,8 @@ namespace Program.Tests.Maths
             var data = new double[] { 9, 2, 4, 4, 7, 4, 5, 5 };
             Assert.Equal(5, _statistics.Mean(data), 12);
             Assert.Equal(4.5, _statistics.Median(data), 12);
+            // alreadySorted is trusted: the middle pair of the given order, 4 and 7.
+            Assert.Equal(5.5, _statistics.Median(data, true), 12);
             Assert.Equal(Math.Sqrt(32.0 / 7), _statistics.StandardDeviation(data, 5), 12);
         }
 
