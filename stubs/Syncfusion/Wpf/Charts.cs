@@ -2,6 +2,7 @@
 // itself as an image of what it shows; it plots nothing.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -71,9 +72,27 @@ namespace Syncfusion.UI.Xaml.Charts
 
     public class ChartSeriesCollection : ObservableCollection<ChartSeries> { }
 
+    /// <summary>A drawn piece of a series; a fast series has one, whose Item is the list of its points.</summary>
+    public class ChartSegment
+    {
+        public object Item { get; set; }
+    }
+
     public abstract class ChartSeries : Control
     {
-        public IEnumerable ItemsSource { get; set; }
+        private IEnumerable _itemsSource;
+
+        public IEnumerable ItemsSource
+        {
+            get => _itemsSource;
+            set
+            {
+                _itemsSource = value;
+                CreateSegments();
+            }
+        }
+
+        public ObservableCollection<ChartSegment> Segments { get; } = new ObservableCollection<ChartSegment>();
         public string XBindingPath { get; set; }
         public string YBindingPath { get; set; }
         public double StrokeThickness { get; set; } = 1;
@@ -81,7 +100,20 @@ namespace Syncfusion.UI.Xaml.Charts
         public bool ListenPropertyChange { get; set; } = true;
         public SfChart Area { get; internal set; }
 
-        public int GetItemsCount() => ItemsSource?.Cast<object>().Count() ?? 0;
+        public virtual void CreateSegments()
+        {
+            Segments.Clear();
+            if (ItemsSource != null) Segments.Add(new ChartSegment { Item = ItemsSource.Cast<object>().ToList() });
+        }
+
+        /// <summary>Puts a point at the index of the series' points, replacing the one there or inserted before it.</summary>
+        protected void SetIndividualPoint(int index, object obj, bool replace)
+        {
+            if (Segments.Count == 0) Segments.Add(new ChartSegment { Item = new List<object>() });
+            var points = (List<object>)Segments[0].Item;
+            if (replace && index < points.Count) points[index] = obj;
+            else points.Insert(Math.Min(index, points.Count), obj);
+        }
 
         /// <summary>Asks the chart to show the series' items again.</summary>
         public void UpdateArea() => Area?.InvalidateVisual();

@@ -184,8 +184,8 @@ namespace Syncfusion.DocIO.DLS
             private W.ParagraphProperties ParagraphProperties(WParagraphFormat f, WParagraph p = null)
             {
                 var pPr = new W.ParagraphProperties();
-                if (p?.StyleName != null)
-                    pPr.Append(new W.ParagraphStyleId { Val = _styleIds.TryGetValue(p.StyleName, out var id) ? id : Regex.Replace(p.StyleName, "[^A-Za-z0-9]", "") });
+                if (p?.OwnStyleName != null)
+                    pPr.Append(new W.ParagraphStyleId { Val = _styleIds.TryGetValue(p.OwnStyleName, out var id) ? id : Regex.Replace(p.OwnStyleName, "[^A-Za-z0-9]", "") });
                 if (f.Has(nameof(f.KeepFollow)) && f.KeepFollow) pPr.Append(new W.KeepNext());
                 if (f.PageBreakBefore) pPr.Append(new W.PageBreakBefore());
                 if (p != null && p.ListFormat.ListType != ListType.NoList)
@@ -366,7 +366,7 @@ namespace Syncfusion.DocIO.DLS
                 var last = first;
                 foreach (var (level, text) in toc.Entries)
                 {
-                    var entry = new W.Paragraph(new W.ParagraphProperties(new W.Indentation { Left = Twips(12 * (level - 1)) }),
+                    var entry = new W.Paragraph(new W.ParagraphProperties(new W.ParagraphStyleId { Val = "TOC" + level }, new W.Indentation { Left = Twips(12 * (level - 1)) }),
                         new W.Run(new W.Text(text) { Space = SpaceProcessingModeValues.Preserve }));
                     extra.Add(entry);
                     last = entry;
@@ -557,7 +557,8 @@ namespace Syncfusion.DocIO.DLS
             {
                 var styles = _main.StyleDefinitionsPart?.Styles;
                 if (styles == null) return;
-                var names = styles.Elements<W.Style>().ToDictionary(s => s.StyleId?.Value ?? "", s => s.StyleName?.Val?.Value ?? s.StyleId?.Value, StringComparer.Ordinal);
+                var names = styles.Elements<W.Style>().GroupBy(s => s.StyleId?.Value ?? "")
+                    .ToDictionary(g => g.Key, g => g.First().StyleName?.Val?.Value ?? g.Key, StringComparer.Ordinal);
                 foreach (var s in styles.Elements<W.Style>())
                 {
                     if (s.Type?.Value == W.StyleValues.Table || s.Type?.Value == W.StyleValues.Numbering) continue;
@@ -634,7 +635,10 @@ namespace Syncfusion.DocIO.DLS
                 switch (element)
                 {
                     case W.Paragraph p:
-                        yield return Paragraph(p);
+                        var inToc = _toc != null;
+                        var para = Paragraph(p);
+                        // The entry paragraphs of a table of contents are its result, not content.
+                        if (!inToc || para.ChildEntities.Count > 0) yield return para;
                         break;
                     case W.Table t:
                         yield return Table(t);
@@ -772,6 +776,53 @@ namespace Syncfusion.DocIO.DLS
             }
 
             /// <summary>Runs directly in the paragraph and inside hyperlinks, fields and content controls.</summary>
+            /// <summary>The table of contents being read, while its entries are read; the field being read, from its start to its result.</summary>
+            private TableOfContent _toc;
+            private WParagraph _tocEntry;
+            private System.Text.StringBuilder _fieldCode;
+            private WField _field;
+
+            private static WField Field(WordDocument doc, string code)
+            {
+                var name = code.Trim().Split(' ')[0].ToUpperInvariant();
+                return new WField(doc)
+                {
+                    FieldType = name == "PAGE" ? FieldType.FieldPage : name == "NUMPAGES" ? FieldType.FieldNumPages : FieldType.FieldNone,
+                    FieldName = code.Trim()
+                };
+            }
+
+            private void FieldChar(W.FieldChar fc, WParagraph para)
+            {
+                var type = fc.FieldCharType?.Value;
+                if (type == W.FieldCharValues.Begin)
+                    _fieldCode = new System.Text.StringBuilder();
+                else if (type == W.FieldCharValues.Separate && _fieldCode != null)
+                {
+                    var code = _fieldCode.ToString();
+                    var toc = Regex.Match(code, @"^\s*TOC\b(?:.*\\o\s+""(\d)-(\d)"")?");
+                    if (toc.Success)
+                    {
+                        _toc = new TableOfContent(_doc);
+                        if (toc.Groups[1].Success)
+                        {
+                            _toc.LowerHeadingLevel = int.Parse(toc.Groups[1].Value);
+                            _toc.UpperHeadingLevel = int.Parse(toc.Groups[2].Value);
+                        }
+                        para.ChildEntities.Add(_toc);
+                    }
+                    else
+                        para.ChildEntities.Add(_field = Field(_doc, code));
+                    _fieldCode = null;
+                }
+                else if (type == W.FieldCharValues.End)
+                {
+                    _toc = null;
+                    _field = null;
+                    _fieldCode = null;
+                }
+            }
+
             private void ReadRuns(OpenXmlElement container, WParagraph para)
             {
                 foreach (var e in container.ChildElements)
@@ -781,7 +832,13 @@ namespace Syncfusion.DocIO.DLS
                         case W.Run run:
                             ReadRun(run, para);
                             break;
-                        case W.Hyperlink or W.SimpleField or W.SdtRun or W.InsertedRun or W.CustomXmlRun:
+                        case W.SimpleField sf:
+                            var field = Field(_doc, sf.Instruction?.Value ?? "");
+                            field.Text = sf.InnerText;
+                            if (sf.Descendants<W.RunProperties>().FirstOrDefault() is W.RunProperties rPr) ReadRunProperties(rPr, field.CharacterFormat);
+                            para.ChildEntities.Add(field);
+                            break;
+                        case W.Hyperlink or W.SdtRun or W.InsertedRun or W.CustomXmlRun:
                             ReadRuns(e is W.SdtRun sdt ? sdt.SdtContentRun ?? (OpenXmlElement)sdt : e, para);
                             break;
                     }
@@ -795,6 +852,21 @@ namespace Syncfusion.DocIO.DLS
                 WTextRange current = null;
                 void AddText(string text)
                 {
+                    if (_fieldCode != null) return;
+                    if (_toc != null)
+                    {
+                        // An entry of the table of contents: kept as the entry, not as text.
+                        var level = para.StyleName.StartsWith("TOC", StringComparison.OrdinalIgnoreCase) && int.TryParse(para.StyleName.Substring(3).Trim(), out var l) ? l : 1;
+                        if (_tocEntry == para) _toc.Entries[^1] = (_toc.Entries[^1].Level, _toc.Entries[^1].Text + text);
+                        else _toc.Entries.Add((level, text));
+                        _tocEntry = para;
+                        return;
+                    }
+                    if (_field != null)
+                    {
+                        _field.Text += text;
+                        return;
+                    }
                     if (current == null)
                     {
                         current = new WTextRange(_doc) { Text = "" };
@@ -809,6 +881,13 @@ namespace Syncfusion.DocIO.DLS
                     {
                         case W.Text t:
                             AddText(t.Text);
+                            break;
+                        case W.FieldCode code when _fieldCode != null:
+                            _fieldCode.Append(code.Text);
+                            break;
+                        case W.FieldChar fc:
+                            current = null;
+                            FieldChar(fc, para);
                             break;
                         case W.TabChar:
                             AddText("\t");

@@ -253,6 +253,13 @@ namespace Syncfusion.DocIO.DLS
         }
     }
 
+    /// <summary>Paper sizes, in points.</summary>
+    public static class PageSize
+    {
+        public static readonly Syncfusion.Drawing.SizeF Letter = new Syncfusion.Drawing.SizeF(612f, 792f);
+        public static readonly Syncfusion.Drawing.SizeF A4 = new Syncfusion.Drawing.SizeF(595.3f, 841.9f);
+    }
+
     /// <summary>Bullet and numbered lists: the level and kind of list a paragraph belongs to.</summary>
     public class WListFormat
     {

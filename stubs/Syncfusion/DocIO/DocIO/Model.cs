@@ -422,7 +422,14 @@ namespace Syncfusion.DocIO.DLS
         public WParagraphFormat ParagraphFormat { get; private set; } = new WParagraphFormat();
         public WListFormat ListFormat { get; private set; } = new WListFormat();
         public WCharacterFormat BreakCharacterFormat { get; private set; } = new WCharacterFormat();
-        public string StyleName { get; internal set; }
+        /// <summary>The name of the paragraph's style; Normal when none is applied.</summary>
+        public string StyleName
+        {
+            get => OwnStyleName ?? "Normal";
+            internal set => OwnStyleName = value;
+        }
+
+        internal string OwnStyleName { get; private set; }
 
         /// <summary>The text of the paragraph's text ranges (and line breaks); setting it replaces them.</summary>
         public string Text
@@ -503,7 +510,7 @@ namespace Syncfusion.DocIO.DLS
         {
             var copy = new WParagraph(document)
             {
-                StyleName = StyleName,
+                OwnStyleName = OwnStyleName,
                 ParagraphFormat = ParagraphFormat.Clone(),
                 ListFormat = ListFormat.Clone(),
                 BreakCharacterFormat = BreakCharacterFormat.Clone()
