@@ -51,8 +51,18 @@ namespace Syncfusion.DocIO.DLS
             var e = (Entity)entity;
             e.Owner?.ChildrenOf()?.Remove(e);
             e.Owner = _owner;
-            e.Document = _owner.Document;
+            if (e.Document != _owner.Document && _owner.Document != null) MoveTo(e, e.Document, _owner.Document);
             _items.Insert(index, e);
+        }
+
+        /// <summary>An entity from another document takes this one as its document, with the styles its paragraphs use.</summary>
+        private static void MoveTo(Entity e, WordDocument from, WordDocument to)
+        {
+            e.Document = to;
+            if (e is WParagraph p && p.OwnStyleName != null && to.Styles.FindByName(p.OwnStyleName) == null && from?.Styles.FindByName(p.OwnStyleName) is Style style)
+                to.Styles.Add(style.CloneTo(to));
+            if (e is WFootnote note) MoveTo(note.TextBody, from, to);
+            foreach (var child in e.ChildrenOf() ?? Enumerable.Empty<Entity>()) MoveTo(child, from, to);
         }
 
         public int IndexOf(IEntity entity) => _items.IndexOf((Entity)entity);

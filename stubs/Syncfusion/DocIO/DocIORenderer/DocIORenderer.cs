@@ -193,9 +193,9 @@ namespace Syncfusion.DocIO.DLS
             _sectionPage++;
             SetMargins();
             _y = _top;
-            var hf = _section.HeadersFooters;
-            var header = setup.DifferentFirstPage && _sectionPage == 1 ? hf.FirstPageHeader : hf.OddHeader;
-            var footer = setup.DifferentFirstPage && _sectionPage == 1 ? hf.FirstPageFooter : hf.OddFooter;
+            var first = setup.DifferentFirstPage && _sectionPage == 1;
+            var header = Linked(first ? HeaderFooterType.FirstPageHeader : HeaderFooterType.OddHeader);
+            var footer = Linked(first ? HeaderFooterType.FirstPageFooter : HeaderFooterType.OddFooter);
             double y = setup.HeaderDistance;
             foreach (var line in header.ChildEntities.SelectMany(e => Block(e, _width)))
             {
@@ -210,6 +210,15 @@ namespace Syncfusion.DocIO.DLS
                 line.Draw(_g, _left, y);
                 y += line.Height + line.SpaceAfter;
             }
+        }
+
+        /// <summary>A section without its own header or footer shows the one of the section before it, as in Word.</summary>
+        private HeaderFooter Linked(HeaderFooterType type)
+        {
+            var sections = _doc.Sections.ToList();
+            for (int i = sections.IndexOf(_section); i >= 0; i--)
+                if (sections[i].HeadersFooters[type].ChildEntities.Count > 0) return sections[i].HeadersFooters[type];
+            return _section.HeadersFooters[type];
         }
 
         private IEnumerable<Line> Block(Entity e, double width) => e switch
