@@ -300,7 +300,8 @@ namespace Syncfusion.DocIO.DLS
                         pieces.Add(new Piece { LineBreak = br.BreakType != BreakType.PageBreak, PageBreak = br.BreakType == BreakType.PageBreak });
                         break;
                     case WPicture pic when pic.TextWrappingStyle == TextWrappingStyle.Inline:
-                        var scale = pic.Width > width ? width / pic.Width : 1;
+                        // A picture larger than the text area is shrunk to fit it.
+                        var scale = Math.Min(1, Math.Min(width / Math.Max(1, pic.Width), (_bottom - _top) / Math.Max(1, pic.Height)));
                         pieces.Add(new Piece { Picture = pic, Width = pic.Width * scale, Height = pic.Height * scale });
                         break;
                     case WPicture pic:
