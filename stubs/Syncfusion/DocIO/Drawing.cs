@@ -22,7 +22,6 @@ namespace Syncfusion.Drawing
         public static Color FromArgb(int a, int r, int g, int b) => new Color((byte)a, (byte)r, (byte)g, (byte)b);
 
         public static Color Black => FromArgb(0, 0, 0);
-        public static Color White => FromArgb(255, 255, 255);
         public static Color Red => FromArgb(255, 0, 0);
         public static Color Green => FromArgb(0, 128, 0);
         public static Color Blue => FromArgb(0, 0, 255);
@@ -50,12 +49,10 @@ namespace Syncfusion.Drawing
     public struct RectangleF
     {
         public RectangleF(float x, float y, float width, float height) { X = x; Y = y; Width = width; Height = height; }
-        public RectangleF(PointF location, SizeF size) : this(location.X, location.Y, size.Width, size.Height) { }
         public float X { get; set; }
         public float Y { get; set; }
         public float Width { get; set; }
         public float Height { get; set; }
         public float Bottom => Y + Height;
-        public float Right => X + Width;
     }
 }

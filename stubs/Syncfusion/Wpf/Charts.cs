@@ -96,7 +96,6 @@ namespace Syncfusion.UI.Xaml.Charts
         public string XBindingPath { get; set; }
         public string YBindingPath { get; set; }
         public double StrokeThickness { get; set; } = 1;
-        public Brush Interior { get; set; }
         public bool ListenPropertyChange { get; set; } = true;
         public SfChart Area { get; internal set; }
 

@@ -2,7 +2,6 @@
 // slider): plain controls with the values that the views bind.
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 
 namespace Syncfusion.Windows.Shared
 {
@@ -18,29 +17,9 @@ namespace Syncfusion.Windows.Shared
         }
     }
 
-    public class DoubleTextBox : TextBox
-    {
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(double?), typeof(DoubleTextBox),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((TextBox)d).Text = e.NewValue?.ToString()));
+    public class DoubleTextBox : TextBox { }
 
-        public double? Value
-        {
-            get => (double?)GetValue(ValueProperty);
-            set => SetValue(ValueProperty, value);
-        }
-    }
-
-    public class ColorPickerPalette : Control
-    {
-        public static readonly DependencyProperty ColorProperty = DependencyProperty.Register(nameof(Color), typeof(Color), typeof(ColorPickerPalette),
-            new FrameworkPropertyMetadata(Colors.Black, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-        public Color Color
-        {
-            get => (Color)GetValue(ColorProperty);
-            set => SetValue(ColorProperty, value);
-        }
-    }
+    public class ColorPickerPalette : Control { }
 
     public static class StringExtensions
     {

@@ -186,7 +186,6 @@ namespace Syncfusion.DocIO.DLS
                 var pPr = new W.ParagraphProperties();
                 if (p?.OwnStyleName != null)
                     pPr.Append(new W.ParagraphStyleId { Val = _styleIds.TryGetValue(p.OwnStyleName, out var id) ? id : Regex.Replace(p.OwnStyleName, "[^A-Za-z0-9]", "") });
-                if (f.Has(nameof(f.KeepFollow)) && f.KeepFollow) pPr.Append(new W.KeepNext());
                 if (f.PageBreakBefore) pPr.Append(new W.PageBreakBefore());
                 if (p != null && p.ListFormat.ListType != ListType.NoList)
                     pPr.Append(new W.NumberingProperties(new W.NumberingLevelReference { Val = p.ListFormat.ListLevelNumber },
@@ -207,18 +206,7 @@ namespace Syncfusion.DocIO.DLS
                     }
                     pPr.Append(spacing);
                 }
-                if (f.Has(nameof(f.LeftIndent)) || f.Has(nameof(f.RightIndent)) || f.Has(nameof(f.FirstLineIndent)))
-                {
-                    var ind = new W.Indentation();
-                    if (f.Has(nameof(f.LeftIndent))) ind.Left = Twips(f.LeftIndent);
-                    if (f.Has(nameof(f.RightIndent))) ind.Right = Twips(f.RightIndent);
-                    if (f.Has(nameof(f.FirstLineIndent)))
-                    {
-                        if (f.FirstLineIndent >= 0) ind.FirstLine = Twips(f.FirstLineIndent);
-                        else ind.Hanging = Twips(-f.FirstLineIndent);
-                    }
-                    pPr.Append(ind);
-                }
+                if (f.Has(nameof(f.LeftIndent))) pPr.Append(new W.Indentation { Left = Twips(f.LeftIndent) });
                 if (f.Has(nameof(f.HorizontalAlignment)))
                     pPr.Append(new W.Justification
                     {
@@ -276,8 +264,6 @@ namespace Syncfusion.DocIO.DLS
                     rPr.Append(new W.FontSize { Val = ((int)Math.Round(f.FontSize * 2)).ToString(CultureInfo.InvariantCulture) });
                     rPr.Append(new W.FontSizeComplexScript { Val = ((int)Math.Round(f.FontSize * 2)).ToString(CultureInfo.InvariantCulture) });
                 }
-                if (f.Has(nameof(f.UnderlineStyle)) && f.UnderlineStyle != UnderlineStyle.None)
-                    rPr.Append(new W.Underline { Val = f.UnderlineStyle == UnderlineStyle.Double ? W.UnderlineValues.Double : f.UnderlineStyle == UnderlineStyle.Dotted ? W.UnderlineValues.Dotted : W.UnderlineValues.Single });
                 if (f.Has(nameof(f.SubSuperScript)) && f.SubSuperScript != SubSuperScript.None)
                     rPr.Append(new W.VerticalTextAlignment { Val = f.SubSuperScript == SubSuperScript.SuperScript ? W.VerticalPositionValues.Superscript : W.VerticalPositionValues.Subscript });
                 return rPr;
@@ -395,7 +381,7 @@ namespace Syncfusion.DocIO.DLS
                         new PIC.ShapeProperties(new A.Transform2D(new A.Offset { X = 0, Y = 0 }, new A.Extents { Cx = cx, Cy = cy }),
                             new A.PresetGeometry(new A.AdjustValueList()) { Preset = A.ShapeTypeValues.Rectangle })))
                 { Uri = "http://schemas.openxmlformats.org/drawingml/2006/picture" });
-                var docPr = new DW.DocProperties { Id = id, Name = "Picture " + id, Description = picture.AlternativeText };
+                var docPr = new DW.DocProperties { Id = id, Name = "Picture " + id };
                 if (picture.TextWrappingStyle == TextWrappingStyle.Inline)
                     return new W.Drawing(new DW.Inline(new DW.Extent { Cx = cx, Cy = cy }, new DW.EffectExtent { LeftEdge = 0, TopEdge = 0, RightEdge = 0, BottomEdge = 0 },
                         docPr, new DW.NonVisualGraphicFrameDrawingProperties(new A.GraphicFrameLocks { NoChangeAspect = true }), graphic)
@@ -470,7 +456,6 @@ namespace Syncfusion.DocIO.DLS
                     var tr = new W.TableRow();
                     var trPr = new W.TableRowProperties();
                     if (!row.RowFormat.IsBreakAcrossPages || !tf.IsBreakAcrossPages) trPr.Append(new W.CantSplit());
-                    if (row.IsHeader) trPr.Append(new W.TableHeader());
                     if (row.Height > 0) trPr.Append(new W.TableRowHeight { Val = (uint)Math.Round(row.Height * 20) });
                     if (trPr.HasChildren) tr.Append(trPr);
                     int c = 0;
@@ -668,17 +653,11 @@ namespace Syncfusion.DocIO.DLS
                             if (s.After != null) f.AfterSpacing = Points(s.After);
                             if (s.Line != null) f.LineSpacing = Points(s.Line);
                             break;
-                        case W.Indentation ind:
-                            if ((ind.Left ?? ind.Start) is StringValue left) f.LeftIndent = Points(left);
-                            if ((ind.Right ?? ind.End) is StringValue right) f.RightIndent = Points(right);
-                            if (ind.FirstLine != null) f.FirstLineIndent = Points(ind.FirstLine);
-                            if (ind.Hanging != null) f.FirstLineIndent = -Points(ind.Hanging);
+                        case W.Indentation ind when (ind.Left ?? ind.Start) is StringValue left:
+                            f.LeftIndent = Points(left);
                             break;
                         case W.OutlineLevel ol when ol.Val != null:
                             f.OutlineLevel = (OutlineLevel)Math.Min(9, ol.Val.Value);
-                            break;
-                        case W.KeepNext:
-                            f.KeepFollow = true;
                             break;
                         case W.PageBreakBefore pb:
                             f.PageBreakBefore = pb.Val?.Value ?? true;
@@ -732,11 +711,6 @@ namespace Syncfusion.DocIO.DLS
                             break;
                         case W.Spacing sp when sp.Val != null:
                             f.CharacterSpacing = sp.Val.Value / 20f;
-                            break;
-                        case W.Underline u when u.Val != null:
-                            f.UnderlineStyle = u.Val.Value == W.UnderlineValues.None ? UnderlineStyle.None
-                                : u.Val.Value == W.UnderlineValues.Double ? UnderlineStyle.Double
-                                : u.Val.Value == W.UnderlineValues.Dotted ? UnderlineStyle.Dotted : UnderlineStyle.Single;
                             break;
                         case W.VerticalTextAlignment va when va.Val != null:
                             f.SubSuperScript = va.Val.Value == W.VerticalPositionValues.Superscript ? SubSuperScript.SuperScript
@@ -932,7 +906,6 @@ namespace Syncfusion.DocIO.DLS
                     picture.Width = extent.Cx.Value / (float)EmuPerPoint;
                     picture.Height = extent.Cy.Value / (float)EmuPerPoint;
                 }
-                picture.AlternativeText = drawing.Descendants<DW.DocProperties>().FirstOrDefault()?.Description?.Value;
                 if (drawing.GetFirstChild<DW.Anchor>() is DW.Anchor anchor)
                     picture.TextWrappingStyle = anchor.BehindDoc?.Value == true ? TextWrappingStyle.Behind
                         : anchor.GetFirstChild<DW.WrapSquare>() != null ? TextWrappingStyle.Square
@@ -956,7 +929,6 @@ namespace Syncfusion.DocIO.DLS
                 foreach (var tr in t.Elements<W.TableRow>())
                 {
                     var row = new WTableRow(_doc);
-                    row.IsHeader = tr.TableRowProperties?.GetFirstChild<W.TableHeader>() != null;
                     if (tr.TableRowProperties?.GetFirstChild<W.CantSplit>() != null) row.RowFormat.IsBreakAcrossPages = false;
                     int col = 0;
                     foreach (var tc in tr.Elements<W.TableCell>())

@@ -30,9 +30,7 @@ namespace Syncfusion.DocIO.DLS
     public enum AutoFitType { FitToContent, FitToWindow, FixedColumnWidth }
     public enum CellMerge { None, Start, Continue }
     public enum RowAlignment { Left, Center, Right }
-    public enum UnderlineStyle { None, Single, Double, Dotted }
     public enum StyleType { ParagraphStyle, CharacterStyle, TableStyle, NumberingStyle, OtherStyle }
-    public enum BuiltinTableStyle { TableNormal, TableGrid, LightShading, LightList, LightGrid, MediumShading1, GridTable4Accent1 }
 
     public enum BuiltinStyle
     {
@@ -74,10 +72,8 @@ namespace Syncfusion.DocIO.DLS
         public bool Italic { get => Get(false); set => Set(value); }
         public bool AllCaps { get => Get(false); set => Set(value); }
         public Color TextColor { get => Get(Color.Empty); set => Set(value); }
-        public Color HighlightColor { get => Get(Color.Empty); set => Set(value); }
         public float CharacterSpacing { get => Get(0f); set => Set(value); }
         public SubSuperScript SubSuperScript { get => Get(SubSuperScript.None); set => Set(value); }
-        public UnderlineStyle UnderlineStyle { get => Get(UnderlineStyle.None); set => Set(value); }
 
         public WCharacterFormat Clone() => CloneValues(new WCharacterFormat());
     }
@@ -89,11 +85,8 @@ namespace Syncfusion.DocIO.DLS
         public float AfterSpacing { get => Get(0f); set => Set(value); }
         public float LineSpacing { get => Get(12f); set => Set(value); }
         public float LeftIndent { get => Get(0f); set => Set(value); }
-        public float RightIndent { get => Get(0f); set => Set(value); }
-        public float FirstLineIndent { get => Get(0f); set => Set(value); }
         public OutlineLevel OutlineLevel { get => Get(OutlineLevel.BodyText); set => Set(value); }
         public bool PageBreakBefore { get => Get(false); set => Set(value); }
-        public bool KeepFollow { get => Get(false); set => Set(value); }
         public Borders Borders { get; private set; } = new Borders();
 
         public WParagraphFormat Clone()
@@ -268,8 +261,6 @@ namespace Syncfusion.DocIO.DLS
 
         public void ApplyDefBulletStyle() => ListType = ListType.Bulleted;
         public void ApplyDefNumberedStyle() => ListType = ListType.Numbered;
-        public void RemoveList() => ListType = ListType.NoList;
-        public void IncreaseIndentLevel() => ListLevelNumber++;
 
         public WListFormat Clone() => (WListFormat)MemberwiseClone();
     }
@@ -345,7 +336,6 @@ namespace Syncfusion.DocIO.DLS
             return _styles.Count - 1;
         }
 
-        public void Remove(IStyle style) => _styles.Remove((Style)style);
 
         public IStyle FindByName(string name) =>
             name == null ? null : _styles.FirstOrDefault(s => s.Name == name) ?? _styles.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -372,7 +362,6 @@ namespace Syncfusion.DocIO.DLS
                 style.ParagraphFormat.BeforeSpacing = 12f;
                 style.ParagraphFormat.AfterSpacing = 6f;
                 style.ParagraphFormat.OutlineLevel = (OutlineLevel)level;
-                style.ParagraphFormat.KeepFollow = true;
             }
             else if (builtin == BuiltinStyle.Title)
                 style.CharacterFormat.FontSize = 28f;

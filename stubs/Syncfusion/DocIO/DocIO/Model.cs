@@ -41,8 +41,6 @@ namespace Syncfusion.DocIO.DLS
 
         public int Count => _items.Count;
         public Entity this[int index] => _items[index];
-        public Entity FirstItem => _items.FirstOrDefault();
-        public Entity LastItem => _items.LastOrDefault();
 
         public int Add(IEntity entity) { Insert(_items.Count, entity); return _items.Count - 1; }
 
@@ -66,7 +64,6 @@ namespace Syncfusion.DocIO.DLS
         }
 
         public int IndexOf(IEntity entity) => _items.IndexOf((Entity)entity);
-        public bool Contains(IEntity entity) => _items.Contains((Entity)entity);
 
         public void Remove(IEntity entity)
         {
@@ -105,7 +102,6 @@ namespace Syncfusion.DocIO.DLS
 
         public int Count => _items.OfType<T>().Count();
         public T this[int index] => _items.OfType<T>().ElementAt(index);
-        public T FirstItem => _items.OfType<T>().FirstOrDefault();
         public T LastItem => _items.OfType<T>().LastOrDefault();
         public int Add(T item) => _items.Add(item);
         public void Insert(int index, T item) => _items.Insert(index < Count ? _items.IndexOf(this[index]) : _items.Count, item);
@@ -170,7 +166,6 @@ namespace Syncfusion.DocIO.DLS
         public StyleCollection Styles { get; }
         public EntityCollection ChildEntities => _sections;
         public WSection LastSection => Sections.LastItem;
-        public WParagraph LastParagraph => LastSection?.Body.Paragraphs.LastItem;
 
         internal List<TableOfContent> TablesOfContents => AllParagraphs().SelectMany(p => p.ChildEntities.OfType<TableOfContent>()).ToList();
 
@@ -304,7 +299,6 @@ namespace Syncfusion.DocIO.DLS
         public EntityCollection ChildEntities { get; }
         public WParagraphCollection Paragraphs { get; }
         public WTableCollection Tables { get; }
-        public IWParagraph LastParagraph => Paragraphs.LastItem;
 
         public IWParagraph AddParagraph()
         {
@@ -407,7 +401,6 @@ namespace Syncfusion.DocIO.DLS
         EntityCollection ChildEntities { get; }
         WParagraphFormat ParagraphFormat { get; }
         WListFormat ListFormat { get; }
-        WCharacterFormat BreakCharacterFormat { get; }
         IWTextRange AppendText(string text);
         IWPicture AppendPicture(Stream imageStream);
         IWPicture AppendPicture(byte[] imageBytes);
@@ -417,7 +410,6 @@ namespace Syncfusion.DocIO.DLS
         TableOfContent AppendTOC(int lowerHeadingLevel, int upperHeadingLevel);
         void ApplyStyle(string styleName);
         void ApplyStyle(BuiltinStyle builtinStyle);
-        IWParagraphStyle GetStyle();
     }
 
     public class WParagraph : TextBodyItem, IWParagraph
@@ -428,10 +420,8 @@ namespace Syncfusion.DocIO.DLS
         }
 
         public EntityCollection ChildEntities { get; }
-        public EntityCollection Items => ChildEntities;
         public WParagraphFormat ParagraphFormat { get; private set; } = new WParagraphFormat();
         public WListFormat ListFormat { get; private set; } = new WListFormat();
-        public WCharacterFormat BreakCharacterFormat { get; private set; } = new WCharacterFormat();
         /// <summary>The name of the paragraph's style; Normal when none is applied.</summary>
         public string StyleName
         {
@@ -514,16 +504,13 @@ namespace Syncfusion.DocIO.DLS
             StyleName = Document.Styles.EnsureBuiltin(builtinStyle).Name;
         }
 
-        public IWParagraphStyle GetStyle() => Document?.Styles.FindByName(StyleName) as IWParagraphStyle;
-
         internal override Entity CloneTo(WordDocument document)
         {
             var copy = new WParagraph(document)
             {
                 OwnStyleName = OwnStyleName,
                 ParagraphFormat = ParagraphFormat.Clone(),
-                ListFormat = ListFormat.Clone(),
-                BreakCharacterFormat = BreakCharacterFormat.Clone()
+                ListFormat = ListFormat.Clone()
             };
             foreach (var item in ChildEntities) copy.ChildEntities.Add(item.CloneTo(document));
             return copy;
@@ -534,7 +521,6 @@ namespace Syncfusion.DocIO.DLS
     {
         protected ParagraphItem(WordDocument document) : base(document) { }
 
-        public WParagraph OwnerParagraph => Owner as WParagraph;
     }
 
     public interface IWTextRange : IEntity
@@ -601,7 +587,6 @@ namespace Syncfusion.DocIO.DLS
 
         public WTextBody TextBody { get; private set; }
         public FootnoteType FootnoteType { get; set; }
-        public WCharacterFormat MarkerCharacterFormat { get; } = new WCharacterFormat();
 
         internal override Entity CloneTo(WordDocument document)
         {
@@ -618,10 +603,6 @@ namespace Syncfusion.DocIO.DLS
 
         public int LowerHeadingLevel { get; set; } = 1;
         public int UpperHeadingLevel { get; set; } = 3;
-        public bool UseHeadingStyles { get; set; } = true;
-        public bool IncludePageNumbers { get; set; } = true;
-        public bool RightAlignPageNumbers { get; set; } = true;
-        public bool UseHyperlinks { get; set; } = true;
 
         /// <summary>Heading level and text of each entry, as of the last update.</summary>
         public List<(int Level, string Text)> Entries { get; } = new List<(int, string)>();
@@ -693,7 +674,6 @@ namespace Syncfusion.DocIO.DLS
         public VerticalOrigin VerticalOrigin { get; set; }
         public float HorizontalPosition { get; set; }
         public float VerticalPosition { get; set; }
-        public string AlternativeText { get; set; }
 
         public void LoadImage(byte[] imageBytes)
         {
@@ -708,8 +688,7 @@ namespace Syncfusion.DocIO.DLS
         {
             ImageBytes = ImageBytes, Size = Size, _width = _width, _height = _height, TextWrappingStyle = TextWrappingStyle,
             HorizontalAlignment = HorizontalAlignment, VerticalAlignment = VerticalAlignment, HorizontalOrigin = HorizontalOrigin,
-            VerticalOrigin = VerticalOrigin, HorizontalPosition = HorizontalPosition, VerticalPosition = VerticalPosition,
-            AlternativeText = AlternativeText
+            VerticalOrigin = VerticalOrigin, HorizontalPosition = HorizontalPosition, VerticalPosition = VerticalPosition
         };
     }
 
@@ -721,9 +700,7 @@ namespace Syncfusion.DocIO.DLS
         WTableCell this[int row, int column] { get; }
         RowFormat TableFormat { get; }
         void ResetCells(int rows, int columns);
-        WTableRow AddRow();
         void AutoFit(AutoFitType autoFitType);
-        void ApplyStyle(BuiltinTableStyle builtinTableStyle);
         void ApplyHorizontalMerge(int rowIndex, int startCellIndex, int endCellIndex);
         void ApplyVerticalMerge(int columnIndex, int startRowIndex, int endRowIndex);
     }
@@ -741,7 +718,6 @@ namespace Syncfusion.DocIO.DLS
         public WTableCell this[int row, int column] => Rows[row].Cells[column];
         public RowFormat TableFormat { get; private set; } = new RowFormat();
         public AutoFitType? AutoFitBehavior { get; private set; }
-        public BuiltinTableStyle? Style { get; private set; }
 
         public void ResetCells(int rows, int columns)
         {
@@ -752,15 +728,6 @@ namespace Syncfusion.DocIO.DLS
                 for (int c = 0; c < columns; c++) row.AddCell(false);
                 ChildEntities.Add(row);
             }
-        }
-
-        /// <summary>Adds a row with as many cells as the last row has.</summary>
-        public WTableRow AddRow()
-        {
-            var row = new WTableRow(Document);
-            for (int c = 0, n = Rows.LastItem?.Cells.Count ?? 1; c < n; c++) row.AddCell(false);
-            ChildEntities.Add(row);
-            return row;
         }
 
         public void AutoFit(AutoFitType autoFitType) => AutoFitBehavior = autoFitType;
@@ -778,11 +745,10 @@ namespace Syncfusion.DocIO.DLS
             for (int r = startRowIndex; r <= endRowIndex; r++)
                 this[r, columnIndex].CellFormat.VerticalMerge = r == startRowIndex ? CellMerge.Start : CellMerge.Continue;
         }
-        public void ApplyStyle(BuiltinTableStyle builtinTableStyle) => Style = builtinTableStyle;
 
         internal override Entity CloneTo(WordDocument document)
         {
-            var copy = new WTable(document) { TableFormat = TableFormat.Clone(), AutoFitBehavior = AutoFitBehavior, Style = Style };
+            var copy = new WTable(document) { TableFormat = TableFormat.Clone(), AutoFitBehavior = AutoFitBehavior };
             foreach (var row in ChildEntities) copy.ChildEntities.Add(row.CloneTo(document));
             return copy;
         }
@@ -800,8 +766,6 @@ namespace Syncfusion.DocIO.DLS
         public WCellCollection Cells { get; }
         public RowFormat RowFormat { get; private set; } = new RowFormat();
         public float Height { get; set; }
-        public bool IsHeader { get; set; }
-        public WTable OwnerTable => Owner as WTable;
 
         public WTableCell AddCell(bool isCopyFormat = true)
         {
@@ -813,7 +777,7 @@ namespace Syncfusion.DocIO.DLS
 
         internal override Entity CloneTo(WordDocument document)
         {
-            var copy = new WTableRow(document) { RowFormat = RowFormat.Clone(), Height = Height, IsHeader = IsHeader };
+            var copy = new WTableRow(document) { RowFormat = RowFormat.Clone(), Height = Height };
             foreach (var cell in ChildEntities) copy.ChildEntities.Add(cell.CloneTo(document));
             return copy;
         }
@@ -825,7 +789,6 @@ namespace Syncfusion.DocIO.DLS
 
         public CellFormat CellFormat { get; internal set; } = new CellFormat();
         public float Width { get; set; }
-        public WTableRow OwnerRow => Owner as WTableRow;
 
         internal override Entity CloneTo(WordDocument document)
         {

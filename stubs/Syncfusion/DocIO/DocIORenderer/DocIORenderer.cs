@@ -271,7 +271,7 @@ namespace Syncfusion.DocIO.DLS
         {
             var f = Resolve(p);
             var pieces = new List<Piece>();
-            var markFont = Font(Resolve(p.BreakCharacterFormat, p));
+            var markFont = Font(Resolve(new WCharacterFormat(), p));
             if (prefix != null) pieces.Add(TextPiece(prefix, markFont, XBrushes.Black));
             if (p.ListFormat.ListType == ListType.Bulleted) pieces.Add(TextPiece("• ", markFont, XBrushes.Black));
             else if (p.ListFormat.ListType == ListType.Numbered) pieces.Add(TextPiece(ListNumber(p) + ". ", markFont, XBrushes.Black));
@@ -321,7 +321,7 @@ namespace Syncfusion.DocIO.DLS
                 }
             }
 
-            double left = f.LeftIndent, available = Math.Max(10, width - f.LeftIndent - f.RightIndent);
+            double left = f.LeftIndent, available = Math.Max(10, width - f.LeftIndent);
             var result = new List<Line>();
             var current = new List<Piece>();
             double x = 0;
@@ -335,7 +335,7 @@ namespace Syncfusion.DocIO.DLS
                 double shift = f.HorizontalAlignment == HorizontalAlignment.Center ? (available - used) / 2
                     : f.HorizontalAlignment == HorizontalAlignment.Right ? available - used : 0;
                 var pieces = current.ToList();
-                var indent = left + (first ? f.FirstLineIndent : 0) + Math.Max(0, shift);
+                var indent = left + Math.Max(0, shift);
                 var line = new Line { Height = lineHeight + (first ? f.BeforeSpacing : 0), PageBreakAfter = pageBreak };
                 var before = first ? f.BeforeSpacing : 0;
                 var pics = first ? floating.ToList() : new List<WPicture>();
@@ -360,7 +360,7 @@ namespace Syncfusion.DocIO.DLS
             {
                 if (piece.PageBreak) { Flush(true); continue; }
                 if (piece.LineBreak) { Flush(false); continue; }
-                if (x + piece.Width > available - (first ? f.FirstLineIndent : 0) && current.Count > 0 && !(piece.Text?.Trim().Length == 0)) Flush(false);
+                if (x + piece.Width > available && current.Count > 0 && !(piece.Text?.Trim().Length == 0)) Flush(false);
                 current.Add(piece);
                 x += piece.Width;
             }

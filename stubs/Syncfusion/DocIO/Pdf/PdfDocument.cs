@@ -194,7 +194,7 @@ namespace Syncfusion.Pdf
 
 namespace Syncfusion.Pdf.Graphics
 {
-    public enum PdfFontFamily { Helvetica, Courier, TimesRoman, Symbol, ZapfDingbats }
+    public enum PdfFontFamily { Helvetica, TimesRoman }
 
     [Flags]
     public enum PdfFontStyle { Regular = 0, Bold = 1, Italic = 2, Underline = 4, Strikeout = 8 }
@@ -230,7 +230,7 @@ namespace Syncfusion.Pdf.Graphics
             {
                 if (_font != null) return _font;
                 DocIO.DLS.FontFiles.Register();
-                var family = FontFamily switch { PdfFontFamily.TimesRoman => "Times New Roman", PdfFontFamily.Courier => "Courier New", _ => "Arial" };
+                var family = FontFamily == PdfFontFamily.TimesRoman ? "Times New Roman" : "Arial";
                 var bold = Style.HasFlag(PdfFontStyle.Bold);
                 var italic = Style.HasFlag(PdfFontStyle.Italic);
                 var xs = bold && italic ? XFontStyleEx.BoldItalic : bold ? XFontStyleEx.Bold : italic ? XFontStyleEx.Italic : XFontStyleEx.Regular;
@@ -262,14 +262,6 @@ namespace Syncfusion.Pdf.Graphics
     public static class PdfBrushes
     {
         public static PdfBrush Black => new PdfSolidBrush(new PdfColor(0, 0, 0));
-        public static PdfBrush White => new PdfSolidBrush(new PdfColor(255, 255, 255));
-    }
-
-    public class PdfPen
-    {
-        public PdfPen(PdfColor color, float width = 1) { Color = color; Width = width; }
-        public PdfColor Color { get; }
-        public float Width { get; }
     }
 
     public class PdfStringFormat
@@ -332,9 +324,6 @@ namespace Syncfusion.Pdf.Graphics
 
         public void DrawRectangle(PdfBrush brush, RectangleF rectangle) =>
             X.DrawRectangle(brush.Brush, Left(rectangle.X), Top(rectangle.Y), rectangle.Width, rectangle.Height);
-
-        public void DrawRectangle(PdfPen pen, RectangleF rectangle) =>
-            X.DrawRectangle(new XPen(XColor.FromArgb(pen.Color.R, pen.Color.G, pen.Color.B), pen.Width), Left(rectangle.X), Top(rectangle.Y), rectangle.Width, rectangle.Height);
 
         public void DrawString(string text, PdfFont font, PdfBrush brush, PointF point) =>
             DrawText(text, font, brush, point.X, point.Y, null, float.MaxValue);
@@ -410,7 +399,6 @@ namespace Syncfusion.Pdf.Grid
     {
         public PdfStringFormat StringFormat { get; set; }
         public PdfFont Font { get; set; }
-        public PdfBrush BackgroundBrush { get; set; }
     }
 
     public class PdfGridCell
@@ -538,7 +526,6 @@ namespace Syncfusion.Pdf.Grid
                 foreach (var (cell, lx, w, f, format, skip) in layout)
                 {
                     if (skip) continue;
-                    if (cell.Style.BackgroundBrush != null) g.X.DrawRectangle(cell.Style.BackgroundBrush.Brush, g.Left(lx), g.Top(top), w, height);
                     g.X.DrawRectangle(pen, g.Left(lx), g.Top(top), w, height);
                     var text = cell.Value?.ToString() ?? "";
                     var textHeight = g.MeasureHeight(text, f, format);
