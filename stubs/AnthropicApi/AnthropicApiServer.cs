@@ -187,13 +187,23 @@ namespace AnthropicApi
         private static string PdfText(byte[] pdf)
         {
             var text = new StringBuilder();
+            double lineY = double.NaN;
+            static double Number(CObject o) => o is CReal r ? r.Value : o is CInteger i ? i.Value : 0;
             void Walk(CObject o)
             {
                 if (o is CSequence seq) foreach (var child in seq) Walk(child);
                 else if (o is COperator op)
                 {
+                    // A text position on another line starts a new line.
+                    var name = op.OpCode.Name;
+                    if (name is "Td" or "TD" && op.Operands.Count == 2 && Number(op.Operands[1]) != 0)
+                        text.Append('\n');
+                    else if (name == "Tm" && op.Operands.Count == 6 && Number(op.Operands[5]) != lineY)
+                    {
+                        lineY = Number(op.Operands[5]);
+                        text.Append('\n');
+                    }
                     foreach (var operand in op.Operands) Walk(operand);
-                    if (op.OpCode.Name == "ET") text.Append('\n');
                 }
                 else if (o is CString s) text.Append(s.Value);
             }
