@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Input;
+using Nordenix.Common.Scenarios.Interfaces;
+using Nordenix.Common.Scenarios.ViewManagers;
+using Nordenix.Common.WPF.Helpers;
+using Nordenix.Common.WPF.Models.DocumentManagers;
+using Nordenix.Common.WPF.Models.Events;
+using Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison.ClinicianFeedback;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Unity;
+using Xunit;
+
+namespace Program.Tests.Prism
+{
+    public class PrismTests
+    {
+        [Fact]
+        public void ViewModelCommandRuns()
+        {
+            var item = new StimulationSessionItemViewModel("A", "B", 20);
+            var removals = 0;
+            item.RemoveRequested += (s, e) => removals++;
+
+            ICommand command = item.RemoveCommand; // as a bound button calls it
+            Assert.True(command.CanExecute(null));
+            command.Execute(null);
+
+            Assert.Equal(1, removals);
+        }
+
+        [Fact]
+        public void PublishedEventReachesItsSubscribersUntilTheyUnsubscribe()
+        {
+            IEventAggregator eventAggregator = new EventAggregator();
+            var received = new List<CommonInterComponentEventArgs>();
+            Action<CommonInterComponentEventArgs> handler = received.Add;
+            eventAggregator.GetEvent<CommonInterComponentEvent>().Subscribe(handler, ThreadOption.UIThread);
+            var data = new object();
+
+            eventAggregator.PublishCommonInterComponentEvent(CommonInterComponentEventType.CloseApp, data);
+            eventAggregator.GetEvent<CommonInterComponentEvent>().Unsubscribe(handler);
+            eventAggregator.PublishCommonInterComponentEvent(CommonInterComponentEventType.WindowLoaded);
+
+            var args = Assert.Single(received);
+            Assert.Equal(CommonInterComponentEventType.CloseApp, args.EventType);
+            Assert.Same(data, args.Data);
+        }
+
+        /// <summary>A view manager as the programs derive them, showing the settings it was handed.</summary>
+        public class ProbeViewManager : BaseViewManager
+        {
+            public ProbeViewManager(BaseViewServices viewServices) : base(viewServices) { }
+            public IBaseSettingsService Settings => SettingsService;
+        }
+
+        /// <summary>Settings whose members are never read here.</summary>
+        public class UnreadSettings : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void RegisteredServiceResolvesForTheDocumentManager()
+        {
+            var container = new UnityContainerExtension();
+            ContainerLocator.SetContainerExtension(container);
+            var settings = DispatchProxy.Create<IBaseSettingsService, UnreadSettings>();
+            container.RegisterInstance(settings);
+
+            var viewManager = (ProbeViewManager)new BaseDocumentManager().GenerateViewManager(typeof(ProbeViewManager));
+
+            Assert.Same(settings, viewManager.Settings);
+        }
+    }
+}
