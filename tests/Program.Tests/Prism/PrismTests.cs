@@ -15,6 +15,7 @@ using Xunit;
 
 namespace Program.Tests.Prism
 {
+    [Collection("Licence settings")] // ContainerLocator is global: not beside the other test that sets it
     public class PrismTests
     {
         [Fact]
