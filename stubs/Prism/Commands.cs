@@ -43,9 +43,8 @@ namespace Prism.Commands
         }
 
         public void Execute() => _execute();
-        public bool CanExecute() => _canExecute();
 
-        protected override bool CanExecute(object parameter) => CanExecute();
+        protected override bool CanExecute(object parameter) => _canExecute();
         protected override void Execute(object parameter) => Execute();
     }
 
@@ -63,9 +62,8 @@ namespace Prism.Commands
         }
 
         public void Execute(T parameter) => _execute(parameter);
-        public bool CanExecute(T parameter) => _canExecute(parameter);
 
-        protected override bool CanExecute(object parameter) => CanExecute(parameter == null ? default : (T)parameter);
+        protected override bool CanExecute(object parameter) => _canExecute(parameter == null ? default : (T)parameter);
         protected override void Execute(object parameter) => Execute(parameter == null ? default : (T)parameter);
     }
 }

@@ -6,13 +6,10 @@ namespace Prism.Ioc
     public interface IContainerProvider
     {
         object Resolve(Type type);
-        object Resolve(Type type, string name);
     }
 
     public interface IContainerRegistry
     {
-        IContainerRegistry Register(Type from, Type to);
-        IContainerRegistry Register(Type from, Type to, string name);
         IContainerRegistry Register(Type type, Func<IContainerProvider, object> factoryMethod);
         IContainerRegistry RegisterSingleton(Type from, Type to);
         IContainerRegistry RegisterManySingleton(Type type, params Type[] serviceTypes);
@@ -39,9 +36,6 @@ namespace Prism.Ioc
 
     public static class IContainerRegistryExtensions
     {
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom
-            => registry.Register(typeof(TFrom), typeof(TTo));
-
         public static IContainerRegistry Register<T>(this IContainerRegistry registry, Func<IContainerProvider, object> factoryMethod)
             => registry.Register(typeof(T), factoryMethod);
 
@@ -53,8 +47,5 @@ namespace Prism.Ioc
 
         public static IContainerRegistry RegisterManySingleton<T>(this IContainerRegistry registry, params Type[] serviceTypes)
             => registry.RegisterManySingleton(typeof(T), serviceTypes);
-
-        public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance)
-            => registry.RegisterInstance(typeof(T), instance);
     }
 }

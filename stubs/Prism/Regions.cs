@@ -27,29 +27,22 @@ namespace Prism.Regions
 
     public class NavigationContext
     {
-        public NavigationContext(Uri uri, NavigationParameters parameters)
+        public NavigationContext(NavigationParameters parameters)
         {
-            Uri = uri;
             Parameters = parameters ?? new NavigationParameters();
         }
 
-        public Uri Uri { get; }
         public NavigationParameters Parameters { get; }
     }
 
     public interface IRegion
     {
-        string Name { get; }
-        IEnumerable<object> Views { get; }
-        object ActiveView { get; }
         void Add(object view);
-        void Activate(object view);
     }
 
     public interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
-        bool ContainsRegionWithName(string regionName);
     }
 
     public interface IRegionManager
@@ -72,8 +65,8 @@ namespace Prism.Regions
         }
 
         public string Name { get; }
-        public IEnumerable<object> Views => _views;
-        public object ActiveView { get; private set; }
+        internal IEnumerable<object> Views => _views;
+        internal object ActiveView { get; private set; }
 
         public void Add(object view)
         {
@@ -82,7 +75,7 @@ namespace Prism.Regions
             if (ActiveView == null) Activate(view);
         }
 
-        public void Activate(object view)
+        internal void Activate(object view)
         {
             if (!_views.Contains(view)) throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
             ActiveView = view;
@@ -92,7 +85,7 @@ namespace Prism.Regions
 
     public class RegionManager : IRegionManager, IRegionCollection
     {
-        private readonly Dictionary<string, IRegion> _regions = new Dictionary<string, IRegion>();
+        private readonly Dictionary<string, Region> _regions = new Dictionary<string, Region>();
         private readonly IContainerProvider _container;
 
         public RegionManager(IContainerProvider container)
@@ -116,14 +109,14 @@ namespace Prism.Regions
 
         public IRegionCollection Regions => this;
 
-        public IRegion this[string regionName] =>
+        public IRegion this[string regionName] => GetRegion(regionName);
+
+        private Region GetRegion(string regionName) =>
             _regions.TryGetValue(regionName, out var region)
                 ? region
                 : throw new KeyNotFoundException("The region manager does not contain region " + regionName + ".");
 
-        public bool ContainsRegionWithName(string regionName) => _regions.ContainsKey(regionName);
-
-        public void AddRegion(IRegion region) => _regions[region.Name] = region;
+        private void AddRegion(Region region) => _regions[region.Name] = region;
 
         public void RequestNavigate(string regionName, string source) => RequestNavigate(regionName, source, null);
 
@@ -133,13 +126,15 @@ namespace Prism.Regions
         /// </summary>
         public void RequestNavigate(string regionName, string source, NavigationParameters navigationParameters)
         {
-            var region = this[regionName];
-            var context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute), navigationParameters);
+            var region = GetRegion(regionName);
+            var context = new NavigationContext(navigationParameters);
 
-            var target = region.Views.FirstOrDefault(v => NavigationTargets(v).Any(n => n.IsNavigationTarget(context)));
+            if (!NavigationRegistrationExtensions.Views.TryGetValue(source, out var viewType))
+                throw new KeyNotFoundException("No view is registered for navigation to " + source + ".");
+            var target = region.Views.FirstOrDefault(v => v.GetType() == viewType && NavigationTargets(v).Any(n => n.IsNavigationTarget(context)));
             if (target == null)
             {
-                target = _container.Resolve(typeof(object), source);
+                target = _container.Resolve(viewType);
                 region.Add(target);
             }
 
@@ -159,8 +154,13 @@ namespace Prism.Regions
 
     public static class NavigationRegistrationExtensions
     {
-        /// <summary>Registers <typeparamref name="TView"/> as the view that navigation to <paramref name="name"/> creates.</summary>
+        internal static readonly Dictionary<string, Type> Views = new Dictionary<string, Type>();
+
+        /// <summary>Registers <typeparamref name="TView"/> as the view that navigation to <paramref name="name"/> shows.</summary>
         public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string name = null)
-            => registry.Register(typeof(object), typeof(TView), name ?? typeof(TView).Name);
+        {
+            Views[name ?? typeof(TView).Name] = typeof(TView);
+            return registry;
+        }
     }
 }

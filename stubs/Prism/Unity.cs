@@ -8,54 +8,40 @@ namespace Prism.Unity
 {
     public class UnityContainerExtension : IContainerExtension
     {
-        public UnityContainerExtension() : this(new UnityContainer()) { }
+        private readonly IUnityContainer _container = new UnityContainer();
 
-        public UnityContainerExtension(IUnityContainer container)
+        public UnityContainerExtension()
         {
-            Instance = container;
-            Instance.RegisterInstance(typeof(IContainerExtension), null, this, new ContainerControlledLifetimeManager());
-            Instance.RegisterInstance(typeof(IContainerProvider), null, this, new ContainerControlledLifetimeManager());
-            Instance.RegisterInstance(typeof(IContainerRegistry), null, this, new ContainerControlledLifetimeManager());
+            _container.RegisterInstance(typeof(IContainerExtension), null, this, new ContainerControlledLifetimeManager());
+            _container.RegisterInstance(typeof(IContainerProvider), null, this, new ContainerControlledLifetimeManager());
         }
 
-        public IUnityContainer Instance { get; }
-
-        public object Resolve(Type type) => Instance.Resolve(type, null);
-
-        public object Resolve(Type type, string name) => Instance.Resolve(type, name);
-
-        public IContainerRegistry Register(Type from, Type to) => Register(from, to, null);
-
-        public IContainerRegistry Register(Type from, Type to, string name)
-        {
-            Instance.RegisterType(from, to, name, new TransientLifetimeManager());
-            return this;
-        }
+        public object Resolve(Type type) => _container.Resolve(type, null);
 
         public IContainerRegistry Register(Type type, Func<IContainerProvider, object> factoryMethod)
         {
-            Instance.RegisterFactory(type, null, (c, t, n) => factoryMethod(this), new TransientLifetimeManager());
+            _container.RegisterFactory(type, null, (c, t, n) => factoryMethod(this), new TransientLifetimeManager());
             return this;
         }
 
         public IContainerRegistry RegisterSingleton(Type from, Type to)
         {
-            Instance.RegisterType(from, to, null, new ContainerControlledLifetimeManager());
+            _container.RegisterType(from, to, null, new ContainerControlledLifetimeManager());
             return this;
         }
 
         /// <summary>Every service type resolves to the one instance of <paramref name="type"/>.</summary>
         public IContainerRegistry RegisterManySingleton(Type type, params Type[] serviceTypes)
         {
-            Instance.RegisterType(type, type, null, new ContainerControlledLifetimeManager());
+            _container.RegisterType(type, type, null, new ContainerControlledLifetimeManager());
             foreach (var serviceType in serviceTypes)
-                Instance.RegisterFactory(serviceType, null, (c, t, n) => c.Resolve(type, null), new TransientLifetimeManager());
+                _container.RegisterFactory(serviceType, null, (c, t, n) => c.Resolve(type, null), new TransientLifetimeManager());
             return this;
         }
 
         public IContainerRegistry RegisterInstance(Type type, object instance)
         {
-            Instance.RegisterInstance(type, null, instance, new ContainerControlledLifetimeManager());
+            _container.RegisterInstance(type, null, instance, new ContainerControlledLifetimeManager());
             return this;
         }
     }

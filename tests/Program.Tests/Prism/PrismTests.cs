@@ -69,7 +69,7 @@ namespace Program.Tests.Prism
             var container = new UnityContainerExtension();
             ContainerLocator.SetContainerExtension(container);
             var settings = DispatchProxy.Create<IBaseSettingsService, UnreadSettings>();
-            container.RegisterInstance(settings);
+            container.RegisterInstance(typeof(IBaseSettingsService), settings);
 
             var viewManager = (ProbeViewManager)new BaseDocumentManager().GenerateViewManager(typeof(ProbeViewManager));
 
