@@ -13,8 +13,9 @@ namespace Arction.Wpf.Charting
         public PaletteType Type { get; set; }
 
         /// <summary>
-        /// Colour of <paramref name="value"/>: with Steps, the colour of the last step whose value it reaches (the first
-        /// step's below them all); with Gradient, the blend of the two steps around it. Steps are in ascending order.
+        /// Colour of <paramref name="value"/>. Each step holds the highest value of its colour, steps in ascending
+        /// order: with Steps, the colour of the first step whose value reaches <paramref name="value"/> (the last
+        /// step's above them all); with Gradient, the blend of the two steps around it.
         /// </summary>
         public bool GetColorByValue(double value, out Color color)
         {
@@ -22,13 +23,14 @@ namespace Arction.Wpf.Charting
             if (Steps.Count == 0)
                 return false;
             int i = 0;
-            while (i + 1 < Steps.Count && value >= Steps[i + 1].MaxValue)
+            while (i < Steps.Count - 1 && value > Steps[i].MaxValue)
                 i++;
             color = Steps[i].Color;
-            if (Type == PaletteType.Gradient && i + 1 < Steps.Count && value > Steps[i].MaxValue)
+            if (Type == PaletteType.Gradient && i > 0 && value < Steps[i].MaxValue)
             {
-                double span = Steps[i + 1].MaxValue - Steps[i].MaxValue;
-                color = ChartTools.CalcGradient(Steps[i].Color, Steps[i + 1].Color, 100 * (value - Steps[i].MaxValue) / span);
+                var below = Steps[i - 1];
+                double span = Steps[i].MaxValue - below.MaxValue;
+                color = ChartTools.CalcGradient(below.Color, Steps[i].Color, 100 * (value - below.MaxValue) / span);
             }
             return true;
         }

@@ -175,11 +175,27 @@ namespace Arction.Wpf.Charting.SeriesXY
     public class IntensityGridSeries : SeriesBaseXY
     {
         public IntensityGridSeries(ViewXY owner, AxisX axisX, AxisY axisY) : base(owner, axisX, axisY) { }
+
+        public double[,] Data { get; set; }
+        public ValueRangePalette ValueRangePalette { get; set; }
+        public double RangeMinX { get; private set; }
+        public double RangeMaxX { get; private set; }
+        public double RangeMinY { get; private set; }
+        public double RangeMaxY { get; private set; }
+
+        public void SetRangesXY(double minX, double maxX, double minY, double maxY)
+        {
+            RangeMinX = minX; RangeMaxX = maxX; RangeMinY = minY; RangeMaxY = maxY;
+        }
     }
 
     public class PolygonSeries : SeriesBaseXY
     {
         public PolygonSeries(ViewXY owner, AxisX axisX, AxisY axisY) : base(owner, axisX, axisY) { }
+
+        public PointDoubleXY[] Points { get; set; } = Array.Empty<PointDoubleXY>();
+        public Fill Fill { get; } = new Fill();
+        public LineStyle Border { get; } = new LineStyle();
     }
 
     public struct BarSeriesValue
