@@ -7,4 +7,5 @@ public enum ItemSelectorType
 {
     Surface,
     Source,
+    QCheck,
 }

@@ -1,4 +1,3 @@
-using Zalbezo.Common.BLL.DataTypes;
 using Zalbezo.Common.ViewModels.Base;
 using Nordenix.Arction.Control.BrainModel;
 using Nordenix.Arction.Control.Models.Enums;
