@@ -190,11 +190,16 @@ namespace Xceed.Wpf.Toolkit.Primitives
 
         public bool IsReadOnly { get; set; }
 
+        /// <summary>The text in the box, as typed.</summary>
+        public string Text => TextBox.Text;
+
         protected TextBox TextBox { get; }
 
         protected Spinner Spinner { get; } = new Spinner();
 
         public event EventHandler<InputValidationErrorEventArgs> InputValidationError;
+
+        public event RoutedPropertyChangedEventHandler<object> ValueChanged;
 
         protected abstract T ConvertTextToValue(string text);
 
@@ -210,6 +215,7 @@ namespace Xceed.Wpf.Toolkit.Primitives
         {
             TextBox.Text = ConvertValueToText();
             SetValidSpinDirection();
+            ValueChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<object>(oldValue, newValue));
         }
 
         /// <summary>Sets Value from the text; text that does not convert is reported and the value kept.</summary>

@@ -474,7 +474,7 @@ namespace Nordenix.Arction.Control.Feedback.File
 
             // In Page mode the shift equals the window width. Otherwise it is StepLength, or 3 s
             // when StepLength is 0 or less.
-            var shiftLen = ScrollOptions.ScrollType == EEGScrollType.Page ? XAxisLen : ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3;
+            var shiftLen = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3;
 
             if (key == Key.Left)
             {

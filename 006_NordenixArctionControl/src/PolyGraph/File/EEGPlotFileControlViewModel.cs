@@ -129,7 +129,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
             SetDefaults();
 
             ChartViewModel = new ChartViewModel(
-                new SeriesChartControlModel(XAxisScrollMode.None, isInitialCompose: false, lineThickness: TraceThickness, fontSize: 0, labelFontSize: 0, 0d, XAxisLen, isXPreCompose: false, isSaturationCheck: true, isRawDataEnable: false, center: Center, Division, true, maxDivision: MaxDivision, minDivision: MinDivision, timeStampDivision: 10, useLowFilter: true, useHighFilter: false, sRate, true, initCleanChannels));
+                new SeriesChartControlModel(XAxisScrollMode.None, isRecordingMode: false, traceThickness: TraceThickness, minCenter: 0, maxCenter: 0, 0d, XAxisLen, isEnabledAutoFitY: false, isTitleVisible: true, xAxisForceByRange: false, center: Center, Division, true, maxDivision: MaxDivision, minDivision: MinDivision, divisionStep: 10, isEnabledDivision: true, forceFitOnLoad: false, sRate, true, initCleanChannels));
             ChartViewModel.ChartMessageHandler += _chartMessageHandler;
             ChartViewModel.AddNewAnnotation += AddNewMarkerHandler;
             ChartViewModel.RemoveAnnotation += RemoveMarkerHandler;
@@ -164,7 +164,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
         /// <param name="positionSeconds">Position at which to insert this marker, centered.</param>
         public void AddPredefinedMarkerAnnotation(Markers.MarkerModel marker, double positionSeconds)
         {
-            ChartViewModel.AddPredefinedMarkerAnnotation(marker, positionSeconds: positionSeconds, boundaryDurationSec: 2d);
+            ChartViewModel.AddPredefinedMarkerAnnotation(marker, positionSeconds: positionSeconds, durationSeconds: 2d);
         }
 
         private void SelectionEventHandler(object sender, RangeChangeInfo e)
@@ -596,7 +596,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
             double end = _zoomBarChart.ViewXY.Bands[0].ValueEnd;
             // In Page mode the shift is a whole window. Otherwise it is StepLength, falling back
             // to 3 s when StepLength is zero or negative.
-            int shiftAmount = ScrollOptions.ScrollType == EEGScrollType.Page ? XAxisLen : (ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3);
+            int shiftAmount = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : (ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3);
             if (key == Key.Left)
             {
                 // Near the start, the window snaps to 0 to XAxisLen instead of going negative.
@@ -984,9 +984,9 @@ namespace Nordenix.Arction.Control.PolyGraph.File
 
                 // Default minimum & maximum
                 var min = marker.Min;
-                // An Instant marker has zero length and uses Min for both ends, so it always gets
+                // An Event marker has zero length and uses Min for both ends, so it always gets
                 // widened to the minimum width.
-                var max = marker.MarkerType == Markers.MarkerType.Instant ? marker.Min : marker.Max;
+                var max = marker.MarkerType == Markers.MarkerType.Event ? marker.Min : marker.Max;
                 // Band minimum & maximum
                 if (max - min < minWidth)
                 {
