@@ -84,7 +84,7 @@ namespace Nordenix.Arction.Control.Helpers
                 xAxis.SetRange(0, plottedDuration);
 
                 chart.ViewXY.YAxes.Clear();
-                ChartYAxis yAxis = new ChartYAxis(chart.ViewXY, true, channels);
+                ChartYAxis yAxis = new ChartYAxis(chart.ViewXY, true, channels, 0);
                 chart.ViewXY.YAxes.Add(yAxis);
 
                 foreach (var channel in channels)
@@ -637,7 +637,7 @@ namespace Nordenix.Arction.Control.Helpers
                         // to one end of the jet map and 8 to the other.
                         var min = colorValues.Min();
                         var max = colorValues.Max();
-                        var colorMap = new ColorMap(ColorMapType.RedBlueJet);
+                        var colorMap = new ColorMap(ColorMapType.Jet);
                         // This is an alpha of 100 out of 255, which makes the cortex fill partly
                         // transparent.
                         var widthThree = 100;

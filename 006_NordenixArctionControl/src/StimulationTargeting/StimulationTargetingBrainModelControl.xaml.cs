@@ -35,7 +35,7 @@ namespace Nordenix.Arction.Control.StimulationTargeting
     {
         private static readonly Color DefaultColor = ColorFromArgb(100, 100, 100);
 
-        private readonly ColorMap _colorMap = new Zalbezo.Common.WPF.ColorHelpers.ColorMap(ColorMapType.HotCold);
+        private readonly ColorMap _colorMap = new Zalbezo.Common.WPF.ColorHelpers.ColorMap(ColorMapType.BlueRedYellow);
 
         private readonly int _paletteStepCount = 4;
 
