@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 using Zalbezo.Common.DataTypes.Devices.Nordenix;
+using Zalbezo.Common.Devices.Minozo;
 using Zalbezo.Common.Devices.Minozo.Octavia;
 using Zalbezo.Common.Devices.Nordenix;
 
@@ -54,6 +55,18 @@ namespace Program.Tests.Devices
             Assert.Equal(20, impedance.GetLength(0));
             Assert.All(impedance.Cast<double>(), value => Assert.Equal(10, value));
             Assert.All(voltages.Cast<double>(), value => Assert.Equal(0.132, value, 10));
+        }
+
+        [Fact]
+        public void SimulatedQCheckReportsEveryContact()
+        {
+            var device = new QCheckSimDevice();
+            var voltages = device.GetContactVoltages(new CancellationTokenSource());
+            var impedance = device.GetImpedance(new CancellationTokenSource());
+
+            Assert.Equal(21, voltages.GetLength(0));
+            Assert.All(voltages.Cast<double>(), value => Assert.Equal(2.5, value));
+            Assert.All(impedance.Cast<double>(), value => Assert.Equal(850, value));
         }
 
         [Fact]
