@@ -169,6 +169,8 @@ namespace Zalbezo.CascadeProcessing
                     new XmlElementAttribute()
                         {ElementName = "DifferenceBlockSettings", Type = typeof(DifferenceBlockSettings)},
                     new XmlElementAttribute()
+                        {ElementName = "FilePlayerSourceBlockSettings", Type = typeof(FilePlayerSourceBlockSettings)},
+                    new XmlElementAttribute()
                         {ElementName = "GeneralizedMatrixElementSelectorBlockSettings", Type = typeof(GeneralizedMatrixElementSelectorBlockSettings)},
                     new XmlElementAttribute()
                         {ElementName = "LabRecorderBlockSettings", Type = typeof(LabRecorderBlockSettings)},
