@@ -121,7 +121,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
             {
                 case NetworkPublishDataFormat.Float32:
                     // convert to float
-                    var traTrodesFloat = traTrodes.ToFloat();
+                    var traTrodesFloat = traTrodes.ToSinglePrecision();
                     // send data
                     _publisher.SendData(traTrodesFloat);
                     break;
