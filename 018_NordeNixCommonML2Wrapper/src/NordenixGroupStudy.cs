@@ -5,7 +5,6 @@ namespace NordeNix.Common.ML2Wrapper
   using System.Threading.Tasks;
   using Zalbezo.CoreUtils.Interfaces;
   using Nordenix.CoreUtils.DataProcessing;
-  using Nordenix.CoreUtils.Helpers;
 
   public class NordenixGroupStudyInputData
   {  

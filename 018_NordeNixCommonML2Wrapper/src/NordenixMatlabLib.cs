@@ -6,7 +6,6 @@ namespace NordeNix.Common.ML2Wrapper
   using MathWorks.MATLAB.NET.Arrays;
   using WelleRia;
   using Nordenix.CoreUtils.DataProcessing;
-  using Nordenix.CoreUtils.Exceptions;
 
   public class NordenixMatlabLib: INordenixMatlabLib
    {

@@ -7,7 +7,6 @@ namespace NordeNix.Common.ML2Wrapper
   using Zalbezo.CoreUtils.Interfaces;
   using Zalbezo.CoreUtils.Helpers;
   using Nordenix.CoreUtils.DataProcessing;
-  using Nordenix.CoreUtils.Helpers;
 
   public class NordenixPrePostComparisonInputData
   {

@@ -6,6 +6,8 @@ namespace MathWorks.MATLAB.NET.Arrays
 {
     public abstract class MWArray : IDisposable
     {
+        public static implicit operator MWArray(string text) => new MWCharArray(text);
+
         public void Dispose()
         {
         }

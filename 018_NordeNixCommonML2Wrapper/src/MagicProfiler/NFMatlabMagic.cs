@@ -6,7 +6,6 @@ using Zalbezo.Common.DataTypes.Enums;
 using Nordenix.Common.Cloud;
 using Nordenix.Common.Cloud.Consts;
 using Nordenix.Common.MDAWrapper;
-using Nordenix.Common.MDAWrapper.EEG.OfflineMagicProfiler;
 using Zalbezo.CoreUtils.Interfaces;
 using Zalbezo.CoreUtils.Helpers;
 
@@ -45,6 +44,11 @@ namespace NordeNix.Common.ML2Wrapper.MagicProfiler
             BinaryFileHelper.Write(writer, EvaluateProfile.ToArray());
             // The flag is written as a 4-byte int, 1 or 0, not as a bool byte.
             writer.Write(IncludeZScores ? 1 : 0);
+        }
+
+        public void Deserialize(BinaryReader reader)
+        {
+            throw new NotSupportedException();
         }
     }
 
@@ -98,9 +102,13 @@ namespace NordeNix.Common.ML2Wrapper.MagicProfiler
             }
         }
 
+
+        public void Serialize(BinaryWriter writer)
+        {
+            throw new NotSupportedException();
+        }
+
         #endregion IExternalSerializable implementation
-        
-        
     }
 
 

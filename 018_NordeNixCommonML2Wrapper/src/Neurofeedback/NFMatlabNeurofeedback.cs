@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using NordeNix.Common.ML2Wrapper.NordenixInvoker;
 using Nordenix.CoreUtils.Neurofeedback;
 using Nordenix.CoreUtils.Neurofeedback.Protocol;
-using Zalbezo.Common.DataTypes.Helpers;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Matlab;
 using MathWorks.MATLAB.NET.Arrays;
@@ -58,6 +56,12 @@ namespace NordeNix.Common.ML2Wrapper.Neurofeedback
             await using var stream = await FileSystemHelper.TryGetFileStreamAsync(OutputFilePath);
             var reader = new BinaryReader(stream);
             return new NordenixNeurofeedbackOutputData();
+        }
+
+        protected override string RunAlienApplication()
+        {
+            // No compiled routine runs the neurofeedback analysis.
+            throw new NotSupportedException();
         }
     }
 

@@ -1,6 +1,5 @@
 using MathWorks.MATLAB.Runtime;
 using Nordenix.CoreUtils.DataProcessing;
-using Nordenix.CoreUtils.Diagnostics;
 using Zalbezo.CoreUtils.Helpers;
 using NorleVex;
 

@@ -2,6 +2,7 @@ using MathWorks.MATLAB.Runtime;
 using MathWorks.MATLAB.Types;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Matlab;
+using NordeNix.Common.ML2Wrapper.Neurofeedback;
 using Nordenix.CoreUtils.Neurofeedback;
 using Nordenix.CoreUtils.Neurofeedback.Protocol;
 using static Zalbezo.CoreUtils.Helpers.CollectionHelper;
