@@ -103,7 +103,7 @@ public abstract class NordenixViewModelBase : BindableBase, IDisposable
     {
         switch (eventArgs.EventType)
         {
-            case CommonEventType.Dummy:
+            case CommonInterComponentEventType.Dummy:
                 MessageBoxService.ShowInformation("Handling dummy event");
                 break;
         }
