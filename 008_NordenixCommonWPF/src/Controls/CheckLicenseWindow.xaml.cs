@@ -119,8 +119,8 @@ namespace Nordenix.Common.WPF.Controls
             {
                 var otpWindow = new OtpWindow(
                     email,
-                    resend: async () => await _licenseService.InitiateBindingAsync(email),
-                    verify: async otp => await _licenseService.VerifyAndDownloadLicenseAsync(email, otp),
+                    resendAsync: async () => await _licenseService.InitiateBindingAsync(email),
+                    verifyAsync: async otp => await _licenseService.VerifyAndDownloadLicenseAsync(email, otp),
                     _messageBoxService
                 );
 
@@ -150,8 +150,8 @@ namespace Nordenix.Common.WPF.Controls
             // returns the slot list.
             var bindWindow = new OtpWindow(
                     email,
-                    resend: async () => await _licenseService.InitiateBindingAsync(email),
-                    verify: async otp => await _licenseService.VerifyAutoBindingAsync(email, otp),
+                    resendAsync: async () => await _licenseService.InitiateBindingAsync(email),
+                    verifyAsync: async otp => await _licenseService.VerifyAutoBindingAsync(email, otp),
                     _messageBoxService
                 );
 

@@ -1,6 +1,7 @@
 // Stand-in for Syncfusion.Data.Extensions (collection helpers of the Syncfusion controls).
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace Syncfusion.Data.Extensions
 {
@@ -10,5 +11,7 @@ namespace Syncfusion.Data.Extensions
         {
             foreach (var item in source) action(item);
         }
+
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source) => new ObservableCollection<T>(source);
     }
 }

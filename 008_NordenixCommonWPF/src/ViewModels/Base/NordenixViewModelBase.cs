@@ -143,9 +143,9 @@ public abstract class NordenixViewModelBase : BindableBase, IDisposable
                     $"I can not access the file {Path.GetFileName(reportFullPath)} because another process uses it. The file may still be open in the office application. Please close the open document and try again. ",
                     "Recording file in use.", CustomDialogIcons.Exclamation,
                     new[] { "Try Again", "Cancel Report" }, 500, 500);
-                // Second is the "Cancel Report" button; "Try Again" goes round the loop for
+                // Cancel is the second button, "Cancel Report"; "Try Again" goes round the loop for
                 // another lock check.
-                if (res == CustomDialogResults.Second)
+                if (res == CustomDialogResults.Cancel)
                 {
                     MessageBoxService.ShowInformation("Report Cancelled");
                     return false;
