@@ -3,3 +3,4 @@ using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Unity")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Regions")]
+[assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
