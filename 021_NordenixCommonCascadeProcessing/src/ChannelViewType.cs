@@ -8,6 +8,11 @@ namespace Nordenix.Common.CascadeProcessing
         ViewA,
         ViewB,
         ViewAAndB,
-        ViewRaw
+        ViewRaw,
+        Standard100,
+        StandardExpressed,
+        ExpressedTenToTwenty,
+        CustomHeadMap,
+        ViewAB = ViewAAndB
     }
 }

@@ -19,6 +19,9 @@ namespace Zalbezo.Common.DataTypes.Enums
                  "If they are equal, then it is a go, if different, it is a no-go.\n" +
                  "Also, use an appropriate Wait/Stimulus duration.")]
         [Description("Cued Go/NoGo")] CuedGoNoGo = 1,
+        Cued = CuedGoNoGo,
+        AudioVisual = SimpleGoNoGo,
+        OddBall = Oddball,
         /// <summary>
         /// NoGo comes at a fixed period, and Go is drawn at random with the Go probability.
         /// </summary>

@@ -7,6 +7,8 @@ namespace Zalbezo.Common.DataTypes.Enums
     /// </summary>
     public enum PatientDiagnosisType
     {
+        None = 0,
+
         /* Support up to 100 (including) */
         Normal = 100,
 

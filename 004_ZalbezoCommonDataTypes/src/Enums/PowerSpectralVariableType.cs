@@ -9,6 +9,14 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("Relative Band Power")] RelativeBandPower = 1,
         [Description("Peak Frequency")] PeakFrequency = 2,
         [Description("Power Ratios")] PowerRatios = 3,
-        [Description("MTDX")] MTDX = 4
+        [Description("MTDX")] MTDX = 4,
+        Absolute = AbsoluteBandPower,
+        AbsolutePower = AbsoluteBandPower,
+        BandPower = AbsoluteBandPower,
+        TotalPower = AbsoluteBandPower,
+        Relative = RelativeBandPower,
+        PowerRatio = PowerRatios,
+        BandRatioPower = PowerRatios,
+        Maximum = PeakFrequency
     }
 }

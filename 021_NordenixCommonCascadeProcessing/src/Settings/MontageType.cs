@@ -82,7 +82,12 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         /// </summary>
         [ToolTip("Laplacian Montage")]
         [Description("Laplacian Montage")]
-        LaplacianMontage
+        LaplacianMontage,
 
+        [Description("Source Based")]
+        SourceBased,
+
+        LinkedEar = LinkedEars,
+        Laplacian = LaplacianMontage
     }
 }

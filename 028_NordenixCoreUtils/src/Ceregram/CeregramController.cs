@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.Common.DataTypes.Enums;
-using Zalbezo.CoreUtils.CascadeProcessing.DataContracts;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Lsl;
 using static Zalbezo.CoreUtils.Lsl.liblsl;

@@ -1,4 +1,5 @@
 using Zalbezo.CoreUtils.Helpers;
+using Nordenix.CoreUtils.NFFile;
 using System;
 
 

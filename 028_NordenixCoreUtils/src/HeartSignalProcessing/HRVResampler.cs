@@ -4,7 +4,6 @@ using System.Linq;
 using MathNet.Numerics.Interpolation;
 using MathNet.Numerics.Statistics;
 using Zalbezo.Common.ComplexOperations;
-using Zalbezo.Common.DataTypes.Args;
 using Nordenix.Common.CascadeProcessing;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;

@@ -6,6 +6,7 @@ namespace Nordenix.CoreUtils.NFFile
     public enum NFMarkerType
     {
         Interval,
-        Event
+        Event,
+        Artifact
     }
 }

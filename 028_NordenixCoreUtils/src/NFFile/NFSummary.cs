@@ -2,7 +2,6 @@ using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Lsl.MetaData;
 using Nordenix.CoreUtils.NFFile.Models;
-using Nordenix.Common.DataTypes.Enums;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -44,7 +44,7 @@ namespace Nordenix.CoreUtils.NFFile
         /// </summary>
         public static void ApplyDefinition(NFMarkerLabel label, PredefinedLiveMarkerDefinition definition)
         {
-            label.Type = NFMarkerLabel.MarkerType.Interval;
+            label.Type = (int)NFMarkerType.Interval;
             label.Abbreviation = definition.Abbreviation;
             label.Color = definition.Color;
         }

@@ -64,7 +64,8 @@ namespace Nordenix.CoreUtils.PowerProcessing
         NotApplicable = 0,
         NotDetected = 1,
         Normal = 2,
-        Abnormal = 3
+        Abnormal = 3,
+        DetectedOutsideNormal = Abnormal
     }
 
     public enum PowerNormResultType

@@ -6,7 +6,7 @@ using Nordenix.CoreUtils.PowerProcessing;
 using Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
-using Zalbezo.Common.DataTypes.Statistic;
+using Zalbezo.Common.Statistic;
 using Zalbezo.CoreUtils.Helpers;
 using System;
 using System.Collections.Generic;

@@ -43,6 +43,16 @@ namespace Zalbezo.CoreUtils.SignalProcessing
 
             if (orderSelection.OrderBy == PeakOrderBy.Amplitude)
                 return peaks.OrderByDescending(pair => pair.Value).ToList();
+            if (orderSelection.OrderBy == PeakOrderBy.ProminenceRelativeToLocalMedian)
+            {
+                var half = (int)orderSelection.Data / 2;
+                return peaks.OrderByDescending(pair =>
+                {
+                    var lo = Math.Max(0, pair.Key - half);
+                    var window = data.Skip(lo).Take(Math.Min(data.Length - 1, pair.Key + half) - lo + 1).OrderBy(v => v).ToArray();
+                    return pair.Value - window[window.Length / 2];
+                }).ToList();
+            }
             else
                 return peaks.OrderByDescending(pair => Math.Abs(pair.Key - (int)orderSelection.Data)).ToList();
         }

@@ -6,6 +6,10 @@ namespace Zalbezo.CoreUtils.SignalProcessing
     public enum PeakOrderBy
     {
         Amplitude,
-        DistanceToAnIndex
+        DistanceToAnIndex,
+        /// <summary>
+        /// Height above the median of a window of Data (int, bins) centred on the peak.
+        /// </summary>
+        ProminenceRelativeToLocalMedian
     }
 }

@@ -20,7 +20,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
         private List<float[]> _phases;
         private List<float[]> _magnitudes;
 
-        public WindowedAveragedRealFFT(int dataLength, int fftLength, IFFT fftEngine, FFTWindowType windowType, CancellationTokenSource cancellationTokenSource = null, bool calculateMagnitude = false) : 
+        public WindowedAveragedRealFFT(int dataLength, int fftLength, IFFT fftEngine, FFTWindowType windowType = FFTWindowType.Hanning, CancellationTokenSource cancellationTokenSource = null, bool calculateMagnitude = false) : 
             base(dataLength, fftLength, fftEngine, windowType)
         {
             _calculateMagnitude = calculateMagnitude;

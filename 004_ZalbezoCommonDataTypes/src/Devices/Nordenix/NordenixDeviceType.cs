@@ -72,6 +72,13 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         KarmaRxProton = 0xE1,
         KarmaRprotonCog = 0xE2,
 
-        AtlantisX_A = 0xE8
+        AtlantisX_A = 0xE8,
+
+        NordenixQ21 = 0xF0,
+        NordenixQ21Alpha = 0xF1,
+        NordenixQ21Beta = 0xF2,
+        NordenixQ21BetaRc = 0xF3,
+        NordenixQDevice = 0xF4,
+        NordenixRoot = 0xF5
     }
 }

@@ -1,5 +1,3 @@
-using Zalbezo.CoreUtils.Common;
-using Nordenix.CoreUtils.Common;
 using Nordenix.Common.CascadeProcessing;
 using System.Collections.Generic;
 

@@ -112,7 +112,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit {
         {
             return condition == ZScoreCondition.EyesClosed ? ECStats : EOStats;
         }
-        public void Calculate(double[][] res, HeadMapZScoreCalculationSpecification specs , int[] onlyTheseBands)
+        public void Calculate(double[][] res, HeadMapZScoreCalculationSpecification specs , int[] onlyTheseBands = null)
         {
             int nBands = specs.QeegType == QEEGType.Power1Hz ? specs.Data1Hz.Length : specs.Data.Length;
             if (specs.QeegType == QEEGType.Power1Hz && res.Length < nBands)
