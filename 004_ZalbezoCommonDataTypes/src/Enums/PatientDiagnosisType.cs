@@ -8,6 +8,10 @@ namespace Zalbezo.Common.DataTypes.Enums
     public enum PatientDiagnosisType
     {
         None = 0,
+        PrimaryDisorderADHD = 1,
+        PrimaryDisorderSubstanceAlcoholAbuse = 2,
+        PrimaryDisorderTraumaticBrainInjury = 3,
+        SeizureDisorderFocal = 4,
 
         /* Support up to 100 (including) */
         Normal = 100,

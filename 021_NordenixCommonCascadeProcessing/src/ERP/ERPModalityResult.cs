@@ -7,6 +7,7 @@ namespace Nordenix.Common.CascadeProcessing.ERP
     {
         Missed,
         False,
-        Correct
+        Correct,
+        NotDetected = Missed
     }
 }

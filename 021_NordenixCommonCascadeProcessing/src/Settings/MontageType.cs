@@ -88,6 +88,9 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         SourceBased,
 
         LinkedEar = LinkedEars,
-        Laplacian = LaplacianMontage
+        Laplacian = LaplacianMontage,
+        Bipolar,
+        BipolarLongitudinal,
+        Schneider
     }
 }

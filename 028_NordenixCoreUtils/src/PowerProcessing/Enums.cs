@@ -65,7 +65,8 @@ namespace Nordenix.CoreUtils.PowerProcessing
         NotDetected = 1,
         Normal = 2,
         Abnormal = 3,
-        DetectedOutsideNormal = Abnormal
+        DetectedOutsideNormal = Abnormal,
+        DetectedOutsideRange = 4
     }
 
     public enum PowerNormResultType
