@@ -116,7 +116,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             for (var i = 29; i < N1HzBand; ++i)
                 Nf1HzScores(i);
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -254,7 +254,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             if (_settings.UseNFStatsForDelta)
                 NFBandScore(0);
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -336,7 +336,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
                     NfPowerRatios(i);
             }
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -400,7 +400,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             if (_settings.UseNFStatsForDelta)
                 NFBandScore(0);
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }

@@ -30,7 +30,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         {
             BlobAgeBasedZScores.Calculate(res, specs);
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -97,7 +97,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         {
             BlobAgeBasedZScores.Calculate(res, specs);
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -112,7 +112,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         {
             BlobAgeBasedZScores.Calculate(res, specs);
 
-                if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+                if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -127,7 +127,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         {
             BlobAgeBasedZScores.Calculate(res, specs);
 
-            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
