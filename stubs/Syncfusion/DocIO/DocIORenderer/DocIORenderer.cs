@@ -193,9 +193,9 @@ namespace Syncfusion.DocIO.DLS
             _sectionPage++;
             SetMargins();
             _y = _top;
-            var hf = _section.HeadersFooters;
-            var header = setup.DifferentFirstPage && _sectionPage == 1 ? hf.FirstPageHeader : hf.OddHeader;
-            var footer = setup.DifferentFirstPage && _sectionPage == 1 ? hf.FirstPageFooter : hf.OddFooter;
+            var first = setup.DifferentFirstPage && _sectionPage == 1;
+            var header = Linked(first ? HeaderFooterType.FirstPageHeader : HeaderFooterType.OddHeader);
+            var footer = Linked(first ? HeaderFooterType.FirstPageFooter : HeaderFooterType.OddFooter);
             double y = setup.HeaderDistance;
             foreach (var line in header.ChildEntities.SelectMany(e => Block(e, _width)))
             {
@@ -210,6 +210,15 @@ namespace Syncfusion.DocIO.DLS
                 line.Draw(_g, _left, y);
                 y += line.Height + line.SpaceAfter;
             }
+        }
+
+        /// <summary>A section without its own header or footer shows the one of the section before it, as in Word.</summary>
+        private HeaderFooter Linked(HeaderFooterType type)
+        {
+            var sections = _doc.Sections.ToList();
+            for (int i = sections.IndexOf(_section); i >= 0; i--)
+                if (sections[i].HeadersFooters[type].ChildEntities.Count > 0) return sections[i].HeadersFooters[type];
+            return _section.HeadersFooters[type];
         }
 
         private IEnumerable<Line> Block(Entity e, double width) => e switch
@@ -262,7 +271,7 @@ namespace Syncfusion.DocIO.DLS
         {
             var f = Resolve(p);
             var pieces = new List<Piece>();
-            var markFont = Font(Resolve(p.BreakCharacterFormat, p));
+            var markFont = Font(Resolve(new WCharacterFormat(), p));
             if (prefix != null) pieces.Add(TextPiece(prefix, markFont, XBrushes.Black));
             if (p.ListFormat.ListType == ListType.Bulleted) pieces.Add(TextPiece("• ", markFont, XBrushes.Black));
             else if (p.ListFormat.ListType == ListType.Numbered) pieces.Add(TextPiece(ListNumber(p) + ". ", markFont, XBrushes.Black));
@@ -291,7 +300,8 @@ namespace Syncfusion.DocIO.DLS
                         pieces.Add(new Piece { LineBreak = br.BreakType != BreakType.PageBreak, PageBreak = br.BreakType == BreakType.PageBreak });
                         break;
                     case WPicture pic when pic.TextWrappingStyle == TextWrappingStyle.Inline:
-                        var scale = pic.Width > width ? width / pic.Width : 1;
+                        // A picture larger than the text area is shrunk to fit it.
+                        var scale = Math.Min(1, Math.Min(width / Math.Max(1, pic.Width), (_bottom - _top) / Math.Max(1, pic.Height)));
                         pieces.Add(new Piece { Picture = pic, Width = pic.Width * scale, Height = pic.Height * scale });
                         break;
                     case WPicture pic:
@@ -311,7 +321,7 @@ namespace Syncfusion.DocIO.DLS
                 }
             }
 
-            double left = f.LeftIndent, available = Math.Max(10, width - f.LeftIndent - f.RightIndent);
+            double left = f.LeftIndent, available = Math.Max(10, width - f.LeftIndent);
             var result = new List<Line>();
             var current = new List<Piece>();
             double x = 0;
@@ -325,7 +335,7 @@ namespace Syncfusion.DocIO.DLS
                 double shift = f.HorizontalAlignment == HorizontalAlignment.Center ? (available - used) / 2
                     : f.HorizontalAlignment == HorizontalAlignment.Right ? available - used : 0;
                 var pieces = current.ToList();
-                var indent = left + (first ? f.FirstLineIndent : 0) + Math.Max(0, shift);
+                var indent = left + Math.Max(0, shift);
                 var line = new Line { Height = lineHeight + (first ? f.BeforeSpacing : 0), PageBreakAfter = pageBreak };
                 var before = first ? f.BeforeSpacing : 0;
                 var pics = first ? floating.ToList() : new List<WPicture>();
@@ -350,7 +360,7 @@ namespace Syncfusion.DocIO.DLS
             {
                 if (piece.PageBreak) { Flush(true); continue; }
                 if (piece.LineBreak) { Flush(false); continue; }
-                if (x + piece.Width > available - (first ? f.FirstLineIndent : 0) && current.Count > 0 && !(piece.Text?.Trim().Length == 0)) Flush(false);
+                if (x + piece.Width > available && current.Count > 0 && !(piece.Text?.Trim().Length == 0)) Flush(false);
                 current.Add(piece);
                 x += piece.Width;
             }
