@@ -27,11 +27,14 @@ namespace Prism.Regions
 
     public class NavigationContext
     {
-        public NavigationContext(NavigationParameters parameters)
+        public NavigationContext(Uri uri, NavigationParameters parameters)
         {
+            Uri = uri;
             Parameters = parameters ?? new NavigationParameters();
         }
 
+        /// <summary>The navigation target as the caller named it (OriginalString).</summary>
+        public Uri Uri { get; }
         public NavigationParameters Parameters { get; }
     }
 
@@ -127,7 +130,7 @@ namespace Prism.Regions
         public void RequestNavigate(string regionName, string source, NavigationParameters navigationParameters)
         {
             var region = GetRegion(regionName);
-            var context = new NavigationContext(navigationParameters);
+            var context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute), navigationParameters);
 
             if (!NavigationRegistrationExtensions.Views.TryGetValue(source, out var viewType))
                 throw new KeyNotFoundException("No view is registered for navigation to " + source + ".");
