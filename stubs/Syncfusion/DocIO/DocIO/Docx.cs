@@ -184,9 +184,8 @@ namespace Syncfusion.DocIO.DLS
             private W.ParagraphProperties ParagraphProperties(WParagraphFormat f, WParagraph p = null)
             {
                 var pPr = new W.ParagraphProperties();
-                if (p?.StyleName != null)
-                    pPr.Append(new W.ParagraphStyleId { Val = _styleIds.TryGetValue(p.StyleName, out var id) ? id : Regex.Replace(p.StyleName, "[^A-Za-z0-9]", "") });
-                if (f.Has(nameof(f.KeepFollow)) && f.KeepFollow) pPr.Append(new W.KeepNext());
+                if (p?.OwnStyleName != null)
+                    pPr.Append(new W.ParagraphStyleId { Val = _styleIds.TryGetValue(p.OwnStyleName, out var id) ? id : Regex.Replace(p.OwnStyleName, "[^A-Za-z0-9]", "") });
                 if (f.PageBreakBefore) pPr.Append(new W.PageBreakBefore());
                 if (p != null && p.ListFormat.ListType != ListType.NoList)
                     pPr.Append(new W.NumberingProperties(new W.NumberingLevelReference { Val = p.ListFormat.ListLevelNumber },
@@ -207,18 +206,7 @@ namespace Syncfusion.DocIO.DLS
                     }
                     pPr.Append(spacing);
                 }
-                if (f.Has(nameof(f.LeftIndent)) || f.Has(nameof(f.RightIndent)) || f.Has(nameof(f.FirstLineIndent)))
-                {
-                    var ind = new W.Indentation();
-                    if (f.Has(nameof(f.LeftIndent))) ind.Left = Twips(f.LeftIndent);
-                    if (f.Has(nameof(f.RightIndent))) ind.Right = Twips(f.RightIndent);
-                    if (f.Has(nameof(f.FirstLineIndent)))
-                    {
-                        if (f.FirstLineIndent >= 0) ind.FirstLine = Twips(f.FirstLineIndent);
-                        else ind.Hanging = Twips(-f.FirstLineIndent);
-                    }
-                    pPr.Append(ind);
-                }
+                if (f.Has(nameof(f.LeftIndent))) pPr.Append(new W.Indentation { Left = Twips(f.LeftIndent) });
                 if (f.Has(nameof(f.HorizontalAlignment)))
                     pPr.Append(new W.Justification
                     {
@@ -276,8 +264,6 @@ namespace Syncfusion.DocIO.DLS
                     rPr.Append(new W.FontSize { Val = ((int)Math.Round(f.FontSize * 2)).ToString(CultureInfo.InvariantCulture) });
                     rPr.Append(new W.FontSizeComplexScript { Val = ((int)Math.Round(f.FontSize * 2)).ToString(CultureInfo.InvariantCulture) });
                 }
-                if (f.Has(nameof(f.UnderlineStyle)) && f.UnderlineStyle != UnderlineStyle.None)
-                    rPr.Append(new W.Underline { Val = f.UnderlineStyle == UnderlineStyle.Double ? W.UnderlineValues.Double : f.UnderlineStyle == UnderlineStyle.Dotted ? W.UnderlineValues.Dotted : W.UnderlineValues.Single });
                 if (f.Has(nameof(f.SubSuperScript)) && f.SubSuperScript != SubSuperScript.None)
                     rPr.Append(new W.VerticalTextAlignment { Val = f.SubSuperScript == SubSuperScript.SuperScript ? W.VerticalPositionValues.Superscript : W.VerticalPositionValues.Subscript });
                 return rPr;
@@ -366,7 +352,7 @@ namespace Syncfusion.DocIO.DLS
                 var last = first;
                 foreach (var (level, text) in toc.Entries)
                 {
-                    var entry = new W.Paragraph(new W.ParagraphProperties(new W.Indentation { Left = Twips(12 * (level - 1)) }),
+                    var entry = new W.Paragraph(new W.ParagraphProperties(new W.ParagraphStyleId { Val = "TOC" + level }, new W.Indentation { Left = Twips(12 * (level - 1)) }),
                         new W.Run(new W.Text(text) { Space = SpaceProcessingModeValues.Preserve }));
                     extra.Add(entry);
                     last = entry;
@@ -395,7 +381,7 @@ namespace Syncfusion.DocIO.DLS
                         new PIC.ShapeProperties(new A.Transform2D(new A.Offset { X = 0, Y = 0 }, new A.Extents { Cx = cx, Cy = cy }),
                             new A.PresetGeometry(new A.AdjustValueList()) { Preset = A.ShapeTypeValues.Rectangle })))
                 { Uri = "http://schemas.openxmlformats.org/drawingml/2006/picture" });
-                var docPr = new DW.DocProperties { Id = id, Name = "Picture " + id, Description = picture.AlternativeText };
+                var docPr = new DW.DocProperties { Id = id, Name = "Picture " + id };
                 if (picture.TextWrappingStyle == TextWrappingStyle.Inline)
                     return new W.Drawing(new DW.Inline(new DW.Extent { Cx = cx, Cy = cy }, new DW.EffectExtent { LeftEdge = 0, TopEdge = 0, RightEdge = 0, BottomEdge = 0 },
                         docPr, new DW.NonVisualGraphicFrameDrawingProperties(new A.GraphicFrameLocks { NoChangeAspect = true }), graphic)
@@ -470,7 +456,6 @@ namespace Syncfusion.DocIO.DLS
                     var tr = new W.TableRow();
                     var trPr = new W.TableRowProperties();
                     if (!row.RowFormat.IsBreakAcrossPages || !tf.IsBreakAcrossPages) trPr.Append(new W.CantSplit());
-                    if (row.IsHeader) trPr.Append(new W.TableHeader());
                     if (row.Height > 0) trPr.Append(new W.TableRowHeight { Val = (uint)Math.Round(row.Height * 20) });
                     if (trPr.HasChildren) tr.Append(trPr);
                     int c = 0;
@@ -557,7 +542,8 @@ namespace Syncfusion.DocIO.DLS
             {
                 var styles = _main.StyleDefinitionsPart?.Styles;
                 if (styles == null) return;
-                var names = styles.Elements<W.Style>().ToDictionary(s => s.StyleId?.Value ?? "", s => s.StyleName?.Val?.Value ?? s.StyleId?.Value, StringComparer.Ordinal);
+                var names = styles.Elements<W.Style>().GroupBy(s => s.StyleId?.Value ?? "")
+                    .ToDictionary(g => g.Key, g => g.First().StyleName?.Val?.Value ?? g.Key, StringComparer.Ordinal);
                 foreach (var s in styles.Elements<W.Style>())
                 {
                     if (s.Type?.Value == W.StyleValues.Table || s.Type?.Value == W.StyleValues.Numbering) continue;
@@ -634,7 +620,10 @@ namespace Syncfusion.DocIO.DLS
                 switch (element)
                 {
                     case W.Paragraph p:
-                        yield return Paragraph(p);
+                        var inToc = _toc != null;
+                        var para = Paragraph(p);
+                        // The entry paragraphs of a table of contents are its result, not content.
+                        if (!inToc || para.ChildEntities.Count > 0) yield return para;
                         break;
                     case W.Table t:
                         yield return Table(t);
@@ -664,17 +653,11 @@ namespace Syncfusion.DocIO.DLS
                             if (s.After != null) f.AfterSpacing = Points(s.After);
                             if (s.Line != null) f.LineSpacing = Points(s.Line);
                             break;
-                        case W.Indentation ind:
-                            if ((ind.Left ?? ind.Start) is StringValue left) f.LeftIndent = Points(left);
-                            if ((ind.Right ?? ind.End) is StringValue right) f.RightIndent = Points(right);
-                            if (ind.FirstLine != null) f.FirstLineIndent = Points(ind.FirstLine);
-                            if (ind.Hanging != null) f.FirstLineIndent = -Points(ind.Hanging);
+                        case W.Indentation ind when (ind.Left ?? ind.Start) is StringValue left:
+                            f.LeftIndent = Points(left);
                             break;
                         case W.OutlineLevel ol when ol.Val != null:
                             f.OutlineLevel = (OutlineLevel)Math.Min(9, ol.Val.Value);
-                            break;
-                        case W.KeepNext:
-                            f.KeepFollow = true;
                             break;
                         case W.PageBreakBefore pb:
                             f.PageBreakBefore = pb.Val?.Value ?? true;
@@ -729,11 +712,6 @@ namespace Syncfusion.DocIO.DLS
                         case W.Spacing sp when sp.Val != null:
                             f.CharacterSpacing = sp.Val.Value / 20f;
                             break;
-                        case W.Underline u when u.Val != null:
-                            f.UnderlineStyle = u.Val.Value == W.UnderlineValues.None ? UnderlineStyle.None
-                                : u.Val.Value == W.UnderlineValues.Double ? UnderlineStyle.Double
-                                : u.Val.Value == W.UnderlineValues.Dotted ? UnderlineStyle.Dotted : UnderlineStyle.Single;
-                            break;
                         case W.VerticalTextAlignment va when va.Val != null:
                             f.SubSuperScript = va.Val.Value == W.VerticalPositionValues.Superscript ? SubSuperScript.SuperScript
                                 : va.Val.Value == W.VerticalPositionValues.Subscript ? SubSuperScript.SubScript : SubSuperScript.None;
@@ -772,6 +750,53 @@ namespace Syncfusion.DocIO.DLS
             }
 
             /// <summary>Runs directly in the paragraph and inside hyperlinks, fields and content controls.</summary>
+            /// <summary>The table of contents being read, while its entries are read; the field being read, from its start to its result.</summary>
+            private TableOfContent _toc;
+            private WParagraph _tocEntry;
+            private System.Text.StringBuilder _fieldCode;
+            private WField _field;
+
+            private static WField Field(WordDocument doc, string code)
+            {
+                var name = code.Trim().Split(' ')[0].ToUpperInvariant();
+                return new WField(doc)
+                {
+                    FieldType = name == "PAGE" ? FieldType.FieldPage : name == "NUMPAGES" ? FieldType.FieldNumPages : FieldType.FieldNone,
+                    FieldName = code.Trim()
+                };
+            }
+
+            private void FieldChar(W.FieldChar fc, WParagraph para)
+            {
+                var type = fc.FieldCharType?.Value;
+                if (type == W.FieldCharValues.Begin)
+                    _fieldCode = new System.Text.StringBuilder();
+                else if (type == W.FieldCharValues.Separate && _fieldCode != null)
+                {
+                    var code = _fieldCode.ToString();
+                    var toc = Regex.Match(code, @"^\s*TOC\b(?:.*\\o\s+""(\d)-(\d)"")?");
+                    if (toc.Success)
+                    {
+                        _toc = new TableOfContent(_doc);
+                        if (toc.Groups[1].Success)
+                        {
+                            _toc.LowerHeadingLevel = int.Parse(toc.Groups[1].Value);
+                            _toc.UpperHeadingLevel = int.Parse(toc.Groups[2].Value);
+                        }
+                        para.ChildEntities.Add(_toc);
+                    }
+                    else
+                        para.ChildEntities.Add(_field = Field(_doc, code));
+                    _fieldCode = null;
+                }
+                else if (type == W.FieldCharValues.End)
+                {
+                    _toc = null;
+                    _field = null;
+                    _fieldCode = null;
+                }
+            }
+
             private void ReadRuns(OpenXmlElement container, WParagraph para)
             {
                 foreach (var e in container.ChildElements)
@@ -781,7 +806,13 @@ namespace Syncfusion.DocIO.DLS
                         case W.Run run:
                             ReadRun(run, para);
                             break;
-                        case W.Hyperlink or W.SimpleField or W.SdtRun or W.InsertedRun or W.CustomXmlRun:
+                        case W.SimpleField sf:
+                            var field = Field(_doc, sf.Instruction?.Value ?? "");
+                            field.Text = sf.InnerText;
+                            if (sf.Descendants<W.RunProperties>().FirstOrDefault() is W.RunProperties rPr) ReadRunProperties(rPr, field.CharacterFormat);
+                            para.ChildEntities.Add(field);
+                            break;
+                        case W.Hyperlink or W.SdtRun or W.InsertedRun or W.CustomXmlRun:
                             ReadRuns(e is W.SdtRun sdt ? sdt.SdtContentRun ?? (OpenXmlElement)sdt : e, para);
                             break;
                     }
@@ -795,6 +826,21 @@ namespace Syncfusion.DocIO.DLS
                 WTextRange current = null;
                 void AddText(string text)
                 {
+                    if (_fieldCode != null) return;
+                    if (_toc != null)
+                    {
+                        // An entry of the table of contents: kept as the entry, not as text.
+                        var level = para.StyleName.StartsWith("TOC", StringComparison.OrdinalIgnoreCase) && int.TryParse(para.StyleName.Substring(3).Trim(), out var l) ? l : 1;
+                        if (_tocEntry == para) _toc.Entries[^1] = (_toc.Entries[^1].Level, _toc.Entries[^1].Text + text);
+                        else _toc.Entries.Add((level, text));
+                        _tocEntry = para;
+                        return;
+                    }
+                    if (_field != null)
+                    {
+                        _field.Text += text;
+                        return;
+                    }
                     if (current == null)
                     {
                         current = new WTextRange(_doc) { Text = "" };
@@ -809,6 +855,13 @@ namespace Syncfusion.DocIO.DLS
                     {
                         case W.Text t:
                             AddText(t.Text);
+                            break;
+                        case W.FieldCode code when _fieldCode != null:
+                            _fieldCode.Append(code.Text);
+                            break;
+                        case W.FieldChar fc:
+                            current = null;
+                            FieldChar(fc, para);
                             break;
                         case W.TabChar:
                             AddText("\t");
@@ -853,7 +906,6 @@ namespace Syncfusion.DocIO.DLS
                     picture.Width = extent.Cx.Value / (float)EmuPerPoint;
                     picture.Height = extent.Cy.Value / (float)EmuPerPoint;
                 }
-                picture.AlternativeText = drawing.Descendants<DW.DocProperties>().FirstOrDefault()?.Description?.Value;
                 if (drawing.GetFirstChild<DW.Anchor>() is DW.Anchor anchor)
                     picture.TextWrappingStyle = anchor.BehindDoc?.Value == true ? TextWrappingStyle.Behind
                         : anchor.GetFirstChild<DW.WrapSquare>() != null ? TextWrappingStyle.Square
@@ -877,7 +929,6 @@ namespace Syncfusion.DocIO.DLS
                 foreach (var tr in t.Elements<W.TableRow>())
                 {
                     var row = new WTableRow(_doc);
-                    row.IsHeader = tr.TableRowProperties?.GetFirstChild<W.TableHeader>() != null;
                     if (tr.TableRowProperties?.GetFirstChild<W.CantSplit>() != null) row.RowFormat.IsBreakAcrossPages = false;
                     int col = 0;
                     foreach (var tc in tr.Elements<W.TableCell>())
