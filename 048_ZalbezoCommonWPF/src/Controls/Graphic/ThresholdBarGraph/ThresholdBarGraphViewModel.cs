@@ -23,12 +23,12 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.ThresholdBarGraph
             }
         }
         /// <summary>
-        /// Both shows both bars; Increase or Decrease shows only that one.
+        /// Between shows both bars; Increase or Decrease shows only that one.
         /// </summary>
-        public bool IncreaseBar => ThresholdType == ThresholdBarType.Both ||
+        public bool IncreaseBar => ThresholdType == ThresholdBarType.Between ||
                                    ThresholdType == ThresholdBarType.Increase;
 
-        public bool DecreaseBar => ThresholdType == ThresholdBarType.Both ||
+        public bool DecreaseBar => ThresholdType == ThresholdBarType.Between ||
                                    ThresholdType == ThresholdBarType.Decrease;
 
         private double _Value;
