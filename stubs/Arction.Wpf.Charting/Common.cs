@@ -58,14 +58,14 @@ namespace Arction.Wpf.Charting
     {
         public SeriesPoint3D(double x, double y, double z, Color color, float sizeFactor = 1f, object tag = null)
         {
-            X = x; Y = y; Z = z; Color = color; SizeFactor = sizeFactor; Tag = tag;
+            X = x; Y = y; Z = z; Color = color; _sizeFactor = sizeFactor; Tag = tag;
         }
         public SeriesPoint3D(double x, double y, double z) : this(x, y, z, Colors.White) { }
         public double X { get; set; }
         public double Y { get; set; }
         public double Z { get; set; }
         public Color Color { get; set; }
-        public float SizeFactor { get; set; }
+        private readonly float _sizeFactor;
         public object Tag { get; set; }
     }
 
@@ -74,9 +74,9 @@ namespace Arction.Wpf.Charting
         public WpfFont(double size) : this("Segoe UI", size) { }
         public WpfFont(string family, double size, bool bold = false, bool italic = false)
         {
-            Family = family; Size = size; Bold = bold; Italic = italic;
+            _family = family; Size = size; Bold = bold; Italic = italic;
         }
-        public string Family { get; set; }
+        private readonly string _family;
         public double Size { get; set; }
         public bool Bold { get; set; }
         public bool Italic { get; set; }
@@ -126,7 +126,7 @@ namespace Arction.Wpf.Charting
     public enum Alignment { Near, Center, Far }
     public enum AlignmentHorizontal { Left, Center, Right }
     public enum AlignmentInSegmentGap { Near }
-    public enum AlignmentVertical { Top, Center, Bottom }
+    public enum AlignmentVertical { Top, Bottom }
     public enum AnnotationStyle { None, Arrow, BackgroundOnly, LabelOnlyBoxCallout, RightArrow, RoundedRectangle }
     public enum AnnotationTargetCoordinates { AxisValues }
     public enum ArrowStyle { None }
@@ -138,11 +138,11 @@ namespace Arction.Wpf.Charting
     public enum BarsOrientation { Horizontal }
     public enum BarsTitleHorizontalAlign { Outer }
     public enum BarsTitleVerticalAlign { Middle }
-    public enum BitmapSmoothing { None, Antialiasing }
+    public enum BitmapSmoothing { Antialiasing }
     public enum ChartEventMarkerVerticalPosition { Top, Bottom, Custom }
     public enum ChartMessageType { Message }
     public enum ChartTitleAlignment { Center, CenterTop, LeftTop, TopRight, Right, LowerSide }
-    public enum ColorTheme { Dark, LightGray }
+    public enum ColorTheme { LightGray }
     public enum ContourLineType3D { None }
     public enum CoordinateSystem { AxisValues, Graph, RelativeCoordinatesToTarget, XAxisValue_YAxisValue }
     public enum GPUPreference { DoNotScaleCharts }
@@ -155,7 +155,7 @@ namespace Arction.Wpf.Charting
     public enum LegendBoxPositionXY { TopRight, RightTop, RightBottom }
     public enum LightingScheme { None, Standard, MoreColors, ReducedAmbientHorizontal }
     public enum LineAntialias { None }
-    public enum LinePattern : ushort { Solid = 0xFFFF }
+    public enum LinePattern : ushort { }
     public enum LineSeriesSolveStatus { Success, NoData }
     public enum MeshModelRenderingOrder { AlphaDependent, LRTB, TransparenciesLast, Model_Wireframe }
     public enum OrientationModes { RotationsOnly }
@@ -176,12 +176,12 @@ namespace Arction.Wpf.Charting
     public enum Shape { Circle, LineX, Quadrilateral, RoundWithBorder, Star5, Triangle, VerticalDoubleArrow }
     public enum SurfaceLegendBoxTitlePosition { Left }
     public enum SurfaceWireframeType3D { None }
-    public enum TextShadowStyle { Off, Glow, Smooth, Thick }
+    public enum TextShadowStyle { Glow, Smooth, Thick }
     public enum UserInteractiveDeviceButtonAction { None, Disabled }
     public enum WheelZooming { Off, None, Horizontal, Vertical, X }
     public enum XAxisAutoPlacement { AllBottom, BottomOfAllViewportYAxes }
-    public enum XAxisScrollMode { None, Scrolling, Sweeping, Stepping, Strip, ScrollingWindowFollow }
-    public enum XAxisTitleAlignmentHorizontal { Center, Right }
+    public enum XAxisScrollMode { None, Sweeping, Strip, ScrollingWindowFollow }
+    public enum XAxisTitleAlignmentHorizontal { Right }
     public enum XYAxisGridStrips { VerticalAxisGridStrips }
     public enum YAxesLayout { AlwaysVisible, Layered, Stacked }
     public enum YAxisAutoPlacement { AllLeft, LeftOfAllViewportXAxes, NonSegmented, Segmented }

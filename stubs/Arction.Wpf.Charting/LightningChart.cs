@@ -53,7 +53,6 @@ namespace Arction.Wpf.Charting
         public ColorTheme ColorTheme { get; set; }
         public string ChartName { get; set; }
         public Stream OutputStream { get; set; }
-        public bool IsDisposed { get; private set; }
 
         public void BeginUpdate() => _updateDepth++;
 
@@ -78,7 +77,6 @@ namespace Arction.Wpf.Charting
 
         public void Dispose()
         {
-            IsDisposed = true;
             OutputStream = null;
         }
     }

@@ -36,7 +36,7 @@ namespace Arction.Wpf.Charting.SeriesXY
         public SeriesTitle Title { get; } = new SeriesTitle();
         public Highlight Highlight { get; set; }
         public int LegendBoxIndex { get; set; }
-        public int AssignXAxisIndex { get; set; }
+        internal int AssignXAxisIndex { get; set; }
         public int AssignYAxisIndex { get; set; }
 
         public void Dispose() { }
@@ -90,32 +90,16 @@ namespace Arction.Wpf.Charting.SeriesXY
 
         public SeriesPoint[] Points { get; set; } = Array.Empty<SeriesPoint>();
 
-        /// <summary>Y at <paramref name="xValue"/>, interpolated between the points around it, and the nearest point.</summary>
+        /// <summary>The data point nearest to <paramref name="xValue"/> along X.</summary>
         public LineSeriesValueSolveResult SolveYValueAtXValue(double xValue)
         {
-            var result = new LineSeriesValueSolveResult { SolveStatus = LineSeriesSolveStatus.NoData };
             if (Points.Length == 0)
-                return result;
+                return new LineSeriesValueSolveResult { SolveStatus = LineSeriesSolveStatus.NoData };
             int nearest = 0;
             for (int i = 1; i < Points.Length; i++)
                 if (Math.Abs(Points[i].X - xValue) < Math.Abs(Points[nearest].X - xValue))
                     nearest = i;
-            result.NearestDataPointIndex = nearest;
-            result.NearestX = Points[nearest].X;
-            result.NearestY = Points[nearest].Y;
-            result.YMin = result.YMax = Points[nearest].Y;
-            for (int i = 0; i + 1 < Points.Length; i++)
-            {
-                var a = Points[i];
-                var b = Points[i + 1];
-                if (a.X != b.X && xValue >= Math.Min(a.X, b.X) && xValue <= Math.Max(a.X, b.X))
-                {
-                    result.YMin = result.YMax = a.Y + (b.Y - a.Y) * (xValue - a.X) / (b.X - a.X);
-                    break;
-                }
-            }
-            result.SolveStatus = LineSeriesSolveStatus.Success;
-            return result;
+            return new LineSeriesValueSolveResult { SolveStatus = LineSeriesSolveStatus.Success, NearestDataPointIndex = nearest };
         }
     }
 
@@ -123,10 +107,6 @@ namespace Arction.Wpf.Charting.SeriesXY
     {
         public LineSeriesSolveStatus SolveStatus { get; set; }
         public int NearestDataPointIndex { get; set; }
-        public double NearestX { get; set; }
-        public double NearestY { get; set; }
-        public double YMin { get; set; }
-        public double YMax { get; set; }
     }
 
     public class FreeformPointLineSeries : PointLineSeriesBase
@@ -178,14 +158,11 @@ namespace Arction.Wpf.Charting.SeriesXY
 
         public double[,] Data { get; set; }
         public ValueRangePalette ValueRangePalette { get; set; }
-        public double RangeMinX { get; private set; }
-        public double RangeMaxX { get; private set; }
-        public double RangeMinY { get; private set; }
-        public double RangeMaxY { get; private set; }
+        private double _rangeMinX, _rangeMaxX, _rangeMinY, _rangeMaxY;
 
         public void SetRangesXY(double minX, double maxX, double minY, double maxY)
         {
-            RangeMinX = minX; RangeMaxX = maxX; RangeMinY = minY; RangeMaxY = maxY;
+            _rangeMinX = minX; _rangeMaxX = maxX; _rangeMinY = minY; _rangeMaxY = maxY;
         }
     }
 

@@ -136,8 +136,8 @@ namespace Arction.Wpf.Charting.Views.View3D
         public PointDoubleXYZ Position { get; } = new PointDoubleXYZ();
         public PointDoubleXYZ Rotation { get; } = new PointDoubleXYZ();
         public PointDoubleXYZ Size { get; } = new PointDoubleXYZ(1, 1, 1);
-        public int[] FillColors { get; private set; } = Array.Empty<int>();
-        public int[] WireframeColors { get; private set; } = Array.Empty<int>();
+        private int[] _fillColors = Array.Empty<int>();
+        private int[] _wireframeColors = Array.Empty<int>();
 
         /// <summary>Reads the vertices ("v x y z" lines) of a Wavefront OBJ file and raises GeometryConstructed.</summary>
         public void LoadFromFile(string fileName)
@@ -157,9 +157,9 @@ namespace Arction.Wpf.Charting.Views.View3D
             GeometryConstructed?.Invoke(this, new GeometryConstructedEventArgs(this, x.ToArray(), y.ToArray(), z.ToArray()));
         }
 
-        public void UpdateFillColors(int[] colors) => FillColors = colors;
+        public void UpdateFillColors(int[] colors) => _fillColors = colors;
 
-        public void UpdateWireframeColors(int[] colors) => WireframeColors = colors;
+        public void UpdateWireframeColors(int[] colors) => _wireframeColors = colors;
     }
 
     public class GeometryConstructedEventArgs : EventArgs
