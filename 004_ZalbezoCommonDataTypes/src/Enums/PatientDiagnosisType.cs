@@ -7,6 +7,12 @@ namespace Zalbezo.Common.DataTypes.Enums
     /// </summary>
     public enum PatientDiagnosisType
     {
+        None = 0,
+        PrimaryDisorderADHD = 1,
+        PrimaryDisorderSubstanceAlcoholAbuse = 2,
+        PrimaryDisorderTraumaticBrainInjury = 3,
+        SeizureDisorderFocal = 4,
+
         /* Support up to 100 (including) */
         Normal = 100,
 
