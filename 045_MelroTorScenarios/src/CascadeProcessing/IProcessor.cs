@@ -1,12 +1,8 @@
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.Common.Inverse;
-using Zalbezo.Common.DataTypes.Files.EEGMarkers;
 using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.Common.Scenarios.DataProcessing;
-using Nordenix.Common.Scenarios.Documents;
 using MelroTor.Scenarios.DataProcessing;
-using Nordenix.CoreUtils.DataProcessing.Loreta;
-using Nordenix.CoreUtils.Events;
 using System;
 using MelroTor.Scenarios.CascadeProcessing.Models;
 

@@ -5,7 +5,6 @@ using Zalbezo.CoreUtils.Services.Interfaces;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
 using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.PowerProcessing;
-using Nordenix.CoreUtils.Spectrum;
 using MelroTor.Scenarios.Document;
 
 namespace MelroTor.Scenarios.DataProcessing

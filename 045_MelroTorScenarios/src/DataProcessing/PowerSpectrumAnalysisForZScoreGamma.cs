@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
 using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.PowerProcessing;
-using Nordenix.CoreUtils.Spectrum;
 using MelroTor.Scenarios.Document;
 
 namespace MelroTor.Scenarios.DataProcessing

@@ -394,7 +394,7 @@ namespace MelroTor.Scenarios.Document
             return _nfxDocument.RecordingData.CurrentChunk.Channels[0].Data.Length;
         }
         public int GetRawChannelCount() => _nfxDocument.RecordingData.CurrentChunk.Channels.Count;
-        public CoreUtils.ZScoreProcessing.ZScoreCondition GetZScoreCondition() => ConditionHelper.ConvertToZScoreCondition(Condition);
+        public Nordenix.CoreUtils.ZScoreProcessing.ZScoreCondition GetZScoreCondition() => ConditionHelper.ConvertToZScoreCondition(Condition);
         public NFAnnotations GetAnnotations() => _nfxDocument.DocumentAnnotations;
 
         public NFMarkerLabelList GetMarkers()

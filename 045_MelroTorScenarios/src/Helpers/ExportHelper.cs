@@ -1,8 +1,6 @@
 using System;
-using Nordenix.CoreUtils.Montage;
 using Nordenix.CoreUtils.NFFile;
 using System.IO;
-using Nordenix.CoreUtils.Helpers;
 using MelroTor.Scenarios.Document;
 
 namespace MelroTor.Scenarios.Helpers

@@ -32,7 +32,7 @@ namespace MelroTor.Scenarios.Recording
             Nfft = MathHelpers.RoundToNextPowerof2((int)Math.Round(1d * samplingRate * WindowLengthMs / 1000));
             var fft = new Zalbezo.Common.FFTAccord.AccordFFT { FFTLength = Nfft };
             _fft = new WindowedRealFFT(windowSize, Nfft,
-                fft, FFTWindowType.Hann);
+                fft, FFTWindowType.Hanning);
             Axis = new SpectrumAxisInfo
             {
                 XMin = 0,
