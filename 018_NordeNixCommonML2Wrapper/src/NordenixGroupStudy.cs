@@ -21,7 +21,7 @@ namespace NordeNix.Common.ML2Wrapper
     {
       try
       {
-        return NordenixMatlabService.GetLib().Result.RunGroupStudy();
+        return NordenixMatlabService.GetLib().GetAwaiter().GetResult().RunGroupStudy();
       }
       catch (InvalidProgramException)
       {

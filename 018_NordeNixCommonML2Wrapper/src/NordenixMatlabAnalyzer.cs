@@ -221,7 +221,7 @@ namespace NordeNix.Common.ML2Wrapper
     {
       try
       {
-        return NordenixMatlabService.GetLib().Result.RunMatlabProcess();
+        return NordenixMatlabService.GetLib().GetAwaiter().GetResult().RunMatlabProcess();
       }
       catch (InvalidProgramException)
       {

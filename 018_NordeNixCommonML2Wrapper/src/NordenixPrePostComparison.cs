@@ -90,7 +90,7 @@ namespace NordeNix.Common.ML2Wrapper
     {
       try
       {
-        return NordenixMatlabService.GetLib().Result.RunPrePostComparison();
+        return NordenixMatlabService.GetLib().GetAwaiter().GetResult().RunPrePostComparison();
       }
       catch (InvalidProgramException)
       {

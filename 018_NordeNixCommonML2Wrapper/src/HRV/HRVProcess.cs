@@ -23,7 +23,7 @@ namespace NordeNix.Common.ML2Wrapper.HRV
             {
                 var lib = NordenixMatlabService.GetLib();
                 // Blocks on the library task, since this override is synchronous.
-                return lib.Result.RunHRVProcess(WorkingDirectory);
+                return lib.GetAwaiter().GetResult().RunHRVProcess(WorkingDirectory);
             }
             catch (InvalidProgramException)
             {

@@ -124,7 +124,7 @@ namespace NordeNix.Common.ML2Wrapper.MagicProfiler
             {
                 // Blocks on the library task until it completes. A missing runtime shows up as
                 // InvalidProgramException and is turned into an error string instead of a throw.
-                return NordenixMatlabService.GetLib().Result.RunMagicComparison();
+                return NordenixMatlabService.GetLib().GetAwaiter().GetResult().RunMagicComparison();
             }
             catch (InvalidProgramException)
             {
@@ -178,7 +178,7 @@ namespace NordeNix.Common.ML2Wrapper.MagicProfiler
         {
             try
             {
-                return NordenixMatlabService.GetLib().Result.RunMagicProfiler();
+                return NordenixMatlabService.GetLib().GetAwaiter().GetResult().RunMagicProfiler();
             }
             catch (InvalidProgramException)
             {
