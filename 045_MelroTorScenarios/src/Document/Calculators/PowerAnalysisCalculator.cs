@@ -196,7 +196,7 @@ public class PowerAnalysisCalculator
     {
         switch (newOptions.AnalysisTimeType)
         {
-            case AnalysisTimeType.WholeRecording:
+            case AnalysisTimeType.WholeData:
                 {
                     if (_latestOptionsForWholeRecording == null) return false;
                     if (_wholeDataPowerAnalysis == null) return false;
@@ -240,7 +240,7 @@ public class PowerAnalysisCalculator
         if (_alreadyComputed(newOptions))
         {
             ProgressEventHandler(null, new ZalbezoProgressEventArgs { Percent = 100 });
-            _latestAnalysisIsWholeData = newOptions.AnalysisTimeType == AnalysisTimeType.WholeRecording;
+            _latestAnalysisIsWholeData = newOptions.AnalysisTimeType == AnalysisTimeType.WholeData;
             return;
         }
 
@@ -249,7 +249,7 @@ public class PowerAnalysisCalculator
 
         PowerAnalysis powerAnalysis;
         SpectrumsForZScore zscoreSpectrums;
-        if (newOptions.AnalysisTimeType == AnalysisTimeType.WholeRecording)
+        if (newOptions.AnalysisTimeType == AnalysisTimeType.WholeData)
         {
             _wholeDataPowerAnalysis ??= new PowerAnalysis();
             _wholeDataZScoreSpectrums ??= new SpectrumsForZScore();
@@ -262,7 +262,7 @@ public class PowerAnalysisCalculator
         }
         else
         {
-            if (newOptions.AnalysisTimeType == AnalysisTimeType.Free)
+            if (newOptions.AnalysisTimeType == AnalysisTimeType.FreeSelection)
             {
                 // Only free selections are cut here. Marker segments are passed uncut.
                 seazonedData = RecordingChunk.Cut(seazonedData, newOptions.FreeSelectionInfo.FromIndex,
@@ -276,7 +276,7 @@ public class PowerAnalysisCalculator
             _latestOptionsFreeOrMarker = newOptions; // keep the options so that next time we do not re-calculate.
         }
 
-        _latestAnalysisIsWholeData = newOptions.AnalysisTimeType == AnalysisTimeType.WholeRecording;
+        _latestAnalysisIsWholeData = newOptions.AnalysisTimeType == AnalysisTimeType.WholeData;
 
 
         // Removing before adding prevents duplicate subscriptions across repeated runs.
@@ -379,7 +379,7 @@ public class PowerAnalysisCalculator
             {
                 if (FreeSelectionInfo == null)
                 {
-                    return SeazonedDataOpt.MarkerLabelIndices.IsNullOrEmpty() == false ? AnalysisTimeType.Marker : AnalysisTimeType.WholeRecording;
+                    return SeazonedDataOpt.MarkerLabelIndices.IsNullOrEmpty() == false ? AnalysisTimeType.SelectedMarkers : AnalysisTimeType.WholeData;
                 }
 
                 if (FreeSelectionInfo.FromIndex == 0 && FreeSelectionInfo.ToIndex == 0)
@@ -392,7 +392,7 @@ public class PowerAnalysisCalculator
                     throw new Exception("selection not valid.");
                 }
 
-                return AnalysisTimeType.Free;
+                return AnalysisTimeType.FreeSelection;
             }
         }
         public bool Equals(PowerAnalysisOptions other)
@@ -402,13 +402,13 @@ public class PowerAnalysisCalculator
 
             // For the whole recording only the montage and filtering settings are compared; other
             // data options are ignored.
-            if (this.AnalysisTimeType == AnalysisTimeType.WholeRecording)
+            if (this.AnalysisTimeType == AnalysisTimeType.WholeData)
             {
                 return
                 this.SeazonedDataOpt.MontageSettings.Equals(other.SeazonedDataOpt.MontageSettings)
                 && this.SeazonedDataOpt.FilteringOptions.Equals(other.SeazonedDataOpt.FilteringOptions);
             }
-            else if (this.AnalysisTimeType == AnalysisTimeType.Marker)
+            else if (this.AnalysisTimeType == AnalysisTimeType.SelectedMarkers)
             {
                 return
                 this.SeazonedDataOpt.Equals(other.SeazonedDataOpt);
