@@ -8,6 +8,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     public enum PatientDiagnosisType
     {
         /* Support up to 100 (including) */
+        Unknown = 0,
         Normal = 100,
 
         /* Support range from 101 to 199 (including) */

@@ -1,7 +1,6 @@
 using Nordenix.Common.Scenarios.DataProcessing;
 using Nordenix.CoreUtils.Neurofeedback;
 using Nordenix.CoreUtils.Neurofeedback.Protocol;
-using MelroTor.Data.Subjects;
 using MelroTor.Presenter.Interfaces;
 using System;
 using System.Threading.Tasks;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Zalbezo.CoreUtils.Helpers;
 using MelroTor.Data.Entities;
 using MelroTor.Persistence.Interfaces;
-using MelroTor.Persistence.Readers;
 
 namespace Nordenix.Common.WPF.Persistence
 {

@@ -12,6 +12,7 @@ using Nordenix.Common.WPF.Models.ViewManagers.Base;
 using Nordenix.Common.WPF.Models.Dtos.Patients;
 using Nordenix.Common.WPF.Models.DocumentManagers;
 using Prism.Ioc;
+using Microsoft.EntityFrameworkCore;
 using Exception = System.Exception;
 
 namespace Nordenix.Common.WPF.Models.ViewManagers
@@ -37,7 +38,8 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
         }
         /// <summary>
         /// The workspace path is set first because the SQLite path is read from settings after the
-        /// change; a missing database file is created empty.
+        /// change; a missing database file is created by the migrations, so that the next start's
+        /// migration finds them applied.
         /// </summary>
         public void ChangeWorkspace(string path)
         {
@@ -46,7 +48,7 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
             {
                 var db = Prism.Ioc.ContainerLocator.Current.Resolve<ContextFactory>()
                     .CreateApplicationDbContext(Services.SettingsService.SQLLiteFilePath);
-                db.Database.EnsureCreated();
+                db.Database.Migrate();
             }
         }
 
@@ -65,7 +67,7 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
             }
             var dbContext = Prism.Ioc.ContainerLocator.Current.Resolve<ContextFactory>()
                 .CreateApplicationDbContext(databasePath);
-            var patientService = new EEG.Persistence.Services.PatientService(dbContext);
+            var patientService = new MelroTor.Persistence.Services.PatientService(dbContext);
             IEnumerable<Patient> patients = new List<Patient>();
 
             // On failure the error is shown and an empty list is returned, so callers cannot tell
@@ -84,7 +86,7 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
 
         public async Task ImportPatient(ImportPatientDto patientDto)
         {
-            var patientService = Prism.Ioc.ContainerLocator.Current.Resolve<EEG.Persistence.Interfaces.IPatientService>();
+            var patientService = Prism.Ioc.ContainerLocator.Current.Resolve<MelroTor.Persistence.Interfaces.IPatientService>();
             var patient = PatientMapping.MaptoPatient(patientDto);
             try
             {

@@ -10,7 +10,6 @@ using Nordenix.Common.WPF.Helpers;
 using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Models.Events;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using Nordenix.Common.WPF.UI.Controls.Home;
 using Nordenix.Common.WPF.ViewModels.Base;
 using Nordenix.CoreUtils.LiveRecording;
 using Nordenix.CoreUtils.Logging.Helpers;

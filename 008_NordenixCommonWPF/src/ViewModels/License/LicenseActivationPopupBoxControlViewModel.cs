@@ -16,7 +16,6 @@ using Zalbezo.Common.DataTypes.Results;
 using Nordenix.Common.Scenarios.Helpers;
 using Zalbezo.Common.DataTypes.Enums;
 using Nordenix.Common.WPF.Models.Events;
-using Nordenix.Common.WPF.Models.License;
 using Prism.Events;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;

@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.DataTypes.Graphics;
 using Zalbezo.Common.ViewModels.Base;
-using Nordenix.Common.WPF.Extensions;
 using Nordenix.Common.WPF.Mappings;
 using Nordenix.Common.WPF.Models.Dtos.Patients;
 using Nordenix.Common.WPF.Models.Events;

@@ -63,7 +63,7 @@ public class AIReportFilePropertiesViewModel : NordenixViewModelBase
         TBIPhases = new ObservableCollection<TBIPhase>
         {
             TBIPhase.Acute,
-            TBIPhase.Subacute,
+            TBIPhase.SubAcute,
             TBIPhase.Chronic
         };
         
@@ -73,7 +73,7 @@ public class AIReportFilePropertiesViewModel : NordenixViewModelBase
         ClinicalObservationsInfoCommand = new(() => HelpFileHelper.OpenNFAIProfilerHelpAnchor("#clinical-observations"));
 
         // Subacute is the default phase until the user picks one.
-        SelectedTBIPhase = TBIPhase.Subacute;
+        SelectedTBIPhase = TBIPhase.SubAcute;
     }
 
     private void DiagnosisListComboBoxViewModel_SelectedDiagnosesChangedEvent(object sender, EventArgs e)

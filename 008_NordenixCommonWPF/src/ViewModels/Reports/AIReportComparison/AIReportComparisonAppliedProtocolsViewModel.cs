@@ -43,7 +43,7 @@ public class AIReportComparisonAppliedProtocolsViewModel : NordenixViewModelBase
             var feedbackVm = await ClinicianFeedbackEntryViewModel.CreateAsync(
                 _assessments,
                 existingEntries,
-                currentEntry: summaryVm.Entry
+                entryToEdit: summaryVm.Entry
             );
 
             var feedbackWindow = new ClinicianFeedbackEntryWindow { DataContext = feedbackVm };
