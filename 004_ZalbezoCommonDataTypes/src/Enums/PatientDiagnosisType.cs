@@ -7,8 +7,13 @@ namespace Zalbezo.Common.DataTypes.Enums
     /// </summary>
     public enum PatientDiagnosisType
     {
+        None = 0,
+        PrimaryDisorderADHD = 1,
+        PrimaryDisorderSubstanceAlcoholAbuse = 2,
+        PrimaryDisorderTraumaticBrainInjury = 3,
+        SeizureDisorderFocal = 4,
+
         /* Support up to 100 (including) */
-        Unknown = 0,
         Normal = 100,
 
         /* Support range from 101 to 199 (including) */
