@@ -28,12 +28,12 @@ public class MatlabRuntimeService : Nordenix.CoreUtils.DataProcessing.IMatlabRun
 
     private async Task<Result> InitializeAsync()
     {
-        State = Nordenix.CoreUtils.DataProcessing.MatlabRuntimeState.Starting;
+        State = Nordenix.CoreUtils.DataProcessing.MatlabRuntimeState.Initializing;
 
         try
         {
             Library = await NordeNix.Common.ML2Wrapper.NordenixMatlabService.GetLib().ConfigureAwait(false);
-            State = Nordenix.CoreUtils.DataProcessing.MatlabRuntimeState.Initialized;
+            State = Nordenix.CoreUtils.DataProcessing.MatlabRuntimeState.Ready;
             return new Result { IsSuccessful = true, Information = "MATLAB runtime ready." };
         }
         catch (InvalidProgramException exception)

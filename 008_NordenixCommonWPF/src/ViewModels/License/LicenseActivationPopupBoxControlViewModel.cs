@@ -351,7 +351,7 @@ namespace Nordenix.Common.WPF.ViewModels.License
 
             switch (SelectedSubscriptionPeriod)
             {
-                case SubscriptionPeriod.TestTrial:
+                case SubscriptionPeriod.Trial:
                     isTrial = true;
                     // Only the trial period sets IsTrial; its expiry is one month from now.
                     expirationDate = DateTime.UtcNow.AddMonths(1);

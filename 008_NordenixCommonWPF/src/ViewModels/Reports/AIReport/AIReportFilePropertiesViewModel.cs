@@ -80,7 +80,7 @@ public class AIReportFilePropertiesViewModel : NordenixViewModelBase
     {
         // Recomputed on every selection change, so removing the TBI/concussion diagnosis clears
         // HasTBI.
-        HasTBI = DiagnosisListComboBoxViewModel.SelectedDiagnoses.Any(d => d == PatientDiagnosisType.TBIConcussion);
+        HasTBI = DiagnosisListComboBoxViewModel.SelectedDiagnoses.Any(d => d == PatientDiagnosisType.TBIAndConcussion);
     }
 
     /// <summary>
