@@ -17,7 +17,7 @@ namespace Nordenix.Common.WPF.ViewModels.DiagnosisList
 {
 
     /// <summary>
-    /// Multi-select diagnosis list. Unknown excludes every other choice, and choosing more than
+    /// Multi-select diagnosis list. None excludes every other choice, and choosing more than
     /// three asks for confirmation once.
     /// </summary>
     public class DiagnosisListComboBoxViewModel : BindableBase
@@ -46,21 +46,21 @@ namespace Nordenix.Common.WPF.ViewModels.DiagnosisList
         public DiagnosisListComboBoxViewModel()
         {
             // Add items from the PatientDiagnosisType enum to the list in alphabetical order,
-            // except for Unknown and Normal, which are added at the start of the list.
+            // except for None and Normal, which are added at the start of the list.
             var orderedDiagnosisTypes = new ObservableCollection<PatientDiagnosisType>(Enum
                 .GetValues(typeof(PatientDiagnosisType)).Cast<PatientDiagnosisType>()
                 .OrderBy(e => e.ToString()));
 
-            // Unknown and Normal come first; the rest follow in alphabetical order of their names.
+            // None and Normal come first; the rest follow in alphabetical order of their names.
             DiagnosisTypeList = new ObservableCollection<PatientDiagnosisType>
             {
-                PatientDiagnosisType.Unknown,
+                PatientDiagnosisType.None,
                 PatientDiagnosisType.Normal
             };
 
             foreach (var diagnosis in orderedDiagnosisTypes)
             {
-                if (diagnosis is not PatientDiagnosisType.Unknown and not PatientDiagnosisType.Normal)
+                if (diagnosis is not PatientDiagnosisType.None and not PatientDiagnosisType.Normal)
                 {
                     DiagnosisTypeList.Add(diagnosis);
                 }
@@ -74,7 +74,7 @@ namespace Nordenix.Common.WPF.ViewModels.DiagnosisList
         }
 
         /// <summary>
-        /// Replaces the selection without raising the change handler, so the Unknown and limit
+        /// Replaces the selection without raising the change handler, so the None and limit
         /// rules do not fire while loading. A null list clears the selection.
         /// </summary>
         public void SetSelectedDiagnoses(List<PatientDiagnosisType> selectedDiagnoses)
@@ -107,15 +107,15 @@ namespace Nordenix.Common.WPF.ViewModels.DiagnosisList
             }
 
             var lastSelectedValue = SelectedDiagnoses.LastOrDefault();
-            // Choosing Unknown last clears all other choices.
-            if (lastSelectedValue == PatientDiagnosisType.Unknown) // if Unknown clicked then clear the others
+            // Choosing None last clears all other choices.
+            if (lastSelectedValue == PatientDiagnosisType.None) // if None clicked then clear the others
             {
-                SetSelectedDiagnoses(new List<PatientDiagnosisType>() { PatientDiagnosisType.Unknown });
+                SetSelectedDiagnoses(new List<PatientDiagnosisType>() { PatientDiagnosisType.None });
             }
 
-            // If Unknown is still present after another choice was added, only the newest choice
+            // If None is still present after another choice was added, only the newest choice
             // is kept.
-            if (SelectedDiagnoses.Contains(PatientDiagnosisType.Unknown))
+            if (SelectedDiagnoses.Contains(PatientDiagnosisType.None))
             {
                 SetSelectedDiagnoses(new List<PatientDiagnosisType>() { lastSelectedValue });
             }
