@@ -1,11 +1,12 @@
 namespace MelroTor.WPF
 {
     /// <summary>
-    /// Two modes only; code switching on this enum needs a branch for each.
+    /// Code switching on this enum needs a branch for each mode.
     /// </summary>
     public enum NordenixMode
     {
         ModeLegacy,
-        ModeAcquisition
+        ModeAcquisition,
+        Mode8
     }
 }

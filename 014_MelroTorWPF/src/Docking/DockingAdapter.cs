@@ -86,7 +86,7 @@ namespace MelroTor.WPF.Docking
             catch (System.IO.IOException) { }
             catch (Exception ex)
             {
-                Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Saving Docking state failed, ignored:" + userPath);
+                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Saving Docking state failed, ignored:" + userPath);
             }
         }
         #endregion
@@ -201,7 +201,7 @@ namespace MelroTor.WPF.Docking
 
                     if (!_dockingManager.LoadDockState(userPath))//default layout should load normally
                     {
-                        Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(new Exception("no success in LoadDockState"), "Failure in  loading Dock State but reading and creating view models were ok.");
+                        Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(new Exception("no success in LoadDockState"), "Failure in  loading Dock State but reading and creating view models were ok.");
                     }
 
                     // Stops an attached debugger so a broken layout is noticed during development.
@@ -213,7 +213,7 @@ namespace MelroTor.WPF.Docking
             }
             catch (Exception ex)
             {
-                Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Failure in reading xml file while loading Dock State");
+                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Failure in reading xml file while loading Dock State");
             }
             finally
             {
@@ -238,8 +238,8 @@ namespace MelroTor.WPF.Docking
         {
             System.IO.File.Delete(EEGAppResourcesController.UserDockingLayoutFilePath);
 
-            var views = Common.WPF.Helpers.DocumentComponentHelper.GetOpenedDocuments();
-            while (views.Any()) Common.WPF.Helpers.DocumentComponentHelper.RemoveOpenedDocument(views[0]);
+            var views = Nordenix.Common.WPF.Helpers.DocumentComponentHelper.GetOpenedDocuments();
+            while (views.Any()) Nordenix.Common.WPF.Helpers.DocumentComponentHelper.RemoveOpenedDocument(views[0]);
 
             foreach (var item in _dockingManager.Children)
                 if (item is DockingWrapper wrapper) wrapper.Dispose();
@@ -279,7 +279,7 @@ namespace MelroTor.WPF.Docking
                 // list, while CloseButtonClick does.
                 wrapper?.Dispose();
                 _dockingManager.Children.Remove(wrapper);
-                Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Closing: " + wrapper?.Name);
+                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Closing: " + wrapper?.Name);
             }
         }
 
@@ -292,8 +292,8 @@ namespace MelroTor.WPF.Docking
             {
                 wrapper?.Dispose();
                 _dockingManager.Children.Remove(wrapper);
-                Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Closing: " + wrapper?.Name);
-                DocumentComponentHelper.RemoveOpenedDocument(wrapper?.Content as Common.WPF.ViewModels.Base.IDockingComponent);
+                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Closing: " + wrapper?.Name);
+                DocumentComponentHelper.RemoveOpenedDocument(wrapper?.Content as Nordenix.Common.WPF.ViewModels.Base.IDockingComponent);
             }
         }
 
@@ -307,7 +307,7 @@ namespace MelroTor.WPF.Docking
                 // published.
                 if (activeControl != null && activeControl.Content.GetType() == type)
                 {
-                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Common.WPF.Models.Events.CommonInterComponentEventType.AfterNavigationIsCompleted, null);
+                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.AfterNavigationIsCompleted, null);
                     return;
                 }
 
@@ -322,12 +322,12 @@ namespace MelroTor.WPF.Docking
                     var view = ViewModels.Base.NordenixDocumentFactory.Create(type);
                     var wrapper = _wrapperFactory.Create(view);
                     _dockingManager.Children.Add(wrapper);
-                    Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Opening: " + wrapper.Name);
+                    Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Opening: " + wrapper.Name);
                     DocumentComponentHelper.AddOpenedDocument(view);
                 }
                 else
                 {
-                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Common.WPF.Models.Events.CommonInterComponentEventType.ViewIsAlreadyActiveVM, null);
+                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.ViewIsAlreadyActiveVM, null);
                 }
 
                 // Activated by name for both a new and an existing page, so this relies on the
@@ -336,7 +336,7 @@ namespace MelroTor.WPF.Docking
                 _dockingManager.InvalidateVisual();
                 _dockingManager.UpdateLayout();
 
-                Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Common.WPF.Models.Events.CommonInterComponentEventType.AfterNavigationIsCompleted, null);
+                Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.AfterNavigationIsCompleted, null);
             }
             catch (Exception ex)
             {
@@ -364,8 +364,8 @@ namespace MelroTor.WPF.Docking
                     _cancelFocusLosing(wrapper);
                     wrapper?.Dispose();
                     _dockingManager.Children.Remove(wrapper);
-                    Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Closing: " + wrapper?.Name);
-                    DocumentComponentHelper.RemoveOpenedDocument(wrapper?.Content as Common.WPF.ViewModels.Base.IDockingComponent);
+                    Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.AddUserAction("Page Closing: " + wrapper?.Name);
+                    DocumentComponentHelper.RemoveOpenedDocument(wrapper?.Content as Nordenix.Common.WPF.ViewModels.Base.IDockingComponent);
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace MelroTor.WPF.Docking
             }
             catch (Exception ex)
             {
-                Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Navigation type error in DockingLayout", showLogFolder: false);
+                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Navigation type error in DockingLayout", showLogFolder: false);
                 _messageBoxService.ShowError("Cannot open the page.", "Open Page Error");
             }
         }

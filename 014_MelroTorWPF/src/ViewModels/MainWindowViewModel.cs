@@ -39,12 +39,12 @@ public class MainWindowViewModel : BindableBase
     {
         get
         {
-            // Any mode other than Regular, including modes added later, shows the Acquisition
+            // Any mode other than Legacy, including modes added later, shows the Acquisition
             // title.
             return NordenixRuntimeConfiguration.Mode switch
             {
-                RuntimeMode.Regular => "MelroTor",
-                RuntimeMode.Acquisition => "MelroTor Acquisition",
+                NordenixMode.ModeLegacy => "MelroTor",
+                NordenixMode.ModeAcquisition => "MelroTor Acquisition",
                 _ => "MelroTor Acquisition",
             };
         }

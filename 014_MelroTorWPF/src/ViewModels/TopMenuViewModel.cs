@@ -69,7 +69,7 @@ namespace MelroTor.WPF.ViewModels
     /// Menu view model for the main window. It coordinates starting, opening, saving and exporting
     /// recordings through the ViewManager, and asks the user before unsaved data is discarded.
     /// </summary>
-    public class TopMenuViewModel : MelroTorViewComponent<Common.WPF.Models.ViewManagers.Base.NFViewManagerBase>        
+    public class TopMenuViewModel : MelroTorViewComponent<Nordenix.Common.WPF.Models.ViewManagers.Base.NFViewManagerBase>        
     {
         #region Fields
 

@@ -36,7 +36,7 @@ namespace MelroTor.WPF.Models.ViewManagers
             // throws.
             var patient = repository.GetAsync(x => x.Id == patientId).Result;
             var reader =
-                new CoreUtils.NFFile.NordenixDocumentReader(null,
+                new Nordenix.CoreUtils.NFFile.NordenixDocumentReader(null,
                     null);
             var nfxDocument = reader.CreateFromFilePath(filePath);
             var dto = patient.MaptoDTO();
@@ -253,7 +253,7 @@ namespace MelroTor.WPF.Models.ViewManagers
 
         }
 
-        public void RemovePatient(Common.WPF.Models.Dtos.Patients.PatientDto patient)
+        public void RemovePatient(Nordenix.Common.WPF.Models.Dtos.Patients.PatientDto patient)
         {
 
             try
@@ -266,7 +266,7 @@ namespace MelroTor.WPF.Models.ViewManagers
             }
         }
 
-        internal void AddPatient(Common.WPF.Models.Dtos.Patients.PatientDto addingPatient)
+        internal void AddPatient(Nordenix.Common.WPF.Models.Dtos.Patients.PatientDto addingPatient)
         {
             MelroTor.Data.Entities.Patient patient;
             try

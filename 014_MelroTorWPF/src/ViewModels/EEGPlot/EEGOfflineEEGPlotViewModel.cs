@@ -16,7 +16,6 @@ using MelroTor.WPF.Models.Events;
 using MelroTor.WPF.Models.ViewManagers.EEG;
 using Prism.Events;
 using Syncfusion.Data.Extensions;
-using Syncfusion.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -54,7 +54,7 @@ public class HeadMapContainerViewModel : BaseContainerViewModel<HeadMapsLiveView
 
                 // The payload is cast through object, so anything other than a ChartStyleDto
                 // throws here.
-                var chartStyleDto = (Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto)(object)eventArgs.Data;
+                var chartStyleDto = (Nordenix.Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto)(object)eventArgs.Data;
 
                 FileVM.UpdateChartStyle(chartStyleDto);
                 LiveVM.UpdateChartStyle(chartStyleDto);

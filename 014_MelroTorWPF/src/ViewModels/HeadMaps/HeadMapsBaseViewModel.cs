@@ -202,7 +202,7 @@ public class HeadMapsBaseViewModel<T> : ZScoredHeadMapsBaseViewModel<T> where T 
         HeadMaps.ForEach(x => x.Dispose());
     }
 
-    public void UpdateChartStyle(Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto dto)
+    public void UpdateChartStyle(Nordenix.Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto dto)
     {
         BackgroundColor = dto.ChartViewStyle.Color;
         RaisePropertyChanged(nameof(BackgroundColor));

@@ -72,9 +72,9 @@ public class HeartRateLiveViewModel :
             MaxCenter, 0, 60, true,
             false, false, Center, Division, false, MaxDivision, MinDivision, 1, true, false, ViewManager.SamplingRate, false, false) { LabelAngle = 90 });
 
-        HSMVM = new Arction.Control.HeartSpectrumMetrics.HeartSpectrumMetricsViewModel();
+        HSMVM = new Nordenix.Arction.Control.HeartSpectrumMetrics.HeartSpectrumMetricsViewModel();
 
-        PSDVM = new Arction.Control.PowerSpectralDensity.PowerSpectralDensityViewModel();
+        PSDVM = new Nordenix.Arction.Control.PowerSpectralDensity.PowerSpectralDensityViewModel();
 
         SetDefaultProps();
 

@@ -21,7 +21,7 @@ public partial class PatientWindow
     /// </summary>
     private void PatientRecordings_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
-        var recording = (sender as System.Windows.Controls.DataGrid).SelectedItem as EEG.WPF.Models.Dtos.Patients.RecordingDto;
+        var recording = (sender as System.Windows.Controls.DataGrid).SelectedItem as MelroTor.WPF.Models.Dtos.Patients.RecordingDto;
         // Returns when the double-click lands where no recording row is selected.
         if( null == recording )
             return;

@@ -165,7 +165,7 @@ namespace MelroTor.WPF.Models.ViewManagers.Base
 
             for (int i = 0; i < dimensionLength; i++)
             {
-                Services.DocumentService.AddDocumentAnnotation(new CoreUtils.NFFile.NFMarker2()
+                Services.DocumentService.AddDocumentAnnotation(new Nordenix.CoreUtils.NFFile.NFMarker2()
                 {
                     LabelIndex = markerLabelIndex,
                     Start = (int)intervals[i, 0],
