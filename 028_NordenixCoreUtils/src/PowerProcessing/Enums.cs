@@ -64,7 +64,9 @@ namespace Nordenix.CoreUtils.PowerProcessing
         NotApplicable = 0,
         NotDetected = 1,
         Normal = 2,
-        Abnormal = 3
+        Abnormal = 3,
+        DetectedOutsideNormal = Abnormal,
+        DetectedOutsideRange = 4
     }
 
     public enum PowerNormResultType

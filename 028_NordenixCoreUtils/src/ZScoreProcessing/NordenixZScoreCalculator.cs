@@ -6,7 +6,7 @@ using Nordenix.CoreUtils.PowerProcessing;
 using Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
-using Zalbezo.Common.DataTypes.Statistic;
+using Zalbezo.Common.Statistic;
 using Zalbezo.CoreUtils.Helpers;
 using System;
 using System.Collections.Generic;
@@ -116,7 +116,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             for (var i = 29; i < N1HzBand; ++i)
                 Nf1HzScores(i);
 
-            if (_settings.CorrectionMethod != CorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -254,7 +254,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             if (_settings.UseNFStatsForDelta)
                 NFBandScore(0);
 
-            if (_settings.CorrectionMethod != CorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -336,7 +336,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
                     NfPowerRatios(i);
             }
 
-            if (_settings.CorrectionMethod != CorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
@@ -400,7 +400,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             if (_settings.UseNFStatsForDelta)
                 NFBandScore(0);
 
-            if (_settings.CorrectionMethod != CorrectionMethod.None)
+            if (_settings.CorrectionMethod != ZScoreCorrectionMethod.NoCorrection)
             {
                 _correctOutliers(res);
             }
