@@ -13,6 +13,9 @@ namespace Nordenix.Common.CascadeProcessing
         StandardExpressed,
         ExpressedTenToTwenty,
         CustomHeadMap,
-        ViewAB = ViewAAndB
+        ViewAB = ViewAAndB,
+        CapA = ViewA,
+        CapB = ViewB,
+        Referenced = ViewA
     }
 }

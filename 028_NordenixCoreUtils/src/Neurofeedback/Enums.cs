@@ -25,7 +25,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
     public enum NormalizedRangeMode
     {
         Auto,
-        Manual
+        Manual,
+        Automatic = Auto
     }
 
 

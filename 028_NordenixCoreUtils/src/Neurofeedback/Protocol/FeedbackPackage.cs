@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using Zalbezo.Common.DataTypes.Results;
 using Newtonsoft.Json;
+using Nordenix.CoreUtils.Neurofeedback;
 
 namespace Nordenix.CoreUtils.Neurofeedback.Protocol
 {
@@ -23,6 +24,24 @@ namespace Nordenix.CoreUtils.Neurofeedback.Protocol
         /// </summary>
         [JsonIgnore]
         public bool IsSourceFeedback => Measures.Exists(m => m.IsSourceType);
+
+        /// <summary>
+        /// Maps each measure value onto 0..100 within its range (a down-trained measure is turned
+        /// over, so a lower value scores higher) and returns their weighted average.
+        /// </summary>
+        public double GetCombinedNormalizedMeasure(FeedbackRanges ranges, double[] fvs)
+        {
+            double sum = 0, weightSum = 0;
+            for (int i = 0; i < Measures.Count; i++)
+            {
+                var normalized = ranges[i].Range == 0 ? 50 : (fvs[i] - ranges[i].Min) / ranges[i].Range * 100;
+                if (!Measures[i].Uptrain)
+                    normalized = 100 - normalized;
+                sum += Weights[i] * normalized;
+                weightSum += Weights[i];
+            }
+            return weightSum == 0 ? 0 : sum / weightSum;
+        }
 
         public Result IsAvailable(int sRate, List<string> inputChannelNames)
         {
