@@ -16,6 +16,22 @@ namespace Nordenix.Common.CascadeProcessing
         ViewAB = ViewAAndB,
         CapA = ViewA,
         CapB = ViewB,
-        Referenced = ViewA
+        Referenced = ViewA,
+        A = ViewA,
+        B = ViewB,
+        AandB = ViewAAndB,
+        ABView = ViewAAndB,
+        ViewAll = ViewAAndB,
+        Channel21 = ViewA,
+        Channel14Q21 = ViewB,
+        Channel38 = ViewAAndB,
+        Conventional = ViewA,
+        Superior_view = ViewB,
+        HonorableMention = ViewAAndB,
+        Channel = ViewRaw,
+        HR,
+        Small,
+        Medium,
+        Large
     }
 }

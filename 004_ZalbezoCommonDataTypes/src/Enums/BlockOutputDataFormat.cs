@@ -7,6 +7,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         EachRowIsAChannel = 0,
         EachElementIsAChannel = 1,
-        Scalar = 2
+        Scalar = 2,
+        TimeDomain = EachRowIsAChannel
     }
 }

@@ -9,6 +9,9 @@ namespace Zalbezo.Common.DataTypes.Enums
         B,
         Standard,
         Magnet,
-        Front10_10
+        Front10_10,
+        Connector1 = A,
+        Connector2 = B,
+        Other = A
     }
 }

@@ -91,6 +91,12 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Laplacian = LaplacianMontage,
         Bipolar,
         BipolarLongitudinal,
-        Schneider
+        Schneider,
+        AnteriorPosteriorBipolar = AnteriorPosteriorBipolarMontage,
+        TransverseBipolar = TransverseBipolarMontage,
+        CircumferenceBipolar = CircumferenceBipolarMontage,
+        CZReferential = CzReferentialMontage,
+        DoubleBanana = DoubleBananaMontage,
+        Monopolar = LinkedEars
     }
 }

@@ -307,7 +307,7 @@ namespace Nordenix.CoreUtils.Devices
         /// </summary>
         public void RefreshLslSourceDeviceList()
         {
-            _lSLSourceDeviceMonitor.RefreshDevices();
+            _lSLSourceDeviceMonitor.RefreshDevices(null);
         }
         /// <summary>
         /// Sets the selected stream devices and the stream to plot.

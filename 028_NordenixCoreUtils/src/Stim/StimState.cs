@@ -9,6 +9,7 @@ namespace Nordenix.CoreUtils.Stim
         Connecting,
         ReadyForStim,
         ExecutingStim,
-        Done
+        Done,
+        NoConnection
     }
 }

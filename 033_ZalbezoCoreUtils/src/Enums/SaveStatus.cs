@@ -7,6 +7,9 @@ namespace Zalbezo.CoreUtils.Enums
     {
         SaveFile,
         SaveNewFile,
-        DoNotSave
+        DoNotSave,
+        FirstSave = SaveNewFile,
+        Dirty = SaveFile,
+        Safe = DoNotSave
     }
 }

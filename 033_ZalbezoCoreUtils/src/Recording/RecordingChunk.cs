@@ -508,7 +508,7 @@ namespace Zalbezo.CoreUtils.Recording
         /// <summary>
         /// Only a null array gives null; an empty array throws at the first element.
         /// </summary>
-        public static RecordingChunk Merge(RecordingChunk[] arr)
+        public static RecordingChunk Merge(params RecordingChunk[] arr)
         {
             if (arr == null)
             {

@@ -14,7 +14,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
         private readonly float[] _data;
         protected readonly IFFT FFTEngine;
 
-        public WindowedRealFFT(int dataLength, int fftLength, IFFT fftEngine, FFTWindowType windowType)
+        public WindowedRealFFT(int dataLength, int fftLength, IFFT fftEngine, FFTWindowType windowType = FFTWindowType.Hanning)
         {
             FFTEngine = fftEngine;
             // This sets the length on the shared engine, so other users of the same engine see the

@@ -79,6 +79,7 @@ namespace Zalbezo.Common.DataTypes.Devices.Nordenix
         NordenixQ21Beta = 0xF2,
         NordenixQ21BetaRc = 0xF3,
         NordenixQDevice = 0xF4,
-        NordenixRoot = 0xF5
+        NordenixRoot = 0xF5,
+        NCB = 0xF6
     }
 }
