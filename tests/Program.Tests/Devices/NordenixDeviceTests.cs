@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using Zalbezo.CascadeProcessing.Contracts;
+using Zalbezo.Common.DataTypes.Enums;
 using Xunit;
 using Zalbezo.Common.DataTypes.Devices.Nordenix;
 using Zalbezo.Common.Devices.Minozo;
@@ -12,16 +17,48 @@ namespace Program.Tests.Devices
     public class NordenixDeviceTests
     {
         [Fact]
-        public void HardwareDiscoveryFindsNothingWithoutAdapter()
+        public async Task HardwareDiscoveryFindsNothingWithoutAdapter()
         {
-            Assert.Empty(NordenixCANBUSApiBase.GetOnlinePcanInterfaces());
-            Assert.Null(NordenixDeviceAPIBase.GetConnectedRequestedDevicesOnAllInterfaces(4, GenesisAPI.GenesisDeviceTypes));
-            Assert.Null(QCheckDevice.GetConnectedQCheckDevices());
+            var connections = new NordenixGetConnections();
+            Assert.Equal(0, connections.NumberOfOnlinePcanInterfaces());
+            Assert.Null(connections.GetConnectedEEGDevices(4));
+            Assert.Null(connections.GetConnectedQCheckDevices());
+            Assert.Null(connections.GetConnectedStimulationDevices(4));
+            using (var genesis = new GenesisSleepAPI())
+                Assert.Null(await genesis.Connect());
             var noOctavia = Assert.Throws<ApplicationException>(() => new SingleOctaviaAPI());
             Assert.Equal("No Device found", noOctavia.Message);
             // Opening a channel with no adapter is a bus error, which the discovery loops skip.
-            var busError = Assert.Throws<Exception>(() => new QCheckDevice(0x51));
+            var busError = Assert.Throws<Exception>(() => new NordenixQ20API(0x51));
             Assert.Contains("bus error", busError.Message);
+        }
+
+        [Fact]
+        public void SimulatedAmplifierStreamsScaledChunks()
+        {
+            var chunks = new BlockingCollection<double[,]>();
+            var source = new NFEEGSource(new List<INordenixApi> { new Q21SimDevice(NordenixCapConnector.A) }, false);
+            source.NewEEGData += (_, e) => chunks.Add(e.Data);
+            source.StartEEGStream(null);
+            var received = new List<double[,]>();
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(chunks.TryTake(out var chunk, 5000));
+                received.Add(chunk);
+            }
+            source.Dispose();
+
+            // 20 channels; channel j is a cosine of amplitude (j + 21) / 20 * 223.70 raw units, scaled to microvolts.
+            Assert.All(received, chunk => Assert.Equal(20, chunk.GetLength(0)));
+            for (int j = 0; j < 20; j++)
+            {
+                double bound = ((j + 21) / 20.0 * 223.6962 + 1) * 0.020873221905779;
+                Assert.All(received, chunk =>
+                {
+                    for (int t = 0; t < chunk.GetLength(1); t++) Assert.InRange(chunk[j, t], -bound, bound);
+                });
+            }
+            Assert.Contains(received.SelectMany(chunk => chunk.Cast<double>()), value => value != 0);
         }
 
         [Fact]
