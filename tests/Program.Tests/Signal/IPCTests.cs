@@ -65,7 +65,7 @@ namespace Program.Tests.Signal
 
                 host.EndChild();
                 Assert.False(Take(exitRequests));
-                Assert.Equal(0, toChild.Count); // heartbeats and the exit command reach no handler
+                Assert.Empty(toChild); // heartbeats and the exit command reach no handler
             }
             finally
             {
