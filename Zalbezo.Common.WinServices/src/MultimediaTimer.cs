@@ -13,8 +13,8 @@ namespace Zalbezo.Common.WinServices
     public class MultimediaTimer : IZalbezoTimer
     {
         private readonly object _lock = new object();
-        private Thread _thread;
-        private volatile bool _stopRequested;
+        /// <summary>Raised by each Start and Stop; a tick thread runs only while the number it started with is current.</summary>
+        private int _run;
 
         public int Interval { get; set; } = 10;
 
@@ -30,26 +30,21 @@ namespace Zalbezo.Common.WinServices
             {
                 if (IsRunning) return;
                 if (Interval < 1) throw new InvalidOperationException("The interval must be at least 1 ms.");
-                _stopRequested = false;
-                _thread = new Thread(Run) { IsBackground = true, Name = nameof(MultimediaTimer), Priority = ThreadPriority.Highest };
                 IsRunning = true;
-                _thread.Start();
+                var run = ++_run;
+                new Thread(() => Run(run)) { IsBackground = true, Name = nameof(MultimediaTimer), Priority = ThreadPriority.Highest }.Start();
             }
         }
 
-        /// <summary>Stops the ticks; waits for a running Elapsed handler unless called from it.</summary>
+        /// <summary>Stops the ticks; an Elapsed handler already running finishes, and none follows it.</summary>
         public void Stop()
         {
-            Thread thread;
             lock (_lock)
             {
                 if (!IsRunning) return;
-                _stopRequested = true;
+                _run++;
                 IsRunning = false;
-                thread = _thread;
-                _thread = null;
             }
-            if (thread != Thread.CurrentThread) thread.Join();
         }
 
         public void Dispose()
@@ -57,21 +52,21 @@ namespace Zalbezo.Common.WinServices
             Stop();
         }
 
-        private void Run()
+        private void Run(int run)
         {
             var clock = Stopwatch.StartNew();
             long tick = 0;
-            while (!_stopRequested)
+            while (Volatile.Read(ref _run) == run)
             {
                 tick++;
                 var due = tick * (double)Interval;
                 double remaining;
-                while ((remaining = due - clock.Elapsed.TotalMilliseconds) > 0 && !_stopRequested)
+                while ((remaining = due - clock.Elapsed.TotalMilliseconds) > 0 && Volatile.Read(ref _run) == run)
                 {
                     if (remaining > Resolution) Thread.Sleep(Math.Max((int)(remaining - Resolution), 0));
                     else Thread.SpinWait(50);
                 }
-                if (_stopRequested) return;
+                if (Volatile.Read(ref _run) != run) return;
                 Elapsed?.Invoke(this, EventArgs.Empty);
             }
         }
