@@ -12,7 +12,7 @@ public partial class MIDIPlayer : UserControl
     /// Defaults are alto sax, note 84 and volume 50; note and volume are stored as strings so text
     /// bindings work.
     /// </summary>
-    public static readonly DependencyProperty InstrumentProperty = DependencyProperty.Register("Instrument", typeof(MIDIInstruments), typeof(MIDIPlayer), new PropertyMetadata(MIDIInstruments.AltoSax));
+    public static readonly DependencyProperty InstrumentProperty = DependencyProperty.Register("Instrument", typeof(MIDIInstruments), typeof(MIDIPlayer), new PropertyMetadata(MIDIInstruments.ALTO_SAX));
     public static readonly DependencyProperty NoteProperty = DependencyProperty.Register("Note", typeof(string), typeof(MIDIPlayer), new PropertyMetadata(84.ToString()));
     public static readonly DependencyProperty VolumeProperty = DependencyProperty.Register("Volume", typeof(string), typeof(MIDIPlayer), new PropertyMetadata("50"));
 
