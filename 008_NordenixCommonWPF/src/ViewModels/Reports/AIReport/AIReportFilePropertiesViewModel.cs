@@ -63,7 +63,7 @@ public class AIReportFilePropertiesViewModel : NordenixViewModelBase
         TBIPhases = new ObservableCollection<TBIPhase>
         {
             TBIPhase.Acute,
-            TBIPhase.Subacute,
+            TBIPhase.SubAcute,
             TBIPhase.Chronic
         };
         
@@ -73,14 +73,14 @@ public class AIReportFilePropertiesViewModel : NordenixViewModelBase
         ClinicalObservationsInfoCommand = new(() => HelpFileHelper.OpenNFAIProfilerHelpAnchor("#clinical-observations"));
 
         // Subacute is the default phase until the user picks one.
-        SelectedTBIPhase = TBIPhase.Subacute;
+        SelectedTBIPhase = TBIPhase.SubAcute;
     }
 
     private void DiagnosisListComboBoxViewModel_SelectedDiagnosesChangedEvent(object sender, EventArgs e)
     {
         // Recomputed on every selection change, so removing the TBI/concussion diagnosis clears
         // HasTBI.
-        HasTBI = DiagnosisListComboBoxViewModel.SelectedDiagnoses.Any(d => d == PatientDiagnosisType.TBIConcussion);
+        HasTBI = DiagnosisListComboBoxViewModel.SelectedDiagnoses.Any(d => d == PatientDiagnosisType.TBIAndConcussion);
     }
 
     /// <summary>
