@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Nordenix.CascadeProcessingServices;
+using Nordenix.Common.CascadeProcessing;
+using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.HeartSignalProcessing;
 using Zalbezo.CascadeProcessing;
 using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.CascadeProcessing.LSL;
@@ -41,7 +44,7 @@ namespace Program.Tests.Engine
     /// The processing services as 022 makes them, while 022's NFProcessingServicesBase waits on 016's NordenixQ20API:
     /// the same classes for everything but the Nordenix devices and montages.
     /// </summary>
-    public class ProcessingServices : ICascadeProcessingServices
+    public class ProcessingServices : INordenixCascadeProcessingServices
     {
         private readonly CascadeProcessingCommonSettings _settings;
         public ProcessingServices(CascadeProcessingCommonSettings settings) => _settings = settings;
@@ -65,6 +68,11 @@ namespace Program.Tests.Engine
         public CascadeProcessingCommonSettings GetSettings() => _settings;
         public IStatistics CreateStatisticsEngine() => new AccordStatistics();
         public IBinaryClassifier CreateBinaryClassifier() => new BinaryClassifier();
+        public IStim CreateStim() => throw new NotSupportedException();
+        public INordenixImpedanceDevice CreateQCheck() => throw new NotSupportedException();
+        public INordenixImpedanceDevice CreateQ21Impedance(ushort pcanHandle) => throw new NotSupportedException();
+        public IHeartRateProcessor CreateHeartRateProcessor() => new RealTimeHeartRateProcessor(256, 0.3);
+        public IMontageConverter CreateMontageConverter(MontageType montageType, NFChannelMapInfo channelMapInfo, List<int> averageReferenceExcludedChannels) => throw new NotSupportedException();
     }
 
     public static class EngineKit
