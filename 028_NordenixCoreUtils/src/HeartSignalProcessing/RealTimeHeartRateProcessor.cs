@@ -239,7 +239,7 @@ namespace Nordenix.CoreUtils.HeartSignalProcessing
             if(zeroPaddedDataLength<16)
                 zeroPaddedDataLength = 16;
 
-            var fft = (new WindowedAveragedRealFFT(zeroPaddedDataLength, zeroPaddedDataLength, _fft));
+            var fft = (new WindowedAveragedRealFFT(zeroPaddedDataLength, zeroPaddedDataLength, _fft, calculateMagnitude: true));
             // Removing the mean keeps the DC value from leaking into the lowest band.
             var data = VectorHelper.Substract(heartRateData, Accord.Statistics.Measures.Mean(heartRateData));
 
