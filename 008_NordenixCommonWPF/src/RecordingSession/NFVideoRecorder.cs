@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Management;
 using System.Windows.Media.Imaging;
 using Nordenix.Common.WPF.Helpers;
+using Nordenix.Common.WPF.Services;
 using Zalbezo.CoreUtils.Helpers;
 using System.Text;
 

@@ -410,12 +410,11 @@ namespace Nordenix.Common.WPF.Services
                : "n/a (orchestration never started)";
 
             return NordenixLogHelper.LogForDiagnosticsAzureFunctionsAsync(
-                exception: Exception ?? new Exception($"{operationName} failed with no exception detail."),
-                message: $"AI operation '{operationName}' failed after {Math.Max(InstanceIds.Count, 1)} attempt(s). " +
+                Exception ?? new Exception($"{operationName} failed with no exception detail."),
+                $"AI operation '{operationName}' failed after {Math.Max(InstanceIds.Count, 1)} attempt(s). " +
                 $"RequestUrl: {RequestUrl}. " +
                 $"Durable Function InstanceId(s): {instanceIds}. " +
-                $"Search these instance id(s) in Application Insights (Transaction Search / traces) to find the root cause.",
-                postToServer: false);
+                $"Search these instance id(s) in Application Insights (Transaction Search / traces) to find the root cause.");
         }
 
         protected async Task<Zalbezo.Common.DataTypes.Results.Result> BuildChartsAsync(List<AIChartImageDto> chartImages, string chartsFolder, CancellationToken cancellationToken)

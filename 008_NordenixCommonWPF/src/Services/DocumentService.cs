@@ -35,13 +35,6 @@ using Prism.Ioc;
 
 namespace Nordenix.Common.WPF.Services
 {
-    public sealed class FacilityAuthorizationDeniedException : Exception
-    {
-        public FacilityAuthorizationDeniedException(string message) : base(message)
-        {
-        }
-    }
-
     public class DocumentService : IDocumentService
     {
         private readonly IDataProcessingService _dataProcessingService;

@@ -3,6 +3,7 @@ using NAudio.CoreAudioApi;
 using NAudio.Wave;
 using Nordenix.Common.WPF.Controllers;
 using Nordenix.Common.WPF.Interfaces;
+using Nordenix.Common.WPF.RecordingSession;
 using OpenCvSharp;
 using Prism.Ioc;
 using System;
@@ -108,9 +109,9 @@ namespace Nordenix.Common.WPF.Services
         {
             var availableInputs = new List<string>();
 
-            for (int i = 0; i < WaveIn.DeviceCount; i++)
+            for (int i = 0; i < WaveInEvent.DeviceCount; i++)
             {
-                var caps = WaveIn.GetCapabilities(i);
+                var caps = WaveInEvent.GetCapabilities(i);
                 availableInputs.Add(caps.ProductName);
             }
 
@@ -277,7 +278,7 @@ namespace Nordenix.Common.WPF.Services
         public bool CheckMicrophoneSource(string microphoneName)
         {
             int index = _detectAudioInputDevices().IndexOf(microphoneName);
-            if (index < 0 || index >= WaveIn.DeviceCount) return false;
+            if (index < 0 || index >= WaveInEvent.DeviceCount) return false;
 
             try
             {
@@ -298,9 +299,9 @@ namespace Nordenix.Common.WPF.Services
         {
             var availableInputs = new List<string>();
 
-            for (int i = 0; i < WaveIn.DeviceCount; i++)
+            for (int i = 0; i < WaveInEvent.DeviceCount; i++)
             {
-                var caps = WaveIn.GetCapabilities(i);
+                var caps = WaveInEvent.GetCapabilities(i);
                 availableInputs.Add(caps.ProductName);
             }
 

@@ -365,8 +365,7 @@ namespace Nordenix.Common.WPF.ViewModels.License
                 case SubscriptionPeriod.ThreeYears:
                     expirationDate = DateTime.UtcNow.AddYears(3);
                     break;
-                // A permanent subscription is sent as five years from now.
-                case SubscriptionPeriod.Permanent:
+                case SubscriptionPeriod.FiveYears:
                     expirationDate = DateTime.UtcNow.AddYears(5);
                     break;
             }
@@ -411,9 +410,7 @@ namespace Nordenix.Common.WPF.ViewModels.License
             }
             catch (Exception e)
             {
-                // The log name prefix ends in a space so the rest of the generated name stays
-                // separate from it.
-                await e.LogForDiagnosticsAsync(namePrefix: "CheckLicenseUIdExistError ", clearOldLogByAppGuid: true);
+                await NordenixLogHelper.LogForDiagnosticsAsync(e, "CheckLicenseUIdExistError");
                 return true;
             }
         }
