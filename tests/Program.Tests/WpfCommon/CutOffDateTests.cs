@@ -47,8 +47,8 @@ namespace Program.Tests.WpfCommon
             var messages = new AnsweringMessageBox(CustomDialogResults.OK);
             var licenseService = new EEGLicenseService(new LicenseLocator());
             var container = new UnityContainerExtension();
-            container.RegisterInstance<ILicenseService>(licenseService);
-            container.RegisterInstance<IMessageBoxService>(messages);
+            container.RegisterInstance(typeof(ILicenseService), licenseService);
+            container.RegisterInstance(typeof(IMessageBoxService), messages);
             ContainerLocator.SetContainerExtension(container);
 
             var checks = new (Func<bool, bool> Check, DateTime CutOff)[]
