@@ -1,4 +1,4 @@
-using Squirrel;
+using Velopack;
 using System;
 using System.Configuration;
 using System.IO;
@@ -68,7 +68,7 @@ namespace MelroTor.WPF.Helpers
             // The feed address comes from the UpdateFeedUrl app setting; the manager is disposed
             // once the check completes.
             using var updateManager = new UpdateManager(ConfigurationManager.AppSettings["UpdateFeedUrl"]);
-            var updateInfo = await updateManager.CheckForUpdate();
+            var updateInfo = await updateManager.CheckForUpdatesAsync();
             return updateInfo;
         }
     }
