@@ -16,7 +16,6 @@ using Zalbezo.Common.DataTypes.Results;
 using Nordenix.Common.Scenarios.Helpers;
 using Zalbezo.Common.DataTypes.Enums;
 using Nordenix.Common.WPF.Models.Events;
-using Nordenix.Common.WPF.Models.License;
 using Prism.Events;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -352,7 +351,7 @@ namespace Nordenix.Common.WPF.ViewModels.License
 
             switch (SelectedSubscriptionPeriod)
             {
-                case SubscriptionPeriod.TestTrial:
+                case SubscriptionPeriod.Trial:
                     isTrial = true;
                     // Only the trial period sets IsTrial; its expiry is one month from now.
                     expirationDate = DateTime.UtcNow.AddMonths(1);
