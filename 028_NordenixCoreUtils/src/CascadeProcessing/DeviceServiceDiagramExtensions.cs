@@ -1,9 +1,6 @@
 using Zalbezo.Common.DataTypes.Enums;
-using Zalbezo.Common.Services.EEGFileSources.EEGChunkGenerator;
-using Zalbezo.CoreUtils.CascadeProcessing.DataContracts;
 using Nordenix.CoreUtils.Devices;
 using Zalbezo.CoreUtils.Lsl;
-using Zalbezo.CoreUtils.Services.EEGFileSources;
 
 namespace Nordenix.CoreUtils.CascadeProcessing
 {

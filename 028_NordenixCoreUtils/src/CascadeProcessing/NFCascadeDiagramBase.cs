@@ -14,7 +14,6 @@ namespace Nordenix.CoreUtils.CascadeProcessing
     using Nordenix.CoreUtils.Devices;
     using Zalbezo.CoreUtils.Helpers;
     using Zalbezo.CoreUtils.Recording;
-    using m = Zalbezo.Common.Devices.Minozo.NFDataConstants;
     using Nordenix.Common.CascadeProcessing;
     #endregion using
 

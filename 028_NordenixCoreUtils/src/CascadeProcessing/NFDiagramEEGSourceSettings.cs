@@ -4,7 +4,6 @@ namespace Nordenix.CoreUtils.CascadeProcessing
     using System.Collections.Generic;
     using Zalbezo.CoreUtils.Lsl;
     using Nordenix.CoreUtils.Devices;
-    using m = Zalbezo.Common.Devices.Minozo.NFDataConstants;
     using Zalbezo.Common.DataTypes.Devices.Nordenix;
     using Zalbezo.Common.DataTypes.Devices.Ralvidor;
     using Nordenix.Common.CascadeProcessing;

@@ -24,5 +24,6 @@ namespace Nordenix.CoreUtils.Devices
         Playback,
         Nordenix,
         LSLSource,
+        None = NoSelection,
     }
 }

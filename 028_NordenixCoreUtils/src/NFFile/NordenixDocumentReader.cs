@@ -868,7 +868,7 @@ namespace Nordenix.CoreUtils.NFFile
                 {
                     Name = "Clean",
                     Abbreviation = "Cl",
-                    Type = NFMarkerType.Artifact,
+                    Type = (int)NFMarkerType.Artifact,
                     Color = MarkerDefaults.CleanColorString
                 });
 

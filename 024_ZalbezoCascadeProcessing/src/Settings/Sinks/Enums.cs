@@ -35,6 +35,7 @@ namespace Zalbezo.CascadeProcessing.Settings.Sinks
     public enum NetworkPublishDataFormat
     {
         Float32,
-        Double64
+        Double64,
+        NFEeg192 = Float32
     }
 }
