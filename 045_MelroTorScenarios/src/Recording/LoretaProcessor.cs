@@ -63,8 +63,8 @@ namespace MelroTor.Scenarios.Recording
             _cortexCalculator = new Loreta2394Calculator();
             _cortexCalculator.Reset(new SourceCalculationSettings()
             {
-                VoxelOutput = VoxelOutputType.VolumeGray,
-                TimeOutput = TimeOutputType.OnlyCurrentTime
+                VoxelOutput = VoxelOutputType.AllVoxels,
+                TimeOutput = TimeOutputType.SingleTime
             });
 
             _areaCalculator = new Loreta2394Calculator();
@@ -84,7 +84,7 @@ namespace MelroTor.Scenarios.Recording
             // restarted.
             _areaCalculator.Reset(new SourceCalculationSettings()
             {
-                VoxelOutput = VoxelOutputType.None,
+                VoxelOutput = VoxelOutputType.SelectedArea,
                 OutputSelections = selectedAreaIndex != -1
                     ? new List<LORETAOutputSelection>()
                     {
@@ -92,11 +92,11 @@ namespace MelroTor.Scenarios.Recording
                         {
                             AtlasIndex = BrodmannAtlasIndex,
                             AreaIndex = selectedAreaIndex,
-                            CalculationType = VoxelCalculationType.AbsoluteAverageValues
+                            CalculationType = VoxelCalculationType.Average
                         }
                     }
                     : new List<LORETAOutputSelection>(),
-                TimeOutput = TimeOutputType.AllTimePoints
+                TimeOutput = TimeOutputType.AllTimes
             });
         }
 
@@ -131,7 +131,7 @@ namespace MelroTor.Scenarios.Recording
                         // settling.
                         double[][] bandPowers = _areaPowerCalculator.Calculate(new Zalbezo.CoreUtils.SignalProcessing.PowerBasedSpectralVariableCalculationOptions()
                         {
-                            VariableType = PowerSpectralVariableType.PowerSpectralDensity,
+                            VariableType = PowerSpectralVariableType.AbsoluteBandPower,
                             UseTimeDomainDataForPowerCalculation = true,
                             TimeDomainData = ArrayHelpers.GetRowsAsList(areaWindow, Enumerable.Range(0, areaWindow.GetLength(0)).ToList())
                         });

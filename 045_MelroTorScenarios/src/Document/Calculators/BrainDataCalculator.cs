@@ -67,8 +67,8 @@ public class BrainDataCalculator
         _loreta = new Loreta2394Calculator();
         _loreta.Reset(new SourceCalculationSettings()
         {
-            VoxelOutput = VoxelOutputType.VoxelsOutputForSurface,
-            TimeOutput = TimeOutputType.AllSamples
+            VoxelOutput = VoxelOutputType.AllVoxels,
+            TimeOutput = TimeOutputType.AllTimes
         });
         _subLoreta = new Loreta2394Calculator();
         SetSubLoretaBrodmanArea(selectedAreaIndex);
@@ -93,7 +93,7 @@ public class BrainDataCalculator
 
         _subLoreta.Reset(new SourceCalculationSettings()
         {
-            VoxelOutput = VoxelOutputType.VoxelsOutputForSubAreas,
+            VoxelOutput = VoxelOutputType.SelectedArea,
             OutputSelections = [.. selections]
         });
     }
