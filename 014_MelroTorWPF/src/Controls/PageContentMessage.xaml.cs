@@ -1,4 +1,3 @@
-using MelroTor.WPF.Models.DataModels;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -65,9 +65,8 @@ namespace MelroTor.WPF.Helpers
 
         public static async Task<UpdateInfo> GetUpdateInfo()
         {
-            // The feed address comes from the UpdateFeedUrl app setting; the manager is disposed
-            // once the check completes.
-            using var updateManager = new UpdateManager(ConfigurationManager.AppSettings["UpdateFeedUrl"]);
+            // The feed address comes from the UpdateFeedUrl app setting.
+            var updateManager = new UpdateManager(ConfigurationManager.AppSettings["UpdateFeedUrl"]);
             var updateInfo = await updateManager.CheckForUpdatesAsync();
             return updateInfo;
         }

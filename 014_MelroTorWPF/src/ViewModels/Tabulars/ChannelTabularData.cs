@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Zalbezo.Common.DataTypes.Interfaces;
-using MelroTor.WPF.ViewModels.Base;
 
 namespace MelroTor.WPF.ViewModels.Tabulars;
 

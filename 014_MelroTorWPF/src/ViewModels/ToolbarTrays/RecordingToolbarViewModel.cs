@@ -8,7 +8,6 @@ using Nordenix.CoreUtils.Devices;
 using Nordenix.CoreUtils.LiveRecording;
 using Nordenix.CoreUtils.NFFile;
 using Nordenix.Common.Scenarios.Helpers;
-using MelroTor.Presenter.Commands.Base;
 using MelroTor.Presenter.Interfaces;
 using MelroTor.Presenter.Models.ServiceDtos;
 using MelroTor.Scenarios.Models;

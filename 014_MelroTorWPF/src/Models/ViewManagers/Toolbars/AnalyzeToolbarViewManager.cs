@@ -22,7 +22,6 @@ using Nordenix.Common.WPF.Models.Dtos.Patients;
 using MelroTor.WPF.Mappings;
 using System.ComponentModel.DataAnnotations.Schema;
 using Patient = MelroTor.Data.Entities.Patient;
-using Recording = MelroTor.Data.Entities.Recording;
 
 namespace MelroTor.WPF.Models.ViewManagers.Toolbars
 {

@@ -1,4 +1,3 @@
-using Nordenix.Arction.Control.Win;
 using Nordenix.Common.WPF.Models.DocumentManagers;
 using Nordenix.Common.WPF.Models.FileManagers.Base;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
