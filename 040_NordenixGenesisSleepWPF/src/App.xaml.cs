@@ -65,8 +65,8 @@ namespace Nordenix.GenesisSleep.WPF
         #region Startup Simulating License
 
         /// <summary>
-        /// Picks the device registered for IGenesisSleep in RegisterTypes; true gives
-        /// GenesisSleepSim, false the real device. Read once, when the container is built.
+        /// Picks the device registered for IGenesisSleepAPI in RegisterTypes; true gives
+        /// GenesisSleepAPISim, false the real device. Read once, when the container is built.
         /// </summary>
         public static bool SimulateGenesisSleepDevice
         {
@@ -213,7 +213,7 @@ namespace Nordenix.GenesisSleep.WPF
         /// </summary>
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            containerRegistry.RegisterSingleton<CommonSettingsService>();
+            containerRegistry.RegisterManySingleton<CommonSettingsService>(typeof(ICommonSettingsService));
 
             containerRegistry.RegisterSingleton(typeof(IMessageBoxService), typeof(ZalbezoWpfMessageBoxService));
             containerRegistry.RegisterSingleton(typeof(IGenesisSleepSettingsService), typeof(GenesisSleepSettingsService));
@@ -224,10 +224,10 @@ namespace Nordenix.GenesisSleep.WPF
 
             //Emulator decisive in Code
             containerRegistry.RegisterSingleton(
-                typeof(IGenesisSleep),
+                typeof(IGenesisSleepAPI),
                 SimulateGenesisSleepDevice
-                    ? typeof(GenesisSleepSim)
-                    : typeof(global::Zalbezo.Common.Devices.Minozo.GenesisSleep));
+                    ? typeof(GenesisSleepAPISim)
+                    : typeof(global::Zalbezo.Common.Devices.Minozo.GenesisSleepAPI));
 
             // Written with its full name to make clear which IVersionService is meant.
             containerRegistry.RegisterSingleton(typeof(Nordenix.Common.Scenarios.Interfaces.IVersionService),

@@ -12,7 +12,7 @@ namespace Nordenix.GenesisSleep.WPF
             {
                 // Velopack must run before the app starts, because it can handle install or update
                 // arguments and then exit the process.
-                Velopack.VelopackApp.Build().WithFirstRun((v) => { }).Run();
+                Velopack.VelopackApp.Build().OnFirstRun((v) => { }).Run();
 
                 var app = new App();
                 // Loads the resources in App.xaml before Run creates the shell.

@@ -11,6 +11,7 @@ using Nordenix.GenesisSleep.WPF.ViewModels;
 using Nordenix.GenesisSleep.WPF.ViewModels.Base;
 using Prism.Events;
 using Prism.Ioc;
+using Syncfusion.Data.Extensions;
 using Syncfusion.Windows.Tools.Controls;
 using System;
 using System.Collections.Generic;

@@ -125,7 +125,7 @@ public class GenesisSleepRecordingService : IRecordingService, IProcessor, IIndi
     {
     }
 
-    public void SetERPTaskDiagramSettings(ERPTaskDiagramSettings nordenixProcessingServices)
+    public void SetERPTaskDiagramSettings(ERPTaskSettings nordenixProcessingServices)
     {
     }
 

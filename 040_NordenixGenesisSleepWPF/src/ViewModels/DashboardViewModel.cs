@@ -232,9 +232,10 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
                 {
                     switch (CurrentStimState)
                     {
-                        case StimState.DISCONNECTED:
-                        case StimState.STOPPED:
-                        case StimState.FINISHED:
+                        case StimState.Idle:
+                        case StimState.NoConnection:
+                        case StimState.ReadyForStim:
+                        case StimState.Done:
                             isRefreshEnabled = true;
                             break;
                         default:
@@ -250,7 +251,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         {
             get
             {
-                return CurrentStimState == StimState.PLAYING;
+                return CurrentStimState == StimState.ExecutingStim;
             }
         }
 
@@ -265,7 +266,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
                 var isEnablePlay = !IsRefreshing;
                 if (isEnablePlay)
                 {
-                    if (CurrentStimState == StimState.STOPPED || CurrentStimState == StimState.FINISHED)
+                    if (CurrentStimState == StimState.ReadyForStim || CurrentStimState == StimState.Done)
                     {
                         isEnablePlay = true;
                     }
@@ -284,9 +285,10 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
             {
                 switch (CurrentStimState)
                 {
-                    case StimState.DISCONNECTED:
-                    case StimState.STOPPED:
-                    case StimState.FINISHED:
+                    case StimState.Idle:
+                    case StimState.NoConnection:
+                    case StimState.ReadyForStim:
+                    case StimState.Done:
                         return true;
                     default:
                         return false;
@@ -308,7 +310,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         public DashboardViewModel
         (
             IMessageBoxService messageBoxService,
-            IGenesisSleep genesisSleep,
+            IGenesisSleepAPI genesisSleep,
             IGenesisSleepSettingsService genesisSleepSettingsService,
             IVersionService versionService
         )
@@ -401,7 +403,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
             {
                 return;
             }
-            if (_currentStimState != StimState.PLAYING)
+            if (_currentStimState != StimState.ExecutingStim)
             {
                 return;
             }
@@ -421,7 +423,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         private void _newStateEventHandler(object? sender, NewStimStateArgs eventArgs)
         {
             CurrentStimState = eventArgs.NewState;
-            if (eventArgs.OldState == StimState.PLAYING && eventArgs.NewState == StimState.FINISHED)
+            if (eventArgs.OldState == StimState.ExecutingStim && eventArgs.NewState == StimState.Done)
             {
                 _stopTimer();
             }

@@ -41,7 +41,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         public MainWindowViewModel
         (
             IMessageBoxService messageBoxService,
-            IGenesisSleep genesisSleep,
+            IGenesisSleepAPI genesisSleep,
             IGenesisSleepSettingsService genesisSleepSettingsService,
             IVersionService versionService
         )
