@@ -4,25 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Nordenix.CascadeProcessingServices;
-using Nordenix.Common.CascadeProcessing;
-using Nordenix.Common.CascadeProcessing.Settings;
-using Nordenix.CoreUtils.HeartSignalProcessing;
 using Zalbezo.CascadeProcessing;
 using Zalbezo.CascadeProcessing.Contracts;
-using Zalbezo.CascadeProcessing.LSL;
-using Zalbezo.Common.ComplexOperations;
-using Zalbezo.Common.DataTypes.Sound;
-using Zalbezo.Common.FFTAccord;
-using Zalbezo.Common.Services.DSP;
-using Zalbezo.Common.Services.EEGFileSources;
-using Zalbezo.Common.Statistic;
-using Zalbezo.Common.WinServices;
-using Zalbezo.CoreUtils.HeadMap;
-using Zalbezo.CoreUtils.Interfaces;
-using Zalbezo.CoreUtils.Interfaces.MachineLearning;
-using Zalbezo.CoreUtils.Recording;
-using Zalbezo.CoreUtils.Services.Interfaces;
-using Zalbezo.CoreUtils.SignalProcessing;
 
 namespace Program.Tests.Engine
 {
@@ -38,41 +21,6 @@ namespace Program.Tests.Engine
         public void NewLogMessage(int blockId, LogMessageEventArgs logMessage) { }
         public void MetaDataArrived(int blockId, BlockMetaData metaData) => MetaData.Enqueue((blockId, metaData));
         public void OnBlockException(BlockExceptionEventArgs args) { }
-    }
-
-    /// <summary>
-    /// The processing services as 022 makes them, while 022's NFProcessingServicesBase waits on 016's NordenixQ20API:
-    /// the same classes for everything but the Nordenix devices and montages.
-    /// </summary>
-    public class ProcessingServices : INordenixCascadeProcessingServices
-    {
-        private readonly CascadeProcessingCommonSettings _settings;
-        public ProcessingServices(CascadeProcessingCommonSettings settings) => _settings = settings;
-
-        public IDSPServices CreateDspService() => new ADSPService();
-        public IEEGRecordedDataSource CreateRecordingPlayer(RecordingChunk recording, RecordingPlayerSettings settings) => new CommonSampleRateRecordingPlayer(recording, settings);
-        public IDSPWindowHelpers CreateDspWindowHelpers() => new DSPWindowHelper();
-        public IAlienCascadeFunction CreateAlienCascadeFunction() => throw new NotSupportedException();
-        public IEEGDataSource CreateLSLEEGDataReceiver(int chunksizems, string streamname) => new LSLEEGDataSource(streamname, chunksizems);
-        public INetworkPublisher CreateNetworkPublisher() => new LSLNetworkPublisher();
-        public IZalbezoTimer CreateTimer() => new MultimediaTimer();
-        public IFastEEGTransform CreateFastEEGTransform() => new FastEEGTransform(new AccordFFT());
-        public IFFT CreateFFT() => new AccordFFT();
-        public IMIDIPlayer CreateMIDIPlayer(MIDIInstruments instrument) => throw new NotSupportedException();
-        public IGridHelper CreateGridHelper() => new GridHelper();
-        public List<INordenixApi> CreateMultiNordenixApi(List<ushort> pcanHandles) => throw new NotSupportedException();
-        public IGenericEEGDevice CreateVulcan24(int comPortNo) => throw new NotSupportedException();
-        public IVulcanStimulation CreateVulcanStimulation() => throw new NotSupportedException();
-        public INexis CreateNexis() => throw new NotSupportedException();
-        public ISerialPort CreateSerialPort() => throw new NotSupportedException();
-        public CascadeProcessingCommonSettings GetSettings() => _settings;
-        public IStatistics CreateStatisticsEngine() => new AccordStatistics();
-        public IBinaryClassifier CreateBinaryClassifier() => new BinaryClassifier();
-        public IStim CreateStim() => throw new NotSupportedException();
-        public INordenixImpedanceDevice CreateQCheck() => throw new NotSupportedException();
-        public INordenixImpedanceDevice CreateQ21Impedance(ushort pcanHandle) => throw new NotSupportedException();
-        public IHeartRateProcessor CreateHeartRateProcessor() => new RealTimeHeartRateProcessor(256, 0.3);
-        public IMontageConverter CreateMontageConverter(MontageType montageType, NFChannelMapInfo channelMapInfo, List<int> averageReferenceExcludedChannels) => throw new NotSupportedException();
     }
 
     public static class EngineKit
@@ -91,13 +39,13 @@ namespace Program.Tests.Engine
             return dir;
         }
 
-        public static ICascadeProcessingServices Services(string saveDir = null) =>
-            new ProcessingServices(new CascadeProcessingCommonSettings
+        public static NordenixProcessingServices Services(string saveDir = null) =>
+            new NordenixProcessingServices(new CascadeProcessingCommonSettings
             {
                 AppName = "Test",
                 SaveDirectoryPath = saveDir ?? TempFolder(),
                 ShouldSaveDiagram = true
-            });
+            }, null, false);
 
         /// <summary>
         /// Runs one block engine as the controller does: one port per input, metadata, then one chunk per port.
