@@ -13,7 +13,7 @@ namespace Program.Tests.Engine
 {
     // Block loops hold pool threads while they run, so the pipeline tests run one at a time.
     [Collection("Engine")]
-    public class LslAndViewTests
+    public class NetworkAndNordenixBlockTests
     {
         [Fact]
         public void PublisherBlockStreamsOverLslToTheLabRecorderBlock()
@@ -48,6 +48,32 @@ namespace Program.Tests.Engine
             {
                 controller.Stop();
             }
+        }
+
+        [Fact]
+        public void MontageBlockTakesEachChannelAgainstTheAverageOfTheOthers()
+        {
+            // Q21 input: 19 EEG rows then the heart row. Column 0: Fp1 at 24 and the rest at 5; column 1: row i at i.
+            var input = new double[20, 2];
+            for (var r = 0; r < 20; r++)
+            {
+                input[r, 0] = r == 0 ? 24 : 5;
+                input[r, 1] = r;
+            }
+            var settings = new EEG1020MontageConverterBlockSettings(EngineKit.Services());
+            settings.SetDefaults();
+            settings.OutputMontageSetting.MontageType = MontageType.AverageReference;
+
+            var output = EngineKit.RunBlock(settings, 256, input);
+
+            Assert.Equal(20, output.GetLength(0));
+            Assert.Equal(19, output[0, 0], 9);
+            for (var r = 0; r < 19; r++)
+            {
+                if (r > 0) Assert.Equal(5 - 109.0 / 18, output[r, 0], 9);
+                Assert.Equal(r - (171.0 - r) / 18, output[r, 1], 9);
+            }
+            Assert.Equal(new[] { 5.0, 19.0 }, new[] { output[19, 0], output[19, 1] });
         }
 
         [Fact]
