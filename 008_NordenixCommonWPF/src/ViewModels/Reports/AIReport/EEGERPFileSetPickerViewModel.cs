@@ -201,15 +201,15 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
             ErpTaskConfigurations = [];
         }
 
-        private void _selectECFiles() => _selectNFXFile(EvaluatedCondition.ClosedEye);
+        private void _selectECFiles() => _selectNFXFile(EvaluatedCondition.EyesClosed);
 
-        private void _selectEOFiles() => _selectNFXFile(EvaluatedCondition.OpenEye);
+        private void _selectEOFiles() => _selectNFXFile(EvaluatedCondition.EyesOpen);
 
         private void _selectNFXFile(EvaluatedCondition expectedCondition)
         {
             try
             {
-                bool isEC = expectedCondition == EvaluatedCondition.ClosedEye;
+                bool isEC = expectedCondition == EvaluatedCondition.EyesClosed;
 
                 // Old messages are cleared before the dialog opens, so cancelling leaves the
                 // previous file selected with its messages blanked.
@@ -327,7 +327,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
             {
                 // Any exception from reading the file is shown to the user, but the fields set
                 // before the failure are not reset.
-                var title = expectedCondition == EvaluatedCondition.ClosedEye
+                var title = expectedCondition == EvaluatedCondition.EyesClosed
                     ? "Eyes Closed File Error"
                     : "Eyes Open File Error";
                     
