@@ -1,4 +1,4 @@
-using Squirrel;
+using Velopack;
 using System;
 using System.Configuration;
 using System.IO;
@@ -65,10 +65,9 @@ namespace MelroTor.WPF.Helpers
 
         public static async Task<UpdateInfo> GetUpdateInfo()
         {
-            // The feed address comes from the UpdateFeedUrl app setting; the manager is disposed
-            // once the check completes.
-            using var updateManager = new UpdateManager(ConfigurationManager.AppSettings["UpdateFeedUrl"]);
-            var updateInfo = await updateManager.CheckForUpdate();
+            // The feed address comes from the UpdateFeedUrl app setting.
+            var updateManager = new UpdateManager(ConfigurationManager.AppSettings["UpdateFeedUrl"]);
+            var updateInfo = await updateManager.CheckForUpdatesAsync();
             return updateInfo;
         }
     }
