@@ -60,7 +60,7 @@ namespace MelroTor.Scenarios.DataProcessing
                         IncludeHR = false
                     }
                 },
-                FilteringOptions = new BasicFilteringOptions(NotchType.nt00_Hz_50_0_0, true, 1.0, 40.0, true, 3.0, false),
+                FilteringOptions = new BasicFilteringOptions(NotchType.Notch50Hz, true, 1.0, 40.0, true, 3.0, false),
                 MarkerLabelIndices = settings.CuttingInformation?.SelectedMarkerLabelIndices
             };
             // Montage and filtering run on the whole recording before any cut, so the span is

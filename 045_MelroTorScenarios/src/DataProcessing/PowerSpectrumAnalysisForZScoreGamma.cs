@@ -25,7 +25,7 @@ namespace MelroTor.Scenarios.DataProcessing
                         IncludeHR = false
                     }
                 },
-                FilteringOptions = new BasicFilteringOptions(NotchType.nt00_Hz_60_0_0, true, 20.0, 58.0, true, 3.0, false),
+                FilteringOptions = new BasicFilteringOptions(NotchType.Notch60Hz, true, 20.0, 58.0, true, 3.0, false),
                 MarkerLabelIndices = settings.CuttingInformation?.SelectedMarkerLabelIndices
             };
             // Cutting follows the same rule as the slower analysis so both spectra cover the same
