@@ -47,7 +47,7 @@ namespace MelroTor.Scenarios.Document
         {
             public async Task LogException(Exception ex)
             {
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "NFXDocumentAdapterError", throwException: true);
+                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "NFXDocumentAdapterError", throwInDebugMode: true);
             }
         }
 
@@ -61,7 +61,7 @@ namespace MelroTor.Scenarios.Document
 
         public string FromNFXDocumentFilePath(string filePath)
         {
-            NordenixDocumentReader reader = new NordenixDocumentReader(logger: new NordenixLogger());
+            NordenixDocumentReader reader = new NordenixDocumentReader(nordenixLogger: new NordenixLogger());
             _nfxDocument = reader.CreateFromFilePath(filePath);
             if (_nfxDocument.RecordingData == null)
             {
@@ -347,7 +347,7 @@ namespace MelroTor.Scenarios.Document
             _nfxDocument.InsertRecordingInformation(recordingTime, deviceType, deviceSerialNumber);
         }
 
-        public SaveStatus AnyChangeToBeSaved() => IsRecordingMode ? SaveStatus.NoWorkToDo : _nfxDocument.AnyChangeToBeSaved();
+        public SaveStatus AnyChangeToBeSaved() => IsRecordingMode ? SaveStatus.DoNotSave : _nfxDocument.AnyChangeToBeSaved();
         public int GetTotalTimeLength() => _nfxDocument.RecordingData?.MetaData.TotalTimeLength ?? 0;
 
         public void ResetLatestSaves() => _nfxDocument.ResetLatestSaves();
@@ -493,7 +493,7 @@ namespace MelroTor.Scenarios.Document
             List<string> channels;
             // Adds "HR" to the list returned by EEG1020Helper. If that is a shared list, the
             // addition stays in it across calls.
-            if (montageOutput.OutputView == ChannelViewType.View37)
+            if (montageOutput.OutputView == ChannelViewType.ViewAAndB)
             {
                 channels = EEG1020Helper.NordenixChannelNames37;
             }
@@ -556,11 +556,11 @@ namespace MelroTor.Scenarios.Document
         {
             var seazonedData = GetSeazonedData(false);
             //if seazoned data is 37 channels, convert to 19 channels 
-            List<double[]> viewASeazonedData = _seazonedData.Options.MontageSettings.OutputSetting.OutputView == ChannelViewType.View37
+            List<double[]> viewASeazonedData = _seazonedData.Options.MontageSettings.OutputSetting.OutputView == ChannelViewType.ViewAAndB
                 ? NFChannelMapInfo.GetViewFromView(
                     seazonedData,
-                    ChannelViewType.View37,
-                    ChannelViewType.View19
+                    ChannelViewType.ViewAAndB,
+                    ChannelViewType.ViewA
                 )
                 : seazonedData;
 
