@@ -78,7 +78,7 @@ namespace MelroTor.WPF.CascadeProcessing
             var portsCount = _diagram.Connections.Count(c => c.SinkId == newBlock.Settings.Id);
             for (var i = 0; i < portsCount; i++)
             {
-                if (newBlock.AddInputPort(new[,] { { "a" }, { "b" } }) < 0)
+                if (newBlock.AddInputPort() < 0)
                 {
                     throw new DiagramException("Port Count Exceeded: " + newBlock);
                 }
@@ -217,7 +217,7 @@ namespace MelroTor.WPF.CascadeProcessing
                 var portsCount = _diagram.Connections.Count(c => c.SinkId == blockId);
                 for (var i = 0; i < portsCount; i++)
                 {
-                    newBlock.AddInputPort(new[,] { { "a" }, { "b" } });
+                    newBlock.AddInputPort();
                 }
 
                 Sinks.Add(blockId, new List<SinkListItem>());
