@@ -190,7 +190,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
                 // At Level 0 ThresholdLow is -0.1; it is not clamped.
                 ThresholdLow = _level - _currentTolerance;
 
-                // Sent to the device only while PLAYING, so changes made when idle are not sent
+                // Sent to the device only while ExecutingStim, so changes made when idle are not sent
                 // until the next start.
                 _updateValue();
 
@@ -221,7 +221,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
 
         /// <summary>
         /// Refresh is allowed only when no refresh is running and no session is active:
-        /// DISCONNECTED, STOPPED or FINISHED.
+        /// Idle, NoConnection, ReadyForStim or Done.
         /// </summary>
         public bool IsRefreshEnabled
         {
@@ -256,7 +256,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         }
 
         /// <summary>
-        /// Start needs a found device that is idle; DISCONNECTED is left out here, unlike in
+        /// Start needs a found device that is idle; Idle and NoConnection are left out here, unlike in
         /// IsRefreshEnabled.
         /// </summary>
         public bool IsEnablePlay
@@ -297,7 +297,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         }
 
         /// <summary>
-        /// The level can be changed only while a session is PLAYING.
+        /// The level can be changed only while a session is ExecutingStim.
         /// </summary>
         public bool IsLevelEnabled
         {
@@ -394,7 +394,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         }
 
         /// <summary>
-        /// Sends Level to the device only when a controller exists and a session is PLAYING;
+        /// Sends Level to the device only when a controller exists and a session is ExecutingStim;
         /// otherwise it does nothing.
         /// </summary>
         private void _updateValue()
@@ -417,7 +417,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
         }
 
         /// <summary>
-        /// A session that runs out moves from PLAYING to FINISHED and stops the timer here; a user
+        /// A session that runs out moves from ExecutingStim to Done and stops the timer here; a user
         /// stop stops it in _stop instead.
         /// </summary>
         private void _newStateEventHandler(object? sender, NewStimStateArgs eventArgs)
