@@ -12,6 +12,7 @@ namespace Zalbezo.Common.Inverse.SourceModel
     [Description("Use Center Voxel")]
     CenterVoxel,
     [Description("Average Voxels")]
-    Average
+    Average,
+    SumOfVoxelsMagnitude = Average
   }
 }

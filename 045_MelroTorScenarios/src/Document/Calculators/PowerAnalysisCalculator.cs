@@ -244,8 +244,8 @@ public class PowerAnalysisCalculator
             return;
         }
 
-        // Sequence data is added only for the Laplacian raw montage view.
-        var seazonedData = _documentAdapter.GetSeazonedData(addSequence: seazonedDataOpt.MontageSettings.OutputSetting.OutputView == ChannelViewType.LaplacianMontageRawData);
+        // Heart-rate data is kept only for the Laplacian raw montage view.
+        var seazonedData = _documentAdapter.GetSeazonedData(includeHR: seazonedDataOpt.MontageSettings.OutputSetting.OutputView == ChannelViewType.LaplacianMontageRawData);
 
         PowerAnalysis powerAnalysis;
         SpectrumsForZScore zscoreSpectrums;
