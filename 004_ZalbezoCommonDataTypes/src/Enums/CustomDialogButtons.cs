@@ -7,6 +7,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         OK = 0,
         Ok = OK,
+        OnlyClose = OK,
         OKCancel = 1,
         OkCancel = OKCancel,
         Ok_Cancel = OKCancel,

@@ -12,6 +12,11 @@ namespace Zalbezo.Common.DataTypes.Enums
         Stop = 4,
         Error = Stop,
         Warning = 5,
-        Warn = Warning
+        Warn = Warning,
+        MBInformationIcon = Information,
+        MBSecurityWarningIcon = Exclamation,
+        MBErrorImage = Error,
+        MBWarningIcon = Warning,
+        MBStopImage = 6
     }
 }

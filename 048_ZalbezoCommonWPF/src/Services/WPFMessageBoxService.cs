@@ -1,5 +1,6 @@
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.WPF.Models;
+using System.Collections.Generic;
 using System.Windows;
 
 namespace Zalbezo.Common.WPF.Services
@@ -28,6 +29,29 @@ namespace Zalbezo.Common.WPF.Services
 		protected override void ShowMessage(string message, string caption, string hyperlinkText, string hyperlinkUri, double width, double height, CustomDialogIcons icon)
 		{
 			MessageBox.Show(message, caption, MessageBoxButton.OK, GetImage(icon));
+		}
+
+		/// <summary>
+		/// The standard MessageBox has no "do not show again" box, so the prompt always comes back
+		/// unchecked.
+		/// </summary>
+		protected override bool ShowMessageWithPromptAgain(string message, string caption, CustomDialogIcons icon)
+		{
+			MessageBox.Show(message, caption, MessageBoxButton.OK, GetImage(icon));
+
+			return false;
+		}
+
+		protected override CustomDialogResults ShowQuestionWithButtonWithPromptAgain(string message, string caption, CustomDialogIcons icon, CustomDialogButtons button, string checkBoxText, out bool doNotShowAgain)
+		{
+			doNotShowAgain = false;
+
+			return GetResult(MessageBox.Show(message, caption, GetButton(button), GetImage(icon)));
+		}
+
+		public override CustomDialogResults ShowOkCancelColored(string message, string caption, CustomDialogIcons icon, List<ColoredOkCancelDto> coloredOkCancelDtos, double width, double height)
+		{
+			return GetResult(MessageBox.Show(message, caption, MessageBoxButton.OKCancel, GetImage(icon)));
 		}
 
 		protected override CustomDialogResults ShowQuestionWithButton(string message, CustomDialogIcons icon, CustomDialogButtons button)

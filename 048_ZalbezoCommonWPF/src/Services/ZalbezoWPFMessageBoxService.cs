@@ -46,7 +46,7 @@ namespace Zalbezo.Common.WPF.Services
 				caption: caption,
 				button: button,
 				icon: icon,
-				promptAgain: true,
+				showAgainVisibility: true,
 				checkBoxText: checkBoxText
 			);
 
@@ -202,7 +202,7 @@ namespace Zalbezo.Common.WPF.Services
 				caption: caption,
 				icon: icon,
 				button: CustomDialogButtons.OnlyClose,
-				promptAgain: true,
+				showAgainVisibility: true,
 				checkBoxText: string.Empty);
 
 			Application.Current.Dispatcher.Invoke(() =>

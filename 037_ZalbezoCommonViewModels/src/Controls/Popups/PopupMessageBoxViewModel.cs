@@ -20,8 +20,8 @@ public class PopupMessageBoxViewModel : BaseViewModel
         /// caller's values are applied; CanClose starts false.
         /// </summary>
         public PopupMessageBoxViewModel(string message, string caption, CustomDialogButtons button,
-            CustomDialogIcons icon, CustomDialogResults result, bool showAgainVisibility, string checkBoxText,
-            string hyperlinkText, string hyperlinkUri, double width, double height)
+            CustomDialogIcons icon, CustomDialogResults result = CustomDialogResults.None, bool showAgainVisibility = false,
+            string checkBoxText = "", string hyperlinkText = "", string hyperlinkUri = "", double width = 525, double height = 275)
         {
             // Set default values
             InitializeDefaults();
