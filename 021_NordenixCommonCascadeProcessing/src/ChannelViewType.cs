@@ -26,6 +26,7 @@ namespace Nordenix.Common.CascadeProcessing
         Channel14Q21 = ViewB,
         Channel38 = ViewAAndB,
         Conventional = ViewA,
+        Decompressed = ViewA,
         Superior_view = ViewB,
         HonorableMention = ViewAAndB,
         Channel = ViewRaw,

@@ -11,7 +11,6 @@ using Arction.Wpf.Charting.Views.View3D;
 using Zalbezo.Common.Inverse.SourceModel;
 using Zalbezo.Common.Inverse.SourceModel.Atlas;
 using Zalbezo.Common.Inverse.SourceModel.LCMV5003Model;
-using Nordenix.Platform.CoreUtils;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Color = System.Windows.Media.Color;

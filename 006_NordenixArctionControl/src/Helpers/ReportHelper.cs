@@ -26,7 +26,6 @@ using Zalbezo.CoreUtils.Helpers;
 using Nordenix.Arction.Control.Models;
 using Nordenix.Arction.Control.Models.Dtos.ChartStyles;
 using Nordenix.Arction.Control.Models.HeadMaps;
-using Nordenix.Arction.Control.Models.Interfaces;
 using Nordenix.CoreUtils.EEGProcessing;
 using Nordenix.CoreUtils.PowerProcessing;
 using Nordenix.Common.CascadeProcessing;

@@ -1,5 +1,4 @@
 using Zalbezo.Common.Inverse.SourceModel.LCMV5003Model;
-using Zalbezo.Common.Inverse.SourceModel.ROI;
 using Nordenix.Arction.Control.Interfaces;
 using Nordenix.Arction.Control.Models.Enums;
 using System.Collections.Generic;

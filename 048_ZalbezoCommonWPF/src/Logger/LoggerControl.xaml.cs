@@ -1,4 +1,3 @@
-using Zalbezo.Common.ViewModels.Controls.Logger;
 using System.Windows.Controls;
 
 namespace Zalbezo.Common.WPF.Logger

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 
 using Zalbezo.Common.ViewModels.Base;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.UtilityTypes;
 
 namespace Zalbezo.Common.WPF.Controls.Graphic.EEGBitmapChart
 {

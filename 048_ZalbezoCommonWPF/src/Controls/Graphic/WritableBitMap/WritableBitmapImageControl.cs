@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Zalbezo.Common.WPF.ColorHelpers;
 
 namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap;
