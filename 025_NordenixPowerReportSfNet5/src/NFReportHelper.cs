@@ -248,8 +248,8 @@ public class NFReportHelper
             CustomDialogResults rc = messageBoxService.ShowOkCancel("The template file could not be opened. It may be invalid or incompatible.",
                                                     "Report Template Error",
                                                     CustomDialogIcons.Error,
-                                                    "Reset template to default and continue",
-                                                    "Close");
+                                                    new[] { "Reset template to default and continue",
+                                                    "Close" });
 
 
             if (rc == CustomDialogResults.Ok)

@@ -472,7 +472,7 @@ namespace Nordenix.PowerReportSfNet5
                 currentSection.BreakCode = SectionBreakCode.NewPage;
                 // Add EO EEG Plot
                 _addEEGPlotImage(reportSettings.EoEEGPlotImagePath, " Eyes Open EEG Plot", cloudProfilerResult?.EODynamics, headingLevel3);
-                _addCombinedSpecImage(reportSettings.EoCombinedSpectrumImagePath, "Eyes Open Absolute Power Combined Spectrum", headingLevel3);
+                AddPageSection(reportSettings.EoCombinedSpectrumImagePath, "Eyes Open Absolute Power Combined Spectrum", headingLevel3, ref currentSection);
             }
 
             if (reportSettings.IncludeEcResult)
@@ -481,14 +481,14 @@ namespace Nordenix.PowerReportSfNet5
                 paragraph.AppendText("Eyes Closed");
                 _addZScoreSummary(reportSettings.EcReportSettings, currentSection, out paragraph, headingLevel: headingLevel2, "Fast Fourier Transform Z-Scores Summary");
                 // Add EC EEG Plot
-                _addEEGPlotImage(reportSettings.EcEEGPlotImagePath, " Eyes Closed EEG Plot", cloudProfilerResult?.ECDynamics, headingLevel3); _addCombinedSpecImage(reportSettings.EcCombinedSpectrumImagePath, "Eyes Closed Absolute Power Combined Spectrum", headingLevel3);
+                _addEEGPlotImage(reportSettings.EcEEGPlotImagePath, " Eyes Closed EEG Plot", cloudProfilerResult?.ECDynamics, headingLevel3); AddPageSection(reportSettings.EcCombinedSpectrumImagePath, "Eyes Closed Absolute Power Combined Spectrum", headingLevel3, ref currentSection);
 
                 //add HRV for ec
                 if (reportSettings.ECHRVExists && File.Exists(reportSettings.ECHRVImagePath))
                 {
                     // currentSection is passed by ref, so the HRV image may switch the section
                     // used by all later content.
-                    _addHRVImage(reportSettings, ref currentSection, headingLevel2);
+                    AddHrviSection(reportSettings, ref currentSection, headingLevel2, ref paragraph);
                 }
             }
 
@@ -503,9 +503,9 @@ namespace Nordenix.PowerReportSfNet5
                     _addERPOverview(currentSection, reportSettings.ERPTaskMetaDataResult, reportSettings.ERPReactionTimeStats, reportSettings.ERPReactionTimesImgPath, 20, headingLevel2);
                     //erp plots
                     _addEEGPlotImage(reportSettings.ErpEEGPlotImagePath, "Raw EEG Plot", cloudProfilerResult?.ERPDynamics, headingLevel3);
-                    _addCombinedSpecImage(reportSettings.ERPTaskMetaDataResult.GoNoGoChannelPlotsImagePath, "ERP Plot ", headingLevel2);
-                    _addERPCombinedSpecImage(reportSettings.ERPTaskMetaDataResult.ChannelERSPImagePath, "ERSP Plot", headingLevel2);
-                    _addCombinedSpecImage(reportSettings.ErpCombinedSpectrumImagePath, "ERP Combined Spectrum", headingLevel2);
+                    AddPageSection(reportSettings.ERPTaskMetaDataResult.GoNoGoChannelPlotsImagePath, "ERP Plot ", headingLevel2, ref currentSection);
+                    AddAP2Section(reportSettings.ERPTaskMetaDataResult.ChannelERSPImagePath, "ERSP Plot", headingLevel2, ref currentSection, ref paragraph);
+                    AddPageSection(reportSettings.ErpCombinedSpectrumImagePath, "ERP Combined Spectrum", headingLevel2, ref currentSection);
                 }
             }
             // currentFootnoteIndex counts the footnotes added so far. Each helper either returns
@@ -534,7 +534,7 @@ namespace Nordenix.PowerReportSfNet5
                         "OneOverFCurveSlopeVO",
                     };
                     // The measure names must match the column names read from AllFeaturesCsvPath.
-                    _addAIProtocolAperiodicMeasure(reportSettings.AllFeaturesCsvPath, currentSection, paragraph, aperiodicMeasures, false);
+                    AddFeatureTable(reportSettings.AllFeaturesCsvPath, currentSection, paragraph, aperiodicMeasures, false);
                 }
 
                 //Adding a table

@@ -11,24 +11,13 @@ using Zalbezo.CoreUtils.Enums;
 using Zalbezo.CoreUtils.Helpers;
 using Syncfusion.DocIO;
 using SyncfusionWord = Syncfusion.DocIO.DLS;
-using OfficeMath = Syncfusion.OfficeMath;
 using Nordenix.CoreUtils;
-using Nordenix.CoreUtils.ML2;
 using Nordenix.CoreUtils.PowerProcessing;
-using Nordenix.CoreUtils.Scenarios;
 using Nordenix.Common.Scenarios.Interfaces;
-using Nordenix.Common.ServiceClient;
-using Nordenix.Cloud.Neurobank.CoreTypes;
 using Nordenix.Common.Cloud;
-using Nordenix.Common.Inverse;
-using Nordenix.CoreUtils.Cloud;
 using Nordenix.Report;
-using Nordenix.Report.Enums;
 using Nordenix.PowerReportSfNet5.Helpers;
-using Nordenix.PowerReportSfNet5.Extensions;
-using Nordenix.PowerReportSfNet5.Properties;
 using Syncfusion.DocIO.DLS;
-using Syncfusion.DocIO.Tables;
 using Syncfusion.DocIORenderer;
 
 namespace Nordenix.PowerReportSfNet5
@@ -272,7 +261,7 @@ namespace Nordenix.PowerReportSfNet5
 			}
 		}
 
-		private void _addTextToTable(IWTable table, int row, int col, string text, string footnoteText, Color color, int? footnoteIndex = null)
+		private void _addTextToTable(IWTable table, int row, int col, string text, string footnoteText = null, Color? textColor = null, int? footnoteIndex = null)
 		{
 			if (text is null)
 			{
@@ -292,7 +281,7 @@ namespace Nordenix.PowerReportSfNet5
 			paragraph.ParagraphFormat.HorizontalAlignment = SyncfusionWord.HorizontalAlignment.Left;
 			IWTextRange textRange = paragraph.AppendText(text);
 			textRange.CharacterFormat.FontSize = 11;
-			textRange.CharacterFormat.TextColor = color;
+			textRange.CharacterFormat.TextColor = textColor ?? Color.Black;
 
 			if (!string.IsNullOrEmpty(footnoteText))
 			{

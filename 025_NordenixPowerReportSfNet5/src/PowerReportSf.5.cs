@@ -4,7 +4,6 @@ using Accord;
 using Nordenix.Report;
 using Nordenix.Common.Cloud;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.Common.DataTypes.Band;
 using Zalbezo.Common.DataTypes.Eeg;
 
 using System;
@@ -414,7 +413,7 @@ namespace Nordenix.PowerReportSfNet5
         }
 
         // imagePerLine: start with small images for spectrum per electrode (7), and have 2 images per line
-        private void _addImageGroup(MultiImageInformation multiImageInformation, IWSection section, int imagePerLine, int scale = 70)
+        private void _addImageGroup(MultiImageInformation multiImageInformation, IWSection section, int imagePerLine = 2, int scale = 70)
         {
             // The line count is a ceiling division, so the last line may hold fewer than
             // imagePerLine images.

@@ -208,8 +208,8 @@ namespace Nordenix.PowerReportSfNet5
     }
     public class ReportAbsolutePowerNormResult : ReportNormResultBase
     {
-        private readonly PowerProcessing.NormResult _result;
-        public ReportAbsolutePowerNormResult(PowerProcessing.NormResult result)
+        private readonly Nordenix.CoreUtils.PowerProcessing.NormResult _result;
+        public ReportAbsolutePowerNormResult(Nordenix.CoreUtils.PowerProcessing.NormResult result)
         {
             _result = result;
         }
@@ -242,14 +242,14 @@ namespace Nordenix.PowerReportSfNet5
                 // instead of printing an uncoloured value.
                 switch (_result.EvaluationResult[col - 1])
                 {
-                    case PowerProcessing.PowerNormResultType.BelowRangeMin:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.BelowRangeMin:
                         textRange.CharacterFormat.TextColor = Color.Blue;
                         textRange.CharacterFormat.Bold = true;
                         break;
-                    case PowerProcessing.PowerNormResultType.WithinRange:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.WithinRange:
                         textRange.CharacterFormat.TextColor = Color.Green;
                         break;
-                    case PowerProcessing.PowerNormResultType.AboveRangeMax:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.AboveRangeMax:
                         textRange.CharacterFormat.TextColor = Color.Red;
                         textRange.CharacterFormat.Bold = true;
                         break;
@@ -271,8 +271,8 @@ namespace Nordenix.PowerReportSfNet5
 
     public class ReportPowerRatioResult : ReportNormResultBase
     {
-        private readonly PowerProcessing.PowerRatioNormResult _result;
-        public ReportPowerRatioResult(PowerProcessing.PowerRatioNormResult result)
+        private readonly Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResult _result;
+        public ReportPowerRatioResult(Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResult result)
         {
             _result = result;
         }
@@ -285,7 +285,7 @@ namespace Nordenix.PowerReportSfNet5
             // Ratio columns come from the fixed evaluation-band list. Item1 and Item2 are indexes
             // into the band definitions, and they give the numerator and denominator labels, for
             // example "Theta-Beta".
-            var powerRatioEvaluationBands = PowerProcessing.PowerRatioNorm.GetPowerRatioEvaluationBands();
+            var powerRatioEvaluationBands = Nordenix.CoreUtils.PowerProcessing.PowerRatioNorm.GetPowerRatioEvaluationBands();
             var bandDefinitions = Zalbezo.Common.DataTypes.Eeg.BandDefinition.NordenixBandDefinitions().Bands;
             // EvaluatedPowerRatios, EvaluationResult and Norm.Maximums must match the order and
             // length of the evaluation-band list.
@@ -308,10 +308,10 @@ namespace Nordenix.PowerReportSfNet5
                     // handled; any other value throws.
                     switch (_result.EvaluationResult[col - 1])
                 {
-                    case PowerProcessing.PowerRatioNormResultType.WithinRange:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResultType.WithinRange:
                         textRange.CharacterFormat.TextColor = Color.Green;
                         break;
-                    case PowerProcessing.PowerRatioNormResultType.AboveMaxLimit:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResultType.AboveMaxLimit:
                         textRange.CharacterFormat.TextColor = Color.Red;
                         textRange.CharacterFormat.Bold = true;
                         break;
@@ -368,11 +368,11 @@ namespace Nordenix.PowerReportSfNet5
         /// Heading levels 1 to 3 map to the matching built-in styles; any other number, including
         /// 0, 4 or a negative one, falls back to Heading5.
         /// </summary>
-        public static IWParagraph AddHeadingParagraph(this IWSection section, int headingNo)
+        public static IWParagraph AddHeadingParagraph(this IWSection section, int headingLevel = 1)
         {
             var p = section.AddParagraph();
 
-            switch (headingNo)
+            switch (headingLevel)
             {
                 case 1:
                     p.ApplyStyle(BuiltinStyle.Heading1);

@@ -62,7 +62,7 @@ namespace Nordenix.PowerReportSfNet5
             // have set up. Only References gets a new section later.
             IWSection S = _wordDocument.Sections[0];
             //--
-            _addDisclaimer(S, currentPageNumber: 1);
+            _addDisclaimer(S, headingLevel: 1);
             //--
             var cumulativeSection = 0;
 

@@ -6,7 +6,8 @@ namespace Nordenix.CoreUtils.PowerProcessing
     public enum AllPowerNormsResult
     {
         NotApplicable = 0,
-        Calculated = 1
+        Calculated = 1,
+        DataIssues = Calculated
     }
 
     public enum AllPowerRatiosNormsResult
@@ -17,7 +18,10 @@ namespace Nordenix.CoreUtils.PowerProcessing
         /// </summary>
         NotApplicableCondition =0,
         NotApplicableAge = 1,
-        Calculated = 2
+        Calculated = 2,
+        NotApplicable = NotApplicableCondition,
+        AgeOutsideNormLimits = NotApplicableAge,
+        DataIssues = Calculated
     }
 
     public enum AnalysisTimeType
@@ -66,14 +70,20 @@ namespace Nordenix.CoreUtils.PowerProcessing
         Normal = 2,
         Abnormal = 3,
         DetectedOutsideNormal = Abnormal,
-        DetectedOutsideRange = 4
+        DetectedOutsideRange = 4,
+        NoPeakAlphaDetected = NotDetected,
+        NormalPeakAlpha = Normal,
+        DataIssues = NotApplicable
     }
 
     public enum PowerNormResultType
     {
         BelowNormal = 0,
         Normal = 1,
-        AboveNormal = 2
+        AboveNormal = 2,
+        BelowRangeMin = BelowNormal,
+        WithinRange = Normal,
+        AboveRangeMax = AboveNormal
     }
 
     /// <summary>
@@ -82,6 +92,8 @@ namespace Nordenix.CoreUtils.PowerProcessing
     public enum PowerRatioNormResultType
     {
         Normal = 0,
-        AboveNormal = 1
+        AboveNormal = 1,
+        WithinRange = Normal,
+        AboveMaxLimit = AboveNormal
     }
 }

@@ -18,5 +18,13 @@ namespace Zalbezo.CoreUtils.Enums
         PersonalityDisorders = Personality,
         Neurodevelopment = Developmental,
         SUD = Substance,
+        SubstanceAbuse = Substance,
+        TBI_Head_injury = TBI,
+        ADD = EEGBasedAge + 1,
+        ASD,
+        Epilepsy,
+        Dementia,
+        Depression,
+        Healthy_Normative,
     }
 }
