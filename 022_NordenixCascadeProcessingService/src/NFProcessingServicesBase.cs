@@ -137,8 +137,7 @@ namespace Nordenix.CascadeProcessingServices
 
         public IAlienCascadeFunction CreateAlienCascadeFunction()
         {
-            // Like the stimulus, the user coded function comes from the program; none is provided here.
-            throw new NotSupportedException("Alien cascade function is not provided to Processing Services.");
+            return new AlienCascadeFunction();
         }
 
         public IEEGDataSource CreateLSLEEGDataReceiver(int chunksizems, string streamname)

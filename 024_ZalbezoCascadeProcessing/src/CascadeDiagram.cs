@@ -199,6 +199,30 @@ namespace Zalbezo.CascadeProcessing
                     new XmlElementAttribute()
                         {ElementName = "SumBlockSettings", Type = typeof(SumBlockSettings)},
                     new XmlElementAttribute()
+                        {ElementName = "AlienFunctionSettings", Type = typeof(AlienFunctionSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "AmplitudeSpectralVariableSettings", Type = typeof(AmplitudeSpectralVariableSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "ArrayViewBlockSettings", Type = typeof(ArrayViewBlockSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "AudioRecorderBlockSettings", Type = typeof(AudioRecorderBlockSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "AveragedBinaryClassifierSettings", Type = typeof(AveragedBinaryClassifierSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "BufferBlockSettings", Type = typeof(BufferBlockSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "ChartBlockSettings", Type = typeof(ChartBlockSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "CorrelationSpectralVariableSettings", Type = typeof(CorrelationSpectralVariableSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "EEGLocationsToRectangleImageInterpolatorSettings", Type = typeof(EEGLocationsToRectangleImageInterpolatorSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "PagedData2ChanneledDataConverterBlockSettings", Type = typeof(PagedData2ChanneledDataConverterBlockSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "SimpleMarkerBlockSettings", Type = typeof(SimpleMarkerBlockSettings)},
+                    new XmlElementAttribute()
+                        {ElementName = "SpectrumBlockBaseSettings", Type = typeof(SpectrumBlockBaseSettings)},
+                    new XmlElementAttribute()
                         {ElementName = "TransposeBlockSettings", Type = typeof(TransposeBlockSettings)}
                 }
             };

@@ -48,13 +48,15 @@ namespace Nordenix.Common.CascadeProcessing.Engines
                 data[1, i] = hrvFrequencyDomainStat.PowerSpectralDensity[i];
             }
 
-            // Row 2 carries six scalar values, so the spectrum must have at least six bins.
+            // Row 2 carries seven scalar values: the ULF, VLF and LF peaks, then the ULF, VLF, LF and HF
+            // percentage powers that the heart spectrum view reads from columns 3 to 6.
             data[2, 0] = hrvFrequencyDomainStat.PeakFrequencies[0];
             data[2, 1] = hrvFrequencyDomainStat.PeakFrequencies[1];
             data[2, 2] = hrvFrequencyDomainStat.PeakFrequencies[2];
             data[2, 3] = hrvFrequencyDomainStat.PercentagePowers[0];
             data[2, 4] = hrvFrequencyDomainStat.PercentagePowers[1];
             data[2, 5] = hrvFrequencyDomainStat.PercentagePowers[2];
+            data[2, 6] = hrvFrequencyDomainStat.PercentagePowers[3];
 
             return data;
         }

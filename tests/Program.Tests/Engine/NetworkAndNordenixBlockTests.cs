@@ -93,6 +93,46 @@ namespace Program.Tests.Engine
         }
 
         [Fact]
+        public void HeartRateBlockGivesTheBeatToBeatVariability()
+        {
+            // 20 s at 256 Hz; beats come 180 then 204 samples apart (703.125 and 796.875 ms), so every successive
+            // difference is 93.75 ms (RMSSD) and the intervals spread about 46.9 ms around their mean (SDNN).
+            var data = new double[2, 20 * 256];
+            for (var i = 0; i < data.GetLength(1); i++)
+            {
+                var sinceBeat = i % 384 < 180 ? i % 384 : i % 384 - 180;
+                data[1, i] = sinceBeat switch { < 4 => 100, < 8 => 100 - 25 * (sinceBeat - 3), _ => 0 };
+            }
+
+            var output = EngineKit.RunBlock(new HeartRateCalculatorSettings { HeartChannelNo = 1 }, 256, data);
+
+            Assert.NotNull(output);
+            Assert.Equal(93.75, output[6, 1], 6);
+            Assert.InRange(output[6, 2], 46.875, 50);
+            for (var i = 0; i < output.GetLength(1); i++)
+                Assert.InRange(output[1, i], 75, 86);
+        }
+
+        [Fact]
+        public void HeartSpectrumBlockPutsAHeartRateSwingOf4sInTheHighFrequencyBand()
+        {
+            // 60 s of heart rate at the calculator's output rate (one value every 0.3 s) swinging at 0.25 Hz.
+            var heartRate = new double[2, 200];
+            for (var i = 0; i < 200; i++)
+                heartRate[1, i] = 75 + 5 * Math.Sin(2 * Math.PI * 0.25 * i * 0.3);
+
+            var output = EngineKit.RunBlock(new HeartSpectrumMetricsSettings(), 1 / 0.3, heartRate);
+
+            // Row 0 is the frequency axis (0.3 s and 256 bins: 1/76.8 Hz apart), row 1 the power and row 2
+            // the ULF, VLF and LF peaks, then the ULF, VLF, LF and HF percentage powers.
+            Assert.Equal(1 / 76.8, output[0, 1], 9);
+            var peakBin = Enumerable.Range(0, output.GetLength(1)).OrderByDescending(bin => output[1, bin]).First();
+            Assert.InRange(output[0, peakBin], 0.24, 0.26);
+            Assert.InRange(output[2, 6], 90, 100);
+            Assert.InRange(output[2, 3] + output[2, 4] + output[2, 5] + output[2, 6], 99.999, 100.001);
+        }
+
+        [Fact]
         public void SpectrumViewShowsThePowerRowsOnAHertzAxis()
         {
             var indicator = new Indicator();
