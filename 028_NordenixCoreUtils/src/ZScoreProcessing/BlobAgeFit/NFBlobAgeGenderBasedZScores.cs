@@ -26,7 +26,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
 
         static NFBlobAgeGenderBasedZScores()
         {
-            using (FileStream fs = File.Open(@"Data\BlobAgeGenderFit.bin", FileMode.Open))
+            using (FileStream fs = File.Open(Path.Combine("Data", "BlobAgeGenderFit.bin"), FileMode.Open))
             {
                 using (var reader = new BinaryReader(fs , Encoding.Default,false))
                 {

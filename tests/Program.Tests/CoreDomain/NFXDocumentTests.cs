@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Nordenix.Common.CascadeProcessing;
+using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.NFFile;
+using Xunit;
+using Zalbezo.Common.DataTypes.Enums;
+using Zalbezo.CoreUtils.Enums;
+using Zalbezo.CoreUtils.Helpers;
+using Zalbezo.CoreUtils.Recording;
+
+namespace Program.Tests.CoreDomain
+{
+    public class NFXDocumentTests
+    {
+        private const int Rate = 256;
+        private static readonly List<string> Names = EEG1020Helper.NordenixChannelNames19.ToList();
+
+        /// <summary>4 s of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
+        internal static NFXDocument Recording()
+        {
+            var data = Names.Select((_, c) => Enumerable.Range(0, 4 * Rate)
+                .Select(i => (float)(10 * (c + 1) * Math.Sin(2 * Math.PI * (c + 1) * i / Rate))).ToArray()).ToList();
+            var summary = new NFSummary(true)
+            {
+                PatientInfo = new PatientInformation
+                {
+                    FirstName = "Ada", LastName = "Byron", PatientId = 42, Gender = "Female",
+                    DateOfBirth = new DateTime(1990, 5, 17), Handedness = "Left", Ethnicity = "Unknown"
+                },
+                RecordingInfo = new RecordingInformation
+                {
+                    RecordingTime = new DateTime(2024, 3, 1, 9, 30, 0), DeviceType = "Q21", DeviceSerialNumber = "77",
+                    EyesOpenClosed = "Eyes Closed", Technician = "Tech", Clinician = "Doc", RecordingType = "EEG"
+                }
+            };
+            summary.MarkerLabels.Add(new NFMarkerLabel { Name = "Eyes", Type = 0, Abbreviation = "Ey", Color = "#000000" });
+            var document = new NFXDocument
+            {
+                DocumentSummary = summary,
+                DocumentAnnotations = new NFAnnotations { NFMarkers = new NFMarker2List { new NFMarker2 { LabelIndex = 1, Start = 2 * Rate, End = 3 * Rate - 1 } } },
+                RecordingData = new LargeFloatFile(data, new MultiChannelDataDefinition { SamplingRate = Rate, ChannelNames = Names, StartDateTime = DateTime.Now })
+            };
+            document.SetChannelMapInfo(); // as the reader does for every document it opens
+            return document;
+        }
+
+        private static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+
+        [Fact]
+        public void NfxDocumentSavedAndReadBackKeepsChannelsMarkersAndPatient()
+        {
+            var original = Recording();
+            var path = TempFile(".nfx");
+            try
+            {
+                Assert.True(NordenixDocumentReader.SaveNFXDocument(original, path).CanSave);
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+
+                var chunk = read.RecordingData.CurrentChunk;
+                Assert.Equal(Names, chunk.Channels.Select(c => c.Name));
+                Assert.Equal(Rate, chunk.CommonSamplingRate);
+                Assert.Equal(original.GetOriginalDataFloat(), read.GetOriginalDataFloat());
+                var marker = Assert.Single(read.DocumentAnnotations.NFMarkers);
+                Assert.Equal((1, 2 * Rate, 3 * Rate - 1), (marker.LabelIndex, marker.Start, marker.End));
+                Assert.Equal(new[] { "Clean", "Eyes" }, read.DocumentSummary.MarkerLabels.Select(l => l.Name));
+                Assert.True(read.HasMarkerData(new NFMarkerLabel { Name = "Eyes" }));
+                Assert.True(original.DocumentSummary.PatientInfo.IsSame(read.DocumentSummary.PatientInfo));
+                Assert.Equal(original.DocumentSummary.RecordingInfo.RecordingTime, read.DocumentSummary.RecordingInfo.RecordingTime);
+                Assert.Equal(EvaluatedCondition.EyesClosed, read.DocumentSummary.RecordingInfo.ConditionType);
+                Assert.Equal(SaveStatus.Safe, read.AnyChangeToBeSaved());
+                Assert.Equal(19, read.ChannelMapInfo.Map19A.Length);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void DocumentWithoutPatientOrConditionIsNotSaved()
+        {
+            var document = Recording();
+            document.DocumentSummary.PatientInfo.LastName = "";
+            document.DocumentSummary.RecordingInfo.EyesOpenClosed = null;
+            var path = TempFile(".nfx");
+            var status = NordenixDocumentReader.SaveNFXDocument(document, path);
+            Assert.False(status.CanSave);
+            Assert.Contains("Last Name", status.Message);
+            Assert.Contains("Condition is required", status.Message);
+            Assert.False(File.Exists(path));
+            Assert.Throws<NotSupportedException>(() => new NordenixDocumentReader().CreateFromFilePath(typeof(NFXDocumentTests).Assembly.Location));
+        }
+
+        [Fact]
+        public void EdfExportReadsBackWithPatientAndMarkers()
+        {
+            var path = TempFile(".edf");
+            try
+            {
+                var result = Recording().ExportToEDF(new NFXExportSettings { FilePath = path, IndexMin = -1 }, null);
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                var chunk = read.RecordingData.CurrentChunk;
+                Assert.Equal(Names, chunk.Channels.Select(c => c.Name));
+                Assert.Equal(4 * Rate, chunk.Channels[0].Data.Length);
+                // 16-bit EDF samples over each channel's own range: within 0.1 % of it.
+                var expected = Recording().GetUnMontagedData();
+                for (var c = 0; c < 19; c++)
+                    Assert.All(chunk.Channels[c].Data.Zip(expected[c]), p => Assert.InRange(p.First - p.Second, -0.02 * (c + 1), 0.02 * (c + 1)));
+                var patient = read.DocumentSummary.PatientInfo;
+                Assert.Equal(("Ada", "Byron", 42, new DateTime(1990, 5, 17)), (patient.FirstName, patient.LastName, patient.PatientId, patient.DateOfBirth));
+                var marker = Assert.Single(read.DocumentAnnotations.NFMarkers);
+                Assert.Equal("Eyes", read.DocumentSummary.MarkerLabels[marker.LabelIndex].Name);
+                Assert.Equal((2 * Rate, 3 * Rate - 1), (marker.Start, marker.End));
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void MontagedXdfExportReadsBackAsBipolarChannels()
+        {
+            var path = TempFile(".xdf");
+            try
+            {
+                var settings = new NFXExportSettings
+                {
+                    FilePath = path, IndexMin = -1, MontageType = MontageType.TransverseBipolar,
+                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.CapA }
+                };
+                var result = Recording().ExportToXDF(settings, null);
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                var chunk = read.RecordingData.CurrentChunk;
+                Assert.Equal(17, chunk.Channels.Count);
+                Assert.Equal("Fp1-Fz", chunk.Channels[0].Name);
+                var raw = Recording().GetUnMontagedData();
+                int fp1 = Names.IndexOf("Fp1"), fz = Names.IndexOf("Fz");
+                for (var i = 0; i < 4 * Rate; i += 37)
+                    Assert.Equal(raw[fp1][i] - raw[fz][i], chunk.Channels[0].Data[i], 3);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void RawXdfExportWithBoundaryMarkerReadsBackItsBoundary()
+        {
+            var path = TempFile(".xdf");
+            try
+            {
+                var result = Recording().RawExportToXDF(new NFXExportSettings { FilePath = path, IndexMin = -1, BoundaryMarkerLabelId = 1 });
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                Assert.Equal(Recording().GetOriginalDataFloat(), read.GetOriginalDataFloat());
+                var boundary = Assert.Single(read.DocumentAnnotations.NFMarkers);
+                Assert.Equal(2 * Rate, boundary.Start);
+                Assert.Equal(MarkerConsts.BoundaryMarkerName, read.DocumentSummary.MarkerLabels[boundary.LabelIndex].Name);
+            }
+            finally { File.Delete(path); }
+        }
+    }
+}
