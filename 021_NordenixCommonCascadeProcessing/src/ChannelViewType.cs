@@ -32,6 +32,7 @@ namespace Nordenix.Common.CascadeProcessing
         HR,
         Small,
         Medium,
-        Large
+        Large,
+        Both = ViewAAndB
     }
 }

@@ -17,6 +17,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         Relative = RelativeBandPower,
         PowerRatio = PowerRatios,
         BandRatioPower = PowerRatios,
-        Maximum = PeakFrequency
+        Maximum = PeakFrequency,
+        [Description("Log Amplitude")] LogAmplitude = 7
     }
 }

@@ -97,6 +97,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         CircumferenceBipolar = CircumferenceBipolarMontage,
         CZReferential = CzReferentialMontage,
         DoubleBanana = DoubleBananaMontage,
-        Monopolar = LinkedEars
+        Monopolar = LinkedEars,
+        ReferentialAveraged = AverageReference
     }
 }
