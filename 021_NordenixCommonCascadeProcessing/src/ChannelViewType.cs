@@ -39,6 +39,7 @@ namespace Nordenix.Common.CascadeProcessing
         HR,
         Small,
         Medium,
-        Large
+        Large,
+        Both = ViewAAndB
     }
 }
