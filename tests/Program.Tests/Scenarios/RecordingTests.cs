@@ -21,6 +21,7 @@ using Zalbezo.CoreUtils.Recording;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.Inverse.SourceModel.Loreta2394Model;
 using Zalbezo.Common.Devices.Nordenix;
+using Zalbezo.Common.Devices.Minozo;
 using Zalbezo.Common.Services.DSP;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
 
@@ -107,6 +108,40 @@ namespace Program.Tests.Scenarios
             var recorded = DocumentKit.Open(controller.SavePath);
             Assert.Equal(40, recorded.GetRawChannelCount());
             Assert.True(recorded.GetTotalNumberOfSamples() >= 11 * 250);
+        }
+
+        [Fact]
+        public void AMontageSwitchRenamesTheChannelsOnlyWhenTypeOrViewChanges()
+        {
+            var labels = NordenixChannelLabels.GetDeviceChannelLabels(2).ToList();
+            var settings = new EEGRecordingControllerSettings
+            {
+                SamplingRate = 256,
+                ChannelLabels = labels,
+                SessionFolder = EngineKit.TempFolder(),
+                MontageOptions = new MontageOptions { MontageType = MontageType.LinkedEars, OutputSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewA, IncludeHR = true } },
+                FilteringOptions = new BasicFilteringOptions(NotchType.Notch50Hz, true, 1, 40, true, 3, false),
+                PowerMapOptions = PowerMapOptions.GetDefaultOptions(),
+                SubLoretaOptions = SubLoretaOptions.GetDefaultOptions(),
+                ChannelMapInfo = NFChannelMapInfo.FromChannelNameList(labels, false)
+            };
+            var controller = new EEGRecordingController(new NFEEGSource(new List<INordenixApi> { new Q21SimDevice(NordenixCapConnector.A) }, false), settings, new ADSPService());
+            var changes = new List<string[]>();
+            controller.ChannelsChanged += (_, e) => changes.Add(e.ChannelNames);
+
+            Assert.Equal(20, controller.ChannelNames.Length);
+            Assert.Equal("HR", controller.ChannelNames.Last());
+            Assert.Equal(19, controller.GetChannelNames(false).Length);
+
+            // Same type and view: nothing is rebuilt, whatever else differs.
+            controller.UpdateMontage(new MontageOptions { MontageType = MontageType.LinkedEars, OutputSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewA, IncludeHR = false } }, true, false);
+            Assert.Empty(changes);
+            controller.UpdateMontage(new MontageOptions { MontageType = MontageType.LinkedEars, OutputSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewB, IncludeHR = false } }, true, false);
+            var names = Assert.Single(changes);
+            Assert.Equal(18, names.Length);
+            Assert.Equal("AF3-LE", names[0]);
+            Assert.Same(names, controller.ChannelNames);
+            controller.Dispose();
         }
 
         [Fact]
