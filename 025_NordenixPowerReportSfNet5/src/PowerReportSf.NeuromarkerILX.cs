@@ -198,7 +198,7 @@ namespace Nordenix.PowerReportSfNet5
                         _addPageWidthPicture(S, ecHrvIMGStream);
                 }
                 //--EO
-                var eoComparisonReportFolder = Path.Combine(workingfolder, CommonCloudConsts.ECComparisonFolderName);
+                var eoComparisonReportFolder = Path.Combine(workingfolder, CommonCloudConsts.EOComparisonFolderName);
                 // Needs both the user's selection and the comparison folder on disk. If the folder
                 // is absent, the whole block is skipped even when it was selected.
                 if (reportSettings.EOSelected && Directory.Exists(eoComparisonReportFolder))
