@@ -251,6 +251,8 @@ namespace Program.Tests.Reports
             Png("AllProfiles.tiff", profiles);
             Png(NFProfileAssistantType.ADHD + ".tiff", profiles);
             Png("FOOFFeaturesPlot.tiff", working);
+            // eyes open was recorded, but only an eyes-closed comparison folder is there: no Eyes Open part
+            Directory.CreateDirectory(Path.Combine(working, CommonCloudConsts.ECComparisonFolderName));
             var settings = new AIComparisonReportSettings
             {
                 ReportTitle = "AI Comparison",
@@ -258,7 +260,7 @@ namespace Program.Tests.Reports
                 DiagnosticInformation = new DiagnosticInformationDto { ClinicalObservations = "Follow-up" },
                 AssessmentCount = 2,
                 AssessmentDates = new List<DateTime> { new DateTime(2026, 1, 10), new DateTime(2026, 3, 11) },
-                ECSelected = true,
+                EOSelected = true,
                 NFAISummaries = new List<NFAISummary>
                 {
                     new NFAISummary { NFProfileAssistantType = NFProfileAssistantType.ADHD, SummaryText = "Attention improved.", ComparisonScores = new List<double?> { 62, 41 } }
@@ -273,7 +275,8 @@ namespace Program.Tests.Reports
                 "Results", "Detailed Analysis", "Clinical Profiles", "ADHD", "References");
             Assert.Contains(docx.Tables, t => t.SequenceEqual(new[] { "Assessment", "Date", "Days Since Previous", "1", "2026-01-10", "—", "2", "2026-03-11", "60" }));
             Assert.Contains(docx.Tables, t => t.SequenceEqual(new[] { "Profile", "Assessment - 1", "Assessment - 2", "Nominal Range", "ADHD", "62", "41", "< 50" }));
-            Assert.Contains(docx.Tables, t => t.Take(2).SequenceEqual(new[] { "Recordings Used", "Eyes Closed" }));
+            Assert.Contains(docx.Tables, t => t.Take(2).SequenceEqual(new[] { "Recordings Used", "Eyes Open" }));
+            Assert.DoesNotContain("Eyes Open", docx.Headings);
             Assert.Contains("Attention improved.", docx.Text);
             // the drawn timeline, the aperiodic plot under Summary and again under Detailed Analysis, the all-profiles
             // plot and the ADHD plot
@@ -283,7 +286,7 @@ namespace Program.Tests.Reports
         }
 
         [Fact]
-        public void TemplateCheckAcceptsAWordTemplateAndOffersAResetForAnyOther()
+        public async Task TemplateCheckAcceptsAWordTemplateAndOffersAResetForAnyOther()
         {
             var settings = Settings();
             var store = (SettingsStore)(object)settings;
@@ -309,11 +312,16 @@ namespace Program.Tests.Reports
             answers.Answer = CustomDialogResults.Cancel;
             Assert.False(NFReportHelper.CheckTemplateCompatibility(settings, user).IsSuccessful);
             Assert.Equal(0, store.TemplateResets);
+            // the comparison report stops at a refused template and writes nothing
+            var report = Path.Combine(_folder, "comparison.docx");
+            await new NFReportHelper(report, settings, user).GenerateComparisonReport(new ComparisonReportOptions());
+            Assert.False(File.Exists(report));
+            Assert.Equal(0, store.TemplateResets);
 
             answers.Answer = CustomDialogResults.Ok;
             Assert.True(NFReportHelper.CheckTemplateCompatibility(settings, user).IsSuccessful);
             Assert.Equal(1, store.TemplateResets);
-            Assert.Equal(2, answers.Messages.Count);
+            Assert.Equal(3, answers.Messages.Count);
             Assert.All(answers.Messages, m => Assert.StartsWith("The template file could not be opened.", m));
         }
 
