@@ -3,7 +3,6 @@ using Zalbezo.Common.WPF.Helpers;
 using Zalbezo.Common.WPF.Services;
 using Zalbezo.CoreUtils;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.Logging;
 using Zalbezo.CoreUtils.Services.Implementation;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.License;

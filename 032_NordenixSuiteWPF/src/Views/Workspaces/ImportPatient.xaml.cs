@@ -1,8 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using Zalbezo.Common.DataTypes.Models.Patient;
-using MelroTor.Persistence.Samples.ReadWrite;
 
 namespace Nordenix.Suite.WPF.Views.Workspaces
 {
