@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Engines;
 using Nordenix.Common.CascadeProcessing.Settings;
 using Xunit;
@@ -8,6 +10,8 @@ using Zalbezo.CascadeProcessing;
 using Zalbezo.CascadeProcessing.Settings.SignalProcessing;
 using Zalbezo.CascadeProcessing.Settings.Sinks;
 using Zalbezo.CascadeProcessing.Settings.Sources;
+using Zalbezo.CoreUtils.Lsl;
+using Zalbezo.CoreUtils.XDF;
 
 namespace Program.Tests.Engine
 {
@@ -16,38 +20,48 @@ namespace Program.Tests.Engine
     public class NetworkAndNordenixBlockTests
     {
         [Fact]
-        public void PublisherBlockStreamsOverLslToTheLabRecorderBlock()
+        public void PublishedSignalAndMarkersReachTheLabRecorderOverLslAndAreSaved()
         {
-            var streamName = "EngineTest-" + Guid.NewGuid().ToString("N");
-            var diagram = new CascadeDiagram { DiagramName = "LSL loop" };
+            var eegName = "EngineEEG-" + Guid.NewGuid().ToString("N");
+            var markerName = "EngineMarkers-" + Guid.NewGuid().ToString("N");
+            var diagram = new CascadeDiagram { DiagramName = "LSL record" };
             diagram.BlockSettings.AddRange(new ProcessingBlockSettingsBase[]
             {
-                // The recorder comes first, so it stops before the stream it reads goes away.
-                new LabRecorderBlockSettings { Id = 2, Tag = "Recorder", StreamNames = new List<string> { streamName }, StreamToPlot = streamName },
+                // The recorder comes first, so it stops before the streams it reads go away.
+                new LabRecorderBlockSettings { Id = 3, Tag = "Recorder", StreamNames = new List<string> { eegName, markerName }, StreamToPlot = eegName, Save = true },
                 new SinusoidalSourceSettings { Id = 0, Tag = "Sine", SamplingRate = 100, Frequency = 1, Amplitude = 3, ChannelCount = 2 },
-                new NetworkPublisherBlockSettings { Id = 1, Tag = "Publisher", StreamName = streamName, DataFormat = NetworkPublishDataFormat.Double64 }
+                new NetworkPublisherBlockSettings { Id = 1, Tag = "Publisher", StreamName = eegName, DataFormat = NetworkPublishDataFormat.Double64 },
+                new MarkerPublisherBlockSettings { Id = 2, Tag = "Markers", StreamName = markerName }
             });
             diagram.Connections = new List<CascadeConnection> { new(0, 1) };
-            ProcessingBlockSettingsBase.PropagateLabels(diagram.BlockSettings.Skip(1).ToList());
-            Assert.True(diagram.CheckIntegrityBeforeRun(out var msg), msg);
-
+            ProcessingBlockSettingsBase.PropagateLabels(diagram.BlockSettings.Skip(1).Take(2).ToList());
+            // 021's marker block is not one of 024's design elements, so this program saves no design.
+            var dir = EngineKit.TempFolder();
+            var services = new Nordenix.CascadeProcessingServices.NordenixProcessingServices(
+                new Zalbezo.CascadeProcessing.Contracts.CascadeProcessingCommonSettings { AppName = "Test", SaveDirectoryPath = dir }, null, false);
             var indicator = new Indicator();
-            var controller = new ProcessingController(diagram, EngineKit.Services(), indicator);
+            var controller = new ProcessingController(diagram, services, indicator);
             controller.Start();
             try
             {
-                // The recorder resolves the published stream by name and hands on its samples: 2 channels, amplitude 3.
-                Assert.True(EngineKit.WaitFor(() => indicator.Data.Count(d => d.BlockId == 2) >= 30, 15000));
-                var received = indicator.Data.Where(d => d.BlockId == 2).Select(d => d.Data.Data).ToList();
-                Assert.All(received, data => Assert.Equal(2, data.GetLength(0)));
-                var samples = received.SelectMany(d => d.Cast<double>()).ToList();
-                Assert.InRange(samples.Max(), 2.5, 3.0001);
-                Assert.InRange(samples.Min(), -3.0001, -2.5);
+                // The recorder resolves both streams by name and hands on the plotted one: 2 channels, amplitude 3.
+                Assert.True(EngineKit.WaitFor(() => indicator.Data.Count(d => d.BlockId == 3) >= 20, 15000));
+                Assert.All(indicator.Data.Where(d => d.BlockId == 3), d => Assert.Equal(2, d.Data.Data.GetLength(0)));
+                controller.UpdateBlockSettings(2, MarkerPublisherBlock.SendMarkerPropertyName, new PredefinedMarkerRequest { MarkerName = "Eyes Open" });
+                var count = indicator.Data.Count(d => d.BlockId == 3);
+                Assert.True(EngineKit.WaitFor(() => indicator.Data.Count(d => d.BlockId == 3) >= count + 50, 15000));
             }
             finally
             {
                 controller.Stop();
             }
+
+            var xdf = new XDFFile<LSLStreamInfo>();
+            xdf.Load(Directory.GetFiles(controller.SessionFolderPath, "*.xdf").Single());
+            Assert.Equal(new List<string> { "Eyes Open" }, xdf.GetEventsStream().Samples[0]);
+            var eeg = xdf.GetDoubleStreamByStreamId(1);
+            Assert.Equal(2, eeg.Samples.Length);
+            Assert.InRange(eeg.Samples[0].Max(), 2.5, 3.0001);
         }
 
         [Fact]
