@@ -73,6 +73,28 @@ namespace Program.Tests.Engine
         }
 
         [Fact]
+        public void ABlockWithAStartDelayJoinsTheRunningChainLaterInStep()
+        {
+            var indicator = new Indicator();
+            var diagram = Chain("Delayed",
+                new SinusoidalSourceSettings { SamplingRate = 100, Frequency = 2, Amplitude = 1, ChannelCount = 1 },
+                new ArrayViewBlockSettings { Scale = 1, StartDelay = 1000 });
+            var controller = new ProcessingController(diagram, EngineKit.Services(), indicator);
+            controller.Start();
+            try
+            {
+                // The delay is checked every 500 ms, so the view starts about 1 s in, at the chunk index the source has reached.
+                System.Threading.Thread.Sleep(600);
+                Assert.DoesNotContain(indicator.Data, d => d.BlockId == 1);
+                Assert.True(EngineKit.WaitFor(() => indicator.Data.Count(d => d.BlockId == 1) >= 10));
+            }
+            finally
+            {
+                controller.Stop();
+            }
+        }
+
+        [Fact]
         public void ControllerPausesResumesTakesSettingsWhileRunningAndStops()
         {
             var indicator = new Indicator();
