@@ -49,7 +49,9 @@ namespace Program.Tests.Engine
             var recordingPath = Path.Combine(dir, "recording.txt");
             File.WriteAllText(recordingPath, recording.ToString());
 
-            var player = new FilePlayerSourceBlockSettings { ASCIISampleRate = 256, FilePath = recordingPath, Loop = false, PlayBackSpeed = 4 };
+            // The player starts 300 ms after the controller is made, whether or not the blocks run yet; at normal
+            // speed a slow start under load leaves the recording playing when the blocks start.
+            var player = new FilePlayerSourceBlockSettings { ASCIISampleRate = 256, FilePath = recordingPath, Loop = false, PlayBackSpeed = 1 };
             player.ProcessFilePath();
             var diagram = Chain("Chain test",
                 player,
