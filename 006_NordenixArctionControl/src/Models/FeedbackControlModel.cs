@@ -10,13 +10,13 @@ namespace Nordenix.Arction.Control.Models
     public class FeedbackControlModel
     {
 
-        public FeedbackControlModel(EEGScrollTypeOptions scrollTypeOptions, XAxisScrollMode scrollMode, bool isRecordingMode,double traceThickness,ProtocolRanges protocolRanges, double xMin = 0, double xMax = 16, double samplingRate = 21)
+        public FeedbackControlModel(EEGScrollTypeOptions scrollTypeOptions, XAxisScrollMode scrollMode, bool isRecordingMode,double traceThickness,ProtocolRanges protocolRanges, double startTime = 0, double startupScreenLength = 16, double samplingFreq = 21)
         {
 
-            this.SamplingFrequency = samplingRate;
+            this.SamplingFrequency = samplingFreq;
             this.ScrollMode = scrollMode;
-            this.XMin = xMin;
-            this.XMax = xMax;
+            this.XMin = startTime;
+            this.XMax = startupScreenLength;
             this.IsRecordingMode = isRecordingMode;
             this.ScrollTypeOptions = scrollTypeOptions;
             this.TraceThickness = traceThickness;
