@@ -30,9 +30,16 @@ namespace Nordenix.Common.CascadeProcessing
         Superior_view = ViewB,
         HonorableMention = ViewAAndB,
         Channel = ViewRaw,
+        Monopolar = ViewA,
+        All19 = ViewA,
+        ChinFree21 = ViewB,
+        Extended = ViewAAndB,
+        All29 = ViewRaw,
+        LaplacianMontageRawData = ViewRaw,
         HR,
         Small,
         Medium,
-        Large
+        Large,
+        Both = ViewAAndB
     }
 }
