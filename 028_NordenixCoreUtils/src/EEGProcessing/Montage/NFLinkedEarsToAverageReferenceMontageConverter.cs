@@ -24,8 +24,9 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
             // The AB view has lenAB channels, of which indices below lenB are CapA channels and
             // the rest are CapB channels shifted by lenB.
-            var lenB  = Enum.GetValues(typeof(NordenixChannelOrder)).Length;
-            var lenAB = Enum.GetValues(typeof(NordenixChannelOrderViewAB)).Length;
+            // Distinct values, as the enums also name some channels twice (FP1 = Fp1).
+            var lenB  = Enum.GetValues(typeof(NordenixChannelOrder)).Cast<int>().Distinct().Count();
+            var lenAB = Enum.GetValues(typeof(NordenixChannelOrderViewAB)).Cast<int>().Distinct().Count();
 
             // With no exclusions all three sets stay empty, so every channel joins the average.
             if (excludedChannels == null || !excludedChannels.Any())

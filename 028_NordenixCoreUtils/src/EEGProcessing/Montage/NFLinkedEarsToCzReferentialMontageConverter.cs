@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Zalbezo.Common.DataTypes.Enums;
 
 using Nordenix.Common.CascadeProcessing;
 
@@ -211,20 +213,15 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             return eegLabels;
         }
 
+        /// <summary>
+        /// In the order of the combined data that _montageForViewAAndB converts: the 37 channels
+        /// with Cz, the reference, left out.
+        /// </summary>
         private Dictionary<int, string> _getCapAAndCapBCzLabels()
         {
-            var eegLabels = _getCapACzLabels();
-            var eegLabelsB = _getCapBCzLabels();
-
-            var count = eegLabelsB.Count;
-            for (int i = 0; i < count; ++i)
-            {
-                // Cap B labels are offset by 18 so that they follow cap A's keys 0 to 17 without
-                // any collision.
-                eegLabels.Add(i + 18, eegLabelsB[i]);
-            }
-
-            return eegLabels;
+            var names = EEG1020Helper.NordenixChannelNames37;
+            names.Remove("Cz");
+            return names.Select((name, i) => (name, i)).ToDictionary(p => p.i, p => p.name + "-Cz");
         }
 
         protected override Dictionary<int, string> GetEEGLabels(MontageOutputSetting outputSetting)

@@ -101,13 +101,11 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
                 case ChannelViewType.Channel38:
                     chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.Channel38, IncludeHR = false });
-                    convertedData[0] = chs[0] - chs[32]; // Fp1 -  Fz;
-                    // The end-of-line notes name the channels that should be used. The indexes
-                    // written here determine the values actually produced.
+                    convertedData[0] = chs[0] - chs[33]; // Fp1 -  Fz;
                     convertedData[1] = chs[33] - chs[1]; //  Fz - Fp2;
 
-                    convertedData[2] = chs[2] - chs[33]; // AF3 -  Fpz;
-                    convertedData[3] = chs[33] - chs[3]; // Fpz -  AF4;
+                    convertedData[2] = chs[2] - chs[32]; // AF3 -  Fpz;
+                    convertedData[3] = chs[32] - chs[3]; // Fpz -  AF4;
 
                     convertedData[4] = chs[18] - chs[4]; // F7 -  F3;
                     convertedData[5] = chs[4] - chs[33]; // F3 -  Fz;
@@ -138,8 +136,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
                     // Outputs 26 to 29 use indexes from 14 to 36. These must stay inside the
                     // length of the array that Map returns for Channel38.
-                    convertedData[26] = chs[14] - chs[35]; // PO3 -  Oz;
-                    convertedData[27] = chs[35] - chs[15]; // Oz -  PO4;
+                    convertedData[26] = chs[14] - chs[36]; // PO3 -  Oz;
+                    convertedData[27] = chs[36] - chs[15]; // Oz -  PO4;
 
                     convertedData[28] = chs[16] - chs[36]; // O1 -  Oz;
                     convertedData[29] = chs[36] - chs[17]; // Oz -  O2;

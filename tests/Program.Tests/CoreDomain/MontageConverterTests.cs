@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Nordenix.Common.CascadeProcessing;
+using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.EEGProcessing.Montage;
+using Xunit;
+using Zalbezo.Common.DataTypes.Enums;
+
+namespace Program.Tests.CoreDomain
+{
+    public class MontageConverterTests
+    {
+        // A Q21 pair recording: the 37 electrodes, then the heart-rate channel.
+        private static readonly List<string> Names = EEG1020Helper.NordenixChannelNames37.Append("HR").ToList();
+
+        /// <summary>One sample; electrode i holds 2^i, so every difference of two electrodes is unique.</summary>
+        private static double[] Sample() => Names.Select((_, i) => Math.Pow(2, i)).ToArray();
+
+        private static double Value(string name) => Sample()[Names.FindIndex(n => n.Equals(name, StringComparison.OrdinalIgnoreCase))];
+
+        private static (List<string> Labels, double[] Values) Convert(MontageType montage, ChannelViewType view, double[] sample, bool hr = false)
+        {
+            var converter = NFLinkedEarsMontageConverterBase.Factory(montage, NFChannelMapInfo.FromChannelNameList(Names.ToList()), new List<int>());
+            var setting = new MontageOutputSetting { OutputView = view, IncludeHR = hr };
+            var data = new double[sample.Length, 1];
+            for (var i = 0; i < sample.Length; i++) data[i, 0] = sample[i];
+            var converted = converter.Convert(data, setting);
+            var labels = converter.GetOutputLabels(setting).Values.ToList();
+            Assert.Equal(labels.Count, converted.GetLength(0));
+            return (labels, Enumerable.Range(0, converted.GetLength(0)).Select(i => converted[i, 0]).ToArray());
+        }
+
+        public static IEnumerable<object[]> BipolarViews() =>
+            from montage in new[] { MontageType.AnteriorPosteriorBipolar, MontageType.TransverseBipolar, MontageType.CircumferenceBipolar, MontageType.CZReferential, MontageType.DoubleBanana }
+            from view in new[] { ChannelViewType.CapA, ChannelViewType.CapB, ChannelViewType.ABView }
+            select new object[] { montage, view };
+
+        [Theory]
+        [MemberData(nameof(BipolarViews))]
+        public void EachBipolarChannelIsTheDifferenceItsLabelNames(MontageType montage, ChannelViewType view)
+        {
+            var (labels, values) = Convert(montage, view, Sample());
+            Assert.NotEmpty(labels);
+            for (var i = 0; i < labels.Count; i++)
+            {
+                var pair = labels[i].Split('-');
+                Assert.True(Value(pair[0]) - Value(pair[1]) == values[i], $"{labels[i]}: {values[i]}");
+            }
+        }
+
+        [Fact]
+        public void ReferentialMontagesKeepOrReReferenceTheElectrodes()
+        {
+            var (labels, values) = Convert(MontageType.LinkedEars, ChannelViewType.CapA, Sample(), hr: true);
+            Assert.Equal(EEG1020Helper.NordenixChannelNames19.Select(n => n + "-LE").Append("HR"), labels);
+            Assert.Equal(EEG1020Helper.NordenixChannelNames19.Select(Value).Append(Value("HR")), values);
+
+            // Average reference: each electrode minus the mean of the other electrodes of the view.
+            (labels, values) = Convert(MontageType.AverageReference, ChannelViewType.CapB, Sample());
+            var group = EEG1020Helper.NordenixChannelNamesGroupB;
+            Assert.Equal(group.Select(n => n + "-Av"), labels);
+            for (var i = 0; i < group.Count; i++)
+                Assert.Equal(Value(group[i]) - group.Where((_, j) => j != i).Average(Value), values[i], 6);
+
+            // Laplacian: each electrode minus the mean of its scalp neighbours; Cz's are Fz, C3, C4, Pz.
+            (labels, values) = Convert(MontageType.Laplacian, ChannelViewType.CapA, Sample());
+            var cz = labels.IndexOf("Cz-Cz'");
+            Assert.Equal(Value("Cz") - new[] { "Fz", "C3", "C4", "Pz" }.Average(Value), values[cz], 6);
+
+            // A common signal on every electrode leaves nothing in any re-referenced channel.
+            foreach (var montage in new[] { MontageType.AverageReference, MontageType.AverageReference1, MontageType.AverageReference2, MontageType.Laplacian })
+                foreach (var view in new[] { ChannelViewType.CapA, ChannelViewType.CapB, ChannelViewType.ABView })
+                    Assert.All(Convert(montage, view, Names.Select(_ => 7.0).ToArray()).Values, v => Assert.Equal(0, v, 9));
+        }
+
+        [Fact]
+        public void UnsupportedViewsAndMontagesAreRefused()
+        {
+            Assert.Throws<NotImplementedException>(() => Convert(MontageType.AverageReference, ChannelViewType.Channel, Sample()));
+            Assert.Throws<ArgumentOutOfRangeException>(() => NFLinkedEarsMontageConverterBase.Factory((MontageType)999, null, null));
+            // A 19-channel recording has no B electrodes.
+            var single = NFLinkedEarsMontageConverterBase.Factory(MontageType.AverageReference, NFChannelMapInfo.FactoryQ21SingleSource(), null);
+            Assert.Equal("recording is not compatible for CapB view.",
+                Assert.Throws<Exception>(() => single.Convert(new double[20, 1], new MontageOutputSetting { OutputView = ChannelViewType.CapB })).Message);
+        }
+    }
+}
