@@ -93,6 +93,21 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
+        public void OutlyingChannelZScoreIsReplacedByItsNeighbours()
+        {
+            // Relative power z-scores equal the data under the placeholder norms; Cz (17) stands out in every band.
+            var data = Enumerable.Range(0, 11).Select(_ => Enumerable.Range(0, 19).Select(c => c == 17 ? 2.9 : 0.01 * c).ToArray()).ToArray();
+            var spec = new HeadMapZScoreCalculationSpecification
+            {
+                Condition = ZScoreCondition.EyesOpen, Montage = MontageType.AverageReference, QeegType = QEEGType.RelativePower, AgeAtRecording = 40, Data = data
+            };
+            var corrected = new NordenixZScoreCalculator2(new ZScoreCalculationSettingsBase { ZScoreRange = 3, CorrectionMethod = ZScoreCorrectionMethod.AllData })
+                .GetZScoreMultiHeadMapData(spec)[0].ChannelData;
+            Assert.Equal((0.16 + 0.04 + 0.05 + 0.18) / 4, corrected[17], 9); // Fz, C3, C4, Pz
+            Assert.Equal(0.08, corrected[8], 9);
+        }
+
+        [Fact]
         public void ZScoresNeedAnAgeWithinTheNorms()
         {
             var analysis = Analysed();
