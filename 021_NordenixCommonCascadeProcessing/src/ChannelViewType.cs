@@ -26,12 +26,20 @@ namespace Nordenix.Common.CascadeProcessing
         Channel14Q21 = ViewB,
         Channel38 = ViewAAndB,
         Conventional = ViewA,
+        Decompressed = ViewA,
         Superior_view = ViewB,
         HonorableMention = ViewAAndB,
         Channel = ViewRaw,
+        Monopolar = ViewA,
+        All19 = ViewA,
+        ChinFree21 = ViewB,
+        Extended = ViewAAndB,
+        All29 = ViewRaw,
+        LaplacianMontageRawData = ViewRaw,
         HR,
         Small,
         Medium,
-        Large
+        Large,
+        Both = ViewAAndB
     }
 }
