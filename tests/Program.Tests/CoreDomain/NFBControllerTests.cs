@@ -45,8 +45,8 @@ namespace Program.Tests.CoreDomain
             controller.TaskExceptionEvt += (_, e) => failure = e.Ex;
             try
             {
+                controller.SetupSource(Rate, EEG1020Helper.NordenixChannelNames19, folder); // as the feedback program starts it
                 player.StartEEGStream(new CancellationTokenSource());
-                controller.SetupSource(Rate, EEG1020Helper.NordenixChannelNames19, folder);
                 WaitForState(controller, NFBState.ReadyForBaseline);
 
                 player.Jump2Time(0);
