@@ -2,7 +2,6 @@ using System.IO;
 using Zalbezo.CoreUtils.Helpers;
 using Nordenix.Common.Scenarios.Controllers;
 using Nordenix.Common.Scenarios.Helpers;
-using Nordenix.Common.Scenarios.Services;
 using Nordenix.Common.WPF.Interfaces;
 using Prism.Ioc;
 using System;

@@ -1,5 +1,3 @@
-using Nordenix.Common.WPF.Models.ExportDtos;
-using Nordenix.Common.WPF.Models.ViewEventArgs.Controls;
 using System.Windows;
 using System.Windows.Controls;
 

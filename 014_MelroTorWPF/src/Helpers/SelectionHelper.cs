@@ -1,4 +1,3 @@
-using Nordenix.Common.WPF.ChartTools;
 
 namespace MelroTor.WPF.Helpers
 {

@@ -1,17 +1,9 @@
 using Zalbezo.CoreUtils.Recording;
 using Nordenix.Common.WPF.Models.DocumentManagers;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using Nordenix.Console;
-using Nordenix.CoreUtils.EEG.Recording.Base;
 using Nordenix.CoreUtils.NFFile.Models;
 using Nordenix.CoreUtils.PowerProcessing;
 using MelroTor.Scenarios.Document.Calculators;
-using MelroTor.Scenarios.Document.Evaluators;
-using MelroTor.WPF.Commands.Aqu;
-using MelroTor.WPF.Models.Charts;
-using MelroTor.WPF.Models.Data;
-using MelroTor.WPF.Utilities;
-using MelroTor.WPF.Utilities.NFXServices;
 using System.Collections.Generic;
 using System.Threading;
 using Zalbezo.CoreUtils.Services.Interfaces;

@@ -1,13 +1,8 @@
 using Nordenix.Common.WPF.Models.DocumentManagers;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using Nordenix.Console;
 using Nordenix.CoreUtils.PowerProcessing;
 using MelroTor.Scenarios.Document.Calculators;
 using MelroTor.WPF.Annotations;
-using MelroTor.WPF.Commands.Aqu;
-using MelroTor.WPF.Models.Data;
-using MelroTor.WPF.Utilities;
-using MelroTor.WPF.Utilities.NFXServices;
 using System.Collections.Generic;
 using System.Windows;
 

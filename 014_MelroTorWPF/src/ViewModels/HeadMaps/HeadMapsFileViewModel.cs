@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using Nordenix.Arction.Control.Models.Charts;
 using Nordenix.Arction.Control.Models.Dtos.ChartStyles;
 using Nordenix.Arction.Control.Models.HeadMaps;
 using Nordenix.Common.CascadeProcessing.Settings;

@@ -1,4 +1,3 @@
-using Nordenix.Arction.Control.Models.Charts;
 using Nordenix.Arction.Control.Models.Dtos.ChartStyles;
 using Nordenix.Arction.Control.Models.HeadMaps;
 using Nordenix.Common.WPF.Interfaces;

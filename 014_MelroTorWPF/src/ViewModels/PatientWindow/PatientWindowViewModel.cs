@@ -19,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Nordenix.Common.WPF.Models.Events;
 using System.Windows.Threading;
-using MessageBoxService = Zalbezo.Common.Services.Base.MessageBoxService;
 
 namespace MelroTor.WPF.ViewModels.PatientWindow
 {

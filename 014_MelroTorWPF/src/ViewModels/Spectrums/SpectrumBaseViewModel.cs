@@ -10,7 +10,6 @@ namespace MelroTor.WPF.ViewModels.Spectrums
     using Nordenix.Arction.Control.Models.Dtos.ChartStyles;
     using Nordenix.Arction.Control.RealtimeSpectrum;
     using Nordenix.Common.WPF.Helpers;
-    using Nordenix.Common.WPF.Models.Configures.Charts;
     using Nordenix.Common.WPF.Models.Events;
     using Nordenix.Common.WPF.Models.ViewManagers.Base;
     using Nordenix.Common.WPF.ViewModels.Base;

@@ -25,12 +25,8 @@ namespace MelroTor.WPF.ViewModels.Spectrums
     using Prism.Events;
     using MelroTor.WPF.Controls;
     using Nordenix.CoreUtils.ErrorHandling;
-    using Nordenix.CoreUtils.Charting;
     using Newtonsoft.Json;
     using Nordenix.Arction.Control.RealtimeSpectrum;
-    using Nordenix.Common.WPF.Models.Configures.Charts;
-    using MelroTor.Presenter.SettingsPageViewModels;
-    using MelroTor.WPF.Models.Dtos.ChartStyles;
     using MelroTor.WPF.Models.Events;
     using Nordenix.Common.WPF.Helpers;
     using MelroTor.WPF.Helpers;

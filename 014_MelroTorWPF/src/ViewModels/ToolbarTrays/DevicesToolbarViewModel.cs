@@ -11,16 +11,10 @@ using System.Windows;
 using System.Windows.Threading;
 using Nordenix.Common.WPF.Controls.DeviceSelection;
 using Nordenix.Common.WPF.Interfaces;
-using Nordenix.Common.Scenarios.Entities;
 using Nordenix.Common.Scenarios.Interfaces;
-using Nordenix.Common.WPF.Interfaces.Presenters;
-using Nordenix.CoreUtils.WPF.Helpers;
-using Nordenix.Common.WPF.Controls.ManualReset;
 using Nordenix.Common.WPF.Models.Events;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using QCheckWindow = Nordenix.Common.WPF.Controls.QCheckWindow;
-using Nordenix.Common.Scenarios.StateMachines;
 namespace MelroTor.WPF.ViewModels.ToolbarTrays
 {
     /// <summary>

@@ -6,11 +6,9 @@ using Nordenix.Common.WPF.Models.Events;
 using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.Devices;
 using Nordenix.CoreUtils.ErrorHandling;
-using Nordenix.CoreUtils.Extenstions;
 using MelroTor.WPF.Models.Events;
 using MelroTor.WPF.Models.ViewManagers.Toolbars;
 using MelroTor.WPF.ViewModels.Base;
-using MelroTor.WPF.Views.Messages;
 using Prism.Commands;
 using Prism.Ioc;
 

@@ -29,7 +29,6 @@ using MelroTor.WPF.Interfaces;
 using MelroTor.WPF.Models.Events;
 using Prism.Commands;
 using Prism.Ioc;
-using Zalbezo.CoreUtils.Globals;
 
 namespace MelroTor.WPF.ViewModels.ToolbarTrays
 {

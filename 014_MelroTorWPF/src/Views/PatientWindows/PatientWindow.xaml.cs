@@ -1,6 +1,4 @@
 using System.Windows.Input;
-using Nordenix.Common.Scenarios.Data.Enums;
-using Nordenix.Common.Scenarios.Factories.ScenarioFactory;
 using Nordenix.Common.Scenarios.Helpers;
 using MelroTor.WPF.ViewModels.PatientWindow;
 

@@ -6,7 +6,6 @@ using Zalbezo.Common.DataTypes;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Helpers;
 using Nordenix.Arction.Control.Markers;
-using Nordenix.Arction.Control.Models.Markers;
 using Nordenix.Arction.Control.Models.Dtos.Markers;
 using Nordenix.CoreUtils.Models;
 using Nordenix.CoreUtils.NFFile;

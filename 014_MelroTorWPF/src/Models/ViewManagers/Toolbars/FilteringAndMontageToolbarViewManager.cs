@@ -1,11 +1,6 @@
 using Nordenix.Common.WPF.Models.DocumentManagers;
-using Nordenix.Common.WPF.Models.FileManagers.Base;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
 using Nordenix.CoreUtils.DataProcessing;
-using Nordenix.CoreUtils.EEG.ECoG.Data;
-using Nordenix.CoreUtils.EEG.MultiChannels.OriginalEEG;
-using Nordenix.CoreUtils.EEG.Recording;
-using Nordenix.CoreUtils.Validation;
 using System.Windows;
 
 namespace MelroTor.WPF.Models.ViewManagers.Toolbars
