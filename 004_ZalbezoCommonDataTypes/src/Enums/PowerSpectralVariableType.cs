@@ -11,6 +11,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("Power Ratios")] PowerRatios = 3,
         [Description("MTDX")] MTDX = 4,
         Absolute = AbsoluteBandPower,
+        ABS = AbsoluteBandPower,
         AbsolutePower = AbsoluteBandPower,
         BandPower = AbsoluteBandPower,
         TotalPower = AbsoluteBandPower,

@@ -7,6 +7,7 @@ namespace Nordenix.Common.WPF.Models.Events
     {
         Dummy,
         CloseApp,
+        RequestForClosingApplication = CloseApp,
         WindowLoaded,
         WindowUnLoaded,
         HardwareConfigUpdated,
