@@ -40,6 +40,10 @@ namespace Nordenix.Common.CascadeProcessing
         Small,
         Medium,
         Large,
-        Both = ViewAAndB
+        Unknown,
+        Both = ViewAAndB,
+        EEG1 = ViewA,
+        View20_10 = ViewA,
+        All = ViewRaw
     }
 }

@@ -345,9 +345,9 @@ namespace MelroTor.WPF.Services
         private void _dataProcessingService_FilteringOptionsChangedEvent(object sender, EventArgs e)
         {
             System.Diagnostics.Debug.WriteLine($"Filtering options changed. " +
-                $"HighPassFilter = {this.FilteringOptions.HighPassFilter.Value}, " +
-                $"LowPassFilter = {this.FilteringOptions.LowPassFilter.Value}, " +
-                $"NotchFilter = {this.FilteringOptions.NotchFilter.Value}.");
+                $"HighPassFilter = {this.FilteringOptions.FMin}, " +
+                $"LowPassFilter = {this.FilteringOptions.FMax}, " +
+                $"NotchFilter = {this.FilteringOptions.NotchType}.");
 
             if (_playStopState == PlayStopState.Stop)
                 return;
@@ -427,10 +427,9 @@ namespace MelroTor.WPF.Services
                 //Start EEG
                 _control.Start();
 
-                // The stream task is deliberately not awaited. Stopping relies on this token and
-                // on disposing the source.
+                // Stopping relies on this token and on disposing the source.
                 _sourceCancellation = new CancellationTokenSource();
-                _ = _source.StartEEGStream(_sourceCancellation);
+                _source.StartEEGStream(_sourceCancellation);
 
                 if (this.CanSaveVideo())
                 {

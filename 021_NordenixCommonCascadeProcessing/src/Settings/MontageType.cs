@@ -87,17 +87,18 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         [Description("Source Based")]
         SourceBased,
 
-        LinkedEar = LinkedEars,
-        Laplacian = LaplacianMontage,
         Bipolar,
         BipolarLongitudinal,
         Schneider,
+        LinkedEar = LinkedEars,
+        Laplacian = LaplacianMontage,
         AnteriorPosteriorBipolar = AnteriorPosteriorBipolarMontage,
         TransverseBipolar = TransverseBipolarMontage,
         CircumferenceBipolar = CircumferenceBipolarMontage,
         CZReferential = CzReferentialMontage,
         DoubleBanana = DoubleBananaMontage,
         Monopolar = LinkedEars,
-        ReferentialAveraged = AverageReference
+        ReferentialAveraged = AverageReference,
+        Referential = LinkedEars
     }
 }

@@ -25,5 +25,6 @@ namespace Nordenix.CoreUtils.Devices
         Nordenix,
         LSLSource,
         None = NoSelection,
+        NordenixLsl = LSLSource,
     }
 }

@@ -31,7 +31,8 @@ namespace Nordenix.CoreUtils.PowerProcessing
         [Description("Free Selection")]
         FreeSelection = 1,
         [Description("Selected Markers")]
-        SelectedMarkers = 2
+        SelectedMarkers = 2,
+        MedianAnalysis = WholeData
     }
 
     public enum EvaluationGeneralResultType

@@ -7,6 +7,9 @@ namespace MelroTor.Scenarios.Models
     {
         Playing,
         Paused,
-        ReadyToPlay
+        ReadyToPlay,
+        Play = Playing,
+        Pause = Paused,
+        Stop = ReadyToPlay
     }
 }
