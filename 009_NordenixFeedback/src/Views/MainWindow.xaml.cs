@@ -1,5 +1,5 @@
 using Nordenix.Common.License;
-using Nordenix.Feedback.Properties;
+using Nordenix.Feedback.ViewModels;
 using Prism.Ioc;
 using Prism.Regions;
 using Syncfusion.SfSkinManager;
@@ -22,6 +22,19 @@ namespace Nordenix.Feedback.Views
             SfSkinManager.ApplyStylesOnApplication = true;
             InitializeComponent();
 
+        }
+
+        /// <summary>
+        /// The view model's load and closing commands run from the window's own events.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MainWindowViewModel)?.OnLoadedCommand?.Execute();
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            (DataContext as MainWindowViewModel)?.OnClosingCommand?.Execute();
         }
 
         private void Window_Closed(object sender, EventArgs e)

@@ -1,4 +1,3 @@
-using Nordenix.Feedback.Properties;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -19,7 +19,20 @@ namespace Syncfusion.Windows.Shared
 
     public class DoubleTextBox : TextBox { }
 
-    public class ColorPickerPalette : Control { }
+    public class ColorPickerPalette : Control
+    {
+        public static readonly DependencyProperty ColorProperty = DependencyProperty.Register(nameof(Color),
+            typeof(System.Windows.Media.Color), typeof(ColorPickerPalette),
+            new PropertyMetadata(System.Windows.Media.Colors.Black, (d, e) => ((ColorPickerPalette)d).ColorChanged?.Invoke(d, e)));
+
+        public System.Windows.Media.Color Color
+        {
+            get => (System.Windows.Media.Color)GetValue(ColorProperty);
+            set => SetValue(ColorProperty, value);
+        }
+
+        public event PropertyChangedCallback ColorChanged;
+    }
 
     public static class StringExtensions
     {

@@ -10,6 +10,8 @@ namespace Nordenix.Feedback.Models.Enums
         [Description("Uptrain")]
         Uptrain = 0,
         [Description("Downtrain")]
-        Downtrain = 1
+        Downtrain = 1,
+        UpTraining = Uptrain,
+        DownTraining = Downtrain
     }
 }

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Nordenix.Feedback.ViewModels.ToolbarTrays;
 
 namespace Nordenix.Feedback.Views.ToolbarTrays
 {
@@ -8,11 +9,16 @@ namespace Nordenix.Feedback.Views.ToolbarTrays
     public partial class FeedbackEEGSessionTypeSelectionToolbar : UserControl
     {
         /// <summary>
-        /// Code-behind only loads the XAML.
+        /// Code-behind loads the XAML and hands a selection change to the view model's command.
         /// </summary>
         public FeedbackEEGSessionTypeSelectionToolbar()
         {
             InitializeComponent();
+        }
+
+        private void SessionType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as FeedbackEEGSessionTypeSelectionToolbarViewModel)?.OnSelectionChangedCommand.Execute();
         }
     }
 }
