@@ -1,6 +1,5 @@
 using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Models.Dtos.Patients;
-using Nordenix.Common.WPF.Models.Dtos.Studies;
 using Nordenix.Common.WPF.Models.Enums;
 using Nordenix.Feedback.Models.Enums;
 

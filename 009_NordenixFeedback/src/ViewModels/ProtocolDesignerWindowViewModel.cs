@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using Nordenix.Common.Scenarios.Enums;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.WPF.Interfaces;

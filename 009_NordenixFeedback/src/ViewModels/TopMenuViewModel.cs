@@ -13,7 +13,6 @@ using Nordenix.Feedback.Interfaces;
 using Nordenix.Feedback.Models;
 using Nordenix.Feedback.Models.Enums;
 using Nordenix.Feedback.Models.ViewManagers;
-using Nordenix.Feedback.Scenarios.Helpers;
 using Nordenix.Feedback.Views;
 using Microsoft.Win32;
 using Zalbezo.Common.DataTypes.Enums;

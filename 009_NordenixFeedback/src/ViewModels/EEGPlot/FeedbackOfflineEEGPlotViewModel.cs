@@ -2,7 +2,6 @@ using Nordenix.Arction.Control.Models.Enums;
 using Nordenix.Arction.Control.PolyGraph;
 using Nordenix.CoreUtils.Neurofeedback;
 using Nordenix.Feedback.Models.Enums;
-using Nordenix.Feedback.Models.Scenarios.EEG;
 using Nordenix.Feedback.Models.ViewManagers.Base;
 using Nordenix.Common.WPF.ViewModels.EEGPlot;
 using Nordenix.Feedback.Models.Events;

@@ -8,8 +8,6 @@ using Nordenix.Feedback.ViewModels.Base;
 using Prism.Ioc;
 using System;
 using System.Diagnostics;
-using Zalbezo.Common.DataTypes.Recording;
-using Zalbezo.CoreUtils.Interfaces.Recording;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Arction.Control.Feedback;
 using Nordenix.Common.Scenarios.Helpers;

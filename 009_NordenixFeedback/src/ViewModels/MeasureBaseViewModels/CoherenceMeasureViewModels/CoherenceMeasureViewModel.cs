@@ -1,6 +1,5 @@
 using Zalbezo.Common.DataTypes.Results;
 using Zalbezo.Common.ViewModels;
-using Zalbezo.CoreUtils.ExtensionMethods;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.CoreUtils.Neurofeedback.Protocol;
 using Nordenix.Feedback.Models;
@@ -10,7 +9,6 @@ using System.Linq;
 using Nordenix.Arction.Control.Interfaces;
 using Nordenix.Arction.Control.Models;
 using Nordenix.Arction.Control.ViewModels.Controls;
-using Nordenix.CoreUtils.ExtensionMethods;
 using Nordenix.Feedback.Models.Enums;
 using Prism.Commands;
 
