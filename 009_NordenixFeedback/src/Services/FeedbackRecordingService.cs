@@ -96,7 +96,8 @@ namespace Nordenix.Feedback.Services
             {
                 _control = new NFBController(_source, NordenixMatlabService.GetNFBLib(), new NFBServices());
             }
-            catch (InvalidProgramException)
+            // No MATLAB runtime: missing (InvalidProgramException) or its platform refused.
+            catch (Exception ex) when (ex is InvalidProgramException || ex is TypeInitializationException)
             {
                 _control = new NFBControllerLight(_source);
             }
