@@ -9,6 +9,8 @@ namespace NordeNix.Common.ML2Wrapper
     {
         EEG,
         
-        ERP
+        ERP,
+        StandardComputation,
+        StandardIcaResults
     }
 }

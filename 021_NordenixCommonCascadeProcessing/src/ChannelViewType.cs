@@ -32,6 +32,21 @@ namespace Nordenix.Common.CascadeProcessing
         HR,
         Small,
         Medium,
-        Large
+        Large,
+        View19A = ViewA,
+        View18B = ViewB,
+        ViewQ21 = ViewAAndB,
+        Free19 = ViewAAndB,
+        AllChannels = ViewAAndB,
+        Raw = ViewRaw,
+        DataOnly = ViewRaw,
+        Active = ViewRaw,
+        Polar = ViewRaw,
+        Nordenix19Map = ViewA,
+        Nordenix18BMap = ViewB,
+        Nordenix37Map = ViewAAndB,
+        SourceModel,
+        ViewC,
+        ViewCAndD
     }
 }

@@ -11,6 +11,10 @@ namespace Zalbezo.Common.DataTypes.Enums
         Cancel = 2,
         Yes = 3,
         No = 4,
-        Close = Cancel
+        Close = Cancel,
+        Button2 = Cancel,
+        Button3 = No,
+        Button3secondary = Yes,
+        Button4tertiary = No
     }
 }

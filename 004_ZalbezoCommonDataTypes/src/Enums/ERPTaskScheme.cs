@@ -32,6 +32,9 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("Oddball")] Oddball = 2,
         [Description("Fixed Timing Auditory 3x2")] FixedTimingAuditory3x2 = 3,
         [Description("Oddball Visual 2")] OddballVisual2 = 4,
-        NoGoTrial = SimpleGoNoGo
+        NoGoTrial = SimpleGoNoGo,
+        PatientResponse = Oddball,
+        Unsupported = -1,
+        Horizontal = 5
     }
 }

@@ -1,10 +1,12 @@
 namespace Zalbezo.Common.DataTypes.Enums
 {
     /// <summary>
-    /// Values start at 10; 0 is not a member.
+    /// Values start at 10; NotSelected (0) is the unset value.
     /// </summary>
     public enum HandednessType
     {
+        NotSelected = 0,
+        Undefined = NotSelected,
         Left = 10,
         Right = 20,
         Ambidextrous = 21

@@ -7,4 +7,5 @@ public enum EEGScrollType
 {
     OnePageAtATime = 0,
     SetStep = 1,
+    ChartScroll = SetStep,
 }

@@ -246,8 +246,8 @@ namespace Nordenix.Common.WPF.Controls
                 }
             }
 
-            // The second argument marks QCheck mode. Q21 uses the same control.
-            QCheckVm = new QCheckControlViewModel(channels, _impedanceDevice == ImpedanceDevice.QCheck, true);
+            // The second argument marks QCheck mode. Q21 uses the same control. The window loads its chart once.
+            QCheckVm = new QCheckControlViewModel(channels, _impedanceDevice == ImpedanceDevice.QCheck, true, false);
             QCheckControl.DataContext = QCheckVm;
 
             // Checking the radio raises its handler, which sets ReadImpedance. The controller is

@@ -10,7 +10,6 @@ using Nordenix.Common.Cloud.Dtos;
 using Nordenix.Common.Cloud.Enums;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.Common.WPF.Consts;
-using Nordenix.Common.WPF.Extensions.File;
 using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Models.AIProfilingReport;
 using Nordenix.Common.WPF.Models.AIReportComparison;

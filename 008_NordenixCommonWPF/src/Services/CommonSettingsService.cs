@@ -20,12 +20,9 @@ using System.Windows.Media;
 using System.Xml.Serialization;
 using Zalbezo.CoreUtils.Enums;
 using Zalbezo.CoreUtils.Helpers;
-using Zalbezo.CoreUtils.Models;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
 using Nordenix.CoreUtils.DataProcessing;
-using Nordenix.CoreUtils.Models.Dtos.Behaviour.Results;
 using Nordenix.Report;
-using Nordenix.CoreUtils.Models.Results;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.Common.WPF.Models.Settings;
 using Newtonsoft.Json;
@@ -1934,12 +1931,12 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
             // Reads under the named mutex that saves also use, so a read does not overlap a write
             // made through this service, including from another process.
             SynchronizationHelper.AccessSharedResource(
-                sharedResourceAction: () =>
+                accessAction: () =>
                 {
                     settings = _loadSettingsShared();
                 },
                 exceptionAction: ExceptionAction
-                , mutexId: "CommonSettingsMutex");
+                , mutexName: "CommonSettingsMutex");
 
             if (settings == null)
             {
@@ -2372,12 +2369,12 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         // All writes go through the named mutex "CommonSettingsMutex", which is shared with the
         // read path.
         SynchronizationHelper.AccessSharedResource(
-            sharedResourceAction: () =>
+            accessAction: () =>
             {
                 _saveSettingsShared(settings);
             },
             exceptionAction: ExceptionAction
-            , mutexId: "CommonSettingsMutex");
+            , mutexName: "CommonSettingsMutex");
     }
 
     #endregion
@@ -2515,7 +2512,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Dark.ToString());
         if (darkSchema == null)
         {
-            var style = ColorHelper.GetChannelWithBlackColors(channelNames);
+            var style = ColorHelper.GetChannelWithBlackColors(channelNames, false);
             var property = new ChartStyleDto(style) { ChartViewStyle = _getDefaultChartViewStyleDto(), };
             var schema = new ChartStyleSchema { SchemaName = ThemeType.Dark.ToString(), ChartProperty = property };
 
@@ -2539,7 +2536,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         // Ensure the Rainbow schema is present; if not, add it.
         if (!styles.Schemas.Any(s => s.SchemaName == ThemeType.Light.ToString()))
         {
-            var style = ColorHelper.GetChannelWithRainbowColors(channelNames);
+            var style = ColorHelper.GetChannelWithRainbowColors(channelNames, false);
             var property = new ChartStyleDto(style);
             var schema = new ChartStyleSchema { SchemaName = ThemeType.Light.ToString(), ChartProperty = property };
             styles.Schemas.Add(schema);

@@ -1,6 +1,5 @@
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.CascadeProcessing;
-using Nordenix.CoreUtils.ML2Interface;
 using Nordenix.CoreUtils.Neurofeedback;
 using Nordenix.CoreUtils.NFFile;
 using Nordenix.Common.Scenarios.Helpers;

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Zalbezo.CascadeProcessing;
 using Zalbezo.CascadeProcessing.Contracts;
-using Zalbezo.CascadeProcessing.Settings.Filters;
-using Zalbezo.CascadeProcessing.Settings.Indicators;
 using Zalbezo.CascadeProcessing.Settings.Sinks;
 using Zalbezo.CascadeProcessing.Settings.SignalManipulation;
 using Nordenix.CoreUtils.CascadeProcessing;
-using Zalbezo.CascadeProcessing.Settings.Resource;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.CascadeProcessingServices;
 

@@ -1,6 +1,5 @@
 using Nordenix.Common.WPF.Services.Diagram;
 using Zalbezo.CascadeProcessing;
-using Zalbezo.CascadeProcessing.Pipelines;
 using Nordenix.Common.CascadeProcessing.Settings;
 using System.Collections.Generic;
 using System;

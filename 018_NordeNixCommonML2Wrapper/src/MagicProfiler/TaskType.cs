@@ -7,4 +7,5 @@ public enum TaskType {
     Visual = 0,
     Auditory = 1,
     Mixed = 2,
+    Audio = Auditory,
 }

@@ -8,6 +8,7 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         Missed,
         False,
         Correct,
-        NotDetected = Missed
+        NotDetected = Missed,
+        Wrong = False
     }
 }

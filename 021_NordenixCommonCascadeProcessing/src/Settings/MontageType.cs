@@ -97,6 +97,9 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         CircumferenceBipolar = CircumferenceBipolarMontage,
         CZReferential = CzReferentialMontage,
         DoubleBanana = DoubleBananaMontage,
-        Monopolar = LinkedEars
+        Monopolar = LinkedEars,
+        History = LinkedEars,
+        EarlobeTotalAverage = LinkedEars,
+        Referential = LinkedEars
     }
 }

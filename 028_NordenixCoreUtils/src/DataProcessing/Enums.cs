@@ -18,7 +18,9 @@ namespace Nordenix.CoreUtils.DataProcessing
         CarriedOutNotSaved = 2,
         CarriedOutLoaded = 3,
         Overwritten = 4,
-        CarriedOutWithoutLicence = 5
+        CarriedOutWithoutLicence = 5,
+        Completed = CarriedOutLoaded,
+        Corrected = CarriedOutLoaded
 
     }
 }

@@ -24,6 +24,10 @@ namespace Nordenix.CoreUtils.Devices
         Playback,
         Nordenix,
         LSLSource,
+        NewNIDevice,
+        AlphaSendPRO,
         None = NoSelection,
+        NotSelected = NoSelection,
+        NI6210 = Nordenix,
     }
 }

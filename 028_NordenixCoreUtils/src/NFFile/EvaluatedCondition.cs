@@ -15,5 +15,8 @@ namespace Nordenix.CoreUtils.NFFile
         EyesClosed = 2,
         [Description("Zalbezo Feedback")]
         Neurofeedback = 3,
+        EO = EyesOpen,
+        EC = EyesClosed,
+        Feedback = Neurofeedback,
     }
 }

@@ -33,7 +33,8 @@ namespace Nordenix.CoreUtils.PowerProcessing
     public enum EvaluationGeneralResultType
     {
         AgeTooLow = 0,
-        Calculated = 1
+        Calculated = 1,
+        RecordingError = 2
 
     }
 

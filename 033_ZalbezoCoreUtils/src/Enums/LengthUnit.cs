@@ -6,6 +6,7 @@ namespace Zalbezo.CoreUtils.Enums
     public enum LengthUnit
     {
         Centimeter,
-        Inch
+        Inch,
+        Millimeter
     }
 }

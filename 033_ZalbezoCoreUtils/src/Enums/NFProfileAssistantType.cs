@@ -18,5 +18,8 @@ namespace Zalbezo.CoreUtils.Enums
         PersonalityDisorders = Personality,
         Neurodevelopment = Developmental,
         SUD = Substance,
+        MeasureDegenerativeResult = Degenerative,
+        MoodAnxiety = Mood,
+        PersonalityDisorder = Personality,
     }
 }

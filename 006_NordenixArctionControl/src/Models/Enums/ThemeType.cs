@@ -8,4 +8,7 @@ public enum ThemeType
     Custom = 0,
     Rainbow = 1,
     Default = 2,
+    Dark = Default,
+    Light = Rainbow,
+    DPABlack = Dark,
 }

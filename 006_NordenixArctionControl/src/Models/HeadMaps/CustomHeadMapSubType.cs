@@ -15,5 +15,8 @@ public enum CustomHeadMapSubType
     /// <summary>
     /// Z-scored head maps.
     /// </summary>
-    [Description("Z-Score Head Maps")]  ZScore
+    [Description("Z-Score Head Maps")]  ZScore,
+    With_Normalization_Off = Absolute,
+    With_Normalization_On = ZScore,
+    Reactive = Absolute
 }

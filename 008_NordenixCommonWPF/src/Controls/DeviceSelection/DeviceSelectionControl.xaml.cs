@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Zalbezo.CascadeProcessing.Contracts;
-using Nordenix.Arction.Lsl;
 using Zalbezo.CoreUtils.Helpers;
 using Nordenix.Common.Scenarios.Helpers;
 using Zalbezo.Common.Devices.Nordenix;
@@ -17,8 +16,6 @@ using Nordenix.CoreUtils.Devices;
 using Nordenix.Common.WPF.Helpers;
 using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Models.Events;
-using Nordenix.Common.WPF.ViewModels.MainWindow;
-using MelroTor.Data.Services;
 using Prism.Events;
 using Prism.Ioc;
 using Grid=System.Windows.Controls.Grid;
@@ -26,7 +23,6 @@ using UserControl=System.Windows.Controls.UserControl;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using Microsoft.Win32;
-using MelroTor.Presenter.Trending.Services;
 
 namespace Nordenix.Common.WPF.Controls.DeviceSelection
 {
@@ -419,7 +415,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
                 }
                 catch(Exception ex)
                 {
-                    await ex.LogForDiagnosticsAsync("RefreshVideoSourceDeviceList Error");
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "RefreshVideoSourceDeviceList Error");
 
                     _messageBoxService.ShowError("Could not refresh video sources. " +
                                                  "Please close any apps that may be using the camera and try again.",

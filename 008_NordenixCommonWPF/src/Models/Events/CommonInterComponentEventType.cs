@@ -47,6 +47,7 @@ namespace Nordenix.Common.WPF.Models.Events
         UpdatedRecordingPatientInformation,
         AddedPatient,
         DeletedPatient,
-        ChangedWorkspace
+        ChangedWorkspace,
+        Reinstate
     }
 }

@@ -1,15 +1,14 @@
 using Zalbezo.Common.DataTypes.Enums;
-using Zalbezo.CoreUtils.Data.Interfaces;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.WPF.Mappings;
 using Nordenix.Common.WPF.Models.DocumentManagers;
 using Nordenix.Common.WPF.Models.Dtos.Patients;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using Nordenix.CoreUtils.Data;
 using Nordenix.CoreUtils.NFFile;
 using MelroTor.Data.Entities;
 using MelroTor.Persistence.Interfaces;
+using Prism.Ioc;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
 using Zalbezo.Common.DataTypes.Devices.Nordenix;
-using Zalbezo.CascadeProcessing.Pipelines;
 using Zalbezo.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using Nordenix.Common.WPF.Models.Events;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
 using Nordenix.Common.WPF.ViewModels.Base;
 using Nordenix.CoreUtils.LiveRecording;
-using Nordenix.CoreUtils.Logging.Helpers;
 using Zalbezo.Common.DataTypes.Events;
 using Zalbezo.Common.ViewModels.Base;
 using Prism.Ioc;
@@ -182,7 +181,7 @@ namespace Nordenix.Common.WPF.ViewModels.EEGPlot
                 EEGVM.SetDefaults();
                 SetChannels();
                 EEGVM.SetXAxisPosition(0);
-                EEGVM.UpdateMetaData(new ChartMetaData(e.SamplingRate));
+                EEGVM.UpdateMetaData(new ChartMetaData(e.SamplingRate, null));
             }
             catch (Exception)
             {

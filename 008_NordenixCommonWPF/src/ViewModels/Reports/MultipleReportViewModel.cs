@@ -45,7 +45,6 @@ using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.Common.Services.DSP;
 using Zalbezo.Common.DataTypes;
 using Zalbezo.Common.WPF.Controls.Popups;
-using Nordenix.Common.WPF.Interfaces.ViewManagers;
 using MelroTor.Scenarios.Helpers;
 
 namespace Nordenix.Common.WPF.ViewModels.Reports
@@ -684,7 +683,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     if (c.Exception != null)
                     {
                         await NordenixLogHelper.LogForDiagnosticsAsync(c.Exception,
-                            "Error occurred while validating selected recordings.", showAutomatically: true);
+                            "Error occurred while validating selected recordings.");
                     }
                 });
         }
@@ -874,7 +873,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                 catch (Exception e)
                 {
                     _updateProgress(false);
-                    await NordenixLogHelper.LogForDiagnosticsAsync(e, "Create Multiple Report task failed.", showAutomatically: false);
+                    await NordenixLogHelper.LogForDiagnosticsAsync(e, "Create Multiple Report task failed.");
                     MessageBoxService.ShowError(e.Message, "Multiple Report Error");
                 }
                 finally

@@ -20,7 +20,6 @@ using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.Common.Scenarios.Interfaces;
-using Nordenix.Common.Scenarios.Settings;
 using Zalbezo.Common.WinServices;
 using Enums = Zalbezo.Common.DataTypes.Enums;
 
@@ -178,7 +177,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         otherFilesLocations = new List<string> { analysisLogPath };
                     }
                 
-                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during EEG Pre-Post Analysis", releaseMode: false, otherFilesLocations, true);
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during EEG Pre-Post Analysis", throwInDebugMode: false, otherFilesLocations, true);
                     
                     return;
                 }
@@ -388,7 +387,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     otherFilesLocations = new List<string> { analysisLogPath };
                 }
                 
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during EEG Group Study Analysis", releaseMode: false, otherFilesLocations, true);
+                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during EEG Group Study Analysis", throwInDebugMode: false, otherFilesLocations, true);
 
                 return;
             }
@@ -618,7 +617,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         otherFilesLocations = new List<string> { analysisLogPath };
                     }
                 
-                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during ERP Pre-Post Analysis", releaseMode: false, otherFilesLocations, true);
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during ERP Pre-Post Analysis", throwInDebugMode: false, otherFilesLocations, true);
 
                     return;
                 }

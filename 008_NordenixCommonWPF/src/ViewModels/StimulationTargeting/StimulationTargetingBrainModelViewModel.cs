@@ -2,7 +2,6 @@ using System.Linq;
 using Zalbezo.Common.Inverse.SourceModel;
 using Zalbezo.Common.Inverse.SourceModel.Atlas;
 using Zalbezo.Common.Inverse.SourceModel.LCMV5003Model;
-using Zalbezo.Common.Inverse.SourceModel.LCMV5900Model;
 using Zalbezo.Common.Inverse.Targeting;
 using Zalbezo.Common.WPF.Helpers;
 using Nordenix.Arction.Control.Models;

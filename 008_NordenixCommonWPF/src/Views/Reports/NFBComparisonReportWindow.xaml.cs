@@ -68,7 +68,7 @@ namespace Nordenix.Common.WPF.Views.Reports
             string title = "Patient Information";
             paragraph.AppendText(title).CharacterFormat.FontSize = 16f;
             paragraph.ApplyStyle(BuiltinStyle.Heading2);
-            paragraph.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+            paragraph.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
             paragraph.AppendBreak(BreakType.LineBreak);
 
             // This must equal the number of AddText2Table row pairs below. A smaller value would
@@ -81,7 +81,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 if (textStr == null)
                     textStr = string.Empty;
                 IWParagraph paragraph = ((WTextBody)table[i, j]).AddParagraph();
-                paragraph.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Left;
+                paragraph.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Left;
                 paragraph.AppendText(textStr).CharacterFormat.FontSize = 11f;
             }
 
@@ -313,7 +313,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 picture.VerticalPosition = 0;
 
                 IWParagraph paragraph1 = section.AddParagraph();
-                paragraph1.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Right;
+                paragraph1.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Right;
                 string text = "Report Date: " + DateTime.Now.ToString("D");
                 paragraph1.AppendText(text);
 
@@ -321,7 +321,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 string titleStr1 = "Neurofeedback Comparison Report";
                 paragraph2.AppendText(titleStr1).CharacterFormat.FontSize = 20f;
                 paragraph2.ApplyStyle(BuiltinStyle.Heading1);
-                paragraph2.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                paragraph2.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
 
                 var fnStr = "Subject Name: " + vm.PatientInformation.FullName
                             + "\nDate of Birth: " + vm.PatientInformation.DateOfBirth.ToString("d")
@@ -339,7 +339,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 IWParagraph paragraph3 = section.AddParagraph();
                 paragraph3.AppendText(titleStr).CharacterFormat.FontSize = 16f;
                 paragraph3.ApplyStyle(BuiltinStyle.Heading2);
-                paragraph3.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                paragraph3.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
                 paragraph3.AppendBreak(BreakType.LineBreak);
                 int protocolTotalCount = vm.FeedbackComparisonModels.Count;
 
@@ -354,8 +354,8 @@ namespace Nordenix.Common.WPF.Views.Reports
 
                 foreach (WTableCell cell in table.Rows[0].Cells)
                 {
-                    cell.CellFormat.VerticalAlignment = VerticalAlignment.Middle;
-                    ((IWParagraph)(object)((WTextBody)cell).ChildEntities[0]).ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                    cell.CellFormat.VerticalAlignment = Syncfusion.DocIO.DLS.VerticalAlignment.Middle;
+                    ((IWParagraph)(object)((WTextBody)cell).ChildEntities[0]).ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
                 }
 
                 for (int i = 1; i < protocolTotalCount + 1; i++)
@@ -376,8 +376,8 @@ namespace Nordenix.Common.WPF.Views.Reports
                     for (int j = 2; j < 3; j++)
                     {
                         WTableCell cell = table.Rows[i].Cells[j];
-                        cell.CellFormat.VerticalAlignment = VerticalAlignment.Middle;
-                        ((IWParagraph)(object)((WTextBody)cell).ChildEntities[0]).ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                        cell.CellFormat.VerticalAlignment = Syncfusion.DocIO.DLS.VerticalAlignment.Middle;
+                        ((IWParagraph)(object)((WTextBody)cell).ChildEntities[0]).ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
                     }
                 }
 
@@ -424,7 +424,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 picture1.Width = widthF;
                 picture1.Height = heightF;
 
-                paragraph5.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                paragraph5.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
                 paragraph5.ParagraphFormat.BeforeSpacing = 0;
                 paragraph5.ParagraphFormat.AfterSpacing = 0;
 

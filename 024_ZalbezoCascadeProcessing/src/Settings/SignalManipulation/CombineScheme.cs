@@ -14,6 +14,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
         OutputAllChannels,
         [Description("Output Sum Of the Channels")]
         OutputSumOftheChannels,
-        ByTime = OutputAllChannels
+        ByTime = OutputAllChannels,
+        Glue = OutputAllChannels
     }
 }

@@ -1,4 +1,3 @@
-using Nordenix.CoreUtils.Database;
 using Nordenix.CoreUtils.NFFile;
 using Nordenix.CoreUtils.PowerProcessing;
 using MelroTor.Persistence.Interfaces;

@@ -1249,8 +1249,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
                 {
                     await NordenixLogHelper.LogForDiagnosticsAsync(
                         new Exception("Cloud ERPReactionTimeStats is null, but magicProfilerOutput.ERPReactionTimeStats is not null"),
-                        "ERPReactionTimeStats Error",
-                        shouldLog: true
+                        "ERPReactionTimeStats Error"
                     );
                     cloudResult.ERPReactionTimeStats = magicProfilerOutput.ERPReactionTimeStats;
 

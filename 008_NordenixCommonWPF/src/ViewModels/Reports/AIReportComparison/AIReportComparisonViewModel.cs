@@ -502,7 +502,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
                 {
                     logFiles = new List<string> { logFile };
                 }
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Local Analysis Error", false, logFiles: logFiles, sendFeedbackFolder: true);
+                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Local Analysis Error", false, logFilePaths: logFiles);
 
                 _setInProgress(false);
                 _generateVm.ResetCurrentStepTo2();
@@ -628,7 +628,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
             }
             catch (Exception ex)
             {
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Upload Error", true, sendFeedbackFolder: true);
+                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Upload Error", true);
                 if (blobClient != null)
                     await blobClient.DeleteIfExistsAsync();
 
@@ -705,7 +705,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
             catch (Exception ex)
             {
                 MessageBoxService.ShowError(ex.Message, "AI Function App Connection Error");
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Function Error", sendFeedbackFolder: false);
+                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Function Error");
                 _setInProgress(false);
                 _generateVm.ResetCurrentStepTo2();
                 return;
@@ -744,7 +744,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
             }
             catch (Exception ex)
             {
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Report Error", sendFeedbackFolder: true);
+                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "AI Comparison Report Error");
                 _setInProgress(false);
                 _generateVm.ResetCurrentStepTo2();
                 // Credits can already be charged when report generation fails. The local balance
