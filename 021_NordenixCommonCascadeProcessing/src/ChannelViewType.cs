@@ -13,6 +13,9 @@ namespace Nordenix.Common.CascadeProcessing
         StandardExpressed,
         ExpressedTenToTwenty,
         CustomHeadMap,
+        SourceModel,
+        ViewC,
+        ViewCAndD,
         ViewAB = ViewAAndB,
         CapA = ViewA,
         CapB = ViewB,
@@ -26,9 +29,16 @@ namespace Nordenix.Common.CascadeProcessing
         Channel14Q21 = ViewB,
         Channel38 = ViewAAndB,
         Conventional = ViewA,
+        Decompressed = ViewA,
         Superior_view = ViewB,
         HonorableMention = ViewAAndB,
         Channel = ViewRaw,
+        Monopolar = ViewA,
+        All19 = ViewA,
+        ChinFree21 = ViewB,
+        Extended = ViewAAndB,
+        All29 = ViewRaw,
+        LaplacianMontageRawData = ViewRaw,
         HR,
         Small,
         Medium,
@@ -45,8 +55,6 @@ namespace Nordenix.Common.CascadeProcessing
         Nordenix19Map = ViewA,
         Nordenix18BMap = ViewB,
         Nordenix37Map = ViewAAndB,
-        SourceModel,
-        ViewC,
-        ViewCAndD
+        Both = ViewAAndB
     }
 }

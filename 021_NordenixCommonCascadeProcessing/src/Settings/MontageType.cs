@@ -100,6 +100,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Monopolar = LinkedEars,
         History = LinkedEars,
         EarlobeTotalAverage = LinkedEars,
-        Referential = LinkedEars
+        Referential = LinkedEars,
+        ReferentialAveraged = AverageReference
     }
 }

@@ -21,5 +21,13 @@ namespace Zalbezo.CoreUtils.Enums
         MeasureDegenerativeResult = Degenerative,
         MoodAnxiety = Mood,
         PersonalityDisorder = Personality,
+        SubstanceAbuse = Substance,
+        TBI_Head_injury = TBI,
+        ADD = EEGBasedAge + 1,
+        ASD,
+        Epilepsy,
+        Dementia,
+        Depression,
+        Healthy_Normative,
     }
 }
