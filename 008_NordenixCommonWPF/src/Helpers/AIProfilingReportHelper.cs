@@ -653,10 +653,10 @@ public class AIProfilingReportHelper
             await ReportHelper.SaveHeadlessHeadMaps(
                 includeZScore: zScoreAvailabilityForSelectedParameters,
                 channelViewType,
-                headMapDataDto: headMapDataList,
-                reportPath: CommonPathConst.ReportDirPath(nfxFilePath),
-                legendBoxFolderPath: CommonPathConst.ReportZScoreLegendBoxFolderPath(nfxFilePath),
-                legendBoxPath: CommonPathConst.ReportZScoreLegendBoxPath(nfxFilePath),
+                headMapDataList: headMapDataList,
+                reportDirPath: CommonPathConst.ReportDirPath(nfxFilePath),
+                legendBoxfolderPath: CommonPathConst.ReportZScoreLegendBoxFolderPath(nfxFilePath),
+                legendBoxfileName: CommonPathConst.ReportZScoreLegendBoxPath(nfxFilePath),
                 settingsService.ZScoreRange,
                 settingsService.ZScoreNormalRange,
                 settingsService.ZScoreNormalRangeColor

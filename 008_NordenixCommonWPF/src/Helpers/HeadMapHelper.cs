@@ -8,7 +8,7 @@ namespace Nordenix.Common.WPF.Helpers
 {
     public static class HeadMapHelper
     {
-        public static MultiHeadMapData GetHeadMaps(HeadMapType headMapType, bool isZScore, bool includeGridData, PowerAnalysisCalculator powerAnalysisCalculator, ZScoreCondition condition, MontageType montageType, int age, double zScoreRange, bool useGenderAwareZScores, bool isFemale)
+        public static MultiHeadMapData GetHeadMaps(HeadMapType headMapType, bool isZScore, bool includeGridData, PowerAnalysisCalculator powerAnalysisCalculator, ZScoreCondition condition, MontageType montageType, int age, double zScoreRange, bool useGenderAwareZScores = false, bool isFemale = false)
         {
             if (!isZScore)
             {

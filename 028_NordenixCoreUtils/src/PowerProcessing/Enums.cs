@@ -60,7 +60,15 @@ namespace Nordenix.CoreUtils.PowerProcessing
         [Description("49-60 Hz Absolute Power Data ")]
         AbsolutePowerHz4960 = 5,
         RelativePower = 6,
-        PowerRatio = 7
+        PowerRatio = 7,
+        AbsolutePower = AbsolutePowerBand,
+        AbsolutePower1Hz = AbsolutePowerHz0112,
+        AlphaPowerAsClassicPeak = AbsolutePowerHz0112,
+        AlphaPower = AbsolutePowerHz1324,
+        Beta = AbsolutePowerHz2536,
+        Gamma = AbsolutePowerHz3748,
+        Theta = AbsolutePowerHz4960,
+        BandPowerRatios = PowerRatio
     }
 
 

@@ -7,7 +7,10 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         Power,
         Power1Hz,
         RelativePower,
-        PowerRatio
+        PowerRatio,
+        AbsolutePower = Power,
+        EEGGroup = Power1Hz,
+        PowerRatios = PowerRatio
     }
 
     /// <summary>
@@ -31,6 +34,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         [Description("Correct the outliers by looking at sub-groups horizontal and vertical.")]
         HorizontalVerticalGroups = 2,
         [Description("Correct the outliers by looking at the neighbors.")]
-        Neighbors = 3
+        Neighbors = 3,
+        Offset = 4
     }
 }
