@@ -53,7 +53,7 @@ namespace Program.Tests.Licence
             var text = fields.GetProperty("text")[0].GetString();
             Assert.Contains("Amplifier lost", text);
             Assert.Contains("Recording stopped.", text);
-            Assert.Contains("Version: 26.4.1", text);
+            Assert.Contains("Version: " + NordenixLogHelper.VersionNumber, text); // read once per process, from the first container that the helper meets
             Directory.Delete(folder, true);
         }
     }
