@@ -99,6 +99,8 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         DoubleBanana = DoubleBananaMontage,
         Monopolar = LinkedEars,
         ReferentialAveraged = AverageReference,
-        Referential = LinkedEars
+        Referential = LinkedEars,
+        History = LinkedEars,
+        EarlobeTotalAverage = LinkedEars,
     }
 }

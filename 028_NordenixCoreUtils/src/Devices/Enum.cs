@@ -24,7 +24,11 @@ namespace Nordenix.CoreUtils.Devices
         Playback,
         Nordenix,
         LSLSource,
+        NewNIDevice,
+        AlphaSendPRO,
         None = NoSelection,
         NordenixLsl = LSLSource,
+        NotSelected = NoSelection,
+        NI6210 = Nordenix,
     }
 }

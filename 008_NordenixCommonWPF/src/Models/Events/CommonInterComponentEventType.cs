@@ -48,6 +48,7 @@ namespace Nordenix.Common.WPF.Models.Events
         UpdatedRecordingPatientInformation,
         AddedPatient,
         DeletedPatient,
-        ChangedWorkspace
+        ChangedWorkspace,
+        Reinstate
     }
 }
