@@ -19,7 +19,7 @@ namespace Program.Tests.CoreDomain
         private static readonly List<string> Names = EEG1020Helper.NordenixChannelNames19.ToList();
 
         /// <summary>4 s of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
-        private static NFXDocument Recording()
+        internal static NFXDocument Recording()
         {
             var data = Names.Select((_, c) => Enumerable.Range(0, 4 * Rate)
                 .Select(i => (float)(10 * (c + 1) * Math.Sin(2 * Math.PI * (c + 1) * i / Rate))).ToArray()).ToList();
