@@ -1,6 +1,6 @@
 namespace Nordenix.CoreUtils.ERPProcessing
 {
-    public interface IERPStimulusPresenter
+    public interface IERPStimulusPresenter : Zalbezo.CascadeProcessing.Contracts.IStim
     {
         void Initialize();
         void SendWarning(bool visual, int warningStimIndex);
