@@ -148,10 +148,19 @@ namespace Nordenix.Feedback.Services
             NewFeedbackDataArrivedEvent?.Invoke(this, e);
         }
 
+        /// <summary>
+        /// An async void handler: nothing may escape it, so a failure to log is dropped.
+        /// </summary>
         private async void _controlOnTaskException(object sender, TaskExceptionEventArgs e)
         {
             RecordingErrorEvent?.Invoke(this, EventArgs.Empty);
-            await NordenixLogHelper.LogForDiagnosticsAsync(e.Ex, "Neurofeedback controller error", false, null, true);
+            try
+            {
+                await NordenixLogHelper.LogForDiagnosticsAsync(e.Ex, "Neurofeedback controller error", false, null, true);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public NFBState GetCurrentNFBState()

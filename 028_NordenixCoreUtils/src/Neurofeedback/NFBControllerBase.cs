@@ -269,7 +269,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
             {
                 realtimeStats.NormalizedFvHistory.Dequeue();
             }
-            MathHelpers.Clamp(normalizedMeasure, 0, 100);
+            normalizedMeasure = MathHelpers.Clamp(normalizedMeasure, 0, 100);
 
             var lst = new List<MeasureStatistics>(nMeasure);
 

@@ -84,7 +84,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 		}
 
 		/// <summary>
-		/// Builds one [min, max] row per measure and one MeasureParameters entry per measure, in
+		/// Builds one [min, max] pair per measure and one MeasureParameters entry per measure, in
 		/// feedback-then-measure order; _calcFeedback walks the same order and indexes both by that
 		/// running index.
 		/// </summary>
@@ -93,7 +93,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
 
 			int numMeasures = protocol.NTotalMeasures;
 
-			_baselineRangesArr = new double[numMeasures, 2];
+			// One row of Min,Max pairs in measure order, the layout ExtractBaselineRanges reads.
+			_baselineRangesArr = new double[1, 2 * numMeasures];
 
 			int nfb = protocol.Feedbacks.Count;
 
@@ -136,8 +137,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
 								minBand = 0;
 							}
 							double maxBand = meanOfBand + stdBand;
-							_baselineRangesArr[index, 0] = minBand;
-							_baselineRangesArr[index, 1] = maxBand;
+							_baselineRangesArr[0, 2 * index] = minBand;
+							_baselineRangesArr[0, 2 * index + 1] = maxBand;
 							_measureParameters.Add(mParameters);
 							break;
 
@@ -180,8 +181,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
 							var min = minBand2 / maxBand22;
 							var max = maxBand2 / minBand22;
 
-							_baselineRangesArr[index, 0] = min;
-							_baselineRangesArr[index, 1] = max;
+							_baselineRangesArr[0, 2 * index] = min;
+							_baselineRangesArr[0, 2 * index + 1] = max;
 							_measureParameters.Add(mParameters2);
 
 							break;

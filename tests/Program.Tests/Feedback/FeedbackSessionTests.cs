@@ -163,7 +163,8 @@ namespace Program.Tests.Feedback
                 WaitForState(states, NFBState.ReadyForFeedback, 30000);
                 var ranges = service.GetProtocolRanges()[0];
                 Assert.True(ranges[0].Min < ranges[0].Max && ranges[1].Min < ranges[1].Max);
-                Assert.Equal(20, service.GetFeedbackSamplingRate(), 6);
+                // One feedback value a chunk of 12 samples (48 ms, the whole-sample chunk nearest 50 ms).
+                Assert.Equal(SamplingRate / 12.0, service.GetFeedbackSamplingRate(), 6);
 
                 // Weak alpha: below the baseline range; then strong alpha: above it.
                 stream.AlphaAmplitude = 2;
