@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Nordenix.CoreUtils.Neurofeedback.Protocol
 {
@@ -16,11 +17,12 @@ namespace Nordenix.CoreUtils.Neurofeedback.Protocol
         public NFBProtocol Protocol { get; set; }
 
         /// <summary>
-        /// The channels that the protocol's measures use; empty while no protocol was read.
+        /// The channels that the protocol's surface measures use, each once; empty while no protocol
+        /// was read.
         /// </summary>
         public List<string> GetChannelList()
         {
-            return Protocol?.GetUsedChannelNames() ?? new List<string>();
+            return Protocol?.GetUsedChannelNames().Distinct().ToList() ?? new List<string>();
         }
     }
 }

@@ -24,6 +24,8 @@ namespace Program.Tests.Feedback
     /// A neurofeedback session as the program runs it: the recording service over an LSL EEG
     /// stream that the test plays, with the device service set to that stream.
     /// </summary>
+    // The session folder is one static of the program: its tests run one at a time.
+    [Collection("FeedbackSessionFolder")]
     public class FeedbackSessionTests
     {
         private const int SamplingRate = 250;
@@ -32,7 +34,7 @@ namespace Program.Tests.Feedback
         /// An EEG stream on O1 and O2 played in real time: a 10 Hz alpha whose amplitude the test
         /// sets, slowly modulated so that the baseline has a spread, and a steady 6 Hz theta.
         /// </summary>
-        private sealed class AlphaStream : IDisposable
+        internal sealed class AlphaStream : IDisposable
         {
             private readonly liblsl.StreamOutlet _outlet;
             private readonly Thread _thread;
@@ -40,12 +42,14 @@ namespace Program.Tests.Feedback
             public volatile float AlphaAmplitude = 10;
             public LSLStreamInfo Info { get; }
 
-            public AlphaStream()
+            public AlphaStream(Action<liblsl.XMLElement> describe = null)
             {
                 Info = LSLStreamInfo.Factory2Channel();
                 Info.Name = "FeedbackTest-" + Guid.NewGuid();
                 Info.Description.Channels = new[] { new EEGChannel { Label = "O1" }, new EEGChannel { Label = "O2" } };
-                _outlet = new liblsl.StreamOutlet(Info.ToInletInfo());
+                var outletInfo = Info.ToInletInfo();
+                describe?.Invoke(outletInfo.desc());
+                _outlet = new liblsl.StreamOutlet(outletInfo);
                 _thread = new Thread(_play) { IsBackground = true };
                 _thread.Start();
             }
@@ -118,7 +122,7 @@ namespace Program.Tests.Feedback
             SessionRecordingLengthSec = 120
         };
 
-        private static FeedbackRecordingService LiveService(AlphaStream stream)
+        internal static FeedbackRecordingService LiveService(AlphaStream stream)
         {
             var deviceService = new FeedbackDeviceService(new NordenixGetConnections());
             deviceService.SetSelectedStreamDevices(new List<LSLStreamInfo> { stream.Info }, stream.Info);
@@ -126,7 +130,7 @@ namespace Program.Tests.Feedback
             return new FeedbackRecordingService(deviceService, new FeedbackDataProcessingService(), new XmlNFBProtocolService());
         }
 
-        private static void WaitForState(BlockingCollection<NFBState> states, NFBState wanted, int timeoutMs)
+        internal static void WaitForState(BlockingCollection<NFBState> states, NFBState wanted, int timeoutMs)
         {
             var clock = Stopwatch.StartNew();
             while (clock.ElapsedMilliseconds < timeoutMs)
