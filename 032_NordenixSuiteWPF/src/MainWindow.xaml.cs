@@ -50,7 +50,6 @@ using Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison;
 using Velopack;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.DataTypes.Results;
-using Zalbezo.Common.WPF.Controls.Windows.MessageBox;
 using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.CoreUtils;
@@ -330,8 +329,9 @@ namespace Nordenix.Suite.WPF
                 {
                     new ExceptionLogger(SuiteAppResourcesController.AppName).LogException(e);
                 },
-                mutex: "ExceptionLogMutex",
-                millisecondsTimeout: 2500);
+                exceptionAction: null,
+                mutexName: "ExceptionLogMutex",
+                timeOut: 2500);
         }
 
         /// <summary>
@@ -1057,8 +1057,9 @@ namespace Nordenix.Suite.WPF
                 {
                     new ExceptionLogger(SuiteAppResourcesController.AppName).LogException(ex);
                 },
-                mutex: "ExceptionLogMutex",
-                millisecondsTimeout: 2500);
+                exceptionAction: null,
+                mutexName: "ExceptionLogMutex",
+                timeOut: 2500);
         }
 
         /// <summary>
@@ -1120,7 +1121,7 @@ namespace Nordenix.Suite.WPF
         private async Task<bool> _prepareAIReportAsync(AIReportViewModelBase vm, string reportName)
         {
             var messageBoxService = ContainerLocator.Current.Resolve<IMessageBoxService>();
-            var busyIndicator = _busyIndicatorService.InitBusyIndicator(makeVisible: false, beIndependent: false);
+            var busyIndicator = _busyIndicatorService.InitBusyIndicator();
 
             try
             {

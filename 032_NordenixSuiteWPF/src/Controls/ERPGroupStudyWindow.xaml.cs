@@ -1,6 +1,4 @@
 using System.Windows;
-using Nordenix.Common.WPF.Controls.Behaviors;
-using Nordenix.Common.WPF.Events;
 using Nordenix.Common.WPF.Views.Reports;
 using MelroTor.Data.Entities;
 using MelroTor.Persistence;

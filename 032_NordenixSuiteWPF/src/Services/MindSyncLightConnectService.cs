@@ -13,6 +13,7 @@ namespace Nordenix.Suite.WPF.Services
     public class MindSyncLightConnectService
     {
         public const string AppName = "MindSyncLight-Connect";
+        public const string DisplayName = "MindSyncLight Connect";
         public const string ProcessName = "MindSyncLight-Connect";
         public const string ExeName = AppName + ".exe";
         public const string LauncherExeName = "MindSyncLight Connect.exe";

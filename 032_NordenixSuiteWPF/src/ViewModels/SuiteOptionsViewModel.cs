@@ -7,16 +7,10 @@ using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Models;
 using Nordenix.Common.WPF.Models.Events;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using Nordenix.Common.WPF.Models.ViewResources;
 using Nordenix.Common.WPF.ViewModels.Options;
 using MelroTor.WPF.Controllers;
 using MelroTor.WPF.ViewModels.Base;
-using MelroTor.WPF.Views.Dialogs;
 using Nordenix.Feedback.Controllers;
-using Nordenix.Feedback.WPF.Models.Enums;
-using Nordenix.Feedback.WPF.ViewModels;
-using Nordenix.Feedback.WPF.Views.Dialogs;
-using Nordenix.Feedback.WPF.Views.Workspaces;
 using Nordenix.Suite.WPF.Models;
 using Nordenix.Suite.WPF.Models.ViewManagers;
 using Nordenix.Suite.WPF.ViewModels;
@@ -33,8 +27,6 @@ using System.Windows;
 using Zalbezo.CoreUtils.Matlab;
 using Nordenix.Common.Scenarios.Controllers;
 using SelbeLor.Controllers;
-using Nordenix.Feedback.WPF.Views.Options;
-using Nordenix.Suite.WPF.Views.Options;
 
 namespace Nordenix.Suite.WPF.ViewModels
 {

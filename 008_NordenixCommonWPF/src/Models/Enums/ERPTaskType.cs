@@ -10,6 +10,8 @@ namespace Nordenix.Common.WPF.Models.Enums
     {
         [Description("Audio")] Audio = (1<<0),
         [Description("Visual")] Visual = (1<<1), 
-        [Description("Audio/Visual")] Mixed = 3
+        [Description("Audio/Visual")] Mixed = 3,
+        [Description("Oddball")] Oddball = 4,
+        [Description("Go")] Go = 8
     }
 }

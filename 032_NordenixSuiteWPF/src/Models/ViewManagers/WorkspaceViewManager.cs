@@ -1,3 +1,4 @@
+using System.IO;
 using Nordenix.Common.WPF.Models.DocumentManagers;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
 using Nordenix.Common.WPF.Models.Dtos.Patients;
