@@ -74,7 +74,8 @@ namespace Nordenix.Common.Scenarios.Helpers
             return sb.ToString();
         }
 
-        public static async Task LogForDiagnosticsAsync(Exception ex, string msg, bool throwInDebugMode = true, List<string>? logFilePaths = null, bool addLicenseInfo = true)
+        public static async Task LogForDiagnosticsAsync(Exception ex, string msg, bool throwInDebugMode = true, List<string>? logFilePaths = null, bool addLicenseInfo = true,
+            bool bCopyLogFilesToErrorLog = false, bool showLogFolder = false)
         {
             try
             {

@@ -34,7 +34,8 @@ namespace Nordenix.Common.WPF.Models.Events
         MediaChanged,
         StopMedia,
         Navigate,
-        NavigationComplete
+        NavigationComplete,
+        InvalidatePage
     }
 
     /// <summary>
