@@ -614,15 +614,14 @@ namespace Nordenix.CoreUtils.NFFile
                         continue;
                     }
 
-                    // A marker that runs past the window is clipped to indexMax. Its onset is
-                    // measured from sample 0, not from indexMin.
+                    // A marker that runs past the window is clipped to indexMax.
                     if (marker.Start >= indexMin && marker.End > indexMax)
                     {
                         recordTALList.Add(new TimeStampedAnnotationsList
                         {
                             Annotations = new List<string> {DocumentSummary.MarkerLabels[marker.LabelIndex].Name},
                             Duration = (indexMax - marker.Start) / samplingRate,
-                            Onset = marker.Start / samplingRate
+                            Onset = (marker.Start - indexMin) / samplingRate
                         });
                         continue;
                     }

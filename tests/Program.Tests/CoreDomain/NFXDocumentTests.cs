@@ -18,10 +18,10 @@ namespace Program.Tests.CoreDomain
         private const int Rate = 256;
         private static readonly List<string> Names = EEG1020Helper.NordenixChannelNames19.ToList();
 
-        /// <summary>4 s of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
-        private static NFXDocument Recording()
+        /// <summary>4 s (or more) of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
+        private static NFXDocument Recording(int seconds = 4)
         {
-            var data = Names.Select((_, c) => Enumerable.Range(0, 4 * Rate)
+            var data = Names.Select((_, c) => Enumerable.Range(0, seconds * Rate)
                 .Select(i => (float)(10 * (c + 1) * Math.Sin(2 * Math.PI * (c + 1) * i / Rate))).ToArray()).ToList();
             var summary = new NFSummary(true)
             {
@@ -115,6 +115,50 @@ namespace Program.Tests.CoreDomain
                 Assert.Equal((2 * Rate, 3 * Rate - 1), (marker.Start, marker.End));
             }
             finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void CroppedEdfExportShiftsTheMarkersIntoItsWindow()
+        {
+            var document = Recording(8);
+            document.DocumentAnnotations.NFMarkers.Add(new NFMarker2 { LabelIndex = 1, Start = Rate / 2, End = 3 * Rate / 2 });
+            document.DocumentAnnotations.NFMarkers.Add(new NFMarker2 { LabelIndex = 1, Start = 9 * Rate / 2, End = 6 * Rate });
+            var path = TempFile(".edf");
+            try
+            {
+                // Seconds 1 to 5 (one EDF record): markers over 0.5-1.5 s, 2-3 s and 4.5-6 s fall at 0, 1 and 3.5 s of it.
+                var result = document.ExportToEDF(new NFXExportSettings { FilePath = path, IndexMin = Rate, IndexMax = 5 * Rate }, null);
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                Assert.Equal(4 * Rate, read.RecordingData.CurrentChunk.Channels[0].Data.Length);
+                Assert.Equal(new[] { 0, Rate, 7 * Rate / 2 }, read.DocumentAnnotations.NFMarkers.Select(m => m.Start).OrderBy(s => s));
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void XdfExportOfSelectedMarkersJoinsTheirSpansWithABoundary()
+        {
+            var document = Recording();
+            document.DocumentAnnotations.NFMarkers.Insert(0, new NFMarker2 { LabelIndex = 1, Start = 0, End = Rate - 1 });
+            var path = TempFile(".xdf");
+            try
+            {
+                var result = document.ExportToXDF(new NFXExportSettings { FilePath = path, IndexMin = -1, SelectedMarkerLabels = new List<int> { 1 } }, null);
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                var raw = document.GetUnMontagedData()[0];
+                Assert.Equal(raw.Take(Rate).Concat(raw.Skip(2 * Rate).Take(Rate)), read.RecordingData.CurrentChunk.Channels[0].Data.Select(v => Math.Round(v, 9)), new Tolerance());
+                var boundary = Assert.Single(read.DocumentAnnotations.NFMarkers);
+                Assert.Equal(Rate, boundary.Start);
+            }
+            finally { File.Delete(path); }
+        }
+
+        private class Tolerance : IEqualityComparer<double>
+        {
+            public bool Equals(double x, double y) => Math.Abs(x - y) < 1e-3;
+            public int GetHashCode(double obj) => 0;
         }
 
         [Fact]
