@@ -4,12 +4,15 @@ using System.IO;
 using System.Linq;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.NFFile;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Enums;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Recording;
+using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
+using Zalbezo.Common.Services.DSP;
 
 namespace Program.Tests.CoreDomain
 {
@@ -183,6 +186,29 @@ namespace Program.Tests.CoreDomain
                 int fp1 = Names.IndexOf("Fp1"), fz = Names.IndexOf("Fz");
                 for (var i = 0; i < 4 * Rate; i += 37)
                     Assert.Equal(raw[fp1][i] - raw[fz][i], chunk.Channels[0].Data[i], 3);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void FilteredExportFiltersACopyOfTheRecording()
+        {
+            var document = Recording(8);
+            var path = TempFile(".xdf");
+            try
+            {
+                // A 0.5-5 Hz band pass as the export dialog sets it, through the programs' DSP service.
+                var settings = new NFXExportSettings
+                {
+                    FilePath = path, IndexMin = -1, FilteringSettings = new BasicFilteringOptions(NotchType.None, true, 0.5, 5, false, 1, false),
+                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.Channel }
+                };
+                Assert.True(document.ExportToXDF(settings, new ADSPService()).IsSuccessful);
+                var filtered = new NordenixDocumentReader().CreateFromFilePath(path).RecordingData.CurrentChunk;
+                double Rms(double[] v) => Math.Sqrt(v.Skip(4 * Rate).Average(x => x * x)); // after the filters settle
+                Assert.InRange(Rms(filtered.Channels[1].Data) / (20 / Math.Sqrt(2)), 0.8, 1.1); // 2 Hz passes
+                Assert.InRange(Rms(filtered.Channels[18].Data) / (190 / Math.Sqrt(2)), 0, 0.05); // 19 Hz does not
+                Assert.Equal(Recording(8).GetOriginalDataFloat(), document.GetOriginalDataFloat());
             }
             finally { File.Delete(path); }
         }
