@@ -34,6 +34,17 @@ namespace Program.Tests.CoreDomain
             Assert.True(EngineKit.WaitFor(() => controller.GetState() == state, 20000), $"state {controller.GetState()}, expected {state}");
 
         [Fact]
+        public void SourceIsSetUpOnlyOnceUntilItIsReady()
+        {
+            var player = new CommonSampleRateRecordingPlayer(AlphaRecording(), new RecordingPlayerSettings { PlayBackSpeed = 1 });
+            using var controller = new NFBControllerLight(player);
+            controller.SetupSource(Rate, EEG1020Helper.NordenixChannelNames19, EngineKit.TempFolder());
+            Assert.Equal(NFBState.SettingSourceInfo, controller.GetState()); // until data comes in
+            Assert.Equal("NFBController is not in idle or ready for baseline/feedback state.",
+                Assert.Throws<Exception>(() => controller.SetupSource(Rate, EEG1020Helper.NordenixChannelNames19, EngineKit.TempFolder())).Message);
+        }
+
+        [Fact]
         public void AlphaProtocolGivesFeedbackOnceAlphaRisesAboveItsBaselineRange()
         {
             var folder = EngineKit.TempFolder();
