@@ -10,7 +10,6 @@ using Nordenix.Common.Cloud.Dtos;
 using Nordenix.Common.Cloud.Enums;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.Common.WPF.Consts;
-using Nordenix.Common.WPF.Extensions.File;
 using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Models.AIProfilingReport;
 using Nordenix.Common.WPF.Models.AIReportComparison;
@@ -654,10 +653,10 @@ public class AIProfilingReportHelper
             await ReportHelper.SaveHeadlessHeadMaps(
                 includeZScore: zScoreAvailabilityForSelectedParameters,
                 channelViewType,
-                headMapDataDto: headMapDataList,
-                reportPath: CommonPathConst.ReportDirPath(nfxFilePath),
-                legendBoxFolderPath: CommonPathConst.ReportZScoreLegendBoxFolderPath(nfxFilePath),
-                legendBoxPath: CommonPathConst.ReportZScoreLegendBoxPath(nfxFilePath),
+                headMapDataList: headMapDataList,
+                reportDirPath: CommonPathConst.ReportDirPath(nfxFilePath),
+                legendBoxfolderPath: CommonPathConst.ReportZScoreLegendBoxFolderPath(nfxFilePath),
+                legendBoxfileName: CommonPathConst.ReportZScoreLegendBoxPath(nfxFilePath),
                 settingsService.ZScoreRange,
                 settingsService.ZScoreNormalRange,
                 settingsService.ZScoreNormalRangeColor

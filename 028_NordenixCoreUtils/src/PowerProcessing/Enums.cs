@@ -31,13 +31,15 @@ namespace Nordenix.CoreUtils.PowerProcessing
         [Description("Free Selection")]
         FreeSelection = 1,
         [Description("Selected Markers")]
-        SelectedMarkers = 2
+        SelectedMarkers = 2,
+        MedianAnalysis = WholeData
     }
 
     public enum EvaluationGeneralResultType
     {
         AgeTooLow = 0,
-        Calculated = 1
+        Calculated = 1,
+        RecordingError = 2
 
     }
 
@@ -59,7 +61,15 @@ namespace Nordenix.CoreUtils.PowerProcessing
         [Description("49-60 Hz Absolute Power Data ")]
         AbsolutePowerHz4960 = 5,
         RelativePower = 6,
-        PowerRatio = 7
+        PowerRatio = 7,
+        AbsolutePower = AbsolutePowerBand,
+        AbsolutePower1Hz = AbsolutePowerHz0112,
+        AlphaPowerAsClassicPeak = AbsolutePowerHz0112,
+        AlphaPower = AbsolutePowerHz1324,
+        Beta = AbsolutePowerHz2536,
+        Gamma = AbsolutePowerHz3748,
+        Theta = AbsolutePowerHz4960,
+        BandPowerRatios = PowerRatio
     }
 
 

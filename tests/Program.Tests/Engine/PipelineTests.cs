@@ -49,7 +49,9 @@ namespace Program.Tests.Engine
             var recordingPath = Path.Combine(dir, "recording.txt");
             File.WriteAllText(recordingPath, recording.ToString());
 
-            var player = new FilePlayerSourceBlockSettings { ASCIISampleRate = 256, FilePath = recordingPath, Loop = false, PlayBackSpeed = 4 };
+            // The player starts 300 ms after the controller is made, whether or not the blocks run yet; at normal
+            // speed a slow start under load leaves the recording playing when the blocks start.
+            var player = new FilePlayerSourceBlockSettings { ASCIISampleRate = 256, FilePath = recordingPath, Loop = false, PlayBackSpeed = 1 };
             player.ProcessFilePath();
             var diagram = Chain("Chain test",
                 player,
@@ -70,6 +72,28 @@ namespace Program.Tests.Engine
             var lastSpectrum = rows.Skip(rows.Count - 128).ToList();
             Assert.Equal(10, Enumerable.Range(0, 128).OrderByDescending(bin => lastSpectrum[bin][0]).First());
             Assert.Equal(30, Enumerable.Range(0, 128).OrderByDescending(bin => lastSpectrum[bin][1]).First());
+        }
+
+        [Fact]
+        public void ABlockWithAStartDelayJoinsTheRunningChainLaterInStep()
+        {
+            var indicator = new Indicator();
+            var diagram = Chain("Delayed",
+                new SinusoidalSourceSettings { SamplingRate = 100, Frequency = 2, Amplitude = 1, ChannelCount = 1 },
+                new ArrayViewBlockSettings { Scale = 1, StartDelay = 1000 });
+            var controller = new ProcessingController(diagram, EngineKit.Services(), indicator);
+            controller.Start();
+            try
+            {
+                // The delay is checked every 500 ms, so the view starts about 1 s in, at the chunk index the source has reached.
+                System.Threading.Thread.Sleep(600);
+                Assert.DoesNotContain(indicator.Data, d => d.BlockId == 1);
+                Assert.True(EngineKit.WaitFor(() => indicator.Data.Count(d => d.BlockId == 1) >= 10));
+            }
+            finally
+            {
+                controller.Stop();
+            }
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.Contract
         Notch60Hz,
         V60 = Notch60Hz,
         PowerLineNotch = Notch60Hz,
+        Automatic = PowerLineNotch,
         Lp = None
     }
 }
