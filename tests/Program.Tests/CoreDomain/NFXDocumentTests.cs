@@ -22,7 +22,7 @@ namespace Program.Tests.CoreDomain
         private static readonly List<string> Names = EEG1020Helper.NordenixChannelNames19.ToList();
 
         /// <summary>4 s (or more) of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
-        private static NFXDocument Recording(int seconds = 4)
+        internal static NFXDocument Recording(int seconds = 4)
         {
             var data = Names.Select((_, c) => Enumerable.Range(0, seconds * Rate)
                 .Select(i => (float)(10 * (c + 1) * Math.Sin(2 * Math.PI * (c + 1) * i / Rate))).ToArray()).ToList();
