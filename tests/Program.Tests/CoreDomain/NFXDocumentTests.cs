@@ -4,12 +4,15 @@ using System.IO;
 using System.Linq;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.NFFile;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Enums;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Recording;
+using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
+using Zalbezo.Common.Services.DSP;
 
 namespace Program.Tests.CoreDomain
 {
@@ -18,10 +21,10 @@ namespace Program.Tests.CoreDomain
         private const int Rate = 256;
         private static readonly List<string> Names = EEG1020Helper.NordenixChannelNames19.ToList();
 
-        /// <summary>4 s of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
-        internal static NFXDocument Recording()
+        /// <summary>4 s (or more) of 19 channels, channel c a sine of (c + 1) Hz and 10 (c + 1) uV, one "Eyes" marker over second 2.</summary>
+        internal static NFXDocument Recording(int seconds = 4)
         {
-            var data = Names.Select((_, c) => Enumerable.Range(0, 4 * Rate)
+            var data = Names.Select((_, c) => Enumerable.Range(0, seconds * Rate)
                 .Select(i => (float)(10 * (c + 1) * Math.Sin(2 * Math.PI * (c + 1) * i / Rate))).ToArray()).ToList();
             var summary = new NFSummary(true)
             {
@@ -118,6 +121,50 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
+        public void CroppedEdfExportShiftsTheMarkersIntoItsWindow()
+        {
+            var document = Recording(8);
+            document.DocumentAnnotations.NFMarkers.Add(new NFMarker2 { LabelIndex = 1, Start = Rate / 2, End = 3 * Rate / 2 });
+            document.DocumentAnnotations.NFMarkers.Add(new NFMarker2 { LabelIndex = 1, Start = 9 * Rate / 2, End = 6 * Rate });
+            var path = TempFile(".edf");
+            try
+            {
+                // Seconds 1 to 5 (one EDF record): markers over 0.5-1.5 s, 2-3 s and 4.5-6 s fall at 0, 1 and 3.5 s of it.
+                var result = document.ExportToEDF(new NFXExportSettings { FilePath = path, IndexMin = Rate, IndexMax = 5 * Rate }, null);
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                Assert.Equal(4 * Rate, read.RecordingData.CurrentChunk.Channels[0].Data.Length);
+                Assert.Equal(new[] { 0, Rate, 7 * Rate / 2 }, read.DocumentAnnotations.NFMarkers.Select(m => m.Start).OrderBy(s => s));
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void XdfExportOfSelectedMarkersJoinsTheirSpansWithABoundary()
+        {
+            var document = Recording();
+            document.DocumentAnnotations.NFMarkers.Insert(0, new NFMarker2 { LabelIndex = 1, Start = 0, End = Rate - 1 });
+            var path = TempFile(".xdf");
+            try
+            {
+                var result = document.ExportToXDF(new NFXExportSettings { FilePath = path, IndexMin = -1, SelectedMarkerLabels = new List<int> { 1 } }, null);
+                Assert.True(result.IsSuccessful, result.Exception?.ToString());
+                var read = new NordenixDocumentReader().CreateFromFilePath(path);
+                var raw = document.GetUnMontagedData()[0];
+                Assert.Equal(raw.Take(Rate).Concat(raw.Skip(2 * Rate).Take(Rate)), read.RecordingData.CurrentChunk.Channels[0].Data.Select(v => Math.Round(v, 9)), new Tolerance());
+                var boundary = Assert.Single(read.DocumentAnnotations.NFMarkers);
+                Assert.Equal(Rate, boundary.Start);
+            }
+            finally { File.Delete(path); }
+        }
+
+        private class Tolerance : IEqualityComparer<double>
+        {
+            public bool Equals(double x, double y) => Math.Abs(x - y) < 1e-3;
+            public int GetHashCode(double obj) => 0;
+        }
+
+        [Fact]
         public void MontagedXdfExportReadsBackAsBipolarChannels()
         {
             var path = TempFile(".xdf");
@@ -139,6 +186,29 @@ namespace Program.Tests.CoreDomain
                 int fp1 = Names.IndexOf("Fp1"), fz = Names.IndexOf("Fz");
                 for (var i = 0; i < 4 * Rate; i += 37)
                     Assert.Equal(raw[fp1][i] - raw[fz][i], chunk.Channels[0].Data[i], 3);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void FilteredExportFiltersACopyOfTheRecording()
+        {
+            var document = Recording(8);
+            var path = TempFile(".xdf");
+            try
+            {
+                // A 0.5-5 Hz band pass as the export dialog sets it, through the programs' DSP service.
+                var settings = new NFXExportSettings
+                {
+                    FilePath = path, IndexMin = -1, FilteringSettings = new BasicFilteringOptions(NotchType.None, true, 0.5, 5, false, 1, false),
+                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.Channel }
+                };
+                Assert.True(document.ExportToXDF(settings, new ADSPService()).IsSuccessful);
+                var filtered = new NordenixDocumentReader().CreateFromFilePath(path).RecordingData.CurrentChunk;
+                double Rms(double[] v) => Math.Sqrt(v.Skip(4 * Rate).Average(x => x * x)); // after the filters settle
+                Assert.InRange(Rms(filtered.Channels[1].Data) / (20 / Math.Sqrt(2)), 0.8, 1.1); // 2 Hz passes
+                Assert.InRange(Rms(filtered.Channels[18].Data) / (190 / Math.Sqrt(2)), 0, 0.05); // 19 Hz does not
+                Assert.Equal(Recording(8).GetOriginalDataFloat(), document.GetOriginalDataFloat());
             }
             finally { File.Delete(path); }
         }
