@@ -43,6 +43,11 @@ namespace Nordenix.Common.CascadeProcessing
         Small,
         Medium,
         Large,
+        Unknown,
+        Both = ViewAAndB,
+        EEG1 = ViewA,
+        View20_10 = ViewA,
+        All = ViewRaw,
         View19A = ViewA,
         View18B = ViewB,
         ViewQ21 = ViewAAndB,
@@ -55,6 +60,5 @@ namespace Nordenix.Common.CascadeProcessing
         Nordenix19Map = ViewA,
         Nordenix18BMap = ViewB,
         Nordenix37Map = ViewAAndB,
-        Both = ViewAAndB
     }
 }

@@ -27,6 +27,7 @@ namespace Nordenix.CoreUtils.Devices
         NewNIDevice,
         AlphaSendPRO,
         None = NoSelection,
+        NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,
     }
