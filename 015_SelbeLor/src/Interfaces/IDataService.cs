@@ -57,6 +57,6 @@ namespace SelbeLor.Interfaces
         /// </summary>
         void SetVideoPath(ERPTaskType erpTaskType, string videoPath, double offset); 
         Nordenix.CoreUtils.NFFile.PatientInformation GetPatientInformation();
-        void SetPatient(Common.WPF.Models.Dtos.Patients.PatientDto patientDto);
+        void SetPatient(Nordenix.Common.WPF.Models.Dtos.Patients.PatientDto patientDto);
     }
 }

@@ -79,9 +79,9 @@ namespace SelbeLor.Services
                 FullName = sessionData.PatientInformation.FirstName + " " + sessionData.PatientInformation.LastName,
                 DateOfBirth = sessionData.PatientInformation.DateOfBirth,
                 IsResolved = true,
-                AudioTaskStudy = _taskStudyFromSessionData(sessionData, Common.WPF.Models.Enums.ERPTaskType.Audio),
-                VisualTaskStudy = _taskStudyFromSessionData(sessionData, Common.WPF.Models.Enums.ERPTaskType.Visual),
-                MixedTaskStudy = _taskStudyFromSessionData(sessionData, Common.WPF.Models.Enums.ERPTaskType.Mixed)
+                AudioTaskStudy = _taskStudyFromSessionData(sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio),
+                VisualTaskStudy = _taskStudyFromSessionData(sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual),
+                MixedTaskStudy = _taskStudyFromSessionData(sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed)
             };
             return sessionStudy;
         }
@@ -90,13 +90,13 @@ namespace SelbeLor.Services
         /// Turns one task summary into counts, reaction time statistics and accuracy; returns null
         /// when the summary is missing.
         /// </summary>
-        private TaskStudy? _taskStudyFromSessionData(SessionData sessionData, Common.WPF.Models.Enums.ERPTaskType taskType)
+        private TaskStudy? _taskStudyFromSessionData(SessionData sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType taskType)
         {
             // Any type other than Visual or Audio maps to the mixed summary.
             var taskSummary = taskType switch
             {
-                Common.WPF.Models.Enums.ERPTaskType.Visual => sessionData.VisualTaskSummary,
-                Common.WPF.Models.Enums.ERPTaskType.Audio => sessionData.AudioTaskSummary,
+                Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual => sessionData.VisualTaskSummary,
+                Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio => sessionData.AudioTaskSummary,
                 _ => sessionData.MixedTaskSummary
             };
 
@@ -135,7 +135,7 @@ namespace SelbeLor.Services
 
             // Only the mixed task gets per-modality figures, split on IsStimVisual, with each
             // percentage taken over that modality's trials alone.
-            if (taskType == Common.WPF.Models.Enums.ERPTaskType.Mixed)
+            if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed)
             {
                 // generate audio stats
                 taskStudy.AverageReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
@@ -195,16 +195,16 @@ namespace SelbeLor.Services
         /// Finds one cleaned EEG set per session for the given stimulus and go/no-go condition;
         /// sessions with no match are skipped, so the result can be shorter than the session count.
         /// </summary>
-        public List<string> TryToFindCleanSetFiles(Common.WPF.Models.Enums.ERPTaskType taskType, Common.WPF.Models.Enums.ERPTaskType? subTaskType, bool go)
+        public List<string> TryToFindCleanSetFiles(Nordenix.Common.WPF.Models.Enums.ERPTaskType taskType, Nordenix.Common.WPF.Models.Enums.ERPTaskType? subTaskType, bool go)
         {
             int numSessions = _studyDocument.FilePaths.Count;
 
             string taskStorage = "";
             // For a mixed task the sub-task chooses the folder; a mixed task with no audio or
             // visual sub-task throws.
-            if (taskType == Common.WPF.Models.Enums.ERPTaskType.Audio || (taskType == Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Common.WPF.Models.Enums.ERPTaskType.Audio))
+            if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio || (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio))
                 taskStorage = go ? "AudStimGO22" : "AudStimNO23";
-            else if (taskType == Common.WPF.Models.Enums.ERPTaskType.Visual || (taskType == Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Common.WPF.Models.Enums.ERPTaskType.Visual))
+            else if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual || (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual))
                 taskStorage = go ? "VisStimGO32" : "VisStimNO33";
             else
                 throw new Exception("unresolved task type");

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SelbeLor.Models;
-using SelbeLor.Models.Scenarios.Definitions;
 
 namespace SelbeLor.UserControls;
 

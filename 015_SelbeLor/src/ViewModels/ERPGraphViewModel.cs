@@ -14,7 +14,6 @@ using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
 using Nordenix.Common.License;
 using Nordenix.Common.WPF.Interfaces;
-using Nordenix.Common.WPF.Models.EEGEvent;
 using Nordenix.Common.WPF.Models.Enums;
 using Nordenix.Common.WPF.Models.Events;
 using Nordenix.CoreUtils.DataProcessing;

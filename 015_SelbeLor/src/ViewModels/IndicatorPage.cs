@@ -21,7 +21,6 @@ using Nordenix.CoreUtils.ERPProcessing;
 using Nordenix.CoreUtils.LiveRecording;
 using MelroTor.Presenter.Interfaces;
 using MelroTor.Scenarios.Models;
-using MelroTor.Scenarios.Models.ScenarioOptionsModels;
 using SelbeLor.Helper;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.Common.DataTypes.Enums;

@@ -6,7 +6,6 @@ using System.Windows;
 using Nordenix.Common.License;
 using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.Scenarios.Models.Enums;
-using Nordenix.Common.WPF.Extensions;
 using Nordenix.Common.WPF.Models.Events;
 using Nordenix.Common.WPF.Models.Enums;
 using Nordenix.CoreUtils.Devices;

@@ -8,7 +8,6 @@ using Prism.Ioc;
 using Prism.Regions;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using SelbeLor.Interfaces;
-using MelroTor.Presenter.Services;
 
 namespace SelbeLor.ViewModels
 {

@@ -6,12 +6,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Nordenix.CoreUtils.Devices;
 using Nordenix.CoreUtils.ERPProcessing;
-using Nordenix.CoreUtils.Helpers.File;
 using Nordenix.CoreUtils.LiveRecording;
 using Nordenix.CoreUtils.Models.Enums;
 using Nordenix.Common.WPF;
 using Nordenix.Common.WPF.Models.Enums;
-using Nordenix.Common.WPF.ViewModels.Media.Base;
 using MelroTor.Scenarios.Models;
 using Nordenix.Common.CascadeProcessing.ERP;
 using Nordenix.Common.Scenarios.Models.Enums;
@@ -34,7 +32,6 @@ using Zalbezo.Common.DataTypes.Devices.Nordenix;
 using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.Common.ViewModels;
 using System.IO;
-using MelroTor.Persistence.FileOperations;
 using SelbeLor.Helper;
 
 namespace SelbeLor.ViewModels

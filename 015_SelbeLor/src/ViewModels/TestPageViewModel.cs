@@ -1,4 +1,3 @@
-using SelbeLor.UserControls.Main.Settings.Display;
 using SelbeLor.UserControls.TestControls;
 using Nordenix.Common.Scenarios.Models.Enums;
 using Prism.Mvvm;

@@ -1,5 +1,4 @@
 using Nordenix.Common.WPF.Interfaces;
-using Nordenix.Common.WPF.Model;
 using SelbeLor.ViewModels;
 using Prism.Ioc;
 using System.Windows;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Nordenix.Common.WPF.Model;
 using SelbeLor.ViewModels;
 
 namespace SelbeLor.Views

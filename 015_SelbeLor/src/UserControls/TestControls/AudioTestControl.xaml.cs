@@ -1,4 +1,3 @@
-using SelbeLor.ViewModels.MainStructure;
 using System.Windows;
 using System.Windows.Controls;
 

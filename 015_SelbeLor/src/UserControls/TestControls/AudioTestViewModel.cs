@@ -9,7 +9,6 @@ using System.Media;
 using System.Windows;
 using Microsoft.Win32;
 using Nordenix.CoreUtils;
-using Nordenix.CoreUtils.Extensions;
 using Nordenix.Common.WPF.Interfaces;
 
 
@@ -18,8 +17,6 @@ using Nordenix.Common.WPF.Interfaces;
 
 
 using SelbeLor.Controllers;
-using SelbeLor.ViewModels.Common;
-using SelbeLor.ViewModels.MainStructure;
 using Nordenix.Common.Scenarios.Models.Enums;
 
 namespace SelbeLor.UserControls.TestControls;

@@ -1,6 +1,5 @@
 using Nordenix.Common.WPF.ViewModels.Base;
 using Nordenix.Common.WPF.Models.Events;
-using Nordenix.Common.WPF.Models.Events.Base.CommonMessage;
 using Nordenix.Arction.Control.Models.Dtos.ChartStyles;
 
 namespace SelbeLor.ViewModels.EEGPlot;

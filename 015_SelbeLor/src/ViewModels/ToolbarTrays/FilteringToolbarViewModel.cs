@@ -16,11 +16,8 @@ using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
 using Zalbezo.CoreUtils.SignalProcessing;
 using Zalbezo.CoreUtils.Helpers;
 using Nordenix.Common.WPF.ViewModels.Base;
-using Nordenix.Common.WPF.Models.ViewComponents.Base;
 using Nordenix.Common.WPF.Models.ViewManagers;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
-using Nordenix.Common.WPF.SessionLoader.Models;
-using Nordenix.Common.WPF.Models.Events.Base.CommonMessage;
 using MelroTor.Presenter.Interfaces;
 
 namespace SelbeLor.ViewModels.ToolbarTrays;
