@@ -57,7 +57,8 @@ namespace SelbeLor.Services
                 filterSettings.FMin,
                 filterSettings.FMax,
                 true,
-                filterSettings.NotchBandwidth
+                filterSettings.NotchBandwidth,
+                false
                 );
 
             // Every new instance starts from an average-by-referential montage that shows all

@@ -178,15 +178,15 @@ namespace SelbeLor.ViewModels
         {
             AudioTaskStimEnable = new TaskStimEnable()
             {
-                EnabledWaitStimulations = SettingsService.GetEnabledStims(false, Common.Scenarios.Models.Enums.StimType.WAITING).ToArray(),
-                EnabledGoStimulations = SettingsService.GetEnabledStims(false, Common.Scenarios.Models.Enums.StimType.GO).ToArray(),
-                EnabledNoGoStimulations = SettingsService.GetEnabledStims(false, Common.Scenarios.Models.Enums.StimType.NOGO).ToArray()
+                EnabledWaitStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.WAITING).ToArray(),
+                EnabledGoStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.GO).ToArray(),
+                EnabledNoGoStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.NOGO).ToArray()
             },
             VisualStimEnable = new TaskStimEnable()
             {
-                EnabledWaitStimulations = SettingsService.GetEnabledStims(true, Common.Scenarios.Models.Enums.StimType.WAITING).ToArray(),
-                EnabledGoStimulations = SettingsService.GetEnabledStims(true, Common.Scenarios.Models.Enums.StimType.GO).ToArray(),
-                EnabledNoGoStimulations = SettingsService.GetEnabledStims(true, Common.Scenarios.Models.Enums.StimType.NOGO).ToArray()
+                EnabledWaitStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.WAITING).ToArray(),
+                EnabledGoStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.GO).ToArray(),
+                EnabledNoGoStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.NOGO).ToArray()
             }
         };
         /// <summary>
@@ -266,7 +266,7 @@ namespace SelbeLor.ViewModels
                     // task.
                     if (ExceptionHelper.SendDiagnostics(e))
                     {
-                        Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(e, "Task Initialization Error", true);
+                        Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(e, "Task Initialization Error", true);
                     }
                     if (ExceptionHelper.ShowMessageToUser(e))
                     {

@@ -8,6 +8,12 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         Missed,
         False,
         Correct,
-        NotDetected = Missed
+        NotDetected = Missed,
+        NoResponse = Missed,
+        OMISSION = Missed,
+        Wrong = False,
+        OmissionError = False,
+        CorrectInput = Correct,
+        CorrectResponse = Correct
     }
 }

@@ -25,5 +25,11 @@ namespace Nordenix.CoreUtils.Devices
         Nordenix,
         LSLSource,
         None = NoSelection,
+        NoDevice = NoSelection,
+        NEROFIELD = Nordenix,
+        Q21 = Nordenix,
+        LSL = LSLSource,
+        LSLSTREAM = LSLSource,
+        Stream = LSLSource,
     }
 }

@@ -8,6 +8,11 @@ namespace MelroTor.Scenarios.Models
         StartPlaying,
         Pause,
         Resume,
-        Stop
+        Stop,
+        Go = StartPlaying,
+        Start = StartPlaying,
+        PauseClickSucceed = Pause,
+        ResumeClickSucceed = Pause,
+        StopClickSucceed = Resume
     }
 }

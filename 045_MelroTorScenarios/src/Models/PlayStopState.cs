@@ -7,6 +7,12 @@ namespace MelroTor.Scenarios.Models
     {
         Playing,
         Paused,
-        ReadyToPlay
+        ReadyToPlay,
+        IsPlaying = Playing,
+        IsPaused = Paused,
+        IsStopped = ReadyToPlay,
+        Running = Playing,
+        Started = Playing,
+        Stopped = ReadyToPlay
     }
 }

@@ -10,6 +10,13 @@ namespace Nordenix.Common.WPF.Models.Enums
     {
         [Description("Audio")] Audio = (1<<0),
         [Description("Visual")] Visual = (1<<1), 
-        [Description("Audio/Visual")] Mixed = 3
+        [Description("Audio/Visual")] Mixed = 3,
+        NBack = (1<<2),
+        Auditory = Audio,
+        AudioTask = Audio,
+        VisualTask = Visual,
+        Mix = Mixed,
+        MixedTask = Mixed,
+        MixedAudioAndVisual = Mixed
     }
 }
