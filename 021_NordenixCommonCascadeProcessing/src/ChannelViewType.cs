@@ -24,7 +24,6 @@ namespace Nordenix.Common.CascadeProcessing
         ViewAll = ViewAAndB,
         Channel21 = ViewA,
         Channel14Q21 = ViewB,
-        View19A = ViewB,
         Channel38 = ViewAAndB,
         Conventional = ViewA,
         Decompressed = ViewA,

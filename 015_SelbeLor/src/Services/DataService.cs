@@ -218,6 +218,7 @@ namespace SelbeLor.Services
         public void CreateNewSessionData()
         {
             _sessionData = new SessionData();
+            _sessionData.SubjectInfoStatus = ERPSaveStatus.New;
             _eventAggregator.GetEvent<SessionDataChangedEvent>().Publish(true);
             // A fresh session has no file path, so the title becomes "Untitled.erp".
             ApplicationHelper.SetTitle( GetSessionName() + ".erp");           

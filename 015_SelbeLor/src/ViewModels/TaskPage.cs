@@ -425,7 +425,7 @@ namespace SelbeLor.ViewModels
             }
 
             _taskSummary.VideoPath = RecordingService.RecordedVideoPath;
-            _taskSummary.VideoSaveStatus = ERPSaveStatus.Saved;
+            _taskSummary.VideoSaveStatus = ERPSaveStatus.New;
         }
 
         public override void PlayStopStateChanged()

@@ -10,6 +10,10 @@ namespace Nordenix.CoreUtils.Models.Enums
         New,
         LoadedNotUpdated,
         LoadedUpdated,
+        SavedAsTemporary,
+        NotSaved = Empty,
+        Saved = LoadedNotUpdated,
+        Modified = LoadedUpdated,
     }
 
 }
