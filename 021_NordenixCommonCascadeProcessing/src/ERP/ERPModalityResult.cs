@@ -9,11 +9,15 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         False,
         Correct,
         NotDetected = Missed,
+<<<<<<< HEAD
         NoResponse = Missed,
         OMISSION = Missed,
         Wrong = False,
         OmissionError = False,
         CorrectInput = Correct,
         CorrectResponse = Correct
+=======
+        Wrong = False
+>>>>>>> main
     }
 }

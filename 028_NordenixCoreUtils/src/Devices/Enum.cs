@@ -24,12 +24,20 @@ namespace Nordenix.CoreUtils.Devices
         Playback,
         Nordenix,
         LSLSource,
+        NewNIDevice,
+        AlphaSendPRO,
         None = NoSelection,
+<<<<<<< HEAD
         NoDevice = NoSelection,
         NEROFIELD = Nordenix,
         Q21 = Nordenix,
         LSL = LSLSource,
         LSLSTREAM = LSLSource,
         Stream = LSLSource,
+=======
+        NordenixLsl = LSLSource,
+        NotSelected = NoSelection,
+        NI6210 = Nordenix,
+>>>>>>> main
     }
 }
