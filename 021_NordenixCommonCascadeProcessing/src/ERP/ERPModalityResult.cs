@@ -9,15 +9,11 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         False,
         Correct,
         NotDetected = Missed,
-<<<<<<< HEAD
+        Wrong = False,
         NoResponse = Missed,
         OMISSION = Missed,
-        Wrong = False,
         OmissionError = False,
         CorrectInput = Correct,
         CorrectResponse = Correct
-=======
-        Wrong = False
->>>>>>> main
     }
 }

@@ -27,17 +27,14 @@ namespace Nordenix.CoreUtils.Devices
         NewNIDevice,
         AlphaSendPRO,
         None = NoSelection,
-<<<<<<< HEAD
+        NordenixLsl = LSLSource,
+        NotSelected = NoSelection,
+        NI6210 = Nordenix,
         NoDevice = NoSelection,
         NEROFIELD = Nordenix,
         Q21 = Nordenix,
         LSL = LSLSource,
         LSLSTREAM = LSLSource,
-        Stream = LSLSource,
-=======
-        NordenixLsl = LSLSource,
-        NotSelected = NoSelection,
-        NI6210 = Nordenix,
->>>>>>> main
+        Stream = LSLSource
     }
 }
