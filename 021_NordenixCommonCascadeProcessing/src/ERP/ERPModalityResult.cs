@@ -9,6 +9,11 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         False,
         Correct,
         NotDetected = Missed,
-        Wrong = False
+        Wrong = False,
+        NoResponse = Missed,
+        OMISSION = Missed,
+        OmissionError = False,
+        CorrectInput = Correct,
+        CorrectResponse = Correct
     }
 }
