@@ -8,6 +8,12 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         Missed,
         False,
         Correct,
-        NotDetected = Missed
+        NotDetected = Missed,
+        Wrong = False,
+        NoResponse = Missed,
+        OMISSION = Missed,
+        OmissionError = False,
+        CorrectInput = Correct,
+        CorrectResponse = Correct
     }
 }

@@ -24,6 +24,17 @@ namespace Nordenix.CoreUtils.Devices
         Playback,
         Nordenix,
         LSLSource,
+        NewNIDevice,
+        AlphaSendPRO,
         None = NoSelection,
+        NordenixLsl = LSLSource,
+        NotSelected = NoSelection,
+        NI6210 = Nordenix,
+        NoDevice = NoSelection,
+        NEROFIELD = Nordenix,
+        Q21 = Nordenix,
+        LSL = LSLSource,
+        LSLSTREAM = LSLSource,
+        Stream = LSLSource
     }
 }

@@ -7,6 +7,15 @@ namespace MelroTor.Scenarios.Models
     {
         Playing,
         Paused,
-        ReadyToPlay
+        ReadyToPlay,
+        Play = Playing,
+        Pause = Paused,
+        Stop = ReadyToPlay,
+        IsPlaying = Playing,
+        IsPaused = Paused,
+        IsStopped = ReadyToPlay,
+        Running = Playing,
+        Started = Playing,
+        Stopped = ReadyToPlay
     }
 }
