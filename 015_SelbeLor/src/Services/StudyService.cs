@@ -79,9 +79,9 @@ namespace SelbeLor.Services
                 FullName = sessionData.PatientInformation.FirstName + " " + sessionData.PatientInformation.LastName,
                 DateOfBirth = sessionData.PatientInformation.DateOfBirth,
                 IsResolved = true,
-                AudioTaskStudy = _taskStudyFromSessionData(sessionData, Common.WPF.Models.Enums.ERPTaskType.Audio),
-                VisualTaskStudy = _taskStudyFromSessionData(sessionData, Common.WPF.Models.Enums.ERPTaskType.Visual),
-                MixedTaskStudy = _taskStudyFromSessionData(sessionData, Common.WPF.Models.Enums.ERPTaskType.Mixed)
+                AudioTaskStudy = _taskStudyFromSessionData(sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio),
+                VisualTaskStudy = _taskStudyFromSessionData(sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual),
+                MixedTaskStudy = _taskStudyFromSessionData(sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed)
             };
             return sessionStudy;
         }
@@ -90,13 +90,13 @@ namespace SelbeLor.Services
         /// Turns one task summary into counts, reaction time statistics and accuracy; returns null
         /// when the summary is missing.
         /// </summary>
-        private TaskStudy? _taskStudyFromSessionData(SessionData sessionData, Common.WPF.Models.Enums.ERPTaskType taskType)
+        private TaskStudy? _taskStudyFromSessionData(SessionData sessionData, Nordenix.Common.WPF.Models.Enums.ERPTaskType taskType)
         {
             // Any type other than Visual or Audio maps to the mixed summary.
             var taskSummary = taskType switch
             {
-                Common.WPF.Models.Enums.ERPTaskType.Visual => sessionData.VisualTaskSummary,
-                Common.WPF.Models.Enums.ERPTaskType.Audio => sessionData.AudioTaskSummary,
+                Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual => sessionData.VisualTaskSummary,
+                Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio => sessionData.AudioTaskSummary,
                 _ => sessionData.MixedTaskSummary
             };
 
@@ -114,11 +114,11 @@ namespace SelbeLor.Services
                 RecordedOn = taskSummary.RecordedOn,
                 NumberOfGo = taskSummary.TaskData.ModalityResults.Count(x => (x.Go)),
                 NumberOfNoGo = taskSummary.TaskData.ModalityResults.Count(x => (!x.Go)),
-                AverageReactionTime = (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean(),
+                AverageReactionTime = (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean(),
                 StdReactionTime =
-                    (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true),
+                    (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true),
                 CorrectPercentage =
-                taskSummary.TaskData.ModalityResults.Count(x => (x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)) * 100.00 / taskSummary.TaskData.ModalityResults.Count()
+                taskSummary.TaskData.ModalityResults.Count(x => (x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)) * 100.00 / taskSummary.TaskData.ModalityResults.Count()
             };
 
             // With no correct go trials the mean is NaN, and with no trials at all the percentage
@@ -135,11 +135,11 @@ namespace SelbeLor.Services
 
             // Only the mixed task gets per-modality figures, split on IsStimVisual, with each
             // percentage taken over that modality's trials alone.
-            if (taskType == Common.WPF.Models.Enums.ERPTaskType.Mixed)
+            if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed)
             {
                 // generate audio stats
-                taskStudy.AverageReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
-                taskStudy.StdReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Audio = taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual) && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual));
+                taskStudy.AverageReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
+                taskStudy.StdReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Audio = taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual) && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual));
 
                 // NaN here means that modality had no trials or no correct go trials.
                 if (double.IsNaN(taskStudy.AverageReactionTime_Audio))
@@ -152,8 +152,8 @@ namespace SelbeLor.Services
                     taskStudy.CorrectPercentage_Audio = 0;
 
                 // generate visual stats
-                taskStudy.AverageReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
-                taskStudy.StdReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Visual = taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual) && x.Result == Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual));
+                taskStudy.AverageReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
+                taskStudy.StdReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Visual = taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual) && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual));
 
                 if (double.IsNaN(taskStudy.AverageReactionTime_Visual))
                     taskStudy.AverageReactionTime_Visual = 0;
@@ -195,16 +195,16 @@ namespace SelbeLor.Services
         /// Finds one cleaned EEG set per session for the given stimulus and go/no-go condition;
         /// sessions with no match are skipped, so the result can be shorter than the session count.
         /// </summary>
-        public List<string> TryToFindCleanSetFiles(Common.WPF.Models.Enums.ERPTaskType taskType, Common.WPF.Models.Enums.ERPTaskType? subTaskType, bool go)
+        public List<string> TryToFindCleanSetFiles(Nordenix.Common.WPF.Models.Enums.ERPTaskType taskType, Nordenix.Common.WPF.Models.Enums.ERPTaskType? subTaskType, bool go)
         {
             int numSessions = _studyDocument.FilePaths.Count;
 
             string taskStorage = "";
             // For a mixed task the sub-task chooses the folder; a mixed task with no audio or
             // visual sub-task throws.
-            if (taskType == Common.WPF.Models.Enums.ERPTaskType.Audio || (taskType == Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Common.WPF.Models.Enums.ERPTaskType.Audio))
+            if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio || (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Audio))
                 taskStorage = go ? "AudStimGO22" : "AudStimNO23";
-            else if (taskType == Common.WPF.Models.Enums.ERPTaskType.Visual || (taskType == Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Common.WPF.Models.Enums.ERPTaskType.Visual))
+            else if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual || (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed && subTaskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Visual))
                 taskStorage = go ? "VisStimGO32" : "VisStimNO33";
             else
                 throw new Exception("unresolved task type");

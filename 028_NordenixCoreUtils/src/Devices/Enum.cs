@@ -30,5 +30,11 @@ namespace Nordenix.CoreUtils.Devices
         NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,
+        NoDevice = NoSelection,
+        NEROFIELD = Nordenix,
+        Q21 = Nordenix,
+        LSL = LSLSource,
+        LSLSTREAM = LSLSource,
+        Stream = LSLSource
     }
 }

@@ -10,6 +10,12 @@ namespace MelroTor.Scenarios.Models
         ReadyToPlay,
         Play = Playing,
         Pause = Paused,
-        Stop = ReadyToPlay
+        Stop = ReadyToPlay,
+        IsPlaying = Playing,
+        IsPaused = Paused,
+        IsStopped = ReadyToPlay,
+        Running = Playing,
+        Started = Playing,
+        Stopped = ReadyToPlay
     }
 }

@@ -11,7 +11,14 @@ namespace Nordenix.Common.WPF.Models.Enums
         [Description("Audio")] Audio = (1<<0),
         [Description("Visual")] Visual = (1<<1), 
         [Description("Audio/Visual")] Mixed = 3,
-        [Description("Oddball")] Oddball = 4,
-        [Description("Go")] Go = 8
+        NBack = (1<<2),
+        [Description("Oddball")] Oddball = (1<<3),
+        [Description("Go")] Go = (1<<4),
+        Auditory = Audio,
+        AudioTask = Audio,
+        VisualTask = Visual,
+        Mix = Mixed,
+        MixedTask = Mixed,
+        MixedAudioAndVisual = Mixed
     }
 }

@@ -35,7 +35,8 @@ namespace Nordenix.Common.WPF.Models.Events
         MediaChanged,
         StopMedia,
         Navigate,
-        NavigationComplete
+        NavigationComplete,
+        InvalidatePage
     }
 
     /// <summary>
