@@ -8,4 +8,6 @@ public enum EEGScrollType
     OnePageAtATime = 0,
     SetStep = 1,
     ChartScroll = SetStep,
+    OnePage = OnePageAtATime,
+    Step = SetStep,
 }

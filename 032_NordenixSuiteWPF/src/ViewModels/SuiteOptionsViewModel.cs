@@ -209,7 +209,7 @@ namespace Nordenix.Suite.WPF.ViewModels
       if (MessageBoxService.ShowYesNo(
             "This will replace your current patient database with the selected backup. " +
             "The application will need to restart.\n\nAre you sure?",
-            "Restore Database") != Zalbezo.Common.DataTypes.Enums.CustomDialogResults.Yes)
+            "Restore Database", Zalbezo.Common.DataTypes.Enums.CustomDialogIcons.Question) != Zalbezo.Common.DataTypes.Enums.CustomDialogResults.Yes)
         return;
 
       try

@@ -20,7 +20,9 @@ namespace Nordenix.Common.WPF.Models.Events
         ChangeChannelVisibility,
         GetChannelVisibilities,
         UpdateEEGPlotScrollOptions,
+        EEGPlotScrollTypeChanged = UpdateEEGPlotScrollOptions,
         UpdateEEGChannelOptions,
+        PlotSettingChanged = UpdateEEGChannelOptions,
         /// <summary>
         /// Channel visibility and the Media values form request and notification pairs, so raise
         /// and handle them together.
@@ -45,11 +47,17 @@ namespace Nordenix.Common.WPF.Models.Events
     public enum PatientInterComponentEventType
     {
         ImportPatients,
+        ImportPatient = ImportPatients,
         UpdatedPatient,
+        EditPatient = UpdatedPatient,
         UpdatedRecordingPatientInformation,
         AddedPatient,
+        CreatePatient = AddedPatient,
         DeletedPatient,
+        DeletePatient = DeletedPatient,
         ChangedWorkspace,
-        Reinstate
+        WorkspacePathChanged = ChangedWorkspace,
+        Reinstate,
+        ExportPatient
     }
 }
