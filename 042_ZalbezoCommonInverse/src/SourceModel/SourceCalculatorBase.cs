@@ -215,7 +215,7 @@ namespace Zalbezo.Common.Inverse.SourceModel
                 var nAreaVoxels = area.VoxelIndices.Length;
                 for (int j = 0; j < nSourceCalculations; j++)
                 {
-                    if (selection.CalculationType == VoxelCalculationType.Average)
+                    if (selection.CalculationType != VoxelCalculationType.CenterVoxel)
                     {
                         for (var k = 0; k < nAreaVoxels; k++)
                         {
@@ -223,7 +223,8 @@ namespace Zalbezo.Common.Inverse.SourceModel
                         }
 
                         // An area with no voxels would divide by zero and give NaN.
-                        magnitudes[i, j] /= nAreaVoxels;
+                        if (selection.CalculationType == VoxelCalculationType.Average)
+                            magnitudes[i, j] /= nAreaVoxels;
                     }
                     else
                     {

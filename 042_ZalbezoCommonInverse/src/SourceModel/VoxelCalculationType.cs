@@ -13,6 +13,6 @@ namespace Zalbezo.Common.Inverse.SourceModel
     CenterVoxel,
     [Description("Average Voxels")]
     Average,
-    SumOfVoxelsMagnitude = Average
+    SumOfVoxelsMagnitude
   }
 }

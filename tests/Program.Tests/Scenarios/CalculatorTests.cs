@@ -64,7 +64,7 @@ namespace Program.Tests.Scenarios
         }
 
         [Fact]
-        public void BrainDataFollowsTheSignalEnvelopeAndAveragesTheSelectedArea()
+        public void BrainDataFollowsTheSignalEnvelopeAndSumsTheSelectedArea()
         {
             // Every channel carries the same 10 Hz sine, 70 s long: longer than one source window.
             var adapter = DocumentKit.Open(DocumentKit.WriteNfe(DocumentKit.Folder(), 70, c => DocumentKit.Sine(10, 10, 70)));
@@ -89,11 +89,11 @@ namespace Program.Tests.Scenarios
             // An inverted range collapses to its start sample.
             Assert.Equal(1, calculator.Calculate(300, 100).GetLength(1));
 
-            // One sample of the selected area: the mean of the area's voxels, in the first band.
+            // One sample of the selected area: the sum of the area's voxels' magnitudes, in the first band.
             var area = loreta.Atlases[2].Areas[0].VoxelIndices;
             var level = calculator.CalculateActivityLevel(6, 6);
             Assert.Equal(11, level.Length);
-            Assert.Equal(area.Average(v => voxels[v, 6]), level[0], 6);
+            Assert.Equal(area.Sum(v => voxels[v, 6]), level[0], 6);
             Assert.All(level.Skip(1), value => Assert.Equal(0, value));
 
             calculator.SetSubLoretaBrodmanArea(-1);
