@@ -7,6 +7,7 @@ using Nordenix.Feedback.ViewModels.Base;
 using Nordenix.Feedback.Docking.Wrappers;
 using Prism.Events;
 using Prism.Ioc;
+using Syncfusion.Data.Extensions;
 using Syncfusion.Windows.Tools.Controls;
 using System;
 using System.Collections.Generic;

@@ -27,7 +27,7 @@ namespace Nordenix.Feedback.ViewModels
 
         private void _deleteTemporaryRecordings()
         {
-            var result = MessageBoxService.ShowYesNo("Are you sure you want to delete temporary files?", "Are you sure?");
+            var result = MessageBoxService.ShowYesNo("Are you sure you want to delete temporary files?", "Are you sure?", Zalbezo.Common.DataTypes.Enums.CustomDialogIcons.Question);
             // Any answer other than Yes, including closing the dialog, cancels the deletion.
             if(result != Zalbezo.Common.DataTypes.Enums.CustomDialogResults.Yes)
             {

@@ -258,7 +258,7 @@ namespace Nordenix.Feedback.ViewModels
 
         private void _viewManager_NewFeedbackDataArrivedEvent(object sender, NFBUpdateArgs args)
         {
-            DateTime currTime = args.Time;
+            double currTime = args.Time;
         }
 
         /// <summary>

@@ -16,7 +16,30 @@ namespace Nordenix.CoreUtils.Neurofeedback
         ReadyForFeedback,
         FeedbackRecording,
         Paused,
-        Done
+        Done,
+        Initialized = SettingSourceInfo,
+        Ready = ReadyForBaseline,
+        IdleEmptyNoChannels = ReadyForBaseline,
+        Baseline = BaselineRecording,
+        BaselineAcquisition = BaselineRecording,
+        IdleReady = ReadyForFeedback,
+        LoadedProtocol = ReadyForFeedback,
+        Feedback2 = ReadyForFeedback,
+        Measurement = FeedbackRecording,
+        Active = FeedbackRecording,
+        Play = FeedbackRecording,
+        Pause = Paused,
+        FeedbackPaused = Paused,
+        Stop = Done,
+        FeedbackCompleted = Done,
+        SessionCompleted = Done,
+        FinishedSuccessfully = Done,
+        // Phases that the controller does not go through.
+        PreInfo = Done + 1,
+        Countdown,
+        Count,
+        Skip,
+        PauseStoppedPlayer
     }
 
     /// <summary>

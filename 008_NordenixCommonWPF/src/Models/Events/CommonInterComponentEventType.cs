@@ -35,7 +35,12 @@ namespace Nordenix.Common.WPF.Models.Events
         MediaChanged,
         StopMedia,
         Navigate,
-        NavigationComplete
+        NavigationComplete,
+        ClosingApp = CloseApp,
+        ChartStyleChanged = ChartStyleUpdated,
+        ForceUpdateViewsTo = ChartStyleUpdated,
+        DockingLayoutUpdateEnded = NavigationComplete,
+        DocumentActivated = NavigationComplete + 1
     }
 
     /// <summary>

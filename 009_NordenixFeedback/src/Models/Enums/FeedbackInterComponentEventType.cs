@@ -11,6 +11,7 @@ namespace Nordenix.Feedback.Models.Enums
         ChangeFeedbackEEGSessionTypeSelectionTo,
         InvalidateEEGPlot,
         LoadingSession,
-        SessionSettingsUpdated
+        SessionSettingsUpdated,
+        RefreshEEGPlot
     }
 }

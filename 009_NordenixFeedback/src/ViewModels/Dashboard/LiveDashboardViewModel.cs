@@ -1394,7 +1394,7 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
         {
             try
             {
-                await DownloadHelper.DownloadAndExtractZipWithProgressAsync(fileName, versionUrl, zipUrl, downloadFolder, versionPath, currentVersion);
+                await DownloadHelper.DownloadAndExtractZipWithProgressAsync(fileName, versionUrl, zipUrl, downloadFolder, versionPath, currentVersion, false);
             }
             catch (Exception ex)
             {

@@ -298,9 +298,8 @@ public class FeedbackOfflineEEGPlotViewModel : CommonOfflineEEGPlotViewModel<Fee
             RVM.SetDefaults();
         }
 
-        // Skipping the range-loaded event avoids publishing the range back while the chart is
-        // being rebuilt.
-        RVM.SetXAxisRange(LastRange.Item1 ?? 0, LastRange.Item2 ?? endTime, skipXAxisRangeLoadedEventInvoke: true);
+        // The range is forced onto the chart that is being rebuilt.
+        RVM.SetXAxisRange(LastRange.Item1 ?? 0, LastRange.Item2 ?? endTime, true);
 
         RVM.UpdateFirstSampleTimeStamp(0);
         RVM.SetRecordingInformation(allDataTime);
