@@ -162,8 +162,14 @@ namespace Program.Tests.Feedback
                 WaitForState(states, NFBState.ReadyForBaseline, 15000);
                 Assert.Equal(new List<string> { "O1", "O2" }, service.GetChannels());
 
-                // Baseline: 6 s at alpha amplitude 10, giving each measure a range.
-                Assert.True(service.StartBaseline(new NFBSettings { BaselineRecordingLengthSec = 6, NFBProtocol = protocol }));
+                // A stopped baseline returns to ReadyForBaseline; the next one runs its 6 s at
+                // alpha amplitude 10, giving each measure a range.
+                var baseline = new NFBSettings { BaselineRecordingLengthSec = 6, NFBProtocol = protocol };
+                Assert.True(service.StartBaseline(baseline));
+                Assert.Equal(NFBState.BaselineRecording, service.GetCurrentNFBState());
+                service.CancelBaseline();
+                Assert.Equal(NFBState.ReadyForBaseline, service.GetCurrentNFBState());
+                Assert.True(service.StartBaseline(baseline));
                 WaitForState(states, NFBState.ReadyForFeedback, 30000);
                 var ranges = service.GetProtocolRanges()[0];
                 Assert.True(ranges[0].Min < ranges[0].Max && ranges[1].Min < ranges[1].Max);
