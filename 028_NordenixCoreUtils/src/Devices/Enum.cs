@@ -29,8 +29,6 @@ namespace Nordenix.CoreUtils.Devices
         None = NoSelection,
         NoDeviceSelected = NoSelection,
         NFX = Playback,
-        Q21 = Nordenix,
-        LSL = LSLSource,
         NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,
