@@ -36,11 +36,12 @@ namespace Nordenix.Common.WPF.Models.Events
         StopMedia,
         Navigate,
         NavigationComplete,
+        InvalidatePage,
         ClosingApp = CloseApp,
         ChartStyleChanged = ChartStyleUpdated,
         ForceUpdateViewsTo = ChartStyleUpdated,
         DockingLayoutUpdateEnded = NavigationComplete,
-        DocumentActivated = NavigationComplete + 1
+        DocumentActivated = InvalidatePage + 1
     }
 
     /// <summary>
