@@ -27,6 +27,8 @@ namespace Nordenix.CoreUtils.Devices
         NewNIDevice,
         AlphaSendPRO,
         None = NoSelection,
+        NoDeviceSelected = NoSelection,
+        NFX = Playback,
         NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,

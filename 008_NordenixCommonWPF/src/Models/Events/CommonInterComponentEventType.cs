@@ -36,7 +36,12 @@ namespace Nordenix.Common.WPF.Models.Events
         StopMedia,
         Navigate,
         NavigationComplete,
-        InvalidatePage
+        InvalidatePage,
+        ClosingApp = CloseApp,
+        ChartStyleChanged = ChartStyleUpdated,
+        ForceUpdateViewsTo = ChartStyleUpdated,
+        DockingLayoutUpdateEnded = NavigationComplete,
+        DocumentActivated = InvalidatePage + 1
     }
 
     /// <summary>
