@@ -44,6 +44,7 @@ namespace Nordenix.Common.CascadeProcessing
         Medium,
         Large,
         Unknown,
+        DepthModel,
         Both = ViewAAndB,
         EEG1 = ViewA,
         View20_10 = ViewA,
@@ -60,5 +61,14 @@ namespace Nordenix.Common.CascadeProcessing
         Nordenix19Map = ViewA,
         Nordenix18BMap = ViewB,
         Nordenix37Map = ViewAAndB,
+        EEG = ViewA,
+        EEG2 = ViewB,
+        EEG12 = ViewAAndB,
+        ReferenceA = ViewAAndB,
+        Full = ViewRaw,
+        RawData = ViewRaw,
+        None = Unknown,
+        Euclidean_2D = ViewAAndB,
+        Native = ViewA
     }
 }

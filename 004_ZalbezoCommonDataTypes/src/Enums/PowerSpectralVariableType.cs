@@ -10,6 +10,8 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("Peak Frequency")] PeakFrequency = 2,
         [Description("Power Ratios")] PowerRatios = 3,
         [Description("MTDX")] MTDX = 4,
+        DeltaBasedRelativePower = 5,
+        RelativeThetaBasedPower = 6,
         Absolute = AbsoluteBandPower,
         ABS = AbsoluteBandPower,
         AbsolutePower = AbsoluteBandPower,

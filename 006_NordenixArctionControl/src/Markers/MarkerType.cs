@@ -9,4 +9,9 @@ public enum MarkerType
 {
     [Description("Event")] Event = 0,
     [Description("Interval")] Interval = 1,
+    Predefined = 2,
+    UserAdded = 3,
+    Point = Event,
+    PointMarker = Event,
+    RangeMarker = Interval,
 }

@@ -4,6 +4,7 @@ using Nordenix.Common.WPF.ViewModels.Base;
 using MelroTor.WPF.Controllers;
 using Prism.Ioc;
 using Syncfusion.Windows.Tools.Controls;
+using Syncfusion.Data.Extensions;
 using System;
 using System.Linq;
 using System.Threading;

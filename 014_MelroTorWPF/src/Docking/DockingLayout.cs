@@ -58,7 +58,7 @@ namespace MelroTor.WPF.Docking
             }
             catch (Exception ex)
             {
-                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Navigation type error in DockingLayout", showLogFolder: false);
+                Nordenix.Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Navigation type error in DockingLayout");
                 _messageBoxService.ShowError("Cannot open the page.", "Open Page Error");
             }
         }

@@ -1064,7 +1064,7 @@ namespace MelroTor.WPF.ViewModels
                     // The task is not awaited. Logging runs in the background while the method
                     // returns false.
                     NordenixLogHelper.LogForDiagnosticsAsync(new Exception("Log For Diagnosis"),
-                        "Document save error:" + saveStatus.Message, logToDebugFolder: true);
+                        "Document save error:" + saveStatus.Message);
                     return false;
                 }
             }

@@ -90,6 +90,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Bipolar,
         BipolarLongitudinal,
         Schneider,
+        NoMontage,
         LinkedEar = LinkedEars,
         Laplacian = LaplacianMontage,
         AnteriorPosteriorBipolar = AnteriorPosteriorBipolarMontage,
@@ -102,5 +103,6 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Referential = LinkedEars,
         History = LinkedEars,
         EarlobeTotalAverage = LinkedEars,
+        AverageReferenced = AverageReference
     }
 }

@@ -30,5 +30,8 @@ namespace Nordenix.CoreUtils.Devices
         NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,
+        LSL = LSLSource,
+        LocalPlayback = Playback,
+        NordenixDevice = Nordenix,
     }
 }

@@ -10,6 +10,9 @@ namespace Zalbezo.CoreUtils.Enums
         DoNotSave,
         FirstSave = SaveNewFile,
         Dirty = SaveFile,
-        Safe = DoNotSave
+        Safe = DoNotSave,
+        NoChange = DoNotSave,
+        CanBeSaved = SaveFile,
+        NewFileIsCreated = SaveNewFile
     }
 }

@@ -8,6 +8,7 @@ public enum ThemeType
     Custom = 0,
     Rainbow = 1,
     Default = 2,
+    Calm = 3,
     Dark = Default,
     Light = Rainbow,
     DPABlack = Dark,

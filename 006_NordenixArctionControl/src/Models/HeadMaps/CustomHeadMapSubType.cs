@@ -18,5 +18,6 @@ public enum CustomHeadMapSubType
     [Description("Z-Score Head Maps")]  ZScore,
     With_Normalization_Off = Absolute,
     With_Normalization_On = ZScore,
-    Reactive = Absolute
+    Reactive = Absolute,
+    Value = Absolute
 }

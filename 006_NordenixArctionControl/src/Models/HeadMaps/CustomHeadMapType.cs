@@ -19,5 +19,9 @@ public enum CustomHeadMapType
     AbsolutePowerHz3748,
     AbsolutePowerHz4960,
     RelativePower,
-    PowerRatio
+    PowerRatio,
+    DeltaBased,
+    ThetaBased,
+    SourceBand,
+    AbsolutePower = AbsolutePowerBand
 }

@@ -35,7 +35,39 @@ namespace Nordenix.Common.WPF.Models.Events
         MediaChanged,
         StopMedia,
         Navigate,
-        NavigationComplete
+        NavigationComplete,
+        AVSideSwitched,
+        ClearCharts,
+        CloseDocument,
+        CombinedSpectrumRequestChannelCheck,
+        CombinedSpectrumVisibilityChanged,
+        DeviceRecordingModeChanged,
+        RecordingModeChanged,
+        EnableAutoHardwareDetection,
+        FocusChanged,
+        FocusReceived,
+        GetSpectrumChannelVisibility,
+        SpectrumChannelVisibilityChanged,
+        MediaPositionChanged,
+        NextInterval,
+        RefreshFiles,
+        ResetMediaToEnd,
+        SettingChanged,
+        ViewActivated,
+        ViewDeActivated,
+        ViewIsAlreadyActiveVM,
+        RefreshRequested = FilteringAndMontageOptionsChanged,
+        MontageSettingReApplied = FilteringAndMontageOptionsChanged,
+        ApplyMontageOptionChanged = FilteringAndMontageOptionsChanged,
+        MontageChanged = FilteringAndMontageOptionsChanged,
+        RefreshChartingComponents = FilteringAndMontageOptionsChanged,
+        ResetDefaultsRequired = FilteringAndMontageOptionsChanged,
+        ChartStyleChanged = ChartStyleUpdated,
+        ChartStyleUpdate = ChartStyleUpdated,
+        ChartSettingsChanged = ChartStyleUpdated,
+        GlobalChartSettingsChanged = ChartStyleUpdated,
+        AfterNavigationIsCompleted = NavigationComplete,
+        MediaDefinitionChanged = MediaChanged
     }
 
     /// <summary>
@@ -49,6 +81,12 @@ namespace Nordenix.Common.WPF.Models.Events
         AddedPatient,
         DeletedPatient,
         ChangedWorkspace,
-        Reinstate
+        Reinstate,
+        RefreshPatientList,
+        PatientSelectionAndFilterReset,
+        CloseFile,
+        PatientUpdated = UpdatedPatient,
+        PatientRemoved = DeletedPatient,
+        PatientSaved = AddedPatient
     }
 }

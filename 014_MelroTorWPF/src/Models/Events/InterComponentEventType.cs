@@ -42,6 +42,9 @@ namespace MelroTor.WPF.Models.Events
         UpdateHeartRateOptions,
         UpdateCombinedSpectrumOptions,
         UpdateStackedSpectrumOptions,
-        FileSaved
+        FileSaved,
+        PowerRangeSelected,
+        SelectedFromToChange,
+        RecordingFinished = RecordingEnded
     }
 }

@@ -258,10 +258,10 @@ namespace MelroTor.WPF.ViewModels.HeartRate
 
                             var x1 = 0;
                             var lastTimestamp = hrvAnalyzerOutputData.HrvTimeStats.TimeEven_s.LastOrDefault();
-                            Intensity.SetXAxisRange(x1, lastTimestamp);
+                            Intensity.SetXAxisRange(x1, lastTimestamp, false);
                             Intensity?.UpdateFirstSampleTimeStamp(x1);
                             Intensity.FitY();
-                            HeartRateProcessor.SetXAxisRange(x1, lastTimestamp);
+                            HeartRateProcessor.SetXAxisRange(x1, lastTimestamp, false);
                             HeartRateProcessor?.UpdateFirstSampleTimeStamp(x1);
 
                         }

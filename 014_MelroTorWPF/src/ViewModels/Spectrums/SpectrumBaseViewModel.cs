@@ -43,7 +43,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums
         public SpectrumViewModel SVM { get; set; }
         public SpectrumBaseViewModel(bool isRecording)
         {
-            SVM = new SpectrumViewModel(isRecording: isRecording);
+            SVM = new SpectrumViewModel(isRecordingMode: isRecording, updateChannelColors: true, useAreaSeries: false);
             // Asks sibling spectrum components to publish their channel visibilities so this chart
             // can start in step with them.
             PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.CombinedSpectrumRequestChannelCheck);

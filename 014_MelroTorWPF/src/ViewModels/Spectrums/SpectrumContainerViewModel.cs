@@ -52,7 +52,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums
         /// </summary>
         protected override void UpdateAvailableMessage()
         {
-            if (ViewManager.MontageOptions.OutputSetting.OutputView == Common.CascadeProcessing.ChannelViewType.Raw) 
+            if (ViewManager.MontageOptions.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.Raw) 
             {
                 IsAvailableForMontageTypeSelection = MontageHelper.IsViewRawAvailable(ViewManager.MontageOptions.MontageType);
             }

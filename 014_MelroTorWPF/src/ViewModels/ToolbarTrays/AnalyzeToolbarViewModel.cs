@@ -301,8 +301,8 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
             if (CollectionHelper.IsNullOrEmpty(requiredPatientInfo.Information) == false)
             {
-                var dlg = MessageBoxService.ShowOkCancel(requiredPatientInfo.Information, infoText: string.Empty, dialogIcon: CustomDialogIcons.Question,
-                    buttonTexts: new[] { "Continue with default Date of Birth", "Go to Dashboard" });
+                var dlg = MessageBoxService.ShowOkCancel(requiredPatientInfo.Information, string.Empty, CustomDialogIcons.Question,
+                    new[] { "Continue with default Date of Birth", "Go to Dashboard" });
 
                 // Cancel is the result of the "Go to Dashboard" button.
                 if (dlg == CustomDialogResults.Cancel)
@@ -508,17 +508,17 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                     ViewManager.ICAProgressEvent -= ICAProcessEventHandler;
                     Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        this._busyIndicatorPopup.SetFree(cancelled: false);
+                        this._busyIndicatorPopup.SetFree();
                         if (userAlreadyInformed)
                         {
                             return;
                         }
 
                         var rslt = MessageBoxService.ShowYesNoCancel(
-                            messageText: msg,
-                            infoText: caption,
-                            dialogIcon: CustomDialogIcons.Information,
-                            buttonTexts: new[] { "Goto Output Folder", "Open analysis Log", "Ok" });
+                            msg,
+                            caption,
+                            CustomDialogIcons.Information,
+                            new[] { "Goto Output Folder", "Open analysis Log", "Ok" });
 
                         // The dialog keeps reappearing after each folder or log action and closes
                         // only on the Ok button, which returns Cancel.
@@ -537,10 +537,10 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                             }
 
                             rslt = MessageBoxService.ShowYesNoCancel(
-                                messageText: msg,
-                                infoText: caption,
-                                dialogIcon: CustomDialogIcons.Information,
-                                buttonTexts: new[] { "Goto Output Folder", "Open analysis Log", "Ok" });
+                                msg,
+                                caption,
+                                CustomDialogIcons.Information,
+                                new[] { "Goto Output Folder", "Open analysis Log", "Ok" });
                         }
                     });
                 }
@@ -561,10 +561,10 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 "Running report/analysis on a network drive is known to create issues due to network speed, access rights etc.";
 
             CustomDialogResults rslt = MessageBoxService.ShowYesNoCancel(
-                messageText: messageText,
-                infoText: " Network Drive Warning",
-                dialogIcon: CustomDialogIcons.Question,
-                buttonTexts: new[] { "Continue", "Select a local folder for me", "Cancel" });
+                messageText,
+                " Network Drive Warning",
+                CustomDialogIcons.Question,
+                new[] { "Continue", "Select a local folder for me", "Cancel" });
 
             var fileName = Path.GetFileName(requestedReportFilePath);
 
@@ -639,7 +639,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         private async Task _analyzeSelection()
         {
             _busyIndicator = _busyIndicatorService.InitBusyIndicator(false, false);
-            _busyIndicatorService.SetBusy(_busyIndicator, "Calculating...", "Calculation started.", cancellable: false);
+            _busyIndicatorService.SetBusy(_busyIndicator, "Calculating...", "Calculation started.");
 
             EventHandler<ZalbezoProgressEventArgs> progressHandler = (sender, e) => {
                 _busyIndicatorService.SetBusyProgress(_busyIndicator, e.Percent, e.Message);
