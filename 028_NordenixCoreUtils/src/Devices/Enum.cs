@@ -30,8 +30,13 @@ namespace Nordenix.CoreUtils.Devices
         NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,
-        LSL = LSLSource,
         LocalPlayback = Playback,
         NordenixDevice = Nordenix,
+        NoDevice = NoSelection,
+        NEROFIELD = Nordenix,
+        Q21 = Nordenix,
+        LSL = LSLSource,
+        LSLSTREAM = LSLSource,
+        Stream = LSLSource
     }
 }
