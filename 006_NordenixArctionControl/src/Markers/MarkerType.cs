@@ -9,8 +9,8 @@ public enum MarkerType
 {
     [Description("Event")] Event = 0,
     [Description("Interval")] Interval = 1,
-    Predefined = 2,
-    UserAdded = 3,
+    Predefined = Event,
+    UserAdded = Event,
     Point = Event,
     PointMarker = Event,
     RangeMarker = Interval,

@@ -22,6 +22,5 @@ public enum CustomHeadMapType
     PowerRatio,
     DeltaBased,
     ThetaBased,
-    SourceBand,
-    AbsolutePower = AbsolutePowerBand
+    SourceBand
 }

@@ -99,7 +99,7 @@ namespace MelroTor.WPF.ViewModels.HeadMaps
             // Types without a case keep absolute power.
             var powerMapType = PowerSpectralVariableType.AbsolutePower;
             switch (SelectedHeadMapSelection) {
-                case CustomHeadMapType.AbsolutePower:
+                case CustomHeadMapType.AbsolutePowerBand:
                     powerMapType = PowerSpectralVariableType.AbsolutePower;
                     break;
                 case CustomHeadMapType.DeltaBased:

@@ -43,7 +43,7 @@ namespace MelroTor.WPF.ViewModels.HeadMaps
         protected ZScoredHeadMapsBaseViewModel()
         {
             SelectedHeadMapTypeCommand = new DelegateCommand<object>(OnSelectHeadMapType);
-            SelectedHeadMapSelection = CustomHeadMapType.AbsolutePower;
+            SelectedHeadMapSelection = CustomHeadMapType.AbsolutePowerBand;
             SelectedHeadMapSubSelection = CustomHeadMapSubType.Value;
             // Needs the defaults above set first, since availability depends on the sub-type.
             UpdateAvailabilityMessage();
