@@ -36,6 +36,7 @@ namespace Nordenix.Common.WPF.Models.Events
         StopMedia,
         Navigate,
         NavigationComplete,
+        InvalidatePage,
         AVSideSwitched,
         ClearCharts,
         CloseDocument,
