@@ -32,6 +32,8 @@ namespace Nordenix.CoreUtils.Devices
         NordenixLsl = LSLSource,
         NotSelected = NoSelection,
         NI6210 = Nordenix,
+        LocalPlayback = Playback,
+        NordenixDevice = Nordenix,
         NoDevice = NoSelection,
         NEROFIELD = Nordenix,
         Q21 = Nordenix,

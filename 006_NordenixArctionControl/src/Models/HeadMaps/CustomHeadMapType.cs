@@ -19,5 +19,8 @@ public enum CustomHeadMapType
     AbsolutePowerHz3748,
     AbsolutePowerHz4960,
     RelativePower,
-    PowerRatio
+    PowerRatio,
+    DeltaBased,
+    ThetaBased,
+    SourceBand
 }
