@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace SelbeLor.Views
+{
+    public partial class ChangeVideoWindow : Window
+    {
+        public ChangeVideoWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
