@@ -6,6 +6,7 @@ using Arction.Wpf.Charting;
 using Zalbezo.Common.DataTypes.Devices.Nordenix;
 using Zalbezo.Common.Devices.Nordenix;
 using Zalbezo.Common.WPF.Services;
+using Zalbezo.CoreUtils;
 using Zalbezo.CoreUtils.Services.Implementation;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.License;

@@ -9,4 +9,11 @@ namespace SelbeLor
         OddBallOnly
     }
 
+    /// <summary>
+    /// The mode this build runs in, as 014's NordenixRuntimeConfiguration: the legacy flow.
+    /// </summary>
+    public static class RuntimeConfiguration
+    {
+        public static SelbeLorMode Mode => SelbeLorMode.Legacy;
+    }
 }

@@ -60,5 +60,10 @@ namespace Nordenix.Common.CascadeProcessing
         Nordenix19Map = ViewA,
         Nordenix18BMap = ViewB,
         Nordenix37Map = ViewAAndB,
+        ShowAll = ViewAAndB,
+        Trans10_20 = ViewA,
+        Trans10_10 = ViewB,
+        Trans10_10_4 = ViewAAndB,
+        Topographic3D = ViewRaw,
     }
 }

@@ -8,6 +8,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         EachRowIsAChannel = 0,
         EachElementIsAChannel = 1,
         Scalar = 2,
-        TimeDomain = EachRowIsAChannel
+        TimeDomain = EachRowIsAChannel,
+        Generic = EachRowIsAChannel
     }
 }

@@ -35,6 +35,10 @@ namespace Zalbezo.Common.DataTypes.Enums
         NoGoTrial = SimpleGoNoGo,
         PatientResponse = Oddball,
         Unsupported = -1,
-        Horizontal = 5
+        Horizontal = 5,
+        Block = 6,
+        Alternating = 7,
+        Simple = SimpleGoNoGo,
+        Standard = SimpleGoNoGo
     }
 }

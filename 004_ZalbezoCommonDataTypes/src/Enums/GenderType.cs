@@ -7,6 +7,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         Female = 0,
         Male = 1,
-        NotSpecified = 2
+        NotSpecified = 2,
+        None = NotSpecified
     }
 }

@@ -175,7 +175,7 @@ namespace SelbeLor.ViewModels
             {
                 // An occupied slot is replaced only if the user confirms; answering No keeps the
                 // earlier file.
-                var result = _messageBoxService.ShowYesNo(_getTaskFileOverwriteMessage(TaskFiles[1].Type.ToString()));
+                var result = _messageBoxService.ShowYesNo(_getTaskFileOverwriteMessage(TaskFiles[1].Type.ToString()), CustomDialogIcons.Question);
 
                 if (result == CustomDialogResults.Yes)
                     VisualTaskFilePath = filePath;
@@ -190,7 +190,7 @@ namespace SelbeLor.ViewModels
             }
             else
             {
-                var result = _messageBoxService.ShowYesNo(_getTaskFileOverwriteMessage(TaskFiles[0].Type.ToString()));
+                var result = _messageBoxService.ShowYesNo(_getTaskFileOverwriteMessage(TaskFiles[0].Type.ToString()), CustomDialogIcons.Question);
 
                 if (result == CustomDialogResults.Yes)
                     AudioTaskFilePath = filePath;
@@ -205,7 +205,7 @@ namespace SelbeLor.ViewModels
             }
             else
             {
-                var result = _messageBoxService.ShowYesNo(_getTaskFileOverwriteMessage(TaskFiles[2].Type.ToString()));
+                var result = _messageBoxService.ShowYesNo(_getTaskFileOverwriteMessage(TaskFiles[2].Type.ToString()), CustomDialogIcons.Question);
 
                 if (result == CustomDialogResults.Yes)
                     MixedTaskFilePath = filePath;

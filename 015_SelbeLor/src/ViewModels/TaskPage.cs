@@ -345,6 +345,19 @@ namespace SelbeLor.ViewModels
             _taskSummaryReady++;
         }
 
+        /// <summary>
+        /// A stopped run is stored in the session once both its recording and its results
+        /// arrived; a run stopped by an error (saveFile false) is dropped.
+        /// </summary>
+        protected override void OnStop(bool saveFile)
+        {
+            if (!saveFile || _taskSummaryReady < 2)
+                return;
+            _dataService.SaveTaskRun(_taskSummary, TaskType);
+            _taskCarriedOut = true;
+            RaisePropertyChanged(nameof(Message));
+        }
+
         protected override void TimeUpdated(RecordingTimeArgs e)
         {
             if ((int)e.Seconds == _secondsPassed)

@@ -20,7 +20,12 @@ namespace Nordenix.CoreUtils.DataProcessing
         Overwritten = 4,
         CarriedOutWithoutLicence = 5,
         Completed = CarriedOutLoaded,
-        Corrected = CarriedOutLoaded
+        Corrected = CarriedOutLoaded,
+        NotRun = NotCarriedOut,
+        Completed_Unsaved = CarriedOutNotSaved,
+        Saved_Unprocessed = CarriedOutLoaded,
+        In_Progress_Unsaved = Overwritten,
+        Expired = CarriedOutWithoutLicence
 
     }
 }

@@ -35,7 +35,12 @@ namespace Nordenix.Common.WPF.Models.Events
         MediaChanged,
         StopMedia,
         Navigate,
-        NavigationComplete
+        NavigationComplete,
+        ReleaseNotesClosed,
+        ChartBackgroundColorChanged,
+        IdentityApplying,
+        ChartStyleSettingChanged = ChartStyleUpdated,
+        FilteringChanged = FilteringAndMontageOptionsChanged
     }
 
     /// <summary>

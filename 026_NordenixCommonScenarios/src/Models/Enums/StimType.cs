@@ -5,5 +5,8 @@ namespace Nordenix.Common.Scenarios.Models.Enums
         Wait,
         NoGo,
         Go,
+        WAITING = Wait,
+        NOGO = NoGo,
+        GO = Go,
     }
 }

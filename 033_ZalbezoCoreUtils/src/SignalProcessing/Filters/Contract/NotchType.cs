@@ -18,6 +18,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.Contract
         V60 = Notch60Hz,
         PowerLineNotch = Notch60Hz,
         Automatic = PowerLineNotch,
-        Lp = None
+        Lp = None,
+        NotchOff = None
     }
 }
