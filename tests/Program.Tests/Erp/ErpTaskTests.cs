@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Nordenix.Common.CascadeProcessing;
+using Nordenix.Common.CascadeProcessing.ERP;
+using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.Common.WPF.Models.Enums;
+using Nordenix.CoreUtils.DataProcessing;
+using Nordenix.CoreUtils.Devices;
+using Nordenix.CoreUtils.ERPProcessing;
+using Nordenix.CoreUtils.LiveRecording;
+using Prism.Ioc;
+using Prism.Unity;
+using Program.Tests.Licence;
+using SelbeLor.Controllers;
+using SelbeLor.Services;
+using Xunit;
+using Zalbezo.Common.DataTypes.Enums;
+using Zalbezo.Common.Devices.Nordenix;
+using Zalbezo.Common.Services.DSP;
+using Zalbezo.CoreUtils.Interfaces;
+using Zalbezo.CoreUtils.Services.Interfaces;
+using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
+
+namespace Program.Tests.Erp
+{
+    /// <summary>
+    /// The ERP program's task jobs as its recording service wires them: a task recorded from the
+    /// simulated amplifier that the ERP device service hands, its session saved and opened again
+    /// by the ERP data controller, its trials exported and its recording exported as XDF.
+    /// Recording is saved only with a licence (TaskPage sets Save from it): these tests begin
+    /// behind that gate.
+    /// </summary>
+    [Collection("Licence settings")] // ContainerLocator is global
+    public class ErpTaskTests
+    {
+        /// <summary>The task's clock, stepped by the test.</summary>
+        private class SteppedTimer : IZalbezoTimer
+        {
+            public int Interval { get; set; }
+            public int Resolution { get; set; }
+            public bool IsRunning { get; private set; }
+            public event EventHandler Elapsed;
+            public void Start() => IsRunning = true;
+            public void Stop() => IsRunning = false;
+            public void Dispose() => IsRunning = false;
+            public int Tick() { Elapsed?.Invoke(this, EventArgs.Empty); return Interval; }
+        }
+
+        private class Presenter : IERPStimulusPresenter
+        {
+            public readonly List<string> Calls = new();
+            public void Initialize() { }
+            public void SendWarning(bool visual, int warningStimIndex) => Calls.Add($"warning {(visual ? "visual" : "audio")}");
+            public void SendStim(bool go, bool visual, int stimIndex) => Calls.Add($"{(go ? "go" : "nogo")} {(visual ? "visual" : "audio")}");
+            public void CeaseWarningOrStim() { }
+        }
+
+        private static AnsweringMessageBox UseContainer()
+        {
+            var messageBox = new AnsweringMessageBox(CustomDialogResults.Yes);
+            var container = new UnityContainerExtension();
+            container.RegisterInstance(typeof(IMessageBoxService), messageBox);
+            ContainerLocator.SetContainerExtension(container);
+            return messageBox;
+        }
+
+        /// <summary>
+        /// The controller ERPRecordingService builds for a task page: the simulated amplifier's
+        /// channels and rate, one marker stream for the task, the EEG republished to LSL.
+        /// </summary>
+        private static ERPTaskController TaskController(ERPDeviceService devices, double visualStimProbability, string folder,
+            SteppedTimer timer, Presenter presenter, out IEEGDataSource source)
+        {
+            source = devices.GetSelectedDataSource(false, out var samplingRate);
+            var names = devices.GetChannels();
+            var suffix = Guid.NewGuid().ToString("N");
+            var markerStream = Environment.MachineName + "ERPTaskMarker" + suffix;
+            var enable = new TaskStimEnable
+            {
+                EnabledWaitStimulations = new[] { true, true }, EnabledGoStimulations = new[] { true }, EnabledNoGoStimulations = new[] { true }
+            };
+            var settings = new ERPTaskControllerSettings
+            {
+                SamplingRate = samplingRate,
+                ChannelLabels = names,
+                SessionFolder = RecordingSessionFolderHelper.Create(folder, ERPDataController.AppName, "Task"),
+                Save = true,
+                MarkerStreamNames = new List<string> { markerStream },
+                TaskMarkerStreamName = markerStream,
+                PredefinedMarkerStreamName = markerStream,
+                MontageType = MontageType.LinkedEars,
+                AverageReferenceExcludedChannels = new List<int>(),
+                MontageOutputSetting = new MontageOutputSetting { IncludeHR = true, OutputView = ChannelViewType.ShowAll },
+                FilterSettings = new FilterPackIIRSettings(NotchType.Notch60Hz, true, 0.5, 30, true, 3),
+                BypassFiltering = false,
+                SignalStreamName = Environment.MachineName + "MelroTor" + suffix,
+                PublishSignalToLsl = true,
+                ChannelMapInfo = NFChannelMapInfo.FromChannelNameList(names),
+                TaskSettings = new ERPTaskRunnerSettings
+                {
+                    ERPTaskScheme = ERPTaskScheme.Cued, GoProbability = 1, VisualStimProbability = visualStimProbability,
+                    WarningOrStimTime = 250, OddBallPeriod = 1500, NoMouseClickThreshold = 10,
+                    StimulationEnables = new StimulationEnable { AudioTaskStimEnable = enable, VisualStimEnable = enable }
+                }
+            };
+            return new ERPTaskController(source, settings, new ADSPService(), timer, presenter);
+        }
+
+        private static ERPDeviceService SimulatedAmplifier()
+        {
+            var devices = new ERPDeviceService(new NordenixGetSimConnections());
+            devices.RefreshNFDevices();
+            devices.SetSelectedEEGSource(EEGDeviceSelectionType.Nordenix);
+            Assert.True(devices.SelectedEEGSourceAnyDeviceAvailable);
+            return devices;
+        }
+
+        [Theory]
+        [InlineData(ERPTaskType.Visual, 1.0)]
+        [InlineData(ERPTaskType.Audio, 0.0)]
+        [InlineData(ERPTaskType.Mixed, 0.5)]
+        public void TaskRecordsItsTrialsMarkersAndReactionTimesAndItsRecordingIsExported(ERPTaskType taskType, double visualStimProbability)
+        {
+            UseContainer();
+            var folder = Directory.CreateTempSubdirectory("erp").FullName;
+            var timer = new SteppedTimer();
+            var presenter = new Presenter();
+            var completed = new TaskCompletionSource<List<ERPModalityInfo>>();
+            var finished = new List<int>();
+            var dataController = new ERPDataController();
+            var control = TaskController(SimulatedAmplifier(), visualStimProbability, folder, timer, presenter, out var source);
+            control.ModalityFinished += (_, e) => finished.Add(e.Index);
+            control.TaskCompleted += (_, e) => completed.TrySetResult(e.ModalityResults);
+            using var cancel = new CancellationTokenSource();
+            try
+            {
+                control.Start();
+                source.StartEEGStream(cancel);
+                Thread.Sleep(1500);
+                for (var trial = 0; trial < 3; trial++)
+                {
+                    timer.Tick(); // warning
+                    timer.Tick(); // go stimulus
+                    if (trial != 1) { Thread.Sleep(200); control.SubjectClicked(); } // no click in trial 2
+                    timer.Tick(); timer.Tick(); // rest of the trial
+                }
+                Thread.Sleep(1000);
+            }
+            finally
+            {
+                control.Dispose();
+                cancel.Cancel();
+                source.Dispose();
+            }
+            Assert.True(completed.Task.Wait(10000));
+            var results = completed.Task.Result;
+
+            // Trial order: each trial is warned, then stimulated on the warned modality.
+            Assert.Equal(new[] { 0, 1, 2 }, finished.Take(3));
+            for (var i = 0; i < 6; i += 2)
+                Assert.Equal(presenter.Calls[i].Replace("warning", "go"), presenter.Calls[i + 1]);
+            if (taskType != ERPTaskType.Mixed)
+                Assert.All(presenter.Calls, c => Assert.EndsWith(taskType == ERPTaskType.Visual ? "visual" : "audio", c));
+
+            // The clicked go trials are correct with a reaction time; the unclicked one is missed.
+            Assert.Equal(new[] { ERPModalityResult.Correct, ERPModalityResult.Missed, ERPModalityResult.Correct }, results.Take(3).Select(r => r.Result));
+            Assert.InRange(results[0].ReactionSpeed, 0.1, 1.0);
+            Assert.Equal(0, results[1].ResponseTime);
+
+            // The task's recording holds the EEG and the task markers; exported as XDF it is that file.
+            Assert.True(File.Exists(control.SavePath));
+            dataController.MoveTaskXDFFile(control.SavePath, taskType);
+            var exported = Path.Combine(folder, "exported.xdf");
+            dataController.ExportXDF(exported, taskType);
+            Assert.Equal(File.ReadAllBytes(control.SavePath), File.ReadAllBytes(exported));
+            var text = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(exported));
+            Assert.Contains(taskType == ERPTaskType.Audio ? "AudStimGO22" : "StimGO", text);
+            Assert.Contains("Correct", text);
+
+            // Task analysis export: one row a trial, with its result and reaction speed.
+            var csv = Path.Combine(folder, "trials.csv");
+            dataController.ExportModalities(results, csv);
+            var rows = File.ReadAllLines(csv);
+            Assert.Equal(results.Count + 1, rows.Length);
+            Assert.Equal(ERPModalityResult.Missed, Enum.Parse<ERPModalityResult>(rows[2].Split(',')[5]));
+            Assert.Equal("True", rows[1].Split(',')[4]);
+        }
+
+        [Fact]
+        public async Task SessionWithTheSubjectAndItsTaskIsSavedAndOpenedAgain()
+        {
+            var messageBox = UseContainer();
+            var folder = Directory.CreateTempSubdirectory("erp").FullName;
+            var dataController = new ERPDataController();
+            var recording = Path.Combine(folder, "visual.xdf");
+            File.WriteAllText(recording, "XDF:recording");
+            dataController.MoveTaskXDFFile(recording, ERPTaskType.Visual);
+
+            // The session as DataService holds it after SetPatient and SaveTaskRun.
+            var session = new SessionData();
+            session.PatientInformation.FirstName = "Ada";
+            session.PatientInformation.LastName = "Lovelace";
+            session.PatientInformation.DateOfBirth = new DateTime(1990, 12, 10);
+            session.VisualTaskSummary = new TaskSummary
+            {
+                TaskScheme = "Cued, 1500 ms",
+                TaskData = new ERPTaskMetaData { ModalityResults = new List<ERPModalityInfo> { new() { Go = true, Result = ERPModalityResult.Correct, StimTime = 1, ResponseTime = 1.3 } } }
+            };
+            session.VisualTaskStatus = TaskRunStatus.Completed_Unsaved;
+            var file = Path.Combine(folder, "subject.erp");
+            dataController.SaveERPData(false, file, session);
+            File.Delete(ERPDataController.VisualTaskFilePath);
+
+            var opened = await dataController.OpenERPData(file);
+            Assert.Equal(("Ada", "Lovelace", new DateTime(1990, 12, 10)),
+                (opened.PatientInformation.FirstName, opened.PatientInformation.LastName, opened.PatientInformation.DateOfBirth));
+            Assert.Equal(0.3, opened.VisualTaskSummary.TaskData.ModalityResults[0].ReactionSpeed, 6);
+            Assert.Null(opened.AudioTaskSummary);
+            Assert.Equal("XDF:recording", File.ReadAllText(ERPDataController.VisualTaskFilePath));
+
+            // A file that is no session shows its error and opens nothing.
+            var notASession = Path.Combine(folder, "not.erp");
+            File.WriteAllText(notASession, "not a session");
+            Assert.Null(await dataController.OpenERPData(notASession));
+            Assert.NotEmpty(messageBox.Shown);
+        }
+    }
+}
