@@ -17,6 +17,8 @@ namespace Zalbezo.Common.DataTypes.Enums
         MBSecurityWarningIcon = Exclamation,
         MBErrorImage = Error,
         MBWarningIcon = Warning,
-        MBStopImage = 6
+        MBStopImage = 6,
+        Help = Question,
+        Success = Information
     }
 }

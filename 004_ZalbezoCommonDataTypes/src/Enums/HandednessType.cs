@@ -7,6 +7,7 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         NotSelected = 0,
         Undefined = NotSelected,
+        None = NotSelected,
         Left = 10,
         Right = 20,
         Ambidextrous = 21

@@ -15,6 +15,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         AbsolutePower = AbsoluteBandPower,
         BandPower = AbsoluteBandPower,
         TotalPower = AbsoluteBandPower,
+        Spectrum = AbsoluteBandPower,
         Relative = RelativeBandPower,
         PowerRatio = PowerRatios,
         BandRatioPower = PowerRatios,

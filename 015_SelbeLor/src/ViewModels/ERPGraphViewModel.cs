@@ -686,9 +686,7 @@ namespace SelbeLor.ViewModels
                             -500,
                             false, // scaleToLimit
                             false,
-                            false,
-                            hasTitle: true,
-                            hasReportExport: true);
+                            false);
                         // Applies cursor, Y range and legend state after each chart has its data,
                         // because feeding data may reset them.
                         cvm.DataLoadedEvent += DataLoadedEvent;
