@@ -15,6 +15,8 @@ namespace Zalbezo.Common.DataTypes.Enums
         Button2 = Cancel,
         Button3 = No,
         Button3secondary = Yes,
-        Button4tertiary = No
+        Button4tertiary = No,
+        Second = Yes,
+        Third = No
     }
 }

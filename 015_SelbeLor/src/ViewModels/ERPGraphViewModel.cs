@@ -951,7 +951,7 @@ namespace SelbeLor.ViewModels
         {
             string filePath = string.Empty;
             var isSuccesful = false;
-            var busyIndicator = _busyIndicatorService.InitBusyIndicator(isFreeable: false);
+            var busyIndicator = _busyIndicatorService.InitBusyIndicator();
             try
             {
 

@@ -727,7 +727,7 @@ public partial class Study : UserControl
     private void _openFileInformation(bool isSuccessful,string filePath)
     {
         if (isSuccessful is false || string.IsNullOrEmpty(filePath)) return;
-        var result = _messageBoxService.ShowYesNoCancel("Data exported successfully.", "Export Successful", CustomDialogIcons.Success, "Open", "Open File Location", "Close");
+        var result = _messageBoxService.ShowYesNoCancel("Data exported successfully.", "Export Successful", CustomDialogIcons.Success, new[] { "Open", "Open File Location", "Close" });
         // The second button is "Open". It opens the file with the program associated with its
         // extension, which is why UseShellExecute is true.
         if (result == CustomDialogResults.Second)

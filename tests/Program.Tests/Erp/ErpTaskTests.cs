@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Nordenix.Common.CascadeProcessing;
@@ -15,7 +16,10 @@ using Nordenix.CoreUtils.LiveRecording;
 using Prism.Ioc;
 using Prism.Unity;
 using Program.Tests.Licence;
+using Prism.Regions;
 using SelbeLor.Controllers;
+using SelbeLor.Interfaces;
+using SelbeLor.ViewModels;
 using SelbeLor.Services;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
@@ -119,19 +123,15 @@ namespace Program.Tests.Erp
             return devices;
         }
 
-        [Theory]
-        [InlineData(ERPTaskType.Visual, 1.0)]
-        [InlineData(ERPTaskType.Audio, 0.0)]
-        [InlineData(ERPTaskType.Mixed, 0.5)]
-        public void TaskRecordsItsTrialsMarkersAndReactionTimesAndItsRecordingIsExported(ERPTaskType taskType, double visualStimProbability)
+        /// <summary>
+        /// Runs three cued go trials on the simulated amplifier, the subject clicking in the first
+        /// and the third, and returns the results and the recording.
+        /// </summary>
+        private static List<ERPModalityInfo> RecordTask(double visualStimProbability, string folder, Presenter presenter,
+            List<int> finished, out string savePath)
         {
-            UseContainer();
-            var folder = Directory.CreateTempSubdirectory("erp").FullName;
             var timer = new SteppedTimer();
-            var presenter = new Presenter();
             var completed = new TaskCompletionSource<List<ERPModalityInfo>>();
-            var finished = new List<int>();
-            var dataController = new ERPDataController();
             var control = TaskController(SimulatedAmplifier(), visualStimProbability, folder, timer, presenter, out var source);
             control.ModalityFinished += (_, e) => finished.Add(e.Index);
             control.TaskCompleted += (_, e) => completed.TrySetResult(e.ModalityResults);
@@ -157,7 +157,22 @@ namespace Program.Tests.Erp
                 source.Dispose();
             }
             Assert.True(completed.Task.Wait(10000));
-            var results = completed.Task.Result;
+            savePath = control.SavePath;
+            return completed.Task.Result;
+        }
+
+        [Theory]
+        [InlineData(ERPTaskType.Visual, 1.0)]
+        [InlineData(ERPTaskType.Audio, 0.0)]
+        [InlineData(ERPTaskType.Mixed, 0.5)]
+        public void TaskRecordsItsTrialsMarkersAndReactionTimesAndItsRecordingIsExported(ERPTaskType taskType, double visualStimProbability)
+        {
+            UseContainer();
+            var folder = Directory.CreateTempSubdirectory("erp").FullName;
+            var presenter = new Presenter();
+            var finished = new List<int>();
+            var dataController = new ERPDataController();
+            var results = RecordTask(visualStimProbability, folder, presenter, finished, out var savePath);
 
             // Trial order: each trial is warned, then stimulated on the warned modality.
             Assert.Equal(new[] { 0, 1, 2 }, finished.Take(3));
@@ -172,11 +187,11 @@ namespace Program.Tests.Erp
             Assert.Equal(0, results[1].ResponseTime);
 
             // The task's recording holds the EEG and the task markers; exported as XDF it is that file.
-            Assert.True(File.Exists(control.SavePath));
-            dataController.MoveTaskXDFFile(control.SavePath, taskType);
+            Assert.True(File.Exists(savePath));
+            dataController.MoveTaskXDFFile(savePath, taskType);
             var exported = Path.Combine(folder, "exported.xdf");
             dataController.ExportXDF(exported, taskType);
-            Assert.Equal(File.ReadAllBytes(control.SavePath), File.ReadAllBytes(exported));
+            Assert.Equal(File.ReadAllBytes(savePath), File.ReadAllBytes(exported));
             var text = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(exported));
             Assert.Contains(taskType == ERPTaskType.Audio ? "AudStimGO22" : "StimGO", text);
             Assert.Contains("Correct", text);
@@ -227,6 +242,42 @@ namespace Program.Tests.Erp
             File.WriteAllText(notASession, "not a session");
             Assert.Null(await dataController.OpenERPData(notASession));
             Assert.NotEmpty(messageBox.Shown);
+        }
+
+        /// <summary>Records the calls that the recovery page makes to the data service and the region manager.</summary>
+        public class Recording : DispatchProxy
+        {
+            public readonly List<(string Name, object[] Args)> Calls = new();
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                Calls.Add((targetMethod.Name, args));
+                return targetMethod.Name == nameof(IDataService.ReconstructERP) ? "recovered.erp" : null;
+            }
+        }
+
+        [Fact]
+        public void TemporaryRecordingIsRecoveredIntoTheTrialsItRecorded()
+        {
+            UseContainer();
+            var dataService = DispatchProxy.Create<IDataService, Recording>();
+            var regions = DispatchProxy.Create<IRegionManager, Recording>();
+            var container = (IContainerRegistry)ContainerLocator.Current;
+            container.RegisterInstance(typeof(IDataService), dataService);
+            container.RegisterInstance(typeof(IRegionManager), regions);
+            var folder = Directory.CreateTempSubdirectory("erp").FullName;
+            var results = RecordTask(1.0, folder, new Presenter(), new List<int>(), out var savePath);
+
+            var page = new RecoverTemporaryRecordingViewModel { VisualTaskFilePath = savePath };
+            page.ReconstructERPCommand.Execute(null);
+
+            var reconstruct = ((Recording)(object)dataService).Calls.Single(c => c.Name == nameof(IDataService.ReconstructERP));
+            Assert.Equal(savePath, reconstruct.Args[2]);
+            var recovered = ((SessionData)reconstruct.Args[0]).VisualTaskSummary.TaskData.ModalityResults;
+            Assert.Equal(results.Take(3).Select(r => (r.Go, r.IsStimVisual, r.Result)), recovered.Take(3).Select(r => (r.Go, r.IsStimVisual, r.Result)));
+            Assert.InRange(recovered[0].ResponseTime - recovered[0].StimTime, 0.1, 1.0);
+            // The recovered session opens on the dashboard; the page is emptied.
+            Assert.Equal("recovered.erp", ((NavigationParameters)((Recording)(object)regions).Calls.Single().Args[2])["FilePath"]);
+            Assert.Equal(string.Empty, page.VisualTaskFilePath);
         }
     }
 }
