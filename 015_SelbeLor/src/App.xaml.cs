@@ -93,6 +93,7 @@ namespace SelbeLor
             containerRegistry.RegisterSingleton<ILicenseLocator, LicenseLocator>();
             containerRegistry.RegisterSingleton<ILicenseService, ERPLicenseService>();
             containerRegistry.RegisterSingleton<IWebService, WebServiceBase>();
+            containerRegistry.RegisterSingleton<IVersionService, SuiteVersionService>();
             containerRegistry.RegisterSingleton(typeof(INordenixGetConnections),
                 SimulateNFDevices ? typeof(NordenixGetSimConnections) : typeof(NordenixGetConnections));
             containerRegistry.RegisterSingleton<IDeviceService, ERPDeviceService>();

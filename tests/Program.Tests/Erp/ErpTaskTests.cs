@@ -8,7 +8,9 @@ using System.Threading.Tasks;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.ERP;
 using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.WPF.Models.Enums;
+using Nordenix.Common.WPF.Services;
 using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.Devices;
 using Nordenix.CoreUtils.ERPProcessing;
@@ -22,6 +24,7 @@ using SelbeLor.Interfaces;
 using SelbeLor.ViewModels;
 using SelbeLor.Services;
 using Xunit;
+using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.Devices.Nordenix;
 using Zalbezo.Common.Services.DSP;
@@ -68,6 +71,7 @@ namespace Program.Tests.Erp
             var messageBox = new AnsweringMessageBox(CustomDialogResults.Yes);
             var container = new UnityContainerExtension();
             container.RegisterInstance(typeof(IMessageBoxService), messageBox);
+            container.RegisterSingleton(typeof(IVersionService), typeof(SuiteVersionService));
             ContainerLocator.SetContainerExtension(container);
             return messageBox;
         }
@@ -143,11 +147,13 @@ namespace Program.Tests.Erp
                 Thread.Sleep(1500);
                 for (var trial = 0; trial < 3; trial++)
                 {
-                    timer.Tick(); // warning
+                    timer.Tick(); // warning shown (ending the previous trial)
+                    timer.Tick(); // warning ceased
                     timer.Tick(); // go stimulus
                     if (trial != 1) { Thread.Sleep(200); control.SubjectClicked(); } // no click in trial 2
-                    timer.Tick(); timer.Tick(); // rest of the trial
+                    timer.Tick(); // rest of the trial
                 }
+                timer.Tick(); // trial 3 done, trial 4 warned
                 Thread.Sleep(1000);
             }
             finally
