@@ -16,6 +16,12 @@ namespace Nordenix.Common.CascadeProcessing
         SourceModel,
         ViewC,
         ViewCAndD,
+        HR,
+        Small,
+        Medium,
+        Large,
+        Unknown,
+        DepthModel,
         ViewAB = ViewAAndB,
         CapA = ViewA,
         CapB = ViewB,
@@ -39,12 +45,6 @@ namespace Nordenix.Common.CascadeProcessing
         Extended = ViewAAndB,
         All29 = ViewRaw,
         LaplacianMontageRawData = ViewRaw,
-        HR,
-        Small,
-        Medium,
-        Large,
-        Unknown,
-        DepthModel,
         Both = ViewAAndB,
         EEG1 = ViewA,
         View20_10 = ViewA,
@@ -69,6 +69,11 @@ namespace Nordenix.Common.CascadeProcessing
         RawData = ViewRaw,
         None = Unknown,
         Euclidean_2D = ViewAAndB,
-        Native = ViewA
+        Native = ViewA,
+        ShowAll = ViewAAndB,
+        Trans10_20 = ViewA,
+        Trans10_10 = ViewB,
+        Trans10_10_4 = ViewAAndB,
+        Topographic3D = ViewRaw
     }
 }

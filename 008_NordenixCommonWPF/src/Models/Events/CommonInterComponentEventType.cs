@@ -7,7 +7,6 @@ namespace Nordenix.Common.WPF.Models.Events
     {
         Dummy,
         CloseApp,
-        RequestForClosingApplication = CloseApp,
         WindowLoaded,
         WindowUnLoaded,
         HardwareConfigUpdated,
@@ -58,6 +57,10 @@ namespace Nordenix.Common.WPF.Models.Events
         ViewDeActivated,
         ViewIsAlreadyActiveVM,
         DocumentActivated,
+        ReleaseNotesClosed,
+        ChartBackgroundColorChanged,
+        IdentityApplying,
+        RequestForClosingApplication = CloseApp,
         RefreshRequested = FilteringAndMontageOptionsChanged,
         MontageSettingReApplied = FilteringAndMontageOptionsChanged,
         ApplyMontageOptionChanged = FilteringAndMontageOptionsChanged,
@@ -72,7 +75,9 @@ namespace Nordenix.Common.WPF.Models.Events
         MediaDefinitionChanged = MediaChanged,
         ClosingApp = CloseApp,
         ForceUpdateViewsTo = ChartStyleUpdated,
-        DockingLayoutUpdateEnded = NavigationComplete
+        DockingLayoutUpdateEnded = NavigationComplete,
+        ChartStyleSettingChanged = ChartStyleUpdated,
+        FilteringChanged = FilteringAndMontageOptionsChanged
     }
 
     /// <summary>

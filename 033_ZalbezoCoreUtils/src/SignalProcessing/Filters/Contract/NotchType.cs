@@ -19,6 +19,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.Contract
         PowerLineNotch = Notch60Hz,
         Automatic = PowerLineNotch,
         Lp = None,
-        Off = None
+        Off = None,
+        NotchOff = None
     }
 }
