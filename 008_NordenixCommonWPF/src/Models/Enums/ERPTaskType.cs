@@ -12,6 +12,8 @@ namespace Nordenix.Common.WPF.Models.Enums
         [Description("Visual")] Visual = (1<<1), 
         [Description("Audio/Visual")] Mixed = 3,
         NBack = (1<<2),
+        [Description("Oddball")] Oddball = (1<<3),
+        [Description("Go")] Go = (1<<4),
         Auditory = Audio,
         AudioTask = Audio,
         VisualTask = Visual,

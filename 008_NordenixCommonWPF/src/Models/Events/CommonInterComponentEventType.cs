@@ -60,6 +60,8 @@ namespace Nordenix.Common.WPF.Models.Events
         ReleaseNotesClosed,
         ChartBackgroundColorChanged,
         IdentityApplying,
+        EEGPlotScrollTypeChanged = UpdateEEGPlotScrollOptions,
+        PlotSettingChanged = UpdateEEGChannelOptions,
         RequestForClosingApplication = CloseApp,
         RefreshRequested = FilteringAndMontageOptionsChanged,
         MontageSettingReApplied = FilteringAndMontageOptionsChanged,
@@ -95,8 +97,14 @@ namespace Nordenix.Common.WPF.Models.Events
         RefreshPatientList,
         PatientSelectionAndFilterReset,
         CloseFile,
+        ExportPatient,
+        ImportPatient = ImportPatients,
+        EditPatient = UpdatedPatient,
+        CreatePatient = AddedPatient,
+        DeletePatient = DeletedPatient,
         PatientUpdated = UpdatedPatient,
         PatientRemoved = DeletedPatient,
-        PatientSaved = AddedPatient
+        PatientSaved = AddedPatient,
+        WorkspacePathChanged = ChangedWorkspace
     }
 }
