@@ -90,6 +90,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Bipolar,
         BipolarLongitudinal,
         Schneider,
+        NoMontage,
         LinkedEar = LinkedEars,
         Laplacian = LaplacianMontage,
         AnteriorPosteriorBipolar = AnteriorPosteriorBipolarMontage,
@@ -99,8 +100,13 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         DoubleBanana = DoubleBananaMontage,
         Monopolar = LinkedEars,
         ReferentialAveraged = AverageReference,
+        AverageByReferential = AverageReference,
+        ReferentialTW40 = LinkedEars,
+        View19A = LinkedEars,
+        View19B = LinkedEars,
         Referential = LinkedEars,
         History = LinkedEars,
         EarlobeTotalAverage = LinkedEars,
+        AverageReferenced = AverageReference
     }
 }
