@@ -90,6 +90,7 @@ namespace SelbeLor
             containerRegistry.RegisterSingleton<IMessageBoxService, ZalbezoWpfMessageBoxService>();
             containerRegistry.RegisterManySingleton<CommonSettingsService>(typeof(IBaseSettingsService), typeof(ICommonSettingsService));
             containerRegistry.RegisterSingleton<IAppService, ERPAppService>();
+            containerRegistry.RegisterSingleton<IBusyIndicatorService, BusyIndicatorService>();
             containerRegistry.RegisterSingleton<ILicenseLocator, LicenseLocator>();
             containerRegistry.RegisterSingleton<ILicenseService, ERPLicenseService>();
             containerRegistry.RegisterSingleton<IWebService, WebServiceBase>();
