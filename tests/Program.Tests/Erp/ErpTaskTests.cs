@@ -21,6 +21,7 @@ using Program.Tests.Licence;
 using Prism.Regions;
 using SelbeLor.Controllers;
 using SelbeLor.Interfaces;
+using SelbeLor.Models;
 using SelbeLor.ViewModels;
 using SelbeLor.Services;
 using Xunit;
@@ -248,6 +249,56 @@ namespace Program.Tests.Erp
             File.WriteAllText(notASession, "not a session");
             Assert.Null(await dataController.OpenERPData(notASession));
             Assert.NotEmpty(messageBox.Shown);
+        }
+
+        private static string SaveSession(ERPDataController dataController, string folder, string firstName, params double[] reactionTimes)
+        {
+            var session = new SessionData();
+            session.PatientInformation.FirstName = firstName;
+            session.PatientInformation.LastName = "Lovelace";
+            session.PatientInformation.DateOfBirth = new DateTime(1990, 12, 10);
+            session.VisualTaskSummary = new TaskSummary
+            {
+                TaskData = new ERPTaskMetaData
+                {
+                    ModalityResults = reactionTimes.Select(rt => new ERPModalityInfo { Go = true, IsStimVisual = true, StimTime = 1, ResponseTime = 1 + rt, Result = ERPModalityResult.Correct })
+                        .Append(new ERPModalityInfo { Go = true, IsStimVisual = true, StimTime = 1, Result = ERPModalityResult.Missed }).ToList()
+                }
+            };
+            var file = Path.Combine(folder, Guid.NewGuid() + ".erp");
+            dataController.SaveERPData(false, file, session);
+            return file;
+        }
+
+        [Fact]
+        public void StudyGathersTheSubjectsSessionsWithTheirReactionTimesAndRefusesAnotherSubject()
+        {
+            UseContainer();
+            var folder = Directory.CreateTempSubdirectory("erp").FullName;
+            var dataController = new ERPDataController();
+            var study = new StudyService();
+            study.AddSession(SaveSession(dataController, folder, "Ada", 0.3, 0.5), false);
+            study.AddSession(SaveSession(dataController, folder, "Ada", 0.2), false);
+
+            Assert.Equal("Ada Lovelace", study.FullName);
+            var visual = study.Sessions.Select(s => s.VisualTaskStudy).ToList();
+            Assert.Equal(new[] { 400.0, 200.0 }, visual.Select(v => Math.Round(v.AverageReactionTime, 6)));
+            Assert.Equal(new[] { 66.666667, 50.0 }, visual.Select(v => Math.Round(v.CorrectPercentage, 6)));
+            Assert.Null(study.Sessions[0].AudioTaskStudy);
+
+            // Another subject's session is refused, unless forced, and then marked as not matching.
+            var other = SaveSession(dataController, folder, "Grace", 0.3);
+            Assert.Throws<ErpException>(() => study.AddSession(other, false));
+            study.AddSession(other, true);
+            Assert.Equal(new[] { true, true, false }, study.Sessions.Select(s => s.Matches));
+
+            // The study is saved and opened again with its sessions.
+            var studyFile = Path.Combine(folder, "study.erps");
+            study.SaveStudyToFile(studyFile);
+            var reopened = new StudyService();
+            reopened.LoadStudyFromFile(studyFile);
+            Assert.Equal(3, reopened.Sessions.Count);
+            Assert.Equal(200.0, reopened.Sessions[1].VisualTaskStudy.AverageReactionTime, 6);
         }
 
         /// <summary>Records the calls that the recovery page makes to the data service and the region manager.</summary>
