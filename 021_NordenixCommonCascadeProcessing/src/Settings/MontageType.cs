@@ -90,6 +90,7 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Bipolar,
         BipolarLongitudinal,
         Schneider,
+        NoMontage,
         LinkedEar = LinkedEars,
         Laplacian = LaplacianMontage,
         AnteriorPosteriorBipolar = AnteriorPosteriorBipolarMontage,
@@ -106,5 +107,6 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Referential = LinkedEars,
         History = LinkedEars,
         EarlobeTotalAverage = LinkedEars,
+        AverageReferenced = AverageReference
     }
 }
