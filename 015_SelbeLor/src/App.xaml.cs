@@ -20,6 +20,7 @@ using Nordenix.CoreUtils.Devices;
 using MelroTor.Persistence;
 using MelroTor.Persistence.Initializers;
 using MelroTor.Persistence.Interfaces;
+using MelroTor.Persistence.Services;
 using MelroTor.Presenter.Interfaces;
 using SelbeLor.Controllers;
 using SelbeLor.Interfaces;
@@ -102,7 +103,8 @@ namespace SelbeLor
             containerRegistry.RegisterSingleton<IVideoRecorderService, NFVideoRecorderService>();
             containerRegistry.RegisterManySingleton<ERPRecordingService>(typeof(IRecordingService), typeof(IERPRecordingService));
             containerRegistry.RegisterSingleton<ITimeTracker, ERPTimeTrackingService>();
-            containerRegistry.RegisterSingleton<IPatientService, ERPPatientService>();
+            // The subjects are kept in the patient database (ERPPatientService implements none of it).
+            containerRegistry.RegisterSingleton<IPatientService, PatientService>();
             containerRegistry.RegisterSingleton<IDocumentService, DocumentService>();
             containerRegistry.RegisterSingleton<IDataService, DataService>();
             containerRegistry.RegisterSingleton<IStudyService, StudyService>();
