@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 
-namespace MelroTor.WPF.Helpers
+namespace Zalbezo.Common.WPF.Helpers
 {
     /// <summary>
     /// Runs a view model's command when its view is loaded (the view is the parameter) or its window is closing.
