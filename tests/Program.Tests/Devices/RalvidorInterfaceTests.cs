@@ -31,7 +31,7 @@ namespace Program.Tests.Devices
             Assert.EndsWith("Select sampling rate / reference before connecting" + Environment.NewLine, viewModel.RalvidorMessage);
 
             viewModel.DetectCommand.Execute();
-            Assert.Contains("SmartLowLevel.DLL x64 compability and/or accessibility failed.", viewModel.RalvidorMessage);
+            Assert.Contains("No Device Found.", viewModel.RalvidorMessage);
             Assert.False(viewModel.IsDetected);
             Assert.Empty(viewModel.SamplingRates);
 

@@ -74,7 +74,7 @@ namespace Program.Tests.Devices
             var lsl = new RalvidorInterfaceRalvidorDeviceLSL();
             lsl.AddMessageEvent += (_, message) => messages.Add(message);
             Assert.False(lsl.Connect(true, out _));
-            Assert.Equal("SmartLowLevel.DLL x64 compability and/or accessibility failed.", messages.Last());
+            Assert.Equal("No Device Found.", messages.Last());
             lsl.Disconnect();
             lsl.StopAndDisconnect();
             Assert.Equal("connect first.", messages.Last());
