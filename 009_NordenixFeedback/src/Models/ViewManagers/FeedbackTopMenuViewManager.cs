@@ -1,4 +1,5 @@
 using Nordenix.Common.WPF.Models.DocumentManagers;
+using Nordenix.Feedback.Models.Enums;
 using Nordenix.Feedback.Models.ViewManagers.Base;
 
 namespace Nordenix.Feedback.Models.ViewManagers
@@ -14,6 +15,9 @@ namespace Nordenix.Feedback.Models.ViewManagers
 
         public void InitializeControl()
         {
+            // An opened session is replayed from its file: there is no live source to control.
+            if (GetSessionMode() == SessionMode.OpenSession)
+                return;
             FeedbackRecordingService.InitializeControl();
         }
 
