@@ -9,7 +9,7 @@ namespace MelroTor.WPF.Controls;
 public partial class ExportWindow : Window
 {
     /// <summary>
-    /// Shows an empty grid; the window has no content of its own.
+    /// Shows the export choices of ExportWindowViewModel, set as DataContext by the caller.
     /// </summary>
     public ExportWindow()
     {
