@@ -314,7 +314,7 @@ namespace MelroTor.WPF.ViewModels
                     retVal.IndexMax = -1;
                     break;
                 case AnalysisTimeType.FreeSelection:        // Update indices to the selected range
-                    // _isRangeSelected is false when the last PowerRangeSelected event had From
+                    // _isRangeSelected is false when the last WindowSelection event had From
                     // equal to To. A zero-length selection is therefore rejected here.
                     if (_isRangeSelected)
                     {
@@ -1127,7 +1127,7 @@ namespace MelroTor.WPF.ViewModels
                 });
             }
 
-            if(eventArgs.EventType == InterComponentEventType.PowerRangeSelected)
+            if(eventArgs.EventType == InterComponentEventType.WindowSelection)
             {
                 var rangeSelection = ((Presenter.Models.WindowedSelection)eventArgs.Data);
                 // A selection with From equal to To counts as no selection, so the free-selection

@@ -43,8 +43,6 @@ namespace MelroTor.WPF.Models.Events
         UpdateCombinedSpectrumOptions,
         UpdateStackedSpectrumOptions,
         FileSaved,
-        PowerRangeSelected,
-        SelectedFromToChange,
         RecordingFinished = RecordingEnded
     }
 }

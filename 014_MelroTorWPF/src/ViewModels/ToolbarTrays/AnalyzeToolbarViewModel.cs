@@ -729,7 +729,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 RaisePropertyChanged(nameof(IsReportEnabled));
             }
 
-            if (eventArgs.EventType == InterComponentEventType.SelectedFromToChange)
+            if (eventArgs.EventType == InterComponentEventType.WindowSelection)
             {
                 var data = (WindowedSelection)eventArgs.Data;
                 // A zero-width selection counts as no range.
