@@ -137,6 +137,7 @@ namespace MelroTor.WPF.ViewModels
 
             StartNewRecordingCommand = new DelegateCommand(_startNewSession);
             OpenDocumentCommand = new DelegateCommand(async () => await _openDocument());
+            OpenERPCommand = new DelegateCommand(async () => await _openDocument());
             SaveDocumentCommand = new DelegateCommand(_saveDocumentHandler);
             ExportDocumentCommand = new DelegateCommand(_exportDocumentCommandHandler);
             PowerAnalysisCommand = new DelegateCommand(_powerAnalysisCommandHandler);
