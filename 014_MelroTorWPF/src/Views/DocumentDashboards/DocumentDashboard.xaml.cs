@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using MelroTor.WPF.Models.Dtos.Markers;
+using Nordenix.CoreUtils.NFFile;
 using MelroTor.WPF.ViewModels.DocumentDashboards;
 
 namespace MelroTor.WPF.Views.DocumentDashboards;
@@ -56,6 +57,28 @@ public partial class DocumentDashboard : UserControl
         }
     }
 
+
+    /// <summary>
+    /// Runs the view model's CellEditEndingCommand once the edited value has reached the marker.
+    /// </summary>
+    private void Markers_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+    {
+        if (DataContext is DocumentDashboardViewModel vm)
+        {
+            Dispatcher.InvokeAsync(() => vm.CellEditEndingCommand.Execute());
+        }
+    }
+
+    /// <summary>
+    /// Mirrors the list's selection into the view model's selected persistent observations.
+    /// </summary>
+    private void Observations_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        var selected = (DataContext as DocumentDashboardViewModel)?.PersistentObservationsViewModel.SelectedObservations;
+        if (selected == null) return;
+        foreach (PersistentObservationType item in e.RemovedItems) selected.Remove(item);
+        foreach (PersistentObservationType item in e.AddedItems) if (!selected.Contains(item)) selected.Add(item);
+    }
 
     /// <summary>
     /// Walks up the visual tree from current, current included; returns null if no ancestor of type
