@@ -137,6 +137,7 @@ namespace MelroTor.WPF.ViewModels
 
             StartNewRecordingCommand = new DelegateCommand(_startNewSession);
             OpenDocumentCommand = new DelegateCommand(async () => await _openDocument());
+            OpenERPCommand = new DelegateCommand(async () => await _openDocument());
             SaveDocumentCommand = new DelegateCommand(_saveDocumentHandler);
             ExportDocumentCommand = new DelegateCommand(_exportDocumentCommandHandler);
             PowerAnalysisCommand = new DelegateCommand(_powerAnalysisCommandHandler);
@@ -314,7 +315,7 @@ namespace MelroTor.WPF.ViewModels
                     retVal.IndexMax = -1;
                     break;
                 case AnalysisTimeType.FreeSelection:        // Update indices to the selected range
-                    // _isRangeSelected is false when the last PowerRangeSelected event had From
+                    // _isRangeSelected is false when the last WindowSelection event had From
                     // equal to To. A zero-length selection is therefore rejected here.
                     if (_isRangeSelected)
                     {
@@ -1127,7 +1128,7 @@ namespace MelroTor.WPF.ViewModels
                 });
             }
 
-            if(eventArgs.EventType == InterComponentEventType.PowerRangeSelected)
+            if(eventArgs.EventType == InterComponentEventType.WindowSelection)
             {
                 var rangeSelection = ((Presenter.Models.WindowedSelection)eventArgs.Data);
                 // A selection with From equal to To counts as no selection, so the free-selection
