@@ -77,6 +77,7 @@ namespace SelbeLor
         protected override void OnStartup(StartupEventArgs e)
         {
             ForwardToReleaseNotes = e.Args.Contains("ReleaseNotes");
+            ERPDataController.CheckInAppFiles();
             base.OnStartup(e);
         }
 
@@ -95,6 +96,8 @@ namespace SelbeLor
             containerRegistry.RegisterSingleton<ILicenseLocator, LicenseLocator>();
             containerRegistry.RegisterSingleton<ILicenseService, ERPLicenseService>();
             containerRegistry.RegisterSingleton<IWebService, WebServiceBase>();
+            containerRegistry.RegisterSingleton<IMailService, MailService>();
+            containerRegistry.RegisterSingleton<IMediaService, MediaService>();
             containerRegistry.RegisterSingleton<IVersionService, SuiteVersionService>();
             containerRegistry.RegisterSingleton(typeof(INordenixGetConnections),
                 SimulateNFDevices ? typeof(NordenixGetSimConnections) : typeof(NordenixGetConnections));
