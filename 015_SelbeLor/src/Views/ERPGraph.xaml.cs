@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using SelbeLor.ViewModels;
 
 namespace SelbeLor.Views
 {
@@ -8,5 +10,8 @@ namespace SelbeLor.Views
         {
             InitializeComponent();
         }
+
+        private void ERPGraph_SizeChanged(object sender, SizeChangedEventArgs e) =>
+            (DataContext as ERPGraphViewModel)?.WindowSizeChangedCommand.Execute(null);
     }
 }

@@ -11,7 +11,7 @@ namespace Nordenix.Common.WPF.Models.Enums
         [Description("Audio")] Audio = (1<<0),
         [Description("Visual")] Visual = (1<<1), 
         [Description("Audio/Visual")] Mixed = 3,
-        NBack = (1<<2),
+        NBack = Mixed,
         [Description("Oddball")] Oddball = (1<<3),
         [Description("Go")] Go = (1<<4),
         Auditory = Audio,
