@@ -42,6 +42,9 @@ public partial class Study : UserControl
         _messageBoxService = ContainerLocator.Current.Resolve<IMessageBoxService>();
     }
 
+    private void TaskTypeSelectionBox_SelectionChanged(object sender, SelectionChangedEventArgs e) =>
+        (DataContext as StudyViewModel)?.TaskTypeChangedCommand.Execute();
+
     private void ExportData(object sender, RoutedEventArgs e)
     {
         var vm = DataContext as StudyViewModel;
