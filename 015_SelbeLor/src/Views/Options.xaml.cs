@@ -26,6 +26,16 @@ namespace SelbeLor.Views
             InitializeComponent();
             _settingsService = ContainerLocator.Current.Resolve<ICommonSettingsService>();
         }
+        // Each settings box hands its value on when it loses focus: the view model clamps and stores it.
+        private void NumberOfModalities_LostFocus(object sender, RoutedEventArgs e) =>
+            (DataContext as OptionsViewModel)?.NumberOfModalitiesChangedCommand.Execute((string)((FrameworkElement)sender).Tag);
+
+        private void GoPercentage_LostFocus(object sender, RoutedEventArgs e) =>
+            (DataContext as OptionsViewModel)?.GoPercentageChangedCommand.Execute((string)((FrameworkElement)sender).Tag);
+
+        private void PercentageForVisualStim_LostFocus(object sender, RoutedEventArgs e) =>
+            (DataContext as OptionsViewModel)?.PercentageForVisualStimChangedCommand.Execute();
+
         private void ShortcutBorder_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Make sure the border has keyboard focus to receive key events
