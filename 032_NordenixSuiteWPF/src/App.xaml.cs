@@ -239,7 +239,7 @@ public partial class App : Prism.Unity.PrismApplication
                     Zalbezo.Common.DataTypes.Enums.CustomDialogIcons.Question,
                     new string[] { "Yes", "No" },
                     640d,
-                    480d) == Zalbezo.Common.DataTypes.Enums.CustomDialogResults.Yes)
+                    480d) == Zalbezo.Common.DataTypes.Enums.CustomDialogResults.OK)
                 {
                     // UseShellExecute is required in .NET for a URL to open in the default
                     // browser. Without it, Process.Start treats the string as an executable path
@@ -263,7 +263,7 @@ public partial class App : Prism.Unity.PrismApplication
                     Zalbezo.Common.DataTypes.Enums.CustomDialogIcons.Question,
                     new string[] { "Yes", "No" },
                     640d,
-                    480d) == Zalbezo.Common.DataTypes.Enums.CustomDialogResults.Yes)
+                    480d) == Zalbezo.Common.DataTypes.Enums.CustomDialogResults.OK)
                 {
                     Process.Start(new ProcessStartInfo
                     {
