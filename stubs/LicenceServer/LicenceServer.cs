@@ -11,6 +11,8 @@ namespace LicenceServer
     {
         // isallowedwhenexpired asks whether an expired licence may still be used: the answer is no.
         private const string NotAllowed = "{\"IsSuccessful\":true,\"ExceptionMessage\":null,\"Data\":{\"IsSuspended\":true,\"IsTrial\":false,\"IsExpired\":true}}";
+        // isbound asks whether this machine holds a bound licence slot: the answer is no.
+        private const string NotBound = "{\"IsSuccessful\":true,\"ExceptionMessage\":null,\"Data\":false}";
         private const string Refused = "{\"IsSuccessful\":false,\"ExceptionMessage\":\"No licence is held for this request.\",\"Data\":null}";
 
         private readonly HttpListener _listener = new HttpListener();
@@ -40,7 +42,8 @@ namespace LicenceServer
                 }
 
                 var path = context.Request.Url.AbsolutePath.ToLowerInvariant();
-                var body = Encoding.UTF8.GetBytes(path.Contains("/isallowedwhenexpired") ? NotAllowed : Refused);
+                var body = Encoding.UTF8.GetBytes(path.Contains("/isallowedwhenexpired") ? NotAllowed
+                    : path.EndsWith("/isbound") ? NotBound : Refused);
                 context.Response.ContentType = "application/json";
                 context.Response.ContentLength64 = body.Length;
                 await context.Response.OutputStream.WriteAsync(body);
