@@ -22,7 +22,12 @@ namespace Syncfusion.UI.Xaml.Charts
         public static readonly DependencyProperty SecondaryAxisProperty =
             DependencyProperty.Register(nameof(SecondaryAxis), typeof(ChartAxis), typeof(SfChart), new PropertyMetadata(null));
 
-        public SfChart() { Series = new ChartSeriesCollection(); }
+        public SfChart()
+        {
+            Series = new ChartSeriesCollection();
+            // Series written in XAML are the chart's logical children, so that their bindings see its DataContext.
+            Series.CollectionChanged += (_, e) => { foreach (ChartSeries s in e.NewItems ?? new List<ChartSeries>()) AddLogicalChild(s); };
+        }
 
         public ChartSeriesCollection Series
         {
@@ -80,16 +85,13 @@ namespace Syncfusion.UI.Xaml.Charts
 
     public abstract class ChartSeries : Control
     {
-        private IEnumerable _itemsSource;
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource),
+            typeof(IEnumerable), typeof(ChartSeries), new PropertyMetadata(null, (d, _) => ((ChartSeries)d).CreateSegments()));
 
         public IEnumerable ItemsSource
         {
-            get => _itemsSource;
-            set
-            {
-                _itemsSource = value;
-                CreateSegments();
-            }
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
         }
 
         public ObservableCollection<ChartSegment> Segments { get; } = new ObservableCollection<ChartSegment>();
