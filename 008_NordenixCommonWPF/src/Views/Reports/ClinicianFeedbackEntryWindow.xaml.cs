@@ -2,6 +2,7 @@ namespace Nordenix.Common.WPF.Views.Reports
 {
     using System.Windows;
     using Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison.ClinicianFeedback;
+    using Nordenix.CoreUtils.Neurofeedback.Protocol;
 
     /// <summary>
     /// Interaction logic for ClinicianFeedbackEntryWindow.xaml
@@ -11,6 +12,18 @@ namespace Nordenix.Common.WPF.Views.Reports
         public ClinicianFeedbackEntryWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Mirrors the list's selection into the view model's chosen neurofeedback types.
+        /// </summary>
+        private void NeurofeedbackTypes_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            if (this.DataContext is ClinicianFeedbackEntryViewModel viewModel)
+            {
+                foreach (MeasureType removed in e.RemovedItems) viewModel.SelectedNeurofeedbackTypes.Remove(removed);
+                foreach (MeasureType added in e.AddedItems) viewModel.SelectedNeurofeedbackTypes.Add(added);
+            }
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
