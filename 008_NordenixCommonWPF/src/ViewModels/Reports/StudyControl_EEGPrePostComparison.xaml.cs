@@ -523,7 +523,12 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             _updateProgress("Not started.");
         }
 
-        public ObservableCollection<CleanSetFileModel> SelectedCleanSetFiles { get; set; }
+        private ObservableCollection<CleanSetFileModel> _selectedCleanSetFiles;
+        public ObservableCollection<CleanSetFileModel> SelectedCleanSetFiles
+        {
+            get => _selectedCleanSetFiles;
+            set { _selectedCleanSetFiles = value; UpdateCanRunBase(); }
+        }
 
         public bool ReportReady { get; set; }
         public DelegateCommand OpenReportLocationCommand { get; set; }
