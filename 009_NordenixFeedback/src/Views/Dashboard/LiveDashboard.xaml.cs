@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using Nordenix.Feedback.ViewModels.Dashboard;
 using Xceed.Wpf.Toolkit;
 
@@ -35,6 +37,14 @@ namespace Nordenix.Feedback.Views.Dashboard
             if (DataContext is not LiveDashboardViewModel vm) return;
 
             UpdateIntervalUpDown.Value = vm.MarginUpdateIntervalDefault;
+        }
+
+        /// <summary>
+        /// Runs the drag-completed command that the slider's Tag binds once a drag ends.
+        /// </summary>
+        private void Slider_DragCompleted(object sender, DragCompletedEventArgs e)
+        {
+            ((sender as FrameworkElement)?.Tag as ICommand)?.Execute(null);
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
