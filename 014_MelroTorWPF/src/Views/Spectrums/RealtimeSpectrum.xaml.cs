@@ -19,10 +19,12 @@ public partial class RealtimeSpectrum
     }
 
     /// <summary>
-    /// Toggles selection of every channel at once through the live spectrum view model.
+    /// Toggles selection of every channel at once through the live or file spectrum view model
+    /// (App.xaml shows both through this view).
     /// </summary>
     private void SelectDeselect(object sender, RoutedEventArgs e)
     {
-        (DataContext as SpectrumLiveViewModel).SelectDeselectAllChannels();
+        if (DataContext is SpectrumFileViewModel file) file.SelectDeselectAllChannels();
+        else (DataContext as SpectrumLiveViewModel).SelectDeselectAllChannels();
     }
 }
