@@ -10,7 +10,7 @@ namespace Program.Tests.Erp
     public class ErpAppTests
     {
         [Fact]
-        public void CheckInAppFiles_puts_the_shipped_default_stimuli_where_the_tasks_look()
+        public void CheckInAppFilesPutsTheShippedDefaultStimuliWhereTheTasksLook()
         {
             ERPDataController.CheckInAppFiles();
 
