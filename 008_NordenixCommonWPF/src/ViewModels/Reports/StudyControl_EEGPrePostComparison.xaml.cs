@@ -652,6 +652,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                 // ReportPath is always the dialog's file name, because this variant offers no
                 // network redirect.
                 ReportPath = dlg.FileName;
+                RaisePropertyChanged(nameof(ReportPath));
                 ReportReady = true;
                 RaisePropertyChanged(nameof(ReportReady));
                 SetInProgress(false);
