@@ -20,7 +20,7 @@ public class ERPPACPLVResult : IExternalSerializable
     {
         return new ERPPACPLVResult
         {
-            TaskScheme = ERPTaskScheme.NoGoTrial,
+            TaskScheme = ERPTaskScheme.SimpleGoNoGo,
             TunedTheta = 7.5,
             FrontalROI = 11,
             TemporalROI = 1

@@ -20,12 +20,12 @@ namespace Nordenix.Common.Cloud
         {
             [NFProfileAssistantType.Degenerative] = s => s.DegenerativeScore,
             [NFProfileAssistantType.Mood] = s => s.MoodScore,
-            [NFProfileAssistantType.TBIConcussion] = s => s.TBIScore,
+            [NFProfileAssistantType.TBI] = s => s.TBIScore,
             [NFProfileAssistantType.PTSD] = s => s.PTSDScore,
             [NFProfileAssistantType.ADHD] = s => s.ADHDScore,
             [NFProfileAssistantType.Developmental] = s => s.DevelopmentalScore,
             [NFProfileAssistantType.Substance] = s => s.SubstanceScore,
-            [NFProfileAssistantType.PersonalityDisorders] = s => s.PersonalityScore,
+            [NFProfileAssistantType.Personality] = s => s.PersonalityScore,
         };
         public double AlzheimerScore { get; set; }
         public string AlzheimerMessage { get; set; }

@@ -9,7 +9,7 @@ namespace Nordenix.Common.Cloud
 {
     public abstract class TBIProfileProcessBase : ProfileProcessBase
     {
-        public override NFProfileAssistantType NFProfileAssistantType => NFProfileAssistantType.TBIConcussion;
+        public override NFProfileAssistantType NFProfileAssistantType => NFProfileAssistantType.TBI;
 
         public override string ProfileDescription => "TBI / Concussion";
 

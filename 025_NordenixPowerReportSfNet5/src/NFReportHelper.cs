@@ -247,12 +247,12 @@ public class NFReportHelper
         {
             CustomDialogResults rc = messageBoxService.ShowOkCancel("The template file could not be opened. It may be invalid or incompatible.",
                                                     "Report Template Error",
-                                                    CustomDialogIcons.Error,
+                                                    CustomDialogIcons.Stop,
                                                     new[] { "Reset template to default and continue",
                                                     "Close" });
 
 
-            if (rc == CustomDialogResults.Ok)
+            if (rc == CustomDialogResults.OK)
             {
                 // After the reset the template is not opened again; the default is taken as
                 // usable.

@@ -28,7 +28,7 @@ namespace Nordenix.PowerReportSfNet5
 		{
 			var text = new StringBuilder();
 
-			if (alphaResultInformation.Result == PeakAlphaResult.NoPeakAlphaDetected)
+			if (alphaResultInformation.Result == PeakAlphaResult.NotDetected)
 			{
 				text.Append("Eyes closed peak alpha has not been detected. ");
 				text.Append("Please check that the data was collected properly, and the filtering/montage settings are correct.");
@@ -41,7 +41,7 @@ namespace Nordenix.PowerReportSfNet5
 			paragraph.AppendText(alphaResultInformation.PeakAlphaFrequency.ToString(CultureInfo.InvariantCulture)).Bold();
 			text.Clear();
 			text.Append(" Hz which is ");
-			text.Append(alphaResultInformation.Result == PeakAlphaResult.NormalPeakAlpha ? "in the normal range. " : "outside the normal range. ");
+			text.Append(alphaResultInformation.Result == PeakAlphaResult.Normal ? "in the normal range. " : "outside the normal range. ");
 			paragraph.AppendText(text.ToString());
 		}
 
@@ -167,7 +167,7 @@ namespace Nordenix.PowerReportSfNet5
 				new (NFProfileAssistantType.Mood, "Mood"),
 				new (NFProfileAssistantType.PTSD, "PTSD"),
 				new (NFProfileAssistantType.Personality, "Personality"),
-				new (NFProfileAssistantType.SubstanceAbuse, "Substance"),
+				new (NFProfileAssistantType.Substance, "Substance"),
 				new (NFProfileAssistantType.TBI, "TBI"),
 			};
 
@@ -529,7 +529,7 @@ namespace Nordenix.PowerReportSfNet5
 			}
 
 			// Peak Alpha Frequency
-			if (settings.Evaluation.O1PeakAlpha != null && settings.Evaluation.O1PeakAlpha.Result != PeakAlphaResult.DataIssues)
+			if (settings.Evaluation.O1PeakAlpha != null && settings.Evaluation.O1PeakAlpha.Result != PeakAlphaResult.NotApplicable)
 			{
 				paragraph = SfFormattingHelper.AddHeadingParagraph(section, headingLevel);
 				paragraph.AppendText("Peak Alpha Frequency");
@@ -582,7 +582,7 @@ namespace Nordenix.PowerReportSfNet5
 			}
 
 			// Absolute Power Norms
-			if (settings.Evaluation.PowerNormResults.GeneralResult == AllPowerNormsResult.DataIssues)
+			if (settings.Evaluation.PowerNormResults.GeneralResult == AllPowerNormsResult.Calculated)
 			{
 				paragraph = SfFormattingHelper.AddHeadingParagraph(section, headingLevel);
 				paragraph.AppendText("Absolute Power Norms");
@@ -596,17 +596,17 @@ namespace Nordenix.PowerReportSfNet5
 			switch (settings.Evaluation.PowerRatioNormResults.GeneralResult)
 			{
 				// Not applicable for this condition
-				case AllPowerRatiosNormsResult.NotApplicable:
+				case AllPowerRatiosNormsResult.NotApplicableCondition:
 					paragraph = SfFormattingHelper.AddTextParagraph(section);
 					paragraph.AppendText("Not applicable for this condition.");
 					break;
 				// Patient Age is outside the norm limits
-				case AllPowerRatiosNormsResult.AgeOutsideNormLimits:
+				case AllPowerRatiosNormsResult.NotApplicableAge:
 					paragraph = SfFormattingHelper.AddTextParagraph(section);
 					int age = settings.Evaluation.PowerRatioNormResults.Results.AgeAtRecording;
 					paragraph.AppendText("Patient Age (" + age + ") is outside the norm limits.");
 					break;
-				case AllPowerRatiosNormsResult.DataIssues:
+				case AllPowerRatiosNormsResult.Calculated:
 					var powerRatioResult = new ReportPowerRatioResult(settings.Evaluation.PowerRatioNormResults.Results);
 					powerRatioResult.AddToDocumentSection(section);
 					break;

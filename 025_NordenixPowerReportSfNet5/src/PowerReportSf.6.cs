@@ -242,14 +242,14 @@ namespace Nordenix.PowerReportSfNet5
                 // instead of printing an uncoloured value.
                 switch (_result.EvaluationResult[col - 1])
                 {
-                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.BelowRangeMin:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.BelowNormal:
                         textRange.CharacterFormat.TextColor = Color.Blue;
                         textRange.CharacterFormat.Bold = true;
                         break;
-                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.WithinRange:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.Normal:
                         textRange.CharacterFormat.TextColor = Color.Green;
                         break;
-                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.AboveRangeMax:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerNormResultType.AboveNormal:
                         textRange.CharacterFormat.TextColor = Color.Red;
                         textRange.CharacterFormat.Bold = true;
                         break;
@@ -308,10 +308,10 @@ namespace Nordenix.PowerReportSfNet5
                     // handled; any other value throws.
                     switch (_result.EvaluationResult[col - 1])
                 {
-                    case Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResultType.WithinRange:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResultType.Normal:
                         textRange.CharacterFormat.TextColor = Color.Green;
                         break;
-                    case Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResultType.AboveMaxLimit:
+                    case Nordenix.CoreUtils.PowerProcessing.PowerRatioNormResultType.AboveNormal:
                         textRange.CharacterFormat.TextColor = Color.Red;
                         textRange.CharacterFormat.Bold = true;
                         break;

@@ -259,7 +259,7 @@ namespace Nordenix.PowerReportSfNet5
                 NFProfileAssistantType.ADHD,
                 NFProfileAssistantType.ASD,
                 NFProfileAssistantType.Epilepsy,
-                NFProfileAssistantType.TBI_Head_injury,
+                NFProfileAssistantType.TBI,
                 NFProfileAssistantType.Dementia,
                 NFProfileAssistantType.Depression,
                 NFProfileAssistantType.Healthy_Normative

@@ -189,7 +189,7 @@ namespace Nordenix.Suite.WPF
                 // other than Success ends in Shutdown below, including network failures.
                 var status = await _webService.CheckLicense(true);
 
-                if (status == WebServiceResult.Success)
+                if (status == WebServiceResult.Continue)
                 {
                     return;
                 }
@@ -197,7 +197,7 @@ namespace Nordenix.Suite.WPF
                 // For an out-of-date or suspended licence, the user gets one chance to activate in
                 // a modal window. The application still shuts down when that window closes, so a
                 // new licence only takes effect on the next launch.
-                if (status == WebServiceResult.OutOfDateOrSuspended)
+                if (status == WebServiceResult.SendLicense)
                 {
                     var licenseActivationWindow = new LicenseActivationWindow(_licenseService, _eventAggregator,
                         _messageBoxService, _appService);
@@ -295,7 +295,7 @@ namespace Nordenix.Suite.WPF
                         GetMessage(newVersion),
                         CustomDialogIcons.Warning);
 
-                    if (result == CustomDialogResults.Ok)
+                    if (result == CustomDialogResults.OK)
                     {
                         // A failed install is logged, and the asset checks below still run.
                         try
@@ -792,7 +792,7 @@ namespace Nordenix.Suite.WPF
         /// </summary>
         private bool _checkEEGLicense()
         {
-            if (!_licenseService.CheckFeatureEnabled(LicenseFeatureType.QEEG))
+            if (!_licenseService.CheckFeatureEnabled(LicenseFeatureType.EEG))
             {
                 _messageBoxService.ShowWarning(_licenseNotFoundMessage("EEG"));
                 return false;
@@ -1292,7 +1292,7 @@ namespace Nordenix.Suite.WPF
                     "Install MindSyncLight-Connect",
                     CustomDialogIcons.Question);
 
-                if (confirmation != CustomDialogResults.Ok)
+                if (confirmation != CustomDialogResults.OK)
                     return;
 
                 if (!WebHelper.InternetAvailable())

@@ -6,7 +6,6 @@ namespace Zalbezo.Common.DataTypes.Authorization
     public enum TaskEvaluationPurchaseType
     {
         NotIncluded = 0,
-        NotPurchased = NotIncluded,
         CognitiveOnly = 1,
         CognitivePlusEEG = 2
     }

@@ -8,7 +8,5 @@ namespace Zalbezo.Common.DataTypes.Enums
         EachRowIsAChannel = 0,
         EachElementIsAChannel = 1,
         Scalar = 2,
-        TimeDomain = EachRowIsAChannel,
-        Generic = EachRowIsAChannel
     }
 }

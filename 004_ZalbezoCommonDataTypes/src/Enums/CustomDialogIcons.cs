@@ -10,15 +10,7 @@ namespace Zalbezo.Common.DataTypes.Enums
         Question = 2,
         Exclamation = 3,
         Stop = 4,
-        Error = Stop,
         Warning = 5,
-        Warn = Warning,
-        MBInformationIcon = Information,
-        MBSecurityWarningIcon = Exclamation,
-        MBErrorImage = Error,
-        MBWarningIcon = Warning,
         MBStopImage = 6,
-        Help = Question,
-        Success = Information
     }
 }

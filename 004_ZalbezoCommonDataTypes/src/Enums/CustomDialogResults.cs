@@ -7,16 +7,8 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         None = 0,
         OK = 1,
-        Ok = OK,
         Cancel = 2,
         Yes = 3,
         No = 4,
-        Close = Cancel,
-        Button2 = Cancel,
-        Button3 = No,
-        Button3secondary = Yes,
-        Button4tertiary = No,
-        Second = Yes,
-        Third = No
     }
 }

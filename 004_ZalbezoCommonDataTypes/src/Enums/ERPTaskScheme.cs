@@ -19,9 +19,6 @@ namespace Zalbezo.Common.DataTypes.Enums
                  "If they are equal, then it is a go, if different, it is a no-go.\n" +
                  "Also, use an appropriate Wait/Stimulus duration.")]
         [Description("Cued Go/NoGo")] CuedGoNoGo = 1,
-        Cued = CuedGoNoGo,
-        AudioVisual = SimpleGoNoGo,
-        OddBall = Oddball,
         /// <summary>
         /// NoGo comes at a fixed period, and Go is drawn at random with the Go probability.
         /// </summary>
@@ -32,13 +29,9 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("Oddball")] Oddball = 2,
         [Description("Fixed Timing Auditory 3x2")] FixedTimingAuditory3x2 = 3,
         [Description("Oddball Visual 2")] OddballVisual2 = 4,
-        NoGoTrial = SimpleGoNoGo,
-        PatientResponse = Oddball,
         Unsupported = -1,
         Horizontal = 5,
         Block = 6,
         Alternating = 7,
-        Simple = SimpleGoNoGo,
-        Standard = SimpleGoNoGo
     }
 }

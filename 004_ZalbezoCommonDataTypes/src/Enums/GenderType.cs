@@ -8,7 +8,5 @@ namespace Zalbezo.Common.DataTypes.Enums
         Female = 0,
         Male = 1,
         NotSpecified = 2,
-        MALE = Male,
-        None = NotSpecified
     }
 }

@@ -6,8 +6,6 @@ namespace Zalbezo.Common.DataTypes.Enums
     public enum HandednessType
     {
         NotSelected = 0,
-        Undefined = NotSelected,
-        None = NotSelected,
         Left = 10,
         Right = 20,
         Ambidextrous = 21

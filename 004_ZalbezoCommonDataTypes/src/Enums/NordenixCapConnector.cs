@@ -10,8 +10,5 @@ namespace Zalbezo.Common.DataTypes.Enums
         Standard,
         Magnet,
         Front10_10,
-        Connector1 = A,
-        Connector2 = B,
-        Other = A
     }
 }

@@ -29,10 +29,5 @@ namespace Zalbezo.Common.DataTypes.Enums
         Fz = 16,
         Cz = 17,
         Pz = 18,
-        FP1 = Fp1,
-        FP2 = Fp2,
-        FZ = Fz,
-        CZ = Cz,
-        PZ = Pz,
     }
 }

@@ -52,12 +52,5 @@ namespace Zalbezo.Common.DataTypes.Enums
         Pz = 35,   // Pz
 
         Oz = 36,  // Oz
-        FP1 = Fp1,
-        FP2 = Fp2,
-        FPZ = Fpz,
-        FZ = Fz,
-        CZ = Cz,
-        PZ = Pz,
-        OZ = Oz
     }
 }

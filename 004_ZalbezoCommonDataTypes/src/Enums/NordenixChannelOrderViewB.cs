@@ -31,7 +31,5 @@ namespace Zalbezo.Common.DataTypes.Enums
 
         Fpz = 16,  // Fpz
         Oz = 17,  // Oz
-        FPZ = Fpz,
-        OZ = Oz,
     }
 }

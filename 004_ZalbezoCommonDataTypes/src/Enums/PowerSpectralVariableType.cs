@@ -12,16 +12,6 @@ namespace Zalbezo.Common.DataTypes.Enums
         [Description("MTDX")] MTDX = 4,
         DeltaBasedRelativePower = 5,
         RelativeThetaBasedPower = 6,
-        Absolute = AbsoluteBandPower,
-        ABS = AbsoluteBandPower,
-        AbsolutePower = AbsoluteBandPower,
-        BandPower = AbsoluteBandPower,
-        TotalPower = AbsoluteBandPower,
-        Spectrum = AbsoluteBandPower,
-        Relative = RelativeBandPower,
-        PowerRatio = PowerRatios,
-        BandRatioPower = PowerRatios,
-        Maximum = PeakFrequency,
         [Description("Log Amplitude")] LogAmplitude = 7
     }
 }

@@ -295,7 +295,7 @@ namespace Nordenix.Arction.Control.Helpers
             await _generateHeadMaps(CustomHeadMapSubType.Absolute, zScoreSummaryBands, outputView, headMapDataList, reportDirPath, legendBoxfolderPath, legendBoxfileName, zScoreRange, zScoreNormalRange, zScoreNormalRangeColor);
             if (includeZScore)
             {
-                outputView = ChannelViewType.Decompressed;
+                outputView = ChannelViewType.ViewA;
                 await _generateHeadMaps(CustomHeadMapSubType.ZScore, zScoreSummaryBands, outputView, headMapDataList, reportDirPath, legendBoxfolderPath, legendBoxfileName, zScoreRange, zScoreNormalRange, zScoreNormalRangeColor);
             }
         }

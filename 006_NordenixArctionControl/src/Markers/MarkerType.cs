@@ -9,9 +9,4 @@ public enum MarkerType
 {
     [Description("Event")] Event = 0,
     [Description("Interval")] Interval = 1,
-    Predefined = Event,
-    UserAdded = Event,
-    Point = Event,
-    PointMarker = Event,
-    RangeMarker = Interval,
 }

@@ -7,7 +7,4 @@ public enum EEGScrollType
 {
     OnePageAtATime = 0,
     SetStep = 1,
-    ChartScroll = SetStep,
-    OnePage = OnePageAtATime,
-    Step = SetStep,
 }

@@ -18,12 +18,12 @@ namespace Nordenix.Common.WPF.Controllers
             // A new options object is built on each call, so callers may change the result without
             // affecting other callers.
             MontageOptions options = new MontageOptions();
-            options.MontageType = MontageType.History;
+            options.MontageType = MontageType.LinkedEars;
             options.OutputSetting = new MontageOutputSetting();
             // HR output stays switched on because the ERP data built from these options is
             // expected to contain it.
             options.OutputSetting.IncludeHR = true;
-            options.OutputSetting.OutputView = ChannelViewType.Polar;
+            options.OutputSetting.OutputView = ChannelViewType.ViewRaw;
             return options;
         }
     }

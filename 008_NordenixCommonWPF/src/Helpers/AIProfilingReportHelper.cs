@@ -159,7 +159,7 @@ public class AIProfilingReportHelper
                         }
                         // The summary is matched to the score by assistant type. It is null when
                         // no summary of that type exists or when the summaries list is null.
-                        aiProfilesInformations.Add(new AIImageResultInformation { FilePath = degenerativeScoreImagePath, NFAISummary = nfAISummaries?.FirstOrDefault(sum => sum.NFProfileAssistantType == NFProfileAssistantType.MeasureDegenerativeResult), Title = "Degenerative Score" });
+                        aiProfilesInformations.Add(new AIImageResultInformation { FilePath = degenerativeScoreImagePath, NFAISummary = nfAISummaries?.FirstOrDefault(sum => sum.NFProfileAssistantType == NFProfileAssistantType.Degenerative), Title = "Degenerative Score" });
                     }
 
                     if (!double.IsNaN(cloudProfilerResult.Scores.DevelopmentalScore))
@@ -198,7 +198,7 @@ public class AIProfilingReportHelper
                             moodScoreEncoder.Frames.Add(BitmapFrame.Create(moodScoreImage));
                             moodScoreEncoder.Save(moodScoreFileStream);
                         }
-                        aiProfilesInformations.Add(new AIImageResultInformation { FilePath = moodScoreImagePath, NFAISummary = nfAISummaries?.FirstOrDefault(sum => sum.NFProfileAssistantType == NFProfileAssistantType.MoodAnxiety), Title = "Mood Score" });
+                        aiProfilesInformations.Add(new AIImageResultInformation { FilePath = moodScoreImagePath, NFAISummary = nfAISummaries?.FirstOrDefault(sum => sum.NFProfileAssistantType == NFProfileAssistantType.Mood), Title = "Mood Score" });
                     }
 
                     if (!double.IsNaN(cloudProfilerResult.Scores.PTSDScore))
@@ -224,7 +224,7 @@ public class AIProfilingReportHelper
                             personalityScoreEncoder.Frames.Add(BitmapFrame.Create(personalityScoreImage));
                             personalityScoreEncoder.Save(personalityScoreFileStream);
                         }
-                        aiProfilesInformations.Add(new AIImageResultInformation { FilePath = personalityScoreImagePath, NFAISummary = nfAISummaries?.FirstOrDefault(sum => sum.NFProfileAssistantType == NFProfileAssistantType.PersonalityDisorder), Title = "Personality Disorder Score" });
+                        aiProfilesInformations.Add(new AIImageResultInformation { FilePath = personalityScoreImagePath, NFAISummary = nfAISummaries?.FirstOrDefault(sum => sum.NFProfileAssistantType == NFProfileAssistantType.Personality), Title = "Personality Disorder Score" });
                     }
 
                     if (!double.IsNaN(cloudProfilerResult.Scores.SubstanceScore))
@@ -615,9 +615,9 @@ public class AIProfilingReportHelper
         // The non-normalised head maps are always produced. Z-scored maps are added only when
         // z-score reports are enabled and norms exist for this recording's device, condition, age
         // and gender.
-        var customHeadMapTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.With_Normalization_Off };
+        var customHeadMapTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.Absolute };
         if (zScoreAvailabilityForSelectedParameters)
-            customHeadMapTypes.Add(CustomHeadMapSubType.With_Normalization_On);
+            customHeadMapTypes.Add(CustomHeadMapSubType.ZScore);
         var headMapDataList = new List<HeadMapDataDto>();
         var montageType = montageOptions.MontageType;
         var channelViewType = montageOptions.OutputSetting.OutputView;
@@ -627,7 +627,7 @@ public class AIProfilingReportHelper
         {
             foreach (var customHeadMapSubType in customHeadMapTypes)
             {
-                var withNormalization = customHeadMapSubType == CustomHeadMapSubType.With_Normalization_On;
+                var withNormalization = customHeadMapSubType == CustomHeadMapSubType.ZScore;
                 var headMapType = customHeadMapType.GetHeadMapType();
                 headMapDataList.Add(new HeadMapDataDto
                 {

@@ -27,24 +27,24 @@ namespace Nordenix.Common.WPF.Helpers
 
             switch (headMapType)
             {
-                case HeadMapType.AbsolutePower:
+                case HeadMapType.AbsolutePowerBand:
                     spec = new HeadMapZScoreCalculationSpecification
                     {
                         Condition = condition,
                         Data = powerAnalysisCalculator.GetAbsolutePowerForZScores(),
                         Data1Hz = powerAnalysisCalculator.GetAbsolutePower1HzForZScores(),
                         Montage = montageType,
-                        QeegType = QEEGType.AbsolutePower,
+                        QeegType = QEEGType.Power,
                         AgeAtRecording = age,
                         IncludeGridData = includeGridData,
                         IsFemale = isFemale
                     };
                     return calculator.GetZScoreMultiHeadMapData(spec);
-                case HeadMapType.AlphaPowerAsClassicPeak:
-                case HeadMapType.AlphaPower:
-                case HeadMapType.Beta:
-                case HeadMapType.Gamma:
-                case HeadMapType.Theta:
+                case HeadMapType.AbsolutePowerHz0112:
+                case HeadMapType.AbsolutePowerHz1324:
+                case HeadMapType.AbsolutePowerHz2536:
+                case HeadMapType.AbsolutePowerHz3748:
+                case HeadMapType.AbsolutePowerHz4960:
                     int groupIndex = (int)headMapType - 1;
                     spec = new HeadMapZScoreCalculationSpecification
                     {
@@ -52,7 +52,7 @@ namespace Nordenix.Common.WPF.Helpers
                         Data = powerAnalysisCalculator.GetAbsolutePowerForZScores(),
                         Data1Hz = powerAnalysisCalculator.GetAbsolutePower1HzForZScores(),
                         Montage = montageType,
-                        QeegType = QEEGType.EEGGroup,
+                        QeegType = QEEGType.Power1Hz,
                         AgeAtRecording = age,
                         IncludeGridData = includeGridData,
                         GroupIndex = groupIndex,
@@ -79,7 +79,7 @@ namespace Nordenix.Common.WPF.Helpers
                         Data = powerAnalysisCalculator.GetPowerRatiosForZScore(),
                         Data1Hz = null,
                         Montage = montageType,
-                        QeegType = QEEGType.PowerRatios,
+                        QeegType = QEEGType.PowerRatio,
                         AgeAtRecording = age,
                         IncludeGridData = includeGridData,
                         IsFemale = isFemale

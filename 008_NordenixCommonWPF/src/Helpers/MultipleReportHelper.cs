@@ -146,25 +146,25 @@ namespace Nordenix.Common.WPF.Helpers
                 // Z-score companion.
                 var tabSize = includeZScores ? 18 : 9;
                 reportSettings.Tabulars = new List<ReportTabularInformation>(tabSize);
-                var multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.AbsolutePower, false, false, powerAnalysisCalculator,
+                var multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.AbsolutePowerBand, false, false, powerAnalysisCalculator,
                                                                  adapter.GetZScoreCondition(), montageOptions.MontageType,
                                                                  adapter.PatientAgeAtRecording, settingsService.ZScoreRange,
                                                                  useGenderAwareZScores, isFemale);
-                reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.AbsolutePower,
+                reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.AbsolutePowerBand,
                                                         "Band Absolute Power Data (uV)", false));
                 if (includeZScores)
                 {
-                    multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.AbsolutePower, true, false, powerAnalysisCalculator,
+                    multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.AbsolutePowerBand, true, false, powerAnalysisCalculator,
                                                                  adapter.GetZScoreCondition(), montageOptions.MontageType,
                                                                  adapter.PatientAgeAtRecording, settingsService.ZScoreRange,
                                                                  useGenderAwareZScores, isFemale);
-                    reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.AbsolutePower, "Band Absolute Power Data (ZScore)", true));
+                    reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.AbsolutePowerBand, "Band Absolute Power Data (ZScore)", true));
                 }
 
-                // Walks every head-map type from AbsolutePower1Hz through PowerRatio in enum
+                // Walks every head-map type from AbsolutePowerHz0112 through PowerRatio in enum
                 // order. When Z-scores are included, each raw table is followed by its Z-score
                 // table.
-                for (var i = HeadMapType.AbsolutePower1Hz; i <= HeadMapType.PowerRatio; ++i)
+                for (var i = HeadMapType.AbsolutePowerHz0112; i <= HeadMapType.PowerRatio; ++i)
                 {
                     multiHeadMapData = HeadMapHelper.GetHeadMaps(i, false, false, powerAnalysisCalculator,
                                                                  adapter.GetZScoreCondition(), montageOptions.MontageType,
@@ -195,18 +195,18 @@ namespace Nordenix.Common.WPF.Helpers
                     reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.RelativePower, "Relative Power Data (Z-Score)", true));
                 }
 
-                multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.BandPowerRatios, false, false, powerAnalysisCalculator,
+                multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.PowerRatio, false, false, powerAnalysisCalculator,
                                                              adapter.GetZScoreCondition(), montageOptions.MontageType,
                                                              adapter.PatientAgeAtRecording, settingsService.ZScoreRange,
                                                              useGenderAwareZScores, isFemale);
-                reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.BandPowerRatios, "Band Power Ratios (%)", false));
+                reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.PowerRatio, "Band Power Ratios (%)", false));
                 if (includeZScores)
                 {
-                    multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.BandPowerRatios, true, false, powerAnalysisCalculator,
+                    multiHeadMapData = HeadMapHelper.GetHeadMaps(HeadMapType.PowerRatio, true, false, powerAnalysisCalculator,
                                                                  adapter.GetZScoreCondition(), montageOptions.MontageType,
                                                                  adapter.PatientAgeAtRecording, settingsService.ZScoreRange,
                                                                  useGenderAwareZScores, isFemale);
-                    reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.BandPowerRatios, "Band Power Ratios (Z-Score)", true));
+                    reportSettings.Tabulars.Add(tabularInfo(multiHeadMapData, HeadMapType.PowerRatio, "Band Power Ratios (Z-Score)", true));
                 }
             }
 
@@ -225,7 +225,7 @@ namespace Nordenix.Common.WPF.Helpers
                     names = adapter.GetChannelNames(montageOptions.MontageType, new MontageOutputSetting()
                     {
                         IncludeHR = false,
-                        OutputView = ChannelViewType.AllChannels
+                        OutputView = ChannelViewType.ViewAAndB
                     }).Values.ToList();
                 }
                 else
@@ -415,7 +415,7 @@ namespace Nordenix.Common.WPF.Helpers
 
                 var useGenderAwareZScores = settingsService.UseGenderAwareZScores;
                 var isFemale = patientInformation.Gender == GenderType.Female.ToString();
-                var zScoreRanges = GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePower, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
+                var zScoreRanges = GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePowerBand, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
                                                               settingsService.ZScoreRange, useGenderAwareZScores, isFemale);
 
                 // The absolute and relative summaries share the same file names and titles. Only
@@ -440,14 +440,14 @@ namespace Nordenix.Common.WPF.Helpers
                     Titles = zScoreImageTitles
                 });
 
-                zScoreRanges = GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePower, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
+                zScoreRanges = GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePowerBand, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
                                                           settingsService.ZScoreRange, useGenderAwareZScores, isFemale);
                 // The ranges are trimmed at the same index as bandNames so that the ranges, file
                 // names and titles stay position-aligned.
                 zScoreRanges.RemoveAt(BandDefinition.NordenixAlpha1BandIndex);
                 zScoreRanges.RemoveAt(BandDefinition.NordenixAlpha1BandIndex);
 
-                var absRanges = GetAbsoluteRangesForHeadMaps(HeadMapType.AbsolutePower, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
+                var absRanges = GetAbsoluteRangesForHeadMaps(HeadMapType.AbsolutePowerBand, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
                                                                   settingsService.ZScoreRange);
                 absRanges.RemoveAt(BandDefinition.NordenixAlpha1BandIndex);
                 absRanges.RemoveAt(BandDefinition.NordenixAlpha1BandIndex);
@@ -503,11 +503,11 @@ namespace Nordenix.Common.WPF.Helpers
                     AbsoluteImagesFolder = CommonPathConst.ReportRelativePowerPath(fileName)
                 });
 
-                zScoreRanges = GetZScoreRangesForHeadMaps(HeadMapType.BandPowerRatios, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
+                zScoreRanges = GetZScoreRangesForHeadMaps(HeadMapType.PowerRatio, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
                                                           settingsService.ZScoreRange, useGenderAwareZScores, isFemale);
                 // Power-ratio ranges are not trimmed because their file names and titles come from
                 // the ratio labels, not from the band list.
-                absRanges = GetAbsoluteRangesForHeadMaps(HeadMapType.BandPowerRatios, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
+                absRanges = GetAbsoluteRangesForHeadMaps(HeadMapType.PowerRatio, powerAnalysisCalculator, adapter.GetZScoreCondition(), montageOptions.MontageType, adapter.PatientAgeAtRecording,
                                                          settingsService.ZScoreRange);
 
                 var powerRatioLabels = new NordenixPowerBasedSpectralVariableCalculator().GetAllPowerRatioLabels();

@@ -425,15 +425,15 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
     }
 
     private EEGDeviceSelectionType _lastSelectedEEGDeviceSelectionType;
-    private EEGDeviceSelectionType _lastSelectedEEGDeviceSelectionTypeDefault => EEGDeviceSelectionType.NI6210;
+    private EEGDeviceSelectionType _lastSelectedEEGDeviceSelectionTypeDefault => EEGDeviceSelectionType.Nordenix;
     public EEGDeviceSelectionType LastSelectedEEGDeviceSelectionType
     {
         get => _lastSelectedEEGDeviceSelectionType;
         set
         {
-            // Only NI6210 and NewNIDevice are accepted. Any other value, including unknown numeric
-            // values read from the file, is stored as NI6210.
-            if (value != EEGDeviceSelectionType.NI6210 &&
+            // Only Nordenix and NewNIDevice are accepted. Any other value, including unknown numeric
+            // values read from the file, is stored as Nordenix.
+            if (value != EEGDeviceSelectionType.Nordenix &&
                 value != EEGDeviceSelectionType.NewNIDevice)
                 value = _lastSelectedEEGDeviceSelectionTypeDefault;
 
@@ -487,7 +487,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
     {
         get
         {
-            return new BasicFilteringOptions(NotchType.Automatic, true, 0.5, 64, true, 3, false);
+            return new BasicFilteringOptions(NotchType.Notch60Hz, true, 0.5, 64, true, 3, false);
         }
     }
 
@@ -513,7 +513,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
     }
 
     private int _montageType;
-    private MontageType _montageTypeDefault => MontageType.Referential;
+    private MontageType _montageTypeDefault => MontageType.LinkedEars;
     public MontageType MontageType
     {
         // Stored as int and cast back, so any integer, including one with no named member,
@@ -888,7 +888,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
 
     private EEGScrollTypeOptions _eegScrollTypeOptionsDefault => new EEGScrollTypeOptions()
     {
-        ScrollType = EEGScrollType.ChartScroll,
+        ScrollType = EEGScrollType.SetStep,
         StepLength = 3
     };
     private EEGScrollTypeOptions _eegScrollTypeOptions;
@@ -965,7 +965,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         }
     }
 
-    private ERPTaskScheme _erpTaskSchemeDefault => ERPTaskScheme.PatientResponse;
+    private ERPTaskScheme _erpTaskSchemeDefault => ERPTaskScheme.Oddball;
     private ERPTaskScheme _erpTaskScheme;
 
     public ERPTaskScheme ERPTaskScheme
@@ -1278,7 +1278,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
     {
         get
         {
-            if (ERPTaskScheme == ERPTaskScheme.PatientResponse)
+            if (ERPTaskScheme == ERPTaskScheme.Oddball)
             {
                 // Number of stimuli in 60 seconds of data. With the default period of 1000, 60000
                 // / 1000 = 60, and a period of 250 gives 240. A StimulusPeriod of 0 throws
@@ -2494,7 +2494,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         {
             // A rebuilt model starts with no schemas and Dark selected, so both branches below add
             // their schemas.
-            styles = new ChartStyleModel { SelectedSchemaName = ThemeType.Dark.ToString() };
+            styles = new ChartStyleModel { SelectedSchemaName = ThemeType.Default.ToString() };
         }
 
         ChartViewStyleDto _getDefaultChartViewStyleDto()
@@ -2509,20 +2509,20 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         }
 
         // Ensure the Dark schema is present; if not, add it with a white background.
-        ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Dark.ToString());
+        ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
         if (darkSchema == null)
         {
             var style = ColorHelper.GetChannelWithBlackColors(channelNames, false);
             var property = new ChartStyleDto(style) { ChartViewStyle = _getDefaultChartViewStyleDto(), };
-            var schema = new ChartStyleSchema { SchemaName = ThemeType.Dark.ToString(), ChartProperty = property };
+            var schema = new ChartStyleSchema { SchemaName = ThemeType.Default.ToString(), ChartProperty = property };
 
             // Add the schema to the collection and update the selected schema name.
             styles.Schemas.Add(schema);
 
             // A newly added Dark schema takes the selection away from Light.
-            if (styles.SelectedSchemaName == ThemeType.Light.ToString())
+            if (styles.SelectedSchemaName == ThemeType.Rainbow.ToString())
             {
-                styles.SelectedSchemaName = ThemeType.Dark.ToString();
+                styles.SelectedSchemaName = ThemeType.Default.ToString();
             }
 
             shouldUpdate = true; // Mark for update.
@@ -2534,11 +2534,11 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         }
 
         // Ensure the Rainbow schema is present; if not, add it.
-        if (!styles.Schemas.Any(s => s.SchemaName == ThemeType.Light.ToString()))
+        if (!styles.Schemas.Any(s => s.SchemaName == ThemeType.Rainbow.ToString()))
         {
             var style = ColorHelper.GetChannelWithRainbowColors(channelNames, false);
             var property = new ChartStyleDto(style);
-            var schema = new ChartStyleSchema { SchemaName = ThemeType.Light.ToString(), ChartProperty = property };
+            var schema = new ChartStyleSchema { SchemaName = ThemeType.Rainbow.ToString(), ChartProperty = property };
             styles.Schemas.Add(schema);
             shouldUpdate = true; // Mark for update.
         }
@@ -2588,7 +2588,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         {
             styles = new ChartStyleModel
             {
-                SelectedSchemaName = ThemeType.Dark.ToString()
+                SelectedSchemaName = ThemeType.Default.ToString()
             };
         }
 
@@ -2613,7 +2613,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         var additionalHorizontalMarginName = additionalHorizontalMargins.ElementAt(2);
 
         // Ensure the Dark schema is present; if not, add it with a white background.
-        ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Dark.ToString());
+        ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
         if (darkSchema == null)
         {
             var style = ColorHelper.GetChannelWithBlackColors(channelNames, false);
@@ -2623,17 +2623,17 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
                 // helper already returned one of these keys.
                 style.Add(additionalHorizontalMargin.Key, additionalHorizontalMargin.Value);
             }
-            // Dark uses black for "Other" and Light uses white.
+            // Default uses black for "Other" and Rainbow uses white.
             style.Add(otherChannelName, Colors.Black.ToString());
             var property = new ChartStyleDto(style) { ChartViewStyle = _getDefaultChartViewStyleDto() };
-            var schema = new ChartStyleSchema { SchemaName = ThemeType.Dark.ToString(), ChartProperty = property };
+            var schema = new ChartStyleSchema { SchemaName = ThemeType.Default.ToString(), ChartProperty = property };
 
             // Add the schema to the collection and update the selected schema name.
             styles.Schemas.Add(schema);
 
-            if (styles.SelectedSchemaName == ThemeType.Light.ToString())
+            if (styles.SelectedSchemaName == ThemeType.Rainbow.ToString())
             {
-                styles.SelectedSchemaName = ThemeType.Dark.ToString();
+                styles.SelectedSchemaName = ThemeType.Default.ToString();
             }
 
             shouldUpdate = true; // Mark for update.
@@ -2645,7 +2645,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         }
 
         // Ensure the Rainbow schema is present; if not, add it.
-        if (!styles.Schemas.Any(s => s.SchemaName == ThemeType.Light.ToString()))
+        if (!styles.Schemas.Any(s => s.SchemaName == ThemeType.Rainbow.ToString()))
         {
             var style = ColorHelper.GetChannelWithRainbowColors(channelNames, false);
             foreach (var additionalHorizontalMargin in additionalHorizontalMargins)
@@ -2654,7 +2654,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
             }
             style.Add(otherChannelName, Colors.White.ToString());
             var property = new ChartStyleDto(style);
-            var schema = new ChartStyleSchema { SchemaName = ThemeType.Light.ToString(), ChartProperty = property };
+            var schema = new ChartStyleSchema { SchemaName = ThemeType.Rainbow.ToString(), ChartProperty = property };
             styles.Schemas.Add(schema);
             shouldUpdate = true; // Mark for update.
         }

@@ -143,7 +143,7 @@ namespace Nordenix.Common.WPF.Services
             {
                 [ChannelViewType.ViewA] = defaultAddViewA || ChannelMap?.Map19A != null,
                 [ChannelViewType.ViewB] = ChannelMap?.Map18B is not null,
-                [ChannelViewType.Free19] = ChannelMap?.Map37 is not null
+                [ChannelViewType.ViewAAndB] = ChannelMap?.Map37 is not null
             };
 
             return visibilities;
@@ -461,13 +461,13 @@ namespace Nordenix.Common.WPF.Services
         {
             var montageType = _dataProcessingService.MontageOptions;
 
-            var viewA = ChannelViewType.Raw;
+            var viewA = ChannelViewType.ViewRaw;
 
             var includeHR = DocumentAdapter.HRChannelIndex >= 0;
             if (channelViewTypeVisibilities is not null)
             {
-                if (channelViewTypeVisibilities.TryGetValue(ChannelViewType.Free19, out var viewB19Visibility) && viewB19Visibility)
-                    viewA = ChannelViewType.Free19;
+                if (channelViewTypeVisibilities.TryGetValue(ChannelViewType.ViewAAndB, out var viewB19Visibility) && viewB19Visibility)
+                    viewA = ChannelViewType.ViewAAndB;
                 else if (channelViewTypeVisibilities.TryGetValue(ChannelViewType.ViewA, out var viewAVisibility) && viewAVisibility)
                     viewA = ChannelViewType.ViewA;
             }

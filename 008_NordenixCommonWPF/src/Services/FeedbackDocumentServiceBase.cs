@@ -94,7 +94,7 @@ namespace Nordenix.Common.WPF.Services
             MontageOutputSetting settingsChannels = new MontageOutputSetting()
             {
                 IncludeHR = hr,
-                OutputView = ChannelViewType.Active,
+                OutputView = ChannelViewType.ViewRaw,
             };
 
             Dictionary<int, string> chanNames = GetChannelNames(settingsChannels);

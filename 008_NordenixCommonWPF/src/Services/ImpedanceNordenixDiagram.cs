@@ -54,7 +54,7 @@ namespace Nordenix.Common.WPF.Services
                 _blocks.Add(new CombinerBlockSettings()
                 {
                     Id = 2,
-                    Scheme = CombineScheme.Glue,
+                    Scheme = CombineScheme.OutputAllChannels,
                     Tag = "ImpedanceCombiner",
                     CurrPortCount = 2,
                 });

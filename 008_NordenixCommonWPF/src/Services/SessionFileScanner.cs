@@ -117,10 +117,10 @@ namespace Nordenix.Common.WPF.Services
 
                     // Recordings that are neither EO nor EC are left out. Only files that failed
                     // to load fall back to the name and creation date.
-                    if (info.ConditionType != Nordenix.CoreUtils.NFFile.EvaluatedCondition.EO && info.ConditionType != Nordenix.CoreUtils.NFFile.EvaluatedCondition.EC)
+                    if (info.ConditionType != Nordenix.CoreUtils.NFFile.EvaluatedCondition.EyesOpen && info.ConditionType != Nordenix.CoreUtils.NFFile.EvaluatedCondition.EyesClosed)
                         continue;
 
-                    fileType = info.ConditionType == Nordenix.CoreUtils.NFFile.EvaluatedCondition.EC
+                    fileType = info.ConditionType == Nordenix.CoreUtils.NFFile.EvaluatedCondition.EyesClosed
                         ? SessionFileType.Ec
                         : SessionFileType.Eo;
                 }

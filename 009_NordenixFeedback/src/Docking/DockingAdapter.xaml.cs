@@ -389,7 +389,7 @@ namespace Nordenix.Feedback.Docking
                 // page.
                 if (lastActiveControl != null && lastActiveControl.Content.GetType() == type)
                 {
-                    PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.DockingLayoutUpdateEnded, null);
+                    PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.NavigationComplete, null);
                     return;
                 }
 
@@ -422,7 +422,7 @@ namespace Nordenix.Feedback.Docking
                 this._dockingManager.ActivateWindow(nameOfControlToBeAdded);
                 this._dockingManager.InvalidateVisual();
                 this._dockingManager.UpdateLayout();
-                PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.DockingLayoutUpdateEnded, null);
+                PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.NavigationComplete, null);
             }
             catch (Exception e)
             {

@@ -45,11 +45,11 @@ namespace Nordenix.Feedback.Services
 
             SetMontageOptions(new MontageOptions()
             {
-                MontageType = MontageType.ReferentialAveraged,
+                MontageType = MontageType.AverageReference,
                 OutputSetting = new MontageOutputSetting()
                 {
                     IncludeHR = true,
-                    OutputView = ChannelViewType.Both
+                    OutputView = ChannelViewType.ViewAAndB
                 }
             });
 

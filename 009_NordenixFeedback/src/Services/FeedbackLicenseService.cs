@@ -38,7 +38,7 @@ namespace Nordenix.Feedback.Services
         /// </summary>
         public FeedbackLicenseService(ILicenseLocator licenseLocator) : base(licenseLocator, 
             ConfigurationManager.AppSettings["APIBaseUrl"],
-            LicenseFeatureType.Feedback,
+            LicenseFeatureType.Neurofeedback,
             ConfigurationManager.AppSettings["LicenseFunctionAccessKey"],
             ConfigurationManager.AppSettings["LicenseFunctionAccessKeyIV"])
         {

@@ -11,7 +11,7 @@ namespace Nordenix.Feedback.Services
         /// </summary>
         public FilterIIRBase LPFFactory(double sRate, double fc)
         { 
-            var lpfSettings = new FilterPackIIRSettings(NotchType.Lp, true, -1, fc, false, 3); 
+            var lpfSettings = new FilterPackIIRSettings(NotchType.None, true, -1, fc, false, 3); 
             return new ACoderFilterIIR(lpfSettings, sRate); 
         }
     }

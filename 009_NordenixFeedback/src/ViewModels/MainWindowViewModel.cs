@@ -199,7 +199,7 @@ namespace Nordenix.Feedback.ViewModels
         {
             // Once a session is completed the controller is left alone and the EEG source is not
             // saved.
-            if(ViewManager.GetCurrentNFBState() == NFBState.SessionCompleted) {
+            if(ViewManager.GetCurrentNFBState() == NFBState.Done) {
                 return;
             }
             ViewManager.DisposeNFBController();
@@ -267,7 +267,7 @@ namespace Nordenix.Feedback.ViewModels
 
         private void _commonInterComponentEventSubscription(CommonInterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.ClosingApp)
+            if (eventArgs.EventType == CommonInterComponentEventType.CloseApp)
             {
                 // Environment.Exit ends the process straight away, so app cleanup has to run
                 // first.

@@ -140,8 +140,8 @@ namespace Nordenix.Feedback.ViewModels
             SelectedTemplateItem = measureTemplate;
 
             MeasureLoadModel model = new MeasureLoadModel();
-            // Uptrain true maps to UpTraining and false to DownTraining.
-            model.TrainingType = measure.Uptrain ? Models.Enums.TrainingType.UpTraining : Models.Enums.TrainingType.DownTraining;
+            // Uptrain true maps to Uptrain and false to Downtrain.
+            model.TrainingType = measure.Uptrain ? Models.Enums.TrainingType.Uptrain : Models.Enums.TrainingType.Downtrain;
 
             // These are separate if checks, not else-if, so a measure that fits several types is
             // copied by each matching block in turn, and later blocks overwrite Band1 and Items.

@@ -78,7 +78,7 @@ namespace Nordenix.Feedback.ViewModels
         /// <summary>
         /// Reset layout is disabled while the state is Initialized.
         /// </summary>
-        public bool IsResetLayoutEnabled => ViewManager.GetCurrentNFBState() != NFBState.Initialized;
+        public bool IsResetLayoutEnabled => ViewManager.GetCurrentNFBState() != NFBState.SettingSourceInfo;
 
         #endregion
 
@@ -180,7 +180,7 @@ namespace Nordenix.Feedback.ViewModels
         private async Task<bool> _handleClosingAsync()
         {
             // Closing is refused while a session plays; the user must stop it first.
-            if (ViewManager.GetCurrentNFBState() == NFBState.Play)
+            if (ViewManager.GetCurrentNFBState() == NFBState.FeedbackRecording)
             {
                 MessageBoxService.ShowError("Please stop the session first.", "Close Error");
 
@@ -273,24 +273,24 @@ namespace Nordenix.Feedback.ViewModels
             }
 
             // Relies on the enum order: any state below Initialized disables saving.
-            if (newStateArgs.NewState < NFBState.Initialized)
+            if (newStateArgs.NewState < NFBState.SettingSourceInfo)
             {
                 IsSaveEnabled = false;
             }
 
             // The Initialized to Ready transition is where channels become available, so other
             // components are told once at that point.
-            if (newStateArgs.OldState == NFBState.Initialized && newStateArgs.NewState == NFBState.Ready)
+            if (newStateArgs.OldState == NFBState.SettingSourceInfo && newStateArgs.NewState == NFBState.ReadyForBaseline)
             {
                 FeedbackPrismHelper.PublishFeedbackInterComponentEvent(EventAggregator,
                     FeedbackInterComponentEventType.ChannelsLoaded);
             }
 
-            if (newStateArgs.NewState == NFBState.Stop)
+            if (newStateArgs.NewState == NFBState.Done)
             {
                 // Reaching Stop from Play means new data was recorded. Any other route into Stop,
                 // such as stopping before playing, has nothing to save.
-                if (newStateArgs.OldState == NFBState.Play)
+                if (newStateArgs.OldState == NFBState.FeedbackRecording)
                 {
                     IsSaveEnabled = true;
                 }

@@ -210,18 +210,18 @@ namespace Nordenix.Feedback.Views
             var isVisible = false;
             switch (_deviceService.SelectedEEGSource)
             {
-                case EEGDeviceSelectionType.NFX:
+                case EEGDeviceSelectionType.Playback:
                     isVisible = true;
                     break;
-                case EEGDeviceSelectionType.Q21:
+                case EEGDeviceSelectionType.Nordenix:
                     var devices = _deviceService.GetQ21EEGDevices();
                     isVisible = devices?.Any() == true;
                     break;
-                case EEGDeviceSelectionType.LSL:
+                case EEGDeviceSelectionType.LSLSource:
                     var streams = _deviceService.GetSelectedStreamDevices();
                     isVisible = streams?.Any() == true;
                     break;
-                case EEGDeviceSelectionType.NoDeviceSelected:
+                case EEGDeviceSelectionType.NoSelection:
                     break;
             }
 
@@ -369,9 +369,9 @@ namespace Nordenix.Feedback.Views
                     }
                     else
                     {
-                        // Session types other than OpenSession and FreeProtocol pass the licence
+                        // Session types other than OpenSession and NewSession pass the licence
                         // check but do not advance.
-                        if (SelectedSessionType == SessionMode.FreeProtocol)
+                        if (SelectedSessionType == SessionMode.NewSession)
                         {
                             ShowSelectPatientControl();
                         }
@@ -446,7 +446,7 @@ namespace Nordenix.Feedback.Views
             try
             {
                 var result = await _webService.CheckLicense(false);
-                _isLicenseFound = result == WebServiceResult.Success;
+                _isLicenseFound = result == WebServiceResult.Continue;
             }
             catch (Exception)
             {

@@ -308,7 +308,7 @@ namespace MelroTor.WPF.Docking
                 // published.
                 if (activeControl != null && activeControl.Content.GetType() == type)
                 {
-                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.AfterNavigationIsCompleted, null);
+                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.NavigationComplete, null);
                     return;
                 }
 
@@ -337,7 +337,7 @@ namespace MelroTor.WPF.Docking
                 _dockingManager.InvalidateVisual();
                 _dockingManager.UpdateLayout();
 
-                Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.AfterNavigationIsCompleted, null);
+                Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.NavigationComplete, null);
             }
             catch (Exception ex)
             {

@@ -43,11 +43,11 @@ namespace MelroTor.WPF.Services
                                  OutputSetting = new MontageOutputSetting(),
                              };
             SubLoretaOptions = _settingService.SubLoretaOptions;
-            // Power-map options are not read from settings and always start with the ABS variable
+            // Power-map options are not read from settings and always start with the AbsoluteBandPower variable
             // type.
             PowerMapOptions = new PowerMapOptions
                               {
-                                  Type = Zalbezo.Common.DataTypes.Enums.PowerSpectralVariableType.ABS,
+                                  Type = Zalbezo.Common.DataTypes.Enums.PowerSpectralVariableType.AbsoluteBandPower,
                               };
         }
 

@@ -54,7 +54,7 @@ namespace MelroTor.WPF.Services
         private IEEGDataSource _source = null;
         private CancellationTokenSource _sourceCancellation = null;
 
-        private PlayStopState _playStopState = PlayStopState.Stop;
+        private PlayStopState _playStopState = PlayStopState.ReadyToPlay;
 
         //Stopping state
         private bool _stopping = false;
@@ -142,7 +142,7 @@ namespace MelroTor.WPF.Services
             // same names.
             var dateTimeString = DateTime.Now.ToString("yyyyMMddHHmmss");
             var markerStream = System.Environment.MachineName + "MarkerPublisher" + dateTimeString;
-            var isNordenixLsl = _deviceService.SelectedEEGSource == EEGDeviceSelectionType.NordenixLsl;
+            var isNordenixLsl = _deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSLSource;
 
             var settings = new EEGRecordingControllerSettings()
             {
@@ -312,7 +312,7 @@ namespace MelroTor.WPF.Services
         /// </summary>
         public void JumpToSpecificTimeInPlayback(double value)
         {
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 return;
 
             if (_source is IEEGRecordedDataSource recordedSource)
@@ -328,7 +328,7 @@ namespace MelroTor.WPF.Services
         public void SendPredefinedMarker(PredefinedMarkerRequest request)
         {
             //Do only for live data
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 return;
 
             _control?.SendPredefinedMarker(request);
@@ -336,7 +336,7 @@ namespace MelroTor.WPF.Services
        public void CancelLastPredefinedMarker()
         {
             //Do only for live data
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 return;
 
             _control?.CancelLastPredefinedMarker();
@@ -349,7 +349,7 @@ namespace MelroTor.WPF.Services
                 $"LowPassFilter = {this.FilteringOptions.FMax}, " +
                 $"NotchFilter = {this.FilteringOptions.NotchType}.");
 
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 return;
 
             _control?.UpdateFilteringOptions(this.FilteringOptions);
@@ -361,7 +361,7 @@ namespace MelroTor.WPF.Services
                 $"MontageType = {this.MontageOptions.MontageType}, " +
                 $"OutputView = {this.MontageOptions.OutputSetting.OutputView}.");
 
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 return;
 
             // Heart rate is ignored here because UpdateMontage takes only the map flags.
@@ -384,7 +384,7 @@ namespace MelroTor.WPF.Services
         {
             System.Diagnostics.Debug.WriteLine($"PowerMap type changed. New type = {this.PowerMapOptions.Type}");
 
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 return;
 
             _control?.UpdatePowerMapType(PowerMapOptions.Type);
@@ -401,7 +401,7 @@ namespace MelroTor.WPF.Services
                 }
             }
         }
-        public bool IsPlaying => _playStopState != PlayStopState.Stop;
+        public bool IsPlaying => _playStopState != PlayStopState.ReadyToPlay;
 
         /// <summary>
         /// Cycles the state: Stop to Play starts a new recording, Play goes to Pause, and Pause
@@ -411,7 +411,7 @@ namespace MelroTor.WPF.Services
         {
             var previousState = this._playStopState;
 
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
             {
                 //Stop monitoring
                 _deviceService.StopMonitoring();
@@ -453,9 +453,9 @@ namespace MelroTor.WPF.Services
                     this._videoRecorderService.Start(RecordedVideoPath);
                 }
 
-                _playStopState = PlayStopState.Play;
+                _playStopState = PlayStopState.Playing;
             }
-            else if (_playStopState == PlayStopState.Play)
+            else if (_playStopState == PlayStopState.Playing)
             {
                 //pause
                 _control.Pause();
@@ -468,9 +468,9 @@ namespace MelroTor.WPF.Services
                     this._videoRecorderService.Pause();
                 }
 
-                _playStopState = PlayStopState.Pause;
+                _playStopState = PlayStopState.Paused;
             }
-            else if (_playStopState == PlayStopState.Pause)
+            else if (_playStopState == PlayStopState.Paused)
             {
                 //resume
                 _source.Resume();
@@ -481,7 +481,7 @@ namespace MelroTor.WPF.Services
                     this._videoRecorderService.Resume();
                 }
 
-                _playStopState = PlayStopState.Play;
+                _playStopState = PlayStopState.Playing;
             }
 
             PlayStopStateChangedEvent?.Invoke(this, new PlayStopStateEventModel(previousState, _playStopState));
@@ -495,7 +495,7 @@ namespace MelroTor.WPF.Services
         /// </summary>
         public async Task<PlayStopState> StopAsync()
         {
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
                 throw new Exception("Stop pressed while in playing mode");
 
             lock (_stoppingLock)
@@ -545,10 +545,10 @@ namespace MelroTor.WPF.Services
                     _deviceService.StopMonitoring();
             });
 
-            _playStopState = PlayStopState.Stop;
+            _playStopState = PlayStopState.ReadyToPlay;
 
             // The previous state is always reported as Play, even when the stop came from Pause.
-            PlayStopStateChangedEvent?.Invoke(this, new PlayStopStateEventModel(PlayStopState.Play, _playStopState));
+            PlayStopStateChangedEvent?.Invoke(this, new PlayStopStateEventModel(PlayStopState.Playing, _playStopState));
 
             return _playStopState;
         }

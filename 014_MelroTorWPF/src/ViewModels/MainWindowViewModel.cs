@@ -98,7 +98,7 @@ public class MainWindowViewModel : BindableBase
         _toolbarsManager.CreateViews();
 
         var webResult = await _webService.CheckLicense(false);
-        if (webResult != WebServiceResult.Success)
+        if (webResult != WebServiceResult.Continue)
         {
             // Shutdown does not stop this method, so the expiry check below still runs.
             Application.Current.Shutdown();
@@ -123,7 +123,7 @@ public class MainWindowViewModel : BindableBase
     {
         switch (eventArgs.EventType)
         {
-            case CommonInterComponentEventType.RequestForClosingApplication:
+            case CommonInterComponentEventType.CloseApp:
                 App.ApplicationCloses();
                 // Forces the process to exit right after cleanup, without a normal WPF shutdown.
                 Environment.Exit(0);

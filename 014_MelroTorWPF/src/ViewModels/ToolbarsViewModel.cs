@@ -141,7 +141,7 @@ namespace MelroTor.WPF.ViewModels
         private void _recordingService_PlayStopStateChangedEvent(object sender, PlayStopStateEventModel e)
         {
             // Any state other than Pause counts as playing, including a stop.
-            IsRecordingPlaying = e.NewState != PlayStopState.Pause;
+            IsRecordingPlaying = e.NewState != PlayStopState.Paused;
             RaisePropertyChanged(nameof(IsRecordingPlaying));
         }
 
@@ -174,28 +174,28 @@ namespace MelroTor.WPF.ViewModels
                 // In playback the montage comes from the file: no EEG view unless the file
                 // supports view A, and HR follows the file's own HR channel rather than the
                 // document channel map.
-                viewOpts.OutputView = _deviceService.PlaybackFile.SupportsViewA ? ChannelViewType.EEG : ChannelViewType.None;
+                viewOpts.OutputView = _deviceService.PlaybackFile.SupportsViewA ? ChannelViewType.ViewA : ChannelViewType.Unknown;
                 viewOpts.IncludeHR = _deviceService.PlaybackFile.HasHRChannel;
                 // Playback passes the device channel list to SetChannelInfo, so the viewOpts built
                 // above are not handed over on this path.
                 _documentService.SetChannelInfo(_deviceService.GetChannels());
                 return;
             }
-            if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSL)
+            if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSLSource)
             {
                 // HR is included only when LSL channel map info exists and reports an HR channel;
                 // a null map counts as no HR.
                 viewOpts.IncludeHR = _deviceService.LSLChannelMapInfo?.HRExists == true;
-                viewOpts.OutputView = ChannelViewType.None;
+                viewOpts.OutputView = ChannelViewType.Unknown;
                 _documentService.SetChannelInfo(viewOpts);
                 return;
             }
             // Zero or one connected device (or a null list) gives the plain EEG view; two or more
             // switch to reference A.
             if (_deviceService.GetQ21EEGDevices() == null || _deviceService.GetQ21EEGDevices().Count <=1)
-                viewOpts.OutputView = ChannelViewType.EEG;
+                viewOpts.OutputView = ChannelViewType.ViewA;
             else
-                viewOpts.OutputView = ChannelViewType.ReferenceA;
+                viewOpts.OutputView = ChannelViewType.ViewAAndB;
             _documentService.SetChannelInfo(viewOpts);
         }
 

@@ -235,7 +235,7 @@ namespace MelroTor.WPF.ViewModels
             var saveStatus = ViewManager.AnyChangeToBeSaved();         
 
             cancelled = false;
-            if (saveStatus == SaveStatus.NoChange) { return true; }
+            if (saveStatus == SaveStatus.DoNotSave) { return true; }
 
             var result = _askForSaving();
 
@@ -248,14 +248,14 @@ namespace MelroTor.WPF.ViewModels
             if (result == CustomDialogResults.Yes)
             {
                 var isSuccess = false;
-                // A status other than CanBeSaved or NewFileIsCreated leaves isSuccess false, so
+                // A status other than SaveFile or SaveNewFile leaves isSuccess false, so
                 // the method returns false even when the user answered Yes.
                 switch (saveStatus)
                 {
-                    case SaveStatus.CanBeSaved:
+                    case SaveStatus.SaveFile:
                         isSuccess = _saveDocumentToCurrentRecording();
                         break;
-                    case SaveStatus.NewFileIsCreated:
+                    case SaveStatus.SaveNewFile:
                         isSuccess = SaveDocument();
                         break;
                 }
@@ -803,7 +803,7 @@ namespace MelroTor.WPF.ViewModels
                 message, 
                 "I need something more in order to save this document...",
                 Zalbezo.Common.DataTypes.Enums.CustomDialogIcons.Question, ["Go to Dashboard", "Cancel"]);
-            if (userInput == CustomDialogResults.Ok)
+            if (userInput == CustomDialogResults.OK)
             {
                 Navigate(NavigationController.NavigateToDocumentDashboard);
             }
@@ -939,7 +939,7 @@ namespace MelroTor.WPF.ViewModels
             // as new file (Home/File/Save As menu option). We dont ask for
             // LSL videos that record from NF-EEG because these files are
             // hard to move.
-            bool isLSLMode = _deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSL;
+            bool isLSLMode = _deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSLSource;
 
             if (!isLSLMode &&
                 hasMediaFile &&

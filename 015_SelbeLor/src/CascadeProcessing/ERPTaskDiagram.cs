@@ -132,7 +132,7 @@ namespace SelbeLor.CascadeProcessing
                 {
                     RowTitle = "Channels",
                     RowLabels = channelNames,
-                    DataFormat = BlockOutputDataFormat.Generic
+                    DataFormat = BlockOutputDataFormat.EachRowIsAChannel
                 };
                 eeg1020MontageConverter.ChannelMapInfo = settings.LSLChannelMapInfo.GetNFChannelMapInfo();
             }

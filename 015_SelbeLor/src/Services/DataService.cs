@@ -76,7 +76,7 @@ namespace SelbeLor.Services
                 // available.
                 return _sessionData.SubjectInfoStatus != ERPSaveStatus.New
                         && IsDOBValid()
-                        && _deviceService.SelectedEEGSource != EEGDeviceSelectionType.NoDevice
+                        && _deviceService.SelectedEEGSource != EEGDeviceSelectionType.NoSelection
                         && _deviceService.SelectedEEGSourceAnyDeviceAvailable;
             }
         }
@@ -94,20 +94,20 @@ namespace SelbeLor.Services
 
                 // Saveable when the patient details changed, or any of the three tasks holds
                 // unsaved data; all of it still needs a valid birth date and an active licence.
-                var canSave = _sessionData.SubjectInfoStatus == ERPSaveStatus.Modified
+                var canSave = _sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedUpdated
                         || _sessionData.SubjectInfoStatus == ERPSaveStatus.SavedAsTemporary;
 
                 canSave = canSave
-                        || _sessionData.VisualTaskStatus == TaskRunStatus.In_Progress_Unsaved
-                        || _sessionData.VisualTaskStatus == TaskRunStatus.Completed_Unsaved;
+                        || _sessionData.VisualTaskStatus == TaskRunStatus.Overwritten
+                        || _sessionData.VisualTaskStatus == TaskRunStatus.CarriedOutNotSaved;
 
                 canSave = canSave 
-                        || _sessionData.AudioTaskStatus == TaskRunStatus.In_Progress_Unsaved
-                        || _sessionData.AudioTaskStatus == TaskRunStatus.Completed_Unsaved;
+                        || _sessionData.AudioTaskStatus == TaskRunStatus.Overwritten
+                        || _sessionData.AudioTaskStatus == TaskRunStatus.CarriedOutNotSaved;
 
                 canSave = canSave
-                        || _sessionData.MixedTaskStatus == TaskRunStatus.In_Progress_Unsaved
-                        || _sessionData.MixedTaskStatus == TaskRunStatus.Completed_Unsaved;
+                        || _sessionData.MixedTaskStatus == TaskRunStatus.Overwritten
+                        || _sessionData.MixedTaskStatus == TaskRunStatus.CarriedOutNotSaved;
 
                 canSave = canSave && IsDOBValid();
 
@@ -127,22 +127,22 @@ namespace SelbeLor.Services
                 }
 
                 //// Check session data status
-                var canSave = _sessionData.SubjectInfoStatus == ERPSaveStatus.Modified;
+                var canSave = _sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedUpdated;
 
                 //// Check if Task has been executed
-                canSave = canSave || _sessionData.SubjectInfoStatus == ERPSaveStatus.Saved
-                                  && (_sessionData.AudioTaskStatus == TaskRunStatus.In_Progress_Unsaved
-                                      || _sessionData.AudioTaskStatus == TaskRunStatus.Completed_Unsaved);
+                canSave = canSave || _sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedNotUpdated
+                                  && (_sessionData.AudioTaskStatus == TaskRunStatus.Overwritten
+                                      || _sessionData.AudioTaskStatus == TaskRunStatus.CarriedOutNotSaved);
 
                 //// Check if Task has been executed
-                canSave = canSave || _sessionData.SubjectInfoStatus == ERPSaveStatus.Saved
-                                  && (_sessionData.VisualTaskStatus == TaskRunStatus.In_Progress_Unsaved
-                                      || _sessionData.VisualTaskStatus == TaskRunStatus.Completed_Unsaved);
+                canSave = canSave || _sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedNotUpdated
+                                  && (_sessionData.VisualTaskStatus == TaskRunStatus.Overwritten
+                                      || _sessionData.VisualTaskStatus == TaskRunStatus.CarriedOutNotSaved);
 
                 //// Check if Task has been executed
-                canSave = canSave || _sessionData.SubjectInfoStatus == ERPSaveStatus.Saved
-                                  && (_sessionData.MixedTaskStatus == TaskRunStatus.In_Progress_Unsaved
-                                      || _sessionData.MixedTaskStatus == TaskRunStatus.Completed_Unsaved);
+                canSave = canSave || _sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedNotUpdated
+                                  && (_sessionData.MixedTaskStatus == TaskRunStatus.Overwritten
+                                      || _sessionData.MixedTaskStatus == TaskRunStatus.CarriedOutNotSaved);
 
                 // The birth date and licence checks apply to every path above.
                 canSave = canSave && IsDOBValid();
@@ -153,17 +153,17 @@ namespace SelbeLor.Services
 
         public bool IsAudioTaskCarriedOut
         {
-            get { return _sessionData.AudioTaskStatus != TaskRunStatus.NotRun; }
+            get { return _sessionData.AudioTaskStatus != TaskRunStatus.NotCarriedOut; }
         }
 
         public bool IsVisualTaskCarriedOut
         {
-            get { return _sessionData.VisualTaskStatus != TaskRunStatus.NotRun; }
+            get { return _sessionData.VisualTaskStatus != TaskRunStatus.NotCarriedOut; }
         }
 
         public bool IsMixedTaskCarriedOut
         {
-            get { return _sessionData.MixedTaskStatus != TaskRunStatus.NotRun; }
+            get { return _sessionData.MixedTaskStatus != TaskRunStatus.NotCarriedOut; }
         }
 
         public bool CanExportAudioTask
@@ -175,8 +175,8 @@ namespace SelbeLor.Services
 
                 // Expired marks a task run without an active licence; such runs are never
                 // exportable, and the licence is checked again here at export time.
-                return _sessionData.AudioTaskStatus != TaskRunStatus.NotRun &&
-                       _sessionData.AudioTaskStatus != TaskRunStatus.Expired;
+                return _sessionData.AudioTaskStatus != TaskRunStatus.NotCarriedOut &&
+                       _sessionData.AudioTaskStatus != TaskRunStatus.CarriedOutWithoutLicence;
             }
         }   
 
@@ -187,8 +187,8 @@ namespace SelbeLor.Services
                 if (!IsLicenseActivated)
                     return false;
 
-                return _sessionData.VisualTaskStatus != TaskRunStatus.NotRun &&
-                       _sessionData.VisualTaskStatus != TaskRunStatus.Expired;
+                return _sessionData.VisualTaskStatus != TaskRunStatus.NotCarriedOut &&
+                       _sessionData.VisualTaskStatus != TaskRunStatus.CarriedOutWithoutLicence;
             }
         }
 
@@ -199,8 +199,8 @@ namespace SelbeLor.Services
                 if (!IsLicenseActivated)
                     return false;
 
-                return _sessionData.MixedTaskStatus != TaskRunStatus.NotRun &&
-                       _sessionData.MixedTaskStatus != TaskRunStatus.Expired;
+                return _sessionData.MixedTaskStatus != TaskRunStatus.NotCarriedOut &&
+                       _sessionData.MixedTaskStatus != TaskRunStatus.CarriedOutWithoutLicence;
             }
         }
 
@@ -237,7 +237,7 @@ namespace SelbeLor.Services
             _sessionData = openedSessionData;
             _sessionData.SessionFilePath = filePath;
             // A freshly loaded session matches its file, so its patient details count as saved.
-            _sessionData.SubjectInfoStatus = ERPSaveStatus.Saved;
+            _sessionData.SubjectInfoStatus = ERPSaveStatus.LoadedNotUpdated;
             _sessionData.VisualTaskStatus = _getTaskStatusLoading(_sessionData.VisualTaskSummary == null, _sessionData.VisualTaskStatus); 
             _sessionData.AudioTaskStatus = _getTaskStatusLoading(_sessionData.AudioTaskSummary == null, _sessionData.AudioTaskStatus);
             _sessionData.MixedTaskStatus = _getTaskStatusLoading(_sessionData.MixedTaskSummary == null, _sessionData.MixedTaskStatus);
@@ -252,9 +252,9 @@ namespace SelbeLor.Services
         private TaskRunStatus _getTaskStatusLoading(bool isTaskSummaryNull, TaskRunStatus currentStatus)
         {
             if (isTaskSummaryNull)
-                return TaskRunStatus.NotRun;
-            if (currentStatus == TaskRunStatus.NotRun)
-                return TaskRunStatus.Saved_Unprocessed;
+                return TaskRunStatus.NotCarriedOut;
+            if (currentStatus == TaskRunStatus.NotCarriedOut)
+                return TaskRunStatus.CarriedOutLoaded;
             return currentStatus;
         }
 
@@ -266,9 +266,9 @@ namespace SelbeLor.Services
             var sessionDataCopy = new SessionData
             {
                 PatientInformation = _sessionData.PatientInformation,
-                AudioTaskSummary = _sessionData.AudioTaskStatus == TaskRunStatus.Expired ? null : _sessionData.AudioTaskSummary,
-                VisualTaskSummary = _sessionData.VisualTaskStatus == TaskRunStatus.Expired ? null : _sessionData.VisualTaskSummary,
-                MixedTaskSummary = _sessionData.MixedTaskStatus == TaskRunStatus.Expired ? null : _sessionData.MixedTaskSummary,
+                AudioTaskSummary = _sessionData.AudioTaskStatus == TaskRunStatus.CarriedOutWithoutLicence ? null : _sessionData.AudioTaskSummary,
+                VisualTaskSummary = _sessionData.VisualTaskStatus == TaskRunStatus.CarriedOutWithoutLicence ? null : _sessionData.VisualTaskSummary,
+                MixedTaskSummary = _sessionData.MixedTaskStatus == TaskRunStatus.CarriedOutWithoutLicence ? null : _sessionData.MixedTaskSummary,
                 AudioTaskStatus = _sessionData.AudioTaskStatus,
                 VisualTaskStatus = _sessionData.VisualTaskStatus,
                 MixedTaskStatus = _sessionData.MixedTaskStatus,
@@ -326,23 +326,23 @@ namespace SelbeLor.Services
             // unsaved changes.
             _dataController.SaveERPData(shouldCopyVideosToNewLocation, filePath, sessionDataCopy);
             _sessionData.SessionFilePath = filePath;
-            _sessionData.SubjectInfoStatus = ERPSaveStatus.Saved;
-            // Unsaved task runs become Saved_Unprocessed; Expired and already-saved states are
+            _sessionData.SubjectInfoStatus = ERPSaveStatus.LoadedNotUpdated;
+            // Unsaved task runs become CarriedOutLoaded; CarriedOutWithoutLicence and already-saved states are
             // left unchanged.
-            if (_sessionData.AudioTaskStatus == TaskRunStatus.Completed_Unsaved ||
-                _sessionData.AudioTaskStatus == TaskRunStatus.In_Progress_Unsaved)
+            if (_sessionData.AudioTaskStatus == TaskRunStatus.CarriedOutNotSaved ||
+                _sessionData.AudioTaskStatus == TaskRunStatus.Overwritten)
             {
-                _sessionData.AudioTaskStatus = TaskRunStatus.Saved_Unprocessed;
+                _sessionData.AudioTaskStatus = TaskRunStatus.CarriedOutLoaded;
             }
-            if (_sessionData.VisualTaskStatus == TaskRunStatus.Completed_Unsaved ||
-               _sessionData.VisualTaskStatus == TaskRunStatus.In_Progress_Unsaved)
+            if (_sessionData.VisualTaskStatus == TaskRunStatus.CarriedOutNotSaved ||
+               _sessionData.VisualTaskStatus == TaskRunStatus.Overwritten)
             {
-                _sessionData.VisualTaskStatus = TaskRunStatus.Saved_Unprocessed;
+                _sessionData.VisualTaskStatus = TaskRunStatus.CarriedOutLoaded;
             }
-            if (_sessionData.MixedTaskStatus == TaskRunStatus.Completed_Unsaved ||
-              _sessionData.MixedTaskStatus == TaskRunStatus.In_Progress_Unsaved)
+            if (_sessionData.MixedTaskStatus == TaskRunStatus.CarriedOutNotSaved ||
+              _sessionData.MixedTaskStatus == TaskRunStatus.Overwritten)
             {
-                _sessionData.MixedTaskStatus = TaskRunStatus.Saved_Unprocessed;
+                _sessionData.MixedTaskStatus = TaskRunStatus.CarriedOutLoaded;
             }
             ApplicationHelper.SetTitle(GetSessionName() + ".erp");
             // Publishes false here, while new and load publish true.
@@ -450,17 +450,17 @@ namespace SelbeLor.Services
 
         public ERPTaskMetaData GetTaskData(ERPTaskType taskType)
         {
-            // Returns null for a task that never ran; a status other than NotRun is assumed to
+            // Returns null for a task that never ran; a status other than NotCarriedOut is assumed to
             // come with a summary.
-            if (taskType == ERPTaskType.Audio && _sessionData.AudioTaskStatus != TaskRunStatus.NotRun)
+            if (taskType == ERPTaskType.Audio && _sessionData.AudioTaskStatus != TaskRunStatus.NotCarriedOut)
             {
                 return _sessionData.AudioTaskSummary.TaskData;
             }
-            else if (taskType == ERPTaskType.Visual && _sessionData.VisualTaskStatus != TaskRunStatus.NotRun)
+            else if (taskType == ERPTaskType.Visual && _sessionData.VisualTaskStatus != TaskRunStatus.NotCarriedOut)
             {
                 return _sessionData.VisualTaskSummary.TaskData;
             }
-            else if (taskType == ERPTaskType.Mixed && _sessionData.MixedTaskStatus != TaskRunStatus.NotRun)
+            else if (taskType == ERPTaskType.Mixed && _sessionData.MixedTaskStatus != TaskRunStatus.NotCarriedOut)
             {
                 return _sessionData.MixedTaskSummary.TaskData;
             }
@@ -501,28 +501,28 @@ namespace SelbeLor.Services
             // can be neither saved with data nor exported.
             if (!IsLicenseActivated)
             {
-                return TaskRunStatus.Expired;
+                return TaskRunStatus.CarriedOutWithoutLicence;
             }
             else
             {
-                // A run after a saved result (Saved_Unprocessed) becomes In_Progress_Unsaved; a
-                // first run, or one after an expired run, becomes Completed_Unsaved. Repeats keep
+                // A run after a saved result (CarriedOutLoaded) becomes Overwritten; a
+                // first run, or one after an expired run, becomes CarriedOutNotSaved. Repeats keep
                 // their unsaved state.
-                if (current == TaskRunStatus.NotRun || current == TaskRunStatus.Expired)
+                if (current == TaskRunStatus.NotCarriedOut || current == TaskRunStatus.CarriedOutWithoutLicence)
                 {
-                    return TaskRunStatus.Completed_Unsaved;
+                    return TaskRunStatus.CarriedOutNotSaved;
                 }
-                else if (current == TaskRunStatus.Completed_Unsaved)
+                else if (current == TaskRunStatus.CarriedOutNotSaved)
                 {
-                    return TaskRunStatus.Completed_Unsaved;
+                    return TaskRunStatus.CarriedOutNotSaved;
                 }
-                else if (current == TaskRunStatus.Saved_Unprocessed)
+                else if (current == TaskRunStatus.CarriedOutLoaded)
                 {
-                    return TaskRunStatus.In_Progress_Unsaved;
+                    return TaskRunStatus.Overwritten;
                 }
-                else if (current == TaskRunStatus.In_Progress_Unsaved)
+                else if (current == TaskRunStatus.Overwritten)
                 {
-                    return TaskRunStatus.In_Progress_Unsaved;
+                    return TaskRunStatus.Overwritten;
                 }
             }
 
@@ -596,10 +596,10 @@ namespace SelbeLor.Services
             
             // Saved becomes Modified and New becomes SavedAsTemporary; the two checks cannot chain
             // because neither result matches the other test.
-            if (_sessionData.SubjectInfoStatus == ERPSaveStatus.Saved)
+            if (_sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedNotUpdated)
             {
                 // if it is an existing session, change the state to modified
-                _sessionData.SubjectInfoStatus = ERPSaveStatus.Modified;
+                _sessionData.SubjectInfoStatus = ERPSaveStatus.LoadedUpdated;
             }
 
             if (_sessionData.SubjectInfoStatus == ERPSaveStatus.New)
@@ -645,21 +645,21 @@ namespace SelbeLor.Services
             if (erpTaskType == ERPTaskType.Audio)
             {
                 taskSummary = _sessionData.AudioTaskSummary;
-                _sessionData.AudioTaskStatus = TaskRunStatus.In_Progress_Unsaved;
+                _sessionData.AudioTaskStatus = TaskRunStatus.Overwritten;
             }
             if (erpTaskType == ERPTaskType.Visual)
             {
                 taskSummary = _sessionData.VisualTaskSummary;
-                _sessionData.VisualTaskStatus = TaskRunStatus.In_Progress_Unsaved;
+                _sessionData.VisualTaskStatus = TaskRunStatus.Overwritten;
             }
             if (erpTaskType == ERPTaskType.Mixed)
             {
                 taskSummary = _sessionData.MixedTaskSummary;
-                _sessionData.MixedTaskStatus = TaskRunStatus.In_Progress_Unsaved;
+                _sessionData.MixedTaskStatus = TaskRunStatus.Overwritten;
             }
             taskSummary.VideoPath = videoPath;
             taskSummary.VideoOffset = offset;
-            taskSummary.VideoSaveStatus = ERPSaveStatus.Modified;
+            taskSummary.VideoSaveStatus = ERPSaveStatus.LoadedUpdated;
         }
     }
 }

@@ -66,11 +66,11 @@ namespace SelbeLor.Services
             // SetMontageOptions.
             MontageOptions = new MontageOptions()
             {
-                MontageType = Nordenix.Common.CascadeProcessing.Settings.MontageType.AverageByReferential,
+                MontageType = Nordenix.Common.CascadeProcessing.Settings.MontageType.AverageReference,
                 OutputSetting = new MontageOutputSetting()
                 {
                     IncludeHR = true,
-                    OutputView = ChannelViewType.ShowAll
+                    OutputView = ChannelViewType.ViewAAndB
                 }
             };
 
@@ -79,7 +79,7 @@ namespace SelbeLor.Services
             SubLoretaOptions = _settingService.SubLoretaOptions;
             PowerMapOptions = new PowerMapOptions()
             {
-                Type = PowerSpectralVariableType.Spectrum
+                Type = PowerSpectralVariableType.AbsoluteBandPower
             };
         }
 

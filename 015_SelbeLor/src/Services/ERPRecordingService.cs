@@ -198,7 +198,7 @@ namespace SelbeLor.Services
 
             // Device and playback sources republish their signal to LSL under a new name; an
             // external stream is only read, so it keeps its own name and is not published again.
-            if (_deviceService.SelectedEEGSource != EEGDeviceSelectionType.Stream)
+            if (_deviceService.SelectedEEGSource != EEGDeviceSelectionType.LSLSource)
             {
                 //EEG from the device
                 controlSettings.SignalStreamName = MachineName + "MelroTor" + sSuffix;
@@ -379,11 +379,11 @@ namespace SelbeLor.Services
         /// <summary>
         /// Paused counts as playing; only the stopped state returns false.
         /// </summary>
-        public bool IsPlaying => !(_playStopState == PlayStopState.IsStopped);
+        public bool IsPlaying => !(_playStopState == PlayStopState.ReadyToPlay);
 
 
 
-        private PlayStopState _playStopState = PlayStopState.IsStopped;
+        private PlayStopState _playStopState = PlayStopState.ReadyToPlay;
 
         /// <summary>
         /// One toggle covers all transitions: stopped starts, playing pauses and paused resumes. A
@@ -393,10 +393,10 @@ namespace SelbeLor.Services
         {
             var oldState = _playStopState;
 
-            if (_playStopState == PlayStopState.IsStopped)// Start
+            if (_playStopState == PlayStopState.ReadyToPlay)// Start
             {
                 //multi-devices check
-                if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.Q21)
+                if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.Nordenix)
                 {
 
                     //if there is no Q21 or pcan interface - error
@@ -449,9 +449,9 @@ namespace SelbeLor.Services
                     _videoRecorderService.Start(RecordedVideoPath);
                 }
 
-                _playStopState = PlayStopState.IsPlaying;
+                _playStopState = PlayStopState.Playing;
             }
-            else if (_playStopState == PlayStopState.IsPaused)
+            else if (_playStopState == PlayStopState.Paused)
             {//Resume
                 if (CanSaveVideo())
                     _videoRecorderService.Resume();
@@ -460,15 +460,15 @@ namespace SelbeLor.Services
                 // the controller is paused.
                 _source.Resume();
                 _control.Resume();
-                _playStopState = PlayStopState.IsPlaying;
+                _playStopState = PlayStopState.Playing;
             }
-            else if (_playStopState == PlayStopState.IsPlaying)
+            else if (_playStopState == PlayStopState.Playing)
             {//Pause
                 if (CanSaveVideo())
                     _videoRecorderService.Pause();
                 _control.Pause();
                 _source.Pause();
-                _playStopState = PlayStopState.IsPaused;
+                _playStopState = PlayStopState.Paused;
             }
 
             PlayStopStateChangedEvent?.Invoke(this, new PlayStopStateEventModel(oldState, _playStopState));
@@ -484,7 +484,7 @@ namespace SelbeLor.Services
             bool isCancelled = IsCancelled();
             if (!isCancelled)
             {
-                if (_playStopState == PlayStopState.IsStopped)
+                if (_playStopState == PlayStopState.ReadyToPlay)
                 {
                     throw new Exception("Stop pressed while in playing mode");
                 }
@@ -519,13 +519,13 @@ namespace SelbeLor.Services
                 }
             });
 
-            _playStopState = PlayStopState.IsStopped;
+            _playStopState = PlayStopState.ReadyToPlay;
 
             // The event always reports playing as the old state, even when stopping from paused or
             // after a cancel.
             System.Windows.Application.Current?.Dispatcher.Invoke(() =>
             {
-                PlayStopStateChangedEvent?.Invoke(this, new PlayStopStateEventModel(PlayStopState.IsPlaying, _playStopState));
+                PlayStopStateChangedEvent?.Invoke(this, new PlayStopStateEventModel(PlayStopState.Playing, _playStopState));
             });
 
             return _playStopState;

@@ -114,11 +114,11 @@ namespace SelbeLor.Services
                 RecordedOn = taskSummary.RecordedOn,
                 NumberOfGo = taskSummary.TaskData.ModalityResults.Count(x => (x.Go)),
                 NumberOfNoGo = taskSummary.TaskData.ModalityResults.Count(x => (!x.Go)),
-                AverageReactionTime = (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean(),
+                AverageReactionTime = (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean(),
                 StdReactionTime =
-                    (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true),
+                    (taskSummary.TaskData.ModalityResults.Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true),
                 CorrectPercentage =
-                taskSummary.TaskData.ModalityResults.Count(x => (x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)) * 100.00 / taskSummary.TaskData.ModalityResults.Count()
+                taskSummary.TaskData.ModalityResults.Count(x => (x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)) * 100.00 / taskSummary.TaskData.ModalityResults.Count()
             };
 
             // With no correct go trials the mean is NaN, and with no trials at all the percentage
@@ -138,8 +138,8 @@ namespace SelbeLor.Services
             if (taskType == Nordenix.Common.WPF.Models.Enums.ERPTaskType.Mixed)
             {
                 // generate audio stats
-                taskStudy.AverageReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
-                taskStudy.StdReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Audio = taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual) && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual));
+                taskStudy.AverageReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
+                taskStudy.StdReactionTime_Audio = (taskSummary.TaskData.ModalityResults.Where(x => (!x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Audio = taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual) && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (!x.IsStimVisual));
 
                 // NaN here means that modality had no trials or no correct go trials.
                 if (double.IsNaN(taskStudy.AverageReactionTime_Audio))
@@ -152,8 +152,8 @@ namespace SelbeLor.Services
                     taskStudy.CorrectPercentage_Audio = 0;
 
                 // generate visual stats
-                taskStudy.AverageReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
-                taskStudy.StdReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Visual = taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual) && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.CorrectInput) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual));
+                taskStudy.AverageReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).Mean();
+                taskStudy.StdReactionTime_Visual = (taskSummary.TaskData.ModalityResults.Where(x => (x.IsStimVisual)).Where(x => (x.Go && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct)).Select(x => (x.ReactionSpeed * 1000)).ToArray()).StandardDeviation(true); taskStudy.CorrectPercentage_Visual = taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual) && x.Result == Nordenix.Common.CascadeProcessing.ERP.ERPModalityResult.Correct) * 100.00 / taskSummary.TaskData.ModalityResults.Count(x => (x.IsStimVisual));
 
                 if (double.IsNaN(taskStudy.AverageReactionTime_Visual))
                     taskStudy.AverageReactionTime_Visual = 0;

@@ -244,8 +244,8 @@ public class DashboardViewModel : BindableBase, INavigationAware
             BirthDate = new DateTime(2000, 1, 1),
             Ethnicity = "Unknown",
             FirstName = "Unknown",
-            Gender = GenderType.None,
-            Handedness = HandednessType.None,
+            Gender = GenderType.NotSpecified,
+            Handedness = HandednessType.NotSelected,
             LastName = "Unknown",
             Id = 0,
             TreatmentPlan = "Unknown"

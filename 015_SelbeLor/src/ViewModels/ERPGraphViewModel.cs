@@ -126,7 +126,7 @@ namespace SelbeLor.ViewModels
 
         public string Title => TaskType switch
         {
-            ERPTaskType.Auditory => "Auditory - ERP Graphs",
+            ERPTaskType.Audio => "Auditory - ERP Graphs",
             ERPTaskType.Visual => "Visual - ERP Graphs",
             ERPTaskType.Mixed => "Mixed Task - ERP Graphs",
             _ => "..."
@@ -145,11 +145,11 @@ namespace SelbeLor.ViewModels
 
         /// <summary>
         /// Channel names, subplot layout and montage mapping use this value instead of
-        /// ChannelViewType. Trans10_10_4 is treated as Trans10_20 for those steps, so the 10-10-4
+        /// ChannelViewType. ViewAAndB is treated as ViewA for those steps, so the 10-10-4
         /// choice still gets the 10-20 electrode set.
         /// </summary>
         private ChannelViewType _spectrumChannelViewType =>
-            ChannelViewType == ChannelViewType.Trans10_10_4 ? ChannelViewType.Trans10_20 : ChannelViewType;
+            ChannelViewType == ChannelViewType.ViewAAndB ? ChannelViewType.ViewA : ChannelViewType;
 
         public bool ChannelViewTypeIsDisable
         {
@@ -260,7 +260,7 @@ namespace SelbeLor.ViewModels
 
             switch (TaskType)
             {
-                case ERPTaskType.Auditory:
+                case ERPTaskType.Audio:
                     filePath = ERPDataController.AudioTaskFilePath;
                     break;
                 case ERPTaskType.Visual:
@@ -403,7 +403,7 @@ namespace SelbeLor.ViewModels
         {
             switch (TaskType)
             {
-                case ERPTaskType.Auditory:
+                case ERPTaskType.Audio:
                     _labelsToGraph = new List<string> { _channelLabels[0], _channelLabels[1] };
                     _channelNames = new string[] { _2ChannelNames[0], _2ChannelNames[1] };
                     _channelColors = new Dictionary<string, string>
@@ -457,18 +457,18 @@ namespace SelbeLor.ViewModels
             // 10-10-4.
             ChannelViewTypes = new ObservableCollection<ChannelViewType>
             {
-                ChannelViewType.Topographic3D
+                ChannelViewType.ViewRaw
             };
 
             if (hasMap19)
             {
-                ChannelViewTypes.Insert(0, ChannelViewType.Trans10_20);
+                ChannelViewTypes.Insert(0, ChannelViewType.ViewA);
             }
 
             if (hasMap37)
             {
-                ChannelViewTypes.Insert(1, ChannelViewType.Trans10_10);
-                ChannelViewTypes.Insert(2, ChannelViewType.Trans10_10_4);
+                ChannelViewTypes.Insert(1, ChannelViewType.ViewB);
+                ChannelViewTypes.Insert(2, ChannelViewType.ViewAAndB);
             }
             RaisePropertyChanged(nameof(ChannelViewTypes));
 
@@ -646,7 +646,7 @@ namespace SelbeLor.ViewModels
         {
             try
             {
-                var is3DView = ChannelViewType == ChannelViewType.Topographic3D;
+                var is3DView = ChannelViewType == ChannelViewType.ViewRaw;
                 var channelNames = _getChannelNames(_spectrumChannelViewType);
 
                 if (!is3DView)
@@ -658,7 +658,7 @@ namespace SelbeLor.ViewModels
 
                 // The converter is used only to get the subplot grid for the view type and channel
                 // count, so the montage and map given to it do not depend on the recording.
-                var montageConverter = NFLinkedEarsMontageConverterBase.Factory(MontageType.ReferentialTW40, NFChannelMapInfo.FactoryQ21SingleSource(), new List<Int32>());
+                var montageConverter = NFLinkedEarsMontageConverterBase.Factory(MontageType.LinkedEars, NFChannelMapInfo.FactoryQ21SingleSource(), new List<Int32>());
                 var subPlotLocations = montageConverter.GetSubPlotLocations(_spectrumChannelViewType, channelNames.Count);
 
                 lock (InitChannelLock)
@@ -749,12 +749,12 @@ namespace SelbeLor.ViewModels
         /// </summary>
         private List<string> _getChannelNames(ChannelViewType channelViewType)
         {
-            if (channelViewType == ChannelViewType.Topographic3D)
+            if (channelViewType == ChannelViewType.ViewRaw)
             {
                 return _recordingChunk.Channels.GetChannelList();
             }
 
-            var montageConverter = NFLinkedEarsMontageConverterBase.Factory(MontageType.ReferentialTW40, NFChannelMapInfo.FactoryQ21SingleSource(), new List<Int32>());
+            var montageConverter = NFLinkedEarsMontageConverterBase.Factory(MontageType.LinkedEars, NFChannelMapInfo.FactoryQ21SingleSource(), new List<Int32>());
             var l = montageConverter.GetOutputLabels(new MontageOutputSetting
             {
                 IncludeHR = false,
@@ -816,7 +816,7 @@ namespace SelbeLor.ViewModels
                 FilteringOptions = basicFilteringOptions
             };
 
-            if (channelViewType == ChannelViewType.Topographic3D)
+            if (channelViewType == ChannelViewType.ViewRaw)
             {
                 return new SeazonedData
                 {
@@ -1146,16 +1146,16 @@ namespace SelbeLor.ViewModels
             var channelNames = new List<string>();
             switch (ChannelViewType)
             {
-                case ChannelViewType.Trans10_20:
+                case ChannelViewType.ViewA:
                     channelNames = EEG1020Helper.NordenixChannelNames19;
                     break;
-                case ChannelViewType.Trans10_10:
+                case ChannelViewType.ViewB:
                     channelNames = EEG1020Helper.NordenixChannelNamesGroupB;
                     break;
-                case ChannelViewType.Trans10_10_4:
+                case ChannelViewType.ViewAAndB:
                     channelNames = EEG1020Helper.NordenixChannelNames37;
                     break;
-                case ChannelViewType.Topographic3D:
+                case ChannelViewType.ViewRaw:
                     channelNames = _recordingChunk.Channels.GetChannelList();
                     break;
             }

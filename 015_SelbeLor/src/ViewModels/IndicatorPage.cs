@@ -63,7 +63,7 @@ namespace SelbeLor.ViewModels
             MessageBoxService = CoreServicesProvider.Instance.Provider.MessageBoxService;
             DataProcessingService = dataProcessingService;
             PlayStopViewModel = new PlayStopViewModel(this, settingsService);
-            PlayStopState = PlayStopState.Stopped;
+            PlayStopState = PlayStopState.ReadyToPlay;
             RecordingService = recordingService;
         }
 
@@ -103,20 +103,20 @@ namespace SelbeLor.ViewModels
             PlayStopState = e.NewState;
             // Leaving Stopped means a start or resume succeeded; the control is told to show its
             // pause option.
-            if (e.OldState == PlayStopState.Stopped)
+            if (e.OldState == PlayStopState.ReadyToPlay)
             {
-                PlayStopViewModel.ChangeState(PlayStopCommand.PauseClickSucceed);
+                PlayStopViewModel.ChangeState(PlayStopCommand.Pause);
             }
-            else if (PlayStopState == PlayStopState.Running)
+            else if (PlayStopState == PlayStopState.Playing)
             {
                 PlayStopState = PlayStopState.Paused;
-                PlayStopViewModel.ChangeState(PlayStopCommand.Start);
+                PlayStopViewModel.ChangeState(PlayStopCommand.StartPlaying);
                 return;
             }
             else if (PlayStopState == PlayStopState.Paused)
             {
-                PlayStopViewModel.ChangeState(PlayStopCommand.ResumeClickSucceed);
-                PlayStopState = PlayStopState.Running;
+                PlayStopViewModel.ChangeState(PlayStopCommand.Pause);
+                PlayStopState = PlayStopState.Playing;
             }
             PlayStopStateChanged();
         }
@@ -178,15 +178,15 @@ namespace SelbeLor.ViewModels
         {
             AudioTaskStimEnable = new TaskStimEnable()
             {
-                EnabledWaitStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.WAITING).ToArray(),
-                EnabledGoStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.GO).ToArray(),
-                EnabledNoGoStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.NOGO).ToArray()
+                EnabledWaitStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.Wait).ToArray(),
+                EnabledGoStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.Go).ToArray(),
+                EnabledNoGoStimulations = SettingsService.GetEnabledStims(false, Nordenix.Common.Scenarios.Models.Enums.StimType.NoGo).ToArray()
             },
             VisualStimEnable = new TaskStimEnable()
             {
-                EnabledWaitStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.WAITING).ToArray(),
-                EnabledGoStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.GO).ToArray(),
-                EnabledNoGoStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.NOGO).ToArray()
+                EnabledWaitStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.Wait).ToArray(),
+                EnabledGoStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.Go).ToArray(),
+                EnabledNoGoStimulations = SettingsService.GetEnabledStims(true, Nordenix.Common.Scenarios.Models.Enums.StimType.NoGo).ToArray()
             }
         };
         /// <summary>
@@ -224,7 +224,7 @@ namespace SelbeLor.ViewModels
         /// </summary>
         public virtual void PlayPauseOrResume()
         {
-            if (PlayStopState == PlayStopState.Stopped)
+            if (PlayStopState == PlayStopState.ReadyToPlay)
             {
                 // Without a license the user may still run a session; only an explicit No cancels
                 // the start.
@@ -325,8 +325,8 @@ namespace SelbeLor.ViewModels
             // resources without the recording still using them.
             OnStop(saveFile);
 
-            PlayStopViewModel.ChangeState(PlayStopCommand.StopClickSucceed);
-            PlayStopState = PlayStopState.Stopped;
+            PlayStopViewModel.ChangeState(PlayStopCommand.Resume);
+            PlayStopState = PlayStopState.ReadyToPlay;
 
             PlayStopStateChanged();
         }

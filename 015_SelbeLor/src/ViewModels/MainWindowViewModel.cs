@@ -106,7 +106,7 @@ namespace SelbeLor.ViewModels
             // Any license result other than Success shuts the application down.
             var result = await _webService.CheckLicense(false);
 
-            if (result != WebServiceResult.Success)
+            if (result != WebServiceResult.Continue)
             {
                 Application.Current.Shutdown();
             }

@@ -57,7 +57,7 @@ namespace SelbeLor.ViewModels
                                                 IDataProcessingService dataProcessingService)
             : base(dataService, eegService, deviceService, eventAggregator, regionManager, settingsService, nordenixGetConnections, recordingService, documentService, dataProcessingService)
         {
-            TaskType = ERPTaskType.Mix;
+            TaskType = ERPTaskType.Mixed;
         }
 
         private void RaisePropertyChanges()

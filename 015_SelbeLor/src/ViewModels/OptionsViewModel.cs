@@ -165,7 +165,7 @@ namespace SelbeLor.ViewModels
 
         public bool IsSimpleTaskScheme
         {
-            get => ERPTaskScheme == ERPTaskScheme.Simple;
+            get => ERPTaskScheme == ERPTaskScheme.SimpleGoNoGo;
         }
 
         public bool IsOddballTaskScheme
@@ -287,7 +287,7 @@ namespace SelbeLor.ViewModels
         private void EmptyCache()
         {
             string messageString = "Are you sure to delete cached sessions? Any unsaved session data will be permanently deleted";
-            var result = _messageBoxService.ShowOkCancel(messageString, CustomDialogIcons.Help);
+            var result = _messageBoxService.ShowOkCancel(messageString, CustomDialogIcons.Question);
 
             if (result == CustomDialogResults.Cancel)
             {

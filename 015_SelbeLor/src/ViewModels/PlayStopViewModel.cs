@@ -81,7 +81,7 @@ namespace SelbeLor.ViewModels
         /// </summary>
         public void ChangeState(PlayStopCommand command)
         {
-            if(command == PlayStopCommand.Go)
+            if(command == PlayStopCommand.StartPlaying)
             {
                 PlayOrPause = "Play";
                 NotPlayingAndNotPaused = false;

@@ -91,17 +91,17 @@ namespace SelbeLor.ViewModels
             {
                 new TaskFile
                 {
-                    Type = ERPTaskType.AudioTask,
+                    Type = ERPTaskType.Audio,
                 },
 
                 new TaskFile
                 {
-                    Type = ERPTaskType.VisualTask,
+                    Type = ERPTaskType.Visual,
                 },
 
                 new TaskFile
                 {
-                    Type = ERPTaskType.MixedTask,
+                    Type = ERPTaskType.Mixed,
                 },
             };
 
@@ -216,13 +216,13 @@ namespace SelbeLor.ViewModels
         {
             switch (taskType)
             {
-                case ERPTaskType.AudioTask:
+                case ERPTaskType.Audio:
                     _removeAudioTask();
                     break;
-                case ERPTaskType.VisualTask:
+                case ERPTaskType.Visual:
                     _removeVisualTask();
                     break;
-                case ERPTaskType.MixedTask:
+                case ERPTaskType.Mixed:
                     _removeMixedTask();
                     break;
             }
@@ -276,19 +276,19 @@ namespace SelbeLor.ViewModels
             if (!string.IsNullOrEmpty(AudioTaskFilePath))
             {
                 sessionData.AudioTaskSummary = _recoverTask(AudioTaskFilePath);
-                sessionData.AudioTaskStatus = TaskRunStatus.Completed;
+                sessionData.AudioTaskStatus = TaskRunStatus.CarriedOutLoaded;
             }
 
             if (!string.IsNullOrEmpty(VisualTaskFilePath))
             {
                 sessionData.VisualTaskSummary = _recoverTask(VisualTaskFilePath);
-                sessionData.VisualTaskStatus = TaskRunStatus.Completed;
+                sessionData.VisualTaskStatus = TaskRunStatus.CarriedOutLoaded;
             }
 
             if (!string.IsNullOrEmpty(MixedTaskFilePath))
             {
                 sessionData.MixedTaskSummary = _recoverTask(MixedTaskFilePath);
-                sessionData.MixedTaskStatus = TaskRunStatus.Completed;
+                sessionData.MixedTaskStatus = TaskRunStatus.CarriedOutLoaded;
             }
 
             // The returned path is passed to the dashboard; the slots are cleared before
@@ -382,7 +382,7 @@ namespace SelbeLor.ViewModels
                     // A name containing "no" and "go" together (such as "nogo") also matches here,
                     // so a no-go name that contains "go" is flagged as go.
                     var isGo = warningMarker.Name.ToLowerInvariant().Contains("go");
-                    var Result = ERPModalityResult.NoResponse;
+                    var Result = ERPModalityResult.Missed;
                     var markers2sToSkip = 2;
                     var nextMarker = markers.ElementAt(nfMarkers[index + 2].LabelIndex);
                     // If the next marker is already the following trial's warning, no response was
@@ -391,11 +391,11 @@ namespace SelbeLor.ViewModels
                     // skipped instead of two.
                     if (nextMarker.Name.ToLowerInvariant().Contains("warning"))
                     {
-                        Result = isGo ? ERPModalityResult.NoResponse : ERPModalityResult.CorrectResponse;
+                        Result = isGo ? ERPModalityResult.Missed : ERPModalityResult.Correct;
                     }
                     else
                     {
-                        Result = nextMarker.Name.ToLowerInvariant().Contains("correct") ? ERPModalityResult.CorrectResponse : ERPModalityResult.OmissionError;
+                        Result = nextMarker.Name.ToLowerInvariant().Contains("correct") ? ERPModalityResult.Correct : ERPModalityResult.False;
                         markers2sToSkip = 3;
                     }
 
@@ -405,7 +405,7 @@ namespace SelbeLor.ViewModels
                     {
                         Go = isGo,
                         IsStimVisual = isVisual,
-                        ResponseTime = Result == ERPModalityResult.NoResponse ? 0 : (double)nfMarkers[index + 2].Start / _documentAdapter.SamplingRate,
+                        ResponseTime = Result == ERPModalityResult.Missed ? 0 : (double)nfMarkers[index + 2].Start / _documentAdapter.SamplingRate,
                         Result = Result,
                         StimTime = (double)nfMarkers[index + 1].Start / _documentAdapter.SamplingRate,
                         WarningTime = (double)nfMarkers[index].Start / _documentAdapter.SamplingRate
@@ -427,7 +427,7 @@ namespace SelbeLor.ViewModels
                     var stimMarker = markers.ElementAt(nfMarkers[index].LabelIndex);
                     var isVisual = stimMarker.Abbreviation.Equals(VisualMarkerAbbreviation);
                     var isGo = stimMarker.Name.ToLowerInvariant().Contains("go");
-                    var Result = ERPModalityResult.NoResponse;
+                    var Result = ERPModalityResult.Missed;
                     var markers2StemToSkip = 1;
                     var nextMarker = markers.ElementAt(nfMarkers[index + 1].LabelIndex);
                     // Without warning markers each trial starts at a stimulus; a following
@@ -435,11 +435,11 @@ namespace SelbeLor.ViewModels
                     // consumed as its response.
                     if (nextMarker.Name.ToLowerInvariant().Contains("stim"))
                     {
-                        Result = isGo ? ERPModalityResult.NoResponse : ERPModalityResult.CorrectResponse;
+                        Result = isGo ? ERPModalityResult.Missed : ERPModalityResult.Correct;
                     }
                     else
                     {
-                        Result = nextMarker.Name.ToLowerInvariant().Contains("correct") ? ERPModalityResult.CorrectResponse : ERPModalityResult.OmissionError;
+                        Result = nextMarker.Name.ToLowerInvariant().Contains("correct") ? ERPModalityResult.Correct : ERPModalityResult.False;
                         markers2StemToSkip = 2;
                     }
 
@@ -447,7 +447,7 @@ namespace SelbeLor.ViewModels
                     {
                         Go = isGo,
                         IsStimVisual = isVisual,
-                        ResponseTime = Result == ERPModalityResult.NoResponse ? 0 : (double)nfMarkers[index + 1].Start / _documentAdapter.SamplingRate,
+                        ResponseTime = Result == ERPModalityResult.Missed ? 0 : (double)nfMarkers[index + 1].Start / _documentAdapter.SamplingRate,
                         Result = Result,
                         StimTime = (double)nfMarkers[index].Start / _documentAdapter.SamplingRate,
                     });

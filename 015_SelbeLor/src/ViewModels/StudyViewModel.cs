@@ -170,7 +170,7 @@ namespace SelbeLor.ViewModels
                 var erpTaskType = _getSelectedTask( out var subtaskType );
                 // A mixed task with no subtype has no single modality to compare, so the pre/post
                 // buttons are disabled for it.
-                if ( erpTaskType == ERPTaskType.MixedAudioAndVisual && subtaskType == null )
+                if ( erpTaskType == ERPTaskType.Mixed && subtaskType == null )
                     return false;
                 return true;
             }
@@ -312,10 +312,10 @@ namespace SelbeLor.ViewModels
             {
                 0 => ERPTaskType.Audio,
                 1 => ERPTaskType.Visual,
-                _ => ERPTaskType.MixedAudioAndVisual
+                _ => ERPTaskType.Mixed
             };
             subTaskType = null; 
-            if ( taskType == ERPTaskType.MixedAudioAndVisual )
+            if ( taskType == ERPTaskType.Mixed )
             {
                 subTaskType = TaskTypeSelectionIndex switch
                 {
@@ -393,9 +393,9 @@ namespace SelbeLor.ViewModels
                 ChartHeader = "Audio";
                 if ( taskType == ERPTaskType.Visual )
                     ChartHeader = "Visual";
-                if ( taskType == ERPTaskType.MixedAudioAndVisual )
+                if ( taskType == ERPTaskType.Mixed )
                     ChartHeader = "Audio/Visual";
-                if ( taskType == ERPTaskType.MixedAudioAndVisual )
+                if ( taskType == ERPTaskType.Mixed )
                 {
                     if ( subTaskType == ERPTaskType.Audio )
                         ChartHeader += " (audio only)";
@@ -448,7 +448,7 @@ namespace SelbeLor.ViewModels
         /// <summary>
         /// Omissions are drawn in cyan, and every other modality result in red.
         /// </summary>
-        public SolidColorBrush BarColor => ModalityResult == ERPModalityResult.OMISSION
+        public SolidColorBrush BarColor => ModalityResult == ERPModalityResult.Missed
             ? new SolidColorBrush(Color.FromRgb(0, 255, 255))
             : new SolidColorBrush(Color.FromRgb(255,0,0));
     }

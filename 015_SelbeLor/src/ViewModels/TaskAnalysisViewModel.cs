@@ -85,11 +85,11 @@ namespace SelbeLor.ViewModels
         {
             get 
             {
-                if (TaskType == ERPTaskType.Auditory)
+                if (TaskType == ERPTaskType.Audio)
                     return "Auditory - Test Taking";
                 else if (TaskType == ERPTaskType.Visual)
                     return "Visual - Test Taking";
-                else if (TaskType == ERPTaskType.NBack)
+                else if (TaskType == ERPTaskType.Mixed)
                     return "Mixed Task - Test Taking";
                 else
                     return "...";
@@ -102,7 +102,7 @@ namespace SelbeLor.ViewModels
         public int TotalCount => TaskData.ModalityResults.Count();
         public int CorrectCount => TaskData.ModalityResults.Count(x => x.Result == ERPModalityResult.Correct);
         public int MissedCount => TaskData.ModalityResults.Count(x => x.Result == ERPModalityResult.Missed);
-        public int WrongCount => TaskData.ModalityResults.Count(x => x.Result == ERPModalityResult.Wrong);
+        public int WrongCount => TaskData.ModalityResults.Count(x => x.Result == ERPModalityResult.False);
 
         void PrepareChartData()
         {
@@ -140,11 +140,11 @@ namespace SelbeLor.ViewModels
         /// </summary>
         private void PrepareCorrectModalities()
         {
-            if (TaskType == ERPTaskType.Auditory)
+            if (TaskType == ERPTaskType.Audio)
                 _settingsService.BucketCountForAudioAnalysis = BucketCount;
             else if (TaskType == ERPTaskType.Visual)
                 _settingsService.BucketCountForVisualAnalysis = BucketCount;
-            else if (TaskType == ERPTaskType.NBack)
+            else if (TaskType == ERPTaskType.Mixed)
                 _settingsService.BucketCountForMixedAnalysis = BucketCount;
 
             // BucketCount, Min and Max are static on TopChartDataModel, so they are shared by
@@ -205,15 +205,15 @@ namespace SelbeLor.ViewModels
 
             // Brings back the bucket count last saved for this task type. PrepareChartData then
             // saves it again unchanged.
-            if (TaskType == ERPTaskType.Auditory)
+            if (TaskType == ERPTaskType.Audio)
                 BucketCount = _settingsService.BucketCountForAudioAnalysis;
             else if (TaskType == ERPTaskType.Visual)
                 BucketCount = _settingsService.BucketCountForVisualAnalysis;
-            else if (TaskType == ERPTaskType.NBack)
+            else if (TaskType == ERPTaskType.Mixed)
                 BucketCount = _settingsService.BucketCountForMixedAnalysis;
 
             string title = _dataService.GetSessionName();
-            if(TaskType == ERPTaskType.Auditory)
+            if(TaskType == ERPTaskType.Audio)
             {
                 title += ".erp - Auditory Task Taking";
             }

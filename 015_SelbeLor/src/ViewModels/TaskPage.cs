@@ -89,7 +89,7 @@ namespace SelbeLor.ViewModels
         private double _samplingRate;
 
         public string RecordLength => TimeSpan.FromSeconds(_secondsPassed).ToString();
-        public bool ClickableAreaVisible => PlayStopState != PlayStopState.Started;
+        public bool ClickableAreaVisible => PlayStopState != PlayStopState.Playing;
 
         public bool IsRippleEffectEnabled => SettingsService.IsRippleEffectEnabled;
         public SolidColorBrush TasksColor => new(SettingsService.TaskPageBackgroundColor);
@@ -262,7 +262,7 @@ namespace SelbeLor.ViewModels
         {
             // The Cued scheme uses the configured stimulus period. Every other scheme uses 3000
             // ms, passed to the plot as 3.0 s.
-            int stimulusPeriod = SettingsService.ERPTaskScheme == ERPTaskScheme.Cued ? SettingsService.StimulusPeriod : 3000;
+            int stimulusPeriod = SettingsService.ERPTaskScheme == ERPTaskScheme.CuedGoNoGo ? SettingsService.StimulusPeriod : 3000;
             double stimulusPeriodSecondsCast = stimulusPeriod / 1000.0;
 
 
@@ -377,8 +377,8 @@ namespace SelbeLor.ViewModels
             {
                 // The Cued scheme also records its period. For example, Cued with 1500 is stored
                 // as "Cued, 1500 ms".
-                _taskSummary.TaskScheme = SettingsService.ERPTaskScheme == ERPTaskScheme.Cued ?
-                    $"{ERPTaskScheme.Cued}, {SettingsService.StimulusPeriod} ms" :
+                _taskSummary.TaskScheme = SettingsService.ERPTaskScheme == ERPTaskScheme.CuedGoNoGo ?
+                    $"{ERPTaskScheme.CuedGoNoGo}, {SettingsService.StimulusPeriod} ms" :
                     $"{SettingsService.ERPTaskScheme}";
                 _taskSummary.IsWarningStimEnabled = SettingsService.IsWarningStimEnabled;
                 _taskSummary.IsRippleEffectEnabled = SettingsService.IsRippleEffectEnabled;
@@ -407,7 +407,7 @@ namespace SelbeLor.ViewModels
             if (!File.Exists(RecordingService.RecordedVideoPath))
             {
                 _taskSummary.VideoPath = string.Empty;
-                _taskSummary.VideoSaveStatus = ERPSaveStatus.NotSaved;
+                _taskSummary.VideoSaveStatus = ERPSaveStatus.Empty;
             }
 
             // Without a completed task, Exit goes to the dashboard instead of the analysis view.
@@ -433,7 +433,7 @@ namespace SelbeLor.ViewModels
             if (string.IsNullOrEmpty(RecordingService.RecordedVideoPath))
             {
                 _taskSummary.VideoPath = string.Empty;
-                _taskSummary.VideoSaveStatus = ERPSaveStatus.NotSaved;
+                _taskSummary.VideoSaveStatus = ERPSaveStatus.Empty;
                 return;
             }
 
@@ -465,10 +465,10 @@ namespace SelbeLor.ViewModels
             NoGoImagePaths = SettingsService.GetImagePaths(StimType.NoGo);
 
             // This is true for every scheme except Simple.
-            IsSimpleTaskScheme = ERPTaskScheme != ERPTaskScheme.Simple;
+            IsSimpleTaskScheme = ERPTaskScheme != ERPTaskScheme.SimpleGoNoGo;
             // The wait stimulus counts as enabled for every scheme except Standard. For Standard
             // it follows the setting.
-            IsWarningStimEnabled = ERPTaskScheme != ERPTaskScheme.Standard || SettingsService.IsWarningStimEnabled;
+            IsWarningStimEnabled = ERPTaskScheme != ERPTaskScheme.SimpleGoNoGo || SettingsService.IsWarningStimEnabled;
 
             // Resets the message and the exit route for a new run on this page.
             _taskCarriedOut = false;

@@ -53,17 +53,16 @@ public class ToolbarsViewModel : BindableBase
         {
             case EEGDeviceSelectionType.Playback:
                 outputSetting.IncludeHR = _deviceService.PlaybackFile.HasHRChannel;
-                outputSetting.OutputView = _deviceService.PlaybackFile.SupportsViewA ? ChannelViewType.ViewA : ChannelViewType.View19A;
+                outputSetting.OutputView = _deviceService.PlaybackFile.SupportsViewA ? ChannelViewType.ViewA : ChannelViewType.ViewA;
                 // Playback passes channel info from the device, not the computed output setting,
                 // unlike the other branches.
                 _documentService.SetChannelInfo(_deviceService.GetChannels());
                 break;
-            case EEGDeviceSelectionType.LSL:
+            case EEGDeviceSelectionType.LSLSource:
                 var lslChannelMap = _deviceService.LSLChannelMapInfo;
                 outputSetting.IncludeHR = lslChannelMap?.HRExists ?? false;
-                // Presence of a 19A map selects ViewA; without a map, or without channel info,
-                // View19A is used.
-                outputSetting.OutputView = lslChannelMap?.Map19A != null ? ChannelViewType.ViewA : ChannelViewType.View19A;
+                // ViewA is used with or without a 19A map.
+                outputSetting.OutputView = lslChannelMap?.Map19A != null ? ChannelViewType.ViewA : ChannelViewType.ViewA;
                 _documentService.SetChannelInfo(outputSetting);
                 break;
             default:
@@ -71,10 +70,10 @@ public class ToolbarsViewModel : BindableBase
                 break;
         }
 
-        // Only ViewA maps to View19A montage; every other view, View19A included, yields View19B.
+        // Every view yields the linked-ears montage.
         _dataProcessingService.SetMontageOptions(new MontageOptions
         {
-            MontageType = outputSetting.OutputView == ChannelViewType.ViewA ? MontageType.View19A : MontageType.View19B,
+            MontageType = outputSetting.OutputView == ChannelViewType.ViewA ? MontageType.LinkedEars : MontageType.LinkedEars,
             OutputSetting = outputSetting
         });
     }

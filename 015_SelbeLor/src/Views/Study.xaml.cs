@@ -730,10 +730,10 @@ public partial class Study : UserControl
     private void _openFileInformation(bool isSuccessful,string filePath)
     {
         if (isSuccessful is false || string.IsNullOrEmpty(filePath)) return;
-        var result = _messageBoxService.ShowYesNoCancel("Data exported successfully.", "Export Successful", CustomDialogIcons.Success, new[] { "Open", "Open File Location", "Close" });
+        var result = _messageBoxService.ShowYesNoCancel("Data exported successfully.", "Export Successful", CustomDialogIcons.Information, new[] { "Open", "Open File Location", "Close" });
         // The second button is "Open". It opens the file with the program associated with its
         // extension, which is why UseShellExecute is true.
-        if (result == CustomDialogResults.Second)
+        if (result == CustomDialogResults.Yes)
         {
             var processStartInfo = new System.Diagnostics.ProcessStartInfo()
             {
@@ -742,7 +742,7 @@ public partial class Study : UserControl
             };
             System.Diagnostics.Process.Start(processStartInfo);
         }
-        else if(result == CustomDialogResults.Third)
+        else if(result == CustomDialogResults.No)
         {
             var processStartInfo = new System.Diagnostics.ProcessStartInfo()
             {

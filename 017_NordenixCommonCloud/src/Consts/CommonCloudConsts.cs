@@ -17,9 +17,9 @@ public static class CommonCloudConsts
         { NFProfileAssistantType.TBI, TBIResultsFileName },
         { NFProfileAssistantType.Mood, MoodResultsFileName },
         { NFProfileAssistantType.PTSD, PTSDResultsFileName },
-        { NFProfileAssistantType.Neurodevelopment, DevelopmentalResultsFileName},
+        { NFProfileAssistantType.Developmental, DevelopmentalResultsFileName},
         { NFProfileAssistantType.ADHD, ADHDResultsFileName },
-        { NFProfileAssistantType.SUD, SubstanceResultsFileName },
+        { NFProfileAssistantType.Substance, SubstanceResultsFileName },
         { NFProfileAssistantType.Personality, PersonalityResultsFileName },
     };
 

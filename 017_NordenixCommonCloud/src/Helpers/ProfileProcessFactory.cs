@@ -21,9 +21,9 @@ namespace Nordenix.Common.Cloud.Helpers
                 NFProfileAssistantType.ADHD => new ADHDProfileProcess(),
                 NFProfileAssistantType.Mood => new MoodProfileProcess(),
                 NFProfileAssistantType.PTSD => new PTSDProfileProcess(),
-                NFProfileAssistantType.PersonalityDisorders => new PersonalityProfileProcess(),
+                NFProfileAssistantType.Personality => new PersonalityProfileProcess(),
                 NFProfileAssistantType.Substance => new SubstanceProfileProcess(),
-                NFProfileAssistantType.TBIConcussion => new TBIProfileProcess(),
+                NFProfileAssistantType.TBI => new TBIProfileProcess(),
                 _ => throw new NotSupportedException($"Unsupported assistant type: {dto.NFProfileAssistantType}")
             };
             // Only Summary is copied from the request; other request fields are not applied to the
@@ -45,9 +45,9 @@ namespace Nordenix.Common.Cloud.Helpers
                 NFProfileAssistantType.ADHD => new ComparisonADHDProfileProcess(),
                 NFProfileAssistantType.Mood => new ComparisonMoodProfileProcess(),
                 NFProfileAssistantType.PTSD => new ComparisonPTSDProfileProcess(),
-                NFProfileAssistantType.PersonalityDisorders => new ComparisonPersonalityProfileProcess(),
+                NFProfileAssistantType.Personality => new ComparisonPersonalityProfileProcess(),
                 NFProfileAssistantType.Substance => new ComparisonSubstanceProfileProcess(),
-                NFProfileAssistantType.TBIConcussion => new ComparisonTBIProfileProcess(),
+                NFProfileAssistantType.TBI => new ComparisonTBIProfileProcess(),
                 _ => throw new NotSupportedException($"Unsupported assistant type: {dto.NFProfileAssistantType}")
             };
             instance.Summary = dto.Summary;
@@ -118,15 +118,15 @@ namespace Nordenix.Common.Cloud.Helpers
             if (evaluateProfile.PTSD)
                 types.Add(NFProfileAssistantType.PTSD);
 
-            // The Personality flag maps to PersonalityDisorders, not to a type named Personality.
+            // The Personality flag maps to Personality.
             if (evaluateProfile.Personality)
-                types.Add(NFProfileAssistantType.PersonalityDisorders);
+                types.Add(NFProfileAssistantType.Personality);
 
             if (evaluateProfile.Substance)
                 types.Add(NFProfileAssistantType.Substance);
 
             if (evaluateProfile.TBI)
-                types.Add(NFProfileAssistantType.TBIConcussion);
+                types.Add(NFProfileAssistantType.TBI);
 
             return types;
         }

@@ -7,5 +7,4 @@ public enum TaskType {
     Visual = 0,
     Auditory = 1,
     Mixed = 2,
-    Audio = Auditory,
 }

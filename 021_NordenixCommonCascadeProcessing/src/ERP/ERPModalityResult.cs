@@ -8,12 +8,5 @@ namespace Nordenix.Common.CascadeProcessing.ERP
         Missed,
         False,
         Correct,
-        NotDetected = Missed,
-        Wrong = False,
-        NoResponse = Missed,
-        OMISSION = Missed,
-        OmissionError = False,
-        CorrectInput = Correct,
-        CorrectResponse = Correct
     }
 }

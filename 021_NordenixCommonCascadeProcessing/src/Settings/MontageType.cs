@@ -91,22 +91,5 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         BipolarLongitudinal,
         Schneider,
         NoMontage,
-        LinkedEar = LinkedEars,
-        Laplacian = LaplacianMontage,
-        AnteriorPosteriorBipolar = AnteriorPosteriorBipolarMontage,
-        TransverseBipolar = TransverseBipolarMontage,
-        CircumferenceBipolar = CircumferenceBipolarMontage,
-        CZReferential = CzReferentialMontage,
-        DoubleBanana = DoubleBananaMontage,
-        Monopolar = LinkedEars,
-        ReferentialAveraged = AverageReference,
-        AverageByReferential = AverageReference,
-        ReferentialTW40 = LinkedEars,
-        View19A = LinkedEars,
-        View19B = LinkedEars,
-        Referential = LinkedEars,
-        History = LinkedEars,
-        EarlobeTotalAverage = LinkedEars,
-        AverageReferenced = AverageReference
     }
 }

@@ -155,7 +155,7 @@ namespace Nordenix.Common.Scenarios.Implementations
             else
             {
                 _showWarningMessageAndShutDown("Your license is not active. Please call 555-010-0199 or e-mail support@vendor.example for customer service.");
-                return CustomDialogResults.Close;
+                return CustomDialogResults.Cancel;
             }
         }
 

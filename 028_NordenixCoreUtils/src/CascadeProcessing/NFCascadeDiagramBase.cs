@@ -91,7 +91,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing
         protected void AddEEGSourceLSLAndRecordingGroup(NFDiagramEEGSourceSettings settings)
         {
             #region source block
-            if (settings.EEGDeviceSelection == EEGDeviceSelectionType.None)
+            if (settings.EEGDeviceSelection == EEGDeviceSelectionType.NoSelection)
             {
                 throw new Exception("No data source selected.");
             }
@@ -158,7 +158,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing
                     Tag = "Publisher",
                     Id = settings.IdNetworkPublisher,
                     StreamName = streamName,
-                    DataFormat = NetworkPublishDataFormat.NFEeg192
+                    DataFormat = NetworkPublishDataFormat.Float32
                 };
                 AddBlock(netPub);
                 streamNames.Add(streamName);
@@ -205,7 +205,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing
                 {
                     RowTitle = "Channels",
                     RowLabels = (sourceLSL == null ? settings.StreamDevices[0].ChannelNames() : sourceLSL.ChannelNames()),
-                    DataFormat = Zalbezo.Common.DataTypes.Enums.BlockOutputDataFormat.TimeDomain
+                    DataFormat = Zalbezo.Common.DataTypes.Enums.BlockOutputDataFormat.EachRowIsAChannel
                 };
             }
             // The recorder's input labels are set directly, not through AddConnection, because for

@@ -159,7 +159,7 @@ namespace Nordenix.CoreUtils.Ceregram
             // Created lazily because the channel count is only known from the first chunk.
             if (_filter is null)
             {
-                _filter = _dspService.CreateMultiChannelIIRFilter(new FilterPackIIRSettings(NotchType.V60,true
+                _filter = _dspService.CreateMultiChannelIIRFilter(new FilterPackIIRSettings(NotchType.Notch60Hz,true
                     ,1.0,48.0,true,3.0), ch,_settings.SRate);
             }
 
@@ -168,7 +168,7 @@ namespace Nordenix.CoreUtils.Ceregram
             var montage = _montageConverter.Convert(filteredData, new MontageOutputSetting
             {
                 IncludeHR = false,
-                OutputView = ChannelViewType.Referenced
+                OutputView = ChannelViewType.ViewA
             });
 
 

@@ -19,13 +19,6 @@ namespace Nordenix.CoreUtils.DataProcessing
         CarriedOutLoaded = 3,
         Overwritten = 4,
         CarriedOutWithoutLicence = 5,
-        Completed = CarriedOutLoaded,
-        Corrected = CarriedOutLoaded,
-        NotRun = NotCarriedOut,
-        Completed_Unsaved = CarriedOutNotSaved,
-        Saved_Unprocessed = CarriedOutLoaded,
-        In_Progress_Unsaved = Overwritten,
-        Expired = CarriedOutWithoutLicence
 
     }
 }

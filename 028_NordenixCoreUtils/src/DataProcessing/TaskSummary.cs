@@ -43,7 +43,7 @@ namespace Nordenix.CoreUtils.DataProcessing
             }
 
             // Starting values for any elements that are absent or fail to parse.
-            var convertedFilterSetting = new FilterPackIIRSettings(NotchType.V60, true, 0.5, 64, true, 3);
+            var convertedFilterSetting = new FilterPackIIRSettings(NotchType.Notch60Hz, true, 0.5, 64, true, 3);
             foreach (var item in filterSetting.Elements())
             {
                 string value = item.Value;

@@ -26,19 +26,5 @@ namespace Nordenix.CoreUtils.Devices
         LSLSource,
         NewNIDevice,
         AlphaSendPRO,
-        None = NoSelection,
-        NoDeviceSelected = NoSelection,
-        NFX = Playback,
-        NordenixLsl = LSLSource,
-        NotSelected = NoSelection,
-        NI6210 = Nordenix,
-        LocalPlayback = Playback,
-        NordenixDevice = Nordenix,
-        NoDevice = NoSelection,
-        NEROFIELD = Nordenix,
-        Q21 = Nordenix,
-        LSL = LSLSource,
-        LSLSTREAM = LSLSource,
-        Stream = LSLSource
     }
 }

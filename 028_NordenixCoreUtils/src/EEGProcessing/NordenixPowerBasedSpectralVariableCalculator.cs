@@ -87,13 +87,13 @@ namespace Nordenix.CoreUtils.EEGProcessing
 
         public override double[][] Calculate(PowerBasedSpectralVariableCalculationOptions options)
         {
-            if (options.VariableType == PowerSpectralVariableType.PowerRatio)
+            if (options.VariableType == PowerSpectralVariableType.PowerRatios)
             {
                 // Band powers are computed first to fill Power, because the ratios are built from
                 // it.
                 base.Calculate(new PowerBasedSpectralVariableCalculationOptions
                 {
-                    VariableType = PowerSpectralVariableType.BandPower,
+                    VariableType = PowerSpectralVariableType.AbsoluteBandPower,
 
                     UseTimeDomainDataForPowerCalculation = options.UseTimeDomainDataForPowerCalculation,
                     PowerSpectrum = options.PowerSpectrum,
@@ -110,7 +110,7 @@ namespace Nordenix.CoreUtils.EEGProcessing
 
         public override double[][] CalculateExpress(PowerSpectralVariableType variableType)
         {
-            if (variableType == PowerSpectralVariableType.PowerRatio)
+            if (variableType == PowerSpectralVariableType.PowerRatios)
             {
                 // The express path reuses existing band powers, so a full Calculate must have run
                 // before it.

@@ -183,8 +183,8 @@ namespace Nordenix.CoreUtils.ERPProcessing
             int stimulationIndex;
             // In these schemes the stimulus comes from the go or no-go maps. Otherwise (cued), go
             // repeats the warning's cue and no-go picks a different cue.
-            var usesStimulationMapOnlyOnStimulation = _settings.ERPTaskScheme == ERPTaskScheme.AudioVisual ||
-                                                      _settings.ERPTaskScheme == ERPTaskScheme.OddBall;
+            var usesStimulationMapOnlyOnStimulation = _settings.ERPTaskScheme == ERPTaskScheme.SimpleGoNoGo ||
+                                                      _settings.ERPTaskScheme == ERPTaskScheme.Oddball;
             if (usesStimulationMapOnlyOnStimulation)
             {
                 if (isGo)
@@ -253,7 +253,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
                 switch (_state)
                 {
                     case ERPState.Initial:
-                        if (_settings.ERPTaskScheme == ERPTaskScheme.OddBall)
+                        if (_settings.ERPTaskScheme == ERPTaskScheme.Oddball)
                             _startOddballModality();
                         else
                             _executeWarning();
@@ -290,7 +290,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
                         // The delay pads each trial to a fixed period. For cued trials with
                         // stimulus time 300 and go time 200: 3000 - 600 - 200 = 2200 ms. Any delay
                         // at or below 10 ms is raised to 10 ms.
-                        var delayDuration = _settings.ERPTaskScheme == ERPTaskScheme.OddBall ? (_settings.OddBallPeriod - _settings.WarningOrStimTime) : ModalityPeriod - 2 * _settings.WarningOrStimTime - _tGoTime;
+                        var delayDuration = _settings.ERPTaskScheme == ERPTaskScheme.Oddball ? (_settings.OddBallPeriod - _settings.WarningOrStimTime) : ModalityPeriod - 2 * _settings.WarningOrStimTime - _tGoTime;
                         if (delayDuration <= 10)
                             delayDuration = 10;
                         _timer.Interval = delayDuration;
@@ -298,11 +298,11 @@ namespace Nordenix.CoreUtils.ERPProcessing
                         _state = ERPState.Wait4TheNextWarning;
                         break;
                     case ERPState.Wait4TheNextWarning:
-                        // No click by the end of the trial: a missed go becomes NotDetected, and a
+                        // No click by the end of the trial: a missed go becomes Missed, and a
                         // withheld no-go becomes Correct.
                         if (_currentModality.ResponseTime <= 0)
                         {
-                            _currentModality.Result = _currentModality.Go ? ERPModalityResult.NotDetected : ERPModalityResult.Correct;
+                            _currentModality.Result = _currentModality.Go ? ERPModalityResult.Missed : ERPModalityResult.Correct;
                         }
                         _modalityResults.Add(_currentModality);
                         ModalityFinished?.Invoke(this, new ERPModalityFinishedArgs()
@@ -322,7 +322,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
                         {
                             throw new Exception("Task cancelled. No mouse clicks detected. Please check the mouse connection.");
                         }
-                       if (_settings.ERPTaskScheme == ERPTaskScheme.OddBall)
+                       if (_settings.ERPTaskScheme == ERPTaskScheme.Oddball)
                             _startOddballModality();
                         else
                             _executeWarning();
@@ -387,7 +387,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
 
             // The cued scheme picks a no-go cue different from the warning, so each modality needs
             // at least two enabled wait cues.
-            if (this.ERPTaskScheme == ERPTaskScheme.Cued)
+            if (this.ERPTaskScheme == ERPTaskScheme.CuedGoNoGo)
             {
                 if (this.StimulationEnables.AudioTaskStimEnable.EnabledWaitStimulations.Count(x => x) <= 1)
                 {

@@ -206,10 +206,10 @@ namespace Nordenix.CoreUtils.HeadMap
                     return _channelOffsetsViewA;
                 case ChannelViewType.ViewB:
                     return _channelOffsetsViewB;
-                case ChannelViewType.ViewAB:
+                case ChannelViewType.ViewAAndB:
                     return _channelOffsetsViewAB;
                 default:
-                    // Values such as ViewAll have no layout and throw here.
+                    // Values such as ViewRaw have no layout and throw here.
                     throw new ArgumentOutOfRangeException("viewType", viewType, null);
             }
         }

@@ -36,11 +36,11 @@ namespace Nordenix.CoreUtils.HeadMap
 
         public static double[,] GetDummyGridData(ChannelViewType channelViewType)
         {
-            if (channelViewType==ChannelViewType.ViewAll)
+            if (channelViewType==ChannelViewType.ViewAAndB)
                 return new double[0, 0];
 
             var map = new NFHeadMapGenerator(channelViewType);
-            var numCh = channelViewType == ChannelViewType.ViewAB
+            var numCh = channelViewType == ChannelViewType.ViewAAndB
                 ? 37
                 : channelViewType == ChannelViewType.ViewA ? 19 : 18;
             // All-zero input gives a placeholder map with the right grid shape.

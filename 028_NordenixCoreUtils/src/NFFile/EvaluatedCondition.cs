@@ -15,8 +15,5 @@ namespace Nordenix.CoreUtils.NFFile
         EyesClosed = 2,
         [Description("Zalbezo Feedback")]
         Neurofeedback = 3,
-        EO = EyesOpen,
-        EC = EyesClosed,
-        Feedback = Neurofeedback,
     }
 }

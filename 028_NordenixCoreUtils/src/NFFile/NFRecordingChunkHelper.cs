@@ -11,11 +11,11 @@ namespace Nordenix.CoreUtils.NFFile
         public static NFChannelMapInfo MapChannels(this RecordingChunk chunk)
         {
             var labels = chunk.Channels.GetChannelList();
-            // A first label of "0" means the channels have no names; the first 20 get Connector1
+            // A first label of "0" means the channels have no names; the first 20 get connector A
             // names.
             if (labels[0].Equals("0"))
             {
-                List<string> nameTable = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.Connector1);
+                List<string> nameTable = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.A);
 
                 for (int i = 0; i < 20; i++)
                 {
@@ -27,8 +27,8 @@ namespace Nordenix.CoreUtils.NFFile
             // they could just be left out of the channelmap, but we then lose the actual electrode locations in the dropdown.
             if (labels.Count == 38 && labels[0] == "Fp1" && labels[19] == "Fp1")
             {
-                List<string> nameTable1 = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.Connector1);
-                List<string> nameTable2 = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.Connector2);
+                List<string> nameTable1 = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.A);
+                List<string> nameTable2 = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.B);
 
                 for (int i = 0; i < 38; i++)
                 {

@@ -90,28 +90,28 @@ namespace Nordenix.CoreUtils.NFFile
         public SaveStatus AnyChangeToBeSaved()
         {
             if (_latestSavedSummary == null)
-                return SaveStatus.FirstSave;
+                return SaveStatus.SaveNewFile;
 
             if (_forceDirty)
-                return SaveStatus.Dirty;
+                return SaveStatus.SaveFile;
 
             List<string> diffLog;
             if (!DocumentSummary.IsSame(_latestSavedSummary, out diffLog))
-                return SaveStatus.Dirty;
+                return SaveStatus.SaveFile;
 
             if (_latestNFAnnotations == null && DocumentAnnotations == null)
-                return SaveStatus.Safe;
+                return SaveStatus.DoNotSave;
 
             if (DocumentAnnotations == null && _latestNFAnnotations != null)
-                return SaveStatus.Dirty;
+                return SaveStatus.SaveFile;
 
             if (DocumentAnnotations != null && _latestNFAnnotations == null)
-                return SaveStatus.Dirty;
+                return SaveStatus.SaveFile;
 
             if (!DocumentAnnotations.IsSame(_latestNFAnnotations))
-                return SaveStatus.Dirty;
+                return SaveStatus.SaveFile;
 
-            return SaveStatus.Safe;
+            return SaveStatus.DoNotSave;
         }
 
         /// <summary>
@@ -669,7 +669,7 @@ namespace Nordenix.CoreUtils.NFFile
             List<double[]> montagedData;
             // With no montage or a per-channel view, a deep copy of the raw data is used. The
             // filtering below therefore never changes the stored recording.
-            if (dataSetting.MontageOutput == null || dataSetting.MontageOutput.OutputView == ChannelViewType.Channel)
+            if (dataSetting.MontageOutput == null || dataSetting.MontageOutput.OutputView == ChannelViewType.ViewRaw)
                 montagedData = GetUnMontagedData();
             else
             {
@@ -702,7 +702,7 @@ namespace Nordenix.CoreUtils.NFFile
                 // Heart-rate output stays on only when the channel map found a heart-rate channel.
                 // A null map turns it off.
                 settings.MontageSetting.IncludeHR &= ChannelMapInfo?.HRChannelIndex > -1;
-                if (settings.MontageSetting.OutputView != ChannelViewType.Channel)
+                if (settings.MontageSetting.OutputView != ChannelViewType.ViewRaw)
                 {
                     outputChannelLabels =
                         nfMontageConverter.GetOutputLabels(settings.MontageSetting).Values.ToList();
@@ -756,7 +756,7 @@ namespace Nordenix.CoreUtils.NFFile
                 {
                     selectedMarkerLabels = settings.SelectedMarkerLabels,
                     FilterSettings = settings.FilteringSettings,
-                    Montage = MontageType.Monopolar,
+                    Montage = MontageType.LinkedEars,
                     AverageReferenceExcludedChannels = settings.AverageReferenceExcludedChannels,
                     MontageOutput = settings.MontageSetting
                 };

@@ -264,7 +264,7 @@ namespace Nordenix.CoreUtils.NFFile
                 {
                     SamplingRate = 256,
                     StartDateTime = nfeFile.MetaData.RecordingDateTime,
-                    ChannelNames = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.Other)
+                    ChannelNames = NordenixChannelLabels.GetChannelLabels(NordenixCapConnector.A)
                 });
                 doc.SetChannelMapInfo();
                 doc.ResetLatestSaves();

@@ -17,23 +17,6 @@ namespace Nordenix.CoreUtils.Neurofeedback
         FeedbackRecording,
         Paused,
         Done,
-        Initialized = SettingSourceInfo,
-        Ready = ReadyForBaseline,
-        IdleEmptyNoChannels = ReadyForBaseline,
-        Baseline = BaselineRecording,
-        BaselineAcquisition = BaselineRecording,
-        IdleReady = ReadyForFeedback,
-        LoadedProtocol = ReadyForFeedback,
-        Feedback2 = ReadyForFeedback,
-        Measurement = FeedbackRecording,
-        Active = FeedbackRecording,
-        Play = FeedbackRecording,
-        Pause = Paused,
-        FeedbackPaused = Paused,
-        Stop = Done,
-        FeedbackCompleted = Done,
-        SessionCompleted = Done,
-        FinishedSuccessfully = Done,
         // Phases that the controller does not go through.
         PreInfo = Done + 1,
         Countdown,
@@ -49,7 +32,6 @@ namespace Nordenix.CoreUtils.Neurofeedback
     {
         Auto,
         Manual,
-        Automatic = Auto
     }
 
 

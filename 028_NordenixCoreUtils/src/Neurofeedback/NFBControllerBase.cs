@@ -301,7 +301,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
             // reused.
             if (_nSessionChunk % _fvHistoryLength == 0)
             {
-                if (_feedbackSessionSettings.NormalizedRangeMode == NormalizedRangeMode.Automatic)
+                if (_feedbackSessionSettings.NormalizedRangeMode == NormalizedRangeMode.Auto)
                 {
                     var v = realtimeStats.NormalizedFvHistory.ToArray();
                     var mean = Measures.Mean(v);

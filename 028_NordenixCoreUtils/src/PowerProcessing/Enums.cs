@@ -7,7 +7,6 @@ namespace Nordenix.CoreUtils.PowerProcessing
     {
         NotApplicable = 0,
         Calculated = 1,
-        DataIssues = Calculated
     }
 
     public enum AllPowerRatiosNormsResult
@@ -19,9 +18,6 @@ namespace Nordenix.CoreUtils.PowerProcessing
         NotApplicableCondition =0,
         NotApplicableAge = 1,
         Calculated = 2,
-        NotApplicable = NotApplicableCondition,
-        AgeOutsideNormLimits = NotApplicableAge,
-        DataIssues = Calculated
     }
 
     public enum AnalysisTimeType
@@ -32,7 +28,6 @@ namespace Nordenix.CoreUtils.PowerProcessing
         FreeSelection = 1,
         [Description("Selected Markers")]
         SelectedMarkers = 2,
-        MedianAnalysis = WholeData
     }
 
     public enum EvaluationGeneralResultType
@@ -62,14 +57,6 @@ namespace Nordenix.CoreUtils.PowerProcessing
         AbsolutePowerHz4960 = 5,
         RelativePower = 6,
         PowerRatio = 7,
-        AbsolutePower = AbsolutePowerBand,
-        AbsolutePower1Hz = AbsolutePowerHz0112,
-        AlphaPowerAsClassicPeak = AbsolutePowerHz0112,
-        AlphaPower = AbsolutePowerHz1324,
-        Beta = AbsolutePowerHz2536,
-        Gamma = AbsolutePowerHz3748,
-        Theta = AbsolutePowerHz4960,
-        BandPowerRatios = PowerRatio
     }
 
 
@@ -79,11 +66,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
         NotDetected = 1,
         Normal = 2,
         Abnormal = 3,
-        DetectedOutsideNormal = Abnormal,
         DetectedOutsideRange = 4,
-        NoPeakAlphaDetected = NotDetected,
-        NormalPeakAlpha = Normal,
-        DataIssues = NotApplicable
     }
 
     public enum PowerNormResultType
@@ -91,9 +74,6 @@ namespace Nordenix.CoreUtils.PowerProcessing
         BelowNormal = 0,
         Normal = 1,
         AboveNormal = 2,
-        BelowRangeMin = BelowNormal,
-        WithinRange = Normal,
-        AboveRangeMax = AboveNormal
     }
 
     /// <summary>
@@ -103,7 +83,5 @@ namespace Nordenix.CoreUtils.PowerProcessing
     {
         Normal = 0,
         AboveNormal = 1,
-        WithinRange = Normal,
-        AboveMaxLimit = AboveNormal
     }
 }

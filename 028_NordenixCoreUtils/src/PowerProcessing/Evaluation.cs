@@ -76,7 +76,7 @@ namespace Nordenix.CoreUtils.PowerProcessing {
             // i.e. between 8 and 9 Hz. Anything else in 5-14 Hz is rated out of range.
             var hasAlpha = Math.Abs(frequency - 10d) <= 2d;
             return new PeakAlphaResultInformation() {
-                Result = hasAlpha ? PeakAlphaResult.DetectedOutsideNormal : PeakAlphaResult.DetectedOutsideRange,
+                Result = hasAlpha ? PeakAlphaResult.Abnormal : PeakAlphaResult.DetectedOutsideRange,
                 PeakAlphaFrequency = frequency
             };
         }

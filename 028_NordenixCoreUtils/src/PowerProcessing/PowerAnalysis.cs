@@ -90,7 +90,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
                 var spectralVariableCalculationOptions = new PowerBasedSpectralVariableCalculationOptions
                 {
                     UseTimeDomainDataForPowerCalculation = options.UseTimeDomainMethodForPowerCalculation,
-                    VariableType = PowerSpectralVariableType.Absolute,
+                    VariableType = PowerSpectralVariableType.AbsoluteBandPower,
                     TimeDomainData = options.EEGData
                 };
                 
@@ -131,7 +131,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
             var powerBasedSpectralVariableCalculationOptions = new PowerBasedSpectralVariableCalculationOptions
             {
                 UseTimeDomainDataForPowerCalculation = options.UseTimeDomainMethodForPowerCalculation,
-                VariableType = PowerSpectralVariableType.Absolute,
+                VariableType = PowerSpectralVariableType.AbsoluteBandPower,
                 TimeDomainData = options.EEGData,
                 PowerSpectrum = _allPowerSpectrums
             };
@@ -142,12 +142,12 @@ namespace Nordenix.CoreUtils.PowerProcessing
 
             // Relative powers and ratios are derived from the absolute powers computed just above,
             // so they must follow that call.
-            RelativePower = _nfSpectralVariableCalculator.CalculateExpress(PowerSpectralVariableType.Relative);
+            RelativePower = _nfSpectralVariableCalculator.CalculateExpress(PowerSpectralVariableType.RelativeBandPower);
             PowerRatios = _nfSpectralVariableCalculator.CalculateExpress(PowerSpectralVariableType.PowerRatios);
 
             // The same options object is reused, and only the variable type changes to get peak
             // frequencies.
-            powerBasedSpectralVariableCalculationOptions.VariableType = PowerSpectralVariableType.Maximum;
+            powerBasedSpectralVariableCalculationOptions.VariableType = PowerSpectralVariableType.PeakFrequency;
             _peakFrequencies = _nfSpectralVariableCalculator.Calculate(powerBasedSpectralVariableCalculationOptions);
 
             #endregion
@@ -163,7 +163,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
                 var singleHzCalculationOptions = new PowerBasedSpectralVariableCalculationOptions
                 {
                     UseTimeDomainDataForPowerCalculation = options.UseTimeDomainMethodForPowerCalculation,
-                    VariableType = PowerSpectralVariableType.Absolute,
+                    VariableType = PowerSpectralVariableType.AbsoluteBandPower,
                     TimeDomainData = options.EEGData
                     
                 };

@@ -42,7 +42,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
             var powerBasedSpectralVariableCalculationOptions = new PowerBasedSpectralVariableCalculationOptions
             {
                 UseTimeDomainDataForPowerCalculation = true,
-                VariableType = Zalbezo.Common.DataTypes.Enums.PowerSpectralVariableType.Absolute,
+                VariableType = Zalbezo.Common.DataTypes.Enums.PowerSpectralVariableType.AbsoluteBandPower,
                 TimeDomainData = eegData
             };
 

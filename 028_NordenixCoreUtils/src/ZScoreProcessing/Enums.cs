@@ -8,9 +8,6 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         Power1Hz,
         RelativePower,
         PowerRatio,
-        AbsolutePower = Power,
-        EEGGroup = Power1Hz,
-        PowerRatios = PowerRatio
     }
 
     /// <summary>

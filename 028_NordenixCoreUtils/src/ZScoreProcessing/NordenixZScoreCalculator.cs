@@ -79,7 +79,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
 
             // Laplacian scores come entirely from local norms, and the 1 Hz Laplacian table path
             // uses raw values, not decibels.
-            if (specs.Montage == MontageType.Laplacian && _settings.UseNFStatsForLaplacian)
+            if (specs.Montage == MontageType.LaplacianMontage && _settings.UseNFStatsForLaplacian)
             {
                 if (_settings.UseNFAgeFitStats)
                 {
@@ -225,7 +225,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
                 }
             }
 
-            if (specs.Montage == MontageType.Laplacian && _settings.UseNFStatsForLaplacian)
+            if (specs.Montage == MontageType.LaplacianMontage && _settings.UseNFStatsForLaplacian)
             {
                 if (_settings.UseNFAgeFitStats)
                 {
@@ -285,7 +285,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
                 }
             }
 
-            if (specs.Montage == MontageType.Laplacian && _settings.UseNFStatsForLaplacian)
+            if (specs.Montage == MontageType.LaplacianMontage && _settings.UseNFStatsForLaplacian)
             {
                 if (_settings.UseNFAgeFitStats)
                 {
@@ -367,7 +367,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
                 }
             }
 
-            if (specs.Montage == MontageType.Laplacian && _settings.UseNFStatsForLaplacian)
+            if (specs.Montage == MontageType.LaplacianMontage && _settings.UseNFStatsForLaplacian)
             {
                 if (_settings.UseNFAgeFitStats)
                 {
@@ -451,14 +451,14 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
                 {
                     { MontageType.LinkedEars, new ConditionStatistics(reader) },
                     { MontageType.AverageReference, new ConditionStatistics(reader) },
-                    { MontageType.Laplacian, new ConditionStatistics(reader) }
+                    { MontageType.LaplacianMontage, new ConditionStatistics(reader) }
                 };
 
                 EyesOpenStatistics = new Dictionary<MontageType, ConditionStatistics>
                 {
                     { MontageType.LinkedEars, new ConditionStatistics(reader) },
                     { MontageType.AverageReference, new ConditionStatistics(reader) },
-                    { MontageType.Laplacian, new ConditionStatistics(reader) }
+                    { MontageType.LaplacianMontage, new ConditionStatistics(reader) }
                 };
             }
         }
@@ -476,13 +476,13 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             {
                 case QEEGType.Power:
                 case QEEGType.RelativePower:
-                    return GenerateBandedMultiHeadMapData(zscore, ChannelViewType.CapA, specs.IncludeGridData);
+                    return GenerateBandedMultiHeadMapData(zscore, ChannelViewType.ViewA, specs.IncludeGridData);
 
                 case QEEGType.Power1Hz:
-                    return Generate1HzMultiHeadMapData(zscore, specs.GroupIndex, ChannelViewType.CapA);
+                    return Generate1HzMultiHeadMapData(zscore, specs.GroupIndex, ChannelViewType.ViewA);
 
                 case QEEGType.PowerRatio:
-                    return GeneratePowerRatioMultiHeadMapData(zscore, ChannelViewType.CapA, specs.IncludeGridData);
+                    return GeneratePowerRatioMultiHeadMapData(zscore, ChannelViewType.ViewA, specs.IncludeGridData);
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(specs.QeegType), specs.QeegType, null);

@@ -179,15 +179,15 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             {
                 case QEEGType.Power:
                 case QEEGType.RelativePower:
-                    // All results are mapped in the CapA view, so the channel order must match
-                    // CapA.
-                    return GenerateBandedMultiHeadMapData(zscore, ChannelViewType.CapA, specs.IncludeGridData);
+                    // All results are mapped in the ViewA view, so the channel order must match
+                    // ViewA.
+                    return GenerateBandedMultiHeadMapData(zscore, ChannelViewType.ViewA, specs.IncludeGridData);
 
                 case QEEGType.Power1Hz:
-                    return Generate1HzMultiHeadMapData(zscore, specs.GroupIndex, ChannelViewType.CapA);
+                    return Generate1HzMultiHeadMapData(zscore, specs.GroupIndex, ChannelViewType.ViewA);
 
                 case QEEGType.PowerRatio:
-                    return GeneratePowerRatioMultiHeadMapData(zscore, ChannelViewType.CapA, specs.IncludeGridData);
+                    return GeneratePowerRatioMultiHeadMapData(zscore, ChannelViewType.ViewA, specs.IncludeGridData);
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(specs.QeegType), specs.QeegType, null);

@@ -148,7 +148,7 @@ namespace Nordenix.Suite.WPF.ViewModels
       // location.
       _eventAggregator.GetEvent<PatientInterComponentEvent>().Publish(new PatientInterComponentEventArgs
       {
-        EventType = PatientInterComponentEventType.WorkspacePathChanged
+        EventType = PatientInterComponentEventType.ChangedWorkspace
       });
     }
     #endregion Workspace Options
@@ -304,7 +304,7 @@ namespace Nordenix.Suite.WPF.ViewModels
         _settingService.EEGTraceThickness = value;
         // The plot is notified at once so the new trace thickness is applied without reopening the
         // view.
-        PrismHelper.PublishCommonInterComponentEvent(_eventAggregator, CommonInterComponentEventType.PlotSettingChanged);
+        PrismHelper.PublishCommonInterComponentEvent(_eventAggregator, CommonInterComponentEventType.UpdateEEGChannelOptions);
       }
     }
 
@@ -323,12 +323,12 @@ namespace Nordenix.Suite.WPF.ViewModels
         // the current StepLength so that switching the scroll type keeps the chosen step.
         _settingService.EEGPlotScrollTypeOptions = new EEGScrollTypeOptions
         {
-          ScrollType = value.Equals("One Page At a Time") ? EEGScrollType.OnePage : EEGScrollType.Step,
+          ScrollType = value.Equals("One Page At a Time") ? EEGScrollType.OnePageAtATime : EEGScrollType.SetStep,
           StepLength = _settingService.EEGPlotScrollTypeOptions.StepLength
         };
         _eventAggregator.GetEvent<CommonInterComponentEvent>().Publish(new CommonInterComponentEventArgs
         {
-          EventType = CommonInterComponentEventType.EEGPlotScrollTypeChanged
+          EventType = CommonInterComponentEventType.UpdateEEGPlotScrollOptions
         });
       }
     }
@@ -349,7 +349,7 @@ namespace Nordenix.Suite.WPF.ViewModels
         };
         _eventAggregator.GetEvent<CommonInterComponentEvent>().Publish(new CommonInterComponentEventArgs
         {
-          EventType = CommonInterComponentEventType.EEGPlotScrollTypeChanged
+          EventType = CommonInterComponentEventType.UpdateEEGPlotScrollOptions
         });
       }
     }

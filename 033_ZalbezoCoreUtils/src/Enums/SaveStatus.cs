@@ -8,11 +8,5 @@ namespace Zalbezo.CoreUtils.Enums
         SaveFile,
         SaveNewFile,
         DoNotSave,
-        FirstSave = SaveNewFile,
-        Dirty = SaveFile,
-        Safe = DoNotSave,
-        NoChange = DoNotSave,
-        CanBeSaved = SaveFile,
-        NewFileIsCreated = SaveNewFile
     }
 }

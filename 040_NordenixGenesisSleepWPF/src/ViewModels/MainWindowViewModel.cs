@@ -96,7 +96,7 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
                         }
                         var result = _messageBoxService.ShowOkCancel(GetMessage(newVersion!), CustomDialogIcons.Question);
 
-                        if (result != CustomDialogResults.Ok)
+                        if (result != CustomDialogResults.OK)
                         {
                             return;
                         }

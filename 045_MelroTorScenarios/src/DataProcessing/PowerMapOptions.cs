@@ -14,7 +14,7 @@ public class PowerMapOptions
     {
         return new PowerMapOptions()
         {
-            Type = PowerSpectralVariableType.AbsolutePower
+            Type = PowerSpectralVariableType.AbsoluteBandPower
         };
     }
 

@@ -56,7 +56,7 @@ namespace MelroTor.Scenarios.DataProcessing
                     MontageType = settings.MontageType,
                     OutputSetting = new Nordenix.Common.CascadeProcessing.MontageOutputSetting()
                     {
-                        OutputView = Nordenix.Common.CascadeProcessing.ChannelViewType.Monopolar,
+                        OutputView = Nordenix.Common.CascadeProcessing.ChannelViewType.ViewA,
                         IncludeHR = false
                     }
                 },
@@ -85,7 +85,7 @@ namespace MelroTor.Scenarios.DataProcessing
             SetDataOptions setDataOptions = new SetDataOptions
             {
                 cancellationTokenSource = null,
-                ChannelView = Nordenix.Common.CascadeProcessing.ChannelViewType.Monopolar,
+                ChannelView = Nordenix.Common.CascadeProcessing.ChannelViewType.ViewA,
                 SamplingRate = ZScoreSRate,
                 EpochLength = 2,
                 OverLapPercent = 75,

@@ -9,10 +9,5 @@ namespace MelroTor.Scenarios.Models
         Pause,
         Resume,
         Stop,
-        Go = StartPlaying,
-        Start = StartPlaying,
-        PauseClickSucceed = Pause,
-        ResumeClickSucceed = Pause,
-        StopClickSucceed = Resume
     }
 }

@@ -8,14 +8,5 @@ namespace MelroTor.Scenarios.Models
         Playing,
         Paused,
         ReadyToPlay,
-        Play = Playing,
-        Pause = Paused,
-        Stop = ReadyToPlay,
-        IsPlaying = Playing,
-        IsPaused = Paused,
-        IsStopped = ReadyToPlay,
-        Running = Playing,
-        Started = Playing,
-        Stopped = ReadyToPlay
     }
 }

@@ -249,9 +249,9 @@ namespace MelroTor.Scenarios.Recording
                 _filteringOptions,
                 _filteringOptions.ByPassFiltering);
 
-            // In the All29 view the configured raw labels are shown. Every other view uses the
+            // In the ViewRaw view the configured raw labels are shown. Every other view uses the
             // labels produced by the montage processor.
-            ChannelNames = _montageOptions.OutputSetting.OutputView == ChannelViewType.All29
+            ChannelNames = _montageOptions.OutputSetting.OutputView == ChannelViewType.ViewRaw
                 ? _settings.ChannelLabels.ToArray()
                 : _montageFilterProcessor.OutputLabels;
 

@@ -52,13 +52,13 @@ namespace MelroTor.Scenarios.Recording
             // MontageHelper.IsAvailableHeadMap first.
             switch (outputView)
             {
-                case ChannelViewType.All19:
+                case ChannelViewType.ViewA:
                     _eegRows = Enumerable.Range(0, 19).ToList();
                     break;
-                case ChannelViewType.ChinFree21:
+                case ChannelViewType.ViewB:
                     _eegRows = Enumerable.Range(0, 18).ToList();
                     break;
-                case ChannelViewType.Extended:
+                case ChannelViewType.ViewAAndB:
                     _eegRows = Enumerable.Range(0, 37).ToList();
                     break;
                 default:

@@ -83,19 +83,19 @@ namespace Zalbezo.Common.WPF.Services
 			MessageBoxImage result = MessageBoxImage.None;
 			switch (icon)
 			{
-				case CustomDialogIcons.MBErrorImage:
+				case CustomDialogIcons.Stop:
 					result = MessageBoxImage.Hand;
 					break;
-				case CustomDialogIcons.MBInformationIcon:
+				case CustomDialogIcons.Information:
 					result = MessageBoxImage.Information;
 					break;
-				case CustomDialogIcons.MBSecurityWarningIcon:
+				case CustomDialogIcons.Exclamation:
 					result = MessageBoxImage.Exclamation;
 					break;
 				case CustomDialogIcons.MBStopImage:
 					result = MessageBoxImage.Question;
 					break;
-				case CustomDialogIcons.MBWarningIcon:
+				case CustomDialogIcons.Warning:
 					result = MessageBoxImage.Exclamation;
 					break;
 			}
@@ -110,10 +110,10 @@ namespace Zalbezo.Common.WPF.Services
 			MessageBoxButton result = MessageBoxButton.OK;
 			switch (btn)
 			{
-				case CustomDialogButtons.OnlyClose:
+				case CustomDialogButtons.OK:
 					result = MessageBoxButton.OK;
 					break;
-				case CustomDialogButtons.OkCancel:
+				case CustomDialogButtons.OKCancel:
 					result = MessageBoxButton.OKCancel;
 					break;
 				case CustomDialogButtons.YesNo:

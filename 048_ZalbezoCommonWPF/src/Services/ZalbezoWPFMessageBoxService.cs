@@ -16,12 +16,12 @@ namespace Zalbezo.Common.WPF.Services
 	{
 		protected override void ShowMessage(string message, string caption, CustomDialogIcons icon)
 		{
-			_showMessageBox(message, caption, CustomDialogButtons.OnlyClose, icon);
+			_showMessageBox(message, caption, CustomDialogButtons.OK, icon);
 		}
 
 		protected override void ShowMessage(string message, string caption, double width, double height, CustomDialogIcons icon)
 		{
-			_showMessageBox(message, caption, CustomDialogButtons.OnlyClose, icon, width: width, height: height);
+			_showMessageBox(message, caption, CustomDialogButtons.OK, icon, width: width, height: height);
 		}
 
 		protected override void ShowMessage(string message, string caption, string hyperlinkText, string hyperlinkUri, CustomDialogIcons icon)
@@ -114,7 +114,7 @@ namespace Zalbezo.Common.WPF.Services
 				popupVM.CancelLabel = labels[2];
 			}
 
-			if (button == CustomDialogButtons.OkCancel && labels != null && labels.Length == 2)
+			if (button == CustomDialogButtons.OKCancel && labels != null && labels.Length == 2)
 			{
 				popupVM.OkLabel = labels[0];
 				popupVM.CancelLabel = labels[1];
@@ -151,7 +151,7 @@ namespace Zalbezo.Common.WPF.Services
 		private CustomDialogResults _showMessageBoxColored(string message, string caption, CustomDialogIcons icon,
 			List<ColoredOkCancelDto> coloredOkCancelDtos, double width = 525, double height = 450)
 		{
-			PopupMessageBoxViewModel popupVM = new(message, caption, CustomDialogButtons.OkCancel, icon, width: width, height: height);
+			PopupMessageBoxViewModel popupVM = new(message, caption, CustomDialogButtons.OKCancel, icon, width: width, height: height);
 
 			// Labels and colours are applied only for exactly two entries: index 0 is OK and index
 			// 1 is Cancel.
@@ -201,7 +201,7 @@ namespace Zalbezo.Common.WPF.Services
 				message: message,
 				caption: caption,
 				icon: icon,
-				button: CustomDialogButtons.OnlyClose,
+				button: CustomDialogButtons.OK,
 				showAgainVisibility: true,
 				checkBoxText: string.Empty);
 
@@ -228,7 +228,7 @@ namespace Zalbezo.Common.WPF.Services
 			PopupMessageBoxViewModel popupVM = new(
 				message: message,
 				caption: caption,
-				button: CustomDialogButtons.OnlyClose,
+				button: CustomDialogButtons.OK,
 				icon: icon,
 				hyperlinkText: hyperlinkText,
 				hyperlinkUri: hyperlinkUri,

@@ -29,8 +29,8 @@ namespace Program.Tests.Charts
         public void ReportZScoreViewHasTheTenTwentyLayout()
         {
             // The report draws z-score maps in the decompressed view: the 19 electrodes of view A, all zero on the dummy grid.
-            Assert.Equal(19, NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.Decompressed, true).Length);
-            Assert.All(NFHeadMapGenerator.GetDummyGridData(ChannelViewType.Decompressed).Cast<double>(), v => Assert.Equal(0, v, 9));
+            Assert.Equal(19, NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.ViewA, true).Length);
+            Assert.All(NFHeadMapGenerator.GetDummyGridData(ChannelViewType.ViewA).Cast<double>(), v => Assert.Equal(0, v, 9));
         }
     }
 }

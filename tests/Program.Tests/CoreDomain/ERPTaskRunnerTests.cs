@@ -42,7 +42,7 @@ namespace Program.Tests.CoreDomain
             };
             return new ERPTaskRunnerSettings
             {
-                ERPTaskScheme = ERPTaskScheme.Cued, GoProbability = goProbability, VisualStimProbability = 0, WarningOrStimTime = 300,
+                ERPTaskScheme = ERPTaskScheme.CuedGoNoGo, GoProbability = goProbability, VisualStimProbability = 0, WarningOrStimTime = 300,
                 NoMouseClickThreshold = noClickThreshold, StimulationEnables = new StimulationEnable { AudioTaskStimEnable = enable, VisualStimEnable = enable }
             };
         }
@@ -73,7 +73,7 @@ namespace Program.Tests.CoreDomain
 
             timer.Tick(); timer.Tick(); timer.Tick(); timer.Tick(); // no click in trial 2; trial 3 warned
             var results = runner.Stop();
-            Assert.Equal(new[] { ERPModalityResult.Correct, ERPModalityResult.NotDetected }, results.ConvertAll(r => r.Result));
+            Assert.Equal(new[] { ERPModalityResult.Correct, ERPModalityResult.Missed }, results.ConvertAll(r => r.Result));
             Assert.True(results[0].ResponseTime >= results[0].StimTime && results[0].StimTime >= results[0].WarningTime);
             Assert.Equal(new[] { "AudWarning21", "AudStimGO22", "AudCorrect24", "AudWarning21", "AudStimGO22", "AudWarning21" }, markers);
             Assert.Equal(new[] { "init", "cease", "cease" }, new[] { presenter.Calls[0], presenter.Calls[2], presenter.Calls[4] });

@@ -32,8 +32,8 @@ namespace Program.Tests.CoreDomain
         }
 
         public static IEnumerable<object[]> BipolarViews() =>
-            from montage in new[] { MontageType.AnteriorPosteriorBipolar, MontageType.TransverseBipolar, MontageType.CircumferenceBipolar, MontageType.CZReferential, MontageType.DoubleBanana }
-            from view in new[] { ChannelViewType.CapA, ChannelViewType.CapB, ChannelViewType.ABView }
+            from montage in new[] { MontageType.AnteriorPosteriorBipolarMontage, MontageType.TransverseBipolarMontage, MontageType.CircumferenceBipolarMontage, MontageType.CzReferentialMontage, MontageType.DoubleBananaMontage }
+            from view in new[] { ChannelViewType.ViewA, ChannelViewType.ViewB, ChannelViewType.ViewAAndB }
             select new object[] { montage, view };
 
         [Theory]
@@ -52,37 +52,37 @@ namespace Program.Tests.CoreDomain
         [Fact]
         public void ReferentialMontagesKeepOrReReferenceTheElectrodes()
         {
-            var (labels, values) = Convert(MontageType.LinkedEars, ChannelViewType.CapA, Sample(), hr: true);
+            var (labels, values) = Convert(MontageType.LinkedEars, ChannelViewType.ViewA, Sample(), hr: true);
             Assert.Equal(EEG1020Helper.NordenixChannelNames19.Select(n => n + "-LE").Append("HR"), labels);
             Assert.Equal(EEG1020Helper.NordenixChannelNames19.Select(Value).Append(Value("HR")), values);
 
             // Average reference: each electrode minus the mean of the other electrodes of the view.
-            (labels, values) = Convert(MontageType.AverageReference, ChannelViewType.CapB, Sample());
+            (labels, values) = Convert(MontageType.AverageReference, ChannelViewType.ViewB, Sample());
             var group = EEG1020Helper.NordenixChannelNamesGroupB;
             Assert.Equal(group.Select(n => n + "-Av"), labels);
             for (var i = 0; i < group.Count; i++)
                 Assert.Equal(Value(group[i]) - group.Where((_, j) => j != i).Average(Value), values[i], 6);
 
             // Laplacian: each electrode minus the mean of its scalp neighbours; Cz's are Fz, C3, C4, Pz.
-            (labels, values) = Convert(MontageType.Laplacian, ChannelViewType.CapA, Sample());
+            (labels, values) = Convert(MontageType.LaplacianMontage, ChannelViewType.ViewA, Sample());
             var cz = labels.IndexOf("Cz-Cz'");
             Assert.Equal(Value("Cz") - new[] { "Fz", "C3", "C4", "Pz" }.Average(Value), values[cz], 6);
 
             // A common signal on every electrode leaves nothing in any re-referenced channel.
-            foreach (var montage in new[] { MontageType.AverageReference, MontageType.AverageReference1, MontageType.AverageReference2, MontageType.Laplacian })
-                foreach (var view in new[] { ChannelViewType.CapA, ChannelViewType.CapB, ChannelViewType.ABView })
+            foreach (var montage in new[] { MontageType.AverageReference, MontageType.AverageReference1, MontageType.AverageReference2, MontageType.LaplacianMontage })
+                foreach (var view in new[] { ChannelViewType.ViewA, ChannelViewType.ViewB, ChannelViewType.ViewAAndB })
                     Assert.All(Convert(montage, view, Names.Select(_ => 7.0).ToArray()).Values, v => Assert.Equal(0, v, 9));
         }
 
         [Fact]
         public void UnsupportedViewsAndMontagesAreRefused()
         {
-            Assert.Throws<NotImplementedException>(() => Convert(MontageType.AverageReference, ChannelViewType.Channel, Sample()));
+            Assert.Throws<NotImplementedException>(() => Convert(MontageType.AverageReference, ChannelViewType.ViewRaw, Sample()));
             Assert.Throws<ArgumentOutOfRangeException>(() => NFLinkedEarsMontageConverterBase.Factory((MontageType)999, null, null));
             // A 19-channel recording has no B electrodes.
             var single = NFLinkedEarsMontageConverterBase.Factory(MontageType.AverageReference, NFChannelMapInfo.FactoryQ21SingleSource(), null);
             Assert.Equal("recording is not compatible for CapB view.",
-                Assert.Throws<Exception>(() => single.Convert(new double[20, 1], new MontageOutputSetting { OutputView = ChannelViewType.CapB })).Message);
+                Assert.Throws<Exception>(() => single.Convert(new double[20, 1], new MontageOutputSetting { OutputView = ChannelViewType.ViewB })).Message);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Program.Tests.CoreDomain
                 Assert.True(original.DocumentSummary.PatientInfo.IsSame(read.DocumentSummary.PatientInfo));
                 Assert.Equal(original.DocumentSummary.RecordingInfo.RecordingTime, read.DocumentSummary.RecordingInfo.RecordingTime);
                 Assert.Equal(EvaluatedCondition.EyesClosed, read.DocumentSummary.RecordingInfo.ConditionType);
-                Assert.Equal(SaveStatus.Safe, read.AnyChangeToBeSaved());
+                Assert.Equal(SaveStatus.DoNotSave, read.AnyChangeToBeSaved());
                 Assert.Equal(19, read.ChannelMapInfo.Map19A.Length);
             }
             finally { File.Delete(path); }
@@ -172,8 +172,8 @@ namespace Program.Tests.CoreDomain
             {
                 var settings = new NFXExportSettings
                 {
-                    FilePath = path, IndexMin = -1, MontageType = MontageType.TransverseBipolar,
-                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.CapA }
+                    FilePath = path, IndexMin = -1, MontageType = MontageType.TransverseBipolarMontage,
+                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewA }
                 };
                 var result = Recording().ExportToXDF(settings, null);
                 Assert.True(result.IsSuccessful, result.Exception?.ToString());
@@ -201,7 +201,7 @@ namespace Program.Tests.CoreDomain
                 var settings = new NFXExportSettings
                 {
                     FilePath = path, IndexMin = -1, FilteringSettings = new BasicFilteringOptions(NotchType.None, true, 0.5, 5, false, 1, false),
-                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.Channel }
+                    MontageSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewRaw }
                 };
                 Assert.True(document.ExportToXDF(settings, new ADSPService()).IsSuccessful);
                 var filtered = new NordenixDocumentReader().CreateFromFilePath(path).RecordingData.CurrentChunk;

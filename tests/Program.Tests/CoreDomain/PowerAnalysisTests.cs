@@ -22,7 +22,7 @@ namespace Program.Tests.CoreDomain
             var analysis = new PowerAnalysis();
             analysis.SetDataAndRunSpectrumAnalysis(new SetDataOptions
             {
-                EEGData = data, SamplingRate = Rate, EpochLength = 2, OverLapPercent = 75, ChannelView = ChannelViewType.CapA
+                EEGData = data, SamplingRate = Rate, EpochLength = 2, OverLapPercent = 75, ChannelView = ChannelViewType.ViewA
             });
             return analysis;
         }
@@ -122,18 +122,18 @@ namespace Program.Tests.CoreDomain
         public void HeadMapGridPassesThroughTheElectrodeValues()
         {
             var values = Enumerable.Range(0, 19).Select(i => (double)i).ToArray();
-            var grid = new NFHeadMapGenerator(ChannelViewType.CapA).GenerateHeadMapValues(values);
+            var grid = new NFHeadMapGenerator(ChannelViewType.ViewA).GenerateHeadMapValues(values);
             Assert.Equal((100, 100), (grid.GetLength(0), grid.GetLength(1)));
             // The grid spans 0..95 in 100 steps, rows along y; each electrode's nearest node holds about its own value.
-            var locations = NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.CapA, true);
+            var locations = NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.ViewA, true);
             for (var e = 0; e < 19; e++)
             {
                 var row = (int)Math.Round(locations[e].Y * 99 / 95);
                 var column = (int)Math.Round(locations[e].X * 99 / 95);
                 Assert.InRange(grid[row, column], e - 0.5, e + 0.5);
             }
-            Assert.Empty(NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.CapA, false));
-            Assert.All(NFHeadMapGenerator.GetDummyGridData(ChannelViewType.CapA).Cast<double>(), v => Assert.Equal(0, v, 9));
+            Assert.Empty(NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.ViewA, false));
+            Assert.All(NFHeadMapGenerator.GetDummyGridData(ChannelViewType.ViewA).Cast<double>(), v => Assert.Equal(0, v, 9));
         }
     }
 }

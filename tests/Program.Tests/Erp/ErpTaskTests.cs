@@ -103,7 +103,7 @@ namespace Program.Tests.Erp
                 PredefinedMarkerStreamName = markerStream,
                 MontageType = MontageType.LinkedEars,
                 AverageReferenceExcludedChannels = new List<int>(),
-                MontageOutputSetting = new MontageOutputSetting { IncludeHR = true, OutputView = ChannelViewType.ShowAll },
+                MontageOutputSetting = new MontageOutputSetting { IncludeHR = true, OutputView = ChannelViewType.ViewAAndB },
                 FilterSettings = new FilterPackIIRSettings(NotchType.Notch60Hz, true, 0.5, 30, true, 3),
                 BypassFiltering = false,
                 SignalStreamName = Environment.MachineName + "MelroTor" + suffix,
@@ -111,7 +111,7 @@ namespace Program.Tests.Erp
                 ChannelMapInfo = NFChannelMapInfo.FromChannelNameList(names),
                 TaskSettings = new ERPTaskRunnerSettings
                 {
-                    ERPTaskScheme = ERPTaskScheme.Cued, GoProbability = 1, VisualStimProbability = visualStimProbability,
+                    ERPTaskScheme = ERPTaskScheme.CuedGoNoGo, GoProbability = 1, VisualStimProbability = visualStimProbability,
                     WarningOrStimTime = 250, OddBallPeriod = 1500, NoMouseClickThreshold = 10,
                     StimulationEnables = new StimulationEnable { AudioTaskStimEnable = enable, VisualStimEnable = enable }
                 }
@@ -232,7 +232,7 @@ namespace Program.Tests.Erp
                 TaskScheme = "Cued, 1500 ms",
                 TaskData = new ERPTaskMetaData { ModalityResults = new List<ERPModalityInfo> { new() { Go = true, Result = ERPModalityResult.Correct, StimTime = 1, ResponseTime = 1.3 } } }
             };
-            session.VisualTaskStatus = TaskRunStatus.Completed_Unsaved;
+            session.VisualTaskStatus = TaskRunStatus.CarriedOutNotSaved;
             var file = Path.Combine(folder, "subject.erp");
             dataController.SaveERPData(false, file, session);
             File.Delete(ERPDataController.VisualTaskFilePath);

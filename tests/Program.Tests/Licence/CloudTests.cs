@@ -19,7 +19,7 @@ namespace Program.Tests.Licence
         {
             var single = ProfileProcessFactory.Create(new ProfileProcessRequestDto
             {
-                NFProfileAssistantType = NFProfileAssistantType.PersonalityDisorders, Summary = "prior summary"
+                NFProfileAssistantType = NFProfileAssistantType.Personality, Summary = "prior summary"
             });
             Assert.IsType<PersonalityProfileProcess>(single);
             Assert.Equal("prior summary", single.Summary);

@@ -92,7 +92,7 @@ namespace Program.Tests.Licence
             Assert.False(service.IsLicenseServerConnectionFailed);
             Assert.Equal("Please acquire a licence", service.LicenseActivationMessage);
             Assert.Equal("Your copy of this application is not activated.", service.ValidationMessage);
-            Assert.False(service.CheckFeatureEnabled(LicenseFeatureType.QEEG));
+            Assert.False(service.CheckFeatureEnabled(LicenseFeatureType.EEG));
             Assert.False(service.AllowAccessIfValid(DateTime.MinValue));
 
             var result = await service.CheckLicense("clinic@example.com");
@@ -161,7 +161,7 @@ namespace Program.Tests.Licence
             Assert.Contains("Your license is not active", messageBox.Shown[0]);
 
             // With the request offered, accepting it opens the activation; declining closes.
-            Assert.Equal(WebServiceResult.OutOfDateOrSuspended, await webService.CheckLicense(true));
+            Assert.Equal(WebServiceResult.SendLicense, await webService.CheckLicense(true));
             messageBox.Answer = CustomDialogResults.Cancel;
             Assert.Equal(WebServiceResult.Close, await webService.CheckLicense(true));
         }
@@ -175,7 +175,7 @@ namespace Program.Tests.Licence
             var timeTracker = new TimeTracker { OfflineDuration = TimeSpan.FromHours(19) };
             var webService = new WebServiceBase(licenseService, timeTracker, messageBox);
 
-            Assert.Equal(WebServiceResult.Success, await webService.CheckLicense(false));
+            Assert.Equal(WebServiceResult.Continue, await webService.CheckLicense(false));
             Assert.Empty(messageBox.Shown);
 
             timeTracker.OfflineDuration = TimeSpan.FromHours(20);

@@ -318,7 +318,7 @@ namespace Program.Tests.Reports
             Assert.False(File.Exists(report));
             Assert.Equal(0, store.TemplateResets);
 
-            answers.Answer = CustomDialogResults.Ok;
+            answers.Answer = CustomDialogResults.OK;
             Assert.True(NFReportHelper.CheckTemplateCompatibility(settings, user).IsSuccessful);
             Assert.Equal(1, store.TemplateResets);
             Assert.Equal(3, answers.Messages.Count);

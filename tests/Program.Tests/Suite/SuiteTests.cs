@@ -131,7 +131,7 @@ namespace Program.Tests.Suite
             var webService = new WebServiceBase(licenseService, new OfflineTime(), messageBox);
 
             // MainWindow.Loaded: not Success, so the activation window opens and the Suite shuts down.
-            Assert.Equal(WebServiceResult.OutOfDateOrSuspended, await webService.CheckLicense(true));
+            Assert.Equal(WebServiceResult.SendLicense, await webService.CheckLicense(true));
             Assert.False(licenseService.IsLicenseActivated);
 
             var activation = await licenseService.CheckLicense("clinic@example.com");

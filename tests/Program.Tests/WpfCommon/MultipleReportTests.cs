@@ -27,7 +27,7 @@ namespace Program.Tests.WpfCommon
             var calculator = new PowerAnalysisCalculator(adapter);
             calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
 
-            var absolute = MultipleReportHelper.GetAbsoluteRangesForHeadMaps(HeadMapType.AbsolutePower, calculator,
+            var absolute = MultipleReportHelper.GetAbsoluteRangesForHeadMaps(HeadMapType.AbsolutePowerBand, calculator,
                 ZScoreCondition.EyesClosed, MontageType.LinkedEars, 33, 3);
             var power = calculator.GetAbsolutePower();
             Assert.Equal(power.Length, absolute.Count);
@@ -36,14 +36,14 @@ namespace Program.Tests.WpfCommon
             Assert.Equal(power[Alpha].Max(), absolute[Alpha].Max, 6);
             Assert.Equal(19 * 19, absolute[Alpha].Max / absolute[Alpha].Min, 0);
 
-            var zScores = MultipleReportHelper.GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePower, calculator,
+            var zScores = MultipleReportHelper.GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePowerBand, calculator,
                 ZScoreCondition.EyesClosed, MontageType.LinkedEars, 33, 3, false, true);
             Assert.Equal(absolute.Count, zScores.Count);
             Assert.All(zScores, r => Assert.InRange(r.Min, -3, r.Max));
             Assert.All(zScores, r => Assert.InRange(r.Max, r.Min, 3));
 
             // The 1 Hz maps of 1 to 12 Hz, the group of the alpha peak: one map a hertz.
-            var oneHertz = MultipleReportHelper.GetZScoreRangesForHeadMaps(HeadMapType.AlphaPowerAsClassicPeak, calculator,
+            var oneHertz = MultipleReportHelper.GetZScoreRangesForHeadMaps(HeadMapType.AbsolutePowerHz0112, calculator,
                 ZScoreCondition.EyesClosed, MontageType.LinkedEars, 33, 3, false, true);
             Assert.Equal(12, oneHertz.Count);
         }

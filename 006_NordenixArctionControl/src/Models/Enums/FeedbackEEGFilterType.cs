@@ -9,10 +9,4 @@ public enum FeedbackEEGFilterType
     [Description("Filtered Only")]FilteredOnly = 0,
     [Description("Clean Only")]CleanOnly = 1,
     [Description("Filtered and Clean")]FilteredAndClean = 2,
-    None = FilteredOnly,
-    OnlyOrigChannels = FilteredOnly,
-    Clean = CleanOnly,
-    OnlyCleanChannels = CleanOnly,
-    Both = FilteredAndClean,
-    OrigAndCleanChannels = FilteredAndClean,
 }

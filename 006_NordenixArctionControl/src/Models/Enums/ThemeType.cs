@@ -9,7 +9,4 @@ public enum ThemeType
     Rainbow = 1,
     Default = 2,
     Calm = 3,
-    Dark = Default,
-    Light = Rainbow,
-    DPABlack = Dark,
 }

@@ -16,8 +16,4 @@ public enum CustomHeadMapSubType
     /// Z-scored head maps.
     /// </summary>
     [Description("Z-Score Head Maps")]  ZScore,
-    With_Normalization_Off = Absolute,
-    With_Normalization_On = ZScore,
-    Reactive = Absolute,
-    Value = Absolute
 }

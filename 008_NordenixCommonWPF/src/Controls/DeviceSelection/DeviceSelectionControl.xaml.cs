@@ -113,7 +113,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            if(this._deviceService.SelectedEEGSource == EEGDeviceSelectionType.NotSelected)
+            if(this._deviceService.SelectedEEGSource == EEGDeviceSelectionType.NoSelection)
             {
                 this._deviceService.SetSelectedEEGSource(this._settingsService.LastSelectedEEGDeviceSelectionType);
 
@@ -643,7 +643,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
         {
             if(!await this._setSelectedDeviceInfos())
             {
-                _deviceService.SetSelectedEEGSource(EEGDeviceSelectionType.NotSelected);
+                _deviceService.SetSelectedEEGSource(EEGDeviceSelectionType.NoSelection);
                 return;
             }
 

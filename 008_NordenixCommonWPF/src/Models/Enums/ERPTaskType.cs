@@ -11,14 +11,7 @@ namespace Nordenix.Common.WPF.Models.Enums
         [Description("Audio")] Audio = (1<<0),
         [Description("Visual")] Visual = (1<<1), 
         [Description("Audio/Visual")] Mixed = 3,
-        NBack = Mixed,
         [Description("Oddball")] Oddball = (1<<3),
         [Description("Go")] Go = (1<<4),
-        Auditory = Audio,
-        AudioTask = Audio,
-        VisualTask = Visual,
-        Mix = Mixed,
-        MixedTask = Mixed,
-        MixedAudioAndVisual = Mixed
     }
 }

@@ -9,7 +9,5 @@ namespace Nordenix.Common.WPF.Models.Enums
     {
         [Description("Baseline")] Baseline,
         [Description("Session")] Session,
-        EEG = Session,
-        Saved = Session
     }
 }

@@ -60,26 +60,6 @@ namespace Nordenix.Common.WPF.Models.Events
         ReleaseNotesClosed,
         ChartBackgroundColorChanged,
         IdentityApplying,
-        EEGPlotScrollTypeChanged = UpdateEEGPlotScrollOptions,
-        PlotSettingChanged = UpdateEEGChannelOptions,
-        RequestForClosingApplication = CloseApp,
-        RefreshRequested = FilteringAndMontageOptionsChanged,
-        MontageSettingReApplied = FilteringAndMontageOptionsChanged,
-        ApplyMontageOptionChanged = FilteringAndMontageOptionsChanged,
-        MontageChanged = FilteringAndMontageOptionsChanged,
-        RefreshChartingComponents = FilteringAndMontageOptionsChanged,
-        ResetDefaultsRequired = FilteringAndMontageOptionsChanged,
-        ChartStyleChanged = ChartStyleUpdated,
-        ChartStyleUpdate = ChartStyleUpdated,
-        ChartSettingsChanged = ChartStyleUpdated,
-        GlobalChartSettingsChanged = ChartStyleUpdated,
-        AfterNavigationIsCompleted = NavigationComplete,
-        MediaDefinitionChanged = MediaChanged,
-        ClosingApp = CloseApp,
-        ForceUpdateViewsTo = ChartStyleUpdated,
-        DockingLayoutUpdateEnded = NavigationComplete,
-        ChartStyleSettingChanged = ChartStyleUpdated,
-        FilteringChanged = FilteringAndMontageOptionsChanged
     }
 
     /// <summary>
@@ -98,13 +78,5 @@ namespace Nordenix.Common.WPF.Models.Events
         PatientSelectionAndFilterReset,
         CloseFile,
         ExportPatient,
-        ImportPatient = ImportPatients,
-        EditPatient = UpdatedPatient,
-        CreatePatient = AddedPatient,
-        DeletePatient = DeletedPatient,
-        PatientUpdated = UpdatedPatient,
-        PatientRemoved = DeletedPatient,
-        PatientSaved = AddedPatient,
-        WorkspacePathChanged = ChangedWorkspace
     }
 }

@@ -158,7 +158,7 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
                     Ethnicity = Unknown,
                     FirstName = Unknown,
                     Gender = GenderType.Male,
-                    Handedness = HandednessType.Undefined,
+                    Handedness = HandednessType.NotSelected,
                     LastName = Unknown,
                     Id = 0,
                     TreatmentPlan = Unknown

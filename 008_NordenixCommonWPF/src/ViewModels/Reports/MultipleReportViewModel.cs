@@ -164,7 +164,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             // is harmless here only because SelectedRecords is still null and validation returns
             // at once.
             IsCleanDataOnly = true;
-            SelectedMontage = MontageType.EarlobeTotalAverage;
+            SelectedMontage = MontageType.LinkedEars;
             AverageReferenceExcludedChannels = new List<int> { };
             SelectedRecords = new ObservableCollection<RecordingStateModel>();
 
@@ -451,9 +451,9 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     var traceThickness = _settingsService.CombinedSpectrumTraceThickness;
 
                     var chartStyle = style.GetSelectedSchema().ChartProperty;
-                    // The combined spectrum prefers the DPABlack schema and falls back to the
+                    // The combined spectrum prefers the Default schema and falls back to the
                     // selected schema when that schema is not present.
-                    var combinedChartStyle = style.Schemas.Where(s => s.SchemaName == ThemeType.DPABlack.ToString()).FirstOrDefault()?.ChartProperty;
+                    var combinedChartStyle = style.Schemas.Where(s => s.SchemaName == ThemeType.Default.ToString()).FirstOrDefault()?.ChartProperty;
 
                     var bandDefinitionModel = new BandDefinitionModel()
                     {
@@ -515,7 +515,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         // available for this device, condition, age and gender under default
                         // filtering and a copy of the montage.
                         var includeZScore = _settingsService.IsIncludeZScoreReport && ZScoreHelper.GetZScoreAvailabilityForSelectedParameters(out var err, adapter.IsQ21Recording, adapter.DeviceType, adapter.Condition, adapter.PatientAgeAtRecording, pi.Gender, new PolyGraphFilteringAndMontageOptions { FilteringSettings = BasicFilteringOptions.DefaultOptions(), MontageSettings = montageOptions.DeepCopy() });
-                        var customSubTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.Reactive };
+                        var customSubTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.Absolute };
                         if (includeZScore)
                         {
                             customSubTypes.Add(CustomHeadMapSubType.ZScore);
@@ -608,17 +608,17 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         recording.ChannelViewTypes = new List<ChannelViewType>();
                         if (nfXDocument.ChannelMapInfo.Map19A != null)
                         {
-                            recording.ChannelViewTypes.Add(ChannelViewType.Nordenix19Map);
+                            recording.ChannelViewTypes.Add(ChannelViewType.ViewA);
                         }
                         
                         if (nfXDocument.ChannelMapInfo.Map18B != null)
                         {
-                            recording.ChannelViewTypes.Add(ChannelViewType.Nordenix18BMap);
+                            recording.ChannelViewTypes.Add(ChannelViewType.ViewB);
                         }
                         
                         if (nfXDocument.ChannelMapInfo.Map37 != null)
                         {
-                            recording.ChannelViewTypes.Add(ChannelViewType.Nordenix37Map);
+                            recording.ChannelViewTypes.Add(ChannelViewType.ViewAAndB);
                         }
 
                         // When clean data is required and not yet known to exist, .nfe and .nfb
@@ -727,9 +727,9 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                 });
             }
 
-            AddOrRemoveReportChannelViewTypes(ChannelViewType.Nordenix19Map);
-            AddOrRemoveReportChannelViewTypes(ChannelViewType.Nordenix18BMap);
-            AddOrRemoveReportChannelViewTypes(ChannelViewType.Nordenix37Map);
+            AddOrRemoveReportChannelViewTypes(ChannelViewType.ViewA);
+            AddOrRemoveReportChannelViewTypes(ChannelViewType.ViewB);
+            AddOrRemoveReportChannelViewTypes(ChannelViewType.ViewAAndB);
 
             ChannelViewTypeVisibility = ReportChannelViewTypes.Count > 0;
             if (ChannelViewTypeVisibility)

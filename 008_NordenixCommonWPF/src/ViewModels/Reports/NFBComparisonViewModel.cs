@@ -499,7 +499,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         continue;
                     }
 
-                    if (incomingRecording.ConditionType != EvaluatedCondition.Feedback)
+                    if (incomingRecording.ConditionType != EvaluatedCondition.Neurofeedback)
                     {
                         allErrors.Add("Recording is not a neurofeedback session: " + Path.GetFileName(file));
                         continue;
@@ -507,7 +507,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
 
                     var incomingChannels = _feedbackDocumentService.GetChannelNames(new MontageOutputSetting()
                     {
-                        OutputView = ChannelViewType.DataOnly
+                        OutputView = ChannelViewType.ViewRaw
                     }).Values.ToList();
 
                     // Only files that pass the null and condition checks can become the reference.

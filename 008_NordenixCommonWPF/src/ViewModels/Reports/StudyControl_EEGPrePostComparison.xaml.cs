@@ -137,11 +137,11 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     var title = "Network Drive Warning";
                     string message = $"The location {dlg.FileName} seems to be a network location not on this computer. Running analysis on a network drive is known to create issues due to network speed, access rights etc.";
                     var answer = MessageBoxService.ShowYesNoCancel(message,title,Enums.CustomDialogIcons.Information,new []{"Continue","Select a local folder for me", "Cancel"});
-                    // Button3 sends the report to the user's Documents folder under the same file
-                    // name. Button2 cancels the run. Any other answer keeps the network path.
-                    if (answer == Enums.CustomDialogResults.Button3)
+                    // No sends the report to the user's Documents folder under the same file
+                    // name. Cancel cancels the run. Any other answer keeps the network path.
+                    if (answer == Enums.CustomDialogResults.No)
                         fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), dlg.SafeFileName);
-                    if(answer == Enums.CustomDialogResults.Button2)
+                    if(answer == Enums.CustomDialogResults.Cancel)
                         return;
                 }
 

@@ -738,7 +738,7 @@ namespace Nordenix.Common.WPF.Views.Reports
 
                 // This choice opens the file with the application the shell associates with its
                 // extension. The next choice opens Explorer with the file selected.
-                if (result == CustomDialogResults.Button3secondary)
+                if (result == CustomDialogResults.Yes)
                 {
                     Process.Start(new ProcessStartInfo
                     {
@@ -746,7 +746,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                         UseShellExecute = true
                     });
                 }
-                else if (result == CustomDialogResults.Button4tertiary)
+                else if (result == CustomDialogResults.No)
                 {
                     Process.Start(new ProcessStartInfo
                     {

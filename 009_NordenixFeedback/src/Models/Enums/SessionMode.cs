@@ -8,6 +8,5 @@ namespace Nordenix.Feedback.Models.Enums
         NewSession = 0,
         OpenSession = 1,
         ProtocolDesigner = 2,
-        FreeProtocol = NewSession
     }
 }

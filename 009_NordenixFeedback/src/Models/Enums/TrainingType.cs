@@ -11,7 +11,5 @@ namespace Nordenix.Feedback.Models.Enums
         Uptrain = 0,
         [Description("Downtrain")]
         Downtrain = 1,
-        UpTraining = Uptrain,
-        DownTraining = Downtrain
     }
 }

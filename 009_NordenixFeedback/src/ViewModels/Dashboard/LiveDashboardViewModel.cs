@@ -298,7 +298,7 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
             }
         }
 
-        public bool IsFeedbackPaused => CurrentState == NFBState.FeedbackPaused;
+        public bool IsFeedbackPaused => CurrentState == NFBState.Paused;
 
         public string SelectedBaselineFile
         {
@@ -536,23 +536,23 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
 
         public NFBState CurrentState => ViewManager.GetCurrentNFBState();
 
-        public bool IsReadyForFeedback => CurrentState == NFBState.IdleReady;
+        public bool IsReadyForFeedback => CurrentState == NFBState.ReadyForFeedback;
 
         public bool IsBaselineAnalysis => CurrentState == NFBState.BaselineAnalysis;
 
-        public bool IsFeedbackDone => CurrentState == NFBState.FeedbackCompleted;
+        public bool IsFeedbackDone => CurrentState == NFBState.Done;
 
-        public bool IsFeedbackSettingsEnable => CurrentState == NFBState.IdleReady || CurrentState == NFBState.FeedbackRecording;
+        public bool IsFeedbackSettingsEnable => CurrentState == NFBState.ReadyForFeedback || CurrentState == NFBState.FeedbackRecording;
 
         /// <summary>
         /// Comparisons with &gt;= depend on the declared order of NFBState members; reordering the
         /// enum changes which states allow recording.
         /// </summary>
-        public bool CanRecordBaseline => CurrentState >= NFBState.IdleEmptyNoChannels && !IsFeedbackDone && !IsBaselinePlaying && !IsFeedbackPlaying && !IsRecalculating;
+        public bool CanRecordBaseline => CurrentState >= NFBState.ReadyForBaseline && !IsFeedbackDone && !IsBaselinePlaying && !IsFeedbackPlaying && !IsRecalculating;
 
         public bool CanStopBaseline => IsBaselinePlaying && !IsRecalculating;
 
-        public bool CanRecordFeedback => CurrentState >= NFBState.IdleReady && !IsFeedbackPlaying && !IsFeedbackDone;
+        public bool CanRecordFeedback => CurrentState >= NFBState.ReadyForFeedback && !IsFeedbackPlaying && !IsFeedbackDone;
 
         public bool IsLoadProtocolEnabled => !IsProtocolLocked
             && !IsFeedbackDone
@@ -632,9 +632,9 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
                     RaisePropertyChanged(nameof(ShowProtocolIsNotAvailableText));
                 }
 
-                // Session step also requires the state to have reached IdleReady, which relies on
+                // Session step also requires the state to have reached ReadyForFeedback, which relies on
                 // NFBState values being ordered so that later states compare greater.
-                isProceedToSessionEnabled &= !(CurrentState < NFBState.IdleReady);
+                isProceedToSessionEnabled &= !(CurrentState < NFBState.ReadyForFeedback);
                 return isProceedToSessionEnabled;
             }
         }
@@ -1082,9 +1082,9 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
                 return;
             }
 
-            // Channels are loaded only once, the first time the state reaches IdleEmptyNoChannels
+            // Channels are loaded only once, the first time the state reaches ReadyForBaseline
             // or later.
-            if (Channels.Count == 0 && CurrentState >= NFBState.IdleEmptyNoChannels)
+            if (Channels.Count == 0 && CurrentState >= NFBState.ReadyForBaseline)
             {
                 var eegChannels = ViewManager.GetEEGChannels();
                 if (eegChannels != null)
@@ -1093,16 +1093,16 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
                 }
             }
 
-            if (CurrentState >= NFBState.IdleEmptyNoChannels)
+            if (CurrentState >= NFBState.ReadyForBaseline)
             {
                 _skipProtocolStepForStreamProtocol();
             }
 
-            if (CurrentState == NFBState.IdleReady)
+            if (CurrentState == NFBState.ReadyForFeedback)
             {
                 IsBaselinePlaying = false;
                 IsRecalculating = false;
-                // Feedback stays marked as playing on IdleReady unless the previous state was
+                // Feedback stays marked as playing on ReadyForFeedback unless the previous state was
                 // FeedbackRecording, so a baseline finishing does not clear it.
                 if (newStateArgs.OldState == NFBState.FeedbackRecording)
                 {
@@ -1110,7 +1110,7 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
                 }
             }
 
-            if (CurrentState == NFBState.FeedbackCompleted)
+            if (CurrentState == NFBState.Done)
             {
                 IsFeedbackPlaying = false;
             }

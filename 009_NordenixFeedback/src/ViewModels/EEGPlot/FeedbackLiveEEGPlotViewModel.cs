@@ -77,13 +77,13 @@ public class FeedbackLiveEEGPlotViewModel : CommonLiveEEGPlotViewModel<FeedbackL
     {
         switch (filteredDataView)
         {
-            case FeedbackEEGFilterType.None:
+            case FeedbackEEGFilterType.FilteredOnly:
                 EEGVM.SetOnlyOriginalChannelsVisible(true);
                 break;
-            case FeedbackEEGFilterType.Clean:
+            case FeedbackEEGFilterType.CleanOnly:
                 EEGVM.SetOnlyCleanChannelsVisible(true);
                 break;
-            case FeedbackEEGFilterType.Both:
+            case FeedbackEEGFilterType.FilteredAndClean:
                 EEGVM.SetOriginalAndCleanChannelsVisible(true);
                 break;
         }
@@ -123,13 +123,13 @@ public class FeedbackLiveEEGPlotViewModel : CommonLiveEEGPlotViewModel<FeedbackL
                 InvalidatePage();
                 // Leaving baseline for skip clears the plot and collapses the timeline to zero
                 // length.
-                if (e.OldState == NFBState.BaselineAcquisition)
+                if (e.OldState == NFBState.BaselineRecording)
                 {
                     ResetEEG();
                     setTimeline(0, 0);
                 }
                 break;
-            case NFBState.Active:
+            case NFBState.FeedbackRecording:
                 InvalidatePage();
                 ResetEEG();
                 // The active phase uses a fixed 120-second timeline and resets band and
@@ -138,13 +138,13 @@ public class FeedbackLiveEEGPlotViewModel : CommonLiveEEGPlotViewModel<FeedbackL
                 break;
             case NFBState.PreInfo:
                 // Only a return from the active phase to pre-info clears the plot.
-                if (e.OldState == NFBState.Active)
+                if (e.OldState == NFBState.FeedbackRecording)
                 {
                     ResetEEG();
                     setTimeline(0, 0);
                 }
                 break;
-            case NFBState.BaselineAcquisition:
+            case NFBState.BaselineRecording:
                 InvalidatePage();
                 ResetEEG();
                 // AllocationTime is multiplied by 60 to give seconds; for example 3 gives a 0 to
@@ -167,7 +167,7 @@ public class FeedbackLiveEEGPlotViewModel : CommonLiveEEGPlotViewModel<FeedbackL
                 return;
 
             // Samples arriving while paused or skipped are dropped and not drawn.
-            if (ViewManager.GetCurrentNFBState() is NFBState.Pause or NFBState.Skip)
+            if (ViewManager.GetCurrentNFBState() is NFBState.Paused or NFBState.Skip)
                 return;
 
             EEGVM?.FeedData(new ChartData(e.FilteredReferencedData,e.CleanData, _settingsService.HRChannelScale, _settingsService.HRBChannelScale));

@@ -88,13 +88,13 @@ public class FeedbackOfflineEEGPlotViewModel : CommonOfflineEEGPlotViewModel<Fee
     {
         switch (ViewManager.GetFeedbackEEGFilterType())
         {
-            case FeedbackEEGFilterType.OnlyOrigChannels:
+            case FeedbackEEGFilterType.FilteredOnly:
                 RVM.SetOnlyOriginalChannelsVisible(true);
                 break;
-            case FeedbackEEGFilterType.OnlyCleanChannels:
+            case FeedbackEEGFilterType.CleanOnly:
                 RVM.SetOnlyCleanChannelsVisible(true);
                 break;
-            case FeedbackEEGFilterType.OrigAndCleanChannels:
+            case FeedbackEEGFilterType.FilteredAndClean:
                 RVM.SetOriginalAndCleanChannelsVisible(true);
                 break;
         }
@@ -122,7 +122,7 @@ public class FeedbackOfflineEEGPlotViewModel : CommonOfflineEEGPlotViewModel<Fee
         {
             case NFBState.Countdown:
             case NFBState.Count:
-            case NFBState.Baseline:
+            case NFBState.BaselineRecording:
                 InvalidatePage();
                 break;
         }
@@ -131,7 +131,7 @@ public class FeedbackOfflineEEGPlotViewModel : CommonOfflineEEGPlotViewModel<Fee
     /// <summary>
     /// Baseline counts as available even when the base rule says otherwise.
     /// </summary>
-    public override bool IsComponentAvailable => base.IsComponentAvailable || ViewManager.GetCurrentNFBState() == NFBState.Baseline;
+    public override bool IsComponentAvailable => base.IsComponentAvailable || ViewManager.GetCurrentNFBState() == NFBState.BaselineRecording;
 
     /// <summary>
     /// Session loads only trigger a redraw when a stored session is opened.

@@ -129,16 +129,16 @@ namespace Nordenix.Feedback.ViewModels.Feedback
                 _lastTimeSec = 0;
             }
 
-            // The Feedback2 state carries new protocol ranges in Data. Any other payload is
+            // The ReadyForFeedback state carries new protocol ranges in Data. Any other payload is
             // ignored.
-            if (newStateArgs.NewState == NFBState.Feedback2)
+            if (newStateArgs.NewState == NFBState.ReadyForFeedback)
             {
                 var ranges = newStateArgs.Data as ProtocolRanges;
                 if (ranges is not null)
                     FVM.SetProtocolRanges(ranges);
             }
 
-            if (newStateArgs.NewState == NFBState.FinishedSuccessfully)
+            if (newStateArgs.NewState == NFBState.Done)
             {
                 // AllocationTime is scaled by 60, so 20 gives a timeline of 0 to 1200 seconds.
                 ResetTimeLine(0, ViewManager.AllocationTime*60);

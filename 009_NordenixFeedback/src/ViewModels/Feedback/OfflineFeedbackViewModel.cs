@@ -36,7 +36,7 @@ public class OfflineFeedbackViewModel : NordenixFeedbackDocumentComponent<Feedba
     public TimelineViewModel TLVM { get; set; }
 
     //FeedbackAvailablity Mesaage
-    public bool IsFeedbackAvailable => ViewManager.GetFeedbackEEGSessionType() == FeedbackEEGSessionType.EEG;
+    public bool IsFeedbackAvailable => ViewManager.GetFeedbackEEGSessionType() == FeedbackEEGSessionType.Session;
 
     public string FeedbackAvailabilityMessage { get; }
 

@@ -43,6 +43,5 @@ namespace MelroTor.WPF.Models.Events
         UpdateCombinedSpectrumOptions,
         UpdateStackedSpectrumOptions,
         FileSaved,
-        RecordingFinished = RecordingEnded
     }
 }

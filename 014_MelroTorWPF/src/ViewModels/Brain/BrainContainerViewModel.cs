@@ -48,7 +48,7 @@ namespace MelroTor.WPF.ViewModels.Brain
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
             // Only montage changes can alter availability, so other events are ignored.
-            if (eventArgs.EventType != CommonInterComponentEventType.ApplyMontageOptionChanged)
+            if (eventArgs.EventType != CommonInterComponentEventType.FilteringAndMontageOptionsChanged)
             {
                 return;
             }

@@ -164,7 +164,7 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 
 			MediaDefinitions.Add(mediaDefinition);
 			ViewManager.AddMediaDefinition(mediaDefinition.ToMediaDefinition());
-			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaDefinitionChanged, null);
+			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaChanged, null);
 			RaisePropertyChanged("CanAddMediaDefinition");
 			_clearInputFields();
 		}
@@ -177,7 +177,7 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 		{
 			var model = MediaDefinitions.Where(md => md.FilePath.Equals(filePath)).FirstOrDefault();
 			ViewManager.UpdateMediaDefinition(model.ToMediaDefinition());
-			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaDefinitionChanged, null);
+			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaChanged, null);
 			RaisePropertyChanged("CanAddMediaDefinition");
 			_clearInputFields();
 		}
@@ -205,7 +205,7 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 		{
 			MediaDefinitions.Remove(obj);
 			ViewManager.RemoveMediaDefinition(obj.FilePath);
-			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaDefinitionChanged, null);
+			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaChanged, null);
 			RaisePropertyChanged("CanAddMediaDefinition");
 		}
 
@@ -232,7 +232,7 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 			// Channels named HR and HRB (any case) are left out of the bridged-channel choices. A
 			// null result from GetChannelNames, or an empty list, is reported instead of opening
 			// an empty dialog.
-			var channels = ViewManager.GetChannelNames(ChannelViewType.Full, false)
+			var channels = ViewManager.GetChannelNames(ChannelViewType.ViewRaw, false)
 				?.Values
 				.Where(c => !c.Equals("HR", StringComparison.OrdinalIgnoreCase)
 						 && !c.Equals("HRB", StringComparison.OrdinalIgnoreCase))
@@ -378,9 +378,9 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 		protected override void OnPatientInterComponentEvent(PatientInterComponentEventArgs eventArgs)
 		{
 			base.OnPatientInterComponentEvent(eventArgs);
-			if (eventArgs.EventType == PatientInterComponentEventType.PatientUpdated
-				|| eventArgs.EventType == PatientInterComponentEventType.PatientRemoved
-				|| eventArgs.EventType == PatientInterComponentEventType.PatientSaved)
+			if (eventArgs.EventType == PatientInterComponentEventType.UpdatedPatient
+				|| eventArgs.EventType == PatientInterComponentEventType.DeletedPatient
+				|| eventArgs.EventType == PatientInterComponentEventType.AddedPatient)
 			{
 				PatientInformationWithActionsControlVM.UpdatePatientButtons();
 			}
@@ -609,7 +609,7 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 				Name = definition.Name,
 				Abbreviation = definition.Abbreviation,
 				Color = _settingsService.GetPredefinedMarkerColor(definition.Name, definition.Color),
-				MarkerType = MarkerType.Predefined
+				MarkerType = MarkerType.Event
 			};
 
 			Markers.Add(marker);

@@ -77,7 +77,7 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
             {
                 Name = e.Definition.Name,
                 Color = e.Definition.Color,
-                MarkerType = MarkerType.UserAdded
+                MarkerType = MarkerType.Event
             };
             // The marker is placed at the chosen position in seconds; the view manager already
             // holds a label for its type.
@@ -91,7 +91,7 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
                 {
                     Name = e.Definition.Name,
                     Color = e.Definition.Color,
-                    MarkerType = MarkerType.UserAdded,
+                    MarkerType = MarkerType.Event,
                     IsSelected = true
                 }
             };
@@ -263,7 +263,7 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
         /// </summary>
         protected override Task ReDraw()
         {
-            RVM.SetRawChannels(ViewManager.GetChannelNames(ChannelViewType.Raw, true));
+            RVM.SetRawChannels(ViewManager.GetChannelNames(ChannelViewType.ViewRaw, true));
             return base.ReDraw();
         }
     }

@@ -52,7 +52,7 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
         {
             // Only the Raw output view depends on the montage type, so any other view is always
             // marked available and no message is set.
-            if (ViewManager.MontageOptions.OutputSetting.OutputView != ChannelViewType.Raw)
+            if (ViewManager.MontageOptions.OutputSetting.OutputView != ChannelViewType.ViewRaw)
             {
                 IsAvailableForMontageTypeSelection = true;
                 RaisePropertyChanged(nameof(IsAvailableForMontageTypeSelection));

@@ -34,10 +34,10 @@ namespace MelroTor.WPF.ViewModels.Export
             {
                 if (_selectedChannelViewType == value) return;
                 // The 20-10 view forces a referential montage and locks the montage choice.
-                if (value == ChannelViewType.View20_10)
+                if (value == ChannelViewType.ViewA)
                 {
                     IsMontageTypesEnabled = false;
-                    SelectedMontageType = MontageType.Referential;
+                    SelectedMontageType = MontageType.LinkedEars;
                 }
                 else
                 {
@@ -130,7 +130,7 @@ namespace MelroTor.WPF.ViewModels.Export
             var channelViewTypeType = System.Enum.GetValues<ChannelViewType>();
             ChannelViewTypes = new ObservableCollection<ChannelViewType>(channelViewTypeType);
             // Setting 20-10 here locks the montage list from the start.
-            SelectedChannelViewType = ChannelViewType.View20_10;
+            SelectedChannelViewType = ChannelViewType.ViewA;
         }
 
         public void SetChannelViewTypes(List<ChannelViewType> channelViewTypes)
@@ -151,9 +151,9 @@ namespace MelroTor.WPF.ViewModels.Export
 
         private void _setDefaultSelectedChannelViewType()
         {
-            if (ChannelViewTypes.Contains(ChannelViewType.View20_10))
+            if (ChannelViewTypes.Contains(ChannelViewType.ViewA))
             {
-                SelectedChannelViewType = ChannelViewType.View20_10;
+                SelectedChannelViewType = ChannelViewType.ViewA;
             }
             else
             {
@@ -167,8 +167,8 @@ namespace MelroTor.WPF.ViewModels.Export
         {
             _setDefaultSelectedChannelViewType();
             // Montage is set after the view, so a default 20-10 view still ends up referential.
-            SelectedMontageType = MontageType.Referential;
-            SelectedAnalysisTimeType = AnalysisTimeType.MedianAnalysis;
+            SelectedMontageType = MontageType.LinkedEars;
+            SelectedAnalysisTimeType = AnalysisTimeType.WholeData;
             SelectedFilterType = FilterType.Raw;
         }
 

@@ -38,7 +38,7 @@ public class HeadMapContainerViewModel : BaseContainerViewModel<HeadMapsLiveView
 
     protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
     {
-        if (eventArgs.EventType == CommonInterComponentEventType.RefreshChartingComponents)
+        if (eventArgs.EventType == CommonInterComponentEventType.FilteringAndMontageOptionsChanged)
         {
             IsAvailableForMontageTypeSelection =
                 MontageHelper.IsAvailableHeadMap(ViewManager.MontageOptions.OutputSetting.OutputView,
@@ -50,7 +50,7 @@ public class HeadMapContainerViewModel : BaseContainerViewModel<HeadMapsLiveView
 
         switch (eventArgs.EventType)
         {
-            case CommonInterComponentEventType.ChartSettingsChanged:
+            case CommonInterComponentEventType.ChartStyleUpdated:
 
                 // The payload is cast through object, so anything other than a ChartStyleDto
                 // throws here.

@@ -64,12 +64,12 @@ namespace MelroTor.WPF.ViewModels.HeadMaps {
 
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs) {
             switch (eventArgs.EventType) {
-                case CommonInterComponentEventType.ResetDefaultsRequired:
+                case CommonInterComponentEventType.FilteringAndMontageOptionsChanged:
                     CreateHeadMapModel();
                     UpdateAvailabilityMessage();
                     break;
 
-                case CommonInterComponentEventType.ChartStyleChanged:
+                case CommonInterComponentEventType.ChartStyleUpdated:
                     var chartStyle = (ChartStyleDto) eventArgs.Data;
                     UpdateChartStyle(chartStyle);
                     break;
@@ -166,7 +166,7 @@ namespace MelroTor.WPF.ViewModels.HeadMaps {
                 if (!isLoading) isLoaded = true;
             } while (!isLoaded);
 
-            var headMapSubTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.Value };
+            var headMapSubTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.Absolute };
             if (reportZScore) headMapSubTypes.Add(CustomHeadMapSubType.ZScore);
 
             // Every enum value is visited, and each selection change redraws synchronously before

@@ -69,10 +69,10 @@ namespace MelroTor.WPF.ViewModels.HeadMaps
 
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.ResetDefaultsRequired)
+            if (eventArgs.EventType == CommonInterComponentEventType.FilteringAndMontageOptionsChanged)
                 CreateHeadMapModel();
 
-            if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleChanged)
+            if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleUpdated)
             {
                 var chartStyle = (ChartStyleDto)eventArgs.Data;
                 UpdateChartStyle(chartStyle);
@@ -97,10 +97,10 @@ namespace MelroTor.WPF.ViewModels.HeadMaps
         private void SetPowerMapTypeToOptions()
         {
             // Types without a case keep absolute power.
-            var powerMapType = PowerSpectralVariableType.AbsolutePower;
+            var powerMapType = PowerSpectralVariableType.AbsoluteBandPower;
             switch (SelectedHeadMapSelection) {
                 case CustomHeadMapType.AbsolutePowerBand:
-                    powerMapType = PowerSpectralVariableType.AbsolutePower;
+                    powerMapType = PowerSpectralVariableType.AbsoluteBandPower;
                     break;
                 case CustomHeadMapType.DeltaBased:
                     powerMapType = PowerSpectralVariableType.DeltaBasedRelativePower;

@@ -44,7 +44,7 @@ namespace MelroTor.WPF.ViewModels.HeadMaps
         {
             SelectedHeadMapTypeCommand = new DelegateCommand<object>(OnSelectHeadMapType);
             SelectedHeadMapSelection = CustomHeadMapType.AbsolutePowerBand;
-            SelectedHeadMapSubSelection = CustomHeadMapSubType.Value;
+            SelectedHeadMapSubSelection = CustomHeadMapSubType.Absolute;
             // Needs the defaults above set first, since availability depends on the sub-type.
             UpdateAvailabilityMessage();
         }

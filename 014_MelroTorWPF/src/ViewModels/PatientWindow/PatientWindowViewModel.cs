@@ -96,7 +96,7 @@ namespace MelroTor.WPF.ViewModels.PatientWindow
             {
                 case InterComponentEventType.RecordingModeChanged:
                 case InterComponentEventType.RecordingStarted:
-                case InterComponentEventType.RecordingFinished:
+                case InterComponentEventType.RecordingEnded:
                     RaisePropertyChanged(nameof(IsPlaying));
                     break;
             }

@@ -103,11 +103,11 @@ namespace MelroTor.WPF.ViewModels.Spectrums
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
             base.OnCommonInterComponentEvent(eventArgs);
-            // GlobalChartSettingsChanged carries a ChartStyleDto in Data; any other payload type
+            // ChartStyleUpdated carries a ChartStyleDto in Data; any other payload type
             // makes the cast throw.
             switch (eventArgs.EventType)
             {
-                case CommonInterComponentEventType.GlobalChartSettingsChanged:
+                case CommonInterComponentEventType.ChartStyleUpdated:
                 {
                     var args = (ChartStyleDto)eventArgs.Data;
                     SVM.UpdateChartStyle(args);

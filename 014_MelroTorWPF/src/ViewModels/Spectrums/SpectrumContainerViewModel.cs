@@ -36,7 +36,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums
             base.OnCommonInterComponentEvent(eventArgs);
             switch (eventArgs.EventType)
             {
-                case CommonInterComponentEventType.GlobalChartSettingsChanged:
+                case CommonInterComponentEventType.ChartStyleUpdated:
                     {
                         var args = (Nordenix.Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto)eventArgs.Data;
                         FileVM.UpdateChartStyle(args);
@@ -52,7 +52,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums
         /// </summary>
         protected override void UpdateAvailableMessage()
         {
-            if (ViewManager.MontageOptions.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.Raw) 
+            if (ViewManager.MontageOptions.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.ViewRaw) 
             {
                 IsAvailableForMontageTypeSelection = MontageHelper.IsViewRawAvailable(ViewManager.MontageOptions.MontageType);
             }

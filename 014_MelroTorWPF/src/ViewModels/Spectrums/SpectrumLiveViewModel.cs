@@ -88,7 +88,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums
 		{
 			base.OnCommonInterComponentEvent(eventArgs);
 
-			if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.MontageChanged)
+			if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.FilteringAndMontageOptionsChanged)
 			{
 				SVM.ChannelNames = _getChannelNames();
 				// Feeding null clears the chart so the old montage's traces aren't shown under the

@@ -115,9 +115,9 @@ namespace MelroTor.WPF.ViewModels.Tabulars
             var isZScore = SelectedHeadMapSubSelection == CustomHeadMapSubType.ZScore;
 
             var subject = ViewManager.GetPatientInformation();
-            // The last flag is true only when the subject's gender string equals the MALE enum
+            // The last flag is true only when the subject's gender string equals the Male enum
             // name exactly.
-            var allHeadMaps = ViewManager.GetHeadMaps(SelectedHeadMapSelection.GetHeadMapType(), isZScore, false, _settingsService.UseGenderAwareZScores, subject.Gender == GenderType.MALE.ToString());
+            var allHeadMaps = ViewManager.GetHeadMaps(SelectedHeadMapSelection.GetHeadMapType(), isZScore, false, _settingsService.UseGenderAwareZScores, subject.Gender == GenderType.Male.ToString());
             // Column 0 is the site name, so each head map's value sits one column to its right.
             this.Headers = new List<string> { "Site" };
             allHeadMaps.ForEach(x => Headers.Add(x.Title));
@@ -127,7 +127,7 @@ namespace MelroTor.WPF.ViewModels.Tabulars
                 var channels = ViewManager.GetChannelNames().Values.ToList();
                 // The HR channel is dropped except in raw view; the channel index used below is
                 // its position in this filtered list.
-                if (ViewManager.MontageOptions.OutputSetting.OutputView != ChannelViewType.Raw)
+                if (ViewManager.MontageOptions.OutputSetting.OutputView != ChannelViewType.ViewRaw)
                 {
                     channels?.RemoveAll(ch => ch == "HR");
                 }

@@ -212,7 +212,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 }
 
                 // Raw output view has no report.
-                if (ViewManager.MontageOptions.OutputSetting.OutputView == ChannelViewType.Raw)
+                if (ViewManager.MontageOptions.OutputSetting.OutputView == ChannelViewType.ViewRaw)
                 {
                     MessageBoxService.ShowInformation("ViewRaw Report is not available.");
                     return;

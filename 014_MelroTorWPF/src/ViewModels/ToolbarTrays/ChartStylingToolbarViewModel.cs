@@ -152,7 +152,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
             EventAggregator.GetEvent<CommonInterComponentEvent>().Publish(new CommonInterComponentEventArgs
             {
-                EventType = CommonInterComponentEventType.ChartStyleChanged,
+                EventType = CommonInterComponentEventType.ChartStyleUpdated,
                 Data = ChartProperty.GetSelectedSchema().ChartProperty
             });
 

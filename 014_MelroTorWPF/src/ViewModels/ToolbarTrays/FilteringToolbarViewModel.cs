@@ -143,7 +143,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             set { NotchBandwidthInPopup = (NotchBandwidth)(int)value; }
         }
 
-        public bool IsNotchEnabled => NotchTypeInPopup != NotchType.Off;
+        public bool IsNotchEnabled => NotchTypeInPopup != NotchType.None;
 
         #endregion
 
@@ -302,7 +302,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                     .GetEvent<CommonInterComponentEvent>()
                     .Publish(new CommonInterComponentEventArgs
                     {
-                        EventType = Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.RefreshRequested
+                        EventType = Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.FilteringAndMontageOptionsChanged
 
                     });
             }
@@ -315,7 +315,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                     ? $"{FMinInPopup}-{FMaxInPopup} Hz"
                     : "BP Disabled") +
                     ", Notch " +
-                    (NotchTypeInPopup == NotchType.Off
+                    (NotchTypeInPopup == NotchType.None
                         ? "Off"
                         : NotchTypeInPopup.GetDescription());
 
@@ -339,7 +339,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                     .Publish(new CommonInterComponentEventArgs
                     {
                         EventType =
-                            Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.RefreshRequested
+                            Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.FilteringAndMontageOptionsChanged
                     });
             }
         }

@@ -207,7 +207,7 @@ public class MarkersToolbarViewModel : MelroTorViewComponent<DashboardViewManage
                 // list holds deep copies, so merging never touches the annotations held by the
                 // view manager.
                 foreach (var tempAnnotation in tempShowingAnnotations)
-                    if (tempAnnotation.MarkerType != MarkerType.Point)
+                    if (tempAnnotation.MarkerType != MarkerType.Event)
                         if ((tempAnnotation.Start <= tempEnd && tempAnnotation.End >= tempEnd) || //startAfter
                             (tempAnnotation.Start <= tempStart && tempAnnotation.End >= tempEnd) || //containsToEnd
                             (tempAnnotation.Start <= tempStart && tempAnnotation.End >= tempStart) || //startBefore

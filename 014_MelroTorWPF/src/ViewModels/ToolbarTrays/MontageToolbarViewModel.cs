@@ -54,7 +54,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
 
     public DelegateCommand SelectExcludedChannelsClickCommand { get; }
 
-    public bool IsSelectExcludedChannelsVisible => MontageTypeInPopup == MontageType.AverageReferenced && !ViewManager.IsRecordingMode;
+    public bool IsSelectExcludedChannelsVisible => MontageTypeInPopup == MontageType.AverageReference && !ViewManager.IsRecordingMode;
 
     public bool IsPlaying => _recordingService.IsPlaying;
 
@@ -98,8 +98,8 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
             // last entry in the list.
             if (isViewAdded)
             {
-                ChannelViewTypes.Remove(ChannelViewType.All);
-                ChannelViewTypes.Add(ChannelViewType.All);
+                ChannelViewTypes.Remove(ChannelViewType.ViewRaw);
+                ChannelViewTypes.Add(ChannelViewType.ViewRaw);
             }
             
             // The previous selection is kept only if it is still offered; otherwise the view falls
@@ -107,7 +107,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
             if (ChannelViewTypes.Contains(lastChannelViewType))
                 ChannelViewType = ChannelViewTypes.FirstOrDefault(cwt => cwt == lastChannelViewType);
             else
-                ChannelViewType = ChannelViewType.All;
+                ChannelViewType = ChannelViewType.ViewRaw;
             // The service receives a copy of the current list, not the observable collection
             // itself.
             _eegAppService.SetChannelViewTypes(ChannelViewTypes.ToList());
@@ -163,8 +163,8 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
 
         ChannelViewTypes = new ObservableCollection<ChannelViewType>
         {
-            ChannelViewType.EEG1,
-            ChannelViewType.All
+            ChannelViewType.ViewA,
+            ChannelViewType.ViewRaw
         };
 
         _eegAppService.SetChannelViewTypes(ChannelViewTypes.ToList());
@@ -179,9 +179,9 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
     private void _selectExcludedChannelsClickedCommand()
     {
         // Both keys are read with the indexer, so this throws until _adjustChannelViewType has
-        // stored a visibility map that contains EEG1 and EEG12.
-        var channelViewA = _channelViewTypeVisibilities[ChannelViewType.EEG1];
-        var channelViewB = _channelViewTypeVisibilities[ChannelViewType.EEG12];
+        // stored a visibility map that contains ViewA and ViewAAndB.
+        var channelViewA = _channelViewTypeVisibilities[ChannelViewType.ViewA];
+        var channelViewB = _channelViewTypeVisibilities[ChannelViewType.ViewAAndB];
 
         // If neither view is visible the list stays empty and the dialog opens with nothing to
         // choose.
@@ -297,11 +297,11 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
         }
         else
         {
-            if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.LocalPlayback)
+            if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.Playback)
             {
                 _hrChannelExist = _deviceService.PlaybackFile.HasHRChannel;
             }
-            else if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSL)
+            else if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.LSLSource)
             {
                 var lslInfo = _deviceService.LSLChannelMapInfo;
                 channelViewTypeVisibilities = ViewManager.GetChannelViewTypeVisibilityLSLSource();
@@ -321,17 +321,17 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
         _setChannelViewTypes(channelViewTypeVisibilities);
 
         // Both keys must be present in the visibility map, or the indexer throws.
-        var isViewABAdded = channelViewTypeVisibilities[ChannelViewType.EEG12];
-        var isViewAAdded = channelViewTypeVisibilities[ChannelViewType.EEG1];
+        var isViewABAdded = channelViewTypeVisibilities[ChannelViewType.ViewAAndB];
+        var isViewAAdded = channelViewTypeVisibilities[ChannelViewType.ViewA];
 
-        // When only the single view is offered, a previous EEG2 or EEG12 selection is moved to
-        // EEG1. This overrides the All fallback chosen just above.
+        // When only the single view is offered, a previous ViewB or ViewAAndB selection is moved to
+        // ViewA. This overrides the All fallback chosen just above.
         if (!isViewABAdded && isViewAAdded)
         {
-            if (lastChannelViewType == ChannelViewType.EEG2 ||
-                lastChannelViewType == ChannelViewType.EEG12)
+            if (lastChannelViewType == ChannelViewType.ViewB ||
+                lastChannelViewType == ChannelViewType.ViewAAndB)
             {
-                ChannelViewType = ChannelViewType.EEG1;
+                ChannelViewType = ChannelViewType.ViewA;
             }
         }
 
@@ -492,7 +492,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
                 _busyIndicatorService.SetBusyProgress(indicator, 100, "Filtering and Montage Options Applied.");
                 NordenixLogHelper.AddUserAction($"Montage Options Changed. Montage Type: {MontageTypeInPopup}, OutputView: {ChannelViewType}.");
                 // Published after the reapply so listeners see the updated filtering and montage.
-                PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MontageSettingReApplied, null);
+                PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.FilteringAndMontageOptionsChanged, null);
                 _busyIndicatorService.SetFree(indicator, false, true);
                 return;
             });

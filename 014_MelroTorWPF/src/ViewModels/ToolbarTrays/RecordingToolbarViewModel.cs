@@ -154,7 +154,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         private void UpdateIsEnablePlay()
         {
             var anyDeviceAvailable = _deviceService.AnyDeviceAvailable;
-            PlayPauseButtonIcon = this._playStopState == PlayStopState.Play ? "Solid_Pause" : IsPlaybackOrRecording ? "Solid_Play" : "Solid_RecordVinyl";
+            PlayPauseButtonIcon = this._playStopState == PlayStopState.Playing ? "Solid_Pause" : IsPlaybackOrRecording ? "Solid_Play" : "Solid_RecordVinyl";
             IsEnablePlay = anyDeviceAvailable || IsPlaybackOrRecording;
             UpdatePlayButtonTooltip();
             RaisePropertyChanged(nameof(PlayPauseButtonIcon));
@@ -164,7 +164,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         private void UpdatePlayButtonTooltip()
         {
 
-            if (this._playStopState == PlayStopState.Play)
+            if (this._playStopState == PlayStopState.Playing)
             {
                 PlayButtonToolTip = "Pause";
             }
@@ -211,7 +211,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 var analysisWindowsOpened = DocumentComponentHelper.GetOpenedDocuments().OfType<IAnalysisContainer>().Any();
                 // The analysis-window prompt is only checked when starting from Stop, not on pause
                 // or resume.
-                if (_playStopState == PlayStopState.Stop && analysisWindowsOpened)
+                if (_playStopState == PlayStopState.ReadyToPlay && analysisWindowsOpened)
                 {
                     // Once "don't show again" is ticked, the last Yes/No answer is reused for the
                     // rest of the session without asking.
@@ -242,7 +242,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 // The state is read again after the failure. If it is still Stop, the error
                 // happened while starting, so it is reported as an initialization error; otherwise
                 // it is treated as a pause or resume error.
-                if (_playStopState == PlayStopState.Stop)
+                if (_playStopState == PlayStopState.ReadyToPlay)
                 {
                     var liveException = e as LiveRecordingException;
                     if (liveException != null)
@@ -307,7 +307,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         {
             // This method is reached from the stop button, the time-limit auto-stop and recording
             // errors, so a repeated call after stopping returns here without saving a second time.
-            if (_playStopState == PlayStopState.Stop)
+            if (_playStopState == PlayStopState.ReadyToPlay)
             {
                 return;
             }
@@ -367,7 +367,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         {
             get
             {
-                return _playStopState != PlayStopState.Stop;
+                return _playStopState != PlayStopState.ReadyToPlay;
             }
         }
 
@@ -376,7 +376,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
         private void _playStopStateChanged()
         {
-            PlayPauseButtonIcon = this._playStopState == PlayStopState.Play ? "Solid_Pause" : IsPlaybackOrRecording ? "Solid_Play" : "Solid_RecordVinyl";
+            PlayPauseButtonIcon = this._playStopState == PlayStopState.Playing ? "Solid_Pause" : IsPlaybackOrRecording ? "Solid_Play" : "Solid_RecordVinyl";
             RaisePropertyChanged(nameof(IsTimeSetEnabled));
             RaisePropertyChanged(nameof(IsPlaying));
             RaisePropertyChanged(nameof(PlayPauseButtonIcon));
@@ -461,7 +461,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         {
             // Updates that arrive while paused or stopped are ignored, so the counter and the
             // auto-stop only advance while data is playing.
-            if (_playStopState != PlayStopState.Play)
+            if (_playStopState != PlayStopState.Playing)
             {
                 return;
             }
@@ -525,7 +525,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 deviceType = "playback";
                 serialNumber = "playback";
             }
-            else if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.NordenixDevice)
+            else if (_deviceService.SelectedEEGSource == EEGDeviceSelectionType.Nordenix)
             {
                 var eegDevices = _deviceService.GetQ21EEGDevices();
                 if (eegDevices == null)

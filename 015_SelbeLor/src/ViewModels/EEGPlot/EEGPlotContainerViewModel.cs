@@ -41,7 +41,7 @@ public class EEGPlotContainerViewModel : BaseContainerViewModel<ERPLiveEEGPlotVi
     {
         base.OnCommonInterComponentEvent(eventArgs);
         //PropertyDialog applied properties
-        if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleSettingChanged)
+        if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleUpdated)
         {
             // This event's Data must be a ChartStyleDto, or the cast throws.
             var newStyle = (ChartStyleDto)eventArgs.Data;

@@ -117,9 +117,9 @@ public class DevicesToolbarViewModel : BindableBase
 
     private void _deviceServiceOnQ21EEGDeviceAvailabilityEventHandler(object sender, MelroTorDeviceUpdateEventArgs e)
     {
-        // Any Q21 availability change forces the selected source back to NEROFIELD, overriding a
+        // Any Q21 availability change forces the selected source back to Nordenix, overriding a
         // user's LSL choice.
-        EEGDeviceSelectionType deviceSelectionType = EEGDeviceSelectionType.NEROFIELD;
+        EEGDeviceSelectionType deviceSelectionType = EEGDeviceSelectionType.Nordenix;
         _deviceService.SetSelectedEEGSource(deviceSelectionType);
         _changeDeviceSelectionWindow(deviceSelectionType);
 
@@ -130,7 +130,7 @@ public class DevicesToolbarViewModel : BindableBase
 
     private void _deviceService_LSLSourceAvailabilityEventHandler(object sender, LSLSourceDeviceUpdateEventArgs e)
     {
-        EEGDeviceSelectionType deviceSelectionType = EEGDeviceSelectionType.LSLSTREAM;
+        EEGDeviceSelectionType deviceSelectionType = EEGDeviceSelectionType.LSLSource;
         _changeDeviceSelectionWindow(deviceSelectionType);
         _deviceSelectionWindow?.RefreshLSLSourceDeviceList(e.StreamInfos);
         _updateImpedanceButtonStatus();

@@ -106,7 +106,7 @@ public class FilteringToolbarViewModel : NordenixCommonViewComponent<NFViewManag
         //use this when double value change. e.g slider value
         set => NotchBandwidth = (NotchBandwidth)(int)value;
     }
-    public bool IsNotchEnabled => NotchType != NotchType.NotchOff;
+    public bool IsNotchEnabled => NotchType != NotchType.None;
     public string ErrorMessage { get; set; }
     public bool IsApplyEnabled { get; set; }
     private void OnChangeInPopup()
@@ -233,7 +233,7 @@ public class FilteringToolbarViewModel : NordenixCommonViewComponent<NFViewManag
             .Publish(
                 new CommonInterComponentEventArgs
                 {
-                    EventType = CommonInterComponentEventType.FilteringChanged
+                    EventType = CommonInterComponentEventType.FilteringAndMontageOptionsChanged
                 });
     }
 
@@ -243,7 +243,7 @@ public class FilteringToolbarViewModel : NordenixCommonViewComponent<NFViewManag
         // Off".
         Summarize = (BandPassEnabled ? $"{FMin}-{FMax} Hz" : "BP Disabled")
                     + ", Notch "
-                    + (NotchType == NotchType.NotchOff
+                    + (NotchType == NotchType.None
                         ? "Off"
                         : NotchType.GetDescription());
         RaisePropertyChanged(nameof(Summarize));

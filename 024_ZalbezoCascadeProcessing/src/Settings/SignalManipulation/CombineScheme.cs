@@ -14,7 +14,5 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
         OutputAllChannels,
         [Description("Output Sum Of the Channels")]
         OutputSumOftheChannels,
-        ByTime = OutputAllChannels,
-        Glue = OutputAllChannels
     }
 }

@@ -36,6 +36,5 @@ namespace Zalbezo.CascadeProcessing.Settings.Sinks
     {
         Float32,
         Double64,
-        NFEeg192 = Float32
     }
 }

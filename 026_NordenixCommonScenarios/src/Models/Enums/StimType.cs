@@ -5,8 +5,5 @@ namespace Nordenix.Common.Scenarios.Models.Enums
         Wait,
         NoGo,
         Go,
-        WAITING = Wait,
-        NOGO = NoGo,
-        GO = Go,
     }
 }

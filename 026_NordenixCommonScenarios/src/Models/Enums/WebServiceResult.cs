@@ -5,7 +5,5 @@ namespace Nordenix.Common.Scenarios.Models.Enums
         Continue,
         Close,
         SendLicense,
-        Success = Continue,
-        OutOfDateOrSuspended = SendLicense
     }
 }

@@ -83,7 +83,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing.Engines
             if (TaskCancelTokSrc.IsCancellationRequested == true) { return null; }
 
             MultiHeadMapData mhmd;
-            if (set.PowerMapType == PowerSpectralVariableType.BandRatioPower)
+            if (set.PowerMapType == PowerSpectralVariableType.PowerRatios)
             {
                 var ratioCount = _powerBasedSpectralVariableCalculator.NBandRatio;
                 mhmd = new MultiHeadMapData(ratioCount);

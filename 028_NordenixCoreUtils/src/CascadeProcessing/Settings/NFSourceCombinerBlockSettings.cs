@@ -25,7 +25,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing.Settings
 
 
         public override ProcessingBlockLabels OutputLabels => new ProcessingBlockLabels { 
-            RowTitle = "Channels", RowLabels = _getNFOutputLabels(), DataFormat = Zalbezo.Common.DataTypes.Enums.BlockOutputDataFormat.TimeDomain
+            RowTitle = "Channels", RowLabels = _getNFOutputLabels(), DataFormat = Zalbezo.Common.DataTypes.Enums.BlockOutputDataFormat.EachRowIsAChannel
         };
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing.Settings
         /// </summary>
         public NFSourceCombinerBlockSettings()
         {
-            base.Scheme = CombineScheme.ByTime;
+            base.Scheme = CombineScheme.OutputAllChannels;
         }
 
         public override ProcessingBlockBase FromSettings(ICascadeProcessingServices services)

@@ -39,7 +39,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing.Settings
 
         public override void SetDefaults()
         {
-            PowerMapType = PowerSpectralVariableType.TotalPower;
+            PowerMapType = PowerSpectralVariableType.AbsoluteBandPower;
             IncludeHeadMaps = false;
         }
     }

@@ -182,13 +182,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.Channel21:
+                case ChannelViewType.ViewA:
                     return 19;
 
-                case ChannelViewType.Channel14Q21:
+                case ChannelViewType.ViewB:
                     return 18;
 
-                case ChannelViewType.Channel38:
+                case ChannelViewType.ViewAAndB:
                     return 37;
 
                 default:
@@ -198,15 +198,15 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         public static List<string> GetBasicEEGLabels(MontageOutputSetting outputSetting)
         {
-            if (outputSetting.OutputView == ChannelViewType.Channel21)
+            if (outputSetting.OutputView == ChannelViewType.ViewA)
             {
                 return EEG1020Helper.NordenixChannelNames19;
             }
-            else if (outputSetting.OutputView == ChannelViewType.Channel38)
+            else if (outputSetting.OutputView == ChannelViewType.ViewAAndB)
             {
                 return EEG1020Helper.NordenixChannelNames37;
             }
-            else if (outputSetting.OutputView == ChannelViewType.Channel14Q21)
+            else if (outputSetting.OutputView == ChannelViewType.ViewB)
             {
                 return EEG1020Helper.NordenixChannelNamesGroupB;
             }
@@ -292,17 +292,17 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     return new NFLinkedEarsToAverageReference1MontageConverter(channelMapInfo);
                 case MontageType.AverageReference2:
                     return new NFLinkedEarsToAverageReference2MontageConverter(channelMapInfo);
-                case MontageType.AnteriorPosteriorBipolar:
+                case MontageType.AnteriorPosteriorBipolarMontage:
                     return new NFLinkedEarsToAnteriorPosteriorBipolarMontageConverter(channelMapInfo);
-                case MontageType.TransverseBipolar:
+                case MontageType.TransverseBipolarMontage:
                     return new NFLinkedEarsToTransverseBipolarMontageConverter(channelMapInfo);
-                case MontageType.CircumferenceBipolar:
+                case MontageType.CircumferenceBipolarMontage:
                     return new NFLinkedEarsToCircumferenceBipolarMontageConverter(channelMapInfo);
-                case MontageType.CZReferential:
+                case MontageType.CzReferentialMontage:
                     return new NFLinkedEarsToCzReferentialMontageConverter(channelMapInfo);
-                case MontageType.DoubleBanana:
+                case MontageType.DoubleBananaMontage:
                     return new NFLinkedEarsToDoubleBananaMontageConverter(channelMapInfo);
-                case MontageType.Laplacian:
+                case MontageType.LaplacianMontage:
                     return new NFLinkedEarsToLaplacianMontageConverter(channelMapInfo);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(montageType), montageType, null);

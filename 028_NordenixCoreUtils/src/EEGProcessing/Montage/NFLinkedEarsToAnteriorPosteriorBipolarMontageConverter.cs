@@ -24,13 +24,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.A:
+                case ChannelViewType.ViewA:
                     return 18;
 
-                case ChannelViewType.B:
+                case ChannelViewType.ViewB:
                     return 22;
 
-                case ChannelViewType.AandB:
+                case ChannelViewType.ViewAAndB:
                     return 38;
 
                 default:
@@ -47,10 +47,10 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             // IncludeHR is false so the heart-rate channel is left out of the mapped array and
             // every index below refers to an EEG electrode.
-            var originalNsDataOnlyA = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.A, IncludeHR = false });
+            var originalNsDataOnlyA = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.ViewA, IncludeHR = false });
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.A:
+                case ChannelViewType.ViewA:
                     convertedData[0] = originalNsDataOnlyA[0] - originalNsDataOnlyA[10];
                     convertedData[1] = originalNsDataOnlyA[10] - originalNsDataOnlyA[12];
                     convertedData[2] = originalNsDataOnlyA[12] - originalNsDataOnlyA[14];
@@ -73,8 +73,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     convertedData[17] = originalNsDataOnlyA[15] - originalNsDataOnlyA[9];
                     break;
 
-                case ChannelViewType.B:
-                    var originalNsDataOnlyB = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.B, IncludeHR = false });
+                case ChannelViewType.ViewB:
+                    var originalNsDataOnlyB = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.ViewB, IncludeHR = false });
                     convertedData[0] = originalNsDataOnlyB[12] - originalNsDataOnlyB[14];
                     convertedData[1] = originalNsDataOnlyB[16] - originalNsDataOnlyB[0];
                     convertedData[2] = originalNsDataOnlyB[0] - originalNsDataOnlyB[8];
@@ -102,14 +102,14 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     convertedData[21] = originalNsDataOnlyB[13] - originalNsDataOnlyB[15];
                     break;
 
-                case ChannelViewType.AandB:
+                case ChannelViewType.ViewAAndB:
                 // Any view other than A or B falls through to the combined layout.
                 // GetEEGOutputChannelCount throws for such values first, so in practice this only
-                // runs for AandB.
+                // runs for ViewAAndB.
                 default:
-                    var originalDataSetB = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.B, IncludeHR = false });
+                    var originalDataSetB = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.ViewB, IncludeHR = false });
                     // The combined order interleaves cap A and cap B chains and must stay in step
-                    // with the AandB label table. The single cap B chains from outputs 9 to 12
+                    // with the ViewAAndB label table. The single cap B chains from outputs 9 to 12
                     // appear here as outputs 17 to 20.
                     convertedData[0] = originalDataSetB[12] - originalDataSetB[14];
                     convertedData[1] = originalNsDataOnlyA[0] - originalNsDataOnlyA[10];
@@ -171,7 +171,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             Dictionary<int, string> eegLabels = new Dictionary<int, string>();
 
-            if (outputSetting.OutputView == ChannelViewType.A)
+            if (outputSetting.OutputView == ChannelViewType.ViewA)
             {
                  eegLabels = new Dictionary<int, string>()
                 {
@@ -196,7 +196,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 };
             }
 
-            if (outputSetting.OutputView == ChannelViewType.B)
+            if (outputSetting.OutputView == ChannelViewType.ViewB)
             {
                 eegLabels = new Dictionary<int, string>()
                {
@@ -225,7 +225,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                };
             }
 
-            if (outputSetting.OutputView == ChannelViewType.AandB)
+            if (outputSetting.OutputView == ChannelViewType.ViewAAndB)
             {
                 eegLabels = new Dictionary<int, string>()
                {
@@ -271,7 +271,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             }
 
             // Max()+2 leaves the same one-slot gap before the HR label that separates the chains.
-            // The Max() call needs a non-empty dictionary, which A, B and AandB always provide.
+            // The Max() call needs a non-empty dictionary, which A, B and ViewAAndB always provide.
             if (outputSetting.IncludeHR)
             {
                 // Add the index number beyond the last one that has been added.
@@ -288,9 +288,9 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             int rows;
             int cols;
 
-            // AandB reuses the cap A grid, which has only 18 cells, even though AandB produces 38
+            // ViewAAndB reuses the cap A grid, which has only 18 cells, even though ViewAAndB produces 38
             // channels.
-            if (viewType == ChannelViewType.A || viewType == ChannelViewType.AandB)
+            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
             {
                 // Each row is {row, rowSpan, column, columnSpan} of one output channel, in output
                 // order. The chain's position along the head becomes the row, and its lateral

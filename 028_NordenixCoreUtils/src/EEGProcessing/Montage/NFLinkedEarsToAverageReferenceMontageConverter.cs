@@ -24,9 +24,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
             // The AB view has lenAB channels, of which indices below lenB are CapA channels and
             // the rest are CapB channels shifted by lenB.
-            // Distinct values, as the enums also name some channels twice (FP1 = Fp1).
-            var lenB  = Enum.GetValues(typeof(NordenixChannelOrder)).Cast<int>().Distinct().Count();
-            var lenAB = Enum.GetValues(typeof(NordenixChannelOrderViewAB)).Cast<int>().Distinct().Count();
+            var lenB  = Enum.GetValues(typeof(NordenixChannelOrder)).Length;
+            var lenAB = Enum.GetValues(typeof(NordenixChannelOrderViewAB)).Length;
 
             // With no exclusions all three sets stay empty, so every channel joins the average.
             if (excludedChannels == null || !excludedChannels.Any())
@@ -93,7 +92,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             var dataAB = ChannelMapInfo.Map(originalData,
                                             new MontageOutputSetting
                                             {
-                                                OutputView = ChannelViewType.ABView,
+                                                OutputView = ChannelViewType.ViewAAndB,
                                                 IncludeHR  = false
                                             });
 
@@ -109,7 +108,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             var dataB = ChannelMapInfo.Map(originalData,
                                            new MontageOutputSetting
                                            {
-                                               OutputView = ChannelViewType.CapB,
+                                               OutputView = ChannelViewType.ViewB,
                                                IncludeHR  = false
                                            });
 
@@ -125,7 +124,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             var dataA = ChannelMapInfo.Map(originalData,
                                            new MontageOutputSetting
                                            {
-                                               OutputView = ChannelViewType.CapA,
+                                               OutputView = ChannelViewType.ViewA,
                                                IncludeHR  = false
                                            });
 
@@ -139,13 +138,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.CapA:
+                case ChannelViewType.ViewA:
                     _montageForCapA(originalData, convertedData);
                     break;
-                case ChannelViewType.CapB:
+                case ChannelViewType.ViewB:
                     _montageForCapB(originalData, convertedData);
                     break;
-                case ChannelViewType.ABView:
+                case ChannelViewType.ViewAAndB:
                     _montageForABView(originalData, convertedData);
                     break;
                 default:

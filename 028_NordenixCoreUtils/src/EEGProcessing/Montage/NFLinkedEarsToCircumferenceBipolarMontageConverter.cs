@@ -17,15 +17,15 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.A:
+                case ChannelViewType.ViewA:
                     // A and B each form a ring of 10 links, and the combined ring weaves both caps
                     // into 16 links.
                     return 10;
 
-                case ChannelViewType.B:
+                case ChannelViewType.ViewB:
                     return 10;
 
-                case ChannelViewType.AandB:
+                case ChannelViewType.ViewAAndB:
                     return 16;
 
                 default:
@@ -37,8 +37,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.A:
-                    var originalNsDataOnlyA = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.A, IncludeHR = false });
+                case ChannelViewType.ViewA:
+                    var originalNsDataOnlyA = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.ViewA, IncludeHR = false });
                     convertedData[0] = originalNsDataOnlyA[0] - originalNsDataOnlyA[1];
                     convertedData[1] = originalNsDataOnlyA[1] - originalNsDataOnlyA[11];
                     convertedData[2] = originalNsDataOnlyA[11] - originalNsDataOnlyA[13];
@@ -51,8 +51,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     convertedData[9] = originalNsDataOnlyA[10] - originalNsDataOnlyA[0];
                     break;
 
-                case ChannelViewType.B:
-                    var originalNsDataOnlyB = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.B, IncludeHR = false });
+                case ChannelViewType.ViewB:
+                    var originalNsDataOnlyB = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.ViewB, IncludeHR = false });
                     convertedData[0] = originalNsDataOnlyB[16] - originalNsDataOnlyB[1];
                     convertedData[1] = originalNsDataOnlyB[1] - originalNsDataOnlyB[13];
                     convertedData[2] = originalNsDataOnlyB[13] - originalNsDataOnlyB[15];
@@ -66,10 +66,10 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     convertedData[9] = originalNsDataOnlyB[0] - originalNsDataOnlyB[16];
                     break;
 
-                case ChannelViewType.AandB:
+                case ChannelViewType.ViewAAndB:
                     // Here the combined mapping is used directly, so the indices refer to the
                     // joined A-and-B array rather than to either cap on its own.
-                    var originalNsDataOnlyBoth = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.AandB, IncludeHR = false });
+                    var originalNsDataOnlyBoth = this.ChannelMapInfo.Map(originalData, new MontageOutputSetting() { OutputView = ChannelViewType.ViewAAndB, IncludeHR = false });
                     convertedData[0] = originalNsDataOnlyBoth[32] - originalNsDataOnlyBoth[1];
                     convertedData[1] = originalNsDataOnlyBoth[1] - originalNsDataOnlyBoth[19];
                     convertedData[2] = originalNsDataOnlyBoth[19] - originalNsDataOnlyBoth[29];
@@ -97,7 +97,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         protected override Dictionary<int, string> GetEEGLabels(MontageOutputSetting outputSetting)
         {
-            if (outputSetting.OutputView == ChannelViewType.A)
+            if (outputSetting.OutputView == ChannelViewType.ViewA)
             {
                 return new Dictionary<int, string>
                 {
@@ -114,7 +114,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 };
             }
 
-            if (outputSetting.OutputView == ChannelViewType.B)
+            if (outputSetting.OutputView == ChannelViewType.ViewB)
             {
                 return new Dictionary<int, string>
                 {
@@ -160,8 +160,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             int rows;
             int cols;
 
-            // AandB reuses the 10-cell cap A grid, so six of its 16 ring links get no cell.
-            if (viewType == ChannelViewType.A || viewType == ChannelViewType.AandB)
+            // ViewAAndB reuses the 10-cell cap A grid, so six of its 16 ring links get no cell.
+            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
             {
                 // Each cell is placed so that the links trace the ring around the head. The first
                 // cell is at row 0, column 5, and the ring runs down the right side and back up

@@ -19,13 +19,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.A:
+                case ChannelViewType.ViewA:
                     return 18;
 
-                case ChannelViewType.B:
+                case ChannelViewType.ViewB:
                     return 18;
 
-                case ChannelViewType.AandB:
+                case ChannelViewType.ViewAAndB:
                     return 36;
 
                 default:
@@ -93,15 +93,15 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.A:
+                case ChannelViewType.ViewA:
                     _montageForViewA(originalData, convertedData);
                     break;
 
-                case ChannelViewType.B:
+                case ChannelViewType.ViewB:
                     _montageForViewB(originalData, convertedData);
                     break;
 
-                case ChannelViewType.AandB:
+                case ChannelViewType.ViewAAndB:
                     _montageForViewAAndB(originalData, convertedData);
                     break;
 
@@ -112,8 +112,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         public override MultiGraphSubplotInfo GetSubPlotLocations(ChannelViewType viewType)
         {
-            // Only view A has its own grid here. B and AandB use the base-class layout.
-            if (viewType != ChannelViewType.A)
+            // Only view A has its own grid here. B and ViewAAndB use the base-class layout.
+            if (viewType != ChannelViewType.ViewA)
             {
                 return base.GetSubPlotLocations(viewType);
             }
@@ -226,12 +226,12 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         protected override Dictionary<int, string> GetEEGLabels(MontageOutputSetting outputSetting)
         {
-            if (outputSetting.OutputView == ChannelViewType.A)
+            if (outputSetting.OutputView == ChannelViewType.ViewA)
             {
                 return _getCapACzLabels();
             }
 
-            if (outputSetting.OutputView == ChannelViewType.B)
+            if (outputSetting.OutputView == ChannelViewType.ViewB)
             {
                 return _getCapBCzLabels();
             }

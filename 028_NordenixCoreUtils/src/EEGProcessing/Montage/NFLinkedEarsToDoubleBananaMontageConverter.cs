@@ -14,26 +14,26 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         /// Each output value is the difference of two mapped inputs. Because both inputs are
         /// recorded against the same linked-ears reference, the reference cancels: (A - R) - (B -
         /// R) = A - B. For example, with A = 12 and B = 5 against the reference, the output is 7
-        /// whatever R was. convertedData must hold at least 18 values for Conventional, 22 for
-        /// Superior_view and 38 for any other view. Entries past those counts are left unchanged.
+        /// whatever R was. convertedData must hold at least 18 values for ViewA, 22 for
+        /// ViewB and 38 for any other view. Entries past those counts are left unchanged.
         /// </summary>
         protected override void ConvertEEGSamples(double[] originalData, double[] convertedData, MontageOutputSetting outputSetting)
         {                        
-            // This map is always built with the Conventional view and without HR, whatever
+            // This map is always built with the ViewA view and without HR, whatever
             // outputSetting asks for. Every branch below reads its electrode order from it, so the
             // indices stay fixed even when the requested view differs. The largest index read is
             // 18, so the map must return at least 19 values.
             double[] signalEquivalence = ChannelMapInfo.Map(originalData, 
                                                             new MontageOutputSetting()
                                                             {
-                                                               OutputView = ChannelViewType.Conventional,
+                                                               OutputView = ChannelViewType.ViewA,
                                                                IncludeHR = false,
                                                             });
-            // Only Conventional and Superior_view have their own case. Every other view, including
+            // Only ViewA and ViewB have their own case. Every other view, including
             // any added later, falls to the default case and gets the mixed layout.
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.Conventional:
+                case ChannelViewType.ViewA:
                     {    
                         // left temporal chain for top and bottom two groups                        
                         convertedData[0] = signalEquivalence[0] - signalEquivalence[10];
@@ -77,17 +77,17 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                         convertedData[17] = signalEquivalence[17] - signalEquivalence[18];
                     }
                     break;
-                // Superior_view needs a second map built with the Superior_view layout. Its
+                // ViewB needs a second map built with the ViewB layout. Its
                 // largest index read is 17, so it must return at least 18 values.
                 // signalEquivalence is still kept, because the septal links below read the midline
                 // inputs from it.
-                case ChannelViewType.Superior_view:
+                case ChannelViewType.ViewB:
                     {
                         // Extra configuration data. It has the same data as linked ears.
                         double[] extraData = ChannelMapInfo.Map(originalData,
                                                             new MontageOutputSetting()
                                                             {
-                                                                OutputView = ChannelViewType.Superior_view,
+                                                                OutputView = ChannelViewType.ViewB,
                                                                 IncludeHR = false,
                                                             });
 
@@ -138,8 +138,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                         convertedData[21] = signalEquivalence[18] - extraData[17]; // MCZ-CZ
                     }
                     break;
-                // The mixed layout interleaves Superior_view rows (taken from extraData) with
-                // Conventional rows (taken from signalEquivalence). The output order here decides
+                // The mixed layout interleaves ViewB rows (taken from extraData) with
+                // ViewA rows (taken from signalEquivalence). The output order here decides
                 // which values the plot positions and labels refer to.
                 default:
                     {
@@ -147,13 +147,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                         double[] extraData = ChannelMapInfo.Map(originalData,
                                                             new MontageOutputSetting()
                                                             {
-                                                                OutputView = ChannelViewType.Superior_view,
+                                                                OutputView = ChannelViewType.ViewB,
                                                                 IncludeHR = false,
                                                             });
                         // DB - Superior view
                         // Row One
                         convertedData[0] = extraData[12] - extraData[14]; // LF7-RF7
-                        // Outputs 0 and 1 are the same as in the Superior_view case. From output 2
+                        // Outputs 0 and 1 are the same as in the ViewB case. From output 2
                         // on, the indices move because the conventional temporal rows are
                         // inserted.
                         convertedData[1] = extraData[13] - extraData[15]; // RF7-LF8
@@ -217,11 +217,11 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         /// <summary>
         /// The keys are positions in the plot, not output indices, so they skip values. A view
-        /// other than Conventional or Superior_view gets the mixed-montage labels.
+        /// other than ViewA or ViewB gets the mixed-montage labels.
         /// </summary>
         protected override Dictionary<int, string> GetEEGLabels(MontageOutputSetting outputSetting)
         {
-            if(outputSetting.OutputView == ChannelViewType.Conventional)
+            if(outputSetting.OutputView == ChannelViewType.ViewA)
             {
                 // conventional double banana
                 return new Dictionary<int, string>()
@@ -247,9 +247,9 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 };
             }
 
-            // Any view other than Conventional or Superior_view falls through to the mixed labels
-            // after this block, so HonorableMention also receives them here.
-            if (outputSetting.OutputView == ChannelViewType.Superior_view)
+            // Any view other than ViewA or ViewB falls through to the mixed labels
+            // after this block, so ViewAAndB also receives them here.
+            if (outputSetting.OutputView == ChannelViewType.ViewB)
             {
                 // superior view double banana
                 return new Dictionary<int, string>()
@@ -334,11 +334,11 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         /// </summary>
         public override MultiGraphSubplotInfo GetSubPlotLocations(ChannelViewType viewType)
         {
-            // HonorableMention shares the conventional grid. The 18 rows match the 18 values
-            // written by the Conventional conversion. The third value separates the chains: 0 and
+            // ViewAAndB shares the conventional grid. The 18 rows match the 18 values
+            // written by the ViewA conversion. The third value separates the chains: 0 and
             // 4 for the temporal chains, 1 and 3 for the parasagittal chains, and 2 for the
             // central chain.
-            if (viewType == ChannelViewType.Conventional || viewType == ChannelViewType.HonorableMention)
+            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
             {
                 // conventional double banana
                 int[,] subPlotCoordinates = {           {0, 1, 0, 1},
@@ -373,9 +373,9 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     SubPlotCoordinates = SubPlotCoordinate.CreateSubplotList(subPlotCoordinates)
                 };
             }
-            // The Superior_view table has 22 rows, matching the 22 values that conversion writes.
+            // The ViewB table has 22 rows, matching the 22 values that conversion writes.
             // The third values run from 0 to 6, which fits the 7 columns.
-            if (viewType == ChannelViewType.Superior_view)
+            if (viewType == ChannelViewType.ViewB)
             {
                 // Superior view - need 5 rows and 7 columns.
                 int[,] subPlotCoordinates = {
@@ -463,7 +463,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                                                 {3, 1, 3, 1},
                                             };
 
-                // The table for this branch has the same entries as the Superior_view table, and
+                // The table for this branch has the same entries as the ViewB table, and
                 // any view other than those handled above reaches it.
                 return new MultiGraphSubplotInfo()
                 {

@@ -72,7 +72,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var res = new List<List<NordenixChannelOrder>>(19);
 
-            for (var i = NordenixChannelOrder.FP1; i < NordenixChannelOrder.PZ; i++)
+            for (var i = NordenixChannelOrder.Fp1; i < NordenixChannelOrder.Pz; i++)
                 res.Add(GetViewAChannelNeighbors(i));
 
             return res;
@@ -86,7 +86,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var res = new List<List<NordenixChannelOrder>>(19);
 
-            for (var i = NordenixChannelOrder.FP1; i < NordenixChannelOrder.PZ; i++)
+            for (var i = NordenixChannelOrder.Fp1; i < NordenixChannelOrder.Pz; i++)
                 res.Add(GetViewAChannelVerticalGroup(i));
 
             return res;
@@ -99,7 +99,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var res = new List<List<NordenixChannelOrder>>(19);
 
-            for (var i = NordenixChannelOrder.FP1; i < NordenixChannelOrder.PZ; i++)
+            for (var i = NordenixChannelOrder.Fp1; i < NordenixChannelOrder.Pz; i++)
                 res.Add(GetViewAChannelHorizontalGroup(i));
 
             return res;
@@ -119,33 +119,33 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 case NordenixChannelOrder.F7:
                 case NordenixChannelOrder.T3:
                 case NordenixChannelOrder.T5:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.FP1, NordenixChannelOrder.F7, NordenixChannelOrder.T3, NordenixChannelOrder.T5, NordenixChannelOrder.O1 };
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.Fp1, NordenixChannelOrder.F7, NordenixChannelOrder.T3, NordenixChannelOrder.T5, NordenixChannelOrder.O1 };
 
                 // FP1 and O1 map to the inner left column, not the outer one, even though both lie
                 // in each.
-                case NordenixChannelOrder.FP1:
+                case NordenixChannelOrder.Fp1:
                 case NordenixChannelOrder.F3:
                 case NordenixChannelOrder.C3:
                 case NordenixChannelOrder.P3:
                 case NordenixChannelOrder.O1:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.FP1, NordenixChannelOrder.F3, NordenixChannelOrder.C3, NordenixChannelOrder.P3, NordenixChannelOrder.O1 };
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.Fp1, NordenixChannelOrder.F3, NordenixChannelOrder.C3, NordenixChannelOrder.P3, NordenixChannelOrder.O1 };
 
-                case NordenixChannelOrder.FZ:
-                case NordenixChannelOrder.CZ:
-                case NordenixChannelOrder.PZ:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.FP1, NordenixChannelOrder.FZ, NordenixChannelOrder.CZ, NordenixChannelOrder.PZ, NordenixChannelOrder.O1 };
+                case NordenixChannelOrder.Fz:
+                case NordenixChannelOrder.Cz:
+                case NordenixChannelOrder.Pz:
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.Fp1, NordenixChannelOrder.Fz, NordenixChannelOrder.Cz, NordenixChannelOrder.Pz, NordenixChannelOrder.O1 };
 
-                case NordenixChannelOrder.FP2:
+                case NordenixChannelOrder.Fp2:
                 case NordenixChannelOrder.F4:
                 case NordenixChannelOrder.C4:
                 case NordenixChannelOrder.P4:
                 case NordenixChannelOrder.O2:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.FP2, NordenixChannelOrder.F4, NordenixChannelOrder.C4, NordenixChannelOrder.P4, NordenixChannelOrder.O2 };
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.Fp2, NordenixChannelOrder.F4, NordenixChannelOrder.C4, NordenixChannelOrder.P4, NordenixChannelOrder.O2 };
 
                 case NordenixChannelOrder.F8:
                 case NordenixChannelOrder.T4:
                 case NordenixChannelOrder.T6:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.FP2, NordenixChannelOrder.F8, NordenixChannelOrder.T4, NordenixChannelOrder.T6, NordenixChannelOrder.O2 };
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.Fp2, NordenixChannelOrder.F8, NordenixChannelOrder.T4, NordenixChannelOrder.T6, NordenixChannelOrder.O2 };
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(ch), ch, null);
@@ -161,30 +161,30 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (ch)
             {
-                case NordenixChannelOrder.FP1:
-                case NordenixChannelOrder.FP2:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.T3, NordenixChannelOrder.F7, NordenixChannelOrder.FP1, NordenixChannelOrder.FP2, NordenixChannelOrder.F8, NordenixChannelOrder.T4 };
+                case NordenixChannelOrder.Fp1:
+                case NordenixChannelOrder.Fp2:
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.T3, NordenixChannelOrder.F7, NordenixChannelOrder.Fp1, NordenixChannelOrder.Fp2, NordenixChannelOrder.F8, NordenixChannelOrder.T4 };
 
                 case NordenixChannelOrder.F3:
                 case NordenixChannelOrder.F4:
                 case NordenixChannelOrder.F7:
                 case NordenixChannelOrder.F8:
-                case NordenixChannelOrder.FZ:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.F7, NordenixChannelOrder.F3, NordenixChannelOrder.FZ, NordenixChannelOrder.F4, NordenixChannelOrder.F8 };
+                case NordenixChannelOrder.Fz:
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.F7, NordenixChannelOrder.F3, NordenixChannelOrder.Fz, NordenixChannelOrder.F4, NordenixChannelOrder.F8 };
 
                 case NordenixChannelOrder.C3:
                 case NordenixChannelOrder.C4:
                 case NordenixChannelOrder.T3:
                 case NordenixChannelOrder.T4:
-                case NordenixChannelOrder.CZ:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.T3, NordenixChannelOrder.C3, NordenixChannelOrder.CZ, NordenixChannelOrder.C4, NordenixChannelOrder.T4 };
+                case NordenixChannelOrder.Cz:
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.T3, NordenixChannelOrder.C3, NordenixChannelOrder.Cz, NordenixChannelOrder.C4, NordenixChannelOrder.T4 };
 
                 case NordenixChannelOrder.P3:
                 case NordenixChannelOrder.P4:
                 case NordenixChannelOrder.T5:
                 case NordenixChannelOrder.T6:
-                case NordenixChannelOrder.PZ:
-                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.T5, NordenixChannelOrder.P3, NordenixChannelOrder.PZ, NordenixChannelOrder.P4, NordenixChannelOrder.T6 };
+                case NordenixChannelOrder.Pz:
+                    return new List<NordenixChannelOrder>() { NordenixChannelOrder.T5, NordenixChannelOrder.P3, NordenixChannelOrder.Pz, NordenixChannelOrder.P4, NordenixChannelOrder.T6 };
 
                 case NordenixChannelOrder.O1:
                 case NordenixChannelOrder.O2:
@@ -205,26 +205,26 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (ch)
             {
-                case NordenixChannelOrder.FP1: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP2, NordenixChannelOrder.F7, NordenixChannelOrder.FZ, NordenixChannelOrder.F3 };
-                case NordenixChannelOrder.FP2: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP1, NordenixChannelOrder.F8, NordenixChannelOrder.FZ, NordenixChannelOrder.F4 };
-                case NordenixChannelOrder.F3: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP1, NordenixChannelOrder.C3, NordenixChannelOrder.FZ, NordenixChannelOrder.F7 };
-                case NordenixChannelOrder.F4: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP2, NordenixChannelOrder.C4, NordenixChannelOrder.FZ, NordenixChannelOrder.F8 };
-                case NordenixChannelOrder.C3: return new List<NordenixChannelOrder> { NordenixChannelOrder.F3, NordenixChannelOrder.P3, NordenixChannelOrder.CZ, NordenixChannelOrder.T3 };
-                case NordenixChannelOrder.C4: return new List<NordenixChannelOrder> { NordenixChannelOrder.CZ, NordenixChannelOrder.T4, NordenixChannelOrder.F4, NordenixChannelOrder.P4 };
-                case NordenixChannelOrder.P3: return new List<NordenixChannelOrder> { NordenixChannelOrder.C3, NordenixChannelOrder.O1, NordenixChannelOrder.PZ, NordenixChannelOrder.T5 };
-                case NordenixChannelOrder.P4: return new List<NordenixChannelOrder> { NordenixChannelOrder.C4, NordenixChannelOrder.O2, NordenixChannelOrder.PZ, NordenixChannelOrder.T6 };
-                case NordenixChannelOrder.O1: return new List<NordenixChannelOrder> { NordenixChannelOrder.T5, NordenixChannelOrder.O2, NordenixChannelOrder.P3, NordenixChannelOrder.PZ };
-                case NordenixChannelOrder.O2: return new List<NordenixChannelOrder> { NordenixChannelOrder.O1, NordenixChannelOrder.T6, NordenixChannelOrder.PZ, NordenixChannelOrder.P4 };
-                case NordenixChannelOrder.F7: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP1, NordenixChannelOrder.F3, NordenixChannelOrder.T3 };
-                case NordenixChannelOrder.F8: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP2, NordenixChannelOrder.T4, NordenixChannelOrder.F4 };
+                case NordenixChannelOrder.Fp1: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp2, NordenixChannelOrder.F7, NordenixChannelOrder.Fz, NordenixChannelOrder.F3 };
+                case NordenixChannelOrder.Fp2: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp1, NordenixChannelOrder.F8, NordenixChannelOrder.Fz, NordenixChannelOrder.F4 };
+                case NordenixChannelOrder.F3: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp1, NordenixChannelOrder.C3, NordenixChannelOrder.Fz, NordenixChannelOrder.F7 };
+                case NordenixChannelOrder.F4: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp2, NordenixChannelOrder.C4, NordenixChannelOrder.Fz, NordenixChannelOrder.F8 };
+                case NordenixChannelOrder.C3: return new List<NordenixChannelOrder> { NordenixChannelOrder.F3, NordenixChannelOrder.P3, NordenixChannelOrder.Cz, NordenixChannelOrder.T3 };
+                case NordenixChannelOrder.C4: return new List<NordenixChannelOrder> { NordenixChannelOrder.Cz, NordenixChannelOrder.T4, NordenixChannelOrder.F4, NordenixChannelOrder.P4 };
+                case NordenixChannelOrder.P3: return new List<NordenixChannelOrder> { NordenixChannelOrder.C3, NordenixChannelOrder.O1, NordenixChannelOrder.Pz, NordenixChannelOrder.T5 };
+                case NordenixChannelOrder.P4: return new List<NordenixChannelOrder> { NordenixChannelOrder.C4, NordenixChannelOrder.O2, NordenixChannelOrder.Pz, NordenixChannelOrder.T6 };
+                case NordenixChannelOrder.O1: return new List<NordenixChannelOrder> { NordenixChannelOrder.T5, NordenixChannelOrder.O2, NordenixChannelOrder.P3, NordenixChannelOrder.Pz };
+                case NordenixChannelOrder.O2: return new List<NordenixChannelOrder> { NordenixChannelOrder.O1, NordenixChannelOrder.T6, NordenixChannelOrder.Pz, NordenixChannelOrder.P4 };
+                case NordenixChannelOrder.F7: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp1, NordenixChannelOrder.F3, NordenixChannelOrder.T3 };
+                case NordenixChannelOrder.F8: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp2, NordenixChannelOrder.T4, NordenixChannelOrder.F4 };
                 case NordenixChannelOrder.T3: return new List<NordenixChannelOrder> { NordenixChannelOrder.F7, NordenixChannelOrder.C3, NordenixChannelOrder.T5 };
                 case NordenixChannelOrder.T4: return new List<NordenixChannelOrder> { NordenixChannelOrder.F8, NordenixChannelOrder.T6, NordenixChannelOrder.C4 };
                 case NordenixChannelOrder.T5: return new List<NordenixChannelOrder> { NordenixChannelOrder.T3, NordenixChannelOrder.O1, NordenixChannelOrder.P3 };
                 case NordenixChannelOrder.T6: return new List<NordenixChannelOrder> { NordenixChannelOrder.T4, NordenixChannelOrder.O2, NordenixChannelOrder.P4 };
 
-                case NordenixChannelOrder.FZ: return new List<NordenixChannelOrder> { NordenixChannelOrder.FP1, NordenixChannelOrder.FP2, NordenixChannelOrder.F3, NordenixChannelOrder.F4, NordenixChannelOrder.CZ };
-                case NordenixChannelOrder.CZ: return new List<NordenixChannelOrder> { NordenixChannelOrder.FZ, NordenixChannelOrder.PZ, NordenixChannelOrder.C3, NordenixChannelOrder.C4 };
-                case NordenixChannelOrder.PZ: return new List<NordenixChannelOrder> { NordenixChannelOrder.CZ, NordenixChannelOrder.P3, NordenixChannelOrder.P4, NordenixChannelOrder.O1, NordenixChannelOrder.O2 };
+                case NordenixChannelOrder.Fz: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fp1, NordenixChannelOrder.Fp2, NordenixChannelOrder.F3, NordenixChannelOrder.F4, NordenixChannelOrder.Cz };
+                case NordenixChannelOrder.Cz: return new List<NordenixChannelOrder> { NordenixChannelOrder.Fz, NordenixChannelOrder.Pz, NordenixChannelOrder.C3, NordenixChannelOrder.C4 };
+                case NordenixChannelOrder.Pz: return new List<NordenixChannelOrder> { NordenixChannelOrder.Cz, NordenixChannelOrder.P3, NordenixChannelOrder.P4, NordenixChannelOrder.O1, NordenixChannelOrder.O2 };
 
                 default: throw new ArgumentOutOfRangeException(nameof(ch), ch, null);
             }
@@ -244,7 +244,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             var viewAData = ChannelMapInfo.GetGroupADataEEGOnly(originalData);
 
             // This loop includes PZ, so all 19 channels are converted.
-            for (var i = NordenixChannelOrder.FP1; i <= NordenixChannelOrder.PZ; i++)
+            for (var i = NordenixChannelOrder.Fp1; i <= NordenixChannelOrder.Pz; i++)
                 convertedData[(int)i] = viewAData[(int)i] - _average(viewAData, GetViewAChannelNeighbors(i));
         }
 
@@ -263,14 +263,14 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var viewBData = ChannelMapInfo.GetGroupBDataEEGOnly(originalData);
             // The outputs use fixed indices 0 to 17, so convertedData needs at least 18 entries.
-            convertedData[0] = viewBData[0] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.FPZ, NordenixChannelOrderViewB.FC1, NordenixChannelOrderViewB.FC5 });
-            convertedData[1] = viewBData[1] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.FPZ, NordenixChannelOrderViewB.FC2, NordenixChannelOrderViewB.FC6 });
+            convertedData[0] = viewBData[0] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.Fpz, NordenixChannelOrderViewB.FC1, NordenixChannelOrderViewB.FC5 });
+            convertedData[1] = viewBData[1] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.Fpz, NordenixChannelOrderViewB.FC2, NordenixChannelOrderViewB.FC6 });
             convertedData[2] = viewBData[2] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.AF3, NordenixChannelOrderViewB.CP1, NordenixChannelOrderViewB.FC5, NordenixChannelOrderViewB.FC2 });
             convertedData[3] = viewBData[3] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.AF4, NordenixChannelOrderViewB.CP2, NordenixChannelOrderViewB.FC6, NordenixChannelOrderViewB.FC1 });
             convertedData[4] = viewBData[4] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.FC1, NordenixChannelOrderViewB.PO3, NordenixChannelOrderViewB.CP5, NordenixChannelOrderViewB.CP2 });
             convertedData[5] = viewBData[5] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.FC2, NordenixChannelOrderViewB.PO4, NordenixChannelOrderViewB.CP6, NordenixChannelOrderViewB.CP1 });
-            convertedData[6] = viewBData[6] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.CP5, NordenixChannelOrderViewB.CP1, NordenixChannelOrderViewB.OZ });
-            convertedData[7] = viewBData[7] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.CP6, NordenixChannelOrderViewB.CP2, NordenixChannelOrderViewB.OZ });
+            convertedData[6] = viewBData[6] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.CP5, NordenixChannelOrderViewB.CP1, NordenixChannelOrderViewB.Oz });
+            convertedData[7] = viewBData[7] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.CP6, NordenixChannelOrderViewB.CP2, NordenixChannelOrderViewB.Oz });
             convertedData[8] = viewBData[8] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.AF3, NordenixChannelOrderViewB.CP5, NordenixChannelOrderViewB.FC1, NordenixChannelOrderViewB.FT9 });
             convertedData[9] = viewBData[9] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.AF4, NordenixChannelOrderViewB.CP6, NordenixChannelOrderViewB.FC2, NordenixChannelOrderViewB.FT10 });
             convertedData[10] = viewBData[10] - _average(viewBData, new List<NordenixChannelOrderViewB>() { NordenixChannelOrderViewB.FC5, NordenixChannelOrderViewB.PO3, NordenixChannelOrderViewB.CP1, NordenixChannelOrderViewB.TP9 });
@@ -306,26 +306,26 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
             // The 37 outputs occupy indices 0 to 36. The order of the labels from the base class
             // must match this positional order.
-            convertedData[0] = LaplaceIt(NordenixChannelOrderViewAB.FP1, new[] { NordenixChannelOrderViewAB.FPZ, NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.AF3 });
-            convertedData[1] = LaplaceIt(NordenixChannelOrderViewAB.FP2, new[] { NordenixChannelOrderViewAB.FPZ, NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.AF4 });
-            convertedData[2] = LaplaceIt(NordenixChannelOrderViewAB.AF3, new[] { NordenixChannelOrderViewAB.FP1, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.FZ });
-            convertedData[3] = LaplaceIt(NordenixChannelOrderViewAB.AF4, new[] { NordenixChannelOrderViewAB.FP2, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.FZ });
-            convertedData[4] = LaplaceIt(NordenixChannelOrderViewAB.F3, new[] { NordenixChannelOrderViewAB.AF3, NordenixChannelOrderViewAB.C3, NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.FZ, NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.FC5 });
-            convertedData[5] = LaplaceIt(NordenixChannelOrderViewAB.F4, new[] { NordenixChannelOrderViewAB.AF4, NordenixChannelOrderViewAB.C4, NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.FZ, NordenixChannelOrderViewAB.FC2, NordenixChannelOrderViewAB.FC6 });
-            convertedData[6] = LaplaceIt(NordenixChannelOrderViewAB.FC1, new[] { NordenixChannelOrderViewAB.FZ, NordenixChannelOrderViewAB.CZ, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.C3 });
-            convertedData[7] = LaplaceIt(NordenixChannelOrderViewAB.FC2, new[] { NordenixChannelOrderViewAB.FZ, NordenixChannelOrderViewAB.CZ, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.C4 });
+            convertedData[0] = LaplaceIt(NordenixChannelOrderViewAB.Fp1, new[] { NordenixChannelOrderViewAB.Fpz, NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.AF3 });
+            convertedData[1] = LaplaceIt(NordenixChannelOrderViewAB.Fp2, new[] { NordenixChannelOrderViewAB.Fpz, NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.AF4 });
+            convertedData[2] = LaplaceIt(NordenixChannelOrderViewAB.AF3, new[] { NordenixChannelOrderViewAB.Fp1, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.Fz });
+            convertedData[3] = LaplaceIt(NordenixChannelOrderViewAB.AF4, new[] { NordenixChannelOrderViewAB.Fp2, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.Fz });
+            convertedData[4] = LaplaceIt(NordenixChannelOrderViewAB.F3, new[] { NordenixChannelOrderViewAB.AF3, NordenixChannelOrderViewAB.C3, NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.Fz, NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.FC5 });
+            convertedData[5] = LaplaceIt(NordenixChannelOrderViewAB.F4, new[] { NordenixChannelOrderViewAB.AF4, NordenixChannelOrderViewAB.C4, NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.Fz, NordenixChannelOrderViewAB.FC2, NordenixChannelOrderViewAB.FC6 });
+            convertedData[6] = LaplaceIt(NordenixChannelOrderViewAB.FC1, new[] { NordenixChannelOrderViewAB.Fz, NordenixChannelOrderViewAB.Cz, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.C3 });
+            convertedData[7] = LaplaceIt(NordenixChannelOrderViewAB.FC2, new[] { NordenixChannelOrderViewAB.Fz, NordenixChannelOrderViewAB.Cz, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.C4 });
             convertedData[8] = LaplaceIt(NordenixChannelOrderViewAB.C3, new[] { NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.CP5, NordenixChannelOrderViewAB.FC5 });
             convertedData[9] = LaplaceIt(NordenixChannelOrderViewAB.C4, new[] { NordenixChannelOrderViewAB.FC2, NordenixChannelOrderViewAB.CP2, NordenixChannelOrderViewAB.CP6, NordenixChannelOrderViewAB.FC6 });
-            convertedData[10] = LaplaceIt(NordenixChannelOrderViewAB.CP1, new[] { NordenixChannelOrderViewAB.CZ, NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.C3, NordenixChannelOrderViewAB.P3 });
-            convertedData[11] = LaplaceIt(NordenixChannelOrderViewAB.CP2, new[] { NordenixChannelOrderViewAB.CZ, NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.C4, NordenixChannelOrderViewAB.P4 });
-            convertedData[12] = LaplaceIt(NordenixChannelOrderViewAB.P3, new[] { NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.PO3, NordenixChannelOrderViewAB.T5, NordenixChannelOrderViewAB.CP5 });
-            convertedData[13] = LaplaceIt(NordenixChannelOrderViewAB.P4, new[] { NordenixChannelOrderViewAB.CP2, NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.PO4, NordenixChannelOrderViewAB.T6, NordenixChannelOrderViewAB.CP6 });
-            convertedData[14] = LaplaceIt(NordenixChannelOrderViewAB.PO3, new[] { NordenixChannelOrderViewAB.T5, NordenixChannelOrderViewAB.P3, NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.O1 });
-            convertedData[15] = LaplaceIt(NordenixChannelOrderViewAB.PO4, new[] { NordenixChannelOrderViewAB.T6, NordenixChannelOrderViewAB.P4, NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.O2 });
-            convertedData[16] = LaplaceIt(NordenixChannelOrderViewAB.O1, new[] { NordenixChannelOrderViewAB.T5, NordenixChannelOrderViewAB.PO3, NordenixChannelOrderViewAB.OZ });
-            convertedData[17] = LaplaceIt(NordenixChannelOrderViewAB.O2, new[] { NordenixChannelOrderViewAB.T6, NordenixChannelOrderViewAB.PO4, NordenixChannelOrderViewAB.OZ });
-            convertedData[18] = LaplaceIt(NordenixChannelOrderViewAB.F7, new[] { NordenixChannelOrderViewAB.FP1, NordenixChannelOrderViewAB.AF3, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.FC5, NordenixChannelOrderViewAB.FT9 });
-            convertedData[19] = LaplaceIt(NordenixChannelOrderViewAB.F8, new[] { NordenixChannelOrderViewAB.FP2, NordenixChannelOrderViewAB.AF4, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.FC6, NordenixChannelOrderViewAB.FT10 });
+            convertedData[10] = LaplaceIt(NordenixChannelOrderViewAB.CP1, new[] { NordenixChannelOrderViewAB.Cz, NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.C3, NordenixChannelOrderViewAB.P3 });
+            convertedData[11] = LaplaceIt(NordenixChannelOrderViewAB.CP2, new[] { NordenixChannelOrderViewAB.Cz, NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.C4, NordenixChannelOrderViewAB.P4 });
+            convertedData[12] = LaplaceIt(NordenixChannelOrderViewAB.P3, new[] { NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.PO3, NordenixChannelOrderViewAB.T5, NordenixChannelOrderViewAB.CP5 });
+            convertedData[13] = LaplaceIt(NordenixChannelOrderViewAB.P4, new[] { NordenixChannelOrderViewAB.CP2, NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.PO4, NordenixChannelOrderViewAB.T6, NordenixChannelOrderViewAB.CP6 });
+            convertedData[14] = LaplaceIt(NordenixChannelOrderViewAB.PO3, new[] { NordenixChannelOrderViewAB.T5, NordenixChannelOrderViewAB.P3, NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.O1 });
+            convertedData[15] = LaplaceIt(NordenixChannelOrderViewAB.PO4, new[] { NordenixChannelOrderViewAB.T6, NordenixChannelOrderViewAB.P4, NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.O2 });
+            convertedData[16] = LaplaceIt(NordenixChannelOrderViewAB.O1, new[] { NordenixChannelOrderViewAB.T5, NordenixChannelOrderViewAB.PO3, NordenixChannelOrderViewAB.Oz });
+            convertedData[17] = LaplaceIt(NordenixChannelOrderViewAB.O2, new[] { NordenixChannelOrderViewAB.T6, NordenixChannelOrderViewAB.PO4, NordenixChannelOrderViewAB.Oz });
+            convertedData[18] = LaplaceIt(NordenixChannelOrderViewAB.F7, new[] { NordenixChannelOrderViewAB.Fp1, NordenixChannelOrderViewAB.AF3, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.FC5, NordenixChannelOrderViewAB.FT9 });
+            convertedData[19] = LaplaceIt(NordenixChannelOrderViewAB.F8, new[] { NordenixChannelOrderViewAB.Fp2, NordenixChannelOrderViewAB.AF4, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.FC6, NordenixChannelOrderViewAB.FT10 });
             convertedData[20] = LaplaceIt(NordenixChannelOrderViewAB.FC5, new[] { NordenixChannelOrderViewAB.F7, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.T3, NordenixChannelOrderViewAB.C3 });
             convertedData[21] = LaplaceIt(NordenixChannelOrderViewAB.FC6, new[] { NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.T4, NordenixChannelOrderViewAB.C4 });
             convertedData[22] = LaplaceIt(NordenixChannelOrderViewAB.T3, new[] { NordenixChannelOrderViewAB.FT9, NordenixChannelOrderViewAB.FC5, NordenixChannelOrderViewAB.TP9, NordenixChannelOrderViewAB.CP5 });
@@ -338,12 +338,12 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             convertedData[29] = LaplaceIt(NordenixChannelOrderViewAB.FT10, new[] { NordenixChannelOrderViewAB.F8, NordenixChannelOrderViewAB.FC6, NordenixChannelOrderViewAB.T4, NordenixChannelOrderViewAB.TP10 });
             convertedData[30] = LaplaceIt(NordenixChannelOrderViewAB.TP9, new[] { NordenixChannelOrderViewAB.FT9, NordenixChannelOrderViewAB.T3, NordenixChannelOrderViewAB.CP5, NordenixChannelOrderViewAB.T5 });
             convertedData[31] = LaplaceIt(NordenixChannelOrderViewAB.TP10, new[] { NordenixChannelOrderViewAB.FT10, NordenixChannelOrderViewAB.T4, NordenixChannelOrderViewAB.CP6, NordenixChannelOrderViewAB.T6 });
-            convertedData[32] = LaplaceIt(NordenixChannelOrderViewAB.FPZ, new[] { NordenixChannelOrderViewAB.FP1, NordenixChannelOrderViewAB.FP2, NordenixChannelOrderViewAB.FZ });
-            convertedData[33] = LaplaceIt(NordenixChannelOrderViewAB.FZ, new[] { NordenixChannelOrderViewAB.FPZ, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.FC2 });
-            convertedData[34] = LaplaceIt(NordenixChannelOrderViewAB.CZ, new[] { NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.FC2, NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.CP2 });
-            convertedData[35] = LaplaceIt(NordenixChannelOrderViewAB.PZ, new[] { NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.CP2, NordenixChannelOrderViewAB.P3, NordenixChannelOrderViewAB.P4, NordenixChannelOrderViewAB.OZ });
+            convertedData[32] = LaplaceIt(NordenixChannelOrderViewAB.Fpz, new[] { NordenixChannelOrderViewAB.Fp1, NordenixChannelOrderViewAB.Fp2, NordenixChannelOrderViewAB.Fz });
+            convertedData[33] = LaplaceIt(NordenixChannelOrderViewAB.Fz, new[] { NordenixChannelOrderViewAB.Fpz, NordenixChannelOrderViewAB.F3, NordenixChannelOrderViewAB.F4, NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.FC2 });
+            convertedData[34] = LaplaceIt(NordenixChannelOrderViewAB.Cz, new[] { NordenixChannelOrderViewAB.FC1, NordenixChannelOrderViewAB.FC2, NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.CP2 });
+            convertedData[35] = LaplaceIt(NordenixChannelOrderViewAB.Pz, new[] { NordenixChannelOrderViewAB.CP1, NordenixChannelOrderViewAB.CP2, NordenixChannelOrderViewAB.P3, NordenixChannelOrderViewAB.P4, NordenixChannelOrderViewAB.Oz });
             // OZ has only three neighbours, so PZ, O1 and O2 each carry one third of the weight.
-            convertedData[36] = LaplaceIt(NordenixChannelOrderViewAB.OZ, new[] { NordenixChannelOrderViewAB.PZ, NordenixChannelOrderViewAB.O1, NordenixChannelOrderViewAB.O2 });
+            convertedData[36] = LaplaceIt(NordenixChannelOrderViewAB.Oz, new[] { NordenixChannelOrderViewAB.Pz, NordenixChannelOrderViewAB.O1, NordenixChannelOrderViewAB.O2 });
         }
 
         #endregion
@@ -363,7 +363,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 case ChannelViewType.ViewB:
                     _montageForViewB(originalData, convertedData);
                     return;
-                case ChannelViewType.ViewAB:
+                case ChannelViewType.ViewAAndB:
                     _montageForViewAB(originalData, convertedData);
                     return;
                 default:

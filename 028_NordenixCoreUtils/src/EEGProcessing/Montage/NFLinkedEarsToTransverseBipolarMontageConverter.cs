@@ -24,13 +24,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.Channel21:
+                case ChannelViewType.ViewA:
                     return 17;
 
-                case ChannelViewType.Channel14Q21:
+                case ChannelViewType.ViewB:
                     return 14;
 
-                case ChannelViewType.Channel38:
+                case ChannelViewType.ViewAAndB:
                     return 30;
 
                 default:
@@ -48,10 +48,10 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             switch (outputSetting.OutputView)
             {
-                case ChannelViewType.Channel21:
+                case ChannelViewType.ViewA:
                     // IncludeHR is forced off so that the mapped array holds EEG channels only.
                     // The HR value is copied separately by Convert.
-                    var chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.Channel21, IncludeHR = false });
+                    var chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.ViewA, IncludeHR = false });
                     convertedData[0] = chs[0] - chs[16]; // Fp1 -  Fz;
                     convertedData[1] = chs[16] - chs[1]; //  Fz - Fp2;
 
@@ -77,8 +77,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     convertedData[16] = chs[9] - chs[15]; // O2 -  T6;
                     break;
 
-                case ChannelViewType.Channel14Q21:
-                    chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.Channel14Q21, IncludeHR = false });
+                case ChannelViewType.ViewB:
+                    chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.ViewB, IncludeHR = false });
                     convertedData[0] = chs[0] - chs[16]; // AF3 -  Fpz;
                     convertedData[1] = chs[16] - chs[1]; //  Fpz - AF4;
 
@@ -99,8 +99,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
                     break;
 
-                case ChannelViewType.Channel38:
-                    chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.Channel38, IncludeHR = false });
+                case ChannelViewType.ViewAAndB:
+                    chs = ChannelMapInfo.Map(originalData, new MontageOutputSetting { OutputView = ChannelViewType.ViewAAndB, IncludeHR = false });
                     convertedData[0] = chs[0] - chs[33]; // Fp1 -  Fz;
                     convertedData[1] = chs[33] - chs[1]; //  Fz - Fp2;
 
@@ -135,7 +135,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                     convertedData[25] = chs[13] - chs[27]; // P4 -  T6;
 
                     // Outputs 26 to 29 use indexes from 14 to 36. These must stay inside the
-                    // length of the array that Map returns for Channel38.
+                    // length of the array that Map returns for ViewAAndB.
                     convertedData[26] = chs[14] - chs[36]; // PO3 -  Oz;
                     convertedData[27] = chs[36] - chs[15]; // Oz -  PO4;
 
@@ -161,7 +161,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             // it throws InvalidOperationException.
             var labels = new Dictionary<int, string>(); ;
 
-            if (outputSetting.OutputView == ChannelViewType.Channel21)
+            if (outputSetting.OutputView == ChannelViewType.ViewA)
             {
                 labels = new Dictionary<int, string>()
                 {
@@ -185,7 +185,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 };
             }
 
-            if (outputSetting.OutputView == ChannelViewType.Channel14Q21)
+            if (outputSetting.OutputView == ChannelViewType.ViewB)
             {
                 labels = new Dictionary<int, string>()
                 {
@@ -206,7 +206,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 };
             }
 
-            if (outputSetting.OutputView == ChannelViewType.Channel38)
+            if (outputSetting.OutputView == ChannelViewType.ViewAAndB)
             {
                 labels = new Dictionary<int, string>()
                 {
@@ -272,9 +272,9 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             int[,] subplotCoordinates;
             int numOfRows, numOfCols;
 
-            // Channel38 uses this 17-cell grid even though it has 30 outputs. Only the first 17
+            // ViewAAndB uses this 17-cell grid even though it has 30 outputs. Only the first 17
             // channels get a cell.
-            if (viewType == ChannelViewType.Channel21 || viewType == ChannelViewType.Channel38)
+            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
             {
                 // Each tile is two columns wide. The offset starts shift the first and last rows
                 // by one column to centre them, for example 2 and 4 in an 8-column grid.

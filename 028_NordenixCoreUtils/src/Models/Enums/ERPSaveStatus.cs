@@ -11,9 +11,6 @@ namespace Nordenix.CoreUtils.Models.Enums
         LoadedNotUpdated,
         LoadedUpdated,
         SavedAsTemporary,
-        NotSaved = Empty,
-        Saved = LoadedNotUpdated,
-        Modified = LoadedUpdated,
     }
 
 }

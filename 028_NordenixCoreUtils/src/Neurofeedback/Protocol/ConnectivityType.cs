@@ -8,6 +8,5 @@ namespace Nordenix.CoreUtils.Neurofeedback.Protocol
         None = 0,
         SpectralCorrelation = 1,
         PLV = 2,
-        Magnitude = SpectralCorrelation
     }
 }

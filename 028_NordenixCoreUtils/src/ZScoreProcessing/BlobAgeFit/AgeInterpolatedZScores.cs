@@ -59,10 +59,10 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit {
             int montageIndex;
             switch (montage)
             {
-                case MontageType.LinkedEar:
+                case MontageType.LinkedEars:
                     montageIndex = 0;
                     break;
-                case MontageType.Laplacian:
+                case MontageType.LaplacianMontage:
                 case MontageType.Bipolar:
                 case MontageType.BipolarLongitudinal:
                     montageIndex = 1;

@@ -18,8 +18,6 @@ namespace Nordenix.Common.License.Models.Enums
 
         NF64,
 
-        QEEG = EEG,
 
-        Feedback = Neurofeedback
     }
 }

@@ -240,7 +240,7 @@ namespace Nordenix.Suite.WPF.ViewModels.Workspaces
             // patient.
             EventAggregator.GetEvent<PatientInterComponentEvent>().Publish(new PatientInterComponentEventArgs
             {
-                EventType = PatientInterComponentEventType.ImportPatient
+                EventType = PatientInterComponentEventType.ImportPatients
             });
 
             // Reloading keeps the imported flag and note by matching on name and birth date
@@ -297,10 +297,10 @@ namespace Nordenix.Suite.WPF.ViewModels.Workspaces
         {
             // Any change to the local patient set can change which rows count as duplicates, so
             // the list is reloaded.
-            if (eventArgs.EventType == PatientInterComponentEventType.CreatePatient
-                || eventArgs.EventType == PatientInterComponentEventType.EditPatient
+            if (eventArgs.EventType == PatientInterComponentEventType.AddedPatient
+                || eventArgs.EventType == PatientInterComponentEventType.UpdatedPatient
                 || eventArgs.EventType == PatientInterComponentEventType.ExportPatient
-                || eventArgs.EventType == PatientInterComponentEventType.DeletePatient)
+                || eventArgs.EventType == PatientInterComponentEventType.DeletedPatient)
             {
                 // Cleared first, which also drops the imported flags and notes that GetPatients
                 // would otherwise carry over.

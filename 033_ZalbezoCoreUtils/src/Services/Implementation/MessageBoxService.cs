@@ -40,24 +40,24 @@ public abstract class MessageBoxService: IMessageBoxService
 
     public void ShowError(string message)
     {
-        ShowMessage(message, "Error", CustomDialogIcons.Error);
+        ShowMessage(message, "Error", CustomDialogIcons.Stop);
     }
 
     public void ShowError(string message, string caption)
     {
-        ShowMessage(message, caption, CustomDialogIcons.Error);
+        ShowMessage(message, caption, CustomDialogIcons.Stop);
     }
 
     public void ShowErrorHyperlink(string message, string caption, string hyperlinkText, string hyperlinkUri)
     {
-        ShowMessage(message, caption, hyperlinkText, hyperlinkUri, CustomDialogIcons.Error);
+        ShowMessage(message, caption, hyperlinkText, hyperlinkUri, CustomDialogIcons.Stop);
     }
 
     public void ShowErrorHyperlink(string message, string caption, string hyperlinkText, string hyperlinkUri,
         double width, double height)
     {
         ShowMessage(message, caption, hyperlinkText, hyperlinkUri, width, height,
-            CustomDialogIcons.Error);
+            CustomDialogIcons.Stop);
     }
 
     public void ShowInformation(string message)
@@ -149,28 +149,28 @@ public abstract class MessageBoxService: IMessageBoxService
 
     public CustomDialogResults ShowOkCancel(string message, CustomDialogIcons icon)
     {
-        return ShowQuestionWithButton(message, icon, CustomDialogButtons.OkCancel);
+        return ShowQuestionWithButton(message, icon, CustomDialogButtons.OKCancel);
     }
 
     public CustomDialogResults ShowOkCancel(string message, string caption, CustomDialogIcons icon)
     {
-        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OkCancel);
+        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OKCancel);
     }
 
     public CustomDialogResults ShowOkCancel(string message, string caption, CustomDialogIcons icon, string[] labels)
     {
-        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OkCancel, labels);
+        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OKCancel, labels);
     }
 
     public CustomDialogResults ShowOkCancel(string message, string caption, CustomDialogIcons icon, string[] labels,
         double width, double height)
     {
-        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OkCancel, labels, width,
+        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OKCancel, labels, width,
             height);
     }
 
     public CustomDialogResults ShowOkCancel(string message, string caption, CustomDialogIcons icon, CustomDialogResults defaultResult)
     {
-        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OkCancel, defaultResult);
+        return ShowQuestionWithButton(message, caption, icon, CustomDialogButtons.OKCancel, defaultResult);
     }
 }

@@ -510,7 +510,7 @@ public class PopupMessageBoxViewModel : BaseViewModel
                     CustomDialogIcons.Information => Path.GetFullPath("AppData/Icons/Information.png"),
                     CustomDialogIcons.Question => Path.GetFullPath("AppData/Icons/Question.png"),
                     CustomDialogIcons.Stop => Path.GetFullPath("AppData/Icons/Stop.png"),
-                    CustomDialogIcons.Warn => Path.GetFullPath("AppData/Icons/Warn.png"),
+                    CustomDialogIcons.Warning => Path.GetFullPath("AppData/Icons/Warn.png"),
                     _ => Path.GetFullPath("AppData/Icons/Information.png")
                 };
             }
@@ -523,8 +523,8 @@ public class PopupMessageBoxViewModel : BaseViewModel
         {
             get
             {
-                if (Button == CustomDialogButtons.Yes_No ||
-                    Button == CustomDialogButtons.Yes_No_Cancel)
+                if (Button == CustomDialogButtons.YesNo ||
+                    Button == CustomDialogButtons.YesNoCancel)
                     return true;
                 else
                     return false;
@@ -539,8 +539,8 @@ public class PopupMessageBoxViewModel : BaseViewModel
         {
             get
             {
-                if (Button == CustomDialogButtons.Ok ||
-                    Button == CustomDialogButtons.Ok_Cancel)
+                if (Button == CustomDialogButtons.OK ||
+                    Button == CustomDialogButtons.OKCancel)
                     return true;
                 else
                     return false;
@@ -554,8 +554,8 @@ public class PopupMessageBoxViewModel : BaseViewModel
         {
             get
             {
-                if (Button == CustomDialogButtons.Yes_No_Cancel ||
-                    Button == CustomDialogButtons.Ok_Cancel)
+                if (Button == CustomDialogButtons.YesNoCancel ||
+                    Button == CustomDialogButtons.OKCancel)
                     return true;
                 else
                     return false;
@@ -616,7 +616,7 @@ public class PopupMessageBoxViewModel : BaseViewModel
         private void _executeOkCommand()
         {
 	        CanClose = true;
-	        Result = CustomDialogResults.Ok;
+	        Result = CustomDialogResults.OK;
             CloseAction();
         }
 

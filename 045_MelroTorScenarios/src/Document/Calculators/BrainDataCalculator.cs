@@ -188,7 +188,7 @@ public class BrainDataCalculator
             var options = new PowerBasedSpectralVariableCalculationOptions()
             {
                 UseTimeDomainDataForPowerCalculation = true,
-                VariableType = PowerSpectralVariableType.AbsolutePower,
+                VariableType = PowerSpectralVariableType.AbsoluteBandPower,
                 TimeDomainData = allBrodMans.GetRowsAsList([0]),
                 PowerSpectrum = null,
             };

@@ -245,7 +245,7 @@ public class PowerAnalysisCalculator
         }
 
         // Heart-rate data is kept only for the Laplacian raw montage view.
-        var seazonedData = _documentAdapter.GetSeazonedData(includeHR: seazonedDataOpt.MontageSettings.OutputSetting.OutputView == ChannelViewType.LaplacianMontageRawData);
+        var seazonedData = _documentAdapter.GetSeazonedData(includeHR: seazonedDataOpt.MontageSettings.OutputSetting.OutputView == ChannelViewType.ViewRaw);
 
         PowerAnalysis powerAnalysis;
         SpectrumsForZScore zscoreSpectrums;

@@ -119,9 +119,9 @@ namespace Nordenix.Common.WPF.Models.ViewManagers.Base
 
             return new Dictionary<ChannelViewType, bool>()
             {
-                { ChannelViewType.View19A, _channelMapInfo?.Map19A != null},
-                { ChannelViewType.View18B, _channelMapInfo?.Map18B != null},
-                { ChannelViewType.ViewQ21, _channelMapInfo?.Map37 != null}
+                { ChannelViewType.ViewA, _channelMapInfo?.Map19A != null},
+                { ChannelViewType.ViewB, _channelMapInfo?.Map18B != null},
+                { ChannelViewType.ViewAAndB, _channelMapInfo?.Map37 != null}
             };
         }
         #endregion
@@ -299,7 +299,7 @@ namespace Nordenix.Common.WPF.Models.ViewManagers.Base
                 return false;
             }
 
-            if (MontageOptions.OutputSetting.OutputView != ChannelViewType.View19A)
+            if (MontageOptions.OutputSetting.OutputView != ChannelViewType.ViewA)
             {
                 informationText = "Please switch to View-A to view the Z-Scores.";
                 return false;

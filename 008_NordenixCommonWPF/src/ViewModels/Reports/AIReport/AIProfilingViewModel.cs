@@ -974,9 +974,9 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
                         File.Copy(_erpFilePath, erpUploadPath);
                         var erpSessionData = erpDataController.OpenERPData(erpUploadPath);
                         // Task statuses on the uploaded ERP copy are forced to Completed.
-                        erpSessionData.AudioTaskStatus = TaskRunStatus.Completed;
-                        erpSessionData.VisualTaskStatus = TaskRunStatus.Completed;
-                        erpSessionData.MixedTaskStatus = TaskRunStatus.Completed;
+                        erpSessionData.AudioTaskStatus = TaskRunStatus.CarriedOutLoaded;
+                        erpSessionData.VisualTaskStatus = TaskRunStatus.CarriedOutLoaded;
+                        erpSessionData.MixedTaskStatus = TaskRunStatus.CarriedOutLoaded;
 
                         List<ERPModalityInfo> modalityResults = null;
                         var taskType = string.Empty;
@@ -1037,7 +1037,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
                                     case ERPModalityResult.Correct:
                                         correctCount++;
                                         break;
-                                    case ERPModalityResult.Wrong:
+                                    case ERPModalityResult.False:
                                         wrongCount++;
                                         break;
                                     case ERPModalityResult.Missed:

@@ -462,7 +462,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
                     }
 
                     // Any ERP task type other than Audio or Mixed maps to Visual here.
-                    var taskType = selectedErpTaskType == ERPTaskType.Audio ? TaskType.Audio
+                    var taskType = selectedErpTaskType == ERPTaskType.Audio ? TaskType.Auditory
                                         : selectedErpTaskType == ERPTaskType.Mixed ? TaskType.Mixed
                                         : TaskType.Visual;
 
@@ -568,9 +568,9 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
                             var erpData = erpDataController.OpenERPData(destPath);
                             // All three ERP task statuses are forced to Corrected on the uploaded
                             // copy, whatever their state in the source file.
-                            erpData.AudioTaskStatus = TaskRunStatus.Corrected;
-                            erpData.VisualTaskStatus = TaskRunStatus.Corrected;
-                            erpData.MixedTaskStatus = TaskRunStatus.Corrected;
+                            erpData.AudioTaskStatus = TaskRunStatus.CarriedOutLoaded;
+                            erpData.VisualTaskStatus = TaskRunStatus.CarriedOutLoaded;
+                            erpData.MixedTaskStatus = TaskRunStatus.CarriedOutLoaded;
                             erpData.RemovePHI();
                             erpData.AddDiagnosis(diagnoses);
                             erpDataController.SaveERPData(destPath, erpData);

@@ -65,13 +65,13 @@ namespace Nordenix.Feedback.Models.ViewManagers.Base
 
         private void _raiseNewStateArrivedEvent(object sender, NewStateArgs e)
         {
-            if (e.NewState == NFBState.Measurement)
+            if (e.NewState == NFBState.FeedbackRecording)
             {
                 FeedbackSamplingRate = FeedbackRecordingService.GetFeedbackSamplingRate();
                 FeedbackSamplingRateChangedEvent?.Invoke(null, FeedbackSamplingRate);
             }
 
-            if (e.NewState == NFBState.LoadedProtocol)            
+            if (e.NewState == NFBState.ReadyForFeedback)            
                 if (e.Data is ProtocolRanges ranges) ProtocolRanges = ranges;            
              
             NewStateArrivedEvent?.Invoke(sender, e);

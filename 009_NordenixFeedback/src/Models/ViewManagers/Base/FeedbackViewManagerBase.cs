@@ -47,7 +47,7 @@ namespace Nordenix.Feedback.Models.ViewManagers.Base
         {
             _feedbackAppService.SetSessionMode(sessionMode);
             if (sessionMode == SessionMode.OpenSession)
-                SetFeedbackEEGSessionType(FeedbackEEGSessionType.Saved);
+                SetFeedbackEEGSessionType(FeedbackEEGSessionType.Session);
         }
 
         public SessionMode GetSessionMode()
@@ -85,7 +85,7 @@ namespace Nordenix.Feedback.Models.ViewManagers.Base
 
         private void _raiseNewStateArrivedEvent(object sender, NewStateArgs e)
         {
-            if (e.NewState == NFBState.Measurement)
+            if (e.NewState == NFBState.FeedbackRecording)
             {
                 FeedbackSamplingRate = FeedbackRecordingService.GetFeedbackSamplingRate();
                 FeedbackSamplingRateChangedEvent?.Invoke(null, FeedbackSamplingRate);

@@ -68,7 +68,7 @@ namespace Nordenix.Feedback.ViewModels.MeasureBaseViewModels.CoherenceMeasureVie
 
             // Magnitude is the starting connectivity type; Load overwrites it with the stored
             // value.
-            SelectedConnectivityType = ConnectivityType.Magnitude;
+            SelectedConnectivityType = ConnectivityType.SpectralCorrelation;
             SetComboboxPairItems(MeasureItemList.GetItemList());
         }
 

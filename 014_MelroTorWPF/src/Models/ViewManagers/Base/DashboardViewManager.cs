@@ -110,7 +110,7 @@ namespace MelroTor.WPF.Models.ViewManagers.Base
                     Name = marker.Name,
                     Start = x.Start,
                     LabelIndex = x.LabelIndex,
-                    MarkerType = marker.Type == 1 ? MarkerType.RangeMarker : MarkerType.PointMarker
+                    MarkerType = marker.Type == 1 ? MarkerType.Interval : MarkerType.Event
                 });
             });
             return annotationDtos;
@@ -179,7 +179,7 @@ namespace MelroTor.WPF.Models.ViewManagers.Base
             {
                 Abbreviation = x.Abbreviation,
                 Color = x.Color,
-                MarkerType = x.Type == 0 ? MarkerType.PointMarker : MarkerType.RangeMarker,
+                MarkerType = x.Type == 0 ? MarkerType.Event : MarkerType.Interval,
                 Name = x.Name
             }).ToList();
         }
@@ -199,7 +199,7 @@ namespace MelroTor.WPF.Models.ViewManagers.Base
                     Abbreviation = x.Abbreviation,
                     Color = x.Color,
                     Name = x.Name,
-                    Type = x.MarkerType == MarkerType.RangeMarker ? 1 : 0
+                    Type = x.MarkerType == MarkerType.Interval ? 1 : 0
                 });
             });
 

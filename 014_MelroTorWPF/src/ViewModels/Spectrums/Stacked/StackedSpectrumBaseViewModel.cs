@@ -248,7 +248,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 			try
 			{
 				bool isRawView = ViewManager.MontageOptions.OutputSetting.OutputView ==
-				                 ChannelViewType.RawData;
+				                 ChannelViewType.ViewRaw;
 				// Raw data is shown only with no montage; otherwise no channels are built.
 				bool isNoAvailability = isRawView 
 				                        && ViewManager.MontageOptions.MontageType != MontageType.NoMontage;

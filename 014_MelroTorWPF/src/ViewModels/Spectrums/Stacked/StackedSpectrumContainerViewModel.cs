@@ -32,7 +32,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 		{
 			base.OnCommonInterComponentEvent(eventArgs);
 
-			if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleUpdate)
+			if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleUpdated)
 			{
 				var dto = (ChartStyleDto)eventArgs.Data;
 				// A style change goes to both views, so switching between them keeps one style.
@@ -45,7 +45,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 		{
 			// Only the raw-data view depends on the montage type; every other view is always
 			// reported as available.
-			if (ViewManager.MontageOptions.OutputSetting.OutputView == ChannelViewType.RawData)
+			if (ViewManager.MontageOptions.OutputSetting.OutputView == ChannelViewType.ViewRaw)
 			{
 				IsAvailableForMontageTypeSelection = MontageHelper.IsViewRawAvailable(ViewManager.MontageOptions.MontageType);
 			}

@@ -205,8 +205,8 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
             UpdateChannelNames();
             UpdateAxis(axis);
 
-            var multiChannelsOfDoubles = ViewManager.MontageOptions.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.Euclidean_2D ?
-                Nordenix.Common.CascadeProcessing.NFChannelMapInfo.GetViewFromView(spectrum.Powers, Nordenix.Common.CascadeProcessing.ChannelViewType.Euclidean_2D, Nordenix.Common.CascadeProcessing.ChannelViewType.Native, ViewManager.MontageOptions.MontageType)
+            var multiChannelsOfDoubles = ViewManager.MontageOptions.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.ViewAAndB ?
+                Nordenix.Common.CascadeProcessing.NFChannelMapInfo.GetViewFromView(spectrum.Powers, Nordenix.Common.CascadeProcessing.ChannelViewType.ViewAAndB, Nordenix.Common.CascadeProcessing.ChannelViewType.ViewA, ViewManager.MontageOptions.MontageType)
                 : spectrum.Powers;
 
             var spectrumLength = multiChannelsOfDoubles.Count;

@@ -213,8 +213,8 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
                 return;
             }
 
-            var multiChannelsOfDoubles = montage.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.Euclidean_2D ?
-                Nordenix.Common.CascadeProcessing.NFChannelMapInfo.GetViewFromView(spectrum.Power, Nordenix.Common.CascadeProcessing.ChannelViewType.Euclidean_2D, Nordenix.Common.CascadeProcessing.ChannelViewType.Native, montage.MontageType)
+            var multiChannelsOfDoubles = montage.OutputSetting.OutputView == Nordenix.Common.CascadeProcessing.ChannelViewType.ViewAAndB ?
+                Nordenix.Common.CascadeProcessing.NFChannelMapInfo.GetViewFromView(spectrum.Power, Nordenix.Common.CascadeProcessing.ChannelViewType.ViewAAndB, Nordenix.Common.CascadeProcessing.ChannelViewType.ViewA, montage.MontageType)
                 : spectrum.Power;
 
             FeedData(multiChannelsOfDoubles, true);

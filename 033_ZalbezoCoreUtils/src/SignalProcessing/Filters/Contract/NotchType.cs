@@ -15,11 +15,5 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.Contract
 
         [Description("60 Hz")]
         Notch60Hz,
-        V60 = Notch60Hz,
-        PowerLineNotch = Notch60Hz,
-        Automatic = PowerLineNotch,
-        Lp = None,
-        Off = None,
-        NotchOff = None
     }
 }
