@@ -1,8 +1,9 @@
-// Stand-in for Syncfusion.UI.Xaml.Grid (SfDataGrid): a plain grid over its items, with the selection and
-// cell events that the views handle; row 0 is the header row.
+// Stand-in for Syncfusion.UI.Xaml.Grid (SfDataGrid): a plain grid over its items that draws no rows or cells,
+// with the selection and cell events that the views handle and the columns that they add; row 0 is the header row.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -35,6 +36,15 @@ namespace Syncfusion.UI.Xaml.Grid
         public object Record { get; set; }
     }
 
+    /// <summary>A column of the grid.</summary>
+    public abstract class GridColumn { }
+
+    /// <summary>A column whose cells show CellTemplate, bound to the cell's DataContextHelper (its Record is the row's item).</summary>
+    public class GridTemplateColumn : GridColumn
+    {
+        public DataTemplate CellTemplate { get; set; }
+    }
+
     /// <summary>The records that the grid shows.</summary>
     public class GridView
     {
@@ -65,6 +75,9 @@ namespace Syncfusion.UI.Xaml.Grid
         }
 
         public GridView View { get; }
+
+        /// <summary>The columns that the view adds to the grid.</summary>
+        public ObservableCollection<GridColumn> Columns { get; } = new ObservableCollection<GridColumn>();
 
         public int SelectedIndex
         {
@@ -102,7 +115,7 @@ namespace Syncfusion.UI.Xaml.Grid
 
 namespace Syncfusion.UI.Xaml.Grid.Cells
 {
-    /// <summary>What a grid cell's template is bound to: the row's record.</summary>
+    /// <summary>What a template column's cell is bound to: Record is the row's item.</summary>
     public class DataContextHelper
     {
         public object Record { get; set; }
