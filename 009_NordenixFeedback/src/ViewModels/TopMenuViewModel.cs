@@ -98,6 +98,7 @@ namespace Nordenix.Feedback.ViewModels
             _toolbarsManager = ContainerLocator.Current.Resolve<FeedbackToolbarsManager>();
             _settingsService = ContainerLocator.Current.Resolve<ICommonSettingsService>();
             _busyIndicatorService = ContainerLocator.Current.Resolve<IBusyIndicatorService>();
+            _licenseService = ContainerLocator.Current.Resolve<ILicenseService>();
 
             ResetLayoutCommand = new DelegateCommand(ResetLayoutCommandHandler);
             NavigateCommand = new DelegateCommand<string>(Navigate);
