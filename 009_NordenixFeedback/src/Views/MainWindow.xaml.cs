@@ -32,13 +32,10 @@ namespace Nordenix.Feedback.Views
             (DataContext as MainWindowViewModel)?.OnLoadedCommand?.Execute();
         }
 
-        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
-        {
-            (DataContext as MainWindowViewModel)?.OnClosingCommand?.Execute();
-        }
-
         private void Window_Closed(object sender, EventArgs e)
         {
+            // Runs once the window has closed, after the top menu's closing checks let it close.
+            (DataContext as MainWindowViewModel)?.OnClosingCommand?.Execute();
             App.ApplicationCloses();
             // Force-ends the process, stopping any remaining windows or foreground threads.
             Environment.Exit(0);
