@@ -15,6 +15,20 @@ namespace Nordenix.Common.WPF.Views.Reports
         }
 
         /// <summary>
+        /// Shows the view model's chosen neurofeedback types (an edited entry's) as selected; the
+        /// mirror below is detached meanwhile, so they are not added to the view model twice.
+        /// </summary>
+        private void NeurofeedbackTypes_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (this.DataContext is ClinicianFeedbackEntryViewModel viewModel)
+            {
+                NeurofeedbackTypes.SelectionChanged -= NeurofeedbackTypes_SelectionChanged;
+                foreach (MeasureType type in viewModel.SelectedNeurofeedbackTypes) NeurofeedbackTypes.SelectedItems.Add(type);
+                NeurofeedbackTypes.SelectionChanged += NeurofeedbackTypes_SelectionChanged;
+            }
+        }
+
+        /// <summary>
         /// Mirrors the list's selection into the view model's chosen neurofeedback types.
         /// </summary>
         private void NeurofeedbackTypes_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
