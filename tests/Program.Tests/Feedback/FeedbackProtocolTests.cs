@@ -2,12 +2,17 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Nordenix.Common.Scenarios.Implementations;
 using Nordenix.CoreUtils.Neurofeedback;
 using Nordenix.CoreUtils.Neurofeedback.Protocol;
 using Nordenix.Feedback.Controllers;
 using Nordenix.Feedback.Models.Enums;
+using Nordenix.Feedback.ViewModels.MeasureBaseViewModels;
+using Nordenix.Feedback.ViewModels.MeasureBaseViewModels.BandPowerViewModels;
+using Nordenix.Feedback.ViewModels.MeasureBaseViewModels.CoherenceMeasureViewModels;
+using Nordenix.Feedback.ViewModels.MeasureBaseViewModels.PowerRatioBandSelectionViewModels;
 using Xunit;
 using static Program.Tests.Feedback.FeedbackSessionTests;
 
@@ -164,6 +169,28 @@ namespace Program.Tests.Feedback
             {
                 service.DisposeNFBController();
                 Directory.Delete(sessionFolder, true);
+            }
+        }
+
+        /// <summary>
+        /// The measure window's Info button starts the page that each measure view model names from
+        /// the working folder, the program's own (App sets it), with no guard: each page ships there.
+        /// </summary>
+        [Fact]
+        public void EachMeasureViewModelsInformationPageShipsBesideTheProgram()
+        {
+            // The measure window's templates.
+            var measures = new[]
+            {
+                typeof(SurfaceBandPowerSelectionViewModel), typeof(SurfacePowerRatioBandSelectionViewModel),
+                typeof(SurfaceCoherenceMeasureViewModel), typeof(SurfaceSlowActivityViewModel),
+                typeof(SourceBandPowerSelectionViewModel), typeof(SourcePowerRatioBandSelectionViewModel),
+                typeof(SourceCoherenceMeasureViewModel), typeof(SourceSlowActivityViewModel), typeof(PACMeasureViewModel)
+            };
+            foreach (var type in measures)
+            {
+                var page = ((MeasureBaseViewModel)RuntimeHelpers.GetUninitializedObject(type)).InfoPath;
+                Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, page)), page);
             }
         }
     }
