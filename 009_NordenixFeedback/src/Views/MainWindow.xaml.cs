@@ -24,14 +24,6 @@ namespace Nordenix.Feedback.Views
 
         }
 
-        /// <summary>
-        /// The view model's load and closing commands run from the window's own events.
-        /// </summary>
-        private void Window_Loaded(object sender, RoutedEventArgs e)
-        {
-            (DataContext as MainWindowViewModel)?.OnLoadedCommand?.Execute();
-        }
-
         private void Window_Closed(object sender, EventArgs e)
         {
             // Runs once the window has closed, after the top menu's closing checks let it close.
