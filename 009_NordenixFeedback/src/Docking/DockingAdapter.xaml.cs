@@ -376,7 +376,7 @@ namespace Nordenix.Feedback.Docking
         #region Adaded from DockingLayout
         /// <summary>
         /// Creates the page for this view model type if needed and activates it.
-        /// DockingLayoutUpdateEnded is published on every path that does not cancel or throw.
+        /// NavigationComplete is published on every path that does not cancel or throw.
         /// </summary>
         public void Navigate(Type type){
     

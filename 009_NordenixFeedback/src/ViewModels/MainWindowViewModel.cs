@@ -93,7 +93,7 @@ namespace Nordenix.Feedback.ViewModels
             _deviceService = deviceService;
             _appService = appService;
 
-            // Handlers run on the UI thread because the ClosingApp handler shuts the process down
+            // Handlers run on the UI thread because the CloseApp handler shuts the process down
             // from here.
             _eventAggregator.GetEvent<CommonInterComponentEvent>().Subscribe(_commonInterComponentEventSubscription, ThreadOption.UIThread);
 

@@ -76,7 +76,7 @@ namespace Nordenix.Feedback.ViewModels
         public bool IsPlaying => ViewManager.IsPlaying;
 
         /// <summary>
-        /// Reset layout is disabled while the state is Initialized.
+        /// Reset layout is disabled while the state is SettingSourceInfo.
         /// </summary>
         public bool IsResetLayoutEnabled => ViewManager.GetCurrentNFBState() != NFBState.SettingSourceInfo;
 
@@ -273,14 +273,14 @@ namespace Nordenix.Feedback.ViewModels
                 return;
             }
 
-            // Relies on the enum order: any state below Initialized disables saving.
+            // Relies on the enum order: any state below SettingSourceInfo disables saving.
             if (newStateArgs.NewState < NFBState.SettingSourceInfo)
             {
                 IsSaveEnabled = false;
             }
 
-            // The Initialized to Ready transition is where channels become available, so other
-            // components are told once at that point.
+            // The SettingSourceInfo to ReadyForBaseline transition is where channels become
+            // available, so other components are told once at that point.
             if (newStateArgs.OldState == NFBState.SettingSourceInfo && newStateArgs.NewState == NFBState.ReadyForBaseline)
             {
                 FeedbackPrismHelper.PublishFeedbackInterComponentEvent(EventAggregator,
@@ -289,8 +289,8 @@ namespace Nordenix.Feedback.ViewModels
 
             if (newStateArgs.NewState == NFBState.Done)
             {
-                // Reaching Stop from Play means new data was recorded. Any other route into Stop,
-                // such as stopping before playing, has nothing to save.
+                // Reaching Done from FeedbackRecording means new data was recorded. Any other
+                // route into Done, such as stopping before playing, has nothing to save.
                 if (newStateArgs.OldState == NFBState.FeedbackRecording)
                 {
                     IsSaveEnabled = true;

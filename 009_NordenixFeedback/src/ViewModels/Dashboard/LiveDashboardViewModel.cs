@@ -1280,7 +1280,7 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
                     return;
                 }
                 // Recalculation sets IsRecalculating instead of IsBaselinePlaying; both are
-                // cleared when the state returns to IdleReady.
+                // cleared when the state returns to ReadyForFeedback.
                 if (useExistingBaseline)
                 {
                     IsRecalculating = true;

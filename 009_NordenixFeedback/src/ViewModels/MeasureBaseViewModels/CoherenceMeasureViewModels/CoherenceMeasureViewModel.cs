@@ -66,8 +66,8 @@ namespace Nordenix.Feedback.ViewModels.MeasureBaseViewModels.CoherenceMeasureVie
                     HeadMapControlViewModel.DrawLine(pair.Element1, pair.Element2);
                 } };
 
-            // Magnitude is the starting connectivity type; Load overwrites it with the stored
-            // value.
+            // SpectralCorrelation is the starting connectivity type; Load overwrites it with
+            // the stored value.
             SelectedConnectivityType = ConnectivityType.SpectralCorrelation;
             SetComboboxPairItems(MeasureItemList.GetItemList());
         }
