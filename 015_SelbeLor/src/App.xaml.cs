@@ -15,7 +15,6 @@ using Nordenix.Common.Scenarios.Implementations;
 using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.WPF.Interfaces;
 using Nordenix.Common.WPF.Services;
-using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.Devices;
 using MelroTor.Persistence;
 using MelroTor.Persistence.Initializers;

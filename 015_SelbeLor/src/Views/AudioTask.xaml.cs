@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
+using SelbeLor.Helper;
 using SelbeLor.ViewModels;
 
 namespace SelbeLor.Views
@@ -9,6 +10,14 @@ namespace SelbeLor.Views
         public AudioTask()
         {
             InitializeComponent();
+            // As on the visual and mixed pages: the page takes the keyboard focus and its children
+            // don't, so the response key reaches UserControl_PreviewKeyDown.
+            Loaded += (s, e) =>
+            {
+                Focusable = true;
+                Keyboard.Focus(this);
+                FocusHelper.DisableFocusRecursive(this);
+            };
         }
 
         private void UserControl_PreviewKeyDown(object sender, KeyEventArgs e)
