@@ -119,8 +119,8 @@ namespace SelbeLor.Services
         {
             get
             {
-                // Unlike CanSave, SavedAsTemporary alone does not allow Save As; only Modified, or
-                // Saved with at least one task holding unsaved data, does.
+                // Unlike CanSave, SavedAsTemporary alone does not allow Save As; only LoadedUpdated, or
+                // LoadedNotUpdated with at least one task holding unsaved data, does.
                 if (_sessionData.SubjectInfoStatus == ERPSaveStatus.New)
                 {
                     return false;
@@ -173,7 +173,7 @@ namespace SelbeLor.Services
                 if (!IsLicenseActivated)
                     return false;
 
-                // Expired marks a task run without an active licence; such runs are never
+                // CarriedOutWithoutLicence marks a task run without an active licence; such runs are never
                 // exportable, and the licence is checked again here at export time.
                 return _sessionData.AudioTaskStatus != TaskRunStatus.NotCarriedOut &&
                        _sessionData.AudioTaskStatus != TaskRunStatus.CarriedOutWithoutLicence;
@@ -247,7 +247,7 @@ namespace SelbeLor.Services
 
         /// <summary>
         /// A task without a summary in the file is treated as never run; a task that has a summary
-        /// but reads NotRun is shown as saved and unprocessed.
+        /// but reads NotCarriedOut is shown as CarriedOutLoaded.
         /// </summary>
         private TaskRunStatus _getTaskStatusLoading(bool isTaskSummaryNull, TaskRunStatus currentStatus)
         {
@@ -260,7 +260,7 @@ namespace SelbeLor.Services
 
         public void SaveSessionToFile(bool isSaveAs, string filePath)
         {
-            // The copy is what gets written: Expired runs lose their summaries so they never reach
+            // The copy is what gets written: CarriedOutWithoutLicence runs lose their summaries so they never reach
             // the file, while the live session keeps them. Patient data and summaries are the same
             // object references, so the video path rewrite below also changes the live summaries.
             var sessionDataCopy = new SessionData
@@ -425,7 +425,7 @@ namespace SelbeLor.Services
                 (taskType == ERPTaskType.Mixed && CanExportMixedTask))
             {
                 var taskSummary = GetTaskSummary(taskType);
-                // Passing the gate means the status is neither NotRun nor Expired, so the summary
+                // Passing the gate means the status is neither NotCarriedOut nor CarriedOutWithoutLicence, so the summary
                 // is expected to be set.
                 _dataController.ExportModalities(taskSummary.TaskData.ModalityResults, filefullpath);
             }
@@ -497,7 +497,7 @@ namespace SelbeLor.Services
 
         private TaskRunStatus ChangeStatusAfterTaskRun(TaskRunStatus current)
         {
-            // Without an active licence every new run becomes Expired whatever came before, so it
+            // Without an active licence every new run becomes CarriedOutWithoutLicence whatever came before, so it
             // can be neither saved with data nor exported.
             if (!IsLicenseActivated)
             {
@@ -594,7 +594,7 @@ namespace SelbeLor.Services
             _sessionData.PatientInformation.PatientId = patientDto.Id;
             _sessionData.PatientInformation.TreatmentPlan = patientDto.TreatmentPlan;
             
-            // Saved becomes Modified and New becomes SavedAsTemporary; the two checks cannot chain
+            // LoadedNotUpdated becomes LoadedUpdated and New becomes SavedAsTemporary; the two checks cannot chain
             // because neither result matches the other test.
             if (_sessionData.SubjectInfoStatus == ERPSaveStatus.LoadedNotUpdated)
             {

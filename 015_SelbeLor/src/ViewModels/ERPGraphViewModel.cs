@@ -451,7 +451,7 @@ namespace SelbeLor.ViewModels
             var hasMap37 = _channelMapInfo.Map37 != null;
             var hasMap19 = _channelMapInfo.Map19A != null;
 
-            // The order of the Insert calls matters. Topographic3D starts alone, the 10-20 layout
+            // The order of the Insert calls matters. ViewRaw (3D) starts alone, the 10-20 layout
             // goes in at index 0, and the two 10-10 layouts go in at 1 and 2, ahead of 3D. With
             // both maps the list is 10-20, 10-10, 10-10-4, 3D. With only Map37 it is 3D, 10-10,
             // 10-10-4.

@@ -101,7 +101,7 @@ namespace SelbeLor.ViewModels
         void _recordingService_PlayStopStateChangedEvent(object sender, PlayStopStateEventModel e)
         {
             PlayStopState = e.NewState;
-            // Leaving Stopped means a start or resume succeeded; the control is told to show its
+            // Leaving ReadyToPlay means a start or resume succeeded; the control is told to show its
             // pause option.
             if (e.OldState == PlayStopState.ReadyToPlay)
             {
@@ -163,7 +163,7 @@ namespace SelbeLor.ViewModels
 
         /// <summary>
         /// Derived pages must override this; the base getter always throws, and PlayPauseOrResume
-        /// reads it on every start from Stopped.
+        /// reads it on every start from ReadyToPlay.
         /// </summary>
         public virtual bool IsLicenceActivated
         {
@@ -219,7 +219,7 @@ namespace SelbeLor.ViewModels
         #region Play Stop Pause
 
         /// <summary>
-        /// From Stopped, runs the license, interface and initialization checks before the service
+        /// From ReadyToPlay, runs the license, interface and initialization checks before the service
         /// is asked to start; from other states, goes straight to the service.
         /// </summary>
         public virtual void PlayPauseOrResume()

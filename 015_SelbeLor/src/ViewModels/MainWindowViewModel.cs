@@ -103,7 +103,7 @@ namespace SelbeLor.ViewModels
                 }
             }
 
-            // Any license result other than Success shuts the application down.
+            // Any license result other than Continue shuts the application down.
             var result = await _webService.CheckLicense(false);
 
             if (result != WebServiceResult.Continue)

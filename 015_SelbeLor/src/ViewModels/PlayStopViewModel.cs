@@ -76,7 +76,7 @@ namespace SelbeLor.ViewModels
 
         /// <summary>
         /// Maps each command to the label, idle flag and plot availability. Pause and Stop set the
-        /// same values, and so do Go and Resume, except that Resume also marks the controls as idle
+        /// same values, and so do StartPlaying and Resume, except that Resume also marks the controls as idle
         /// again.
         /// </summary>
         public void ChangeState(PlayStopCommand command)

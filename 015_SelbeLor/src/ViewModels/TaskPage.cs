@@ -376,7 +376,7 @@ namespace SelbeLor.ViewModels
             if (!_firstModalArrived)
             {
                 // The Cued scheme also records its period. For example, Cued with 1500 is stored
-                // as "Cued, 1500 ms".
+                // as "CuedGoNoGo, 1500 ms".
                 _taskSummary.TaskScheme = SettingsService.ERPTaskScheme == ERPTaskScheme.CuedGoNoGo ?
                     $"{ERPTaskScheme.CuedGoNoGo}, {SettingsService.StimulusPeriod} ms" :
                     $"{SettingsService.ERPTaskScheme}";
@@ -466,7 +466,7 @@ namespace SelbeLor.ViewModels
 
             // This is true for every scheme except Simple.
             IsSimpleTaskScheme = ERPTaskScheme != ERPTaskScheme.SimpleGoNoGo;
-            // The wait stimulus counts as enabled for every scheme except Standard. For Standard
+            // The wait stimulus counts as enabled for every scheme except SimpleGoNoGo. For SimpleGoNoGo
             // it follows the setting.
             IsWarningStimEnabled = ERPTaskScheme != ERPTaskScheme.SimpleGoNoGo || SettingsService.IsWarningStimEnabled;
 

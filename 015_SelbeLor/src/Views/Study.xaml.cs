@@ -731,7 +731,7 @@ public partial class Study : UserControl
     {
         if (isSuccessful is false || string.IsNullOrEmpty(filePath)) return;
         var result = _messageBoxService.ShowYesNoCancel("Data exported successfully.", "Export Successful", CustomDialogIcons.Information, new[] { "Open", "Open File Location", "Close" });
-        // The second button is "Open". It opens the file with the program associated with its
+        // The first button (Yes) is "Open". It opens the file with the program associated with its
         // extension, which is why UseShellExecute is true.
         if (result == CustomDialogResults.Yes)
         {
