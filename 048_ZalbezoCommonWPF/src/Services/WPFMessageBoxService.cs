@@ -92,7 +92,7 @@ namespace Zalbezo.Common.WPF.Services
 				case CustomDialogIcons.Exclamation:
 					result = MessageBoxImage.Exclamation;
 					break;
-				case CustomDialogIcons.MBStopImage:
+				case CustomDialogIcons.Question:
 					result = MessageBoxImage.Question;
 					break;
 				case CustomDialogIcons.Warning:
