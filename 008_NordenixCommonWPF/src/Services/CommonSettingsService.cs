@@ -2492,7 +2492,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         // reinitialize the color schema.
         if (styles == null || styles.Schemas.Any(s => s.ChartProperty.ChannelColors.Count < channelNames.Count))
         {
-            // A rebuilt model starts with no schemas and Dark selected, so both branches below add
+            // A rebuilt model starts with no schemas and Default selected, so both branches below add
             // their schemas.
             styles = new ChartStyleModel { SelectedSchemaName = ThemeType.Default.ToString() };
         }
@@ -2508,7 +2508,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
             };
         }
 
-        // Ensure the Dark schema is present; if not, add it with a white background.
+        // Ensure the Default schema is present; if not, add it with a white background.
         ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
         if (darkSchema == null)
         {
@@ -2519,7 +2519,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
             // Add the schema to the collection and update the selected schema name.
             styles.Schemas.Add(schema);
 
-            // A newly added Dark schema takes the selection away from Light.
+            // A newly added Default schema takes the selection away from Rainbow.
             if (styles.SelectedSchemaName == ThemeType.Rainbow.ToString())
             {
                 styles.SelectedSchemaName = ThemeType.Default.ToString();
@@ -2612,7 +2612,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         // already exist.
         var additionalHorizontalMarginName = additionalHorizontalMargins.ElementAt(2);
 
-        // Ensure the Dark schema is present; if not, add it with a white background.
+        // Ensure the Default schema is present; if not, add it with a white background.
         ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
         if (darkSchema == null)
         {

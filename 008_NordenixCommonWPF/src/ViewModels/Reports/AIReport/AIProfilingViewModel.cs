@@ -973,7 +973,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
                         var erpUploadPath = Path.Combine(uploadFolder, Path.GetFileName(_erpFilePath));
                         File.Copy(_erpFilePath, erpUploadPath);
                         var erpSessionData = erpDataController.OpenERPData(erpUploadPath);
-                        // Task statuses on the uploaded ERP copy are forced to Completed.
+                        // Task statuses on the uploaded ERP copy are forced to CarriedOutLoaded.
                         erpSessionData.AudioTaskStatus = TaskRunStatus.CarriedOutLoaded;
                         erpSessionData.VisualTaskStatus = TaskRunStatus.CarriedOutLoaded;
                         erpSessionData.MixedTaskStatus = TaskRunStatus.CarriedOutLoaded;

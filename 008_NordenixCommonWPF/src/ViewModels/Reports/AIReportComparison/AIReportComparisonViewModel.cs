@@ -566,7 +566,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
                         else if (file.FileType == SessionFileType.Erp)
                         {
                             var erpData = erpDataController.OpenERPData(destPath);
-                            // All three ERP task statuses are forced to Corrected on the uploaded
+                            // All three ERP task statuses are forced to CarriedOutLoaded on the uploaded
                             // copy, whatever their state in the source file.
                             erpData.AudioTaskStatus = TaskRunStatus.CarriedOutLoaded;
                             erpData.VisualTaskStatus = TaskRunStatus.CarriedOutLoaded;
