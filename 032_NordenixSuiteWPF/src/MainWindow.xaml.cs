@@ -176,7 +176,7 @@ namespace Nordenix.Suite.WPF
 
             // Runs once the window is loaded, in a fixed order: the workspace database must exist
             // before the backup service reads it, and both finish before the licence is checked. A
-            // Success status is the only path that keeps the application open.
+            // Continue status is the only path that keeps the application open.
             Loaded += async (s, e) =>
             {
                 // Open Database in case it doesn't exist.
@@ -186,7 +186,7 @@ namespace Nordenix.Suite.WPF
                 await _backupService.RunBackupIfDueAsync();
 
                 // The true argument is passed through to the web service unchanged. Every status
-                // other than Success ends in Shutdown below, including network failures.
+                // other than Continue ends in Shutdown below, including network failures.
                 var status = await _webService.CheckLicense(true);
 
                 if (status == WebServiceResult.Continue)

@@ -94,7 +94,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
                 }
             }
 
-            // When any view was newly added, All is removed and re-added so it always stays the
+            // When any view was newly added, ViewRaw is removed and re-added so it always stays the
             // last entry in the list.
             if (isViewAdded)
             {
@@ -103,7 +103,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
             }
             
             // The previous selection is kept only if it is still offered; otherwise the view falls
-            // back to All.
+            // back to ViewRaw.
             if (ChannelViewTypes.Contains(lastChannelViewType))
                 ChannelViewType = ChannelViewTypes.FirstOrDefault(cwt => cwt == lastChannelViewType);
             else
@@ -315,7 +315,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
             }
         }
 
-        // Captured before _setChannelViewTypes, which may already reset ChannelViewType to All.
+        // Captured before _setChannelViewTypes, which may already reset ChannelViewType to ViewRaw.
         var lastChannelViewType = ChannelViewType;
 
         _setChannelViewTypes(channelViewTypeVisibilities);
@@ -325,7 +325,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
         var isViewAAdded = channelViewTypeVisibilities[ChannelViewType.ViewA];
 
         // When only the single view is offered, a previous ViewB or ViewAAndB selection is moved to
-        // ViewA. This overrides the All fallback chosen just above.
+        // ViewA. This overrides the ViewRaw fallback chosen just above.
         if (!isViewABAdded && isViewAAdded)
         {
             if (lastChannelViewType == ChannelViewType.ViewB ||
@@ -343,7 +343,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
 
         _applyMontageChanges(true);
         
-        // Raised again outside the dispatcher so the binding picks up the EEG1 override, which the
+        // Raised again outside the dispatcher so the binding picks up the ViewA override, which the
         // setter skips when the value is unchanged.
         RaisePropertyChanged(nameof(ChannelViewType));
     }
