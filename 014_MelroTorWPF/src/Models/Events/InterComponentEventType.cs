@@ -42,6 +42,6 @@ namespace MelroTor.WPF.Models.Events
         UpdateHeartRateOptions,
         UpdateCombinedSpectrumOptions,
         UpdateStackedSpectrumOptions,
-        FileSaved,
+        FileSaved
     }
 }

@@ -15,6 +15,7 @@ using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.WPF.Models.Events;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Nordenix.Common.WPF.Models.ViewManagers.Base;
+using QCheckWindow = Nordenix.Common.WPF.Controls.QCheckWindow;
 namespace MelroTor.WPF.ViewModels.ToolbarTrays
 {
     /// <summary>
