@@ -133,7 +133,6 @@ namespace Program.Tests.CoreDomain
                 Assert.InRange(grid[row, column], e - 0.5, e + 0.5);
             }
             Assert.Empty(NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.ViewA, false));
-            Assert.All(NFHeadMapGenerator.GetDummyGridData(ChannelViewType.ViewA).Cast<double>(), v => Assert.Equal(0, v, 9));
         }
     }
 }

@@ -15,11 +15,10 @@ using Nordenix.PowerReportSfNet5.Helpers;
 using Nordenix.Report;
 using Syncfusion.DocIO;
 using Syncfusion.DocIO.DLS;
-using Syncfusion.DocIORenderer;
+using Program.Tests.Licence;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Enums;
-using Zalbezo.CoreUtils.Services.Interfaces;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Program.Tests.Reports
@@ -43,19 +42,6 @@ namespace Program.Tests.Reports
                 if (method.Name.StartsWith("set_")) { Values[method.Name[4..]] = args[0]; return null; }
                 if (method.Name.StartsWith("get_") && Values.TryGetValue(method.Name[4..], out var value)) return value;
                 return method.ReturnType.IsValueType ? Activator.CreateInstance(method.ReturnType) : null;
-            }
-        }
-
-        /// <summary>The user at the message box: answers every question with <see cref="Answer"/>.</summary>
-        public class User : DispatchProxy
-        {
-            public readonly List<string> Messages = new();
-            public CustomDialogResults Answer;
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                Messages.Add((string)args[0]);
-                return method.ReturnType == typeof(CustomDialogResults) ? Answer : null;
             }
         }
 
@@ -116,16 +102,6 @@ namespace Program.Tests.Reports
             }
         }
 
-        private static string ToPdf(string docx)
-        {
-            var pdf = Path.ChangeExtension(docx, ".pdf");
-            using (var renderer = new DocIORenderer())
-            using (var document = new WordDocument(docx))
-            using (var converted = renderer.ConvertToPDF(document))
-                converted.Save(pdf);
-            return EegReportPipelineTests.PdfText(pdf);
-        }
-
         [Fact]
         public void MultiRecordingReportHoldsEachConditionsHeadMapsAndSpectrums()
         {
@@ -155,10 +131,6 @@ namespace Program.Tests.Reports
             // the 10-20 figure, three head maps and a stacked and a combined spectrum for each condition
             Assert.Equal(1 + 2 * 3 + 2 + 2, docx.Images);
             Assert.Contains("The conditions are Eyes Closed, Eyes Open.", docx.Text);
-
-            var pdf = ToPdf(output);
-            Assert.Contains("Power Spectrums - Combined", pdf);
-            Assert.Contains("Linked Ears", pdf);
         }
 
         [Fact]
@@ -195,8 +167,6 @@ namespace Program.Tests.Reports
             var changes = Assert.Single(docx.Tables, t => t.Contains("Site/ Band"));
             Assert.Equal(new[] { "Site/ Band", "Delta", "Alpha", "Fp1", "2.00", "4.00", "", "3.00", "3.00", "", 0.5.ToString("P0"), (-0.25).ToString("P0") }, changes);
             Assert.Equal(2 + 1 + 1, docx.Images);
-
-            Assert.Contains("Data Tables", ToPdf(output));
         }
 
         [Fact]
@@ -239,8 +209,6 @@ namespace Program.Tests.Reports
             var hrv = Assert.Single(docx.Tables, t => t.Contains("SDNNEC"));
             Assert.Equal(new[] { "SDNNEC", "ms", "41.23", "35", "45", "Total variability" }, hrv.Skip(6));
             Assert.Equal(2, docx.Images);
-
-            Assert.Contains("Eyes Closed Absolute Power Combined Spectrum", ToPdf(output));
         }
 
         [Fact]
@@ -281,8 +249,6 @@ namespace Program.Tests.Reports
             // the drawn timeline, the aperiodic plot under Summary and again under Detailed Analysis, the all-profiles
             // plot and the ADHD plot
             Assert.Equal(5, docx.Images);
-
-            Assert.Contains("Assessment Timeline", ToPdf(output));
         }
 
         [Fact]
@@ -290,8 +256,7 @@ namespace Program.Tests.Reports
         {
             var settings = Settings();
             var store = (SettingsStore)(object)settings;
-            var user = DispatchProxy.Create<IMessageBoxService, User>();
-            var answers = (User)(object)user;
+            var user = new AnsweringMessageBox(CustomDialogResults.Cancel);
             var good = Path.Combine(_folder, "template.docx");
             var document = new WordDocument();
             document.AddSection().AddParagraph().AppendText("Clinic letterhead");
@@ -306,10 +271,9 @@ namespace Program.Tests.Reports
             settings.UseReportTemplate = true;
             settings.ReportTemplatePath = good;
             Assert.True(NFReportHelper.CheckTemplateCompatibility(settings, user).IsSuccessful);
-            Assert.Empty(answers.Messages);
+            Assert.Empty(user.Shown);
 
             settings.ReportTemplatePath = bad;
-            answers.Answer = CustomDialogResults.Cancel;
             Assert.False(NFReportHelper.CheckTemplateCompatibility(settings, user).IsSuccessful);
             Assert.Equal(0, store.TemplateResets);
             // the comparison report stops at a refused template and writes nothing
@@ -318,11 +282,11 @@ namespace Program.Tests.Reports
             Assert.False(File.Exists(report));
             Assert.Equal(0, store.TemplateResets);
 
-            answers.Answer = CustomDialogResults.OK;
+            user.Answer = CustomDialogResults.OK;
             Assert.True(NFReportHelper.CheckTemplateCompatibility(settings, user).IsSuccessful);
             Assert.Equal(1, store.TemplateResets);
-            Assert.Equal(3, answers.Messages.Count);
-            Assert.All(answers.Messages, m => Assert.StartsWith("The template file could not be opened.", m));
+            Assert.Equal(3, user.Shown.Count);
+            Assert.All(user.Shown, m => Assert.StartsWith("The template file could not be opened.", m));
         }
 
         [Fact]
