@@ -91,23 +91,7 @@ namespace Program.Tests.Engine
         }
 
         [Fact]
-        public void HeartRateBlockFindsTheBeatsOfTheHeartChannel()
-        {
-            // 12 s at 256 Hz; channel 1 beats every 192 samples (80 bpm), each beat falling over 4 samples.
-            var data = new double[2, 12 * 256];
-            for (var i = 0; i < data.GetLength(1); i++)
-                data[1, i] = (i % 192) switch { < 4 => 100, < 8 => 100 - 25 * (i % 192 - 3), _ => 0 };
-
-            var output = EngineKit.RunBlock(new HeartRateCalculatorSettings { HeartChannelNo = 1 }, 256, data);
-
-            Assert.NotNull(output);
-            Assert.Equal(7, output.GetLength(0));
-            for (var i = 0; i < output.GetLength(1); i++)
-                Assert.InRange(output[1, i], 79, 81);
-        }
-
-        [Fact]
-        public void HeartRateBlockGivesTheBeatToBeatVariability()
+        public void HeartRateBlockFindsTheBeatsOfTheHeartChannelAndTheirVariability()
         {
             // 20 s at 256 Hz; beats come 180 then 204 samples apart (703.125 and 796.875 ms), so every successive
             // difference is 93.75 ms (RMSSD) and the intervals spread about 46.9 ms around their mean (SDNN).
@@ -121,6 +105,7 @@ namespace Program.Tests.Engine
             var output = EngineKit.RunBlock(new HeartRateCalculatorSettings { HeartChannelNo = 1 }, 256, data);
 
             Assert.NotNull(output);
+            Assert.Equal(7, output.GetLength(0));
             Assert.Equal(93.75, output[6, 1], 6);
             Assert.InRange(output[6, 2], 46.875, 50);
             for (var i = 0; i < output.GetLength(1); i++)

@@ -13,6 +13,7 @@ using Nordenix.Feedback.ViewModels.MeasureBaseViewModels;
 using Nordenix.Feedback.ViewModels.MeasureBaseViewModels.BandPowerViewModels;
 using Nordenix.Feedback.ViewModels.MeasureBaseViewModels.CoherenceMeasureViewModels;
 using Nordenix.Feedback.ViewModels.MeasureBaseViewModels.PowerRatioBandSelectionViewModels;
+using Program.Tests.CoreDomain;
 using Xunit;
 using static Program.Tests.Feedback.FeedbackSessionTests;
 
@@ -52,7 +53,9 @@ namespace Program.Tests.Feedback
             var service = new XmlNFBProtocolService();
             try
             {
-                Assert.True(service.SaveFile(MeasuresProtocol(), path).IsSuccessful);
+                var protocol = MeasuresProtocol();
+                protocol.Feedbacks.Add(NFBProtocolTests.TwoMeasureProtocol().Feedbacks[0]); // band power and connectivity
+                Assert.True(service.SaveFile(protocol, path).IsSuccessful);
                 var loaded = service.Load(path);
                 Assert.True(loaded.IsSuccessful, loaded.Exception?.ToString());
                 var measures = loaded.Data.Feedbacks[0].Measures;
@@ -66,6 +69,10 @@ namespace Program.Tests.Feedback
                 Assert.Equal(SlowActivityMethod.BandPower, slow.Method);
                 Assert.Equal(0.1, slow.Band.FMin);
                 Assert.Equal(new List<double> { 1, 2, 1 }, loaded.Data.Feedbacks[0].Weights);
+                var second = loaded.Data.Feedbacks[1].Measures;
+                Assert.Equal(new[] { "O1", "O2" }, Assert.IsType<SurfaceBandPower>(second[0]).Sites);
+                var coherence = Assert.IsType<SurfaceConnectivity>(second[1]);
+                Assert.Equal((ConnectivityType.PLV, "F4"), (coherence.ConnectivitySetting, coherence.Pairs[0].Channel2));
                 Assert.True(loaded.Data.Validate().IsSuccessful);
             }
             finally { File.Delete(path); }

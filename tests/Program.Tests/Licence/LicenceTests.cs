@@ -13,6 +13,7 @@ using Nordenix.Common.License.Models.Enums;
 using Nordenix.Common.Scenarios.Implementations;
 using Nordenix.Common.Scenarios.Models.Enums;
 using Nordenix.CoreUtils.Controllers;
+using Nordenix.Suite.WPF.Services;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.WPF.Models;
@@ -181,6 +182,24 @@ namespace Program.Tests.Licence
             timeTracker.OfflineDuration = TimeSpan.FromHours(20);
             Assert.Equal(WebServiceResult.Close, await webService.CheckLicense(false));
             Assert.Contains("offline time limit has expired", messageBox.Shown[0]);
+        }
+
+        /// <summary>
+        /// "Check existing licence" (CheckLicenseWindow) in the Suite: the stand-in answers that this machine is not
+        /// bound, without an error, and refuses the binding that the window then starts.
+        /// </summary>
+        [Fact]
+        public async Task TheSuiteMachineIsNotBoundAndItsBindingIsRefused()
+        {
+            var licenseService = new SuiteLicenseService(new LicenseLocator());
+
+            var bound = await licenseService.IsMachineBoundAsync("clinic@example.com");
+            Assert.Null(bound.Exception);
+            Assert.False(bound.IsSuccessful);
+
+            var binding = await licenseService.InitiateBindingAsync("clinic@example.com");
+            Assert.False(binding.IsSuccessful);
+            Assert.Equal("No licence is held for this request.", binding.Information);
         }
 
         private class TestLicenseLocator : LicenseLocatorBase, ILicenseLocator

@@ -2,23 +2,15 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using Nordenix.Common.Scenarios.Implementations;
-using Nordenix.Common.Scenarios.Models.Enums;
 using Nordenix.Suite.WPF.Helpers;
-using Nordenix.Suite.WPF.Services;
-using Program.Tests.Licence;
 using Velopack;
 using Velopack.Locators;
 using Xunit;
-using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.WPF.Helpers;
 using Zalbezo.CoreUtils.Matlab;
-using Zalbezo.CoreUtils.Services.Implementation;
 
 namespace Program.Tests.Suite
 {
@@ -102,46 +94,6 @@ namespace Program.Tests.Suite
             }
 
             Assert.Equal(new[] { "other" }, Directory.GetDirectories(root).Select(Path.GetFileName));
-        }
-    }
-
-    /// <summary>
-    /// The Suite's licence check at start, against the licence server stand-in: it refuses, so the Suite offers the
-    /// activation, and the activation is refused too.
-    /// </summary>
-    [Collection("Licence settings")]
-    public class SuiteLicenceTests
-    {
-        [Fact]
-        public async Task TheSuiteLicenceIsRefusedAndItsActivationToo()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            using var server = new LicenceServer.LicenceServer(port);
-            var (key, keyIv) = CryptographyHelper.Encrypt("stand-in access key");
-            ConfigurationManager.AppSettings["APIBaseUrl"] = $"http://127.0.0.1:{port}";
-            ConfigurationManager.AppSettings["InternetCheckUrl"] = $"http://127.0.0.1:{port}/";
-            ConfigurationManager.AppSettings["LicenseFunctionAccessKey"] = key;
-            ConfigurationManager.AppSettings["LicenseFunctionAccessKeyIV"] = keyIv;
-
-            var licenseService = new SuiteLicenseService(new LicenseLocator());
-            var messageBox = new AnsweringMessageBox(CustomDialogResults.OK);
-            var webService = new WebServiceBase(licenseService, new OfflineTime(), messageBox);
-
-            // MainWindow.Loaded: not Success, so the activation window opens and the Suite shuts down.
-            Assert.Equal(WebServiceResult.SendLicense, await webService.CheckLicense(true));
-            Assert.False(licenseService.IsLicenseActivated);
-
-            var activation = await licenseService.CheckLicense("clinic@example.com");
-            Assert.False(activation.IsSuccessful);
-            Assert.False(licenseService.IsLicenseActivated);
-        }
-
-        private class OfflineTime : TimeTrackingServiceBase, Zalbezo.CoreUtils.Services.Interfaces.ITimeTracker
-        {
-            public override TimeSpan OfflineDuration { get; set; }
         }
     }
 }
