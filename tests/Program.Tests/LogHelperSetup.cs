@@ -1,6 +1,7 @@
 using System.Runtime.CompilerServices;
 using Nordenix.Common.Scenarios.Helpers;
 using Nordenix.Common.Scenarios.Interfaces;
+using Nordenix.Common.WPF.Services;
 using Prism.Ioc;
 using Prism.Unity;
 
@@ -12,16 +13,11 @@ namespace Program.Tests
     /// </summary>
     internal static class LogHelperSetup
     {
-        private class VersionService : IVersionService
-        {
-            public string VersionNumber => "26.4.1";
-        }
-
         [ModuleInitializer]
         internal static void Initialize()
         {
             var container = new UnityContainerExtension();
-            container.RegisterSingleton<IVersionService, VersionService>();
+            container.RegisterSingleton<IVersionService, SuiteVersionService>();
             ContainerLocator.SetContainerExtension(container);
             RuntimeHelpers.RunClassConstructor(typeof(NordenixLogHelper).TypeHandle);
         }

@@ -13,7 +13,7 @@ namespace Program.Tests.CoreDomain
     public class ERPTaskRunnerTests
     {
         /// <summary>The task's clock, stepped by the test: each Tick is the end of the interval the runner set.</summary>
-        private class SteppedTimer : IZalbezoTimer
+        internal class SteppedTimer : IZalbezoTimer
         {
             public int Interval { get; set; }
             public int Resolution { get; set; }
@@ -25,7 +25,7 @@ namespace Program.Tests.CoreDomain
             public int Tick() { Elapsed?.Invoke(this, EventArgs.Empty); return Interval; }
         }
 
-        private class Presenter : IERPStimulusPresenter
+        internal class Presenter : IERPStimulusPresenter
         {
             public readonly List<string> Calls = new();
             public void Initialize() => Calls.Add("init");

@@ -151,17 +151,11 @@ namespace Program.Tests.CoreDomain
                 Assert.True(result.IsSuccessful, result.Exception?.ToString());
                 var read = new NordenixDocumentReader().CreateFromFilePath(path);
                 var raw = document.GetUnMontagedData()[0];
-                Assert.Equal(raw.Take(Rate).Concat(raw.Skip(2 * Rate).Take(Rate)), read.RecordingData.CurrentChunk.Channels[0].Data.Select(v => Math.Round(v, 9)), new Tolerance());
+                Assert.Equal(raw.Take(Rate).Concat(raw.Skip(2 * Rate).Take(Rate)), read.RecordingData.CurrentChunk.Channels[0].Data, (x, y) => Math.Abs(x - y) < 1e-3);
                 var boundary = Assert.Single(read.DocumentAnnotations.NFMarkers);
                 Assert.Equal(Rate, boundary.Start);
             }
             finally { File.Delete(path); }
-        }
-
-        private class Tolerance : IEqualityComparer<double>
-        {
-            public bool Equals(double x, double y) => Math.Abs(x - y) < 1e-3;
-            public int GetHashCode(double obj) => 0;
         }
 
         [Fact]

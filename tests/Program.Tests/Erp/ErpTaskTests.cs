@@ -29,9 +29,9 @@ using Zalbezo.CascadeProcessing.Contracts;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.Common.Devices.Nordenix;
 using Zalbezo.Common.Services.DSP;
-using Zalbezo.CoreUtils.Interfaces;
 using Zalbezo.CoreUtils.Services.Interfaces;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
+using static Program.Tests.CoreDomain.ERPTaskRunnerTests;
 
 namespace Program.Tests.Erp
 {
@@ -45,28 +45,6 @@ namespace Program.Tests.Erp
     [Collection("Licence settings")] // ContainerLocator is global
     public class ErpTaskTests
     {
-        /// <summary>The task's clock, stepped by the test.</summary>
-        private class SteppedTimer : IZalbezoTimer
-        {
-            public int Interval { get; set; }
-            public int Resolution { get; set; }
-            public bool IsRunning { get; private set; }
-            public event EventHandler Elapsed;
-            public void Start() => IsRunning = true;
-            public void Stop() => IsRunning = false;
-            public void Dispose() => IsRunning = false;
-            public int Tick() { Elapsed?.Invoke(this, EventArgs.Empty); return Interval; }
-        }
-
-        private class Presenter : IERPStimulusPresenter
-        {
-            public readonly List<string> Calls = new();
-            public void Initialize() { }
-            public void SendWarning(bool visual, int warningStimIndex) => Calls.Add($"warning {(visual ? "visual" : "audio")}");
-            public void SendStim(bool go, bool visual, int stimIndex) => Calls.Add($"{(go ? "go" : "nogo")} {(visual ? "visual" : "audio")}");
-            public void CeaseWarningOrStim() { }
-        }
-
         private static AnsweringMessageBox UseContainer()
         {
             var messageBox = new AnsweringMessageBox(CustomDialogResults.Yes);
@@ -183,10 +161,11 @@ namespace Program.Tests.Erp
 
             // Trial order: each trial is warned, then stimulated on the warned modality.
             Assert.Equal(new[] { 0, 1, 2 }, finished.Take(3));
+            var shown = presenter.Calls.Where(c => c.Contains(' ')).ToList(); // warnings and stimuli
             for (var i = 0; i < 6; i += 2)
-                Assert.Equal(presenter.Calls[i].Replace("warning", "go"), presenter.Calls[i + 1]);
+                Assert.Equal(shown[i].Replace("warning", "go"), shown[i + 1]);
             if (taskType != ERPTaskType.Mixed)
-                Assert.All(presenter.Calls, c => Assert.EndsWith(taskType == ERPTaskType.Visual ? "visual" : "audio", c));
+                Assert.All(shown, c => Assert.Contains(taskType == ERPTaskType.Visual ? " visual " : " audio ", c));
 
             // The clicked go trials are correct with a reaction time; the unclicked one is missed.
             Assert.Equal(new[] { ERPModalityResult.Correct, ERPModalityResult.Missed, ERPModalityResult.Correct }, results.Take(3).Select(r => r.Result));

@@ -8,7 +8,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using MailgunStandIn;
 using Nordenix.Common.Scenarios.Helpers;
-using Nordenix.Common.Scenarios.Interfaces;
 using Prism.Ioc;
 using Prism.Unity;
 using Xunit;
@@ -20,11 +19,6 @@ namespace Program.Tests.Licence
     [Collection("Licence settings")]
     public class DiagnosticsMailTests
     {
-        private class VersionService : IVersionService
-        {
-            public string VersionNumber => "26.4.1";
-        }
-
         [Fact]
         public async Task DiagnosticsLogReachesTheMailStandIn()
         {
@@ -41,7 +35,6 @@ namespace Program.Tests.Licence
             ConfigurationManager.AppSettings["MailgunSubject"] = "Diagnostics";
 
             var container = new UnityContainerExtension();
-            container.RegisterSingleton<IVersionService, VersionService>();
             container.RegisterSingleton<IMailService, MailService>();
             ContainerLocator.SetContainerExtension(container);
 
@@ -53,7 +46,7 @@ namespace Program.Tests.Licence
             var text = fields.GetProperty("text")[0].GetString();
             Assert.Contains("Amplifier lost", text);
             Assert.Contains("Recording stopped.", text);
-            Assert.Contains("Version: " + NordenixLogHelper.VersionNumber, text); // read once per process, from the first container that the helper meets
+            Assert.Contains("Version: " + NordenixLogHelper.VersionNumber, text); // read once per process, at the test module's start
             Directory.Delete(folder, true);
         }
     }

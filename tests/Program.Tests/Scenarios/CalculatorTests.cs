@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using MelroTor.Scenarios.Document.Calculators;
+using Program.Tests.Engine;
 using Xunit;
-using Zalbezo.Common.DataTypes.Events;
 using Zalbezo.Common.Inverse.SourceModel.Loreta2394Model;
 using Zalbezo.Common.Services.DSP;
 
@@ -18,7 +18,7 @@ namespace Program.Tests.Scenarios
         public void PowerAnalysisFindsTheBandOfEachHalfAndKeepsWholeAndSelectionApart()
         {
             // Channel c: 15 s of 9 Hz, then 15 s of 20 Hz, both of (c + 1) µV.
-            var adapter = DocumentKit.Open(DocumentKit.WriteNfe(DocumentKit.Folder(), 30,
+            var adapter = DocumentKit.Open(DocumentKit.WriteNfe(EngineKit.TempFolder(), 30,
                 c => DocumentKit.Sine(9, c + 1, 15).Concat(DocumentKit.Sine(20, c + 1, 15)).ToArray()));
             adapter.SetSeazonedData(DocumentKit.LinkedEarsViewA());
             var calculator = new PowerAnalysisCalculator(adapter);
@@ -67,7 +67,7 @@ namespace Program.Tests.Scenarios
         public void BrainDataFollowsTheSignalEnvelopeAndSumsTheSelectedArea()
         {
             // Every channel carries the same 10 Hz sine, 70 s long: longer than one source window.
-            var adapter = DocumentKit.Open(DocumentKit.WriteNfe(DocumentKit.Folder(), 70, c => DocumentKit.Sine(10, 10, 70)));
+            var adapter = DocumentKit.Open(DocumentKit.WriteNfe(EngineKit.TempFolder(), 70, c => DocumentKit.Sine(10, 10, 70)));
             adapter.SetSeazonedData(DocumentKit.LinkedEarsViewA());
             var model = adapter.GetViewASurfaceDataModel();
             Assert.Equal(19, model.ViewASeazonedData.Count);

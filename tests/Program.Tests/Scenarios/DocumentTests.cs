@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MelroTor.Scenarios.Document;
@@ -8,6 +7,7 @@ using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
 using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.NFFile;
+using Program.Tests.Engine;
 using Xunit;
 using Zalbezo.Common.Services.DSP;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
@@ -20,13 +20,6 @@ namespace Program.Tests.Scenarios
     public static class DocumentKit
     {
         public const int SamplingRate = 256;
-
-        public static string Folder()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "scenario-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
 
         public static float[] Sine(double frequency, double amplitude, int seconds) =>
             Enumerable.Range(0, SamplingRate * seconds)
@@ -67,7 +60,7 @@ namespace Program.Tests.Scenarios
         [Fact]
         public void OpensSavesAndExportsADocumentThatReadsBack()
         {
-            var folder = DocumentKit.Folder();
+            var folder = EngineKit.TempFolder();
             var adapter = DocumentKit.Open(DocumentKit.WriteNfe(folder, 20, c => DocumentKit.Sine(10, c + 1, 20)));
             Assert.Equal(256, adapter.SamplingRate);
             Assert.Equal(20 * 256, adapter.GetTotalNumberOfSamples());
@@ -110,14 +103,14 @@ namespace Program.Tests.Scenarios
                 Assert.Equal(19, read.Count);
                 // EDF stores 16-bit samples over the channel's range; the others keep floats.
                 Assert.Equal(data[4][3], read[4][3], name.EndsWith(".edf") ? 1 : 4);
-                Assert.Equal(data[18].Skip(100).Take(50), read[18].Skip(100).Take(50), new Tolerance(name.EndsWith(".edf") ? 0.1 : 1e-4));
+                Assert.Equal(data[18].Skip(100).Take(50), read[18].Skip(100).Take(50), (x, y) => Math.Abs(x - y) <= (name.EndsWith(".edf") ? 0.1 : 1e-4));
             }
         }
 
         [Fact]
         public void ExportHelperWritesTheLinkedEarsXdfBesideTheWorkingFolder()
         {
-            var folder = DocumentKit.Folder();
+            var folder = EngineKit.TempFolder();
             var adapter = DocumentKit.Open(DocumentKit.WriteNfe(folder, 10, c => DocumentKit.Sine(6, 2, 10)));
             adapter.SetDefaultsInSummary();
             adapter.SetCondition(EvaluatedCondition.EyesOpen);
@@ -132,13 +125,5 @@ namespace Program.Tests.Scenarios
             Assert.Equal(10 * 256, back.GetTotalNumberOfSamples());
             Assert.Equal("is not a nfx file", Assert.Throws<Exception>(() => ExportHelper.ExportNFXToXDFLinkedEarsMontagedUnfiltered(work, xdf)).Message.Substring(xdf.Length + 1));
         }
-    }
-
-    internal class Tolerance : IEqualityComparer<double>
-    {
-        private readonly double _tolerance;
-        public Tolerance(double tolerance) => _tolerance = tolerance;
-        public bool Equals(double x, double y) => Math.Abs(x - y) <= _tolerance;
-        public int GetHashCode(double obj) => 0;
     }
 }

@@ -5,6 +5,7 @@ using Nordenix.Common.CascadeProcessing.Settings;
 using Nordenix.Common.WPF.Helpers;
 using Nordenix.CoreUtils.PowerProcessing;
 using Nordenix.CoreUtils.ZScoreProcessing;
+using Program.Tests.Engine;
 using Program.Tests.Scenarios;
 using Xunit;
 using Zalbezo.Common.Services.DSP;
@@ -22,7 +23,7 @@ namespace Program.Tests.WpfCommon
         public void HeadMapRangesSpanTheChannelsOfEachBandAndZScoresStayInTheirRange()
         {
             // Channel c: 30 s of 9 Hz at (c + 1) µV.
-            var adapter = DocumentKit.Open(DocumentKit.WriteNfe(DocumentKit.Folder(), 30, c => DocumentKit.Sine(9, c + 1, 30)));
+            var adapter = DocumentKit.Open(DocumentKit.WriteNfe(EngineKit.TempFolder(), 30, c => DocumentKit.Sine(9, c + 1, 30)));
             adapter.SetSeazonedData(DocumentKit.LinkedEarsViewA());
             var calculator = new PowerAnalysisCalculator(adapter);
             calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
