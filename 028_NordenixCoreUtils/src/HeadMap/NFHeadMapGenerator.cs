@@ -36,7 +36,7 @@ namespace Nordenix.CoreUtils.HeadMap
 
         public static double[,] GetDummyGridData(ChannelViewType channelViewType)
         {
-            if (channelViewType==ChannelViewType.ViewAAndB)
+            if (channelViewType==ChannelViewType.ViewRaw)
                 return new double[0, 0];
 
             var map = new NFHeadMapGenerator(channelViewType);
