@@ -75,7 +75,7 @@ namespace Nordenix.Common.Scenarios.Helpers
         }
 
         public static async Task LogForDiagnosticsAsync(Exception ex, string msg, bool throwInDebugMode = true, List<string>? logFilePaths = null, bool addLicenseInfo = true,
-            bool bCopyLogFilesToErrorLog = false, bool showLogFolder = false)
+            bool bCopyLogFilesToErrorLog = false)
         {
             try
             {
