@@ -244,7 +244,7 @@ public class PowerAnalysisCalculator
             return;
         }
 
-        // Heart-rate data is kept only for the Laplacian raw montage view.
+        // Heart-rate data is kept only for the raw channel view.
         var seazonedData = _documentAdapter.GetSeazonedData(includeHR: seazonedDataOpt.MontageSettings.OutputSetting.OutputView == ChannelViewType.ViewRaw);
 
         PowerAnalysis powerAnalysis;
