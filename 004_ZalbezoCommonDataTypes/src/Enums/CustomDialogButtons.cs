@@ -8,6 +8,6 @@ namespace Zalbezo.Common.DataTypes.Enums
         OK = 0,
         OKCancel = 1,
         YesNo = 2,
-        YesNoCancel = 3,
+        YesNoCancel = 3
     }
 }

@@ -10,7 +10,6 @@ namespace Zalbezo.Common.DataTypes.Enums
         Question = 2,
         Exclamation = 3,
         Stop = 4,
-        Warning = 5,
-        MBStopImage = 6,
+        Warning = 5
     }
 }

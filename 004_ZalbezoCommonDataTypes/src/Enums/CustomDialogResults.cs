@@ -9,6 +9,6 @@ namespace Zalbezo.Common.DataTypes.Enums
         OK = 1,
         Cancel = 2,
         Yes = 3,
-        No = 4,
+        No = 4
     }
 }

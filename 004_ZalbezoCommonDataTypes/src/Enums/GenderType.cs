@@ -7,6 +7,6 @@ namespace Zalbezo.Common.DataTypes.Enums
     {
         Female = 0,
         Male = 1,
-        NotSpecified = 2,
+        NotSpecified = 2
     }
 }

@@ -7,6 +7,6 @@ namespace Nordenix.Common.CascadeProcessing.ERP
     {
         Missed,
         False,
-        Correct,
+        Correct
     }
 }

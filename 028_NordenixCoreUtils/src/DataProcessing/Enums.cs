@@ -18,7 +18,7 @@ namespace Nordenix.CoreUtils.DataProcessing
         CarriedOutNotSaved = 2,
         CarriedOutLoaded = 3,
         Overwritten = 4,
-        CarriedOutWithoutLicence = 5,
+        CarriedOutWithoutLicence = 5
 
     }
 }

@@ -7,6 +7,6 @@ namespace Zalbezo.CoreUtils.Enums
     {
         SaveFile,
         SaveNewFile,
-        DoNotSave,
+        DoNotSave
     }
 }

@@ -8,6 +8,6 @@ namespace MelroTor.Scenarios.Models
         StartPlaying,
         Pause,
         Resume,
-        Stop,
+        Stop
     }
 }

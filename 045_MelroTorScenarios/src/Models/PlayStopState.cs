@@ -7,6 +7,6 @@ namespace MelroTor.Scenarios.Models
     {
         Playing,
         Paused,
-        ReadyToPlay,
+        ReadyToPlay
     }
 }

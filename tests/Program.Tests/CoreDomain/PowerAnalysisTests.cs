@@ -134,5 +134,13 @@ namespace Program.Tests.CoreDomain
             }
             Assert.Empty(NFHeadMapGenerator.GetNFHeadMapChannelLocations(ChannelViewType.ViewA, false));
         }
+
+        [Fact]
+        public void PlaceholderHeadMapIsEmptyOnlyForTheRawView()
+        {
+            // The raw view has no electrode layout; the A and B view gets its 37-channel placeholder grid.
+            Assert.Empty(NFHeadMapGenerator.GetDummyGridData(ChannelViewType.ViewRaw));
+            Assert.Equal(100, NFHeadMapGenerator.GetDummyGridData(ChannelViewType.ViewAAndB).GetLength(0));
+        }
     }
 }

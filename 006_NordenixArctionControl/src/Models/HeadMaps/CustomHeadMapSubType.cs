@@ -15,5 +15,5 @@ public enum CustomHeadMapSubType
     /// <summary>
     /// Z-scored head maps.
     /// </summary>
-    [Description("Z-Score Head Maps")]  ZScore,
+    [Description("Z-Score Head Maps")]  ZScore
 }

@@ -8,6 +8,6 @@ namespace Nordenix.Common.WPF.Models.Enums
     public enum FeedbackEEGSessionType
     {
         [Description("Baseline")] Baseline,
-        [Description("Session")] Session,
+        [Description("Session")] Session
     }
 }

@@ -7,6 +7,6 @@ namespace Nordenix.Feedback.Models.Enums
     {
         NewSession = 0,
         OpenSession = 1,
-        ProtocolDesigner = 2,
+        ProtocolDesigner = 2
     }
 }

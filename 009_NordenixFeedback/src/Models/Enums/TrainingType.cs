@@ -10,6 +10,6 @@ namespace Nordenix.Feedback.Models.Enums
         [Description("Uptrain")]
         Uptrain = 0,
         [Description("Downtrain")]
-        Downtrain = 1,
+        Downtrain = 1
     }
 }

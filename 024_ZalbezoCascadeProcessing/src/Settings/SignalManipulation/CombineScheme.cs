@@ -13,6 +13,6 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
         [Description("Output All Channels")]
         OutputAllChannels,
         [Description("Output Sum Of the Channels")]
-        OutputSumOftheChannels,
+        OutputSumOftheChannels
     }
 }

@@ -35,6 +35,6 @@ namespace Zalbezo.CascadeProcessing.Settings.Sinks
     public enum NetworkPublishDataFormat
     {
         Float32,
-        Double64,
+        Double64
     }
 }

@@ -4,6 +4,6 @@ namespace Nordenix.Common.Scenarios.Models.Enums
     {
         Continue,
         Close,
-        SendLicense,
+        SendLicense
     }
 }

@@ -7,6 +7,6 @@ namespace Nordenix.CoreUtils.Neurofeedback.Protocol
         /// </summary>
         None = 0,
         SpectralCorrelation = 1,
-        PLV = 2,
+        PLV = 2
     }
 }

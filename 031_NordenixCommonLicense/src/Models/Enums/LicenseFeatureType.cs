@@ -16,8 +16,6 @@ namespace Nordenix.Common.License.Models.Enums
 
         Assessment ,
 
-        NF64,
-
-
+        NF64 
     }
 }

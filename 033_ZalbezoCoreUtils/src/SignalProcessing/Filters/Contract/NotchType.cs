@@ -14,6 +14,6 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.Contract
         Notch50Hz,
 
         [Description("60 Hz")]
-        Notch60Hz,
+        Notch60Hz
     }
 }
