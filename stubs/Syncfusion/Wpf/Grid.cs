@@ -39,10 +39,14 @@ namespace Syncfusion.UI.Xaml.Grid
     /// <summary>A column of the grid.</summary>
     public abstract class GridColumn { }
 
-    /// <summary>A column whose cells show CellTemplate, bound to the cell's DataContextHelper (its Record is the row's item).</summary>
+    /// <summary>A column whose cells show CellTemplate, bound to the row's item, or with SetCellBoundValue to the cell's
+    /// DataContextHelper (its Record is the row's item).</summary>
     public class GridTemplateColumn : GridColumn
     {
         public DataTemplate CellTemplate { get; set; }
+
+        /// <summary>Whether a cell's template is bound to a DataContextHelper rather than to the row's item.</summary>
+        public bool SetCellBoundValue { get; set; }
     }
 
     /// <summary>The records that the grid shows.</summary>
@@ -115,7 +119,7 @@ namespace Syncfusion.UI.Xaml.Grid
 
 namespace Syncfusion.UI.Xaml.Grid.Cells
 {
-    /// <summary>What a template column's cell is bound to: Record is the row's item.</summary>
+    /// <summary>What a template column's cell is bound to when the column sets SetCellBoundValue: Record is the row's item.</summary>
     public class DataContextHelper
     {
         public object Record { get; set; }
