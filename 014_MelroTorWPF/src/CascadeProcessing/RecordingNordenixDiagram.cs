@@ -279,7 +279,7 @@ namespace MelroTor.WPF.CascadeProcessing
                 {
                     Id = 19,
                     Tag = "Power Maps",
-                    PowerMapType = PowerSpectralVariableType.RelativeBandPower,
+                    PowerMapType = PowerSpectralVariableType.Relative,
                     CurrPortCount = 2,
                     IncludeHeadMaps = true,
                     OutputMontageSetting = new MontageSetting
@@ -479,7 +479,7 @@ namespace MelroTor.WPF.CascadeProcessing
                         {
                             Id = 19,
                             Tag = "Power Maps",
-                            PowerMapType = PowerSpectralVariableType.RelativeBandPower,
+                            PowerMapType = PowerSpectralVariableType.Relative,
                             CurrPortCount = 2,
                             IncludeHeadMaps = true,
                             OutputMontageSetting = new MontageSetting 
