@@ -1271,7 +1271,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
     }
 
     /// <summary>
-    /// Calculated this way for the PatientResponse task to collect 
+    /// Calculated this way for the Oddball task to collect 
     /// 60 seconds of stimulus to stimulus clean data for loreta. 
     /// </summary>
     public int NoMouseClickThreshold
@@ -1285,7 +1285,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
                 // DivideByZeroException, and periods above 60000 give 0.
                 return 60000 / StimulusPeriod;
             }
-            // Every scheme other than PatientResponse uses a fixed threshold of 20.
+            // Every scheme other than Oddball uses a fixed threshold of 20.
             return 20;
         }
     }

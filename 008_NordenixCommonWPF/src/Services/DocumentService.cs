@@ -453,7 +453,7 @@ namespace Nordenix.Common.WPF.Services
         }
 
         /// <summary>
-        /// Chooses the output view when a file is opened. Free19 wins over ViewA, and Raw is used
+        /// Chooses the output view when a file is opened. ViewAAndB wins over ViewA, and ViewRaw is used
         /// when neither is visible or the visibilities are null. HR is included only when the
         /// document has an HR channel.
         /// </summary>

@@ -97,7 +97,7 @@ namespace Zalbezo.Common.WPF.Services
 
 		/// <summary>
 		/// Width and height size the window itself; on the view model they are set only in the
-		/// two-label OkCancel case below.
+		/// two-label OKCancel case below.
 		/// </summary>
 		private CustomDialogResults _showMessageBox(string message, string caption, CustomDialogButtons button, CustomDialogIcons icon,
 			CustomDialogResults defaultResult = CustomDialogResults.None, string[] labels = null, double width = 525, double height = 450)
@@ -105,7 +105,7 @@ namespace Zalbezo.Common.WPF.Services
 			PopupMessageBoxViewModel popupVM = new(message, caption, button, icon, defaultResult, width, height);
 
 			// Custom labels apply only when the count matches the button set: the enum value of
-			// YesNoCancel is the expected length here, and OkCancel needs exactly two. Any other
+			// YesNoCancel is the expected length here, and OKCancel needs exactly two. Any other
 			// count keeps the default labels.
 			if (button == CustomDialogButtons.YesNoCancel && labels != null && labels.Length == (int)CustomDialogButtons.YesNoCancel)
 			{

@@ -524,7 +524,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         var headMapDataList = new List<HeadMapDataDto>();
 
                         // One map is built for each head map type and subtype pair. For example,
-                        // with Reactive and ZScore both selected, each type gives two entries.
+                        // with Absolute and ZScore both selected, each type gives two entries.
                         foreach (var customHeadMapType in Enum.GetValues(typeof(CustomHeadMapType)).Cast<CustomHeadMapType>())
                         {
                             foreach (var customHeadMapSubType in customSubTypes)
