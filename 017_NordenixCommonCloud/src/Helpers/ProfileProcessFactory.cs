@@ -118,7 +118,6 @@ namespace Nordenix.Common.Cloud.Helpers
             if (evaluateProfile.PTSD)
                 types.Add(NFProfileAssistantType.PTSD);
 
-            // The Personality flag maps to Personality.
             if (evaluateProfile.Personality)
                 types.Add(NFProfileAssistantType.Personality);
 

@@ -18,7 +18,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
         Paused,
         Done,
         // Phases that the controller does not go through.
-        PreInfo = Done + 1,
+        PreInfo,
         Countdown,
         Count,
         Skip,
@@ -31,7 +31,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
     public enum NormalizedRangeMode
     {
         Auto,
-        Manual,
+        Manual
     }
 
 

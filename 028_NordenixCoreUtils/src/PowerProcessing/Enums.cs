@@ -6,7 +6,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
     public enum AllPowerNormsResult
     {
         NotApplicable = 0,
-        Calculated = 1,
+        Calculated = 1
     }
 
     public enum AllPowerRatiosNormsResult
@@ -17,7 +17,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
         /// </summary>
         NotApplicableCondition =0,
         NotApplicableAge = 1,
-        Calculated = 2,
+        Calculated = 2
     }
 
     public enum AnalysisTimeType
@@ -27,7 +27,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
         [Description("Free Selection")]
         FreeSelection = 1,
         [Description("Selected Markers")]
-        SelectedMarkers = 2,
+        SelectedMarkers = 2
     }
 
     public enum EvaluationGeneralResultType
@@ -56,7 +56,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
         [Description("49-60 Hz Absolute Power Data ")]
         AbsolutePowerHz4960 = 5,
         RelativePower = 6,
-        PowerRatio = 7,
+        PowerRatio = 7
     }
 
 
@@ -66,14 +66,14 @@ namespace Nordenix.CoreUtils.PowerProcessing
         NotDetected = 1,
         Normal = 2,
         Abnormal = 3,
-        DetectedOutsideRange = 4,
+        DetectedOutsideRange = 4
     }
 
     public enum PowerNormResultType
     {
         BelowNormal = 0,
         Normal = 1,
-        AboveNormal = 2,
+        AboveNormal = 2
     }
 
     /// <summary>
@@ -82,6 +82,6 @@ namespace Nordenix.CoreUtils.PowerProcessing
     public enum PowerRatioNormResultType
     {
         Normal = 0,
-        AboveNormal = 1,
+        AboveNormal = 1
     }
 }

@@ -7,7 +7,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         Power,
         Power1Hz,
         RelativePower,
-        PowerRatio,
+        PowerRatio
     }
 
     /// <summary>
