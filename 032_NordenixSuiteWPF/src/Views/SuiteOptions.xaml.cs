@@ -15,11 +15,5 @@ namespace Nordenix.Suite.WPF.Views
         {
             InitializeComponent();
         }
-
-        // The step length box is enabled only for "Set Step"; the view model refreshes that on this command.
-        private void ScrollSpeedOption_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            (DataContext as ViewModels.SuiteOptionsViewModel)?.ScrollSpeedOptionChangedCommand.Execute();
-        }
     }
 }

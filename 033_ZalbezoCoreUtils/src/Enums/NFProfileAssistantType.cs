@@ -14,7 +14,7 @@ namespace Zalbezo.CoreUtils.Enums
         Substance,
         Personality,
         EEGBasedAge,
-        ADD = EEGBasedAge + 1,
+        ADD,
         ASD,
         Epilepsy,
         Dementia,
