@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Nordenix.Suite.WPF.Helpers;
+using Program.Tests.Engine;
 using Velopack;
 using Velopack.Locators;
 using Xunit;
@@ -21,13 +22,11 @@ namespace Program.Tests.Suite
     [Collection("Licence settings")]
     public class SuiteTests
     {
-        private static string NewFolder() => Directory.CreateTempSubdirectory("suite").FullName;
-
         [Fact]
         public void LaunchingAProgramStartsItFromTheSuiteFolderWithItsOutputRedirectedToTheTempFolder()
         {
             // The Suite starts "MelroTor.exe" through cmd.exe; a cmd.exe on the PATH records its arguments.
-            var bin = NewFolder();
+            var bin = EngineKit.TempFolder();
             var recorded = Path.Combine(bin, "args.txt");
             var cmd = Path.Combine(bin, "cmd.exe");
             File.WriteAllText(cmd, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > '{recorded}.part' && mv '{recorded}.part' '{recorded}'\n");
@@ -57,12 +56,12 @@ namespace Program.Tests.Suite
         [Fact]
         public async Task TheUpdateCheckFindsANewerReleaseInTheLocalFeedAndNoneWhenItHoldsOnlyThisVersion()
         {
-            var feed = NewFolder();
+            var feed = EngineKit.TempFolder();
             var releases = Path.Combine(feed, "releases.win.json");
             const string asset = "{{\"Assets\":[{{\"PackageId\":\"NordenixSuite\",\"Version\":\"{0}\",\"Type\":\"Full\"," +
                 "\"FileName\":\"NordenixSuite-{0}-full.nupkg\",\"SHA1\":\"00\",\"SHA256\":\"00\",\"Size\":1}}]}}";
             File.WriteAllText(releases, string.Format(asset, "2.0.0"));
-            var locator = new TestVelopackLocator("NordenixSuite", "1.0.0", NewFolder(), null, null, null, "win", null, null, null);
+            var locator = new TestVelopackLocator("NordenixSuite", "1.0.0", EngineKit.TempFolder(), null, null, null, "win", null, null, null);
             VelopackApp.Build().SetArgs(Array.Empty<string>()).SetLocator(locator).Run();
             ConfigurationManager.AppSettings["UpdateFeedUrl"] = feed;
 
@@ -78,7 +77,7 @@ namespace Program.Tests.Suite
         [Fact]
         public void DeletingTheCachesRemovesOnlyTheMatlabRuntimeCaches()
         {
-            var root = NewFolder();
+            var root = EngineKit.TempFolder();
             Directory.CreateDirectory(Path.Combine(root, "mcrCache26.1", "WelleRia"));
             Directory.CreateDirectory(Path.Combine(root, "mcrCache24.1"));
             Directory.CreateDirectory(Path.Combine(root, "other"));
