@@ -11,7 +11,6 @@ namespace Nordenix.Feedback.Models.Enums
         ChangeFeedbackEEGSessionTypeSelectionTo,
         InvalidateEEGPlot,
         LoadingSession,
-        SessionSettingsUpdated,
-        RefreshEEGPlot
+        SessionSettingsUpdated
     }
 }

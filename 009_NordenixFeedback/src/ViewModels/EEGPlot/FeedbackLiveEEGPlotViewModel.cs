@@ -65,7 +65,7 @@ public class FeedbackLiveEEGPlotViewModel : CommonLiveEEGPlotViewModel<FeedbackL
 
         // A refresh rebuilds channels, which resets visibility, so the current filter type is
         // applied again afterwards.
-        if (eventArgs.EventType == FeedbackInterComponentEventType.RefreshEEGPlot)
+        if (eventArgs.EventType == FeedbackInterComponentEventType.ChannelsLoaded)
         {
             EEGVM.SetChannels(ViewManager.GetChannelWithColors());
             EEGVM.RefreshChart();
