@@ -24,9 +24,9 @@ public class EEGPolyGraphDiagram : ERPDiagramBase
         var nfDiagramSourceSettings = deviceService.GetNFDiagramSettings();
 
         // Block ids come from the shared enums, so the connections below can refer to them.
-        nfDiagramSourceSettings.IdSource = (int)IdSourceBlockEEG.EEG;
-        nfDiagramSourceSettings.IdNetworkPublisher = (int)IdSourceBlockEEG.NetworkPublisher;
-        nfDiagramSourceSettings.IdLabRecorder = (int)IdSourceBlockEEG.LabRecorder;
+        nfDiagramSourceSettings.IdSource = (int)ERPBlocks.EEGSource;
+        nfDiagramSourceSettings.IdNetworkPublisher = (int)ERPBlocks.Publisher;
+        nfDiagramSourceSettings.IdLabRecorder = (int)ERPBlocks.LabRecorder;
         // The diagram does not save its own recording here.
         nfDiagramSourceSettings.Save = false; // NefFile will be saved by ERP processing
             
@@ -36,20 +36,20 @@ public class EEGPolyGraphDiagram : ERPDiagramBase
         var basicFilteringBlockSettings = new BasicFilteringBlockSettings { 
             FilterSettings = commonSettingsService.ERPFiltering,
             Tag = "Digital Filtering",
-            Id = (int)IdProcessingBlockEEG.Filtering
+            Id = (int)ERPBlocks.BasicFiltering
         };
         AddBlock(basicFilteringBlockSettings);
 
         var polyGraphBlockSettings = new PolyGraphBlockSettings {
-            Id = (int)IdSinkBlockEEG.PolyGraph,
+            Id = (int)ERPBlocks.PolyGraph,
             Tag = "PolyGraph",
             DisplayAdorner = true
         };
         AddBlock(polyGraphBlockSettings);
 
         // Input index 0 links each block to the one before it in the chain.
-        AddConnection((int)IdSourceBlockEEG.LabRecorder, (int)IdProcessingBlockEEG.Filtering, 0);
-        AddConnection((int)IdProcessingBlockEEG.Filtering, (int)IdSinkBlockEEG.PolyGraph, 0);
+        AddConnection((int)ERPBlocks.LabRecorder, (int)ERPBlocks.BasicFiltering, 0);
+        AddConnection((int)ERPBlocks.BasicFiltering, (int)ERPBlocks.PolyGraph, 0);
 
         // ChannelNames comes from the first block's output row labels, and is returned by
         // PullDataFromDiagramControl.

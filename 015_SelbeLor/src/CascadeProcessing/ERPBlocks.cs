@@ -15,13 +15,3 @@ namespace SelbeLor.CascadeProcessing
         PolyGraph = 6
     }
 }
-
-namespace SelbeLor.CascadeProcessing
-{
-    /// <summary>
-    /// Ids of the EEG source, processing and sink blocks, as the ERPBlocks values.
-    /// </summary>
-    public enum IdSourceBlockEEG { EEG = ERPBlocks.EEGSource, NetworkPublisher = ERPBlocks.Publisher, LabRecorder = ERPBlocks.LabRecorder }
-    public enum IdProcessingBlockEEG { Filtering = ERPBlocks.BasicFiltering }
-    public enum IdSinkBlockEEG { PolyGraph = ERPBlocks.PolyGraph }
-}

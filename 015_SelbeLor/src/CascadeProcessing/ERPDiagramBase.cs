@@ -34,9 +34,9 @@ namespace SelbeLor.CascadeProcessing
 			var deviceService = ContainerLocator.Current.Resolve<IDeviceService>();
 			var nedDataController = deviceService.GetNFDiagramSettings();
             
-			nedDataController.IdSource = (int)IdSourceBlockEEG.EEG;
-			nedDataController.IdNetworkPublisher = (int)IdSourceBlockEEG.NetworkPublisher;
-			nedDataController.IdLabRecorder = (int)IdSourceBlockEEG.LabRecorder;
+			nedDataController.IdSource = (int)ERPBlocks.EEGSource;
+			nedDataController.IdNetworkPublisher = (int)ERPBlocks.Publisher;
+			nedDataController.IdLabRecorder = (int)ERPBlocks.LabRecorder;
 
 			return nedDataController;
 		}
