@@ -48,8 +48,6 @@ namespace Nordenix.Common.WPF.Models.Events
         FocusReceived,
         GetSpectrumChannelVisibility,
         SpectrumChannelVisibilityChanged,
-        MediaPositionChanged,
-        NextInterval,
         RefreshFiles,
         ResetMediaToEnd,
         SettingChanged,

@@ -235,12 +235,12 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
 
         protected override void CommonInterComponentEventSubscription(CommonInterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.NextInterval)
+            if (eventArgs.EventType == CommonInterComponentEventType.MoveToNextInterval)
             {
                 RVM.GoToNextInterval();
             }
 
-            if (eventArgs.EventType == CommonInterComponentEventType.MediaPositionChanged)
+            if (eventArgs.EventType == CommonInterComponentEventType.MediaTimeSlider)
             {
                 double data = (double)eventArgs.Data;
                 // A media position beyond the plotted length resets the media to the end and does
