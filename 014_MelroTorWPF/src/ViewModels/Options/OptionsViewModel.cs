@@ -71,7 +71,7 @@ namespace MelroTor.WPF.ViewModels.Options
         public string CleanMarkerColor
         {
             get => _settingService.CleanMarkerColor;
-            // Order: store first, so that the view refresh and any RefreshFiles handler read the
+            // Order: store first, so that the view refresh and any RefreshAnnotations handler read the
             // new colour from the service and not the old one.
             set
             {
@@ -82,7 +82,7 @@ namespace MelroTor.WPF.ViewModels.Options
                 ViewManager.RefreshCleanMarkerColor();
                 EventAggregator.GetEvent<CommonInterComponentEvent>().Publish(new CommonInterComponentEventArgs
                 {
-                    EventType = CommonInterComponentEventType.RefreshFiles
+                    EventType = CommonInterComponentEventType.RefreshAnnotations
                 });
             }
         }
@@ -170,7 +170,7 @@ namespace MelroTor.WPF.ViewModels.Options
 
         /// <summary>
         /// Shared setter for predefined markers. It stores the value, notifies the binding, updates
-        /// the view's marker by name and then broadcasts RefreshFiles so other components redraw
+        /// the view's marker by name and then broadcasts RefreshAnnotations so the EEG plots redraw
         /// with the new colour.
         /// </summary>
         private void _setPredefinedMarkerColor(string markerName, string value, Action<string> setSetting, string propertyName)
@@ -180,7 +180,7 @@ namespace MelroTor.WPF.ViewModels.Options
             ViewManager.RefreshPredefinedMarkerColor(markerName, value);
             EventAggregator.GetEvent<CommonInterComponentEvent>().Publish(new CommonInterComponentEventArgs
             {
-                EventType = CommonInterComponentEventType.RefreshFiles
+                EventType = CommonInterComponentEventType.RefreshAnnotations
             });
         }
 

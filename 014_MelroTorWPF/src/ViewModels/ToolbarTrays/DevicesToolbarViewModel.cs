@@ -203,7 +203,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         }
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.SettingChanged)
+            if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.EnableAutoHardwareDetection)
             {
                 UpdateAutomaticDetection();
             }
