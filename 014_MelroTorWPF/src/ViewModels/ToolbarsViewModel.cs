@@ -217,23 +217,23 @@ namespace MelroTor.WPF.ViewModels
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
             base.OnCommonInterComponentEvent(eventArgs);
-            if (eventArgs.EventType == CommonInterComponentEventType.FocusReceived)
+            if (eventArgs.EventType == CommonInterComponentEventType.WindowLoaded)
             {
-                // A focused view is recognised as the EEG plot by its type's full name, so
+                // A loaded view is recognised as the EEG plot by its type's full name, so
                 // renaming or moving that view model's namespace breaks this check.
                 var isEEG = eventArgs.Data.GetType().FullName.Contains("ViewModels.EEGPlot");
-                // Focus on a non-EEG view leaves IsEEGActive unchanged; only FocusChanged away
-                // from the EEG plot clears it.
+                // Loading a non-EEG view leaves IsEEGActive unchanged; only the EEG plot's
+                // WindowUnLoaded clears it.
                 if (isEEG)
                 {
                     IsEEGActive = isEEG;
                     RaisePropertyChanged(nameof(IsEEGActive));
                 }
             }
-            if (eventArgs.EventType == CommonInterComponentEventType.FocusChanged && eventArgs.Data != null )
+            if (eventArgs.EventType == CommonInterComponentEventType.WindowUnLoaded && eventArgs.Data != null )
             {
-                // FocusChanged carrying the EEG plot view model means the plot is losing focus, so
-                // the EEG-only tools are disabled.
+                // WindowUnLoaded carrying the EEG plot view model means the plot is no longer shown,
+                // so the EEG-only tools are disabled.
                 if ( eventArgs.Data.GetType().FullName?.Contains("ViewModels.EEGPlot") ?? false)
                 {
                     IsEEGActive = false;

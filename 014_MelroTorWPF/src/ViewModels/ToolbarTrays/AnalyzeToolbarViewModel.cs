@@ -818,7 +818,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.ViewActivated && eventArgs.Data != null)
+            if (eventArgs.EventType == CommonInterComponentEventType.WindowLoaded && eventArgs.Data != null)
             {
                 // Plot views are recognised by a namespace fragment in the type name.
                 if (eventArgs.Data.GetType().FullName?.Contains("ViewModels.EEGPlot") ?? false)
@@ -828,7 +828,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 }
             }
 
-            if (eventArgs.EventType == CommonInterComponentEventType.ViewDeActivated && eventArgs.Data != null)
+            if (eventArgs.EventType == CommonInterComponentEventType.WindowUnLoaded && eventArgs.Data != null)
             {
                 if (eventArgs.Data.GetType().FullName?.Contains("ViewModels.EEGPlot") ?? false)
                 {
