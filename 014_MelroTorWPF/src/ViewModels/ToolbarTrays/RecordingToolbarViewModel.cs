@@ -145,7 +145,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
         protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.DeviceRecordingModeChanged)
+            if (eventArgs.EventType == CommonInterComponentEventType.SelectedDeviceChanged)
             {
                 UpdateIsEnablePlay();
             }
