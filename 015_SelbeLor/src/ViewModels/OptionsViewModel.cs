@@ -34,6 +34,7 @@ namespace SelbeLor.ViewModels
         private readonly INordenixGetConnections _deviceService;
         private readonly ILicenseService _licenceService;
         private readonly IMessageBoxService _messageBoxService;
+        private readonly IEventAggregator _eventAggregator;
         public LicenseOptionsViewModel LicenseVM { get; set; }
         public OptionsViewModel()
         {
@@ -221,6 +222,7 @@ namespace SelbeLor.ViewModels
             _settingsService = settingsService;
             _deviceService = deviceService;
             _licenceService = licenceService;
+            _eventAggregator = eventAggregator;
             _messageBoxService = CoreServicesProvider.Instance.Provider.MessageBoxService;
             LicenseVM = new LicenseOptionsViewModel(licenceService, messageBoxService, eventAggregator, appService);
 
@@ -422,6 +424,10 @@ namespace SelbeLor.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
+            // A licence activated on this page (LicenseVM) is announced, so the menu and dashboard
+            // flags that depend on it are read again.
+            if (_licenceService.IsLicenseActivated)
+                _eventAggregator.GetEvent<LicenceActivatedEvent>().Publish();
         }
     }
 }
