@@ -35,6 +35,13 @@ using Prism.Ioc;
 
 namespace Nordenix.Common.WPF.Services
 {
+    public sealed class FacilityAuthorizationDeniedException : Exception
+    {
+        public FacilityAuthorizationDeniedException(string message) : base(message)
+        {
+        }
+    }
+
     public class DocumentService : IDocumentService
     {
         private readonly IDataProcessingService _dataProcessingService;
