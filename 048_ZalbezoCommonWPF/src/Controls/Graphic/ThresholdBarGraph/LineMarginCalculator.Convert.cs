@@ -1,22 +1,18 @@
 using System;
 using System.Windows;
+using Zalbezo.Common.WPF.ValueCalculators;
 
 namespace Zalbezo.Common.WPF.Controls.Graphic.ThresholdBarGraph
 {
 	public partial class LineMarginCalculator
 	{
 		/// <summary>
-		/// Margin that puts the line at a value within its interval, from base length, current, maximum and minimum (in
-		/// that order, as LengthCalculatorFromAValueWithinInterval takes them): the left margin is UnitCoeff times the
-		/// value's share of the base length; Top and Right are kept.
+		/// Margin that puts the line at a value within its interval: the left margin is the length that
+		/// LengthCalculatorFromAValueWithinInterval gives for the same values and UnitCoeff; Top and Right are kept.
 		/// </summary>
 		public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			double baseLength = values.Length > 0 && values[0] is double b ? b : 1.0;
-			double curValue = values.Length > 1 && values[1] is double c ? c : 0.5;
-			double maxValue = values.Length > 2 && values[2] is double max ? max : 1.0;
-			double minValue = values.Length > 3 && values[3] is double min ? min : 0.0;
-			double left = UnitCoeff * baseLength * ((curValue - minValue) / (maxValue - minValue));
+			var left = (double)new LengthCalculatorFromAValueWithinInterval { UnitCoeff = UnitCoeff }.Convert(values, targetType, parameter, culture);
 			return new Thickness(left, Top, Right, 0);
 		}
 	}
