@@ -20,7 +20,7 @@ namespace Nordenix.Feedback.ViewModels.Feedback
 
             // A chart style change is passed to both the offline and the live view. Data is cast
             // directly, so it must hold a ChartStyleDto.
-            if (eventArgs.EventType == CommonInterComponentEventType.ChartStyleUpdated)
+            if (eventArgs.EventType == CommonInterComponentEventType.FeedbackChartStyleUpdated)
             {
                 var chartDto = (ChartStyleDto)eventArgs.Data;
                 FileVM.UpdateChartStyle(chartDto);

@@ -166,7 +166,7 @@ namespace Nordenix.Feedback.ViewModels.ToolbarTrays
             EventAggregator.GetEvent<Common.WPF.Models.Events.CommonInterComponentEvent>().Publish(
                 new Common.WPF.Models.Events.CommonInterComponentEventArgs
                 {
-                    EventType = Common.WPF.Models.Events.CommonInterComponentEventType.ChartStyleUpdated,
+                    EventType = Common.WPF.Models.Events.CommonInterComponentEventType.FeedbackChartStyleUpdated,
                     Data = ChartProperty.GetSelectedSchema().ChartProperty
                 });
 
