@@ -9,7 +9,7 @@ namespace Nordenix.Feedback.Controls
     public partial class FeedbackItemSelectorControl : UserControl
     {
         /// <summary>
-        /// Placeholder control with an empty grid and no logic.
+        /// Shows the item selector beside its head map; no logic of its own.
         /// </summary>
         public FeedbackItemSelectorControl()
         {

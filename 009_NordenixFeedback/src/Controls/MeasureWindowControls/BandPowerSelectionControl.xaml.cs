@@ -9,7 +9,7 @@ namespace Nordenix.Feedback.Controls.MeasureWindowControls
     public partial class BandPowerSelectionControl : UserControl
     {
         /// <summary>
-        /// Placeholder control with an empty grid and no behavior.
+        /// Band, shortcut, training and site controls bound to the view model; no behavior of its own.
         /// </summary>
         public BandPowerSelectionControl()
         {
