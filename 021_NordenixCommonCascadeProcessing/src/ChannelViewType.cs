@@ -17,9 +17,6 @@ namespace Nordenix.Common.CascadeProcessing
         ViewC,
         ViewCAndD,
         HR,
-        Small,
-        Medium,
-        Large,
         Unknown,
         DepthModel,
     }

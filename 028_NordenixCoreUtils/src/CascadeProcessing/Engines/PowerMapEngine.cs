@@ -45,16 +45,16 @@ namespace Nordenix.CoreUtils.CascadeProcessing.Engines
             _rangeMax = double.NegativeInfinity;
 
             // The number of EEG rows taken from the time-domain input depends on the montage view.
-            // For example, Large takes rows 0 to 36.
+            // For example, ViewAAndB takes rows 0 to 36.
             switch (settings.OutputMontageSetting.OutputView)
             {
-                case ChannelViewType.Small:
+                case ChannelViewType.ViewA:
                     _eegRows = ArrayHelpers.RangeInt(0, 19).ToList();
                     break;
-                case ChannelViewType.Medium:
+                case ChannelViewType.ViewB:
                     _eegRows = ArrayHelpers.RangeInt(0, 18).ToList();
                     break;
-                case ChannelViewType.Large:
+                case ChannelViewType.ViewAAndB:
                     _eegRows = ArrayHelpers.RangeInt(0, 37).ToList();
                     break;
                 default:
