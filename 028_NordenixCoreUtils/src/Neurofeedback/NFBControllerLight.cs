@@ -56,7 +56,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 
 		protected override FilterIIRBase GetSmoothingFilter(double smoothingCutOffFreq)
 		{
-			FilterPackIIRSettings settings = new FilterPackIIRSettings(NotchType.Notch60Hz, true, -1, smoothingCutOffFreq, false, 3);
+			FilterPackIIRSettings settings = new FilterPackIIRSettings(NotchType.None, true, -1, smoothingCutOffFreq, false, 3);
 			// The smoothing filter runs on the per-chunk feedback series, so its sampling rate is
 			// chunks per second, e.g. 256 Hz / 16 samples per chunk = 16 Hz.
 			var filter = new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / (double)SamplesPerChunk); 
