@@ -34,7 +34,7 @@ public class GenesisSleepRecordingService : IRecordingService, IProcessor, IIndi
 
     public double AllocationTime { get; set; }
     public string RecordedVideoPath { get; private set; }
-    public bool IsPlaying => _playStopState != PlayStopState.ReadyToPlay;
+    public bool IsPlaying => _playStopState != PlayStopState.Stopped;
     public bool HasHeartData { get; private set; }
     /// <summary>
     /// Reads the flag under the same lock any writer must use, so the value is seen across threads.
