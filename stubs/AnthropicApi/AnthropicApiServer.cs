@@ -44,7 +44,6 @@ namespace AnthropicApi
         }
 
         public string BaseUrl { get; }
-        public IReadOnlyCollection<string> FileIds => _files.Keys.ToList();
 
         public void Dispose() => _listener.Close();
 

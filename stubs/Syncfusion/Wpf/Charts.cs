@@ -124,7 +124,6 @@ namespace Syncfusion.UI.Xaml.Charts
 
     public class ActualRangeChangedEventArgs : EventArgs
     {
-        public object ActualMinimum { get; set; }
         public object ActualMaximum { get; set; }
         public object VisibleMinimum { get; set; }
         public object VisibleMaximum { get; set; }

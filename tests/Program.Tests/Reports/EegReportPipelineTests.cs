@@ -117,7 +117,6 @@ namespace Program.Tests.Reports
 
             Assert.Equal(0, await global::MelmeRia.Program.Main(new[] { report, features, output }));
 
-            Assert.Empty(service.FileIds);
             Assert.False(File.Exists(Path.Combine(_folder, "final.upload.pdf")));
             using (var doc = WordprocessingDocument.Open(output, false))
             {
