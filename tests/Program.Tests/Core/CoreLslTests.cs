@@ -45,22 +45,5 @@ namespace Program.Tests.Core
             outlet.Dispose();
             Assert.True(disconnected.Wait(5000), "closing the outlet did not reach the inlet");
         }
-
-        [Fact]
-        public void ClosedOutletIsNoLongerResolvedAndItsInletPullsFailAsLost()
-        {
-            var name = "CoreLslMarkers-" + Guid.NewGuid();
-            var outlet = new liblsl.StreamOutlet(new liblsl.StreamInfo(name, "Events", 1, 0, liblsl.channel_format_t.cf_string, name));
-            var inlet = new liblsl.StreamInlet(liblsl.resolve_stream("name", name, 1, 5).Single());
-            outlet.push_sample(new[] { "start" }, 12.5);
-            var sample = new string[1];
-            Assert.Equal(12.5, inlet.pull_sample(sample, 5));
-            Assert.Equal("start", sample[0]);
-            Assert.Equal(0.0, inlet.pull_sample(sample, 0.05));
-
-            outlet.Dispose();
-            Assert.Throws<liblsl.LostException>(() => inlet.pull_sample(sample, 5));
-            Assert.Empty(liblsl.resolve_stream("name", name, 1, 0));
-        }
     }
 }

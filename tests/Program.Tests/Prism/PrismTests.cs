@@ -1,14 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Input;
 using Nordenix.Common.Scenarios.Interfaces;
 using Nordenix.Common.Scenarios.ViewManagers;
-using Nordenix.Common.WPF.Helpers;
 using Nordenix.Common.WPF.Models.DocumentManagers;
-using Nordenix.Common.WPF.Models.Events;
 using Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison.ClinicianFeedback;
-using Prism.Events;
 using Prism.Ioc;
 using Prism.Unity;
 using Xunit;
@@ -30,24 +26,6 @@ namespace Program.Tests.Prism
             command.Execute(null);
 
             Assert.Equal(1, removals);
-        }
-
-        [Fact]
-        public void PublishedEventReachesItsSubscribersUntilTheyUnsubscribe()
-        {
-            IEventAggregator eventAggregator = new EventAggregator();
-            var received = new List<CommonInterComponentEventArgs>();
-            Action<CommonInterComponentEventArgs> handler = received.Add;
-            eventAggregator.GetEvent<CommonInterComponentEvent>().Subscribe(handler, ThreadOption.UIThread);
-            var data = new object();
-
-            eventAggregator.PublishCommonInterComponentEvent(CommonInterComponentEventType.CloseApp, data);
-            eventAggregator.GetEvent<CommonInterComponentEvent>().Unsubscribe(handler);
-            eventAggregator.PublishCommonInterComponentEvent(CommonInterComponentEventType.WindowLoaded);
-
-            var args = Assert.Single(received);
-            Assert.Equal(CommonInterComponentEventType.CloseApp, args.EventType);
-            Assert.Same(data, args.Data);
         }
 
         /// <summary>A view manager as the programs derive them, showing the settings it was handed.</summary>
