@@ -26,5 +26,27 @@ namespace Program.Tests.CoreDomain
             Assert.Equal("NFBController is not in idle or ready for baseline/feedback state.",
                 Assert.Throws<Exception>(() => controller.SetupSource(Rate, names, EngineKit.TempFolder())).Message);
         }
+
+        // At 256 Hz a feedback update is a chunk of 12 samples, so the feedback series runs at 21.3 Hz.
+        private class SmoothingProbe : NFBControllerLight
+        {
+            public SmoothingProbe(IEEGDataSource source) : base(source)
+            {
+                CalculatorSettings = new NFBCalculatorSettings { SamplingRate = Rate };
+                SamplesPerChunk = 12;
+            }
+
+            public double[] Smooth(double cutOff, double[] feedback) => GetSmoothingFilter(cutOff).Filter(feedback);
+        }
+
+        [Fact]
+        public void SmoothedFeedbackSettlesOnASteadyFeedback()
+        {
+            var names = EEG1020Helper.NordenixChannelNames19;
+            var flat = new RecordingChunk(names.Select(_ => new double[Rate]).ToArray(), names.ToArray(), Rate);
+            using var probe = new SmoothingProbe(new CommonSampleRateRecordingPlayer(flat, new RecordingPlayerSettings()));
+            var smoothed = probe.Smooth(0.5, Enumerable.Repeat(0.6, 200).ToArray());
+            Assert.Equal(0.6, smoothed[^1], 3);
+        }
     }
 }
