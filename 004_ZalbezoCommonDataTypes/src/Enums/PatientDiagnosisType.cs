@@ -10,7 +10,6 @@ namespace Zalbezo.Common.DataTypes.Enums
         None = 0,
         PrimaryDisorderADHD = 1,
         PrimaryDisorderSubstanceAlcoholAbuse = 2,
-        PrimaryDisorderTraumaticBrainInjury = 3,
         SeizureDisorderFocal = 4,
 
         /* Support up to 100 (including) */

@@ -8,14 +8,14 @@ namespace Zalbezo.Common.DataTypes.Enums
     /// </summary>
     public enum SmoothingFilterType
     {
-        [Description("10.00 secs")] LPF10Hz_0p1Hz = 0,
-        [Description("5.00 secs")] LPF10Hz_0p2Hz = 1,
-        [Description("2.50 secs")] LPF10Hz_0p4Hz = 2,
-        [Description("1.70 secs")] LPF10Hz_0p6Hz = 3,
-        [Description("1.25 secs")] LPF10Hz_0p8Hz = 4,
-        [Description("1.00 secs")] LPF10Hz_1Hz = 5,
-        [Description("0.50 secs")] LPF10Hz_2Hz = 6,
-        [Description("0.33 secs")] LPF10Hz_3Hz = 7,
-        [Description("0.25 secs")] LPF10Hz_4Hz = 8
+        [Description("10.00 secs")] FILTER_0_1HZ = 0,
+        [Description("5.00 secs")] FILTER_0_2HZ = 1,
+        [Description("2.50 secs")] FILTER_0_4HZ = 2,
+        [Description("1.70 secs")] FILTER_0_6HZ = 3,
+        [Description("1.25 secs")] FILTER_0_8HZ = 4,
+        [Description("1.00 secs")] FILTER_1_0HZ = 5,
+        [Description("0.50 secs")] FILTER_2_0HZ = 6,
+        [Description("0.33 secs")] FILTER_3_0HZ = 7,
+        [Description("0.25 secs")] FILTER_4_0HZ = 8
     }
 }

@@ -16,5 +16,5 @@ public enum ClinicianFeedbackScope
     /// Feedback applies only to changes observed between two specific assessments.
     /// </summary>
     [Description("Between Two Assessments")]
-    BetweenTwoAssessments
+    BetweenAssessments
 }

@@ -104,7 +104,7 @@ namespace Nordenix.CoreUtils.NFFile
             else if (diag.Contains("substance"))
                 diagType = PatientDiagnosisType.PrimaryDisorderSubstanceAlcoholAbuse;
             else if (diag.Contains("tbi"))
-                diagType = PatientDiagnosisType.PrimaryDisorderTraumaticBrainInjury;
+                diagType = PatientDiagnosisType.TBIAndConcussion;
             else
                 diagType = (PatientDiagnosisType?)Diagnosis.GetValueFromDescription(typeof(PatientDiagnosisType));
             if (diagType != null)

@@ -329,23 +329,23 @@ namespace Zalbezo.CoreUtils.SignalProcessing.Filters.SecondOrder
         {
             switch (sFilter)
             {
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_0p1Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_0_1HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_0p1Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_0p2Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_0_2HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_0p2Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_0p4Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_0_4HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_0p4Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_0p6Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_0_6HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_0p6Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_0p8Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_0_8HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_0p8Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_1Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_1_0HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_1Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_2Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_2_0HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_2Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_3Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_3_0HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_3Hz);
-                case Common.DataTypes.Enums.SmoothingFilterType.LPF10Hz_4Hz:
+                case Common.DataTypes.Enums.SmoothingFilterType.FILTER_4_0HZ:
                     return FilterFactory(PredefinedSingleStageIIRFilters.LowPass_10Hz_4Hz);
                 default:
                     throw new NotImplementedException("filter not implemented.");

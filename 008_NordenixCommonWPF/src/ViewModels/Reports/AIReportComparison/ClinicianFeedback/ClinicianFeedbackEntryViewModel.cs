@@ -68,9 +68,9 @@ public class ClinicianFeedbackEntryViewModel : NordenixViewModelBase
     }
 
     /// <summary>
-    /// Anything other than BetweenTwoAssessments is treated as the overall scope.
+    /// Anything other than BetweenAssessments is treated as the overall scope.
     /// </summary>
-    public bool IsBetweenAssessmentsScope => SelectedScope == ClinicianFeedbackScope.BetweenTwoAssessments;
+    public bool IsBetweenAssessmentsScope => SelectedScope == ClinicianFeedbackScope.BetweenAssessments;
 
     public bool CanUseBetweenAssessmentsScope => AvailableAssessmentsForA.Count > 0;
 
@@ -427,7 +427,7 @@ public class ClinicianFeedbackEntryViewModel : NordenixViewModelBase
         // Only fully indexed between-assessments entries count as used pairs; entries with a
         // missing index are ignored.
         _usedAssessmentPairs = existing
-            .Where(e => e.Scope == ClinicianFeedbackScope.BetweenTwoAssessments && e.AssessmentAIndex != null && e.AssessmentBIndex != null)
+            .Where(e => e.Scope == ClinicianFeedbackScope.BetweenAssessments && e.AssessmentAIndex != null && e.AssessmentBIndex != null)
             .Select(e => (e.AssessmentAIndex!.Value, e.AssessmentBIndex!.Value))
             .ToHashSet();
 
@@ -456,7 +456,7 @@ public class ClinicianFeedbackEntryViewModel : NordenixViewModelBase
         SelectedScope = CanUseOverallScope
             ? ClinicianFeedbackScope.Overall
             : CanUseBetweenAssessmentsScope
-                ? ClinicianFeedbackScope.BetweenTwoAssessments
+                ? ClinicianFeedbackScope.BetweenAssessments
                 : ClinicianFeedbackScope.Overall;
 
         var neurofeedbackTypes = Enum.GetValues<MeasureType>().ToObservableCollection();
@@ -534,7 +534,7 @@ public class ClinicianFeedbackEntryViewModel : NordenixViewModelBase
         // Setting A rebuilds the B list first, so B is looked up in the list that belongs to the
         // loaded A. A saved pair that is now in the used set is not offered, so the lookup gives
         // null and the auto-picked option is replaced with null.
-        if (entry.Scope == ClinicianFeedbackScope.BetweenTwoAssessments)
+        if (entry.Scope == ClinicianFeedbackScope.BetweenAssessments)
         {
             SelectedAssessmentA = AvailableAssessmentsForA.FirstOrDefault(a => a.Index == entry.AssessmentAIndex);
             SelectedAssessmentB = AvailableAssessmentsForB.FirstOrDefault(b => b.Index == entry.AssessmentBIndex);

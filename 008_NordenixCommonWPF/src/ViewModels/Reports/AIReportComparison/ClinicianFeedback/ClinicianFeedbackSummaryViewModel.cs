@@ -28,8 +28,8 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison.ClinicianFee
             get
             {
                 // Assessment indices are zero-based and shown one-based, so index 0 and 1 read as
-                // "Assessment 1" and "Assessment 2". Any scope other than BetweenTwoAssessments reads "Overall".
-                return Entry.Scope == ClinicianFeedbackScope.BetweenTwoAssessments
+                // "Assessment 1" and "Assessment 2". Any scope other than BetweenAssessments reads "Overall".
+                return Entry.Scope == ClinicianFeedbackScope.BetweenAssessments
                     ? $"Between Assessment {Entry.AssessmentAIndex + 1} ({Entry.AssessmentADate:yyyy-MM-dd}) and Assessment {Entry.AssessmentBIndex + 1} ({Entry.AssessmentBDate:yyyy-MM-dd})"
                     : "Overall";
             }
