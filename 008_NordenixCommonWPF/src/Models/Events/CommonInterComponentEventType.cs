@@ -43,8 +43,6 @@ namespace Nordenix.Common.WPF.Models.Events
         CombinedSpectrumVisibilityChanged,
         RecordingModeChanged,
         EnableAutoHardwareDetection,
-        GetSpectrumChannelVisibility,
-        SpectrumChannelVisibilityChanged,
         ResetMediaToEnd,
         ViewIsAlreadyActiveVM,
         DocumentActivated,

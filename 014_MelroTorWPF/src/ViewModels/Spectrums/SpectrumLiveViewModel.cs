@@ -96,16 +96,16 @@ namespace MelroTor.WPF.ViewModels.Spectrums
 				SVM.FeedData(null);
 			}
 
-			if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.SpectrumChannelVisibilityChanged)
+			if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.CombinedSpectrumVisibilityChanged)
 			{
 				var args = (ChannelVisibilityEventArgs)eventArgs.Data;
 				this.SVM.SetChannelVisibilities(args);
 			}
-			if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.GetSpectrumChannelVisibility)
+			if (eventArgs.EventType == Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.CombinedSpectrumRequestChannelCheck)
 			{
 				// Replies to a visibility query by publishing the current visibilities as a change
 				// event.
-				this.EventAggregator.PublishCommonInterComponentEvent(Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.SpectrumChannelVisibilityChanged,
+				this.EventAggregator.PublishCommonInterComponentEvent(Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.CombinedSpectrumVisibilityChanged,
 					new ChannelVisibilityEventArgs() { ChannelVisibilities = this.SVM.ChannelVisibilities });
 			}
 		}
