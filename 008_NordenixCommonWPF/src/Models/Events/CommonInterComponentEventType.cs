@@ -41,7 +41,6 @@ namespace Nordenix.Common.WPF.Models.Events
         CloseDocument,
         CombinedSpectrumRequestChannelCheck,
         CombinedSpectrumVisibilityChanged,
-        RecordingModeChanged,
         EnableAutoHardwareDetection,
         ResetMediaToEnd,
         ViewIsAlreadyActiveVM,

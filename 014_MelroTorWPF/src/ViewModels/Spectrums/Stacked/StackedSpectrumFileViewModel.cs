@@ -63,9 +63,11 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
         /// A recording mode change clears every channel to null data and resets the Y maximum to 0,
         /// so a stale file spectrum is not shown against the new channel names.
         /// </summary>
-        protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
+        protected override async void OnInterComponentEvent(InterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.RecordingModeChanged)
+            base.OnInterComponentEvent(eventArgs);
+
+            if (eventArgs.EventType == InterComponentEventType.RecordingModeChanged)
             {
                 if (IsComponentAvailable)
                 {
@@ -74,11 +76,6 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
                     MaxYValue = 0;
                 }
             }
-        }
-
-        protected override async void OnInterComponentEvent(InterComponentEventArgs eventArgs)
-        {
-            base.OnInterComponentEvent(eventArgs);
 
             if (eventArgs.EventType == InterComponentEventType.ResetCharts)
             {

@@ -82,19 +82,16 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 
         #region Inter Component Events
 
-        protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
+        protected override void OnInterComponentEvent(InterComponentEventArgs eventArgs)
         {
-            if (eventArgs.EventType == CommonInterComponentEventType.RecordingModeChanged)
+            if (eventArgs.EventType == InterComponentEventType.RecordingModeChanged)
             {
                 // Drops a spectrum computed for the previous mode before a queued render can draw
                 // it.
                 Interlocked.Exchange(ref _pendingSpectrum, null);
                 UpdateChannelNames();
             }
-        }
 
-        protected override void OnInterComponentEvent(InterComponentEventArgs eventArgs)
-        {
             if (eventArgs.EventType == InterComponentEventType.DocumentOpened)
             {
                 UpdateChannelNames();
