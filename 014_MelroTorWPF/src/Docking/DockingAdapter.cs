@@ -328,7 +328,7 @@ namespace MelroTor.WPF.Docking
                 }
                 else
                 {
-                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.ViewIsAlreadyActiveVM, null);
+                    Nordenix.Common.WPF.Helpers.PrismHelper.PublishCommonInterComponentEvent(eventAggregator, Nordenix.Common.WPF.Models.Events.CommonInterComponentEventType.DocumentActivated, null);
                 }
 
                 // Activated by name for both a new and an existing page, so this relies on the

@@ -367,9 +367,9 @@ public partial class DockingAdapter
             }
             else
             {
-                // Reopening a page that already exists asks pages to refresh instead of creating a
+                // Reopening a page that already exists announces it as activated instead of creating a
                 // second instance.
-                eventAggregator.PublishCommonInterComponentEvent(CommonInterComponentEventType.InvalidatePage);
+                eventAggregator.PublishCommonInterComponentEvent(CommonInterComponentEventType.DocumentActivated);
             }
             _dockingManager.ActivateWindow(nameOfControlToBeAdded);
             _dockingManager.InvalidateVisual();
