@@ -90,6 +90,5 @@ namespace Nordenix.Common.CascadeProcessing.Settings
         Bipolar,
         BipolarLongitudinal,
         Schneider,
-        NoMontage,
     }
 }

@@ -249,9 +249,9 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 			{
 				bool isRawView = ViewManager.MontageOptions.OutputSetting.OutputView ==
 				                 ChannelViewType.ViewRaw;
-				// Raw data is shown only with no montage; otherwise no channels are built.
+				// Raw data is shown only under a montage that offers the raw view; otherwise no channels are built.
 				bool isNoAvailability = isRawView 
-				                        && ViewManager.MontageOptions.MontageType != MontageType.NoMontage;
+				                        && !MontageHelper.IsViewRawAvailable(ViewManager.MontageOptions.MontageType);
 
 				if (isNoAvailability) return;
 				var spectrumChannelNames = GetChannelNames();
