@@ -347,10 +347,13 @@ namespace SelbeLor.ViewModels
 
         /// <summary>
         /// A stopped run is stored in the session once both its recording and its results
-        /// arrived; a run stopped by an error (saveFile false) is dropped.
+        /// arrived; a run stopped by an error (saveFile false) is dropped. Every run's count is kept
+        /// for a reopened EEG plot and the next run counts from 0 (the open plot keeps its count).
         /// </summary>
         protected override void OnStop(bool saveFile)
         {
+            _numberOfModalitiesAfterTaskCompletion = NumberOfModalities;
+            _numberOfModalities = 0;
             if (!saveFile || _taskSummaryReady < 2)
                 return;
             _dataService.SaveTaskRun(_taskSummary, TaskType);
