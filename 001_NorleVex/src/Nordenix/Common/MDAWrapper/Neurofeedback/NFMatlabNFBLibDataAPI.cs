@@ -22,7 +22,7 @@ public class NFMatlabNFBLibDataAPI : INFBCalculation
     static object? _matlab;
 
     /// <summary>
-    /// Only the first call starts the runtime and runs library initialization; later calls return
+    /// Calls start the runtime and run library initialization until it succeeds; later calls return
     /// at once. There is no locking, so two threads arriving first could both start it.
     /// </summary>
     static void EnsureMatlabInitialized()
@@ -34,10 +34,15 @@ public class NFMatlabNFBLibDataAPI : INFBCalculation
             dynamic prj = typeof(NorleVex.MATLABFunctions);
             dynamic matlab = _matlab;
             string error;
-            // A non-empty error leaves _matlab already set, so a later call will not retry
+            // A non-empty error releases and clears _matlab, so a later call retries
             // initialization.
             prj.NFMatlabLibInitialize(matlab, out error);
-            if (!error.IsNullOrEmpty()) throw new ApplicationException(error);
+            if (!error.IsNullOrEmpty())
+            {
+                (_matlab as IDisposable)?.Dispose();
+                _matlab = null;
+                throw new ApplicationException(error);
+            }
 
             return;
         }
