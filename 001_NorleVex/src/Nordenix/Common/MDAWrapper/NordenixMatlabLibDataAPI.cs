@@ -8,6 +8,7 @@ namespace Nordenix.Common.MDAWrapper
 	public class NordenixMatlabLibDataAPI : INordenixMatlabLib
 	{
 		private static dynamic? _matlab = null!;
+		private static bool _libInitialized;
 
 		/// <summary>
 		/// Initialize the matlab lib and starts new MatlabRuntime.
@@ -17,20 +18,24 @@ namespace Nordenix.Common.MDAWrapper
 		{
 #pragma warning disable CA1303 // Do not pass literals as localized parameters
 			string errStr;
-			// A running runtime is reused, so later calls return true without starting or
+			// An initialized runtime is reused, so later calls return true without starting or
 			// initializing it again.
-			if (_matlab != null)
+			if (_matlab != null && _libInitialized)
 			{
 				return true;
 			}
 			// Starting the runtime needs the library file found by
 			// MatlabLibraryFile.GetExistingPath(). The runtime is kept in a static field, so every
 			// instance of this class shares it.
-			_matlab = await MATLABRuntime.StartMATLABAsync(MatlabLibraryFile.GetExistingPath());
+			if (_matlab == null)
+			{
+				_matlab = await MATLABRuntime.StartMATLABAsync(MatlabLibraryFile.GetExistingPath());
+			}
 			MATLABFunctions.NFMatlabLibInitialize(_matlab, out errStr);
 			// Success is judged only by the error text from the library's own initialize call,
 			// because starting the runtime already finished above.
-			return errStr.IsNullOrEmpty();
+			_libInitialized = errStr.IsNullOrEmpty();
+			return _libInitialized;
 #pragma warning restore CA1303 // Do not pass literals as localized parameters
 		}
 
@@ -109,7 +114,7 @@ namespace Nordenix.Common.MDAWrapper
 
 		public async Task<double[,]> CalcCleanIntervals(string xdfFilePath)
 		{
-			if (_matlab == null)
+			if (_matlab == null || !_libInitialized)
 			{
 				// Unlike the other entry points, this one starts the runtime itself when needed
 				// instead of expecting Initialize to have run first.
