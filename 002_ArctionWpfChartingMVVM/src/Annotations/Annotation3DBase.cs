@@ -442,7 +442,7 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
 
         protected override void MoveValueLocationByUser(float x, float y, PointFloat pnRenderLocationCoordOnMouseDown)
         {
-            // m_dY is built from the X coordinate of the mouse-down location, as written here.
+            // m_dY is built from the Y coordinate of the mouse-down location, as written here.
             float fMoveX = 1;
             float fMoveY = 1;
 
@@ -452,7 +452,7 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
             float fNowMoveY = (y - m_pnDragBeingInitialized.Y) / fMoveY;
 
             m_pnLocationScreenCoords.m_dX = pnRenderLocationCoordOnMouseDown.X + fNowMoveX;
-            m_pnLocationScreenCoords.m_dY = pnRenderLocationCoordOnMouseDown.X + fNowMoveY;
+            m_pnLocationScreenCoords.m_dY = pnRenderLocationCoordOnMouseDown.Y + fNowMoveY;
             m_pnLocationScreenCoords.ApplyScale();
         }
 
