@@ -223,10 +223,9 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
 				Vector3 v3DirectionToPointFromCamera = vPtTargetAxisValues - v.m_camera.vPt;
 				//Create plane through the target point, parallel to screen surface
 				m_hPlaneThroughAnnotationParallelToScreen = new Plane(vPtTargetAxisValues, v3DirectionToPointFromCamera);
-				// The plane's distance term is overwritten with the target-to-camera distance, so
-				// the plane no longer rests on the target point unless that distance matches its
-				// offset along the normal; the intersection found below depends on this value.
-				m_hPlaneThroughAnnotationParallelToScreen.D = fOwnerViewDistance;
+				// The plane's distance term is taken from the normal and the target point, so the
+				// plane rests on the target point; the intersection found below depends on this value.
+				m_hPlaneThroughAnnotationParallelToScreen.D = -Vector3.Dot(m_hPlaneThroughAnnotationParallelToScreen.Normal, vPtTargetAxisValues);
 
 				//Find intersection of viewing ray and plane => Get mouse point in 3D
 				Vector3 intersect;
