@@ -100,10 +100,11 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
 
         internal virtual void FreeDrawData(FreeDrawDataObjectsReason freeReason = FreeDrawDataObjectsReason.Logic)
         {
-            // Only series destruction goes on to release the objects. Every other reason just
+            // Only series destruction, D3D11 destruction and threshold go on to release the
+            // objects. Every other reason just
             // marks the draw data dirty and flags pass 0, so the next render recalculates from the
             // existing objects.
-            if (freeReason != FreeDrawDataObjectsReason.SeriesDestruction)
+            if (freeReason != FreeDrawDataObjectsReason.SeriesDestruction && freeReason != FreeDrawDataObjectsReason.D3D11Destruction && freeReason != FreeDrawDataObjectsReason.Threshold)
             {
                 m_bDrawDataDirty = true;
 
