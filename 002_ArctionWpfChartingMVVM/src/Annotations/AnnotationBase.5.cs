@@ -297,7 +297,7 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
 				// next render.
 				if (m_userInteractiveDeviceObjectInteractionState == UserInteractiveObject.InteractionState.Selected || m_userInteractiveDeviceObjectInteractionState == UserInteractiveObject.InteractionState.IdleOver)
 				{
-					if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse)
+					if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse || m_bAllowTargetMoveByMouse)
 					{
 						m_isUserEditing = true;
 						SetCurrentValue(SelectedProperty, m_isUserEditing);
