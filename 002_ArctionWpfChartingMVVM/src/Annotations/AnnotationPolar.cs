@@ -138,9 +138,9 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
             return true;
          }
          // After deserialization the axis reference is null and only the stored index survives, so
-         // the axis is looked up from the view's list again. The index is not checked against the
-         // list size here.
-         if (m_axis == null && ExtensionsClass.IsValid(m_chart, false) && 0 <= m_iAssignPolarAxisIndex)
+         // the axis is looked up from the view's list again. The index is checked against the
+         // list size here, and an index outside the list leaves the axis unassigned.
+         if (m_axis == null && ExtensionsClass.IsValid(m_chart, false) && 0 <= m_iAssignPolarAxisIndex && m_iAssignPolarAxisIndex < m_chart.m_viewPolar.m_listAxesPolar.Count)
          {
             // If axis is not assigned (deserialization) and dimension is assigned, attempt to set the axis.
             m_axis = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
