@@ -195,9 +195,9 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
         m_axisSmith = m_view.m_viewSmith.Axis;
       }//if
 
-      // Rebinds the target point to this annotation. The location point is rebound only when it is
-      // replaced through Location_changed.
+      // Rebinds the target and location points to this annotation.
       boolDirty |= m_pnTargetAxisValues.SetChartProp(this);
+      boolDirty |= m_locationAxisValues.SetChartProp(this);
 
       return boolDirty;
     }
