@@ -406,7 +406,7 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
       }//if
 
       // Returns early only when a non-null font is set again. A null value goes on below, where
-      // GetInternalFontObject is called on null.
+      // it is replaced by a new default font.
       if ((wrapper.WpfFont == newValue) && (newValue != null))
       {
         return;
@@ -418,7 +418,14 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
       }//if
 
       wrapper.WpfFont = newValue;
-      wrapper.m_ifont = wrapper.WpfFont.GetInternalFontObject();
+      if (newValue == null)
+      {
+        wrapper.InitFont();
+      }
+      else
+      {
+        wrapper.m_ifont = wrapper.WpfFont.GetInternalFontObject();
+      }//else
       wrapper.PropertyChanged(0, null);
     }//meth
 
