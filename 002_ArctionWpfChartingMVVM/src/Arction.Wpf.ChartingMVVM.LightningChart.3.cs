@@ -35,8 +35,6 @@ namespace Arction.Wpf.ChartingMVVM {
 			if (m_viewXY.m_axisLayout != null) {
 				layout = m_viewXY.m_axisLayout.m_YAxesLayout;
 			}
-			// Fills the area from the origin with white before any bar of any Y axis is drawn.
-			rdxsi.FillRectF(new RectangleRD(0, 0, rdxkc, rdxkb), 0, ColorRD.White, ColorRD.White, 0);
 			int iYAxisCount = (m_viewXY.m_listYAxes != null) ? (m_viewXY.m_listYAxes.Count) : (0);
 			bool bFillZero = (rdxsh.EngineType != RenderingEngine.RenderingEngineType.GDI);
 			for (int iYAxis = 0; iYAxis < iYAxisCount; iYAxis++) {
@@ -423,8 +421,8 @@ namespace Arction.Wpf.ChartingMVVM {
 								}
 								//And draw value&label.
 								List<BatchTextDrawItem> batchTextDrawItems = new List<BatchTextDrawItem>();
-								// Labels use 90% of the style's font size, so 10 becomes 9.
-								SharedFont font = new SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.Size * 0.9f);
+								// Labels use the style's font size.
+								SharedFont font = new SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.Size);
 								PointFloat markerSize;
 								// The previous measured size is kept in restRect. The style field
 								// holds this text's size only while the item is built and drawn.
