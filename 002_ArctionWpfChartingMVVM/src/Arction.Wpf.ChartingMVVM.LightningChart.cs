@@ -120,9 +120,9 @@ namespace Arction.Wpf.ChartingMVVM
             {
                 if (fileStream != null)
                 {
-                    // The stream is disposed after Create. This relies on BitmapFrame decoding
+                    // The stream is disposed after Create. OnLoad decodes the frame
                     // before the stream closes.
-                    return BitmapFrame.Create(fileStream);
+                    return BitmapFrame.Create(fileStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
             }
             return null;
@@ -1256,16 +1256,16 @@ namespace Arction.Wpf.ChartingMVVM
             int newYCnt = (yCnt - 1) * factorY + 1;
             double[][] result = new double[newXCnt][];
             for (int i = 0; i < newXCnt; i++) result[i] = new double[newYCnt];
-            // The last row and column are never written and stay 0.
-            for (int xNew = 0; xNew < newXCnt - 1; xNew++)
+            // On the last row and column the upper neighbour index is clamped to the source edge.
+            for (int xNew = 0; xNew < newXCnt; xNew++)
             {
                 int x1idx = xNew / factorX;
-                int x2idx = x1idx + 1;
+                int x2idx = Math.Min(x1idx + 1, xCnt - 1);
                 double xa = (xNew % factorX) * xStep;
-                for (int yNew = 0; yNew < newYCnt - 1; yNew++)
+                for (int yNew = 0; yNew < newYCnt; yNew++)
                 {
                     int y1idx = yNew / factorY;
-                    int y2idx = y1idx + 1;
+                    int y2idx = Math.Min(y1idx + 1, yCnt - 1);
                     double ya = (yNew % factorY) * yStep;
                     double nval = bilinear(xa, ya,
                         sourceArray[x1idx][y1idx], sourceArray[x2idx][y1idx],
@@ -1408,12 +1408,14 @@ namespace Arction.Wpf.ChartingMVVM
             rtVal = double.NaN;
             try
             {
-                // A parse failure leaves rtVal at 0 and still returns true; only an exception
-                // returns false.
-                double.TryParse(cSubstringDoubleFormat,
+                // A parse failure or an exception returns false.
+                if (!double.TryParse(cSubstringDoubleFormat,
                     NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
                     CultureInfo.InvariantCulture,
-                    out rtVal);
+                    out rtVal))
+                {
+                    return false;
+                }
             }
             catch
             {
@@ -1429,9 +1431,12 @@ namespace Arction.Wpf.ChartingMVVM
             rtVal = float.NaN;
             try
             {
-                float.TryParse(cSubstringDoubleFormat,
+                if (!float.TryParse(cSubstringDoubleFormat,
                     NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
-                    CultureInfo.InvariantCulture, out rtVal);
+                    CultureInfo.InvariantCulture, out rtVal))
+                {
+                    return false;
+                }
             }
             catch
             {
