@@ -1399,8 +1399,17 @@ namespace Arction.RenderingEngineGDI
         public DrawData MakeBorderRectDrawData(RectangleRD rect, bool bClosed, float fLineWidth, LinePattern enumPattern, int iPatternScale,
             LineAntialias eLineAntialias, int iColor, LineJointMitering enumJoint)
         {
-            // The same colour is used for both fill and border, at angle 0.
-            return m_Device.CreateRectangle(rect, 0d, ColorRD.FromArgb(iColor), ColorRD.FromArgb(iColor), 0d);
+            // The border is drawn as a polyline along all four rectangle edges, back to the start.
+            // Callers pass bClosed false for zoom rectangles too, which still need every edge.
+            PointFloat[] borderPoints = new PointFloat[]
+            {
+                new PointFloat(rect.Left, rect.Top),
+                new PointFloat(rect.Right, rect.Top),
+                new PointFloat(rect.Right, rect.Bottom),
+                new PointFloat(rect.Left, rect.Bottom),
+                new PointFloat(rect.Left, rect.Top)
+            };
+            return MakeLineDrawData(borderPoints, false, fLineWidth, enumPattern, iPatternScale, eLineAntialias, iColor, enumJoint, false, false);
         }
 
         public DrawData Create3DBoxMesh(float width, float height, float deph, Vector3 slice,
@@ -2054,16 +2063,14 @@ namespace Arction.RenderingEngineGDI
 
         public void MakeTriangleStripDrawData(ref DrawData drawData, PointFloat[] points, int iColor)
         {
-            // This line halts in an attached debugger before every call proceeds.
-            Debugger.Break();
             int iPointCount = points.Length;
-            int iTriangleCount = points.Length / 3;
-            if (iTriangleCount * 3 != iPointCount)
+            int iTriangleCount = points.Length - 2;
+            if (iTriangleCount < 1)
             {
                 throw new ArgumentException(GdiStrings.Get(17356));
             }
             List<DrawData> triangles = new List<DrawData>(iTriangleCount);
-            for (int i = 0; i < iPointCount; i += 3)
+            for (int i = 0; i < iTriangleCount; i++)
             {
                 DrawData triangle = null;
                 MakeTriangleDrawData(ref triangle, new PointFloat[] { points[i], points[i + 1], points[i + 2] }, iColor, true);
