@@ -106,7 +106,7 @@ class AutoPlacedLabelItem
     pos2.X = other.m_axisX.ValueToCoord(other.m_valuePosition.X, true);
     pos2.Y = other.m_axisY.ValueToCoordinate(other.m_valuePosition.Y);
 
-    Arction.RenderingDefinitions.RectangleRD rect2 = new Arction.RenderingDefinitions.RectangleRD((int)(pos2.X - otherTitle.m_renderedSize.Width / 2.0f), (int)(pos2.Y - otherTitle.m_renderedSize.Height / 2.0f), otherTitle.m_renderedSize.Width, otherTitle.m_renderedSize.Height);
+    Arction.RenderingDefinitions.RectangleRD rect2 = new Arction.RenderingDefinitions.RectangleRD((int)(pos2.X - otherTitle.m_renderedSize.Width / 2.0f), (int)(pos2.Y - otherTitle.m_renderedSize.Height / 2.0f), (int)otherTitle.m_renderedSize.Width, (int)otherTitle.m_renderedSize.Height);
 
     // A rectangle intersection test decides whether the two labels overlap.
     return rect1.IntersectsWith(rect2);
