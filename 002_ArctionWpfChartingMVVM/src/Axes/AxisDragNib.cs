@@ -239,7 +239,9 @@ namespace Arction.Wpf.ChartingMVVM.Axes
                 return;
             }
              
+            any.m_size?.Dispose();
             any.m_size = newSize;
+            any.m_size?.cgNode_OnOwnerChanged_CalledAfterChange(any);
 
             any.cgNode_InvalidateVisual(0, null);
         }
