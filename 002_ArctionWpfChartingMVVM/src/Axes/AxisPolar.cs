@@ -628,7 +628,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 
             // Decimals are added only for small steps. For example, step 0.25 gives "0" plus the
             // separator and one zero.
-            if (bZeroIndexSet || cxStep < 0.5)
+            if (bZeroIndexSet || cxStep < 1)
             {
                 stringFormatFlags += Texts.AMPLITUDE_AXIS_FORMAT_SEPARATOR_DEFAULT;
                 for (int i = 0; i < rounding; ++i)
