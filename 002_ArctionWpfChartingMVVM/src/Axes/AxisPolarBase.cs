@@ -624,12 +624,18 @@ namespace Arction.Wpf.ChartingMVVM.Axes
       // Range events are suppressed while the two properties are written. Otherwise each
       // property's changed callback would raise RangeChanged for a half-updated range.
       m_bRangeChangedEventEnabled = false;
-      // The field is assigned before the property write so that the max coerce, which reads
-      // m_dMinAmplitude, sees the new minimum. Without this, a new max below the old min would be
-      // clamped up.
-      m_dMinAmplitude = min;
-      this.SetCurrentValue(MinAmplitudeProperty, m_dMinAmplitude);
-      this.SetCurrentValue(MaxAmplitudeProperty, max);
+      // Max is written first when it grows and min first otherwise, so each coerce clamps against
+      // a bound that already allows the new value.
+      if (max > m_dMaxAmplitude)
+      {
+        this.SetCurrentValue(MaxAmplitudeProperty, max);
+        this.SetCurrentValue(MinAmplitudeProperty, min);
+      }
+      else
+      {
+        this.SetCurrentValue(MinAmplitudeProperty, min);
+        this.SetCurrentValue(MaxAmplitudeProperty, max);
+      }
       m_bRangeChangedEventEnabled = true;
 
       if (minChanged || maxChanged)
