@@ -205,7 +205,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 					{
 						if (m_GridOptionsImg == null || !m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 						{
-							if (!m_AngularTickStyle.Visible || xmjnd != null)
+							if (m_AngularTickStyle == null || !m_AngularTickStyle.Visible || xmjnd != null)
 							{
 								return m_bAngularLabelsVisible & xmjnc == null;
 							}
@@ -662,9 +662,9 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 			if (point is PointSmith)
 			{
 				pointSmith = (point as PointSmith);
-				// A normalized PointSmith is first converted by fobcv, and other IPointSmith
+				// An absolute PointSmith is first converted by fobcv, and other IPointSmith
 				// values by fobcu, so the result is always based on the current reference value.
-				if (pointSmith.m_bNormalized)
+				if (!pointSmith.m_bNormalized)
 				{
 					pointSmith = pointSmith.fobcv(m_dRefValue);
 				}
