@@ -3159,7 +3159,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
                 {
                     size += titleSize;
                 }
-                else
+                else if (m_title != null)
                 {
                     // Alternating placements put axes with even indexes on top for TopThenBottom,
                     // and odd ones for BottomThenTop.
@@ -3515,9 +3515,8 @@ namespace Arction.Wpf.ChartingMVVM.Axes
                         }
                     }
                     xmjmd = Math.Pow(m_dLogBase, logMinimum);
-                    // The log maximum is measured from xmjlr, the stored log minimum, not from the
-                    // new minimum just computed.
-                    xmjme = Math.Pow(m_dLogBase, xmjlr + newRange);
+                    // The log maximum is measured from the new log minimum just computed.
+                    xmjme = Math.Pow(m_dLogBase, logMinimum + newRange);
                 }
                 // An empty or inverted result is widened by cdMinRange.
                 if (xmjme <= xmjmd)
