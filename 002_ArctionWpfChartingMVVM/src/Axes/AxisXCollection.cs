@@ -18,7 +18,8 @@ namespace Arction.Wpf.ChartingMVVM.Axes
             // view sees the updated collection when told.
             ViewXY owner = m_weakParent.Target as ViewXY;
             base.OnCollectionChanged(sender, e);
-            owner.OnAxisCollectionChanged();
+            if (owner != null)
+                owner.OnAxisCollectionChanged();
         }
     }
 }
