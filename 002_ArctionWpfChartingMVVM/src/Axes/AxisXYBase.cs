@@ -94,7 +94,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 
         /// <summary>
         /// This is set by CheckScalingContinuation and cleared by StopScalingContinuation. While it
-        /// is not NONE, mouse input is ignored.
+        /// is not NONE, mouse input other than button-up is ignored.
         /// </summary>
         internal ScalingContinuation m_scalingContinuation;
         internal bool m_onScalingContinuation;
@@ -478,9 +478,15 @@ namespace Arction.Wpf.ChartingMVVM.Axes
             if (!this.m_bVisible) return false;
             if (!this.m_bUserInteraction) return false;
             if (this.m_chart == null || this.m_chart.m_viewXY == null) return false;
-            // While the edge timer is driving the range, mouse input is ignored. Otherwise the
-            // drag delta and the timer would both write the same end.
-            if (this.m_scalingContinuation != ScalingContinuation.NONE) return false;
+            // While the edge timer is driving the range, mouse input other than button-up is
+            // ignored. Otherwise the drag delta and the timer would both write the same end.
+            if (this.m_scalingContinuation != ScalingContinuation.NONE)
+            {
+                if (eventType != UserInteractiveDeviceEventType.ButtonUp) return false;
+                StopScalingContinuation();
+                m_owner.Chart.m_scalingTimer.Stop();
+                this.m_eOpsState = EnumOpsState.NONE;
+            }
 
             // The hover state is captured before the base handler runs, so a change in hover can
             // force a redraw at the end.
@@ -1745,7 +1751,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
         #region Dependency Properties
         public static readonly DependencyProperty AllowScalingProperty = DependencyProperty.Register(StringTable.Get(86245), typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, OnAllowScalingChanged));
         public static readonly DependencyProperty AllowScrollingProperty = DependencyProperty.Register(StringTable.Get(86248), typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, OnAllowScrollingChanged));
-        public static readonly DependencyProperty DragSnapToDivProperty = DependencyProperty.Register(StringTable.Get(86265), typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, OnDragSnapToDivChanged));
+        public static readonly DependencyProperty DragSnapToDivProperty = DependencyProperty.Register(StringTable.Get(86265), typeof(bool), typeof(AxisXYBase), new PropertyMetadata(false, OnDragSnapToDivChanged));
         public static readonly DependencyProperty AllowSeriesDragDropProperty = DependencyProperty.Register(StringTable.Get(86219), typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, OnAllowSeriesDragDropChanged));
         public static readonly DependencyProperty ScaleNibsProperty = DependencyProperty.Register(StringTable.Get(86183), typeof(AxisDragNib), typeof(AxisXYBase), new PropertyMetadata(null, OnScaleNibChanged));
         public static readonly DependencyProperty RangeRevertEnabledProperty = DependencyProperty.Register(StringTable.Get(86189), typeof(bool), typeof(AxisXYBase), new PropertyMetadata(true, OnRangeRevertEnabledChanged));
