@@ -698,7 +698,8 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 
       // The colour field is not serialized directly, so it is rebuilt from the stored colour value
       // after load.
-      m_units.m_colorUI = ExtensionsClass.jdozb(m_units.xmhzk);
+      if (m_units != null)
+        m_units.m_colorUI = ExtensionsClass.jdozb(m_units.xmhzk);
     }
     #endregion
 
@@ -1016,7 +1017,11 @@ namespace Arction.Wpf.ChartingMVVM.Axes
     /// <returns>Success.</returns>
     public bool CoordsToValues(float[] coordsY, out double[] values, bool useDIP = true)
     {
-      GetGraphSegmentTopAndHeight(out float top, out float graphHeight);
+      values = null;
+      if (xmjkg == null || xmhzi == null)
+        return false;
+      if (!GetGraphSegmentTopAndHeight(out float top, out float graphHeight))
+        return false;
       values = kwhvv(coordsY, top, graphHeight, useDIP);
       return true;
     }
@@ -2597,7 +2602,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
           }
 
           xmjmd = Math.Pow(m_dLogBase, logMinimum);
-          xmjme = Math.Pow(m_dLogBase, xmjlr + newRange);
+          xmjme = Math.Pow(m_dLogBase, logMinimum + newRange);
         }
 
         // Check some min max relation.
@@ -3010,7 +3015,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
       // inside SetTitle.
       if (axis.m_title == newValue && newValue != null)
       {
-        axis.m_title.yspxo(axis.m_title);
+        axis.m_title.yspxo(axis);
         return;
       }
       axis.SetTitle(newValue);
@@ -3027,7 +3032,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 
       if (axis.m_units == newValue && newValue != null)
       {
-        axis.m_units.yspxo(axis.m_units);
+        axis.m_units.yspxo(axis);
         return;
       }
       axis.SetUnits(newValue);
