@@ -27,8 +27,8 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 
 		/// <summary>
 		/// The owner is captured before the base handler runs. The Y axis panel and margin are
-		/// recomputed only after the base has processed the change. With no ViewXY owner, the cast
-		/// gives null and the view calls throw.
+		/// recomputed only after the base has processed the change. With no ViewXY owner, the view
+		/// calls are skipped.
 		/// </summary>
 		internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
@@ -36,8 +36,11 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 
 			base.OnCollectionChanged(sender, e);
 
-			view.UpdateYAxisPanelVisibility();
-			view.CalculateAxisYMargin();
+			if (view != null)
+			{
+				view.UpdateYAxisPanelVisibility();
+				view.CalculateAxisYMargin();
+			}
 		}
 
 		#endregion
