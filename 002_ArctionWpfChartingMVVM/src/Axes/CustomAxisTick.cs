@@ -65,10 +65,10 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 		internal string m_strText = "- - -";
 		internal bool m_bVisible = true;
 		/// <summary>
-		/// This field starts at 10 while the property default is 5. The two-argument constructors
-		/// never set the property, so the field can differ from LineLength until a callback runs.
+		/// This field starts at 5, matching the property default. The two-argument constructors
+		/// never set the property, so the field relies on this initialiser to match LineLength.
 		/// </summary>
-		internal int m_iLength = 10;
+		internal int m_iLength = 5;
 		internal CustomTickStyle m_style;
 		private Color m_colorUI;
 
