@@ -397,6 +397,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
             this.m_lineStyle = new LineStyle(this);
             this.m_dRangeLength = this.m_dEnd - this.m_dBegin;
 
+            this.SetCurrentValue(EndProperty, this.m_dEnd);
             this.SetCurrentValue(FillProperty, this.m_fill);
             this.SetCurrentValue(LineStyleProperty, this.m_lineStyle);
         }
@@ -507,7 +508,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
             // m_dRangeLength is not serialized, and field initializers do not run during
             // deserialization, so it would otherwise be 0. It is the divisor in the linear gap
             // calculation.
-            this.m_dRangeLength = 1; // Fixes crash when ScaleBreaks are loaded
+            this.m_dRangeLength = this.m_dEnd - this.m_dBegin; // Fixes crash when ScaleBreaks are loaded
         }
 
         /// <summary>
@@ -638,7 +639,7 @@ namespace Arction.Wpf.ChartingMVVM.Axes
                         double base10_right_side = Math.Log(this.m_dEnd, axis.m_dLogBase);
 
                         double val = Math.Log(value, axis.m_dLogBase);
-                        return (float)(((base10_right_side - val) / (base10_right_side - base10_history_end)) * this.m_dGap);
+                        return (float)(this.m_dGap - ((base10_right_side - val) / (base10_right_side - base10_history_end)) * this.m_dGap);
                     }
                 }
             }
