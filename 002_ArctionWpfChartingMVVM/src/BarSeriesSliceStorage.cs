@@ -60,7 +60,11 @@ namespace Arction.Wpf.ChartingMVVM
             if (disposing)
             {
                 if (m_fills != null)
-                    m_fills.Dipose();
+                {
+                    foreach (var fill in m_fills)
+                        fill.Dispose();
+                    m_fills.Clear();
+                }
 
                 if (m_values != null)
                     m_values.Clear();
