@@ -29,8 +29,8 @@ namespace Arction.Wpf.ChartingMVVM
 		[NonSerialized]
 		internal ColorRD m_color2 = ColorRD.Black;
 
-        internal Color m_color1UI;
-        internal Color m_color2UI;
+        internal Color m_color1UI = Colors.Gray;
+        internal Color m_color2UI = Colors.Black;
 
         public Border()
 			: this((IChartNode)null)
