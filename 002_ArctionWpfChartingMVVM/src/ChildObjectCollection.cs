@@ -60,7 +60,8 @@ namespace Arction.Wpf.ChartingMVVM
         /// <param name="collection">The collection from which the elements are copied. </param>
         public ChildObjectCollection(System.Collections.Generic.IEnumerable<T> collection) : base(collection)
         {
-
+            this.collection = this;
+            this.collection.CollectionChanged += collection_CollectionChanged;
         }
 
         /// <summary>
@@ -72,7 +73,8 @@ namespace Arction.Wpf.ChartingMVVM
         /// </param>
         public ChildObjectCollection(int capacity) : base(capacity)
         {
-
+            collection = this;
+            collection.CollectionChanged += collection_CollectionChanged;
         }
 
         #endregion
@@ -111,10 +113,11 @@ namespace Arction.Wpf.ChartingMVVM
             }
 
             this.collection.CollectionChanged += collection_CollectionChanged;
-            // The Add notice carries the whole input list, including any skipped nulls, so
-            // NewItems can differ from what was added.
-            OnCollectionChanged(this, new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
-                System.Collections.Specialized.NotifyCollectionChangedAction.Add, collection as System.Collections.IList));
+            // The Add notice carries only the items that were added; skipped nulls are left out.
+            var addedItems = collection.Where(item => item != null).ToList();
+            if (addedItems.Count > 0)
+                OnCollectionChanged(this, new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
+                    System.Collections.Specialized.NotifyCollectionChangedAction.Add, (System.Collections.IList)addedItems));
 
             if (0 <= warningIndex)
             {
