@@ -68,7 +68,6 @@ namespace Arction.Wpf.ChartingMVVM
             }
             else
             {
-                System.Diagnostics.Debugger.Break();
                 visibleCount = endIndex + 1 + columnCount - startIndex;
             }
         }
