@@ -74,6 +74,18 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
                 removeEventHandlers();
                 zoomBarOptions = value;
                 addEventHandlers();
+                if (innerChart != null) {
+                    innerChart.ViewXY.Bands[0].ValuesChanged += Band_ValuesChanged;
+                    innerChart.PreviewMouseWheel += innerChart_PreviewMouseWheel;
+                    innerChart.ViewXY.ChartEventMarkers[0].DraggedByUser += ChartEventMarker_DraggedByUser;
+                    innerChart.ViewXY.ChartEventMarkers[1].DraggedByUser += ChartEventMarker_DraggedByUser;
+                    if (outerChart != null && outerChart.ViewXY != null) {
+                        outerChart.ViewXY.XAxes[0].RangeChanged += XAxis_RangeChanged;
+                        if (innerChart.ViewXY.Annotations[0].Visible) {
+                            outerChart.ViewXY.YAxes[0].RangeChanged += YAxis_RangeChanged;
+                        }
+                    }
+                }
             }
         }
         /// <summary>
@@ -107,6 +119,9 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         /// </summary>
         private void HighlowSeries_PropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e) {
             innerChart.BeginUpdate();
+            if (innerChart.ViewXY.HighLowSeries.Count != outerChart.ViewXY.HighLowSeries.Count) {
+                addHighLowSeriesesToZoombar();
+            }
             for (int i = 0; i < outerChart.ViewXY.HighLowSeries.Count; i++) {
                 if (e.propertyOfTheSeries == PropertyToChange.Line) {
                     innerChart.ViewXY.HighLowSeries[i].LineVisibleHigh = this.ZoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
@@ -130,6 +145,9 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
 
         private void AreaSeries_PropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e) {
             innerChart.BeginUpdate();
+            if (innerChart.ViewXY.AreaSeries.Count != outerChart.ViewXY.AreaSeries.Count) {
+                addAreaSeriesesToZoombar();
+            }
             for (int i = 0; i < outerChart.ViewXY.AreaSeries.Count; i++) {
                 if (e.propertyOfTheSeries == PropertyToChange.Line) {
                     innerChart.ViewXY.AreaSeries[i].LineVisible = this.ZoomBarOptions.SeriesToUse.AreaSeries.LineVisible;
@@ -146,6 +164,9 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         }
         private void FreeformPointlineSeries_PropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e) {
             innerChart.BeginUpdate();
+            if (innerChart.ViewXY.FreeformPointLineSeries.Count != outerChart.ViewXY.FreeformPointLineSeries.Count) {
+                addFreeformPointLineSeriesesToZoombar();
+            }
             for (int i = 0; i < outerChart.ViewXY.FreeformPointLineSeries.Count; i++) {
                 if (e.propertyOfTheSeries == PropertyToChange.Line) {
                     innerChart.ViewXY.FreeformPointLineSeries[i].LineVisible = this.ZoomBarOptions.SeriesToUse.FreeformPointlineSeries.LineVisible;
@@ -159,6 +180,9 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
 
         private void PointlineSeries_PropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e) {
             innerChart.BeginUpdate();
+            if (innerChart.ViewXY.PointLineSeries.Count != outerChart.ViewXY.PointLineSeries.Count) {
+                addPointLineSeriesesToZoombar();
+            }
             for (int i = 0; i < outerChart.ViewXY.PointLineSeries.Count; i++) {
                 if (e.propertyOfTheSeries == PropertyToChange.Line) {
                     innerChart.ViewXY.PointLineSeries[i].LineVisible = this.ZoomBarOptions.SeriesToUse.PointlineSeries.LineVisible;
@@ -174,11 +198,18 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         /// </summary>
         /// <param name="chart"></param>
         public void UpdateReference(ref LightningChart chart) {
+            if (innerChart != null) {
+                removeEventHandlers();
+                chartGrid.Children.Remove(innerChart);
+                innerChart.Dispose();
+                innerChart = null;
+            }
             outerChart = chart;
             zoomBarOptions = new ZoomBarOptions();
             addEventHandlers();
             InitializeInternalChart();
             mapRanges(outerChart.ViewXY.XAxes[0].Minimum,outerChart.ViewXY.XAxes[0].Maximum);
+            chartGrid.Children.Add(innerChart);
         }
         /// <summary>
         /// Updates the reference of the reference ChartXY along with the options
@@ -186,11 +217,18 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         /// <param name="chart"></param>
         /// <param name="options"></param>
         public void UpdateReference(ref LightningChart chart , ZoomBarOptions options) {
+            if (innerChart != null) {
+                removeEventHandlers();
+                chartGrid.Children.Remove(innerChart);
+                innerChart.Dispose();
+                innerChart = null;
+            }
             outerChart = chart;
             zoomBarOptions = options;
             addEventHandlers();
             InitializeInternalChart();
             mapRanges(outerChart.ViewXY.XAxes[0].Minimum, outerChart.ViewXY.XAxes[0].Maximum);
+            chartGrid.Children.Add(innerChart);
         }
 
         /// <summary>
@@ -335,7 +373,9 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
                 // The ranges are fitted before the handles are created, so that each handle's
                 // initial XValue is read from the band at that point.
                 autoFitToCharts();
-                doFirstImageForChartEventMarkers();
+                if (chart.ViewXY.ChartEventMarkers.Count == 0) {
+                    doFirstImageForChartEventMarkers();
+                }
                 chart.ViewXY.LegendBoxes[0].Visible = false;
             }
             chart.EndUpdate();
@@ -422,17 +462,17 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             innerChart.ViewXY.YAxes[0].AllowUserInteraction = false;
             innerChart.ViewXY.YAxes[0].AutoDivSeparationPercent = 5;
             // The overview already has one segment and one Y axis, so only the main chart's
-            // entries from index 1 on are added. Calling this again adds the extra segments and
-            // axes a second time.
+            // entries from index 1 on are added. Calling this again adds only the segments and
+            // axes that are still missing.
             if (outerChart.ViewXY.AxisLayout.Segments.Count > 1) {
-                for (int i = 1; i < outerChart.ViewXY.AxisLayout.Segments.Count; i++) {
+                for (int i = innerChart.ViewXY.AxisLayout.Segments.Count; i < outerChart.ViewXY.AxisLayout.Segments.Count; i++) {
                     innerChart.ViewXY.AxisLayout.Segments.Add(new YAxisSegment() { Height = outerChart.ViewXY.AxisLayout.Segments[i].Height });
                 }
                 innerChart.ViewXY.AxisLayout.SegmentsGap = outerChart.ViewXY.AxisLayout.SegmentsGap;
                 innerChart.ViewXY.AxisLayout.Segments[0].Height = outerChart.ViewXY.AxisLayout.Segments[0].Height;
             }
             if (outerChart.ViewXY.YAxes.Count > 1) {
-                for (int i = 1; i < outerChart.ViewXY.YAxes.Count; i++) {
+                for (int i = innerChart.ViewXY.YAxes.Count; i < outerChart.ViewXY.YAxes.Count; i++) {
                     innerChart.ViewXY.YAxes.Add(new AxisY() { Title = new Arction.Wpf.ChartingMVVM.Titles.AxisYTitle() { Visible = false }, AllowUserInteraction = false, SegmentIndex = outerChart.ViewXY.YAxes[i].SegmentIndex, PanningEnabled = false, ZoomingEnabled = false, LabelsVisible = false, MajorGrid = new GridOptions() { Visible = false }, MinorGrid = new GridOptions() { Visible = false } });
                 }
                 innerChart.ViewXY.YAxes[0].SegmentIndex = outerChart.ViewXY.YAxes[0].SegmentIndex;
@@ -445,6 +485,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             // Tracking of the main Y axis is attached or detached to match.
             if (innerChart.ViewXY.Annotations.Count == 1 && outerChart.ViewXY.YAxes.Count == 1 && zoomBarOptions.ShowYAxisRange) {
                 innerChart.ViewXY.Annotations[0].Visible = true;
+                outerChart.ViewXY.YAxes[0].RangeChanged -= YAxis_RangeChanged;
                 outerChart.ViewXY.YAxes[0].RangeChanged += YAxis_RangeChanged;
             }
             else if (innerChart.ViewXY.Annotations.Count == 1) {
@@ -503,10 +544,10 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
 
         /// <summary>
         /// Copies each line collection with a new LineStyle and a fresh array of segments. Existing
-        /// copies are cleared only when the counts differ.
+        /// copies are cleared first.
         /// </summary>
         private void addLineCollectionsToZoombar() {
-            if (outerChart.ViewXY.LineCollections.Count != innerChart.ViewXY.LineCollections.Count) {
+            if (innerChart.ViewXY.LineCollections.Count > 0) {
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.LineCollections);
             }
             for (int i = 0; i < outerChart.ViewXY.LineCollections.Count; i++) {
@@ -540,12 +581,14 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             // lose their drag handlers first and are then recreated at index 0 and 1 with the
             // current band values.
             if (outerChart.ViewXY.ChartEventMarkers.Count != innerChart.ViewXY.ChartEventMarkers.Count) {
-                innerChart.ViewXY.ChartEventMarkers[0].DraggedByUser -= ChartEventMarker_DraggedByUser;
-                innerChart.ViewXY.ChartEventMarkers[1].DraggedByUser -= ChartEventMarker_DraggedByUser;
+                if (innerChart.ViewXY.ChartEventMarkers.Count > 1) {
+                    innerChart.ViewXY.ChartEventMarkers[0].DraggedByUser -= ChartEventMarker_DraggedByUser;
+                    innerChart.ViewXY.ChartEventMarkers[1].DraggedByUser -= ChartEventMarker_DraggedByUser;
+                }
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.ChartEventMarkers);
                 doFirstImageForChartEventMarkers();
             }
-            for (int i = 2; i < outerChart.ViewXY.ChartEventMarkers.Count; i++) {
+            for (int i = innerChart.ViewXY.ChartEventMarkers.Count; i < outerChart.ViewXY.ChartEventMarkers.Count; i++) {
                 Arction.Wpf.ChartingMVVM.EventMarkers.ChartEventMarker mark = new ChartEventMarker(outerChart.ViewXY, getPointShapeStyle(outerChart.ViewXY.ChartEventMarkers[i].m_symbol), outerChart.ViewXY.ChartEventMarkers[i].m_enumVertPosition, outerChart.ViewXY.ChartEventMarkers[i].m_bBindToXAxis, innerChart.ViewXY.XAxes[0], outerChart.ViewXY.ChartEventMarkers[i].m_dXValue, new Arction.Wpf.ChartingMVVM.Titles.EventMarkerTitle { Visible = false }, new Arction.Wpf.ChartingMVVM.PointInt { X = outerChart.ViewXY.ChartEventMarkers[i].m_offset.X, Y = outerChart.ViewXY.ChartEventMarkers[i].m_offset.Y });
                 mark.AllowUserInteraction = false;
                 innerChart.ViewXY.ChartEventMarkers.Add(mark);
@@ -556,7 +599,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         /// colours follow FillVisible, and hidden fill becomes transparent.
         /// </summary>
         private void addHighLowSeriesesToZoombar() {
-            if (outerChart.ViewXY.HighLowSeries.Count != innerChart.ViewXY.HighLowSeries.Count) {
+            if (innerChart.ViewXY.HighLowSeries.Count > 0) {
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.HighLowSeries);
             }
             for (int i = 0; i < outerChart.ViewXY.HighLowSeries.Count; i++) {
@@ -606,7 +649,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         }
 
         private void addAreaSeriesesToZoombar() {
-            if (outerChart.ViewXY.AreaSeries.Count != innerChart.ViewXY.AreaSeries.Count) {
+            if (innerChart.ViewXY.AreaSeries.Count > 0) {
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.AreaSeries);
             }
             for (int i = 0; i < outerChart.ViewXY.AreaSeries.Count; i++) {
@@ -636,7 +679,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             }
         }
         private void addFreeformPointLineSeriesesToZoombar() {
-            if (outerChart.ViewXY.FreeformPointLineSeries.Count != innerChart.ViewXY.FreeformPointLineSeries.Count) {
+            if (innerChart.ViewXY.FreeformPointLineSeries.Count > 0) {
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.FreeformPointLineSeries);
             }
             for (int i = 0; i < outerChart.ViewXY.FreeformPointLineSeries.Count; i++) {
@@ -700,7 +743,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         }
 
         private void addPointLineSeriesesToZoombar() {
-            if (outerChart.ViewXY.PointLineSeries.Count != innerChart.ViewXY.PointLineSeries.Count) {
+            if (innerChart.ViewXY.PointLineSeries.Count > 0) {
 
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.PointLineSeries);
             }
@@ -726,7 +769,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         }
 
         private void addSampleDataBlockSeriesToZoombar() {
-            if (outerChart.ViewXY.SampleDataBlockSeries.Count != innerChart.ViewXY.SampleDataBlockSeries.Count) {
+            if (innerChart.ViewXY.SampleDataBlockSeries.Count > 0) {
 
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.SampleDataBlockSeries);
             }
@@ -754,7 +797,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             }
         }
         private void addDigitalLineSeriesToZoombar() {
-            if (innerChart.ViewXY.DigitalLineSeries.Count != outerChart.ViewXY.DigitalLineSeries.Count) {
+            if (innerChart.ViewXY.DigitalLineSeries.Count > 0) {
 
                 ExtensionsClass.DisposeAllAndClear(innerChart.ViewXY.DigitalLineSeries);
             }
@@ -1109,7 +1152,9 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
                 }
             }
             using (System.IO.Stream stream = assembly.GetManifestResourceStream(resourceName)) {
-                return new System.Drawing.Bitmap(stream);
+                using (System.Drawing.Bitmap source = new System.Drawing.Bitmap(stream)) {
+                    return new System.Drawing.Bitmap(source);
+                }
             }
         }
 
@@ -1582,6 +1627,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
         /// chart is only built when UpdateReference is called.
         /// </summary>
         public ZoomBar() {
+            InitializeComponent();
             initializeWithReference();
         }
 
