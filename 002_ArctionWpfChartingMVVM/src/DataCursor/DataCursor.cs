@@ -1244,8 +1244,8 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
 
             // Just set the value
             thisInstance.m_labelFont = newValue;
-            // Converting the new font means a null value cannot be converted here.
-            thisInstance.m_labelFontRD = newValue.ToSharedFont();
+            // A null font leaves a null render font.
+            thisInstance.m_labelFontRD = newValue?.ToSharedFont();
             thisInstance.NotifyChanged(0, null);
         }
 
