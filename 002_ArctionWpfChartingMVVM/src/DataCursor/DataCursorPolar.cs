@@ -152,7 +152,7 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
         /// </summary>
         private void SetDependencyPropertyValues()
         {
-            this.SetCurrentValue(ShowPolarAxisIndicatorProperty, m_bShowColorIndicator);
+            this.SetCurrentValue(ShowPolarAxisIndicatorProperty, m_bShowPolarAxisIndicator);
             this.SetCurrentValue(ShowResultTableProperty, m_bShowResultTable);
             this.SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
             this.SetCurrentValue(ConfigureProperty, m_Configure);
