@@ -439,10 +439,11 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
                 (ColorRD)System.Windows.Media.Color.FromArgb(255, 255, 255, 255),
                 labelArea,
                 dPointSize,
-                out m_ImiginaryDiam_Line,
+                out DrawData diamLabelLine,
                 out staticLabelimg,
                 ref dRotationAngleimg,
                 out pfBottomLineTranslate);
+            ExtensionsClass.DisposeDrawData(diamLabelLine);
         }
         #region Measure
         /// <summary>
