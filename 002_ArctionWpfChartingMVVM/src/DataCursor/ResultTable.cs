@@ -262,10 +262,9 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
 
                         foreach (string sLine in lines)
                         {
-                            // The whole extra text is measured on each pass, not sLine, so the A
-                            // column width is the width of the unsplit text, and the pass count is
-                            // just the line count.
-                            RectangleRD tbs_data = chartRenderer.MeasureString(rd.m_extraRowText, m_dataRowFontSm);
+                            // Each line of the extra text is measured separately, so the A column
+                            // width is the width of the longest line.
+                            RectangleRD tbs_data = chartRenderer.MeasureString(sLine, m_dataRowFontSm);
                             float fWidthColA_temp = tbs_data.Width;
 
                             if (fWidthColB_Max < fWidthColA_temp)
