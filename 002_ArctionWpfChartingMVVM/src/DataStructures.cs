@@ -85,7 +85,8 @@ namespace Arction.Wpf.ChartingMVVM
             // them.
             foreach (IList list in m_lists)
             {
-                list.Clear();
+                if (list != null)
+                    list.Clear();
             }
 
             m_lists.Clear();
