@@ -13,12 +13,12 @@ internal class DeviceBufferSideElement : ryedy {
     }
 
     /// <summary>
-    /// The setter stores the flag as its ToString() text, while the getter casts the stored entry
+    /// The setter stores the flag as is, while the getter casts the stored entry
     /// back to ryeek.
     /// </summary>
     public ryeek Enabled {
     get {return (ryeek)cufas[ryehn.relyo(61063)];}
-    set {cufas[ryehn.relyo(61061)] = value.ToString();}
+    set {cufas[ryehn.relyo(61061)] = value;}
     }
 
     public ryeef Width {
