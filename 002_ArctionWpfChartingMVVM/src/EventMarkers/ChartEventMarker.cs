@@ -269,9 +269,8 @@ namespace Arction.Wpf.ChartingMVVM.EventMarkers
         {
           if (bindAxisX != null)
           {
-            // Clamps to the axis range only when graph clipping is on; ClipInsideXRange is not
-            // checked here.
-            bindAxisX.CoordToValue(rectAreaLabelX0 + dragOffSetX + mouseDragStartOffsetX, out m_dXValue, m_bClipInsideGraph);
+            // Clamps to the axis range when either graph clipping or X-range clipping is on.
+            bindAxisX.CoordToValue(rectAreaLabelX0 + dragOffSetX + mouseDragStartOffsetX, out m_dXValue, (m_bClipInsideGraph || m_bClipInsideXRange));
             this.SetCurrentValue(XValueProperty, m_dXValue);
           }
         }
