@@ -133,7 +133,7 @@ namespace Arction.Wpf.ChartingMVVM.EventMarkers
                 m_ContentSide = value;
             }
         }
-        int m_ContentSide;
+        int m_ContentSide = -1;
         #endregion
 
         #region caption
