@@ -95,7 +95,8 @@ namespace Arction.Wpf.ChartingMVVM.EventMarkers
             // The gradient rendering colour is recomputed from the UI colour, not copied from the
             // source's rendering field.
             ChartTools.SetColorRD_Dual(ref rRetVal.m_color2RD, ExtensionsClass.GetColorRD(value.m_colorGradientUI), ref rRetVal.m_colorGradientUI);
-            // The gradient direction is not copied, so the clone keeps the default direction.
+            // The gradient direction is copied along with the gradient type and style.
+            rRetVal.m_enumGradientDirection = value.m_enumGradientDirection;
             rRetVal.m_enumGradientFillType = value.m_enumGradientFillType;
             rRetVal.m_enumStyle = value.m_enumStyle;
 
