@@ -7,6 +7,7 @@ using Arction.RenderingDefinitions;
 using System;
 using System.Windows;
 using System.ComponentModel;
+using System.Runtime.Serialization;
 using Arction.RenderingEngine;
 
 namespace Arction.Wpf.ChartingMVVM.EventMarkers
@@ -79,6 +80,11 @@ namespace Arction.Wpf.ChartingMVVM.EventMarkers
 		{
 			Constructor();
 		}
+		[OnDeserialized]
+		private void RestoreAngleAfterDeserialization(StreamingContext context)
+		{
+			m_dAngle = MathRoutines.DegreesAsRadians(m_dAngleUI);
+		}
 		void Constructor()
 		{
 			m_bVisible = true;
@@ -104,7 +110,7 @@ namespace Arction.Wpf.ChartingMVVM.EventMarkers
 				{
 					m_iAssignPolarAxisIndex = 0;
 				}
-				m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+				m_axisPolar = m_iAssignPolarAxisIndex == -1 ? null : m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 			}
 			//
 			return result;
