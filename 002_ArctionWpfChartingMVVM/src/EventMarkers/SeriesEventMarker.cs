@@ -600,10 +600,13 @@ namespace Arction.Wpf.ChartingMVVM.EventMarkers
                 if (half < 2.0f*DpiHelper.DpiXFactor)
                     half = (int)(2.0f*DpiHelper.DpiXFactor);
 
-                // Only y is converted from DIPs, while x is compared as given against the pixel X
+                // Both x and y are converted from DIPs before being compared against the pixel X
                 // position.
                 if (useDIP)
+                {
+                    x = (int)DpiHelper.DipToPx(x, true);
                     y = (int)DpiHelper.DipToPx(y, false);
+                }
 
                 // A hit needs the pointer X within half the band width of the marker's pixel X,
                 // and the pointer Y inside the Y axis inner graph bounds.
