@@ -1587,12 +1587,12 @@ namespace Arction.Wpf.ChartingMVVM
 
     internal static bool EqualsTo(this RD.SharedFont font, RD.SharedFont font2)
     {
-      if (font == null && font == null)
+      if (font == null && font2 == null)
         return true;
       if (font == null && font2 != null)
-        return true;
+        return false;
       if (font != null && font2 == null)
-        return true;
+        return false;
 
       return string.Equals(font.Family, font2.Family)      &&
              font.Height == font2.Height                    &&
