@@ -151,6 +151,7 @@ namespace Arction.Wpf.ChartingMVVM
             {
                 fill.m_bitmapFill.Dispose();
                 fill.m_bitmapFill = BitmapFill.Copy(source.m_bitmapFill, allowSharing);
+                fill.SetCurrentValue(BitmapProperty, fill.m_bitmapFill);
             };
             // Colours go through the setters so the renderer colour matches the UI colour.
             fill._setColor(source.m_colorUI);
@@ -158,6 +159,11 @@ namespace Arction.Wpf.ChartingMVVM
             fill.m_dGradientDirection = source.m_dGradientDirection;
             fill.m_enumGradientFillType = source.m_enumGradientFillType;
             fill.m_enumStyle = source.m_enumStyle;
+            fill.SetCurrentValue(ColorProperty, fill.m_colorUI);
+            fill.SetCurrentValue(GradientColorProperty, fill.m_colorGradientUI);
+            fill.SetCurrentValue(GradientDirectionProperty, fill.m_dGradientDirection);
+            fill.SetCurrentValue(GradientFillProperty, fill.m_enumGradientFillType);
+            fill.SetCurrentValue(StyleProperty, fill.m_enumStyle);
 
             return fill;
         }
