@@ -16,10 +16,10 @@ namespace Arction.Wpf.ChartingMVVM
 	public class GridOptions : ChartNode, IGridOptions
     {
         /// <summary>
-        /// Used only as the DefaultValue text; it must match Colors.Black in ColorProperty
+        /// Used only as the DefaultValue text; it must match Colors.White in ColorProperty
         /// metadata.
         /// </summary>
-        private const string m_cDefaultColorName = "Black";
+        private const string m_cDefaultColorName = "White";
 
         internal Media.Color m_colorUI;
         internal bool m_bVisible = true;
@@ -179,7 +179,7 @@ namespace Arction.Wpf.ChartingMVVM
             nameof(Color),
             typeof(Media.Color),
             typeof(GridOptions),
-            new PropertyMetadata(Media.Colors.Black,
+            new PropertyMetadata(Media.Colors.White,
                 new PropertyChangedCallback(_colorChanged)));
 
         /// <summary>
