@@ -114,9 +114,9 @@ namespace Arction.Wpf.ChartingMVVM
         internal override bool _apply(IChartNodeInt parent)
         {
             bool change = m_bIsGridlineSettingsDirty;
-            // The result of this assignment is overwritten at the end of the method, so the base
-            // result only counts through the early read of the flag.
-            m_bIsGridlineSettingsDirty |= base._apply(parent);
+            // The base result is folded into the reported change, which is stored in the flag at
+            // the end of the method.
+            change |= base._apply(parent);
             if (m_CustomGridVals != null)
             {
                 System.Collections.Generic.IList<GridOptionsSmithExtraLine> var = m_CustomGridVals;
