@@ -78,7 +78,10 @@ namespace Arction.Wpf.ChartingMVVM {
             CrossPoint = gridRadialLine.CrossPoint;
             Label = gridRadialLine.Label;
             Enabled = gridRadialLine.Enabled;
-            RG = gridRadialLine.RG;
+            RG = gridRadialLine.RG == null ? null : new RGridSetter() {
+                Radius = gridRadialLine.RG.Radius, Center = gridRadialLine.RG.Center,
+                Start = gridRadialLine.RG.Start, End = gridRadialLine.RG.End,
+                StartNormal = gridRadialLine.RG.StartNormal, SweepNormal = gridRadialLine.RG.SweepNormal };
             _Coords_Invalidated = gridRadialLine._Coords_Invalidated;
             _Value_Invalidated = gridRadialLine._Value_Invalidated;
         }
@@ -156,8 +159,8 @@ namespace Arction.Wpf.ChartingMVVM {
         }
 
         private void UpdateValue() {
-            // With no view attached RG is left as it was (null on first use); Update still goes on
-            // to the coordinate steps.
+            // With no view attached RG is left as it was (null on first use); Update goes on to the
+            // coordinate steps only when RG is set.
             if (grids.grids.m_View == null)
                 return;
             RG = new RGridSetter() { Radius = GetRadius(), StartNormal = 0, SweepNormal = 0 };
@@ -400,6 +403,8 @@ namespace Arction.Wpf.ChartingMVVM {
         internal void Update() {
             if (_Value_Invalidated) {
                 UpdateValue();
+                if (RG == null)
+                    return;
                 _Value_Invalidated = false;
                 _Coords_Invalidated = true;
             }
