@@ -224,7 +224,7 @@ namespace Arction.Wpf.ChartingMVVM
                             }
                             bMasterColorGridMedium = bMasterColorAxisLabel.CalculateGradient(axisColorMain, 50);
                         }
-                        viewxy.m_listYAxes[i].SetCurrentValue(Arction.Wpf.ChartingMVVM.Axes.AxisBase.LabelsColorProperty, axisColorMain.jdozb());
+                        viewxy.m_listYAxes[i].SetCurrentValue(Arction.Wpf.ChartingMVVM.Axes.AxisBase.LabelsColorProperty, bMasterColorAxisLabel.jdozb());
                         viewxy.m_listYAxes[i].m_title.SetCurrentValue(Arction.Wpf.ChartingMVVM.Titles.TitleBase.ColorProperty, axisColorMain.jdozb());
                         viewxy.m_listYAxes[i].SetCurrentValue(Arction.Wpf.ChartingMVVM.Axes.AxisBase.AxisColorProperty, axisColorMain.jdozb());
                         viewxy.m_listYAxes[i].m_scaleNib.SetCurrentValue(Arction.Wpf.ChartingMVVM.Axes.AxisDragNib.ColorProperty, axisColorMain.CalculateGradient(Arction.RenderingDefinitions.ColorRD.White, 30).jdozb());
