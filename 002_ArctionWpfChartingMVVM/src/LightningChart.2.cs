@@ -155,7 +155,7 @@ namespace Arction.Wpf.ChartingMVVM
             DataCursorResultTableTextColor = ChartTools.ConvertFromString("#FFd8d8d8"),
             View3DWallsColoring = new Wall3DColors()
             {
-                GridStrip1 = ChartTools.ConvertFromString("#FFnn11nn"),
+                GridStrip1 = ChartTools.ConvertFromString("#FF001100"),
                 GridStrip2 = ChartTools.ConvertFromString("#FF00FF88"),
                 Ambient = ChartTools.ConvertFromString("#FF111111"),
                 Diffuse = ChartTools.ConvertFromString("#FF107b10"),
