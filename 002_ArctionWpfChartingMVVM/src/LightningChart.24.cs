@@ -73,6 +73,7 @@ namespace Arction.Wpf.ChartingMVVM
 									listOfSeries3DLegendBoxVisible.Add(pointLineSeries3D);
 								}
 							}
+					}
 
 						if (legendBoxDrawParameters.bShowColumnSeries)
 							legendBoxDrawItem3DList.Add(new LegendBoxDrawItem3D(legendBox.m_strBarSeriesCategoryTitle, RectangleRD.Empty, true));
@@ -122,7 +123,6 @@ namespace Arction.Wpf.ChartingMVVM
 								listOfSeries3DLegendBoxVisible.Add(surfaceMeshSeries3D);
 							}
 						}
-					}
 				}
 				else
 				{
@@ -604,7 +604,10 @@ namespace Arction.Wpf.ChartingMVVM
 					if (series3D is BarSeries3D)
 					{
 						if ((seriesBase3D.m_barShapeDrawData == null || legendBoxBase.m_bIconsChanged) || bDrawIcon)
+						{
+							DrawData.Dispose(seriesBase3D.m_barShapeDrawData);
 							seriesBase3D.m_barShapeDrawData = m_rd.Make3DBarShape2DDrawData(new PointFloat(iLogoX + iLogoWidth / 2f, iLogoY), new SizeFloat(iLogoWidth, iLogoHeight), (series3D as BarSeries3D).m_shape, seriesBase3D.m_material.m_colors.m_diffuseColor);
+						}
 
 						RectangleRD rectangleLegendItem = new RectangleRD(iLogoX, iLogoY - iLogoWidth / 2, iLogoWidth, iLogoHeight);
 
