@@ -56,7 +56,7 @@ namespace Arction.Wpf.ChartingMVVM
         Arction.RenderingEngine.RenderingEngineBase.Material materialPoint = serie.m_material.m_material;
 
         // Saved because the emissive colour is changed below for highlighting and written back
-        // after drawing the 3D point shapes.
+        // after drawing.
         var emmisive = materialPoint.m_emissiveColor;
         bool dx9 = m_rd.GetDirectX() == 9;
 
@@ -201,6 +201,7 @@ namespace Arction.Wpf.ChartingMVVM
         /// revert
         if(point2D)
         {
+          materialPoint.m_emissiveColor = emmisive;
           m_rd.SetRenderState(RenderState.CullMode, Arction.RenderingDefinitions.Cull.Counterclockwise);
         }
         else
@@ -429,7 +430,7 @@ namespace Arction.Wpf.ChartingMVVM
       }
       if(m_rd.CurrentEffectLoaded())
       {
-        bool point2D = serie.m_pointStyle.m_shapeType == ShapeType.Shape2D;
+        bool point2D = serie.m_pointStyle.m_shapeType == ShapeType.Shape2D && serie.m_pointStyle.m_shape2D != null;
 
         m_rd.CurrentEffectSetTechnique(EngineParameters.s_strTechniqueNamePoint);
         m_rd.CurrentEffectSetValue(EngineParameters.s_hVarTransformViewProject, m_view3D.m_camera.m_mtxViewProjection);
@@ -551,6 +552,7 @@ namespace Arction.Wpf.ChartingMVVM
           m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_mtxViewProjection);
 
           Arction.RenderingEngine.RenderingEngineBase.Material m = serie.m_material.m_material;
+          ColorRD emissive = m.m_emissiveColor;
 
           if(sItem.m_owner3DBar.IsHighlighted())
           {
@@ -585,6 +587,7 @@ namespace Arction.Wpf.ChartingMVVM
           }
 
           m_rd.SetRenderState(RenderState.SpecularEnable, false);
+          m.m_emissiveColor = emissive;
         }
 
         // DRAW value label
