@@ -562,7 +562,7 @@ namespace Arction.Wpf.ChartingMVVM
             if (series is SurfaceGridSeries3D)
             {
                 SurfaceWireframeType3D wireframeType = (series as SurfaceGridSeries3D).m_wireframeType;
-                if (wireframeType == SurfaceWireframeType3D.Dots || wireframeType == SurfaceWireframeType3D.DotsPalettedByY || wireframeType == SurfaceWireframeType3D.DotsSourcePointColored)
+                if (wireframeType == SurfaceWireframeType3D.Dots || wireframeType == SurfaceWireframeType3D.DotsPalettedByY || wireframeType == SurfaceWireframeType3D.DotsSourcePointColored || wireframeType == SurfaceWireframeType3D.DotsPalettedByValue)
                 {
                     return true;
                 }
@@ -570,7 +570,7 @@ namespace Arction.Wpf.ChartingMVVM
             else if (series is SurfaceMeshSeries3D)
             {
                 SurfaceWireframeType3D wireframeType = (series as SurfaceMeshSeries3D).m_wireframeType;
-                if (wireframeType == SurfaceWireframeType3D.Dots || wireframeType == SurfaceWireframeType3D.DotsPalettedByY || wireframeType == SurfaceWireframeType3D.DotsSourcePointColored)
+                if (wireframeType == SurfaceWireframeType3D.Dots || wireframeType == SurfaceWireframeType3D.DotsPalettedByY || wireframeType == SurfaceWireframeType3D.DotsSourcePointColored || wireframeType == SurfaceWireframeType3D.DotsPalettedByValue)
                 {
                     return true;
                 }
