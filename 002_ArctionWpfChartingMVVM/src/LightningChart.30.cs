@@ -133,7 +133,7 @@ namespace Arction.Wpf.ChartingMVVM
                             foreach (Sector series in m_viewPolar.m_listSectors)
                             {
                                 // Sectors are matched to this axis by their Y axis reference.
-                                if (series.m_axisY == axis)
+                                if (series.m_axisY == axis && series.m_bShowInLegendBox)
                                 {
                                     _finalList.Add(new RowData(series.m_title.m_strTitleText, RectangleRD.Empty, false));
                                     _finalListObjects.Add(series);
