@@ -949,7 +949,7 @@ namespace Arction.Wpf.ChartingMVVM
                                 listClipAreas.Add(null);
                             }
 
-                            if (bRenderSeparately && !bClipBeforeStencil)
+                            if (bRenderSeparately && bUseEngine11 && !bClipBeforeStencil)
                             {
                                 rdxsi.SetClipRect(rectSeries);
                             }
