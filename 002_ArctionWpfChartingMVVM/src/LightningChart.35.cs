@@ -510,7 +510,7 @@ namespace Arction.Wpf.ChartingMVVM
                     for (int i = 0; i < rdxru; i++)
                     {
                         Arction.Wpf.ChartingMVVM.Axes.AxisX axis = rdxrm[i];
-                        if (axis.m_eExplicitAutoPlacementSide == XAxisExplicitAutoPlacementSide.Bottom)
+                        if (axis.m_eExplicitAutoPlacementSide != XAxisExplicitAutoPlacementSide.Bottom)
                             topSpace += rdxrn[i];
                     }
                 }
