@@ -453,7 +453,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     if (drawMode == 0)
                                     {
                                         // A negative segment index draws no fill in mode 0. Titles
-                                        // below still index xmiyg with it.
+                                        // below are skipped for it too.
                                         if (0 <= segmentIndex)
                                         {
                                             if (series.xmiya != null && series.xmiya.Count > 0 && series.xmiya[segmentIndex].qbhsz.Count > 0)
@@ -487,7 +487,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     Arction.RenderingEngine.DrawData lineData = null;
                                     // The outline is drawn after the fill with its own anti-alias
                                     // setting. The stencil is still active at this point.
-                                    if (drawMode == 0 && series.xmiyc != null && (series.xmiyc.Count > 0 && series.xmiyc[segmentIndex].qbhsz.Count > 0))
+                                    if (drawMode == 0 && 0 <= segmentIndex && series.xmiyc != null && (series.xmiyc.Count > 0 && series.xmiyc[segmentIndex].qbhsz.Count > 0))
                                         lineData = series.xmiyc[segmentIndex].qbhsz[0];
                                     else if (drawMode == 1 && (object)series.xmiyd != null)
                                         lineData = series.xmiyd;
@@ -500,7 +500,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     // The stencil is turned off before titles are laid out so
                                     // later drawing is not masked by it.
                                     this.m_rd.DisableStencil();
-                                    if (series.xmiyi && series.m_title.m_bVisible)
+                                    if (series.xmiyi && series.m_title.m_bVisible && (drawMode == 1 || 0 <= segmentIndex))
                                     {
                                         var autoPlacement = series.m_title.m_bAutoPlacement && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
                                         var title = series.m_title;
@@ -515,7 +515,7 @@ namespace Arction.Wpf.ChartingMVVM
                                             title.xmioi = this.rdxnq(title.m_strTitleText, font);
                                         var x = 0.0f;
                                         var y = 0.0f;
-                                        var bounds = series.xmiyg[segmentIndex];
+                                        var bounds = drawMode == 1 ? series.xmiyh : series.xmiyg[segmentIndex];
                                         if (drawMode == 1)
                                             bounds = series.xmiyh;
                                         // horizAlign stays Center for every option, so Left and
