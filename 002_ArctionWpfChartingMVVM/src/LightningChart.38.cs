@@ -443,10 +443,14 @@ namespace Arction.Wpf.ChartingMVVM
 				// combined data matches them.
 				PanDrawDataList ( region.m_aFillDrawData , map.m_fPanX , map.m_fPanY ) ;
 
-				List<DrawData> listC = new List<DrawData> ( region.m_aFillDrawData ) ;
+				if ( region.m_aFillDrawData != null )
+				{
+					List<DrawData> listC = new List<DrawData> ( region.m_aFillDrawData ) ;
 
-				region.m_fillDrawDataCombined = m_rd.CombineDrawData ( listC , false , false ) ;
-				listC.Clear ( ) ;
+					DrawData.Dispose ( region.m_fillDrawDataCombined ) ;
+					region.m_fillDrawDataCombined = m_rd.CombineDrawData ( listC , false , false ) ;
+					listC.Clear ( ) ;
+				}
 
 				if ( region.m_aFillBounds != null )
 				{
