@@ -490,7 +490,7 @@ namespace Arction.Wpf.ChartingMVVM
                                         // two strip heights from the previous band. direction is
                                         // -1 normally because higher values sit at smaller Y, and
                                         // +1 when the axis is reversed.
-                                        endY = pointIndex < pointCount ? tickPoints[pointIndex].Y : line.Y + (line.Height + 2.0f * stripHeight) * direction;
+                                        endY = pointIndex < pointCount ? tickPoints[pointIndex].Y : line.Y + (direction > 0 ? line.Height : 0) + 2.0f * stripHeight * direction;
                                         // For the first band and for extrapolated bands, the start
                                         // is exactly one strip height from the end. Otherwise the
                                         // start is the tick one step back.
