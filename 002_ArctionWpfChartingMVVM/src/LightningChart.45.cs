@@ -290,6 +290,8 @@ namespace Arction.Wpf.ChartingMVVM
 				m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.EnhancedAntiAlias, null));
 				if (!m_rd.CurrentEffectLoaded())
 				{
+					m_rd.SetRenderTarget(0, ref renderTarget, true);
+					m_rd.SetClipRect(clipRect);
 					return;
 				}
 				// The original target must be bound again before the offscreen texture is drawn
