@@ -827,7 +827,7 @@ namespace Arction.Wpf.ChartingMVVM
 
                     if (drawIndex == 0)
                     {
-                        if (series.xmixf.Count == 0)
+                        if (series.xmixf[stateIndex].qbhsz.Count == 0)
                             emptyState = 1;
                     }
                     else
