@@ -408,13 +408,13 @@ namespace Arction.Wpf.ChartingMVVM
                                         if (pointHighlight != null)
                                         {
                                             DrawData pointSeriesDrawData = null;
-                                            m_rd.MakeShapeListDrawData(ref pointSeriesDrawData, shapeCoordinatesLow, ExtensionsClass.ToShapeStyleRD(pointHighlight), !series.m_bUserInteraction, false, highlightColorsHigh, perPointColoring);
+                                            m_rd.MakeShapeListDrawData(ref pointSeriesDrawData, shapeCoordinatesLow, ExtensionsClass.ToShapeStyleRD(pointHighlight), !series.m_bUserInteraction, false, highlightColorsLow, perPointColoring);
                                             series.m_lowShape[i0].AddDrawData(pointSeriesDrawData);
                                         }
                                         if (pointHighHighlight != null)
                                         {
                                             DrawData pointSeriesHighDrawData = null;
-                                            m_rd.MakeShapeListDrawData(ref pointSeriesHighDrawData, shapeCoordinatesHigh, ExtensionsClass.ToShapeStyleRD(pointHighHighlight), !series.m_bUserInteraction, false, highlightColorsLow, perPointColoring);
+                                            m_rd.MakeShapeListDrawData(ref pointSeriesHighDrawData, shapeCoordinatesHigh, ExtensionsClass.ToShapeStyleRD(pointHighHighlight), !series.m_bUserInteraction, false, highlightColorsHigh, perPointColoring);
                                             series.m_highShape[i0].AddDrawData(pointSeriesHighDrawData);
                                         }
                                     }
@@ -423,13 +423,13 @@ namespace Arction.Wpf.ChartingMVVM
                                         if (pointHighlight != null)
                                         {
                                             DrawData pointSeriesDrawData = null;
-                                            m_rd.MakeShapeListDrawData(ref pointSeriesDrawData, shapeCoordinatesLow, ExtensionsClass.ToShapeStyleRD(pointHighlight), !series.m_bUserInteraction, false, highlightColorsHigh, perPointColoring);
+                                            m_rd.MakeShapeListDrawData(ref pointSeriesDrawData, shapeCoordinatesLow, ExtensionsClass.ToShapeStyleRD(pointHighlight), !series.m_bUserInteraction, false, highlightColorsLow, perPointColoring);
                                             series.m_lowShapeBottom.Add(pointSeriesDrawData);
                                         }
                                         if (pointHighHighlight != null)
                                         {
                                             DrawData pointSeriesHighDrawData = null;
-                                            m_rd.MakeShapeListDrawData(ref pointSeriesHighDrawData, shapeCoordinatesHigh, ExtensionsClass.ToShapeStyleRD(pointHighHighlight), !series.m_bUserInteraction, false, highlightColorsLow, perPointColoring);
+                                            m_rd.MakeShapeListDrawData(ref pointSeriesHighDrawData, shapeCoordinatesHigh, ExtensionsClass.ToShapeStyleRD(pointHighHighlight), !series.m_bUserInteraction, false, highlightColorsHigh, perPointColoring);
                                             series.m_highShapeBottom.Add(pointSeriesHighDrawData);
                                         }
                                     }
