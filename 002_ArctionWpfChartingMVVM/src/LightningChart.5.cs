@@ -59,6 +59,7 @@ namespace Arction.Wpf.ChartingMVVM
 
             // Runs once; every break jumps to the cleanup after the loop, which clears the waiting
             // flag, drops RENDERING to IDLE and releases the render lock.
+            bool bLockReleased = false;
             do
             {
                 #region Don't render if we are disposed or disposing
@@ -312,6 +313,10 @@ namespace Arction.Wpf.ChartingMVVM
                                 // block.
                                 if (ex.ExceptionInfo.ChartMessageInfo.MessageType != MessageType.CancelSVGRendering)
                                 {
+                                    if (mRenderThreadLock.IsHeld)
+                                    {
+                                        mRenderThreadLock.Exit();
+                                    }
                                     throw;
                                 }
 
@@ -389,6 +394,10 @@ namespace Arction.Wpf.ChartingMVVM
                             // An unusable GDI engine stops the frame with a device-creation error.
                             if (false == m_reGDI.Usable)
                             {
+                                if (mRenderThreadLock.IsHeld)
+                                {
+                                    mRenderThreadLock.Exit();
+                                }
                                 throw new ChartException(
                                     this,
                                     MessageType.RenderDeviceCreateFailed,
@@ -1237,6 +1246,10 @@ namespace Arction.Wpf.ChartingMVVM
 
                             if (sleepTimeOut.WaitOne(10000) == false)
                             {
+                                if (mRenderThreadLock.IsHeld)
+                                {
+                                    mRenderThreadLock.Exit();
+                                }
                                 throw new Exception(Helper_VariousStrings.StringTable.nzneq);
                             }
                             sleepTimeOut.Dispose();
@@ -1279,6 +1292,7 @@ namespace Arction.Wpf.ChartingMVVM
                 {
                     mRenderThreadLock.Exit();
                 }
+                bLockReleased = true;
                 #endregion
 
                 #region Raise AfterRendering event
@@ -1308,7 +1322,7 @@ namespace Arction.Wpf.ChartingMVVM
                 // and FinishXYRendering are skipped, and mbFrameRequested stays set.
                 if (m_objBufferCopy != null)
                 {
-                    if (mRenderThreadLock.IsHeld)
+                    if (false == bLockReleased && mRenderThreadLock.IsHeld)
                     {
                         mRenderThreadLock.Exit();
                     }
@@ -1427,7 +1441,7 @@ namespace Arction.Wpf.ChartingMVVM
                 mRenderState = RENDER_STATE.IDLE;
             }
 
-            if (mRenderThreadLock.IsHeld)
+            if (false == bLockReleased && mRenderThreadLock.IsHeld)
             {
                 mRenderThreadLock.Exit();
             }
