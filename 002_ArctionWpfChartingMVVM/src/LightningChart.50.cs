@@ -190,7 +190,7 @@ namespace Arction.Wpf.ChartingMVVM
                         // qftro shifts this taken array. The result is stored back into the buffer
                         // slot below.
                         pointCoordinates = series.xmizl[bufferSlot][0];
-                        series.xmizl.Clear();
+                        series.xmizl[bufferSlot].Clear();
                         series.qftro(ref pointCoordinates, shift);
                     }
                     else
