@@ -548,6 +548,11 @@ namespace Arction.Wpf.ChartingMVVM
             }
 
             m_rd.DrawWithDrawData(obj.m_anchorShapeDrawData);
+
+            if (eShape == Shape.Bitmap)
+            {
+              m_rd.SetTexture(0, -1);
+            }
           }
           // The restore must come after the draw. pointShapeData still holds the blended colours,
           // so the originals are copied into it before the cached draw data is rebuilt.
