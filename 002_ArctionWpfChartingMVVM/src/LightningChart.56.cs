@@ -90,6 +90,7 @@ namespace Arction.Wpf.ChartingMVVM
                             // The axis header is added at most once per axis. It is added only if
                             // some series in unjnn is shown in this box and assigned to this axis.
                             // The series rows themselves come from GetSeriesOfAxisY.
+                            if (legendBox.xmiem.unjnn != null)
                             foreach (SeriesBaseXY series in legendBox.xmiem.unjnn)
                             {
                                 if (i == series.m_iAssignYAxisIndex && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex)
@@ -136,6 +137,7 @@ namespace Arction.Wpf.ChartingMVVM
                 {
                     // Single list: every series in unjnn for which wwiko returns true, in unjnn
                     // order, followed by the intensity layers.
+                    if (legendBox.xmiem.unjnn != null)
                     foreach (SeriesBaseXY series in legendBox.xmiem.unjnn)
                     {
                         if (series.wwiko(out seriesTitle))
