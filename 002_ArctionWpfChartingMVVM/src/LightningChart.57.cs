@@ -39,11 +39,11 @@ namespace Arction.Wpf.ChartingMVVM
                 // When this becomes true, every cached icon draw data below that checks it is
                 // rebuilt on every call instead of being reused.
                 bool bHasScrollBars = false;
-                if (legend.m_horizontalScrollBar != null && legend.m_horizontalScrollBar.Orientation != Orientation.Horizontal)
+                if (legend.m_horizontalScrollBar != null && legend.m_horizontalScrollBar.m_bVisible)
                 {
                     bHasScrollBars = true;
                 }
-                if (legend.m_verticalScrollBar != null && legend.m_verticalScrollBar.Orientation != Orientation.Horizontal)
+                if (legend.m_verticalScrollBar != null && legend.m_verticalScrollBar.m_bVisible)
                 {
                     bHasScrollBars = true;
                 }
