@@ -389,8 +389,8 @@ namespace Arction.Wpf.ChartingMVVM
                     float c = y;
                     if (cursor.m_bIndicateTrackYRange)
                     {
-                        height = coordSolveResultLine.CoordBottom - coordSolveResultLine.CoordTop;
-                        c = coordSolveResultLine.CoordTop;
+                        height = dataDigital ? coordSolveResultDigital.CoordBottom - coordSolveResultDigital.CoordTop : coordSolveResultLine.CoordBottom - coordSolveResultLine.CoordTop;
+                        c = dataDigital ? coordSolveResultDigital.CoordTop : coordSolveResultLine.CoordTop;
                         if (height < 1)
                             height = 1;
                     }
