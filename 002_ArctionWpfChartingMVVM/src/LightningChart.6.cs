@@ -146,7 +146,7 @@ namespace Arction.Wpf.ChartingMVVM
             rdxjy = new RectangleRD(
                 m_viewXY.m_iMarginLeft,
                 m_viewXY.m_iMarginTop,
-                rdxkc - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft,
+                rdxkc - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight,
                 rdxkb - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
         }
 
@@ -164,8 +164,8 @@ namespace Arction.Wpf.ChartingMVVM
             // Restore margin values.
             m_viewXY.m_iMarginLeft = (int)rdxjy.Left;
             m_viewXY.m_iMarginTop = (int)rdxjy.Top;
-            m_viewXY.m_iMarginRight = (int)rdxjy.Right;
-            m_viewXY.m_iMarginBottom = (int)rdxjy.Bottom;
+            m_viewXY.m_iMarginRight = (int)(rdxkc - rdxjy.Right);
+            m_viewXY.m_iMarginBottom = (int)(rdxkb - rdxjy.Bottom);
 
             // rdxsi may be null, and so may its xegxa member; each is reset only when present.
             if (rdxsi != null)
