@@ -73,9 +73,9 @@ namespace Arction.Wpf.ChartingMVVM
 						}
 
 						//store the animated custom labels [row index, etc.]
-						if (0 < listDrawItemsXAxesAnim.Count)
+						if (0 < listDrawItemsLabelsAnim.Count)
 						{
-							m_viewXY.m_mapActiveDrawLineGroups.AddRange(listDrawItemsXAxesAnim);
+							m_viewXY.m_mapActiveDrawLineGroups.AddRange(listDrawItemsLabelsAnim);
 						}
 
 						ExtensionsClass.ClearItems(listDrawItemsXAxesAnim1);
@@ -666,6 +666,7 @@ namespace Arction.Wpf.ChartingMVVM
 								// rectangles keep their previous values.
 								if (!bAnySeriesTracked && this.IsCoordOutsideAxisArea(fCursorLineCoord))
 								{
+									this.rdxsi.SetClipRectangle(clipRectangle);
 									continue;
 								}
 								this.rdxsi.SetClipRectangle(clipRectangle);
