@@ -428,7 +428,7 @@ namespace Arction.Wpf.ChartingMVVM
 				int iIndexYAxis = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(sStick.xmiar) : -1;
 				// In Layered layout every series maps to index 0, so a Y axis missing from the
 				// list still passes the check below.
-				if (m_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+				if (en_layout == YAxesLayout.Layered)
 					iIndexYAxis = 0;
 				if (iIndexYAxis < 0)
 					continue;
@@ -523,6 +523,7 @@ namespace Arction.Wpf.ChartingMVVM
 						if (!bDisableRes)
 							rdxsi.tdbqn(rectDefaultClipped);
 						rdxsi.tdbpz(wtfLineLowHighRAbor, true);
+						wtfLineLowHighRAbor.Dispose();
 
 						// OHLC and OptimizedCandleStick draw a filled body here.
 						// OptimizedCandleStick is drawn without a border.
@@ -561,6 +562,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 								// Draw polyline.
 								rdxsi.tdbpz(wtfLineLowHighRAbor, true);
+								wtfLineLowHighRAbor.Dispose();
 
 								PointFloat pointHighLine = new PointFloat(pointCoordinates.Low.X, pointCoordinates.Range.Top);
 								PointFloat pointTop = new PointFloat(pointCoordinates.Range.Right, pointCoordinates.Range.Top);
@@ -571,6 +573,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 								// Draw polyline.
 								rdxsi.tdbpz(wtfLineLowHighRAbor, true);
+								wtfLineLowHighRAbor.Dispose();
 							}
 							else
 							{
@@ -585,6 +588,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 								// Draw polyline.
 								rdxsi.tdbpz(wtfLineLowHighRAbor, true);
+								wtfLineLowHighRAbor.Dispose();
 
 								// Draw bottom line.
 								PointFloat pointLowLine = new PointFloat(pointCoordinates.Low.X, pointCoordinates.Range.Bottom);
@@ -597,9 +601,12 @@ namespace Arction.Wpf.ChartingMVVM
 
 								// Draw polyline.
 								rdxsi.tdbpz(wtfLineLowHighRAbor, true);
+								wtfLineLowHighRAbor.Dispose();
 							}
 						}
 					}
+					if (wtfCandlestickValuesRAbor != null)
+						wtfCandlestickValuesRAbor.Dispose();
 					// The line style is allocated per series and released after its points.
 					lineNew.Dispose();
 				}
@@ -610,6 +617,7 @@ namespace Arction.Wpf.ChartingMVVM
 				// Draw data is freed after each series, so the next frame recomputes it.
 				sStick.FreeDrawData(false);
 			}
+			wtfLineRAbor.Dispose();
 		}
 	}
 }
