@@ -499,8 +499,9 @@ namespace Arction.Wpf.ChartingMVVM
                             AxisY thisYAxis = thisBlockSeries.YAxisUsed;
                             if (thisYAxis != null && thisBlockSeries.XAxisUsed != null)
                             {
-                                YRange yRange = xAxis.m_rangeInfo.m_ranges[xAxis.m_iCurrentRangeIndex];
                                 int iRangeCount = xAxis.m_rangeInfo.m_ranges.Count;
+                                bool bRangeIndexValid = (0 <= xAxis.m_iCurrentRangeIndex) && (xAxis.m_iCurrentRangeIndex < iRangeCount);
+                                YRange yRange = bRangeIndexValid ? xAxis.m_rangeInfo.m_ranges[xAxis.m_iCurrentRangeIndex] : default(YRange);
 
                                 RectangleRD rFrontFacingElementsFilter = graphRect;
                                 // Segment clipping, fill stencil, Y limits, line width and event
@@ -517,7 +518,7 @@ namespace Arction.Wpf.ChartingMVVM
                                             // When the border renders behind the series, the
                                             // segment is bounded horizontally by the current X
                                             // range instead of the graph border.
-                                            if(!m_viewXY.Border.m_RenderBehindSeries)
+                                            if(!m_viewXY.Border.m_RenderBehindSeries || !bRangeIndexValid)
                                             {
                                                 rSegment = new RectangleRD(m_viewXY.graphsBorder.Left, graphSegmentTop, m_viewXY.graphsBorder.Width, graphSegmentHeight);
                                             }
