@@ -224,6 +224,10 @@ namespace Arction.Wpf.ChartingMVVM
                         // true.
                         rdxsi.tdbpw();
                     }
+                    if (drawData != null)
+                    {
+                        drawData.Dispose();
+                    }
                 }
 
 
@@ -429,7 +433,7 @@ namespace Arction.Wpf.ChartingMVVM
                             valueIndex = k;
                         }
 
-                        if (s.m_labelStyle.m_bVisible && s.m_aValues[k].Text != null && s.m_aValues[k].Text.Length > 0)
+                        if (s.m_labelStyle.m_bVisible && s.m_aValues[valueIndex].Text != null && s.m_aValues[valueIndex].Text.Length > 0)
                         {
                             var labelFont = s.m_labelStyle.xmhzl;
                             // The measured size is cached on the value and recomputed only when
