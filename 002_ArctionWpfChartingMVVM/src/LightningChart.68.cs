@@ -505,8 +505,8 @@ namespace Arction.Wpf.ChartingMVVM
 
                                 bool bUsedSpectralGradient = cdBand.xmiym != null;
 
-                                // The gradient is started before the fill, and tdbpt is called
-                                // again after the title when this flag is set.
+                                // The gradient is started before the fill, and the block is ended
+                                // with tdbpw after the title when this flag is set.
                                 if (bUsedSpectralGradient) {
                                     ryehh gradient = csmjc(cdBand, pdWMin, pdWMax, yAxisSegmentTop, yAxisSegmentHeight);
                                     var legendPlot = rdxsi.tdbqj(
@@ -516,6 +516,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     rdxsi.tdbps(legendPlot);
                                     rdxsi.tdbpv(gradient);
                                     rdxsi.tdbpu();
+                                    Arction.RenderingEngine.DrawData.Dispose(gradient);
                                 }
 
                                 if (!bIsLayoutUsingShadowHack) {
@@ -534,7 +535,7 @@ namespace Arction.Wpf.ChartingMVVM
                                 }
 
                                 if (bUsedSpectralGradient) {
-                                    rdxsi.tdbpt();
+                                    rdxsi.tdbpw();
                                 }
 
                                 // Left at the full drawing rectangle after a Y band rather than at
@@ -667,6 +668,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     rdxsi.tdbps(legendPlot);
                                     rdxsi.tdbpv(gradient);
                                     rdxsi.tdbpu();
+                                    Arction.RenderingEngine.DrawData.Dispose(gradient);
                                 }
 
                                 if (!bIsLayoutUsingShadowHack) {
@@ -695,7 +697,7 @@ namespace Arction.Wpf.ChartingMVVM
                                 }
 
                                 if (bUsedSpectralGradient) {
-                                    rdxsi.tdbpt();
+                                    rdxsi.tdbpw();
                                 }
                             }
                         }
