@@ -90,7 +90,7 @@ namespace Arction.Wpf.ChartingMVVM
 							// being drawn now.
 							if (annotation.m_bLayerGrouping)
 							{
-								bf = new BatchTextDrawItem(annotation, null, s3, point1f9, sf, annotation.m_textStyle.xmhzk, Alignment.Center, Alignment.Center,
+								bf = new BatchTextDrawItem(annotation, null, s3, point1f9, sf, annotation.m_textStyle.m_shadow.xmhzk, Alignment.Center, Alignment.Center,
 									annotation.m_dAngle, ref rect13);
 								bf.m_pnAnchor = point2f6;
 								annotation.xmjto.Add(bf);
@@ -110,7 +110,7 @@ namespace Arction.Wpf.ChartingMVVM
 								PointFloat point1f3 = new PointFloat(pf.X + iXOffsets[i], pf.Y + iYOffsets[i]);
 								if (annotation.m_bLayerGrouping)
 								{
-									bf = new BatchTextDrawItem(annotation, null, s3, point1f3, sf, annotation.m_textStyle.xmhzk,
+									bf = new BatchTextDrawItem(annotation, null, s3, point1f3, sf, annotation.m_textStyle.m_shadow.xmibw,
 										Alignment.Center, Alignment.Center, annotation.m_dAngle, ref rect11);
 									bf.m_pnAnchor = point2f6;
 									annotation.xmjto.Add(bf);
