@@ -110,7 +110,7 @@ namespace Arction.Wpf.ChartingMVVM
                             csmgl(ref line, titleFont, rdxnq, ref lineRect, titleX);
                         }
                         textItems.Add(new ryebv(line, RectangleRD.Empty, false));
-                        drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + titleLocation.X, offsetY + (lineIndex + rowOffset) * lineHeight + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Near, 0.0, ref textItems[lineIndex].lmaqf));
+                        drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + titleLocation.X, offsetY + (lineIndex + rowOffset) * lineHeight + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Near, 0.0, ref textItems[textItems.Count - 1].lmaqf));
                         titleHeight += lineHeight;
                         measured = rdxnq(line, titleFont);
                         int lineWidth = (int)measured.Width;
@@ -137,7 +137,7 @@ namespace Arction.Wpf.ChartingMVVM
                 {
                     string line = titleLines[lineIndex];
                     textItems.Add(new ryebv(line, RectangleRD.Empty, false));
-                    drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + (lineIndex + rowOffset) * lineHeight + titleLocation.X - lineHeight / 2, offsetY + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Far, 90.0, ref textItems[lineIndex].lmaqf));
+                    drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + (lineIndex + rowOffset) * lineHeight + titleLocation.X - lineHeight / 2, offsetY + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Far, 90.0, ref textItems[textItems.Count - 1].lmaqf));
                     RectangleRD lineSize = rdxnq(line, titleFont);
                     // With 90° rotation, width and height swap: the width is the sum of line
                     // heights and the height is the longest line's width.
@@ -256,7 +256,7 @@ namespace Arction.Wpf.ChartingMVVM
                             csmgl(ref line, titleFont, rdxnq, ref lineRect, titleX);
                         }
                         textItems.Add(new ryebv(line, RectangleRD.Empty, false));
-                        drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + titleLocation.X, offsetY + (lineIndex + rowOffset) * lineHeight + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Near, 0.0, ref textItems[lineIndex].lmaqf));
+                        drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + titleLocation.X, offsetY + (lineIndex + rowOffset) * lineHeight + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Near, 0.0, ref textItems[textItems.Count - 1].lmaqf));
                         int lineWidth = (int)lineRect.Width;
                         titleHeight += lineHeight;
                         if (titleWidth < lineWidth)
@@ -276,7 +276,7 @@ namespace Arction.Wpf.ChartingMVVM
                 {
                     string line = titleLines[lineIndex];
                     textItems.Add(new ryebv(line, RectangleRD.Empty, false));
-                    drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + (lineIndex + rowOffset) * lineHeight + titleLocation.X, offsetY + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Far, 90.0, ref textItems[lineIndex].lmaqf));
+                    drawItems.Add(new BatchTextDrawItem(scale, null, line, new PointFloat(offsetX + (lineIndex + rowOffset) * lineHeight + titleLocation.X, offsetY + titleLocation.Y), titleFont, titleColor, Alignment.Near, Alignment.Far, 90.0, ref textItems[textItems.Count - 1].lmaqf));
                     RectangleRD lineSize = rdxnq(line, titleFont);
                     titleWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
