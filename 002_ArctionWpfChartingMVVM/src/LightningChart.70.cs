@@ -653,6 +653,7 @@ Arction.RenderingDefinitions.ColorRD.White, 0.0);
                         segmentMask.Dispose();
                     }
                     this.m_renderer.Draw(majorGridLines, true);
+                    majorGridLines.Dispose();
                     if (segment != null)
                     {
                         this.m_renderer.DisableStencilClip();
