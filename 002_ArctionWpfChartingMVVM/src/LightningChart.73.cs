@@ -244,23 +244,15 @@ namespace Arction.Wpf.ChartingMVVM
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
-					if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-					{
-						x = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
-					}
-					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-					{
-						x = (m_viewXY.m_iMarginLeft + rdxkc - m_viewXY.m_iMarginRight) / 2 + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
-					}
-					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-					{
-						x = rdxkc - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
-					}
-					x += offsetX;
+					x = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
 				}
-				else
+				else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
-					x = (int)axisX.fpfkv(axisY.m_miniScale.xmifb, false, null);
+					x = (m_viewXY.m_iMarginLeft + rdxkc - m_viewXY.m_iMarginRight) / 2 + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
+				}
+				else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					x = rdxkc - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
 				}
 				x += offsetX;
 			}
@@ -272,25 +264,16 @@ namespace Arction.Wpf.ChartingMVVM
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-					{
-						y = top + axisY.m_miniScale.m_offset.Y;
-					}
-					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-					{
-						y = (top + bottom) / 2f + (float)axisY.m_miniScale.m_offset.Y - (float)(scaleHeight / 2);
-					}
-					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-					{
-						y = bottom + (float)axisY.m_miniScale.m_offset.Y - (float)scaleHeight;
-					}
-					y += offsetY;
+					y = top + axisY.m_miniScale.m_offset.Y;
 				}
-				else
+				else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
-					y = axisY.kwhvt(axisY.m_miniScale.xmifc);
+					y = (top + bottom) / 2f + (float)axisY.m_miniScale.m_offset.Y - (float)(scaleHeight / 2);
 				}
-				x += offsetX;
+				else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					y = bottom + (float)axisY.m_miniScale.m_offset.Y - (float)scaleHeight;
+				}
 				y += (float)offsetY;
 			}
 			else
