@@ -196,7 +196,7 @@ namespace Arction.Wpf.ChartingMVVM
                                         Alignment.Near,
                                         Alignment.Far,
                                         90,
-                                        ref textKeys[lineIndex].lmaqf));
+                                        ref textKeys[textKeys.Count - 1].lmaqf));
 
                     RectangleRD lineSize = rdxnq(line, titleFont);
 
@@ -363,7 +363,7 @@ namespace Arction.Wpf.ChartingMVVM
                                         Alignment.Near,
                                         Alignment.Near,
                                         0.0,
-                                        ref textKeys[lineIndex].lmaqf);
+                                        ref textKeys[textKeys.Count - 1].lmaqf);
 
                     textItem.m_rectFTextMeasured = rdxnq(line, titleFont);
 
@@ -397,7 +397,7 @@ namespace Arction.Wpf.ChartingMVVM
                                         Alignment.Near,
                                         Alignment.Far,
                                         90,
-                                        ref textKeys[lineIndex].lmaqf));
+                                        ref textKeys[textKeys.Count - 1].lmaqf));
 
                     RectangleRD lineSize = rdxnq(line, titleFont);
 
@@ -625,8 +625,8 @@ namespace Arction.Wpf.ChartingMVVM
                                 remainder--;
                             }
 
-                            if (stepIndex == stepCount - 1 && stepRect.Right < x + offsetX + stepWidth)
-                                stepWidth = stepRect.Right - x - offsetX;
+                            if (stepIndex == stepCount - 1 && gradientRect.Right < x + offsetX + stepWidth)
+                                stepWidth = gradientRect.Right - x - offsetX;
 
                             // Steps that round to zero width are not drawn but still advance the
                             // position.
