@@ -61,7 +61,7 @@ namespace Arction.Wpf.ChartingMVVM
             int count = arrSteps.Count;
             LinearGradientBrush linearGradientBrush = new LinearGradientBrush(ExtensionsClass.ToWinFormsRectangle(rcFScale), ExtensionsClass.ToWinFormsColor(arrSteps[0].Color), ExtensionsClass.ToWinFormsColor(arrSteps[count - 1].Color), 0f);
             linearGradientBrush.WrapMode = WrapMode.TileFlipX;
-            ColorBlend colorBlend = new ColorBlend(count);
+            ColorBlend colorBlend = new ColorBlend(Math.Max(count, 2));
             float num2 = pointFRelativeScalePosition.X;
             float y = pointFRelativeScalePosition.Y;
             float x = iPosX + num2;
@@ -108,8 +108,8 @@ namespace Arction.Wpf.ChartingMVVM
                 {
                     // GDI+ requires blend positions to start at exactly 0 and end at exactly 1, or
                     // assigning InterpolationColors throws. Step 0's computed position is its
-                    // upper bound, so it is overridden here. The last position is exactly 1
-                    // because num7 runs to the last step's maximum.
+                    // upper bound, so it is overridden here. With several steps the last position
+                    // is exactly 1 because num7 runs to the last step's maximum.
                     colorBlend.Positions[0] = 0f;
                 }
                 if (0f < num && i < count - 1)
@@ -178,6 +178,12 @@ namespace Arction.Wpf.ChartingMVVM
                 BatchTextDrawItem item7 = new BatchTextDrawItem((object)legendBoxSurfaces, null, text3, new PointFloat(iPosX + num2 - rcMeasuredSize3.Width / 2f, iPosY + pointFRelativeScalePosition.Y + iSurfaceHeight + scaleHeight + borderOffset), font, textColor, Alignment.Near, Alignment.Near, 0.0, ref refLegendItemArr[refLegendItemArr.Count - 1].m_extraData);
                 item7.m_rectFTextMeasured = rdxnq(text3, font);
                 dataTextArr.Add(item7);
+            }
+            if (count == 1)
+            {
+                // A single step is drawn as one flat colour from 0 to 1.
+                colorBlend.Colors[1] = colorBlend.Colors[0];
+                colorBlend.Positions[1] = 1f;
             }
             // Assign the blend only after the loop has filled every colour and position. The brush
             // is not disposed here; the draw item keeps it.
