@@ -72,9 +72,9 @@ namespace Arction.Wpf.ChartingMVVM
                 float overlayWidth = textRect.Width;
                 float overlayHeight = textRect.Height;
 
-                RenderingDefinitions.RectangleRD prevClipRectBackup = RenderingDefinitions.RectangleRD.Empty;
+                RenderingDefinitions.RectangleRD prevClipRectBackup = m_overlayRenderer.GetClipRect();
 
-                // The current clip is saved only in this case. The restore at the end puts this
+                // The current clip is saved before any change. The restore at the end puts this
                 // saved value back.
                 if (label.m_bLimitInsideGraphMargins)
                 {
