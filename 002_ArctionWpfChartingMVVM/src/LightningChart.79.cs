@@ -404,7 +404,7 @@ namespace Arction.Wpf.ChartingMVVM
                 }
                 else if (m_chartType == ActiveView.ViewPie3D)
                 {
-                    m_viewPie3D.krkfk(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), s < 1.0 ? -1 : 1);
+                    m_viewPie3D.krkfk(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), s < 1.0 ? -1 : 1);
                 }
                 else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
                 {
