@@ -227,6 +227,8 @@ using Arction.Wpf.ChartingMVVM.Views.View3D;
             }
             foreach (VolumeModel volumeModel in volumeModelList)
             {
+                if (!volumeModel.m_bVisible || volumeModel.xminn == null)
+                    continue;
                 this.m_rd.SetTransform(TransformState.World, volumeModel.xmilh);
                 this.m_rd.DrawVolume(volumeModel.xminn, flag1);
             }
