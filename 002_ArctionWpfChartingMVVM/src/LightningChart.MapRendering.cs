@@ -39,7 +39,12 @@ namespace Arction.Wpf.ChartingMVVM
 			{
 				if (map.m_mouseOverHighLight == Highlight.Blink)
 				{
+					rdxjv.xmhzk = rdxjj;
 					rdxjz++;
+				}
+				else if (map.m_mouseOverHighLight == Highlight.Simple)
+				{
+					rdxjv.xmhzk = map.m_colorSimpleHighlight;
 				}
 				int highlightColor = rdxjv.xmhzk.ToArgb();
 				int partCount = line.xmjdg.Length;
