@@ -612,9 +612,9 @@ namespace Arction.Wpf.ChartingMVVM
                                     state.yvalues.Add(barSery.m_aValues[idx]);
                                     state.indexes.Add(idx);
                                     state.values.Add(barSery);
-                                    // Here the group thickness is the largest series thickness. In
-                                    // the index path and in the zoomed overload it is the sum.
-                                    state.thickness = Math.Max(state.thickness, barSery.m_iBarThickness);
+                                    // The group thickness is the sum of the series thicknesses, as
+                                    // in the index path and in the zoomed overload.
+                                    state.thickness += barSery.m_iBarThickness;
                                     if (tempValue < 0)
                                     {
                                         state.total += -tempValue;
