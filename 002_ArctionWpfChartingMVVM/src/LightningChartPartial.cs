@@ -372,7 +372,7 @@ namespace Arction.Wpf.ChartingMVVM
         /// for the argument minus the elapsed milliseconds; for example, 30 with 12 elapsed sleeps
         /// 18. When the difference is zero or less, no sleep happens.
         /// </summary>
-        void MakeFrameRateWait(long microsecondSleep)
+        void MakeFrameRateWait(long millisecondSleep)
         { 
             if (m_renderFrameWatch == null)
             {
@@ -381,7 +381,7 @@ namespace Arction.Wpf.ChartingMVVM
                 return;
             }
 
-            long fwait = microsecondSleep - m_renderFrameWatch.ElapsedMilliseconds;
+            long fwait = millisecondSleep - m_renderFrameWatch.ElapsedMilliseconds;
 
             if (0 < fwait)
             {
@@ -583,7 +583,7 @@ namespace Arction.Wpf.ChartingMVVM
                 beforeVisualStateUpdateType = m_renderOptions.UpdateType;
                 if (beforeVisualStateUpdateType == ChartUpdateTypes.LimitedFrameRate)
                 {
-                    isleep = m_renderOptions.m_frameIntervalMicroSeconds;
+                    isleep = m_renderOptions.m_frameIntervalMicroSeconds / 1000;
                 }
 
                 if (origRenderThreadActive == (int)RenderingThread.Multithreaded && currentRenderThread == (int)RenderingContext.ScreenOpenGL)
