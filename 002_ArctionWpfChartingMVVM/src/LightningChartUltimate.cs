@@ -402,7 +402,7 @@ namespace Arction.Wpf.ChartingMVVM
                 );
                 RectangleRD rectBottom = new RectangleRD
                 (
-                    0,
+                    m_viewXY.m_rectGraphMargins.Left,
                     m_viewXY.m_rectGraphMargins.Bottom,
                     rectTop.Width,
                     rdxkd - m_viewXY.m_rectGraphMargins.Bottom
