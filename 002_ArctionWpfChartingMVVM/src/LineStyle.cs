@@ -136,8 +136,8 @@ namespace Arction.Wpf.ChartingMVVM
         /// <returns>Copy of this style</returns>
         internal LineStyle Copy()
         {
-            // Fields are copied directly, so the new instance's dependency properties keep their
-            // defaults and are not synced with these values.
+            // Fields are copied directly and then pushed into the new instance's dependency
+            // properties so both stay in step.
             LineStyle newInstance = new LineStyle();
 
             //colors
@@ -149,6 +149,7 @@ namespace Arction.Wpf.ChartingMVVM
             newInstance.m_enumPattern = m_enumPattern;
             newInstance.m_dWidth = m_dWidth;
             newInstance.m_iPatternScale = m_iPatternScale;
+            newInstance.InitializeDependencyProperiesDefaultValues();
             return newInstance;
         }
 
