@@ -195,6 +195,7 @@ class MapLayerSettingsForm : System.Windows.Forms.Form {
         typeListBox.Items.RemoveAt(index);
         selectedListBox.Items.RemoveAt(index);
         layerSelected.RemoveAt(index);
+        typeComboBox.Hide();
 
         // After a delete, selection moves to the row above, or stays at row 0 when the first row
         // was removed. Nothing is selected once the list is empty.
