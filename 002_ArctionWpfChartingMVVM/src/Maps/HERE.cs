@@ -199,9 +199,9 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                                         bottom = metadataReader.ReadContentAsFloat();
                                     }
 
-                                    // The height is bottom minus top, so it is positive only when
-                                    // bottom is greater than top in the source data.
-                                    metaData.Bounds.Add(new RectangleRD(left, bottom, right - left, bottom - top));
+                                    // The height is top minus bottom, so it is positive only when
+                                    // top is greater than bottom in the source data.
+                                    metaData.Bounds.Add(new RectangleRD(left, bottom, right - left, top - bottom));
 
                                     metadataReader.MoveToElement();
                                     metadataReader.Read();
@@ -222,8 +222,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                             found = tileInfoReader.ReadToDescendant("tileInfo");
                             while (found)
                             {
-                                // An element without an id neither moves the reader nor ends the
-                                // loop.
+                                // An element without an id is skipped.
                                 if (tileInfoReader.MoveToAttribute("id"))
                                 {
                                     if ("ono" != tileInfoReader.ReadContentAsString())
@@ -231,6 +230,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                                     else
                                         found = false;
                                 }
+                                else
+                                    found = tileInfoReader.ReadToNextSibling("tileInfo");
                             }
                             tileInfoReader.MoveToElement();
                             bool found2 = tileInfoReader.ReadToDescendant("minmaxs");
@@ -347,9 +348,9 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 {
                     foreach (var category in this.m_categories)
                     {
-                        // Categories are matched on Locale rather than Id, and every category with
-                        // an equal locale is added, so the result can hold duplicates.
-                        if (category.Locale == newCategoryIds[i])
+                        // Categories are matched on Id, and every category with an equal id is
+                        // added.
+                        if (category.Id == newCategoryIds[i])
                         {
                             result.Add(category);
                         }
