@@ -37,9 +37,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps {
 
 		#region Fields
 		/// <summary>
-		/// These field defaults cover the whole globe, -180..180 by -90..90, while the dependency
-		/// properties below default to 0. Until a property is set, the fields and the property
-		/// values differ, and the callbacks fire only on an actual change.
+		/// These field defaults cover the whole globe, -180..180 by -90..90, matching the dependency
+		/// property defaults below. The callbacks fire only on an actual change.
 		/// </summary>
 		internal BitmapFrame m_image;
 		internal double m_dLongitudeMin = -180;
@@ -378,25 +377,25 @@ namespace Arction.Wpf.ChartingMVVM.Maps {
 		/// </summary>
 		public static readonly DependencyProperty LongitudeMinProperty = DependencyProperty.Register(
 			nameof(LongitudeMin), typeof(double), typeof(MapBackground),
-			new PropertyMetadata((double)0, new PropertyChangedCallback(OnLongitudeMinChanged)));
+			new PropertyMetadata((double)(-180), new PropertyChangedCallback(OnLongitudeMinChanged)));
 		/// <summary>
 		/// Identifies the <see cref="LongitudeMax"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty LongitudeMaxProperty = DependencyProperty.Register(
 			nameof(LongitudeMax), typeof(double), typeof(MapBackground),
-			new PropertyMetadata((double)0, new PropertyChangedCallback(OnLongitudeMaxChanged)));
+			new PropertyMetadata((double)180, new PropertyChangedCallback(OnLongitudeMaxChanged)));
 		/// <summary>
 		/// Identifies the <see cref="LatitudeMin"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty LatitudeMinProperty = DependencyProperty.Register(
 			nameof(LatitudeMin), typeof(double), typeof(MapBackground),
-			new PropertyMetadata((double)0, new PropertyChangedCallback(OnLatitudeMinChanged)));
+			new PropertyMetadata((double)(-90), new PropertyChangedCallback(OnLatitudeMinChanged)));
 		/// <summary>
 		/// Identifies the <see cref="LatitudeMax"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty LatitudeMaxProperty = DependencyProperty.Register(
 			nameof(LatitudeMax), typeof(double), typeof(MapBackground),
-			new PropertyMetadata((double)0, new PropertyChangedCallback(OnLatitudeMaxChanged)));
+			new PropertyMetadata((double)90, new PropertyChangedCallback(OnLatitudeMaxChanged)));
 
 		/// <summary>
 		/// Identifies the <see cref="Image"/> dependency property.
