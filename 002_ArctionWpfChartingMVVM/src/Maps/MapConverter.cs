@@ -378,10 +378,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				XmlWriterSettings xmlSettings = new XmlWriterSettings();
 				xmlSettings.Indent = true;
 				xmlSettings.IndentChars = "\t";
-				// The using block disposes configWriter when Convert returns. The worker thread
-				// then closes a writer that is already closed, unless copyWriter makes this call
-				// wait for the thread.
-				using (XmlWriter configWriter = XmlWriter.Create(copyFileName, xmlSettings))
+				// The worker thread closes configWriter and the output stream when conversion ends.
+				XmlWriter configWriter = XmlWriter.Create(copyFileName, xmlSettings);
 				{
 					// Write xml version 
 					int XMLVersion = 1;
@@ -393,7 +391,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 					// convert into a temporary file as determining the file type is not
 					// straigh forward in any case.
 					fileName = Path.GetTempFileName();
-					using (FileStream output = File.Create(fileName))
+					FileStream output = File.Create(fileName);
 					{
 						return Convert(selectedFiles, layerNames, layerTypes, mapReferencePoints,
 							layerCount, output, fileSelector.GetSelectedEncoding(), configWriter);
@@ -425,9 +423,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 					data.sourceFile = fileName;
 					// get layer count
 					configReader.ReadToFollowing("LayerCount");
-					// The layer count is taken from the XMLVersion attribute, read at whatever
-					// position ReadToFollowing left the reader.
-					data.layerCount = int.Parse(configReader.GetAttribute("XMLVersion"));
+					// The layer count is read from the content of the LayerCount element.
+					data.layerCount = configReader.ReadElementContentAsInt();
 
 					data.encodingName = GetIntFromConfigFile(configReader, "EncodingName");
 					data.outputFileName = GetStringFromConfigFile(configReader, "OutputFileName");
@@ -770,8 +767,10 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 					}
 				} // outputFile
 			} // try
-			catch (Exception)
+			catch (Exception e)
 			{
+				result = ConversionResult.SHPConfigurationMismatch;
+				resultInfo = e.Message;
 				try
 				{
 					File.Delete(fileName);
@@ -781,6 +780,13 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				{
 					// temporary file could not be removed
 				} // catch
+				if (ConversionStateChanged != null)
+				{
+					ConversionStateChangedEventArgs eventArgs = new ConversionStateChangedEventArgs();
+					eventArgs.ConversionCounter = 0;
+					eventArgs.Progress = ConversionProgress.Aborted;
+					ConversionStateChanged(this, eventArgs);
+				}
 			} // catch
 		} // CreateConvertedMap
 
