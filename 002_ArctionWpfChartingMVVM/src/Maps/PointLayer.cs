@@ -85,6 +85,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 		public PointLayer(Map owner) 
 			: base(owner)
 		{
+			CalcColorRGBA(Colors.Black);
 		}
 
 
