@@ -352,6 +352,21 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         }
 
         /// <summary>
+        /// Fills the whole buffer, reading repeatedly until every byte has arrived.
+        /// </summary>
+        private static void ReadFully(System.IO.BinaryReader reader, byte[] buffer)
+        {
+            int iOffset = 0;
+            while (iOffset < buffer.Length)
+            {
+                int iRead = reader.Read(buffer, iOffset, buffer.Length - iOffset);
+                if (iRead <= 0)
+                    throw new System.IO.EndOfStreamException();
+                iOffset += iRead;
+            }
+        }
+
+        /// <summary>
         /// Reads iBorderCount rings, each an Int32 point count followed by X,Y float pairs. A ring
         /// with zero points stays null in m_aaBorderPointsArea, so consumers must allow null
         /// entries.
@@ -377,7 +392,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                     // Validated above, so this size cannot exceed int.MaxValue. For example 10
                     // points give 10*4*2 = 80 bytes.
                     aReadBytes = new byte[iPointCount * iBytesInFloat * 2];
-                    reader.Read(aReadBytes, 0, aReadBytes.Length);
+                    ReadFully(reader, aReadBytes);
                     index = 0;
                     for (int j = 0; j < iPointCount; j++)
                     {
@@ -418,7 +433,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
                 byte[] aReadBytes = new byte[iPointCount * iBytesInFloat * 2 * 3];
                 Int32 index = 0;
-                reader.Read(aReadBytes, 0, aReadBytes.Length);
+                ReadFully(reader, aReadBytes);
                 float x = 0.0f, y = 0.0f;
                 for (int i = 0; i < iPointCount; i++)
                 {
