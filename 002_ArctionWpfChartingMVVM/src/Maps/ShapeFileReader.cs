@@ -259,7 +259,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			}
 			readPosition = 0;
 			string dbfFileName = fileName.Substring(0, fileName.LastIndexOf("DBF_SUFFIX_SEPARATOR")) + "DBF_SUFFIX";
-			binaryReader = new BinaryReader(File.Open(dbfFileName, FileMode.Open));
+			binaryReader = new BinaryReader(File.Open(dbfFileName, FileMode.Open, FileAccess.Read));
 			binaryReader.ReadByte();
 			binaryReader.ReadByte();
 			binaryReader.ReadByte();
@@ -429,7 +429,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			for (int iterateOverAllFiles = length - 1; 0 <= iterateOverAllFiles; iterateOverAllFiles--)
 			{
 				bool success = false;
-				binaryReader = new BinaryReader(File.Open(shapeFile.shp, FileMode.Open));
+				binaryReader = new BinaryReader(File.Open(shapeFile.shp, FileMode.Open, FileAccess.Read));
 				int fileTypeShx = ReadHeader(true, iterateOverAllFiles);
 				encoding = shapeFile.layers[iterateOverAllFiles].encoding;
 				int getFieldName = -1;
@@ -665,6 +665,10 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			for (int rowC = 0; rowC < selectedRows.Count; rowC++)
 			{
 				int readRow = selectedRows[rowC];
+				if (shapeMasterPolygonList.Count <= readRow || shapeMasterPolygonList[readRow].numParts < 1)
+				{
+					continue;
+				}
 				List<byte[]> selectedRowFields = new List<byte[]>();
 				for (int getFieldIndexC = 0; getFieldIndexC < exportFieldIndices.Count; getFieldIndexC++)
 				{
@@ -738,10 +742,18 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				exportFieldIndices.Add(nameColumns[fileNumber]);
 				nameColumns[fileNumber] = exportFieldIndices.Count - 1;
 			}
+			else if (0 <= nameColumns[fileNumber])
+			{
+				nameColumns[fileNumber] = exportFieldIndices.IndexOf(nameColumns[fileNumber]);
+			}
 			if (0 <= codeColumns[fileNumber] && !exportFieldIndices.Contains(codeColumns[fileNumber]))
 			{
 				exportFieldIndices.Add(codeColumns[fileNumber]);
 				codeColumns[fileNumber] = exportFieldIndices.Count - 1;
+			}
+			else if (0 <= codeColumns[fileNumber])
+			{
+				codeColumns[fileNumber] = exportFieldIndices.IndexOf(codeColumns[fileNumber]);
 			}
 			fieldsToWrite = exportFieldIndices.Count;
 			List<string> newFieldNames = new List<string>(fieldsToWrite);
@@ -848,15 +860,27 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				exportFieldIndices.Add(nameColumns[fileNumber]);
 				nameColumns[fileNumber] = exportFieldIndices.Count - 1;
 			}
+			else if (0 <= nameColumns[fileNumber])
+			{
+				nameColumns[fileNumber] = exportFieldIndices.IndexOf(nameColumns[fileNumber]);
+			}
 			if (0 <= codeColumns[fileNumber] && !exportFieldIndices.Contains(codeColumns[fileNumber]))
 			{
 				exportFieldIndices.Add(codeColumns[fileNumber]);
 				codeColumns[fileNumber] = exportFieldIndices.Count - 1;
 			}
+			else if (0 <= codeColumns[fileNumber])
+			{
+				codeColumns[fileNumber] = exportFieldIndices.IndexOf(codeColumns[fileNumber]);
+			}
 			if (0 <= valueField && !exportFieldIndices.Contains(valueField))
 			{
 				exportFieldIndices.Add(valueField);
 				valueField = exportFieldIndices.Count - 1;
+			}
+			else if (0 <= valueField)
+			{
+				valueField = exportFieldIndices.IndexOf(valueField);
 			}
 			int fieldsToWrite = exportFieldIndices.Count;
 			List<string> newFieldNames = new List<string>(fieldsToWrite);
@@ -882,7 +906,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			List<ShapeRecordPolyLine> recordDatasPolyLine = new List<ShapeRecordPolyLine>();
 			foreach (int readRow in selectedRows)
 			{
-				if (properShapeMasterPolyLineList.Count > readRow)
+				if (properShapeMasterPolyLineList.Count > readRow && 0 < properShapeMasterPolyLineList[readRow].shape.numParts)
 				{
 					List<byte[]> selectedRowFields = new List<byte[]>(exportFieldIndices.Count);
 					for (int getFieldIndexC = 0; getFieldIndexC < exportFieldIndices.Count; getFieldIndexC++)
@@ -899,7 +923,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 					if (0 <= valueField)
 					{
 						double parsedValue = 0d;
-						double.TryParse(encoding.GetString(selectedRowFields[valueField]), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out parsedValue);
+						double.TryParse(encoding.GetString(selectedRowFields[valueField]), NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue);
 						value = (float)parsedValue;
 					}
 					recordDataPolyLineEntry.value = value;
@@ -985,7 +1009,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 					ShapeMasterPolyLine shapeMasterPolyLine = ReadRecordPolyLine(fileNumber);
 					if (shapeMasterPolyLine != null)
 					{
-						if (0 < shapeMasterPolyLine.numParts)
+						if (0 <= shapeMasterPolyLine.numParts)
 						{
 							this.shapeMasterPolyLineList.Add(shapeMasterPolyLine);
 						}
@@ -1122,6 +1146,10 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				{
 					return;
 				}
+				if (fileType == 0)
+				{
+					continue;
+				}
 				float longitude = (float)ReadDouble();
 				float latitude = (float)ReadDouble();
 				if (primaryLayerCenterMapping != null)
@@ -1156,7 +1184,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				}
 				else
 				{
-					System.Diagnostics.Debugger.Break();
+					this.shapeMasterPolygonList.Add(shapeMasterPolygon);
 				}
 			}
 		}
