@@ -353,6 +353,16 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             m_textureGLName = -1;
 
             m_tileLayer = null;
+            if( m_oWebRequest != null )
+            {
+                lock( m_oWebRequest_lock )
+                {
+                    if( m_oWebRequest != null )
+                    {
+                        AbortWebRequestCore();
+                    }
+                }
+            }
             m_oWebRequest = null;
         }
 
@@ -751,8 +761,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
         /// <summary>
         /// Runs on a thread-pool thread. Every path ends in state Available with m_eventReady
-        /// raised, in LoadError or NotAvailable via UseFallbackBitmap, or in LoadingAborted for
-        /// stale requests.
+        /// raised, in LoadError or NotAvailable via UseFallbackBitmap, or in LoadingAborted for an
+        /// aborted current request. A replaced request's callback leaves the state alone.
         /// </summary>
         private void OnWebRequestProc( IAsyncResult result )
         { 
@@ -767,19 +777,33 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                     GetTileDataCompleteData data = (GetTileDataCompleteData)(result.AsyncState);
 
                     // Stale callback check: the request was replaced, aborted, or the tile is
-                    // aborting. Its result is discarded and any texture is released so it is not
-                    // drawn.
+                    // aborting. Its response is closed and its result discarded.
                     if( m_oWebRequest == null ||
                         m_bWebRequestAborted ||
                         ( data.m_request != m_oWebRequest ) ||
                         ( m_tileState == TileState.LoadingAborted ) ||
                         ( m_tileState == TileState.Aborting ) )
                     {
-                        // No request is currently active or the request has changed
-                        m_tileState              = TileState.LoadingAborted;
+                        // End this request so its response and connection are closed
+                        if( data.m_request != null )
+                        {
+                            try
+                            {
+                                data.m_request.EndGetResponse( result ).Close();
+                            }
+                            catch (System.Exception)
+                            {
+                            }
+                        }
 
-                        SetTextureUpdateNeeded( true );
-                        ReleaseTextureGL( true );
+                        // Shared state is only changed when this callback belongs to the current request
+                        if( data.m_request == m_oWebRequest )
+                        {
+                            m_tileState              = TileState.LoadingAborted;
+
+                            SetTextureUpdateNeeded( true );
+                            ReleaseTextureGL( true );
+                        }
 
                         return;
                     }
