@@ -91,7 +91,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             // This uses the argument as passed, before the backslash is appended: "C:\maps" yields
             // "C:\", while "C:\maps\" yields "C:\maps".
             String path = Path.GetDirectoryName(cacheFolder);
-            if (!Directory.Exists(path))
+            if (!String.IsNullOrEmpty(path) && !Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
             // The timer is created without a due time, so it does not fire until RestartTimer arms
@@ -360,6 +360,9 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
         private void StartWorkerThread()
         {
+            // A previous worker has been signalled to stop; let it finish before running again.
+            if (m_workerThread != null && m_workerThread != Thread.CurrentThread)
+                m_workerThread.Join();
             m_bRunning = true;
             m_workEvent = new ManualResetEvent(false);
 
