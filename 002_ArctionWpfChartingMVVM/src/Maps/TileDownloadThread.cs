@@ -308,12 +308,18 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
                     // If the layer type changes partway, the remaining tiles are skipped because
                     // they were queued for the old type.
-                    TileLayer.LayerType layerType = tileLayer.m_layerType;
+                    TileLayer layer = tileLayer;
+                    if (layer == null)
+                    {
+                        break;
+                    }
+
+                    TileLayer.LayerType layerType = layer.m_layerType;
 
                     for (Int32 j = 0; j < tileList.Count; j++)
                     {
                         //Break if TileLayer type changed.
-                        if (tileLayer.m_layerType != layerType || !isRunning)
+                        if (layer.m_layerType != layerType || !isRunning)
                         {
                             break;
                         }
@@ -327,7 +333,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                         //Add delay time to prevent banning the app from server.
                         tile.egwsl(baseDelay + j * 100);
 
-                        tileLayer.xmjfo++;
+                        layer.xmjfo++;
                     }
                 }
             }
@@ -391,7 +397,11 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             if (!isRunning)
             {
                 args.rydhr.qvuqz -= OnTileDownloaded;
-                tileLayer.vsujy(args.rydhr.uiwnx);
+                TileLayer layer = tileLayer;
+                if (layer != null)
+                {
+                    layer.vsujy(args.rydhr.uiwnx);
+                }
                 return;
             }
             else
