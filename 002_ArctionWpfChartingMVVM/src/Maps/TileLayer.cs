@@ -397,7 +397,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 }
 
                 m_hashtableMemCached.Clear();
-                m_hashtableMemCached = tilesToKeep;
+                foreach (DictionaryEntry item in tilesToKeep)
+                    m_hashtableMemCached.Add(item.Key, item.Value);
             }
 
             deleteQueuedTextures();
@@ -869,7 +870,10 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         private void doTimerTickCallback(object state)
         {
             bool startTransaction = false;
-            lock (m_oStateLock)
+            object stateLock = m_oStateLock;
+            if (stateLock == null)
+                return;
+            lock (stateLock)
             {
                 if (m_fetchState == FetchState.TransactionPending)
                 {
@@ -1660,6 +1664,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 m_bIsInCPC = true;
             }
 
+            try
+            {
             resumeDownloaders();
 
             // Any change notification clears the Error state and restores the full thread count,
@@ -1669,7 +1675,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
             m_threadsInUse = m_threadsTotal;
 
-            if (m_ownerMap != null && m_ownerMap.m_parent != null && ExtensionsClass.IsRenderingReady(m_ownerMap.m_view.m_chart, false))
+            if (m_ownerMap != null && m_ownerMap.m_parent != null && m_ownerMap.m_view != null && ExtensionsClass.IsRenderingReady(m_ownerMap.m_view.m_chart, false))
             {
                 lock (m_ownerMap.m_view.m_chart.m_oStateLock)
                 {
@@ -1697,8 +1703,12 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 }
             }
 
-            lock (m_oIsInCPC)
-                m_bIsInCPC = false;
+            }
+            finally
+            {
+                lock (m_oIsInCPC)
+                    m_bIsInCPC = false;
+            }
         }
 
         /// <summary>
