@@ -676,10 +676,9 @@ namespace Arction.Wpf.ChartingMVVM
             px *= -1;
             if (Math.Abs(px) < r)
             {
-                // px * tan(acos(px / r)) simplifies to sqrt(r^2 - px^2), the half-chord length.
+                // sqrt(r^2 - px^2) is the half-chord length, also for px = 0.
                 // Example: r = 5 and px = 3 give shift = 4.
-                double cosTheta = Math.Acos(px / r);
-                double shift = px * Math.Tan(cosTheta);
+                double shift = Math.Sqrt(r * r - px * px);
 
                 double y1 = maxIsY_Y - shift;
 
@@ -747,6 +746,10 @@ namespace Arction.Wpf.ChartingMVVM
                 {
                     float a = (a2.Y - a1.Y) / (a2.X - a1.X);
                     float b = (b2.Y - b1.Y) / (b2.X - b1.X);
+                    if (a == b)
+                    {
+                        return (false);
+                    }
                     // Solves a*(x - a1.X) + a1.Y = b*(x - b1.X) + b1.Y for x.
                     intersection.X = (b1.Y - (b * b1.X) + (a * a1.X) - a1.Y) / (a - b);
                     intersection.Y = a * (intersection.X - a1.X) + a1.Y;
@@ -1263,7 +1266,7 @@ namespace Arction.Wpf.ChartingMVVM
             // backward extension.
             float u = Vector3.Dot(ap, ab) / lSqab;
 
-            pIntersection = ExtensionsClass.ToR(r.Position + (u * ab));
+            pIntersection = ExtensionsClass.ToR(r.Position - (u * ab));
             return distanceSq;
         }
 
@@ -1966,7 +1969,7 @@ namespace Arction.Wpf.ChartingMVVM
             them.Normalize();
 
             // Uses the absolute dot product, so opposite directions also count as parallel.
-            return Math.Abs(Math.Abs(Vector3.Dot(us, them)) - 1.0f) < epsilonDouble;
+            return Math.Abs(Math.Abs(Vector3.Dot(us, them)) - 1.0f) < MathUtil.ZeroTolerance;
         }
 
         public static double AngleDegInFirstFullCircle(double value)
