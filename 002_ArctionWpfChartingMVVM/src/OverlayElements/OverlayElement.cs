@@ -360,7 +360,7 @@ namespace Arction.Wpf.ChartingMVVM.OverlayElements
             set
             {
                 // Unlike the other setters, only a new fill is hooked to this element as owner.
-                // Assigning null throws at UWP_HookOwner.
+                // Assigning null clears the fill.
                 if (m_fill != value)
                 {
                     if (m_fill != null)
@@ -368,7 +368,10 @@ namespace Arction.Wpf.ChartingMVVM.OverlayElements
                         m_fill.Dispose();
                     }
                     m_fill = value;
-                    m_fill.UWP_HookOwner(this);
+                    if (null != m_fill)
+                    {
+                        m_fill.UWP_HookOwner(this);
+                    }
                 }
 
                 OnPropertyChanged(this, this, 0, "");
