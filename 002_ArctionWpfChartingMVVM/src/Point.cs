@@ -993,7 +993,8 @@ namespace Arction.Wpf.ChartingMVVM
 				  bitmapImage :bitmapImage
 				)
         {
-			syncDPs();
+			m_enumShape = shape;
+			SetCurrentValue(ShapeProperty, m_enumShape);
 		}
     }
 }
