@@ -289,7 +289,7 @@ namespace Arction.Wpf.ChartingMVVM
         /// </summary>
         public static readonly DependencyProperty BorderWidthProperty = RegisterProperty<double, PointShapeStyleBase<SHAPE>> (
             nameof (BorderWidth),
-            10.0,
+            0.0,
             new PropertyChangedCallback (OnBorderWidthChanged),
             CoerceBorderWidth,
             null);
@@ -579,8 +579,8 @@ namespace Arction.Wpf.ChartingMVVM
 
         /// <summary>
         /// Switches the size to fit the new shape: image size for a bitmap shape, or the user size
-        /// otherwise. Afterwards StoreOrRestoreSize(true) copies the remembered size back into the
-        /// current size.
+        /// otherwise. Afterwards, unless the image size applies, StoreOrRestoreSize(true) copies the
+        /// remembered size back into the current size.
         /// </summary>
         internal static void OnShapeChanged (DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -593,7 +593,8 @@ namespace Arction.Wpf.ChartingMVVM
 
 
             t.SetShape (v_new);
-            t.StoreOrRestoreSize (true);
+            if (!(t.IsBitmapShape (v_new) && t.m_bUseImageSize && null != t.m_bitmapImage))
+                t.StoreOrRestoreSize (true);
 
             t.NotifyChanged (0u, null);
         }
