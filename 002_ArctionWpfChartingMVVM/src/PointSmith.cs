@@ -259,6 +259,7 @@ namespace Arction.Wpf.ChartingMVVM
 			// callback, and the callback writes the field back.
 			if ( c.m_X == dNewValue ) return;
             c.m_X = dNewValue;
+            c.m_bDefaultState = false;
 
 			// Recursion-safe ChartModified event notification
 			c.ckvgs(0);
@@ -296,6 +297,7 @@ namespace Arction.Wpf.ChartingMVVM
 			// part.
 			if ( c.m_Y == dNewValue ) return;
             c.m_Y = dNewValue;
+            c.m_bDefaultState = false;
 
 			// Recursion-safe ChartModified event notification
 			c.ckvgs(0);
