@@ -415,6 +415,7 @@ namespace Arction.Wpf.ChartingMVVM
         {
             m_chart.m_bIsPrinting = false;
             m_chart.m_bForceFullRefresh = false;
+            bool bNewCapture = b_FullRefresh || m_bitmap == null;
 
             if (b_FullRefresh || m_bitmap == null)
             {
@@ -485,7 +486,7 @@ namespace Arction.Wpf.ChartingMVVM
             // When a raster capture was taken, the graphics device is rebuilt at the normal render
             // size. If the capture used double resolution, the saved size is restored with the
             // margins of the active view.
-            if ((b_FullRefresh || m_bitmap == null) && m_bRasterMode)
+            if (bNewCapture && m_bRasterMode)
             {
                 m_chart.m_rd.RecreateGraphicsDevice(
                         m_chart.m_iRenderWidth, m_chart.m_iRenderHeight,
