@@ -70,10 +70,11 @@ namespace Arction.Wpf.ChartingMVVM
         /// <param name="max">Maximum value</param>
         public void SetValues( T min , T max ) 
         {
-            // The fields change here but the dependency properties are not resynced, so GetValue
-            // can differ from Min and Max afterwards.
+            // The fields change here and are then pushed into the dependency properties, so GetValue
+            // matches Min and Max afterwards.
             this.m_min = min;
             this.m_max = max;
+            this.SyncDependencyProperties();
             yspxn( this , this, 0, "" );
         }
 
