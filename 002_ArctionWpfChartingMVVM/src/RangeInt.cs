@@ -25,6 +25,7 @@ namespace Arction.Wpf.ChartingMVVM
         public RangeInt()
             : base()
         {
+            m_max = 1;
         }
 
         /// <summary>
@@ -36,6 +37,8 @@ namespace Arction.Wpf.ChartingMVVM
         public RangeInt( IChartNode owner , int min , int max )
             : base( owner , min, max )
         {
+            Min = min;
+            Max = max;
         }
 
         /// <summary>
@@ -46,6 +49,8 @@ namespace Arction.Wpf.ChartingMVVM
         public RangeInt( int min , int max )
             : base( null, min , max)
         {
+            Min = min;
+            Max = max;
         }
 
         #region dependencyProperties
