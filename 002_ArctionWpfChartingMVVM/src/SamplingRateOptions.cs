@@ -36,8 +36,8 @@ namespace Arction.Wpf.ChartingMVVM
         public SamplingRateOptions( IChartNode owner )
             : base( owner )
         {
-            // These field defaults differ from the metadata defaults: ManualSamplingRate 256
-            // against 512, Inerthness 200 against 100. The getters return the fields, while
+            // These field defaults match the metadata defaults: ManualSamplingRate 512
+            // and Inerthness 100. The getters return the fields, while
             // GetValue returns the metadata value.
             initDefault();
 
@@ -55,12 +55,12 @@ namespace Arction.Wpf.ChartingMVVM
         private void initDefault()
         {
             m_enabled = true;
-            m_manualSamplingRate = 256;
+            m_manualSamplingRate = 512;
             m_targetFPS = 25;
             // This RangeInt is created without an owner. It is only connected when yspxo runs on
             // this object.
             m_samplingRateRange = new RangeInt( 128 , 512);
-            m_inerthness = 200;
+            m_inerthness = 100;
         }
 
         #region Dispose
@@ -242,8 +242,10 @@ namespace Arction.Wpf.ChartingMVVM
                 // null value replaces the range without connecting anything.
                 if ( value != null && c.m_samplingRateRange.m_min == value.m_min && c.m_samplingRateRange.m_max == value.m_max ) 
                     return;
-                // When a range is replaced, the new one is not connected to this object, unlike in
+                // When a range is replaced, the new one is connected to this object, as in
                 // the else branch.
+                if ( value != null )
+                    value.yspxo( c );
                 c.m_samplingRateRange = value;
             }
             else
