@@ -56,7 +56,7 @@ namespace Arction.Wpf.ChartingMVVM
         /// <summary>
         /// Replaced by the RepeatIntervalMs property value once it is set.
         /// </summary>
-        internal int m_iRepeatIntervalMs = 20;
+        internal int m_iRepeatIntervalMs = 100;
         internal double m_dMaximum = 100;
         
         internal double m_dSmallChange = 1;
