@@ -199,9 +199,10 @@ namespace Arction.Wpf.ChartingMVVM
             oSymbol.m_bAutoSize = bValue;
             if (oSymbol.m_bAutoSize)
             {
-                // This path dereferences m_owner, which is set only in UpdatePrivates, so turning
-                // AutoSize on before the first update needs an owner.
-                oSymbol.m_buttonShape.m_dWidth = oSymbol.m_owner.m_size.Height;
+                // m_owner is set only in UpdatePrivates, so before the first update the width is
+                // left as it is for that update to set.
+                if (oSymbol.m_owner != null)
+                    oSymbol.m_buttonShape.m_dWidth = oSymbol.m_owner.m_size.Height;
 
                 oSymbol.m_buttonShape.m_dHeight = oSymbol.m_buttonShape.m_dWidth;
             }
@@ -229,9 +230,10 @@ namespace Arction.Wpf.ChartingMVVM
             oSymbol.m_dWidth = dValue;
             if (oSymbol.m_bAutoSize)
             {
-                // In auto size, a width change still takes the bar's width; the stored m_dWidth is
+                // In auto size, a width change still takes the bar's height; the stored m_dWidth is
                 // used only once auto size is turned off.
-                oSymbol.m_buttonShape.m_dWidth = oSymbol.m_owner.m_size.Width;
+                if (oSymbol.m_owner != null)
+                    oSymbol.m_buttonShape.m_dWidth = oSymbol.m_owner.m_size.Height;
             }
             else
             {
