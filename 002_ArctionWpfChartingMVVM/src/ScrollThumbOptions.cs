@@ -190,14 +190,15 @@ namespace Arction.Wpf.ChartingMVVM
 
         /// <summary>
         /// Turning auto size on reads m_owner, which is null until the first UpdatePrivates;
-        /// OnHeightChanged checks for this, but this path does not.
+        /// like OnHeightChanged, this path checks for this.
         /// </summary>
         private void SetAutoSize(bool value)
         {
             m_bAutoSize = value;
             if (m_bAutoSize)
             {
-                m_buttonShape.m_dHeight = m_owner.m_size.Height;
+                if (m_owner != null)
+                    m_buttonShape.m_dHeight = m_owner.m_size.Height;
             }
             else
             {
@@ -543,9 +544,7 @@ namespace Arction.Wpf.ChartingMVVM
             return new ScrollThumbOptions();
         }
         /// <summary>
-        /// The clone shares the source's shape and owner rather than copying them, so changing the
-        /// clone's appearance also changes the source, and disposing either one disposes the shared
-        /// shape.
+        /// The clone copies the source's shape settings into its own shape and shares the owner.
         /// </summary>
         protected override void ClonePrivates(Freezable sourceFreezable)
         {
@@ -553,7 +552,20 @@ namespace Arction.Wpf.ChartingMVVM
 
             ScrollThumbOptions source = sourceFreezable as ScrollThumbOptions;
 
-            m_buttonShape = source.m_buttonShape;
+            PointShapeStyle shape = source.m_buttonShape;
+            m_buttonShape.m_color1RD = shape.m_color1RD;
+            m_buttonShape.m_color1UI = shape.m_color1UI;
+            m_buttonShape.m_color2RD = shape.m_color2RD;
+            m_buttonShape.m_color2UI = shape.m_color2UI;
+            m_buttonShape.m_color3RD = shape.m_color3RD;
+            m_buttonShape.m_color3UI = shape.m_color3UI;
+            m_buttonShape.m_borderColorRD = shape.m_borderColorRD;
+            m_buttonShape.m_enumLinearGradientDirection = shape.m_enumLinearGradientDirection;
+            m_buttonShape.m_enumGradientFill = shape.m_enumGradientFill;
+            m_buttonShape.m_enumShape = shape.m_enumShape;
+            m_buttonShape.m_dHeight = shape.m_dHeight;
+            m_buttonShape.m_dWidth = shape.m_dWidth;
+            m_buttonShape.m_dBorderWidth = shape.m_dBorderWidth;
             m_owner = source.m_owner;
         }
 
