@@ -202,6 +202,8 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
                     if (!serialized)
                     {
                         child = GetSerialized(fieldinfo.GetValue(obj));
+                        child.ItemType = ItemTypes.Fields;
+                        child.ItemName = fieldinfo.Name;
                         child.Skipped = false;
                         serialized = true;
                     }
@@ -221,8 +223,8 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
                 return;
             PropertyInfo[] properties = obj.GetType().GetProperties();
             elem.Collection = true;
-            elem.Childs = new ItemDataSet[properties.Length];
-            int iCount = 0;
+            int iCount = elem.Childs == null ? 0 : elem.Childs.Length;
+            Array.Resize(ref elem.Childs, iCount + properties.Length);
             foreach (PropertyInfo property in properties)
             {
                 ItemDataSet child = new ItemDataSet();
@@ -232,6 +234,8 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
                     child.ItemName = property.Name;
 
                     child = GetSerialized(property.GetValue(obj, null));
+                    child.ItemType = ItemTypes.Properties;
+                    child.ItemName = property.Name;
                     child.Skipped = false;
                 }
                 catch (Exception)
@@ -267,6 +271,15 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
                 if (wItem.TypeName != "")
                 {
                     Type t = Type.GetType(wItem.TypeName, false, true);
+                    if (t == null)
+                    {
+                        foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+                        {
+                            t = asm.GetType(wItem.TypeName, false, true);
+                            if (t != null)
+                                break;
+                        }
+                    }
                     if (t == null)
                     {
                         return null;
@@ -315,6 +328,8 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
             if (item.ItemType != ItemTypes.Fields)
                 return;
             FieldInfo _fieldinfo = t.GetField(item.ItemName);
+            if (_fieldinfo == null && !item.Skipped)
+                _fieldinfo = t.GetField(item.ItemName, BindingFlags.NonPublic | BindingFlags.Instance);
             if (_fieldinfo != null)
             {
                 object value = Desrialize(item);
