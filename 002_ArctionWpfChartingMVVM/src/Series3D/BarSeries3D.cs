@@ -633,8 +633,8 @@ namespace Arction.Wpf.ChartingMVVM.Series3D
 
                         // The leftover width of the view, after subtracting the total width of all
                         // bars, is split evenly into the gaps between the maxPossibleBarCount
-                        // groups. A maxPossibleBarCount of 1 divides by zero here.
-                        minusWidth = (v.m_dimensions.m_dWidth - v.m_barViewOptions.m_dBarSeriesTotalWidth) / (maxPossibleBarCount - 1);
+                        // groups. With a single group the whole leftover width is used.
+                        minusWidth = (v.m_dimensions.m_dWidth - v.m_barViewOptions.m_dBarSeriesTotalWidth) / (maxPossibleBarCount > 1 ? maxPossibleBarCount - 1 : 1);
 
                         var fmX = m_aValues[i].indexData.m_totalWidth + (maxVisibleBarCount - 1) * barSpacing + (maxVisibleBarCount > 0 ? minusWidth : 0);
                         var halfV = m_aValues[i].indexData.m_indexOfRange * v.m_dimensions.m_dWidth / maxPossibleBarCount;
@@ -1439,10 +1439,12 @@ namespace Arction.Wpf.ChartingMVVM.Series3D
                     writer.WriteLine("x" + _separator + "y" + _separator + "z" + _separator + "text");
 
                     //write all data to file
-                    var len = m_aValues.Length;
+                    var len = Math.Min(m_iActualPointCount, m_aValues.Length);
                     for (int i = 0; i < len; i++)
                     {
                         _point = m_aValues[i];
+                        if (_point == null)
+                            continue;
                         var data = string.Format("{0}{1}{2}{3}{4}{5}{6}", ChartTools.FormattedString(_point.X, _decimalSeparator), _separator, ChartTools.FormattedString(_point.Y, _decimalSeparator),
                             _separator, ChartTools.FormattedString(_point.Z, _decimalSeparator), _separator, _point.Text);
                         writer.WriteLine(data);
