@@ -1178,7 +1178,7 @@ namespace Arction.Wpf.ChartingMVVM.Series3D
 
                 var translation = new SharpDX.Vector3((float)(xmjbs[i].X), xmjbs[i].Y, xmjbs[i].Z);
 
-                if (m_bIndividualPointSizes && m_points != null)
+                if (m_bIndividualPointSizes && m_pointsType == PointsType3D.Points && m_points != null)
                 {
                     // The size factor is read by box position i, not by the projected point's
                     // source Index, so the box and the point only match while no points were
