@@ -126,7 +126,7 @@ namespace Arction.Wpf.ChartingMVVM
         ///<exclude/>
         public void Dispose()
         {
-            m_drawDatas.Dipose();
+            Clear();
         }
     }
 
