@@ -463,7 +463,6 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
         {
             // Non-serialized state gets no field initializers after deserialization, so the caches
             // are reset here and m_bShapeChanged forces a full recalculation before the next draw.
-            m_bClipInsideGraph = true;
             m_bShapeChanged = true;
             m_ptCenter = new PointFloat(-1, -1);
             m_rcBounds = new RectangleRD();
@@ -1210,9 +1209,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
         {
             Sector s = sender as Sector;
             int axisIndex = (int)e.NewValue;
-            // Before a view is present the new index is not applied; the field keeps its old
-            // value.
-            if (s.xmhzh != null)
+            // Before a view is present only the index is stored; the axis is resolved from it
+            // when the sector is attached.
+            if (s.xmhzh == null)
+            {
+                s.xmias = null;
+                s.m_iAssignPolarAxisIndex = axisIndex;
+            }
+            else
             {
                 var axisOld = s.xmias;
                 // -1 detaches the sector. Any other index outside the axis list throws, and the
