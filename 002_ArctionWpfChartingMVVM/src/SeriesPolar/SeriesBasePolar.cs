@@ -204,11 +204,9 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
 
         internal override bool yspxo(IChartNodeInt fm)
         {
-            bool status = base.yspxo(fm);
-            // This is read after base.yspxo, so it already holds the new parent. The
-            // previous-parent test below is therefore always false, and the axis is re-resolved
-            // only when xmias is null.
+            // This is read before base.yspxo, so it still holds the previous parent.
             IChartNodeInt previousParent = xmhzh;
+            bool status = base.yspxo(fm);
 
             // && binds tighter than ||, so this reads as (index >= 0 && parent changed) || axis
             // missing.
@@ -216,9 +214,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
             {
                 if (xmhzi == null)
                     return false;
-                // An index of -1 fails neither check here: Count > -1 is true, and indexing with
-                // -1 throws. Callers are expected to keep the index in range.
-                if (xmhzi.m_viewPolar.m_listAxesPolar != null
+                // A negative index leaves the series without an axis.
+                if (m_iAssignPolarAxisIndex >= 0 && xmhzi.m_viewPolar.m_listAxesPolar != null
                     && xmhzi.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                 {
                     xmias = xmhzi.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
@@ -665,6 +662,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                     return true;
                 };
                 var loadStatus = ChartTools.xjase(file, separator, sc);
+                result = loadStatus.Item1;
                 if (loadStatus.Item1)
                 {
                     // Assigning Points goes through OnPointsChanged, which replaces the array and
@@ -767,6 +765,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
             nearestPoint = new PointDouble3D(double.NaN, double.NaN, double.NaN);
             bool nearestPointObtained = false;
             float nearestDistance = float.MaxValue;
+            int trackedCount = Math.Min(xmilq, m_PreCalculatedPF.Length);
 
             if (m_bPointsVisible)
             {
@@ -794,7 +793,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                     }
                     // Marker hit test against a box of half width plus half border. The last hit
                     // wins, not the closest one.
-                    for (int i = 0; i < xmilq; i++)
+                    for (int i = 0; i < trackedCount; i++)
                     {
                         PointFloat point = m_PreCalculatedPF[i];
                         if ((int)point.X - (m_pointStyle.m_dWidth / 2.0 + m_pointStyle.m_dBorderWidth / 2.0 + bothDirections) < pos.X && (int)point.X + (m_pointStyle.m_dWidth / 2.0 + m_pointStyle.m_dBorderWidth / 2.0 + bothDirections) > pos.X && (int)point.Y - (m_pointStyle.m_dHeight / 2.0 + m_pointStyle.m_dBorderWidth / 2.0 + bothDirections) < pos.Y && (int)point.Y + (m_pointStyle.Height / 2.0 + m_pointStyle.m_dBorderWidth / 2.0 + bothDirections) > pos.Y)
@@ -814,7 +813,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                 {
                     // Snap mode for lines: picks the nearest vertex of each segment. Ties on the
                     // first endpoint go to the later segment because of the <= comparison.
-                    for (int i = 0; i < xmilq - 1; i++)
+                    for (int i = 0; i < trackedCount - 1; i++)
                     {
                         PointFloat p1 = m_PreCalculatedPF[i];
                         PointFloat p2 = m_PreCalculatedPF[i + 1];
@@ -839,7 +838,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                     // The line search runs only if no marker was hit.
                     if (!nearestPointObtained)
                     {
-                        for (int i = 0; i < xmilq - 1; i++)
+                        for (int i = 0; i < trackedCount - 1; i++)
                         {
                             PointFloat p1 = m_PreCalculatedPF[i];
                             PointFloat p2 = m_PreCalculatedPF[i + 1];
