@@ -213,9 +213,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesSmith
                     }
                     // Every marker is checked with no break, so where markers overlap the last one
                     // in data order wins.
-                    for (int j = 0; j < this.m_iPointCount; j++)
+                    var preCalculated = m_PreCalculatedPF;
+                    for (int j = 0; j < Math.Min(this.m_iPointCount, preCalculated.Length); j++)
                     {
-                        var pf = m_PreCalculatedPF[j];
+                        var pf = preCalculated[j];
 
                         // Hit box is half the marker size plus half its border, plus the highlight
                         // margin. Example: width 9, border 2, highlighted gives 4.5 + 1 + 2 = 7.5
@@ -243,7 +244,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesSmith
                 {
                     // Snap mode looks only at the ends of each segment, so the nearest data point
                     // is picked, never a point between two of them.
-                    for (int ia = 0; ia < this.m_iPointCount - 1; ia++)
+                    for (int ia = 0; ia < Math.Min(this.m_iPointCount, m_PreCalculatedPF.Length) - 1; ia++)
                     {
                         var point1 = m_PreCalculatedPF[ia];
                         var point2 = m_PreCalculatedPF[ia + 1];
@@ -274,7 +275,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesSmith
                     // wins over the line.
                     if (!isPointFound)
                     {
-                        for (int iA = 0; iA < this.m_iPointCount - 1; iA++)
+                        for (int iA = 0; iA < Math.Min(this.m_iPointCount, m_PreCalculatedPF.Length) - 1; iA++)
                         {
                             var point1 = m_PreCalculatedPF[iA];
                             var point2 = m_PreCalculatedPF[iA + 1];
@@ -406,13 +407,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesSmith
 
                     m_PreCalculatedPF[idx].X = coordinates[idx].X;
                     m_PreCalculatedPF[idx].Y = coordinates[idx].Y;
+                    centerX += coordinates[idx].X;
+                    centerY += coordinates[idx].Y;
                     idx++;
                 }
 
-                if (m_title.m_bVisible)
+                if (m_title.m_bVisible && m_iPointCount > 0)
                 {
-                    // centerX and centerY stay 0 here, so this places the label at the origin;
-                    // with zero points this is 0/0 and gives NaN.
+                    // The label is placed at the average screen position of the points.
                     m_labelPoint = new PointFloat(centerX / m_iPointCount, centerY / m_iPointCount);
                 }
 
