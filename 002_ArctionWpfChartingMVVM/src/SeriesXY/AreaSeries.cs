@@ -351,7 +351,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         /// <returns>false if the file doesn't exist or reading fails.</returns>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            bool bSucceeded = true;
+            bool bSucceeded = false;
 
             bool bFileExists = ChartTools.FileExists(file);
 
@@ -407,8 +407,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 bSucceeded = false;
             }
 
-            // A read that reports failure without throwing still reaches this line and returns
-            // true, since bSucceeded starts as true.
+            // A read that reports failure without throwing reaches this line and returns
+            // false, since bSucceeded starts as false.
             return bSucceeded;
         }
 
