@@ -537,14 +537,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY {
 
             // Values of zero or more and negative values are sorted separately and then joined
             // with the non-negatives first. With ascending set to true, the input 3, -1, 5, -4
-            // becomes 3, 5, -1, -4. The non-negatives take descending comparer hfyjy and the
-            // negatives take ascending comparer hfyjx.
+            // becomes 3, 5, -1, -4. The non-negatives take ascending comparer hfyjx and the
+            // negatives take descending comparer hfyjy.
             if (ascending) {
-                valuesPositive.Sort(hfyjy);
-                valuesNegative.Sort(hfyjx);
-            } else {
                 valuesPositive.Sort(hfyjx);
                 valuesNegative.Sort(hfyjy);
+            } else {
+                valuesPositive.Sort(hfyjy);
+                valuesNegative.Sort(hfyjx);
             }
 
             var allValues = new List<BarSeriesValue>(iPointCount);
@@ -1068,8 +1068,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY {
             point = new PointFloat(float.NaN, float.NaN);
             distance = float.MaxValue;
 
-            // m_aValues is dereferenced here before the null test on the following check.
-            int iValueCount = this.m_aValues.Length;
+            // A null m_aValues gives a count of zero here and is caught by the following check.
+            int iValueCount = this.m_aValues?.Length ?? 0;
             int iValueIndexX = this.xmiaq.fpfkq(nodeCoordDIP.X);
             PointDouble2D dataPoint = new PointDouble2D(double.NaN, double.NaN);
             // The index from the X axis lookup must be non-negative before it is passed to the
