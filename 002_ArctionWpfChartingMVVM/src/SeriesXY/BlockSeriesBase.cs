@@ -1891,7 +1891,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 }
 
                 double axisDataValue;
-                xmiaq.CoordToValue(MathRoutines.RoundToInt(coord), out axisDataValue, false, dipCoords);
+                xmiaq.CoordToValue(MathRoutines.RoundToInt(coord), out axisDataValue, false, false);
 
                 int blockIndex = m_iFirstBlockIndex;
                 int blockSampleIndex;
