@@ -25,11 +25,11 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
     {
         public static readonly DependencyProperty SamplingFrequencyProperty = DependencyProperty.Register(nameof(SamplingFrequency), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(1d, new PropertyChangedCallback(OnSamplingFrequencyChanged)));
 
-        public static readonly DependencyProperty FirstSampleTimeStampProperty = DependencyProperty.Register(nameof(FirstSampleTimeStamp), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(1d, new PropertyChangedCallback(OnFirstSampleTimeStampChanged)));
+        public static readonly DependencyProperty FirstSampleTimeStampProperty = DependencyProperty.Register(nameof(FirstSampleTimeStamp), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(0d, new PropertyChangedCallback(OnFirstSampleTimeStampChanged)));
 
         public static readonly DependencyProperty DigitalLowProperty = DependencyProperty.Register(nameof(DigitalLow), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(0d, new PropertyChangedCallback(OnDigitalLowChanged)));
 
-        public static readonly DependencyProperty DigitalHighProperty = DependencyProperty.Register(nameof(DigitalHigh), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(0d, new PropertyChangedCallback(OnDigitalHighChanged)));
+        public static readonly DependencyProperty DigitalHighProperty = DependencyProperty.Register(nameof(DigitalHigh), typeof(double), typeof(DigitalLineSeries), new PropertyMetadata(5d, new PropertyChangedCallback(OnDigitalHighChanged)));
 
         public static readonly DependencyProperty DigitsProperty = DependencyProperty.Register(nameof(Digits), typeof(uint[][]), typeof(DigitalLineSeries), new PropertyMetadata(null, new PropertyChangedCallback(OnDigitsChanged)));
 
@@ -895,7 +895,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
             // A change in width, a first build or a zoom change reallocates the line cache and
             // drops the resume position, since cached X runs no longer match the pixel grid.
-            if (m_vertLines == null || m_nLastChartWidth != chartSegmentWidth || double.IsNaN(m_dPolyLineHorStep) || double.NegativeInfinity < dLogRange && dLogRange < -6)
+            if (m_vertLines == null || m_nLastChartWidth != chartSegmentWidth || double.IsNaN(m_dPolyLineHorStep) || -6 < dLogRange)
             {
                 m_nLastChartWidth = chartSegmentWidth;
 
