@@ -119,6 +119,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			lock (m_oDataLock)
 			{
 				m_aPoints = oTmpPoints;
+				m_iIndexOfFirstPointInArray = 0;
 
 				m_iPointCount = iSize;
 
@@ -163,6 +164,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			lock (m_oDataLock)
 			{
 				m_aPointsWithErrors = oTmpPoints;
+				m_iIndexOfFirstPointInArray = 0;
+				m_iPointCount = iSize;
 
 				if (m_bPointCountLimitEnabled && iSize > m_iPointCountLimit)
 				{
@@ -380,17 +383,18 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 							}
 						}
 						// Before the limit was enabled, points were stored in order, so the last
-						// limit entries of the array are the newest.
+						// counted points, up to the limit, are the newest.
 						if (!this.m_bPointCountLimitEnabled)
 						{
 							// If circular buffering has not yet been enabled copy the latest points of old data.
+							int iKeepCount = Math.Min(m_iPointCount, m_iPointCountLimit);
 							if (m_pointsType == PointsType.Points)
 							{
-								Array.Copy(this.m_aPoints, iPointCount - m_iPointCountLimit, oTmpPoints, 0, m_iPointCountLimit);
+								Array.Copy(this.m_aPoints, m_iPointCount - iKeepCount, oTmpPoints, 0, iKeepCount);
 							}
 							else
 							{
-								Array.Copy(this.m_aPointsWithErrors, iPointCount - m_iPointCountLimit, oTmpPointsErrors, 0, m_iPointCountLimit);
+								Array.Copy(this.m_aPointsWithErrors, m_iPointCount - iKeepCount, oTmpPointsErrors, 0, iKeepCount);
 							}
 						}
 						else
@@ -483,8 +487,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
 						if (bNewMemoryArea)
 						{
-							m_aPoints = oTmpPoints;
-							m_aPointsWithErrors = oTmpPointsErrors;
+							if (oTmpPoints != null)
+							{
+								m_aPoints = oTmpPoints;
+							}
+							if (oTmpPointsErrors != null)
+							{
+								m_aPointsWithErrors = oTmpPointsErrors;
+							}
 						}
 
 						if (bNewMemoryArea)
@@ -660,6 +670,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 						SetCurrentValue(PointsWithErrorsProperty, m_aPointsWithErrors);
 						SetCurrentValue(PointCountProperty, m_iPointCount);
 					}
+					m_iIndexOfFirstPointInArray = 0;
+					SetCurrentValue(OldestPointIndexProperty, 0);
 				}
 			}
 		}
@@ -1113,7 +1125,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 						}
 					}
 					m_stat.XMin = xMin;
-					m_stat.XMax = xMin;
+					m_stat.XMax = xMax;
 					m_stat.VisibleXMax = xMax;
 					m_stat.VisibleXMin = xMin;
 					m_stat.VisibleYMax = yMax;
@@ -1151,7 +1163,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 						}
 					}
 					m_stat.XMin = xMin;
-					m_stat.XMax = xMin;
+					m_stat.XMax = xMax;
 					m_stat.VisibleXMax = xMax;
 					m_stat.VisibleXMin = xMin;
 					m_stat.VisibleYMax = yMax;
@@ -1213,7 +1225,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			{
 				lock (m_oDataLock)
 				{
-					m_aPoints[index].X = xValue;
+					if (m_pointsType == PointsType.Points)
+						m_aPoints[index].X = xValue;
+					else
+						m_aPointsWithErrors[index].X = xValue;
 				}
 			}
 		}
@@ -1229,7 +1244,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			{
 				lock (m_oDataLock)
 				{
-					m_aPoints[index].Y = yValue;
+					if (m_pointsType == PointsType.Points)
+						m_aPoints[index].Y = yValue;
+					else
+						m_aPointsWithErrors[index].Y = yValue;
 				}
 			}
 		}
@@ -1730,10 +1748,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
 			if (m_aPoints.Length != 0 && this.m_pointsType == PointsType.Points)
 			{
-				tmpPointsFloat = new PointFloat[m_aPoints.Length];
+				tmpPointsFloat = new PointFloat[m_iPointCount];
 				// Fill up array with points.
 				foreach (SeriesPoint point in m_aPoints)
 				{
+					if (iPointIndex >= m_iPointCount)
+					{
+						break;
+					}
 					float coordX = m_axisX.ValueToCoord(point.X, false);
 					float coordY = m_axisY.ValueToCoord(point.Y, false);
 					PointFloat coordPoint = new PointFloat(coordX, coordY);
@@ -1744,10 +1766,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			}
 			else if (m_aPointsWithErrors.Length != 0 && this.m_pointsType == PointsType.ErrorPoints)
 			{
-				tmpPointsFloat = new PointFloat[m_aPointsWithErrors.Length];
+				tmpPointsFloat = new PointFloat[m_iPointCount];
 				// Fill up array with points.
 				foreach (SeriesErrorPoint point in m_aPointsWithErrors)
 				{
+					if (iPointIndex >= m_iPointCount)
+					{
+						break;
+					}
 					float coordX = m_axisX.ValueToCoord(point.X, false);
 					float coordY = m_axisY.ValueToCoord(point.Y, false);
 					PointFloat coordPoint = new PointFloat(coordX, coordY);
@@ -2083,11 +2109,15 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
 			if (m_aPoints.Length != 0 && this.m_pointsType == PointsType.Points)
 			{
-				tmpPointsDouble = new Double2[m_aPoints.Length];
+				tmpPointsDouble = new Double2[m_iPointCount];
 
 				// Fill up array with points.
 				foreach (SeriesPoint point in m_aPoints)
 				{
+					if (iPointIndex >= m_iPointCount)
+					{
+						break;
+					}
 					Double2 coordPoint = new Double2(point.X, point.Y);
 
 					tmpPointsDouble[iPointIndex] = coordPoint;
@@ -2096,11 +2126,15 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			}
 			else if (m_aPointsWithErrors.Length != 0 && this.m_pointsType == PointsType.ErrorPoints)
 			{
-				tmpPointsDouble = new Double2[m_aPointsWithErrors.Length];
+				tmpPointsDouble = new Double2[m_iPointCount];
 
 				// Fill up array with points.
 				foreach (SeriesErrorPoint point in m_aPointsWithErrors)
 				{
+					if (iPointIndex >= m_iPointCount)
+					{
+						break;
+					}
 					Double2 coordPoint = new Double2(point.X, point.Y);
 
 					tmpPointsDouble[iPointIndex] = coordPoint;
@@ -3647,7 +3681,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 		}
 
 		/// <summary>
-		/// Each row must have exactly 4 columns for plain points or 6 for error points. Only the
+		/// Each row must have 2 or 4 columns for plain points or 6 for error points. Only the
 		/// first 2, or all 6, are read. The series changes only when the loader reports success.
 		/// Any exception results in false.
 		/// </summary>
@@ -3670,7 +3704,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 					if (ChartTools.LoadLinesFromCsvFile(file, separator, line =>
 					{
 						string[] cols = line.Split(separatorForValues);
-						if (cols.Length != 4)
+						if (cols.Length != 2 && cols.Length != 4)
 						{
 							return false;
 						}
@@ -3684,6 +3718,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 						// Setting the property goes through PointsPropertyChanged, which applies
 						// the limit and resets caches.
 						this.Points = points.ToArray();
+					}
+					else
+					{
+						bOk = false;
 					}
 				}
 				else
@@ -3708,6 +3746,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 					}).Item1)
 					{
 						this.PointsWithErrors = points.ToArray();
+					}
+					else
+					{
+						bOk = false;
 					}
 				}
 			}
