@@ -2475,7 +2475,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 {
                     low = mid;
                 }
-                else if (x < midX)
+                else
                 {
                     high = mid;
                 }
@@ -3050,7 +3050,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                     this.m_pointsLowTriangles.Add(new TriangleDrawDataList(m_axisX.m_chartScaleBack));
                 }
             }
-            return this.m_fillTriangles.Count - 1;
+            return index < 0 ? this.m_fillTriangles.Count - 1 : index;
         }
 
         /// <summary>
