@@ -356,6 +356,7 @@ public IntensityGridSeries(ViewXY owner, AxisX axisX, AxisY axisY) : base(owner)
                                 }
                             }
                         }
+                        transposed = false;
                     }
                 }
                 else if (m_fillStyle == IntensityFillStyle.Paletted && m_palette.xmicd.Count > 0)
@@ -905,8 +906,8 @@ public IntensityGridSeries(ViewXY owner, AxisX axisX, AxisY axisY) : base(owner)
                 {
                     xmiud = (xMinPixel - xMaxPixel) / (float)m_iSizeX;
                     // In pixel mode each cell spans an equal share of the range. With range pixels
-                    // 100..300, 10 columns and the cursor at 155, the cell is 2 and the reported
-                    // center is 100 + 20*2 + 10 = 150.
+                    // 300..100 (reversed), 10 columns and the cursor at 155, the cell is 7 and the
+                    // reported center is 300 - 20*7 - 10 = 150.
                     xmiub = (int)((xMinPixel - pointPixels.X) * sizeX / (xMinPixel - xMaxPixel));
                     if (sizeX <= xmiub)
                     {
@@ -916,7 +917,7 @@ public IntensityGridSeries(ViewXY owner, AxisX axisX, AxisY axisY) : base(owner)
                     {
                         xmiub = 0;
                     }
-                    dataPointOnScreen.X = xMinPixel - xmiud * (float)xmiub + xmiud / 2f;
+                    dataPointOnScreen.X = xMinPixel - xmiud * (float)xmiub - xmiud / 2f;
                 }
                 else
                 {
