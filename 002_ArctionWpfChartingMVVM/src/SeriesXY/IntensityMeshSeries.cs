@@ -318,11 +318,11 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 // Interpolation looks for the mesh triangle that contains the cursor. The value,
                 // colour and data X/Y are then blended with the barycentric weights of that
                 // triangle.
-                Parallel.For<Tuple<int, int, PointFloat>>(
+                Parallel.For<Tuple<int, int, PointFloat, int[], double[]>>(
                    fromInclusive: 0,
                    toExclusive: countX,
-                   localInit: () => new Tuple<int, int, PointFloat>(-1, -1, new PointFloat(Single.NaN, Single.NaN)),
-                   body: (int ciX, ParallelLoopState s, Tuple<int, int, PointFloat> currentResult) =>
+                   localInit: () => new Tuple<int, int, PointFloat, int[], double[]>(-1, -1, new PointFloat(Single.NaN, Single.NaN), null, null),
+                   body: (int ciX, ParallelLoopState s, Tuple<int, int, PointFloat, int[], double[]> currentResult) =>
                    {
                        // Loop each rectangle along Y
                        for (int ciY = 1; ciY < countY - 1; ciY++)
@@ -418,25 +418,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                                    // and 0.25 on values 10, 20 and 30 give 17.5.
                                    if (0 <= t && 0 <= u && 0 <= v)
                                    {
-                                       this.m_threadSequenceControlZvalue =
-                                           this.m_data[indexes[q], indexes[q + 1]].Value * t +
-                                           this.m_data[indexes[q + 2], indexes[q + 3]].Value * u +
-                                           this.m_data[indexes[q + 4], indexes[q + 5]].Value * v;
-
-                                       this.m_threadSequenceControlColor =
-                                           ExtensionsClass.ToColorVector(this.m_data[indexes[q], indexes[q + 1]].Color) * t +
-                                           ExtensionsClass.ToColorVector(this.m_data[indexes[q + 2], indexes[q + 3]].Color) * u +
-                                           ExtensionsClass.ToColorVector(this.m_data[indexes[q + 4], indexes[q + 5]].Color) * v;
-
-                                       valueNearest.X = this.m_data[indexes[q], indexes[q + 1]].X * t + this.m_data[indexes[q + 2], indexes[q + 3]].X * u + this.m_data[indexes[q + 4], indexes[q + 5]].X * v;
-                                       valueNearest.Y = this.m_data[indexes[q], indexes[q + 1]].Y * t + this.m_data[indexes[q + 2], indexes[q + 3]].Y * u + this.m_data[indexes[q + 4], indexes[q + 5]].Y * v;
-
-                                       currentResult = new Tuple<int, int, PointFloat>(
+                                       currentResult = new Tuple<int, int, PointFloat, int[], double[]>(
                                            item1: indexes[q],
                                            item2: indexes[q + 1],
                                            item3: new PointFloat(
                                                (float)(p0x * t + p1x * u + p2x * v),
-                                               (float)(p0y * t + p1y * u + p2y * v))
+                                               (float)(p0y * t + p1y * u + p2y * v)),
+                                           item4: new[] { indexes[q], indexes[q + 1], indexes[q + 2], indexes[q + 3], indexes[q + 4], indexes[q + 5] },
+                                           item5: new[] { t, u, v }
                                            );
                                        // Break stops the loop from starting higher column indices,
                                        // but iterations already running still finish. The inner
@@ -450,7 +439,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                        }
                        return currentResult;
                    },
-                   localFinally: (Tuple<int, int, PointFloat> threadSync) =>
+                   localFinally: (Tuple<int, int, PointFloat, int[], double[]> threadSync) =>
                    {
                        lock (locker)
                        {
@@ -459,6 +448,22 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                            // indices and the pixel point.
                            if (0 <= threadSync.Item1)
                            {
+                               int[] tri = threadSync.Item4;
+                               double[] w = threadSync.Item5;
+
+                               this.m_threadSequenceControlZvalue =
+                                   this.m_data[tri[0], tri[1]].Value * w[0] +
+                                   this.m_data[tri[2], tri[3]].Value * w[1] +
+                                   this.m_data[tri[4], tri[5]].Value * w[2];
+
+                               this.m_threadSequenceControlColor =
+                                   ExtensionsClass.ToColorVector(this.m_data[tri[0], tri[1]].Color) * w[0] +
+                                   ExtensionsClass.ToColorVector(this.m_data[tri[2], tri[3]].Color) * w[1] +
+                                   ExtensionsClass.ToColorVector(this.m_data[tri[4], tri[5]].Color) * w[2];
+
+                               valueNearest.X = this.m_data[tri[0], tri[1]].X * w[0] + this.m_data[tri[2], tri[3]].X * w[1] + this.m_data[tri[4], tri[5]].X * w[2];
+                               valueNearest.Y = this.m_data[tri[0], tri[1]].Y * w[0] + this.m_data[tri[2], tri[3]].Y * w[1] + this.m_data[tri[4], tri[5]].Y * w[2];
+
                                m_threadSequenceControlIndexX = threadSync.Item1;
                                m_threadSequenceControlIndexY = threadSync.Item2;
 
