@@ -2618,12 +2618,11 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 return false;
             }
 
-            // Each size field has its first two characters and its last character removed before
-            // parsing.
-            var sizeXString = data[0].Substring(2);
-            var sizeX = int.Parse(sizeXString.Remove(sizeXString.Length - 1));
-            var sizeYString = data[1].Substring(2);
-            var sizeY = int.Parse(sizeYString.Remove(sizeYString.Length - 1));
+            // Each size field has its "SizeX:" or "SizeY:" label removed before parsing.
+            var sizeXString = data[0].Substring("SizeX:".Length);
+            var sizeX = int.Parse(sizeXString);
+            var sizeYString = data[1].Substring("SizeY:".Length);
+            var sizeY = int.Parse(sizeYString);
             // The point count must fill the declared grid exactly, otherwise the file is rejected.
             if (sizeX * sizeY != intensityPoints.Count)
             {
