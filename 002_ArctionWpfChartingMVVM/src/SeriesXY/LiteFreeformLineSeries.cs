@@ -237,8 +237,8 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
     double dYMin = double.MaxValue;
     double dYMax = double.MinValue;
 
-    int currentBlockIndex = 0;
-    int bpc = 0;
+    int currentBlockIndex = m_iBlockFirst;
+    int bpc = m_aBlockPointCount[currentBlockIndex];
 
     // This is a full linear scan over every point, because free-form X values need not be sorted.
     for (int i = 0; i < m_iPointCount; i++)
@@ -962,7 +962,7 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
     if (dataCursor.m_bSnapToNearestDataPoint)
     {
       int blockIndex = this.m_iBlockFirst;
-      int blockPointCount = m_aBlockPointCount[0];
+      int blockPointCount = m_aBlockPointCount[blockIndex];
 
       // No upper bound is needed, because GetPoint returns false once the index reaches the point
       // count.
