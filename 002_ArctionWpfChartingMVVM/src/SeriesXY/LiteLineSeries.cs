@@ -787,8 +787,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			int endRangeBlockIndex = this.rcgye(xRangeMax, out currentXForEndRange, out currentPointIndexForEndRange);
 			
 			
-			// Global index of the first point in range, used as the start of the block walk.
-			int lastX = this.xmire[firstX] + firstPointIndex;
+			// Global index of the first point in the start block, used as the start of the block walk.
+			int lastX = this.xmire[firstX];
 			#endregion
 			for (; currentX <= endRangeBlockIndex; currentX++)
 			{
@@ -813,7 +813,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
 			yMin = valueMin;
 			yMax = valueMax;
-			return true;
+			return valueMin <= valueMax;
 		}
 
 		/// <summary>
