@@ -116,6 +116,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             this.m_pointsWithErrors = new SeriesErrorPoint[0];
 
             this.InitializeErrorBarSettings();
+            this.InitializeCommands();
         }
 
         private void InitializeErrorBarSettings()
@@ -550,13 +551,16 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         /// <param name="xValue"></param>
         public void SetXValue(int index, double xValue)
         {
-            // Out of range indexes are ignored without any message. Only the plain point store is
-            // written, even when the error point type is active.
+            // Out of range indexes are ignored without any message. The store of the active points
+            // type is written.
             if (index < m_pointCount && index >= 0)
             {
                 lock (m_lockPointStore)
                 {
-                    m_points[index].X = xValue;
+                    if (this.m_pointsType == PointsType.Points)
+                        m_points[index].X = xValue;
+                    else
+                        m_pointsWithErrors[index].X = xValue;
                 }
             }
         }
@@ -610,7 +614,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             {
                 lock (m_lockPointStore)
                 {
-                    m_points[index].Y = yValue;
+                    if (this.m_pointsType == PointsType.Points)
+                        m_points[index].Y = yValue;
+                    else
+                        m_pointsWithErrors[index].Y = yValue;
                 }
             }
         }
@@ -2853,9 +2860,9 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 {
                     string[] parts = l.Split(new char[] { SeparatorChar });
 
-                    // Lines must have three fields, but only X and Y are read. The error margins
-                    // stay zero.
-                    if (parts.Length != 3)
+                    // Lines must have three or six fields. With three, only X and Y are read and
+                    // the error margins stay zero. With six, the error margins are read too.
+                    if (parts.Length != 3 && parts.Length != 6)
                     {
                         return false;
                     }
@@ -2863,6 +2870,13 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                     SeriesErrorPoint p = default(SeriesErrorPoint);
                     p.X = ParseCsvValue(parts[0]);
                     p.Y = ParseCsvValue(parts[1]);
+                    if (parts.Length == 6)
+                    {
+                        p.ErrorXMinus = ParseCsvValue(parts[2]);
+                        p.ErrorXPlus = ParseCsvValue(parts[3]);
+                        p.ErrorYMinus = ParseCsvValue(parts[4]);
+                        p.ErrorYPlus = ParseCsvValue(parts[5]);
+                    }
 
                     _dlep.Add(p);
 
@@ -3110,6 +3124,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 series.m_iScrollModePointIndexStartInRange = 0;
                 series.m_bPointsCreatedByDesignerRandomizer = false;                
 
+                series.m_pointCountInPointsWithErrors = series.m_pointCount;
                 series.m_stat.PointCount = series.m_pointCount;
                 series.m_bRegressionFittingNeedsUpdate = true;
 
