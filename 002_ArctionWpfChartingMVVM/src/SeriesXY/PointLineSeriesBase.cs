@@ -751,7 +751,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 		/// </summary>
 		private bool PaletteStepsDiffer(ValueRangePalette palette)
 		{
-			if (palette.m_listSteps != null && this.m_palette.m_listSteps != null)
+			if (palette != null && palette.m_listSteps != null && this.m_palette.m_listSteps != null)
 			{
 				if (this.m_palette.m_listSteps.Count == palette.m_listSteps.Count)
 				{
@@ -1762,7 +1762,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 					// leave low unchanged and the loop would never end.
 					int middle = (int)Math.Ceiling(((double)low + high) / 2);
 					// Should move to right part.
-					if (vertices[middle].tvklh < x)
+					if (x <= vertices[middle].tvklh)
 						low = middle;
 					else
 						high = middle - 1;
