@@ -620,7 +620,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         private void SetPoints(PointDouble2D[] value)
         {
             // A null array counts as zero points. m_aPoints is still set to null, so later readers
-            // of m_aPoints.Length depend on the Points setter being given non-null arrays.
+            // of m_aPoints treat null as an empty array.
             int iCount = (value == null) ? 0 : value.Length;
 
             lock (m_syncRoot)
@@ -820,7 +820,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 // emits new vertex sequences, three per triangle.
                 m_chart.m_viewXY.ConvertScaleForPoints(iCoordSys, m_aPointsFromTriangulation, viewXStart, viewYStart, stackXStart, stackXEnd, m_axisX, m_axisY, ref m_aPointsTranslated);
 
-                if (m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
+                if (m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity && 0 < m_aPointsFromTriangulation.Length)
                 {
                     List<PointDouble2D> Points = new List<PointDouble2D>();
                     for (int i = 0; i < m_aPointsFromTriangulation.Length; i++)
@@ -870,7 +870,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             // Returns true unconditionally. When no point falls in the X range, or all matching Y
             // values are skipped as zero, the outputs keep their MaxValue/MinValue sentinels, so
             // min > max marks "none found".
-            int iPointCount = m_aPoints.Length;
+            int iPointCount = (m_aPoints == null) ? 0 : m_aPoints.Length;
 
             yInclusiveMin = Double.MaxValue;
             yInclusiveMax = Double.MinValue;
@@ -917,7 +917,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
             // Reads m_aPoints directly, so it reflects the current array even before Calculate has
             // run.
-            int iPointCount = m_aPoints.Length;
+            int iPointCount = (m_aPoints == null) ? 0 : m_aPoints.Length;
             if (iPointCount < 1)
             {
                 return false;
