@@ -237,7 +237,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
                         foreach (ArrayCoordDataBufferCluster<CoordDataBufferRecord> rangeCheck in searchCoordinateVector)
                         {
-                            if (rangeCheck.m_iArrayBeginX <= xValueFromLowToHigh && xValueFromLowToHigh <= rangeCheck.m_iArrayEndX)
+                            if (rangeCheck != null && rangeCheck.m_iArrayBeginX <= xValueFromLowToHigh && xValueFromLowToHigh <= rangeCheck.m_iArrayEndX)
                             {
                                 //Solve
                                 LineSeriesCoordinateSolveResult resultTemp2 =
