@@ -26,7 +26,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         /// Cached copy of FirstSampleTimeStamp so hot paths skip dependency property lookups; kept
         /// in step by OnFirstSampleTimeStampChanged and advanced when old samples are dropped.
         /// </summary>
-        internal double m_dFirstSampleTimeStamp;
+        internal double m_dFirstSampleTimeStamp = 1d;
 
         /// <summary>
         /// Cached copy of SamplingFrequency; every index-to-X mapping divides by it, so zero gives
@@ -862,10 +862,13 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 return true;
             }).Item1)
             {
+                SetSamplesInternal(new float[][] { data.ToArray() }, false);
                 m_dFirstSampleTimeStamp = firstTime;
                 // Even spacing is assumed between the first and last X. Example: 11 rows from 0 to
                 // 2 s -> 10 / 2 = 5 Hz. A single row divides 0 by 0.
                 m_dSamplingFrequency = (data.Count - 1) / (lastTime - m_dFirstSampleTimeStamp);
+                UpdateXMax();
+                UpdatePointCount();
                 return true;
             }
             return false;
@@ -887,9 +890,9 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                     writer.WriteLine(StringTable.Get(35120) + segment.ToString() + StringTable.Get(35134));
                     string line;
                     double X;
-                    // Reads blocks from slot 0 in order and moves to the next block when one is
-                    // used up.
-                    int blockInd = 0, indexInBlock = 0;
+                    // Reads blocks from the first live block in order and moves to the next block
+                    // when one is used up, wrapping around the ring.
+                    int blockInd = m_iFirstBlock, indexInBlock = 0;
                     for (int count = 0; count < m_iSampleCount; ++count)
                     {
                         X = m_dFirstSampleTimeStamp + (count / m_dSamplingFrequency);
@@ -899,6 +902,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                         {
                             indexInBlock = 0;
                             ++blockInd;
+                            if (m_iBlockReserve <= blockInd)
+                            {
+                                blockInd = 0;
+                            }
                         }
                         writer.WriteLine(line);
                     }
