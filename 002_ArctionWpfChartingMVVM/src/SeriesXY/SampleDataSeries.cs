@@ -397,13 +397,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             int iStartIndex = -1;
             Arction.RenderingDefinitions.PointFloat[] aPoints = null;
             float fXOffset = (float)xCoordOffset;
-            // Arrays are captured before the lock; code that appends may replace the fields after
-            // this point.
-            double[] aSamplesDouble = m_aSamplesDouble;
-            float[] aSamplesSingle = m_aSamplesSingle;
+            // Arrays are captured inside the lock, together with the count they are read up to.
+            double[] aSamplesDouble;
+            float[] aSamplesSingle;
 
             lock (xmiyp)
             {
+                aSamplesDouble = m_aSamplesDouble;
+                aSamplesSingle = m_aSamplesSingle;
                 double dStartX = Math.Max(xMin, visibleStartX);
 
                 // Returns null when the last sample's X, first time stamp plus (count - 1) / Fs,
@@ -910,11 +911,13 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			if(xmiaq == null || xmilq < 1)
 				return result;
 
-			double[] aSamplesDouble = m_aSamplesDouble;
-			float[] aSamplesSingle = m_aSamplesSingle;
+			double[] aSamplesDouble;
+			float[] aSamplesSingle;
 
 			lock(xmiyp)
                 {
+				aSamplesDouble = m_aSamplesDouble;
+				aSamplesSingle = m_aSamplesSingle;
 				// The fractional sample index splits into the left sample (truncated part) and an
 				// interpolation weight. Example: first time stamp 0, Fs 10, x 0.37 gives index 3
 				// and weight 0.7.
@@ -1905,12 +1908,18 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             SampleDataSeries series = (SampleDataSeries)d;
             SampleFormat value = (SampleFormat)e.NewValue;
 
-            // Only the stored format changes; samples already stored in the other array are not
-            // converted.
+            // Samples already stored in the other array are not converted, so the point count
+            // restarts at zero.
             if (series.m_enumSampleFormat == value)
                 return;
 
-            series.m_enumSampleFormat = value;
+            lock (series.xmiyp)
+            {
+                series.m_enumSampleFormat = value;
+                series.xmilq = 0;
+                series.m_stat.PointCount = 0;
+            }
+            series.SetCurrentValue(PointCountProperty, series.xmilq);
             series.ckvgs(32u, null);
         }
         #endregion
