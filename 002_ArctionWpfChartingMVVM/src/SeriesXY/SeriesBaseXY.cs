@@ -890,10 +890,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                     {
                         while ( ( i < clipAreas.Count ) && InternalClipOverlaps( clipAreas[ i ], clipArea ) )
                         {
-                            // The merged end takes the End of the last overlapping area in Begin
-                            // order, not the largest End.
+                            // The merged end takes the largest End among the overlapping areas
+                            // in Begin order.
                             if ( ( ClipDirection.X == clipAreas[ i ].ClipDirection ) )
-                                dMaxEndValue = clipAreas[ i ].End;
+                                dMaxEndValue = Math.Max( dMaxEndValue, clipAreas[ i ].End );
                             i++;
                         }
 
@@ -928,7 +928,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                         while ( ( i < clipAreas.Count ) && InternalClipOverlaps( clipAreas[ i ], clipArea ) )
                         {
                             if ( ( ClipDirection.Y == clipAreas[ i ].ClipDirection ) )
-                                dMaxEndValue = clipAreas[ i ].End;
+                                dMaxEndValue = Math.Max( dMaxEndValue, clipAreas[ i ].End );
                             i++;
                         }
 
@@ -1564,10 +1564,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                     bool bInvalidDiff = ChartTools.IsInvalidValue( dMidDiff );
                     if ( bInvalidDiff )
                     {
-                        while ( ChartTools.IsInvalidValue( reader.GetValueAt( iLow ) ) && 0 <= iLow )
+                        while ( 0 < iLow && ChartTools.IsInvalidValue( reader.GetValueAt( iLow ) ) )
                             iLow--;
 
-                        while ( ChartTools.IsInvalidValue( reader.GetValueAt( iHigh ) ) && iHigh < iCount )
+                        while ( iHigh < iCount - 1 && ChartTools.IsInvalidValue( reader.GetValueAt( iHigh ) ) )
                             iHigh++;
                     }
 
@@ -1979,7 +1979,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                         float fLength = fGBMouse + fGNMouse;
 
                         // The ratio is value [ 0 o 1 ] when zero it is point begin and 1 when is point end
-                        m_fMinMaxPercent = fGNMouse / fLength;
+                        m_fMinMaxPercent = fGBMouse / fLength;
                     }
                 }
             }
