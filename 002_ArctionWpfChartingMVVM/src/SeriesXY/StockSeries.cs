@@ -495,6 +495,12 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
 		    lock(m_lockData)
 		    {
+		        if(m_aDataPoints == null || m_aXValues == null)
+		        {
+		            m_aDataPoints = new StockSeriesData[0];
+		            m_aXValues = new double[0];
+		        }
+
 		        //Grow the data array if necessary
 		        if(m_iPointCount + points.Length > m_aDataPoints.Length)
 		        {
@@ -516,6 +522,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 						try
 						{					
 							newPoints = new StockSeriesData[iNewSize];
+							newAxisValues = new double[iNewSize];
 						}
 						catch(OutOfMemoryException ev)
 						{
@@ -1028,8 +1035,16 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                             float fLowY = m_lastPointCoordinates.Low.Y;
                             float fHighY = m_lastPointCoordinates.High.Y;
 
-                            if(fPointCoordinateLowY < fLowY) fLowY = fPointCoordinateLowY;
-                            if(fHighY < fPointCoordinateHighY) fHighY = fPointCoordinateHighY;
+                            if(bReversedY)
+                            {
+                                if(fPointCoordinateLowY < fLowY) fLowY = fPointCoordinateLowY;
+                                if(fHighY < fPointCoordinateHighY) fHighY = fPointCoordinateHighY;
+                            }
+                            else
+                            {
+                                if(fLowY < fPointCoordinateLowY) fLowY = fPointCoordinateLowY;
+                                if(fPointCoordinateHighY < fHighY) fHighY = fPointCoordinateHighY;
+                            }
 
                             //correct the new data point low and high point coordinates
                             pPointsCurrent->Low = new PointFloat(fPointCoordinateX, fLowY);
@@ -1215,7 +1230,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                             break;
                         }
                     }
-                    if(iGraphSegmentInd < 0)
+                    if(iGraphSegmentInd < 0 || this.m_listPointCoordinates.Count <= iGraphSegmentInd)
                         return csr;
 
                     //Get the stock series point for a point coordinates optimization list
@@ -2188,7 +2203,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             // is included.
             int startPointDraw = FindXRangeMinIndex(xRangeMin, 0);
             if (startPointDraw < 0)
-                startPointDraw = 0;
+                startPointDraw = (this.m_iPointCount > 0 && this.m_aXValues[this.m_iPointCount - 1] < xRangeMin) ? this.m_iPointCount : 0;
 
             // With no records in range the outputs stay at MaxValue and MinValue and the result is
             // false.
