@@ -74,7 +74,7 @@ internal class ShapeFileReaderForm : Form
             this.mycombobox2.Items.Add(_StrSysDefault);
             // Setting the indexes fires both handlers. The second one rereads the .dbf with ASCII,
             // the first encoding listed.
-            this.mycombobox1.SelectedIndex = 0;
+            if (0 < this.mycombobox1.Items.Count) this.mycombobox1.SelectedIndex = 0;
             this.mycombobox2.SelectedIndex = 0;
             this._isSuccessFullyLoad = true;
         }
