@@ -189,6 +189,17 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 				Construct();
 				changed = true;
 			}
+			else if (m_titleInt == null)
+			{
+				m_titleInt = new BorderedFilledTitle(this);
+				m_titleInt.m_strTitleText = m_strTitleText;
+				m_titleInt.m_font = m_font;
+				if (m_titleInt.m_fontRef != null)
+					m_titleInt.m_fontRef.Dispose();
+				m_titleInt.m_fontRef = m_font.GetGraphicsResource(m_titleInt);
+				ChartTools.FromArgbReplace(ref m_titleInt.m_color, m_color, ref m_titleInt.m_colorUI);
+				changed = true;
+			}
 
 			return changed;
 		}
@@ -211,8 +222,8 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 			LegendBoxItemTitle obj = d as LegendBoxItemTitle;
 			WpfFont font = (WpfFont)e.NewValue;
 
-			// A null font is not skipped, even when it equals the current reference.
-			if (obj.m_fontRef == font && font != null)
+			// A null font is skipped, as is one that equals the current reference.
+			if (obj.m_fontRef == font || font == null)
 				return;
 
 			obj.m_fontRef = font;
@@ -269,16 +280,16 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 		}
 
 		/// <summary>
-		/// Copies the inner title and the cached draw rectangle, which are plain fields that
-		/// property cloning does not carry. The inner title is copied by reference, so the clone
-		/// and its source share it.
+		/// Copies the cached draw rectangle, which is a plain field that property cloning does
+		/// not carry. The clone keeps its own inner title, so the clone and its source do not
+		/// share it.
 		/// </summary>
 		protected override void ClonePrivates(Freezable sourceFreezable)
 		{
 			base.ClonePrivates(sourceFreezable);
 			LegendBoxItemTitle source = sourceFreezable as LegendBoxItemTitle;
 
-			this.m_titleInt = source.m_titleInt;
+			this.m_titleInt.m_strTitleText = this.m_strTitleText;
 			this.drawData = source.drawData;
 		}
 		#endregion
