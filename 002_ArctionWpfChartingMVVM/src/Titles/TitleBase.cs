@@ -137,7 +137,7 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 		}
 		#endregion
 
-		internal string m_strTitleText = "No Text";
+		internal string m_strTitleText = "Title";
 		/// <summary>
 		/// These render-side copies are not serialized. OnDeserialized rebuilds each of them from
 		/// the serialized UI fields, because deserialization does not run these initializers.
