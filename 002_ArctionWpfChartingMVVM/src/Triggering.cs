@@ -874,7 +874,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 		/// <summary>
 		/// PointLineSeries searches its own list. Every other type searches the sample data series
-		/// list, and the cast there assumes the current trigger series is a SampleDataSeries.
+		/// list. A trigger series of another type gives -1.
 		/// </summary>
 		internal int FindTriggerSeriesIndex()
 		{
@@ -884,7 +884,7 @@ namespace Arction.Wpf.ChartingMVVM
 				{
 					case TriggeringSeriesType.PointLineSeries:
 						// Returns -1 when the series is not in the list.
-						return ((ViewXY)m_axisX.OwnerView).m_listPointLineSeries.IndexOf((PointLineSeries)m_triggerSeries);
+						return ((ViewXY)m_axisX.OwnerView).m_listPointLineSeries.IndexOf(m_triggerSeries as PointLineSeries);
 
 					default:
 						ViewXY axview = m_axisX.OwnerView as ViewXY;
@@ -892,7 +892,7 @@ namespace Arction.Wpf.ChartingMVVM
 						{
 							return -1;
 						}
-						return axview.m_listSampleDataSeries.IndexOf((SampleDataSeries)m_triggerSeries);
+						return axview.m_listSampleDataSeries.IndexOf(m_triggerSeries as SampleDataSeries);
 				}
 			}
 
