@@ -609,9 +609,8 @@ namespace Arction.Wpf.ChartingMVVM
             base.ClonePrivates(sourceFreezable);
             ValueRangePalette source = sourceFreezable as ValueRangePalette;
             m_iListStepLastCount = source.m_iListStepLastCount;
-            // The clone shares the source's cached list instances rather than copying them.
-            m_listSteps2 = source.m_listSteps2;
-            m_listSteps1 = source.m_listSteps1;
+            // The clone keeps its own cached lists and rebuilds them from its own steps.
+            UpdatePaletteSteps();
         }
 
         #region Create default steps
