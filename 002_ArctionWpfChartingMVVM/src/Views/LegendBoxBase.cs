@@ -1147,6 +1147,7 @@ namespace Arction.Wpf.ChartingMVVM.Views
             m_fontSeriesTitle = m_fontSeriesTitleRef.jdpdw();
             m_fontUnitsText = m_fontUnitsTextRef.jdpdw();
             m_fontValueText = m_fontValueTextRef.jdpdw();
+            m_pendingHandlers = new ryebr();
 
             // Transient layout values go back to their construction defaults, because fields
             // marked non-serialized come back zeroed.
@@ -2042,7 +2043,7 @@ namespace Arction.Wpf.ChartingMVVM.Views
 
             if (self.m_fontSeriesTitleRef != null) { self.m_fontSeriesTitleRef.Dispose(); }
             self.m_fontSeriesTitleRef = val;
-            self.m_fontSeriesTitle = self.m_fontSeriesTitleRef.jdpdw();
+            self.m_fontSeriesTitle = (val != null) ? self.m_fontSeriesTitleRef.jdpdw() : null;
             if (val != null) { val.yspxo(self); }
             self.ckvgs(16, null);
         }
@@ -2065,7 +2066,7 @@ namespace Arction.Wpf.ChartingMVVM.Views
 
             if (self.m_fontValueTextRef != null) { self.m_fontValueTextRef.Dispose(); }
             self.m_fontValueTextRef = val;
-            self.m_fontValueText = self.m_fontValueTextRef.jdpdw();
+            self.m_fontValueText = (val != null) ? self.m_fontValueTextRef.jdpdw() : null;
             if (val != null) { val.yspxo(self); }
             self.ckvgs(16, null);
         }
@@ -2089,7 +2090,7 @@ namespace Arction.Wpf.ChartingMVVM.Views
 
             if (self.m_fontUnitsTextRef != null) { self.m_fontUnitsTextRef.Dispose(); }
             self.m_fontUnitsTextRef = val;
-            self.m_fontUnitsText = self.m_fontUnitsTextRef.jdpdw();
+            self.m_fontUnitsText = (val != null) ? self.m_fontUnitsTextRef.jdpdw() : null;
             // Unlike the other font setters, this one does not link the new font to this owner.
             self.ckvgs(16, null);
         }
