@@ -69,9 +69,13 @@ namespace Arction.Wpf.ChartingMVVM.Views
         public ThinBorder(IChartNode Owner, bool Visible = true)
             : base(Owner)
         {
-            // This sets only the field. The Visible dependency property keeps its metadata default
-            // of true until it is set.
+            // The field is set first so the change callback sees no difference and does not call
+            // ckvgs. The Visible dependency property is set too when it differs from its default.
             m_Visible = Visible;
+            if (!Visible)
+            {
+                SetValue(VisibleProperty, Visible);
+            }
             ChartTools.xjast(ref m_ColorUI, DefaultColors.srgjn, ref xmidl);
         }
 
