@@ -275,7 +275,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             // Ownership is set so that edits to the font propagate to this legend box.
             if (font != null)
                 font.SetOwner(legendBox3D);
-            // GetSharedFont is called on the new reference even when the font is null.
+            else
+                legendBox3D.ULegendBox3DText();
+            // A null font is replaced by the style default font before GetSharedFont is called.
             legendBox3D.m_fontCategory = legendBox3D.m_fontCategoryRef.GetSharedFont();
             legendBox3D.Update(RenderPropertyEnum.Categorization);
         }
