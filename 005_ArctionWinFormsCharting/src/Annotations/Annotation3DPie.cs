@@ -218,9 +218,9 @@ namespace Arction.WinForms.Charting.Annotations
                 Vector3 normal = vOld - viewPie3D.m_camera.qqfod;
 
                 m_planeTarget = new Plane(vOld, normal);
-                // The plane distance is set to the camera distance, so the plane is not left at
-                // the origin.
-                m_planeTarget.D = fDistTargetCamera; //Set distance to plane, otherwise always at zero.
+                // The plane's distance term is taken from the normal and the old target, so the
+                // plane rests on the old target point.
+                m_planeTarget.D = -Vector3.Dot(m_planeTarget.Normal, vOld);
 
                 Vector3 vWorldNew = viewPie3D.m_camera.qqfod + m_vRayDirection;
 
