@@ -1110,9 +1110,9 @@ namespace Arction.WinForms.Charting.Annotations
 
         internal virtual void FreeDrawData(eexep cause = eexep.mpmef)
         {
-            // Any cause other than mpmeg only marks page 0 and the whole object for update and
-            // keeps the draw data. Only mpmeg frees it.
-            if (cause != eexep.mpmeg)
+            // Any cause other than mpmeh, mpmeg and mpmem only marks page 0 and the whole object
+            // for update and keeps the draw data. Those three free it.
+            if (cause != eexep.mpmeh && cause != eexep.mpmeg && cause != eexep.mpmem)
             {
                 qqfet = true;
                 if (m_needsUpdate != null) m_needsUpdate[0] = true;
@@ -1128,7 +1128,7 @@ namespace Arction.WinForms.Charting.Annotations
             m_textRect = RectangleRD.Empty;
             FreeArrowData();
 
-            // Only mpmeg gets past the check above, so dispose is always true here.
+            // Only mpmeh, mpmeg and mpmem get past the check above, so dispose is always true here.
             bool dispose = cause == eexep.mpmeh | cause == eexep.mpmeg || cause == eexep.mpmem;
             FreeRenderData(0, dispose);
             FreeRenderData(1, dispose);
