@@ -3826,7 +3826,7 @@ namespace Arction.WinForms.Charting.Annotations
                 if (qqfer == InteractionState.Selected ||
                     qqfer == InteractionState.IdleOver)
                 {
-                    if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse)
+                    if (m_bAllowResizeByMouse || m_bAllowRotateByMouse || m_bAllowAnchorAdjustByMouse || m_bAllowTargetMoveByMouse)
                     {
                         qqfeu = true;
                         handled = true;
