@@ -148,10 +148,10 @@ namespace Arction.WinForms.Charting.Annotations
                 return true;
 
             // Ensure that this annotation has a axis assigned - it can be null if it has been loaded from XML file.
-            if (m_axisPolar == null && m_chartLinks.IsInitialized(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axisPolar == null && m_chartLinks.IsInitialized(false) && m_iAssignPolarAxisIndex >= 0 && m_iAssignPolarAxisIndex < m_chartLinks.m_viewPolar.m_listAxesPolar.Count)
             {
-                // Restores the axis from the stored index; the index must lie within the axis
-                // list.
+                // Restores the axis from the stored index; an index outside the axis list leaves
+                // the axis unassigned.
                 this.m_axisPolar = m_chartLinks.m_viewPolar.m_listAxesPolar[this.m_iAssignPolarAxisIndex];
                 bSetSpecifiedAxis = true;
             }
