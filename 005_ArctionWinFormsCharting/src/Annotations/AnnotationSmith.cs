@@ -144,8 +144,8 @@ namespace Arction.WinForms.Charting.Annotations
                 return false;
             }
 
-            // The base pass runs first. Its change flag is then OR-ed with the target point's
-            // flag, so a change in either one triggers a rebuild.
+            // The base pass runs first. Its change flag is then OR-ed with the target and
+            // location points' flags, so a change in any one triggers a rebuild.
             bool bIsChanged = base.PrepareForRendering(expectedOwner);
             //set axis if not defined
             if( m_axisSmith == null && DataGraphics.DoesSupport2DRendering(StudioGraphics) )
@@ -155,9 +155,9 @@ namespace Arction.WinForms.Charting.Annotations
                 m_axisSmith = (AxisSmith)StudioGraphics.m_viewSmith.Axis;
             }
 
-            // Only the target point is prepared here. The location point is prepared when it is
-            // assigned through SetLocationAxisValues.
+            // The target and location points are prepared here.
             bIsChanged |= m_pnTargetAxisValues.PrepareForRendering(this);
+            bIsChanged |= m_locationAxisValues.PrepareForRendering(this);
 
             return bIsChanged;
         }
