@@ -153,13 +153,13 @@ namespace Arction.WinForms.Charting
 		public static BitmapFrame ImageFromResourceWpf(string resourceName, Assembly resourceAssembly)
 		{
 			string resource = resourceAssembly.GetName().Name + ".Resources." + resourceName;
-			// The stream is disposed after BitmapFrame.Create. This works because Create is called
-			// without OnLoad caching only when the frame is read immediately.
+			// The stream is disposed after BitmapFrame.Create. OnLoad decodes the frame before
+			// the stream closes.
 			using (Stream imgStream = resourceAssembly.GetManifestResourceStream(resource))
 			{
 				if (imgStream != null)
 				{
-					return BitmapFrame.Create(imgStream);
+					return BitmapFrame.Create(imgStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 				}
 				return null;
 			}
@@ -1870,17 +1870,18 @@ namespace Arction.WinForms.Charting
 			for (int i = 0; i < dataRows; i++)
 				result[i] = new double[dataColumns];
 			//Apply the index values
-			for (int irow = 0; irow < dataRows - 1; irow++)
+			// On the last row and column the upper neighbour index is clamped to the source edge.
+			for (int irow = 0; irow < dataRows; irow++)
 			{
 				int taulukko_alku = irow / factorX;
-				int taulukko_loppu = taulukko_alku + 1;
+				int taulukko_loppu = Math.Min(taulukko_alku + 1, inRowCount - 1);
 				// x is the fractional position in the current cell, in steps of 1 / factor. For
 				// example, row 5 with factor 4 lies in cell 1 at x = 0.25.
 				double x = irow % factorX * hPer;
-				for (int icol = 0; icol < dataColumns - 1; icol++)
+				for (int icol = 0; icol < dataColumns; icol++)
 				{
 					int matriisi_alku = icol / factorY;
-					int matriisi_loppu = matriisi_alku + 1;
+					int matriisi_loppu = Math.Min(matriisi_alku + 1, inColumnCount - 1);
 					double y = icol % factorY * vPer;
 					double res = InterpolateBilinearPatch(x, y,
 						sourceArray[taulukko_alku][matriisi_alku], sourceArray[taulukko_loppu][matriisi_alku],
@@ -2081,8 +2082,9 @@ namespace Arction.WinForms.Charting
 			try
 			{
 				// TryParse does not throw on bad text. It sets the result to 0 and returns false,
-				// and that return value is not checked here.
-				double.TryParse(valueStr, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out doubleResult);
+				// and that false is returned here.
+				if (!double.TryParse(valueStr, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out doubleResult))
+					return false;
 			}
 			catch
 			{
@@ -2110,7 +2112,8 @@ namespace Arction.WinForms.Charting
 			floatResult = float.NaN;
 			try
 			{
-				float.TryParse(valueStr, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out floatResult);
+				if (!float.TryParse(valueStr, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out floatResult))
+					return false;
 			}
 			catch
 			{
