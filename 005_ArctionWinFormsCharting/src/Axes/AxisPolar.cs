@@ -532,7 +532,7 @@ namespace Arction.WinForms.Charting.Axes
         /// <summary>
         /// Builds a .NET custom numeric format for a label step. Zero or negative steps give a NaN
         /// or infinite logarithm. Example: step 0.25 gives magnitude 0, snaps to 0.5, and returns
-        /// "#." with no decimals, since the step is not below 0.5.
+        /// "#.#" with one decimal, since the step is below 1.
         /// </summary>
         private string FnGetNumericFormat(double value)
         {
@@ -631,7 +631,7 @@ namespace Arction.WinForms.Charting.Axes
             }
             else
             {
-                if (bMinus || value < 0.5)
+                if (bMinus || value < 1.0)
                 {
                     strFormat += ".";
                     for (int i = 0; i < iMagnitude; i++)
