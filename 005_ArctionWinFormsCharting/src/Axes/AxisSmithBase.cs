@@ -348,7 +348,7 @@ namespace Arction.WinForms.Charting.Axes
                     {
                         if (this.m_GridOptionsImg == null || !this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
                         {
-                            if (this.m_AngularTickStyle.Visible == false || this.m_AngularTicks_draw != null)
+                            if (this.m_AngularTickStyle == null || this.m_AngularTickStyle.Visible == false || this.m_AngularTicks_draw != null)
                             {
                                 return this.m_bAngularLabelsVisible && this.m_AngularLabels_draw == null;
                             }
@@ -1021,7 +1021,7 @@ namespace Arction.WinForms.Charting.Axes
             if (point is PointSmith)
             {
                 value = point as PointSmith;
-                if (value.m_bNormalized)
+                if (!value.m_bNormalized)
                 {
                     value = value.NormalizedValue(m_dRefValue);
                 }
