@@ -2423,7 +2423,7 @@ namespace Arction.WinForms.Charting.Axes
                     qqgrd = Math.Pow(m_dLogBase, value);
                     // In log mode the range is in log units, so the maximum is the log-space
                     // minimum plus the range, raised back to the base.
-                    qqgre = Math.Pow(m_dLogBase, qqgqp + dGlobalRange);
+                    qqgre = Math.Pow(m_dLogBase, value + dGlobalRange);
                 }
 
                 // Keeps the maximum strictly above the minimum after the zoom.
