@@ -228,7 +228,8 @@ namespace Arction.WinForms.Charting.Axes
             this.m_dCachedLabelsAngle = double.MaxValue;
 
             // The units color is rebuilt from its serialized form.
-            m_units.m_colorUI = ExtensionsClass.xcxbi(m_units.qqfef);
+            if (m_units != null)
+                m_units.m_colorUI = ExtensionsClass.xcxbi(m_units.qqfef);
         }
         #endregion OnDeserialized
 
@@ -741,9 +742,13 @@ namespace Arction.WinForms.Charting.Axes
         /// <returns></returns>
         public bool CoordsToValues(float[] coordsY, out double[] values, bool useDIP = true)
         {
+            values = null;
+            if (null == m_ownerView || null == qqfed)
+                return false;
             float segmentTop;
             float segmentHeight;
-            GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            if (!GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight))
+                return false;
             values = CoordsToValuesInSegment(coordsY, segmentTop, segmentHeight, useDIP);
             return true;
         }
@@ -2332,7 +2337,7 @@ namespace Arction.WinForms.Charting.Axes
                     }
 
                     this.qqgrd = Math.Pow(this.m_dLogBase, yy);
-                    this.qqgre = Math.Pow(this.m_dLogBase, this.qqgqp + curViewWorldWidthByStartAndEndDelta);
+                    this.qqgre = Math.Pow(this.m_dLogBase, yy + curViewWorldWidthByStartAndEndDelta);
                 }
 
                 // The maximum must stay above the minimum, so it is pushed up by cdMinRange.
