@@ -17,8 +17,8 @@ namespace Arction.WinForms.Charting
 		/// from them.
 		/// </summary>
 		internal BorderType m_style = BorderType.Inner;
-		internal Color m_color1UI;
-		internal Color m_color2UI;
+		internal Color m_color1UI = Color.Gray;
+		internal Color m_color2UI = Color.Black;
 		internal double m_dWidth = 2;
 		[NonSerialized]
 		internal ColorRD m_color1 = ColorRD.Gray;
