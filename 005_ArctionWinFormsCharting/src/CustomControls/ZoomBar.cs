@@ -128,6 +128,19 @@ namespace Arction.WinForms.Charting.CustomControls
 				DetachOptionsEvents();
 				this.m_optionsZooming = value;
 				AttachOptionsEvents();
+				if (m_chartMain != null)
+				{
+					m_chartMain.ViewXY.Bands[0].ValuesChanged += ZoomBar_ValuesChanged;
+					m_chartMain.MouseWheel += ZoomBar_MouseWheel;
+					this.m_chartMain.ViewXY.ChartEventMarkers[0].DraggedByUser += Common_MouseDraggedByUser;
+					this.m_chartMain.ViewXY.ChartEventMarkers[1].DraggedByUser += Common_MouseDraggedByUser;
+					if (m_chartReference != null && m_chartReference.ViewXY != null)
+					{
+						m_chartReference.ViewXY.XAxes[0].RangeChanged += zoombar_chartReference_XAxes_RangeChanged;
+						if (m_chartMain.ViewXY.Annotations[0].Visible)
+							m_chartReference.ViewXY.YAxes[0].RangeChanged += m_chartReference_YAxes_RangeChanged;
+					}
+				}
 			}
 		}
 
@@ -171,6 +184,8 @@ namespace Arction.WinForms.Charting.CustomControls
 		private void HighLowSeries_PropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
 		{
 			m_chartMain.BeginUpdate();
+			if (m_chartMain.ViewXY.HighLowSeries.Count != m_chartReference.ViewXY.HighLowSeries.Count)
+				AddHighLowSeries();
 			for (int p = 0; p < m_chartReference.ViewXY.HighLowSeries.Count; p++)
 			{
 				if (e.m_enumPropertyChanged == PropertyToChange.Line)
@@ -207,6 +222,8 @@ namespace Arction.WinForms.Charting.CustomControls
 		private void AreaSeries_PropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
 		{
 			m_chartMain.BeginUpdate();
+			if (m_chartMain.ViewXY.AreaSeries.Count != m_chartReference.ViewXY.AreaSeries.Count)
+				AddAreaSeries();
 			for (int p = 0; p < m_chartReference.ViewXY.AreaSeries.Count; p++)
 			{
 
@@ -236,6 +253,8 @@ namespace Arction.WinForms.Charting.CustomControls
 		private void FreeformPointlineSeries_PropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
 		{
 			m_chartMain.BeginUpdate();
+			if (m_chartMain.ViewXY.FreeformPointLineSeries.Count != m_chartReference.ViewXY.FreeformPointLineSeries.Count)
+				AddFreeformPointLineSeries();
 			for (int p = 0; p < m_chartReference.ViewXY.FreeformPointLineSeries.Count; p++)
 			{
 				if (e.m_enumPropertyChanged == PropertyToChange.Line)
@@ -253,6 +272,8 @@ namespace Arction.WinForms.Charting.CustomControls
 		private void PointlineSeries_PropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
 		{
 			m_chartMain.BeginUpdate();
+			if (m_chartMain.ViewXY.PointLineSeries.Count != m_chartReference.ViewXY.PointLineSeries.Count)
+				AddPointLineSeries();
 			for (int p = 0; p < m_chartReference.ViewXY.PointLineSeries.Count; p++)
 			{
 				if (e.m_enumPropertyChanged == PropertyToChange.Line)
@@ -268,12 +289,18 @@ namespace Arction.WinForms.Charting.CustomControls
 		}
 
 		/// <summary>
-		/// This replaces the options with defaults. The handlers on the previous options object
-		/// stay attached, and UpdateChart builds a new overview chart. The band is then set to the
+		/// This replaces the options with defaults. The previous overview chart and its handlers
+		/// are released, and UpdateChart builds a new overview chart. The band is then set to the
 		/// reference chart's full current X range rather than the middle third.
 		/// </summary>
 		public void UpdateReference(ref LightningChart chart)
 		{
+			if (m_chartMain != null)
+			{
+				DetachOptionsEvents();
+				m_chartMain.Dispose();
+				m_chartMain = null;
+			}
 			this.m_chartReference = chart;
 			m_optionsZooming = new ZoomBarOptions();
 
@@ -289,6 +316,12 @@ namespace Arction.WinForms.Charting.CustomControls
 		/// </summary>
 		public void UpdateReference(ref LightningChart chart, ZoomBarOptions options)
 		{
+			if (m_chartMain != null)
+			{
+				DetachOptionsEvents();
+				m_chartMain.Dispose();
+				m_chartMain = null;
+			}
 			this.m_chartReference = chart;
 			m_optionsZooming = options;
 
@@ -488,10 +521,10 @@ namespace Arction.WinForms.Charting.CustomControls
 			// Autoscale must run after all series are added, since ZoomToFit fits whatever data is
 			// present.
 			InvalidateAutoScale();
-			// The range markers are added last, so they sit after any copied event markers.
-			// AddEventMarkers copies reference markers starting at index 2 and assumes these two
-			// are in front.
-			UpdateEventMarkers();
+			// The range markers are created here unless AddEventMarkers has already put them at
+			// index 0 and 1, in front of the copied reference markers.
+			if (this.m_chartMain.ViewXY.ChartEventMarkers.Count == 0)
+				UpdateEventMarkers();
 
 			this.m_chartMain.ViewXY.LegendBoxes[0].Visible = false;
 			this.m_chartMain.Parent = this;
@@ -597,7 +630,7 @@ namespace Arction.WinForms.Charting.CustomControls
 			// their heights copied.
 			if (m_chartReference.ViewXY.AxisLayout.Segments.Count > 1)
 			{
-				for (int i = 1; i < m_chartReference.ViewXY.AxisLayout.Segments.Count; i++)
+				for (int i = m_chartMain.ViewXY.AxisLayout.Segments.Count; i < m_chartReference.ViewXY.AxisLayout.Segments.Count; i++)
 				{
 					Arction.WinForms.Charting.Views.ViewXY.YAxisSegment segment = new Arction.WinForms.Charting.Views.ViewXY.YAxisSegment();
 					segment.Height = m_chartReference.ViewXY.AxisLayout.Segments[i].Height;
@@ -612,7 +645,7 @@ namespace Arction.WinForms.Charting.CustomControls
 			// that index. Their labels are hidden to keep the overview compact.
 			if (m_chartReference.ViewXY.YAxes.Count > 1)
 			{
-				for (int i = 1; i < m_chartReference.ViewXY.YAxes.Count; i++)
+				for (int i = m_chartMain.ViewXY.YAxes.Count; i < m_chartReference.ViewXY.YAxes.Count; i++)
 				{
 
 					Arction.WinForms.Charting.Axes.AxisY axis1YAxis = new Axes.AxisY();
@@ -641,6 +674,7 @@ namespace Arction.WinForms.Charting.CustomControls
 			if (m_chartMain.ViewXY.Annotations.Count == 1 && m_chartReference.ViewXY.YAxes.Count == 1 && m_optionsZooming.ShowYAxisRange)
 			{
 				m_chartMain.ViewXY.Annotations[0].Visible = true;
+				m_chartReference.ViewXY.YAxes[0].RangeChanged -= m_chartReference_YAxes_RangeChanged;
 				m_chartReference.ViewXY.YAxes[0].RangeChanged += m_chartReference_YAxes_RangeChanged;
 
 			}
@@ -702,9 +736,7 @@ namespace Arction.WinForms.Charting.CustomControls
 
 		private void AddLineCollections()
 		{
-			// When the counts already match, nothing is cleared, and the loop below adds a second
-			// copy of every collection.
-			if (m_chartReference.ViewXY.LineCollections.Count != m_chartMain.ViewXY.LineCollections.Count)
+			if (m_chartMain.ViewXY.LineCollections.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.LineCollections);
 			}
@@ -741,16 +773,19 @@ namespace Arction.WinForms.Charting.CustomControls
 			{
 				// The drag handlers are removed before clearing, because UpdateEventMarkers
 				// attaches new ones to the new markers.
-				this.m_chartMain.ViewXY.ChartEventMarkers[0].DraggedByUser -= Common_MouseDraggedByUser;
-				this.m_chartMain.ViewXY.ChartEventMarkers[1].DraggedByUser -= Common_MouseDraggedByUser;
+				if (this.m_chartMain.ViewXY.ChartEventMarkers.Count > 1)
+				{
+					this.m_chartMain.ViewXY.ChartEventMarkers[0].DraggedByUser -= Common_MouseDraggedByUser;
+					this.m_chartMain.ViewXY.ChartEventMarkers[1].DraggedByUser -= Common_MouseDraggedByUser;
+				}
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.ChartEventMarkers);
 				UpdateEventMarkers();
 			}
 
-			// Copying starts at reference index 2, so the first two reference markers are skipped.
-			// This lines up one to one only when the reference chart also keeps two leading
-			// markers.
-			for (int m = 2; m < m_chartReference.ViewXY.ChartEventMarkers.Count; m++)
+			// After a rebuild, copying starts at reference index 2, so the first two reference
+			// markers are skipped. This lines up one to one only when the reference chart also
+			// keeps two leading markers. Markers already copied are not added again.
+			for (int m = m_chartMain.ViewXY.ChartEventMarkers.Count; m < m_chartReference.ViewXY.ChartEventMarkers.Count; m++)
 			{
 				ChartEventMarker Eventmarker = new ChartEventMarker(m_chartReference.ViewXY,
 				  CopyPointShapeStyle(m_chartReference.ViewXY.ChartEventMarkers[m].m_symbol),
@@ -766,7 +801,7 @@ namespace Arction.WinForms.Charting.CustomControls
 		}
 		private void AddHighLowSeries()
 		{
-			if (m_chartReference.ViewXY.HighLowSeries.Count != m_chartMain.ViewXY.HighLowSeries.Count)
+			if (m_chartMain.ViewXY.HighLowSeries.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.HighLowSeries);
 			}
@@ -820,7 +855,7 @@ namespace Arction.WinForms.Charting.CustomControls
 
 		private void AddAreaSeries()
 		{
-			if (m_chartReference.ViewXY.AreaSeries.Count != m_chartMain.ViewXY.AreaSeries.Count)
+			if (m_chartMain.ViewXY.AreaSeries.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.AreaSeries);
 			}
@@ -854,7 +889,7 @@ namespace Arction.WinForms.Charting.CustomControls
 
 		private void AddFreeformPointLineSeries()
 		{
-			if (m_chartReference.ViewXY.FreeformPointLineSeries.Count != m_chartMain.ViewXY.FreeformPointLineSeries.Count)
+			if (m_chartMain.ViewXY.FreeformPointLineSeries.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.FreeformPointLineSeries);
 			}
@@ -921,7 +956,7 @@ namespace Arction.WinForms.Charting.CustomControls
 
 		private void AddPointLineSeries()
 		{
-			if (m_chartReference.ViewXY.PointLineSeries.Count != m_chartMain.ViewXY.PointLineSeries.Count)
+			if (m_chartMain.ViewXY.PointLineSeries.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.PointLineSeries);
 			}
@@ -951,7 +986,7 @@ namespace Arction.WinForms.Charting.CustomControls
 
 		private void AddSamplesDataBlockSeries()
 		{
-			if (m_chartReference.ViewXY.SampleDataBlockSeries.Count != m_chartMain.ViewXY.SampleDataBlockSeries.Count)
+			if (m_chartMain.ViewXY.SampleDataBlockSeries.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.SampleDataBlockSeries);
 			}
@@ -984,7 +1019,7 @@ namespace Arction.WinForms.Charting.CustomControls
 
 		private void AddDigitalLineSeries()
 		{
-			if (m_chartMain.ViewXY.DigitalLineSeries.Count != m_chartReference.ViewXY.DigitalLineSeries.Count)
+			if (m_chartMain.ViewXY.DigitalLineSeries.Count > 0)
 			{
 				ExtensionsClass.ObservableCollection_Clear(m_chartMain.ViewXY.DigitalLineSeries);
 			}
@@ -1325,7 +1360,10 @@ namespace Arction.WinForms.Charting.CustomControls
 			System.Drawing.Image retImage;
 			using (System.IO.Stream str = a.GetManifestResourceStream(resName))
 			{
-				retImage = new System.Drawing.Bitmap(str);
+				using (System.Drawing.Bitmap source = new System.Drawing.Bitmap(str))
+				{
+					retImage = new System.Drawing.Bitmap(source);
+				}
 			}
 			return retImage;
 		}
