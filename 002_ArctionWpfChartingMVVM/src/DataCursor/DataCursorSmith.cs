@@ -119,7 +119,7 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
         // Called by initialize method.
         void InitDependencyProperties()
         {
-            this.SetCurrentValue(ShowSmithAxisIndicatorProperty, m_bShowColorIndicator);
+            this.SetCurrentValue(ShowSmithAxisIndicatorProperty, m_bShowSmithAxisIndicator);
             
 
             this.SetCurrentValue(DataCursor.ShowResultTableProperty, m_bShowResultTable);
