@@ -397,15 +397,19 @@ namespace Arction.WinForms.Charting.DataCursor
             double labelOffset = 0;
             PointFloat labelPosition = new PointFloat();
 
-            // The out parameter replaces m_imgLineDrawData, so the arc built just above is not
-            // what nrmhc draws for the imaginary line.
+            DrawData axisLine;
+
+            // The axis line made here is not drawn and is released at once, so the arc built
+            // just above stays the imaginary line.
             axis.eowmn(imgPointValue.buubr, AxisSmith.hwvdz.jdbyo,
                 this.m_Configure.m_ImgLineStyle,
                 new SharedFont("Arial", 12),
                 (DColor)System.Drawing.Color.FromArgb(255, 255, 255, 255),
                 plotArea,
-                axisRadius, out m_imgLineDrawData, out axisLabel, 
+                axisRadius, out axisLine, out axisLabel, 
                 ref labelOffset, out labelPosition);
+            if (axisLine != null)
+                axisLine.Dispose();
         }
         
         internal override DPoint vqkyg(IRenderingEngine engine, DPoint mousePosition, bool update)
