@@ -249,7 +249,7 @@ namespace Arction.WinForms.Charting.EventMarkers
 					m_offset.m_iY = m_iMouseY;
 				}
 				else if (m_axisX != null)
-					m_axisX.Pixel2Position (m_iMouseDownX + m_offsetX_inPixels + m_iDragDeltaX, out m_dXValue, m_bClipInsideGraph);
+					m_axisX.Pixel2Position (m_iMouseDownX + m_offsetX_inPixels + m_iDragDeltaX, out m_dXValue, m_bClipInsideGraph || m_bClipInsideXRange);
 			}
 			// Equals is used so that a NaN value counts as equal to itself and does not raise the
 			// event on every move.
