@@ -214,7 +214,7 @@ namespace Arction.WinForms.Charting.EventMarkers
 
 		/// <summary>
 		/// Returns null for null input; the copy shares the source's owner. GradientDirection is
-		/// not copied, so the copy keeps its default.
+		/// copied along with the gradient type and style.
 		/// </summary>
 		internal static EventMarkerFill DeepCopy (EventMarkerFill from, bool copyBitMap)
 		{
@@ -231,6 +231,8 @@ namespace Arction.WinForms.Charting.EventMarkers
 			ChartTools.SetInitialColorProperty (ref dest.m_color, from.m_color, ref dest.m_colorUI);
 			//GradientColor
 			ChartTools.SetInitialColorProperty (ref dest.m_colorGradient, ExtensionsClass.ToColorRD (from.m_colorGradientUI), ref dest.m_colorGradientUI);
+
+			dest.m_enumGradientDirection = from.m_enumGradientDirection;
 
 			dest.m_enumGradientFillType = from.m_enumGradientFillType;
 
