@@ -77,6 +77,12 @@ namespace Arction.WinForms.Charting.EventMarkers
         {
             m_bVisible = true;
         }
+
+        [System.Runtime.Serialization.OnDeserialized]
+        private void RestoreAngleAfterDeserialization(System.Runtime.Serialization.StreamingContext context)
+        {
+            m_dAngle = MathRoutines.DegreesAsRadians(m_dAngleUI);
+        }
         #endregion
         /// <summary>
         /// When bindings are evaluated against a 2D polar view, the stored index is re-resolved to
@@ -95,7 +101,7 @@ namespace Arction.WinForms.Charting.EventMarkers
                 {
                     m_iAssignPolarAxisIndex = 0;
                 }
-                m_axis = m_ownerViewInt.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axis = m_iAssignPolarAxisIndex == -1 ? null : m_ownerViewInt.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
             }
 
             return ret;
