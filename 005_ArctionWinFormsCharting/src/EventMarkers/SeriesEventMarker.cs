@@ -477,7 +477,8 @@ namespace Arction.WinForms.Charting.EventMarkers
                 
                 if(useDIP)
                 {
-                    // Only y is converted from DIP to pixels here; x is compared as given.
+                    // Both x and y are converted from DIP to pixels here.
+                    x = (int)DpiHelper.DipToPx(x, true);
                     y = (int)DpiHelper.DipToPx(y, false);
                 }
                 // For the Y-axis hollow shapes, a hit is any point within a band of half the major
