@@ -1989,12 +1989,12 @@ namespace Arction.WinForms.Charting
 		}
 		internal static bool EqualsFont(this Arction.RenderingDefinitions.SharedFont font, Arction.RenderingDefinitions.SharedFont other)
 		{
-			if (font == null && font == null)
+			if (font == null && other == null)
 				return true;
 			if (font == null && other != null)
-				return true;
+				return false;
 			if (font != null && other == null)
-				return true;
+				return false;
 
 			return
 				string.Equals(font.Family, other.Family) &&
