@@ -167,6 +167,10 @@ namespace Arction.Wpf.ChartingMVVM
 				copy.m_image = source.m_image;
 				copy.m_iTextureId = source.m_iTextureId;
 			}
+			copy.SetCurrentValue(ImageProperty, copy.m_image);
+			copy.SetCurrentValue(ImageTintColorProperty, copy.m_imageTintColorUI);
+			copy.SetCurrentValue(ImageAlphaProperty, copy.m_iImageAlpha);
+			copy.SetCurrentValue(ImageFillLayoutProperty, copy.m_enumLayout);
 			return copy;
 		}
 
