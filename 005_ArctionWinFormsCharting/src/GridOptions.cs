@@ -129,7 +129,7 @@ namespace Arction.WinForms.Charting
         /// </summary>
         [RefreshPropertiesAttribute(RefreshProperties.All)]
         [Description("Line color.")]
-        [DefaultValue(typeof(Color), "Black")]
+        [DefaultValue(typeof(Color), "White")]
         public Color Color
         {
             get
