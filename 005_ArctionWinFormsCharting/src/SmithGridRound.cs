@@ -112,7 +112,8 @@ class SmithGridRound
         StartCenter = source.StartCenter;
         Label = source.Label;
         IsVisible = source.IsVisible;
-        Arc = source.Arc;
+        Arc = source.Arc == null ? null : new eexgy() { sdaok = source.Arc.sdaok, sdaol = source.Arc.sdaol,
+            sdaoh = source.Arc.sdaoh, sdaoj = source.Arc.sdaoj, sdaog = source.Arc.sdaog, sdaoi = source.Arc.sdaoi };
         // The dirty flags are copied too, so the copy recomputes only what the source still had
         // pending.
         m_pointsDirty = source.m_pointsDirty;
@@ -405,6 +406,7 @@ class SmithGridRound
         if (m_geometryDirty)
         {
             ComputeGeometry();
+            if (Arc == null) return;
             m_geometryDirty = false;
             m_pointsDirty = true;
         }
