@@ -68,6 +68,7 @@ namespace Arction.WinForms.Charting
                                 }
                             }
                         }
+                    }
 
                         if (legendLayout.qarer)
                         {
@@ -123,7 +124,6 @@ namespace Arction.WinForms.Charting
                                 lsb.Add(ser);
                             }
                         }
-                    }
                 }
                 else //use series only
                 {
@@ -673,6 +673,7 @@ namespace Arction.WinForms.Charting
                         //Draw icon
                         if (ser.qqfnj == null || legendBox.qqffk | bCheckSkip)
                         {
+                            Arction.RenderingEngine.DrawData.Dispose(ser.qqfnj);
                             ser.qqfnj = m_rd.Make3DBarShape2DDrawData(new RD.PointFloat(iIconX + ((float)iIconWidth * 0.5f), iIconY), new RD.SizeFloat(iIconWidth, iIconHeight), ((BarSeries3D)seriesObject).m_shape, ser.m_material.qqfne.m_diffuseColor);
                         }
                         // The icon rectangle is centered on iIconY using half the icon width, with
