@@ -36,8 +36,7 @@ if(series.m_bPointsVisible&&series.m_pointStyle!=null){
 var is2DShape=series.m_pointStyle.m_shapeType==ShapeType.Shape2D&&series.m_pointStyle.m_shape2D!=null;
     // Points.
  var material=series.m_material.qqfne;
-    // Saved so the series material can be put back after the point draw (see the non-2D branch
-    // after drawing).
+    // Saved so the series material can be put back after the point draw.
     var originalEmissive=material.m_emissiveColor;
     // On DirectX 9 the material reaches the shader through khrrq, so the SetMaterial calls below
     // are skipped there.
@@ -139,6 +138,7 @@ m_rd.CurrentEffectEnd();
  m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(eexkz.snhnm(41818),new SharpDX.Mathematics.Interop.RawColor4(0,0,0,0));
 }
 if(is2DShape){
+material.m_emissiveColor=originalEmissive;
 m_rd.SetRenderState<Arction.RenderingDefinitions.Cull>(RenderState.CullMode,Arction.RenderingDefinitions.Cull.Counterclockwise);
 }else{
 material.m_emissiveColor=originalEmissive;
@@ -279,7 +279,7 @@ if(!m_rd.CurrentEffectLoaded()){
 m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.Point3D,new[]{effectParam1,effectParam2,effectParam3,0}));
 }
 if(m_rd.CurrentEffectLoaded()){
-bool is2DShape=series.m_pointStyle.m_shapeType==ShapeType.Shape2D;
+bool is2DShape=series.m_pointStyle.m_shapeType==ShapeType.Shape2D&&series.m_pointStyle.m_shape2D!=null;
     // Select technique.
  m_rd.CurrentEffectSetTechnique(eexkz.snhnm(41800));
     // Set view projection matrix.
@@ -382,6 +382,7 @@ foreach(eexhc drawData in drawDataList){
 m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.qqfol);
         // Render filled bars.
  var material=barSeries.m_material.qqfne;
+ var originalEmissive=material.m_emissiveColor;
  if(drawData.sbvga.IsHighlighted()){
 ColorRD highlightColor;
 // Any highlight other than Blink is treated as Simple for bars.
@@ -406,6 +407,7 @@ if(drawData.sbvfw!=null){
 m_rd.DrawWith3DDrawData(drawData.sbvfw);
 }
  m_rd.SetRenderState(RenderState.SpecularEnable,false);
+material.m_emissiveColor=originalEmissive;
 }
  // The shared value-label style holds each bar's text in turn, so after the loop it keeps the last
  // bar's text.
