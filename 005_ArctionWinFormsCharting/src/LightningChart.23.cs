@@ -590,7 +590,7 @@ namespace Arction.WinForms.Charting
             if (series is SurfaceGridSeries3D)
             {
                 SurfaceWireframeType3D surfaceWireframeType3D = (series as SurfaceGridSeries3D).m_wireframeType;
-                if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored)
+                if (surfaceWireframeType3D == SurfaceWireframeType3D.Dots || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D == SurfaceWireframeType3D.DotsSourcePointColored || surfaceWireframeType3D == SurfaceWireframeType3D.DotsPalettedByValue)
                 {
                     return true;
                 }
@@ -598,7 +598,7 @@ namespace Arction.WinForms.Charting
             else if (series is SurfaceMeshSeries3D)
             {
                 SurfaceWireframeType3D surfaceWireframeType3D2 = (series as SurfaceMeshSeries3D).m_wireframeType;
-                if (surfaceWireframeType3D2 == SurfaceWireframeType3D.Dots || surfaceWireframeType3D2 == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D2 == SurfaceWireframeType3D.DotsSourcePointColored)
+                if (surfaceWireframeType3D2 == SurfaceWireframeType3D.Dots || surfaceWireframeType3D2 == SurfaceWireframeType3D.DotsPalettedByY || surfaceWireframeType3D2 == SurfaceWireframeType3D.DotsSourcePointColored || surfaceWireframeType3D2 == SurfaceWireframeType3D.DotsPalettedByValue)
                 {
                     return true;
                 }
