@@ -131,7 +131,7 @@ namespace Arction.WinForms.Charting
 						{
 							foreach (Sector sectorPolar in m_viewPolar.m_listSectors)
 							{
-								if (sectorPolar.m_axis != axisPolar)
+								if (sectorPolar.m_axis != axisPolar || sectorPolar.m_bShowInLegendBox == false)
 									continue;
 								lbi = new DataStructureLegendBoxItem(sectorPolar.m_title.m_strTitleText, Arction.RenderingDefinitions.RectangleRD.Empty, false);
 								itemList.Add(lbi);
