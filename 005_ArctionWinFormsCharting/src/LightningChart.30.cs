@@ -670,7 +670,7 @@ namespace Arction.WinForms.Charting
                                         DrawData.DisposeAndNull(ref exclusionData);
                                         series.qqfem = highlighted;
                                         DrawData outlineData = null;
-                                        if ((renderMode == 0) && (series.qqgda != null) && (series.qqgda.Count > 0)
+                                        if ((renderMode == 0) && (0 <= dataIndex) && (series.qqgda != null) && (series.qqgda.Count > 0)
                                                     && (series.qqgda[dataIndex].ocxvy.Count > 0))
                                         {
                                             outlineData = series.qqgda[dataIndex].ocxvy[0];
@@ -691,7 +691,7 @@ namespace Arction.WinForms.Charting
                                         // The stencil is disabled before the titles so the text is
                                         // not masked.
                                         m_rd.DisableStencil();
-                                        if (series.qqgdg && series.m_title.m_bVisible)
+                                        if (series.qqgdg && series.m_title.m_bVisible && ((renderMode == 1) || (0 <= dataIndex)))
                                         {
                                             System.Boolean autoPlace = ((series.m_title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement));
                                             Arction.WinForms.Charting.Titles.PolygonSeriesTitle title = series.m_title;
@@ -710,7 +710,7 @@ namespace Arction.WinForms.Charting
 
                                             System.Single x = 0.0f;
                                             System.Single y = 0.0f;
-                                            Arction.RenderingDefinitions.RectangleRD bounds = series.qqgde[dataIndex];
+                                            Arction.RenderingDefinitions.RectangleRD bounds = (renderMode == 1) ? series.qqgdf : series.qqgde[dataIndex];
                                             if ((renderMode == 1))
                                             {
                                                 bounds = series.qqgdf;
