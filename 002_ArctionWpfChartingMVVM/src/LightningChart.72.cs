@@ -635,7 +635,7 @@ namespace Arction.Wpf.ChartingMVVM
                                                     // previous strip using tickGap, which comes from the
                                                     // first two ticks and so assumes even spacing.
                                                     // direction is +1 on reversed axes and -1 otherwise.
-                                                    stripBottom = ((stripIndex < pointCount) ? tickPoints[stripIndex].Y : (strip.Y + (strip.Height + 2f * tickGap) * direction));
+                                                    stripBottom = ((stripIndex < pointCount) ? tickPoints[stripIndex].Y : (strip.Y + (direction > 0f ? strip.Height : 0f) + 2f * tickGap * direction));
                                                     // For stripIndex 0 or 2, or past the end, the other
                                                     // edge lies one tickGap from stripBottom. Otherwise
                                                     // it is the tick two points back.
