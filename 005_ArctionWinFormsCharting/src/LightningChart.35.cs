@@ -677,7 +677,7 @@ namespace Arction.WinForms.Charting
                                         // Past the last tick there is no point to read, so the
                                         // strip start is extrapolated beyond the previous strip in
                                         // the axis direction.
-                                        beginHeight = yofs < cnt1 ? ticksAxis[yofs].Y : tmp1.Y + (tmp1.Height + 2.0f * stripHeighFloat) * stripStartDirection;
+                                        beginHeight = yofs < cnt1 ? ticksAxis[yofs].Y : tmp1.Y + (stripStartDirection > 0 ? tmp1.Height : 0) + 2.0f * stripHeighFloat * stripStartDirection;
 
                                         // For the first strip, or past the end, the strip is one
                                         // step tall from its start. Otherwise it spans from the
