@@ -306,7 +306,11 @@ namespace Arction.WinForms.Charting
 
 				m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.Smoothing, null));
 				if (!m_rd.CurrentEffectLoaded())
+				{
+					m_rd.SetRenderTarget(0, ref iRenderTarget, true);
+					m_rd.SetClipRect(rectClip);
 					return;
+				}
 
 				// Draw the smoothed texture to the original render target.
 				m_rd.SetRenderTarget(0, ref iRenderTarget, true);
