@@ -818,7 +818,7 @@ namespace Arction.WinForms.Charting
                     int iClear = 0;
                     if (section == 0)
                     {
-                        if (series.qqgcd.Count == 0)
+                        if (series.qqgcd[i_line_store_array_index].ocxvy.Count == 0)
                         {
                             iClear = 1;
                         }
