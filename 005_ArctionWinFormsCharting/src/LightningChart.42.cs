@@ -471,13 +471,13 @@ namespace Arction.WinForms.Charting
                                         if (pointShapeStyle4 != null)
                                         {
                                             RenderingEngine.DrawData lowDrawData = null;
-                                            this.m_rd.MakeShapeListDrawData(ref lowDrawData, lowPoints, pointShapeStyle4.xcxfr(), !series.m_bUserInteraction, false, colorsHigh, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref lowDrawData, lowPoints, pointShapeStyle4.xcxfr(), !series.m_bUserInteraction, false, colorsLow, pointColoringTarget);
                                             series.qqfxu[segmentIndex].iuqir(lowDrawData);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             RenderingEngine.DrawData highDrawData = null;
-                                            this.m_rd.MakeShapeListDrawData(ref highDrawData, highPoints, pointShapeStyle3.xcxfr(), !series.m_bUserInteraction, false, colorsLow, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref highDrawData, highPoints, pointShapeStyle3.xcxfr(), !series.m_bUserInteraction, false, colorsHigh, pointColoringTarget);
                                             series.qqfxw[segmentIndex].iuqir(highDrawData);
                                         }
                                     }
@@ -486,13 +486,13 @@ namespace Arction.WinForms.Charting
                                         if (pointShapeStyle4 != null)
                                         {
                                             RenderingEngine.DrawData lowDrawData = null;
-                                            this.m_rd.MakeShapeListDrawData(ref lowDrawData, lowPoints, pointShapeStyle4.xcxfr(), !series.m_bUserInteraction, false, colorsHigh, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref lowDrawData, lowPoints, pointShapeStyle4.xcxfr(), !series.m_bUserInteraction, false, colorsLow, pointColoringTarget);
                                             series.qqfxv.Add(lowDrawData);
                                         }
                                         if (pointShapeStyle3 != null)
                                         {
                                             RenderingEngine.DrawData highDrawData = null;
-                                            this.m_rd.MakeShapeListDrawData(ref highDrawData, highPoints, pointShapeStyle3.xcxfr(), !series.m_bUserInteraction, false, colorsLow, pointColoringTarget);
+                                            this.m_rd.MakeShapeListDrawData(ref highDrawData, highPoints, pointShapeStyle3.xcxfr(), !series.m_bUserInteraction, false, colorsHigh, pointColoringTarget);
                                             series.qqfxx.Add(highDrawData);
                                         }
                                     }
