@@ -48,6 +48,7 @@ namespace Arction.WinForms.Charting
 			// do/while(false) lets every abort use break and still reach the cleanup after the
 			// loop, which clears the busy state, releases the lock and runs khroe. The two returns
 			// near the end skip that cleanup, and the lock is released before them.
+			bool lockReleased = false;
 			do
 			{
 				if (this.m_bDisposed || this.m_bDisposing)
@@ -214,6 +215,10 @@ namespace Arction.WinForms.Charting
 									this.dsuyx = 0;
 									break;
 								}
+								if (this.dsvbg.IsHeld)
+								{
+									this.dsvbg.Exit();
+								}
 								throw;
 							}
 							finally
@@ -259,6 +264,10 @@ namespace Arction.WinForms.Charting
 							}
 							if (!this.m_reGDI.Usable)
 							{
+								if (this.dsvbg.IsHeld)
+								{
+									this.dsvbg.Exit();
+								}
 								throw new ChartException(this, MessageType.RenderDeviceCreateFailed, "GDI rendering failed", true);
 							}
 							this.dsvbx = true;
@@ -798,6 +807,7 @@ namespace Arction.WinForms.Charting
 				{
 					this.dsvbg.Exit();
 				}
+				lockReleased = true;
 				// The lock is already released when AfterRendering is raised, so a frame requested
 				// from the handler is not turned away by the held-lock check at entry.
 				this.khrld(this.dsveu, new object[2]
@@ -819,7 +829,7 @@ namespace Arction.WinForms.Charting
 				// optimisation was turned off.
 				if (this.dsvep != null)
 				{
-					if (this.dsvbg.IsHeld)
+					if (!lockReleased && this.dsvbg.IsHeld)
 					{
 						this.dsvbg.Exit();
 					}
@@ -892,7 +902,7 @@ namespace Arction.WinForms.Charting
 			{
 				this.dsvbe = onyam.poogr;
 			}
-			if (this.dsvbg.IsHeld)
+			if (!lockReleased && this.dsvbg.IsHeld)
 			{
 				this.dsvbg.Exit();
 			}
