@@ -200,8 +200,8 @@ namespace Arction.WinForms.Charting
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
                     // Shift-only path: the cached draw data is moved by shift instead of being
-                    // rebuilt. The first coordinate array of this buffer is taken before qqgej is
-                    // cleared for every buffer; uxrwk then offsets it, and it is added back
+                    // rebuilt. The first coordinate array of this buffer is taken before this
+                    // buffer's list is cleared; uxrwk then offsets it, and it is added back
                     // further down.
                     if (shiftOnly)
                     {
@@ -209,7 +209,7 @@ namespace Arction.WinForms.Charting
                         secondData = m_rd.ShiftDataX(series.qqgee[bufferIndex].ocxvy, shift);
                         thirdData = m_rd.ShiftDataX(series.qqgef[bufferIndex].ocxvy, shift);
                         coordinates = series.qqgej[bufferIndex][0];
-                        series.qqgej.Clear();
+                        series.qqgej[bufferIndex].Clear();
                         series.uxrwk(ref coordinates, shift);
                     }
                     else
