@@ -457,6 +457,11 @@ namespace Arction.WinForms.Charting
 						}
 
 						m_rd.DrawWithDrawData (marker.qqfjq);
+
+						if (shape == Shape.Bitmap)
+						{
+							m_rd.SetTexture (0, -1);
+						}
 					}
 					//restore
 					shapeCfg.yddpl = point3dColor1;
