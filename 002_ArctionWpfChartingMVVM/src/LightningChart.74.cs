@@ -96,6 +96,7 @@ namespace Arction.Wpf.ChartingMVVM
 						{
 							// At most one category title is added per axis, and only when at least
 							// one series in this box is assigned to that axis.
+							if (legendBox.xmiem.unjnn != null)
 							foreach (SeriesBaseXY ser in legendBox.xmiem.unjnn)
 							{
 								if (iAxisYIndex == ser.m_iAssignYAxisIndex && ser.m_bShowInLegendBox && ser.m_iLegendBoxIndex == iLegendBoxIndex)
@@ -146,6 +147,7 @@ namespace Arction.Wpf.ChartingMVVM
 				{
 					//Single
 					//Add series titles.
+					if (legendBox.xmiem.unjnn != null)
 					foreach (SeriesBaseXY ser in legendBox.xmiem.unjnn)
 					{
 						if (ser.wwiko(out strTitle))
