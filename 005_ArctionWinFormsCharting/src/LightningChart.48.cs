@@ -98,6 +98,7 @@ namespace Arction.WinForms.Charting
 						{
 							// Check if there are any series on the Y axis to be shown in legend box.
 							// If so, also add category title.
+							if (legendBox.m_layoutResults.m_listSeries != null)
 							foreach (var s in legendBox.m_layoutResults.m_listSeries)
 							{
 								// A header is added at most once per axis, and only if at least
@@ -146,6 +147,7 @@ namespace Arction.WinForms.Charting
 				{
 					// Keeps the order of m_listSeries. A series whose TryCreateLegendBoxText fails
 					// is left out of both lists.
+					if (legendBox.m_layoutResults.m_listSeries != null)
 					foreach (var s in legendBox.m_layoutResults.m_listSeries)
 					{
 						if (s.TryCreateLegendBoxText(out sText))
