@@ -76,6 +76,7 @@ namespace Arction.WinForms.Charting
                     {
                         foreach (var axis in m_viewXY.m_listYAxes)
                         {
+                            if (legendBox.qqfjk.qarek != null)
                             foreach (SeriesBaseXY series in legendBox.qqfjk.qarek)
                             {
                                 if (yAxisIndex == series.m_iAssignYAxisIndex && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex)
@@ -115,6 +116,7 @@ namespace Arction.WinForms.Charting
                 }
                 else
                 {
+                    if (legendBox.qqfjk.qarek != null)
                     foreach (SeriesBaseXY series in legendBox.qqfjk.qarek)
                     {
                         if (series.uxrwr(out title))
