@@ -521,9 +521,9 @@ namespace Arction.WinForms.Charting
 					float y1 = yHairLine;
 					if (lineSeriesCursor.m_bIndicateTrackYRange)
 					{
-						// This branch reads solveResult only, even for digital series.
-						lineDiameter = solveResult.CoordBottom - solveResult.CoordTop;
-						y1 = solveResult.CoordTop;
+						// Digital series read the digital result, as the snapping branch does.
+						lineDiameter = isDigitalLineSeries ? digitalLineSeriesSolveResult.CoordBottom - digitalLineSeriesSolveResult.CoordTop : solveResult.CoordBottom - solveResult.CoordTop;
+						y1 = isDigitalLineSeries ? digitalLineSeriesSolveResult.CoordTop : solveResult.CoordTop;
 
 						if (lineDiameter < 1)
 							lineDiameter = 1;
