@@ -659,8 +659,10 @@ namespace Arction.Wpf.ChartingMVVM {
 						}
 						// If no tracked series fell inside the margins and the cursor itself is
 						// outside them, nothing is drawn for this cursor.
-						if (b1 == false && IsOutsideHorizontalMargins(coord))
+						if (b1 == false && IsOutsideHorizontalMargins(coord)) {
+							m_rd.SetClipRect(clipRect);
 							continue;
+						}
 						m_rd.SetClipRect(clipRect);
 					}
 					int ltop = 0;
