@@ -790,6 +790,7 @@ namespace Arction.WinForms.Charting
                             {
                                 if(khryx(fCursorX))
                                 {
+                                    dsvhe.oawks(ca);
                                     continue;
                                 }
                             }
