@@ -933,6 +933,7 @@ namespace Arction.WinForms.Charting
                         {
                             if (MouseCoordinatePreviousCursorTrack(cursorCoordinate))
                             {
+                                m_rd.SetClipRect(cacheRectMain);
                                 continue;
                             }
                         }
