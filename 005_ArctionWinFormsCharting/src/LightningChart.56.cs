@@ -437,7 +437,7 @@ namespace Arction.WinForms.Charting
                     // in m_listYAxes.
                     int axisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.m_axisYInt) :
                    -1;
-                    if (m_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
+                    if (layout == YAxesLayout.Layered)
                     {
                         axisIndex = 0;
                     }
@@ -521,6 +521,7 @@ namespace Arction.WinForms.Charting
                                     dsvhe.SetClippingRegion(clip);
                                 }
                                 dsvhe.DrawGeometry(lineGeometry, true);
+                                lineGeometry.Dispose();
                                 if (series.m_style == StockStyle.CandleStick || series.m_style == StockStyle.OptimizedCandleStick)
                                 {
                                     Arction.RenderingDefinitions.PointFloat center = new Arction.RenderingDefinitions.PointFloat(0.5f,
@@ -564,6 +565,7 @@ namespace Arction.WinForms.Charting
                                     lineGeometry = dsvhe.MakeGeometry(new Arction.RenderingDefinitions.PointFloat[] { openStart, openEnd }, true, stickStyle,
                                    false);
                                     dsvhe.DrawGeometry(lineGeometry, true);
+                                    lineGeometry.Dispose();
                                     Arction.RenderingDefinitions.PointFloat closeStart = new Arction.RenderingDefinitions.PointFloat(point.Low.X,
                                    point.Range.Top);
                                     Arction.RenderingDefinitions.PointFloat closeEnd = new
@@ -575,6 +577,7 @@ namespace Arction.WinForms.Charting
                                     lineGeometry = dsvhe.MakeGeometry(new Arction.RenderingDefinitions.PointFloat[] { closeStart, closeEnd }, true, stickStyle,
                                    false);
                                     dsvhe.DrawGeometry(lineGeometry, true);
+                                    lineGeometry.Dispose();
                                 }
                                 else
                                 {
@@ -591,6 +594,7 @@ namespace Arction.WinForms.Charting
                                     lineGeometry = dsvhe.MakeGeometry(new Arction.RenderingDefinitions.PointFloat[] { openStart, openEnd }, true, stickStyle,
                                    false);
                                     dsvhe.DrawGeometry(lineGeometry, true);
+                                    lineGeometry.Dispose();
                                     Arction.RenderingDefinitions.PointFloat closeStart = new
                                    Arction.RenderingDefinitions.PointFloat(point.Low.X, point.Range.Bottom);
                                     Arction.RenderingDefinitions.PointFloat closeEnd = new
@@ -602,7 +606,12 @@ namespace Arction.WinForms.Charting
                                     lineGeometry = dsvhe.MakeGeometry(new Arction.RenderingDefinitions.PointFloat[] { closeStart, closeEnd }, true, stickStyle,
                                    false);
                                     dsvhe.DrawGeometry(lineGeometry, true);
+                                    lineGeometry.Dispose();
                                 }
+                            }
+                            if (featuresGeometry != null)
+                            {
+                                featuresGeometry.Dispose();
                             }
                             stickStyle.Dispose();
                         }
@@ -613,6 +622,7 @@ namespace Arction.WinForms.Charting
                     }
                 }
             }
+            brushGeometry.Dispose();
         }
     }
 }
