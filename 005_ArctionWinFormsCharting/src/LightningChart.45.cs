@@ -617,7 +617,7 @@ namespace Arction.WinForms.Charting
                                     FRectangleF clipBounds = new FRectangleF(layoutBounds.X, layoutBounds.Y, layoutBounds.Width, layoutBounds.Height);
                                     if (annotation.m_bLayerGrouping)
                                     {
-                                        RenderingDefinitions.BatchTextDrawItem item = new RenderingDefinitions.BatchTextDrawItem(annotation, null, txt, txtPosition, font, annotation.m_textStyle.qqfef, RenderingDefinitions.Alignment.Near, RenderingDefinitions.Alignment.Near, annotation.m_dAngle, ref clipBounds)
+                                        RenderingDefinitions.BatchTextDrawItem item = new RenderingDefinitions.BatchTextDrawItem(annotation, null, txt, txtPosition, font, annotation.m_textStyle.m_shadow.qqfef, RenderingDefinitions.Alignment.Near, RenderingDefinitions.Alignment.Near, annotation.m_dAngle, ref clipBounds)
                                         {
                                             m_pnAnchor = pivotPoint
                                         };
@@ -641,7 +641,7 @@ namespace Arction.WinForms.Charting
                                         FPointF txtPosition = new FPointF(txtPos.X + offsetsX[j], txtPos.Y + offsetsY[j]);
                                         if (annotation.m_bLayerGrouping)
                                         {
-                                            RenderingDefinitions.BatchTextDrawItem item2 = new RenderingDefinitions.BatchTextDrawItem(annotation, null, txt, txtPosition, font, annotation.m_textStyle.qqfef, RenderingDefinitions.Alignment.Near, RenderingDefinitions.Alignment.Near, annotation.m_dAngle, ref clipBounds)
+                                            RenderingDefinitions.BatchTextDrawItem item2 = new RenderingDefinitions.BatchTextDrawItem(annotation, null, txt, txtPosition, font, annotation.m_textStyle.m_shadow.qqfgr, RenderingDefinitions.Alignment.Near, RenderingDefinitions.Alignment.Near, annotation.m_dAngle, ref clipBounds)
                                             {
                                                 m_pnAnchor = pivotPoint
                                             };
