@@ -134,7 +134,7 @@ namespace Arction.WinForms.Charting
 															rowstr,
 															txtshadowpos,
 															tstyle,
-															annotation.m_textStyle.qqfef,
+															annotation.m_textStyle.m_shadow.qqfef,
 															Alignment.Center, Alignment.Center,
 															annotation.m_dAngle,
 															ref sml_rect);
@@ -169,7 +169,7 @@ namespace Arction.WinForms.Charting
 																rowstr,
 																txtshadowpos,
 																tstyle,
-																annotation.m_textStyle.qqfef,
+																annotation.m_textStyle.m_shadow.qqfgr,
 																Alignment.Center, Alignment.Center,
 																annotation.m_dAngle,
 																ref sml_rect);
