@@ -551,7 +551,7 @@ namespace Arction.WinForms.Charting
                             TruncateLegendText(ref text, font, dsvcm, ref rowRectangle, iDrawX);
                         }
                         texts.Add(new Text(text, RectangleRD.Empty, false));
-                        batchTextToDraw.Add(new BatchTextDrawItem(vs, null, text, new PointFloat(x + offsetValue.X, y + (i + itBegin) * fontSizeDimTitle + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Leftside, 0.0, ref texts[i].m_id));
+                        batchTextToDraw.Add(new BatchTextDrawItem(vs, null, text, new PointFloat(x + offsetValue.X, y + (i + itBegin) * fontSizeDimTitle + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Leftside, 0.0, ref texts[texts.Count - 1].m_id));
                         serieHeight += fontSizeDimTitle;
                         int textWidth = (int)dsvcm(text, font).Width;
                         if (serieWidth < textWidth)
@@ -577,7 +577,7 @@ namespace Arction.WinForms.Charting
                 {
                     string text = titleval[i];
                     texts.Add(new Text(text, RectangleRD.Empty, false));
-                    batchTextToDraw.Add(new BatchTextDrawItem(vs, null, text, new PointFloat(x + (i + itBegin) * fontSizeDimTitle + offsetValue.X - fontSizeDimTitle / 2, y + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Bottom, 90.0, ref texts[i].m_id));
+                    batchTextToDraw.Add(new BatchTextDrawItem(vs, null, text, new PointFloat(x + (i + itBegin) * fontSizeDimTitle + offsetValue.X - fontSizeDimTitle / 2, y + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Bottom, 90.0, ref texts[texts.Count - 1].m_id));
                     RectangleRD fontRectangle = dsvcm(text, font);
                     // Rotated by 90°, a line's height adds to the width, and the longest line sets
                     // the height.
@@ -698,7 +698,7 @@ namespace Arction.WinForms.Charting
                 {
                     string text = titleval[i];
                     texts.Add(new Text(text, RectangleRD.Empty, false));
-                    var textToDraw = new BatchTextDrawItem(vs, null, text, new PointFloat(x + offsetValue.X, y + (i + itBegin) * fontSizeDimTitle + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Leftside, 0.0, ref texts[i].m_id);
+                    var textToDraw = new BatchTextDrawItem(vs, null, text, new PointFloat(x + offsetValue.X, y + (i + itBegin) * fontSizeDimTitle + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Leftside, 0.0, ref texts[texts.Count - 1].m_id);
                     textToDraw.m_rectFTextMeasured = dsvcm(text, font);
                     batchTextToDraw.Add(textToDraw);
                     serieHeight += fontSizeDimTitle;
@@ -716,7 +716,7 @@ namespace Arction.WinForms.Charting
                 {
                     string text = titleval[i];
                     texts.Add(new Text(text, RectangleRD.Empty, false));
-                    batchTextToDraw.Add(new BatchTextDrawItem(vs, null, text, new PointFloat(x + (i + itBegin) * fontSizeDimTitle + offsetValue.X, y + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Bottom, 90.0, ref texts[i].m_id));
+                    batchTextToDraw.Add(new BatchTextDrawItem(vs, null, text, new PointFloat(x + (i + itBegin) * fontSizeDimTitle + offsetValue.X, y + offsetValue.Y), font, fontColor, Alignment.Leftside, Alignment.Bottom, 90.0, ref texts[texts.Count - 1].m_id));
                     RectangleRD fontRectangle = dsvcm(text, font);
                     serieWidth += (int)fontRectangle.Height;
                     int fontRectangleWidth = (int)fontRectangle.Width;
