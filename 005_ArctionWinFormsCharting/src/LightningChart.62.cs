@@ -274,29 +274,15 @@ namespace Arction.WinForms.Charting
 			{
 				if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
-					if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-					{
-						scaleX = m_viewXY.m_iMarginLeft + axis.m_miniScale.m_offset.X;
-					}
-					else
-					{
-						if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-						{
-							scaleX = ((m_viewXY.m_iMarginLeft + (dsuza - m_viewXY.m_iMarginRight)) / 2) + axis.m_miniScale.m_offset.X - (scaleWidth / 2);
-						}
-						else
-						{
-							if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-							{
-								scaleX = dsuza - m_viewXY.m_iMarginRight + axis.m_miniScale.m_offset.X - scaleWidth;
-							}
-						}
-					}
-					scaleX += offsetX;
+					scaleX = m_viewXY.m_iMarginLeft + axis.m_miniScale.m_offset.X;
 				}
-				else
+				else if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
-					scaleX = (int)xAxis.mhwpr(axis.m_miniScale.qqfka);
+					scaleX = ((m_viewXY.m_iMarginLeft + (dsuza - m_viewXY.m_iMarginRight)) / 2) + axis.m_miniScale.m_offset.X - (scaleWidth / 2);
+				}
+				else if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					scaleX = dsuza - m_viewXY.m_iMarginRight + axis.m_miniScale.m_offset.X - scaleWidth;
 				}
 				scaleX += offsetX;
 			}
@@ -308,31 +294,16 @@ namespace Arction.WinForms.Charting
 			{
 				if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-					{
-						scaleY = top + axis.m_miniScale.m_offset.Y;
-					}
-					else
-					{
-						if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-						{
-							scaleY = (top + bottom) / 2 + axis.m_miniScale.m_offset.Y - (scaleHeight / 2);
-						}
-						else
-						{
-							if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-							{
-								scaleY = bottom + axis.m_miniScale.m_offset.Y - scaleHeight;
-							}
-						}
-					}
-					scaleY += offsetY;
+					scaleY = top + axis.m_miniScale.m_offset.Y;
 				}
-				else
+				else if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
-					scaleY = axis.egjfl(axis.m_miniScale.qqfkb);
+					scaleY = (top + bottom) / 2 + axis.m_miniScale.m_offset.Y - (scaleHeight / 2);
 				}
-				scaleX += offsetX;
+				else if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					scaleY = bottom + axis.m_miniScale.m_offset.Y - scaleHeight;
+				}
 				scaleY += offsetY;
 			}
 			else
