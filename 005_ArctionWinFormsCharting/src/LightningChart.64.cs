@@ -121,9 +121,9 @@ namespace Arction.WinForms.Charting
                                 remainder--;
                             }
                             // The last step's width is cut so the segment does not reach past
-                            // segmentRect.Right.
-                            if (i == stepCount - 1 && segmentRect.Right < x + offsetX + segmentWidth)
-                                segmentWidth = segmentRect.Right - x - offsetX;
+                            // scaleRect.Right.
+                            if (i == stepCount - 1 && scaleRect.Right < x + offsetX + segmentWidth)
+                                segmentWidth = scaleRect.Right - x - offsetX;
                             // A segment of zero or negative width gets no wireframe, but the
                             // offset still advances.
                             if (0 < segmentWidth)
