@@ -159,7 +159,7 @@ namespace Arction.WinForms.Charting {
 				float width = (float)label.m_size.Width;
 				label.m_size.Height = m_bounds_size.Height;
 				float height = (float)label.m_size.Height;
-				RectangleRD clippingRect = RectangleRD.Empty;
+				RectangleRD clippingRect = m_rd.GetClipRect();
 				// If clipping
 				RectangleRD clippingSide = new RectangleRD(0, 0, (float)dsuza, (float)dsuyz);
 				// The default clip covers (0,0,dsuza,dsuyz), and m_boundsInsideMargins replaces it
@@ -168,7 +168,6 @@ namespace Arction.WinForms.Charting {
 					clippingSide = m_viewXY.m_boundsInsideMargins;
 				}
 				if(label.m_bLimitInsideGraphMargins) {
-					// The previous clip is saved only here. Otherwise clippingRect stays Empty.
 					clippingRect = m_rd.GetClipRect();
 					m_rd.SetClipRect(clippingSide);
 				}
@@ -243,8 +242,7 @@ namespace Arction.WinForms.Charting {
 					// label angle.
 					m_rd.DrawRotatedString(label.m_strText, new PointFloat(origin.X + label.m_textStyle.m_offset.m_iX, origin.Y + label.m_textStyle.m_offset.m_iY), point, sharedFont, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRect);
 				}
-				// When only the edge cut applies, clippingRect is still Empty, so clipping is left
-				// disabled afterwards.
+				// The clip saved at the start is restored whenever it was changed above.
 				if(label.m_bLimitInsideGraphMargins | compareFixesBounds) {
 					m_rd.SetClipRect(clippingRect);
 				}
