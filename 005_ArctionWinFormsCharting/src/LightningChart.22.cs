@@ -275,6 +275,8 @@ namespace Arction.WinForms.Charting
 
         foreach (VolumeModel volumeModel in arr)
         {
+          if (!volumeModel.m_bVisible || volumeModel.qqfsm == null)
+            continue;
           m_rd.SetTransform(TransformState.TransformWorld, volumeModel.qqfqf);
 
           m_rd.DrawVolume(volumeModel.qqfsm, bViewChanged);
