@@ -694,10 +694,9 @@ namespace Arction.WinForms.Charting
                                     tempgroup.kdlbi.Add(cSer.m_aValues[j]);
                                     tempgroup.kdlbj.Add(j);
                                     tempgroup.kdlbk.Add(cSer);
-                                    // In this method kdlbm keeps the largest bar thickness at a
-                                    // location. The index-based branch and CollectBarGroupsInRange
-                                    // add thicknesses together instead.
-                                    tempgroup.kdlbm = Math.Max(tempgroup.kdlbm, cSer.m_iBarThickness);
+                                    // kdlbm is the sum of the bar thicknesses at a location, as in
+                                    // the index-based branch and CollectBarGroupsInRange.
+                                    tempgroup.kdlbm += cSer.m_iBarThickness;
 
                                     if (currHeight < 0)
                                     {
