@@ -183,9 +183,10 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                     m_pfPoints[i] = new PointFloat[iLength1];
 
                     int iByteLength = iLength1 * iDouble * 2;
-                    byData = new byte[iByteLength];
-                    // Read can return fewer bytes than requested; the buffer tail then stays zero.
-                    reader.Read(byData, 0, iByteLength);
+                    // ReadBytes repeats short reads until the count is reached or the stream ends.
+                    byData = reader.ReadBytes(iByteLength);
+                    if (byData.Length < iByteLength)
+                        throw new EndOfStreamException();
                     iIndex = 0;
                     for (int n = 0; n < iLength1; n++)
                     {
