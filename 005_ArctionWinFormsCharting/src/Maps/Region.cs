@@ -370,10 +370,10 @@ namespace Arction.WinForms.Charting.Maps
                 m_aBorderPoints[j] = new PointFloat[ptCount];
 
                 //Optimised read for speed
-                bytes = new byte[ptCount * iBytesInFloat * 2];
-                // Stream.Read may return fewer bytes than requested. The return value is not
-                // checked, so a short stream leaves zeros in the tail of the block.
-                reader.Read(bytes, 0, bytes.Length);
+                // ReadBytes repeats short reads until the count is reached or the stream ends.
+                bytes = reader.ReadBytes(ptCount * iBytesInFloat * 2);
+                if (bytes.Length < ptCount * iBytesInFloat * 2)
+                    throw new EndOfStreamException();
                 idx = 0;
                 for (var i = 0; i < ptCount; i++)
                 {
@@ -408,9 +408,10 @@ namespace Arction.WinForms.Charting.Maps
                 m_aRegionTriangles[i] = new PointFloat[triangleCount * 3];
 
                 //Optimised read for speed
-                var bytes = new byte[triangleCount * iBytesInFloat * 2 * 3];
+                var bytes = reader.ReadBytes(triangleCount * iBytesInFloat * 2 * 3);
+                if (bytes.Length < triangleCount * iBytesInFloat * 2 * 3)
+                    throw new EndOfStreamException();
                 var idx = 0;
-                reader.Read(bytes, 0, bytes.Length);
                 var val1 = 0.0f;
                 var val2 = 0.0f;
                 for (var j = 0; j < triangleCount; j++)
