@@ -316,7 +316,7 @@ namespace Arction.WinForms.Charting
             for (int ii = size - 1; 0 <= ii; ii--)
             {
                 bool btReadOK = false;
-                this.m_reader = new BinaryReader(File.Open(container.mgyji, FileMode.Open));
+                this.m_reader = new BinaryReader(File.Open(container.mgyji, FileMode.Open, FileAccess.Read));
                
                 //Create Shape file index
                 int shapeType = this.ReadShapeFile(true, ii);
@@ -548,9 +548,11 @@ namespace Arction.WinForms.Charting
             #region load shapefiles data - polygons - index by shapefile data records (not by dbf)
             for (int i = 0; i < filteredDbfEntries.Count; i++)
             {
-                // A .dbf row index is used directly as an index into m_polygonShapes. This assumes
-                // shapes and rows are in the same order and equal in number.
+                // A .dbf row index is used directly as an index into m_polygonShapes, which holds
+                // one entry per record. Rows without a shape with parts are skipped.
                 int nDbfIndex = filteredDbfEntries[i];
+                if (this.m_polygonShapes.Count <= nDbfIndex || this.m_polygonShapes[nDbfIndex].PartCount < 1)
+                    continue;
 
                 //Filter out data part from dbf_entry if there are specific filtered items.
                 List<byte[]> dbf_entry = new List<byte[]>();
@@ -663,6 +665,10 @@ namespace Arction.WinForms.Charting
                 // filteredItems, not the .dbf column number.
                 m_areaColumns[nIndex] = filteredItems.Count - 1;
             }
+            else if (0 <= m_areaColumns[nIndex])
+            {
+                m_areaColumns[nIndex] = filteredItems.IndexOf(m_areaColumns[nIndex]);
+            }
 
 
             //add point text colum index to filteredItems if missing
@@ -670,6 +676,10 @@ namespace Arction.WinForms.Charting
             {
                 filteredItems.Add(m_textColumns[nIndex]);
                 m_textColumns[nIndex] = filteredItems.Count - 1;
+            }
+            else if (0 <= m_textColumns[nIndex])
+            {
+                m_textColumns[nIndex] = filteredItems.IndexOf(m_textColumns[nIndex]);
             }
 
 
@@ -810,6 +820,8 @@ namespace Arction.WinForms.Charting
                     filteredItems.Add(m_areaColumns[nIndex]);
                     m_areaColumns[nIndex] = filteredItems.Count - 1;
                 }
+                else
+                    m_areaColumns[nIndex] = filteredItems.IndexOf(m_areaColumns[nIndex]);
             }
 
             //add point text colum index to filteredItems if missing
@@ -820,6 +832,8 @@ namespace Arction.WinForms.Charting
                     filteredItems.Add(m_textColumns[nIndex]);
                     m_textColumns[nIndex] = filteredItems.Count - 1;
                 }
+                else
+                    m_textColumns[nIndex] = filteredItems.IndexOf(m_textColumns[nIndex]);
             }
 
             //add id string appearance col if missing
@@ -832,6 +846,8 @@ namespace Arction.WinForms.Charting
                     // position in filteredItems, which is how dbf_bytes is indexed below.
                     pathAppearance = filteredItems.Count - 1;
                 }
+                else
+                    pathAppearance = filteredItems.IndexOf(pathAppearance);
             }
 
 
@@ -877,7 +893,7 @@ namespace Arction.WinForms.Charting
             List<PolylineEntry> completed = new List<PolylineEntry>();
             foreach (int key in filteredDbfEntries)
             {
-                if (shape_data.Count > key)
+                if (shape_data.Count > key && 0 < shape_data[key].Shape.PartCount)
                 {
                     List<byte[]> dbf_bytes = new List<byte[]>(filteredItems.Count);
                     for (int i = 0; i < filteredItems.Count; i++)
@@ -896,10 +912,10 @@ namespace Arction.WinForms.Charting
                     if (0 <= pathAppearance)
                     {
                         double temp = 0.0;
-                        // The weight column is parsed with the invariant culture, accepting only
-                        // digits and a decimal point. A sign or an unparsable value leaves temp at
-                        // 0, so the weight becomes 0.
-                        double.TryParse(m_encoding.GetString(dbf_bytes[pathAppearance]), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out temp);
+                        // The weight column is parsed with the invariant culture. Padding, a sign
+                        // and an exponent are accepted; an unparsable value leaves temp at 0, so
+                        // the weight becomes 0.
+                        double.TryParse(m_encoding.GetString(dbf_bytes[pathAppearance]), NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
                         weight = (float)temp;
                     }
                     cell.Weight = weight;
@@ -1015,10 +1031,9 @@ namespace Arction.WinForms.Charting
 
                     if (null != pOb)
                     {
-                        // Records with no parts are not added. Polyline shapes can therefore shift
-                        // against .dbf rows, which are paired by position.
-                        if (0 < pOb.PartCount)
-                            this.m_polylineShapes.Add(pOb);
+                        // Records with no parts are kept too, so polyline shapes stay paired
+                        // with .dbf rows by position.
+                        this.m_polylineShapes.Add(pOb);
                     }
                     else
                         break;
@@ -1042,7 +1057,7 @@ namespace Arction.WinForms.Charting
 
             int nShapeType = this.ReadIntLittleEndian();
             // A null record (type 0) with zero content is returned with PartCount 0, and
-            // ReadPolylines then leaves it out. Any other type ends the read.
+            // ReadPolylines keeps it as a placeholder. Any other type ends the read.
             if (0 == nShapeType && 0 == pOb.Header.ContentLength)
                 return (pOb);
             else if (3 != nShapeType)
@@ -1184,6 +1199,9 @@ namespace Arction.WinForms.Charting
                 // point are kept.
                 if (nShapeType != 1 && nShapeType != 0)
                     return;
+                // A null record holds no coordinates.
+                if (nShapeType == 0)
+                    continue;
 
                 float x = (float)(this.ReadDouble());
                 float y = (float)(this.ReadDouble());
@@ -1226,12 +1244,9 @@ namespace Arction.WinForms.Charting
                 if (null == pOb)
                     break;
 
-                // Null-shape records are left out of m_polygonShapes, so a later index can shift
-                // against .dbf rows, which CreatePolygonEntries looks up by position.
-                if (0 < pOb.PartCount)
-                    this.m_polygonShapes.Add(pOb);
-                else
-                    Debugger.Break();
+                // Null-shape records are kept too, so shapes stay paired with .dbf rows, which
+                // CreatePolygonEntries looks up by position.
+                this.m_polygonShapes.Add(pOb);
             }
         }
 
@@ -1402,7 +1417,7 @@ namespace Arction.WinForms.Charting
 
             //File location is always the same no matter where arg points to.
             string path = arg.Substring(0, arg.LastIndexOf(eexkz.snhnm(20740))) + eexkz.snhnm(20742);
-            this.m_reader = new BinaryReader(File.Open(path, FileMode.Open));
+            this.m_reader = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read));
 
             this.m_reader.ReadByte(); //Valid dBase IV file
             this.m_reader.ReadByte(); //Last update Y/M/D
