@@ -46,7 +46,12 @@ namespace Arction.WinForms.Charting
                     //line
                     if(map.m_mouseOverHighLight == Highlight.Blink)
                     {
+                        dsuyt.qqfef = dsuyh;
                         dsuyx++;
+                    }
+                    else if(map.m_mouseOverHighLight == Highlight.Simple)
+                    {
+                        dsuyt.qqfef = map.m_colorSimpleHighlight;
                     }
 
                     // draw line
