@@ -643,6 +643,14 @@ namespace Arction.WinForms.Charting.Maps
             m_imageID = -1;
             m_layer = null;
 
+            if (this.m_Request != null)
+            {
+                lock (syncAsync)
+                {
+                    if (this.m_Request != null)
+                        AbortRequest();
+                }
+            }
             this.m_Request = null;
             #endregion
         }
@@ -1103,9 +1111,19 @@ namespace Arction.WinForms.Charting.Maps
                     // replaced request from overwriting newer tile data.
                     if (m_Request == null || m_bReset == true || requestState.m_WebRequest != m_Request || m_tileState == TileStates.DownloadAbortNoCallback || m_tileState == TileStates.DownloadAbort)
                     {
-                        m_tileState = TileStates.DownloadAbortNoCallback;
-                        DataReset(true);
-                        DataDelete(true);
+                        // The dropped request is still ended so that its response is closed.
+                        if (requestState.m_WebRequest != null)
+                        {
+                            try { requestState.m_WebRequest.EndGetResponse(asynchronousResult).Close(); }
+                            catch (Exception) { }
+                        }
+                        // Only a reply of the current request may change the shared tile state.
+                        if (requestState.m_WebRequest == m_Request)
+                        {
+                            m_tileState = TileStates.DownloadAbortNoCallback;
+                            DataReset(true);
+                            DataDelete(true);
+                        }
                         return;
                     }
                     // EndGetResponse runs inside the lock, and m_Request is cleared there. An
