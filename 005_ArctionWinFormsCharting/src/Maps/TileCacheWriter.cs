@@ -155,7 +155,7 @@ namespace Arction.WinForms.Charting.Maps
             // trailing backslash yields its parent directory here, and that parent is what gets
             // created.
             string sPath = Path.GetDirectoryName(cacheFolder);
-            if (!Directory.Exists(sPath))
+            if (!String.IsNullOrEmpty(sPath) && !Directory.Exists(sPath))
                 Directory.CreateDirectory(sPath);
 
             // Created without a due time, so it does not fire until Start_Tick_Timer arms it.
@@ -429,6 +429,9 @@ namespace Arction.WinForms.Charting.Maps
         }
         void _Fetch_Running_Task()
         {
+            // A previous writer thread has been signalled to stop; it finishes before a new one runs.
+            if (_writerThread != null && _writerThread != Thread.CurrentThread)
+                _writerThread.Join();
             _bRunning = true;
             _Running_OR_Finished = new ManualResetEvent(false);
             _writerThread = new Thread(_WriterThreadMain);
