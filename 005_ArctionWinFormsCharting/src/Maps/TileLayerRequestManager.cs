@@ -344,7 +344,11 @@ namespace Arction.WinForms.Charting.Maps
                 // After stopping, the tile is only released from the layer and never cached or
                 // drawn.
                 args.m_tileInfo.DownloadFinished -= this.OnTileDownloadFinished;
-                this.m_layer.OnTileLoaded(args.m_tileInfo.m_uniqueID);
+                TileLayer layer = this.m_layer;
+                if (layer != null)
+                {
+                    layer.OnTileLoaded(args.m_tileInfo.m_uniqueID);
+                }
                 return;
             }
 
@@ -437,13 +441,19 @@ namespace Arction.WinForms.Charting.Maps
                 }
 
                 // Schedule tile downloads
-                TileLayer.LayerType requestType = this.m_layer.m_layerType;
+                TileLayer layer = this.m_layer;
+                if (layer == null)
+                {
+                    break;
+                }
+
+                TileLayer.LayerType requestType = layer.m_layerType;
 
                 for (int i = 0; localTileInfos.Count > i; i++)
                 {
                     // Stops scheduling when the layer type changes mid pass, since the remaining
                     // tiles belong to the old type.
-                    if (m_layer.m_layerType != requestType || !this.m_bIsAlive)
+                    if (layer.m_layerType != requestType || !this.m_bIsAlive)
                     {
                         break;
                     }
@@ -459,7 +469,7 @@ namespace Arction.WinForms.Charting.Maps
                     // example the fourth tile at 800 ms.
                     tileInfo.ScheduleDownload(m_nInitialTileWaitTime + i * 100);
 
-                    m_layer.m_nRequestCount++;
+                    layer.m_nRequestCount++;
                 }
             } // while loop
         }
