@@ -513,7 +513,8 @@ namespace Arction.WinForms.Charting.Maps
                 // Clear old
                 this.m_tiles.Clear();
 
-                this.m_tiles = tiles;
+                foreach (DictionaryEntry entry in tiles)
+                    this.m_tiles.Add(entry.Key, entry.Value);
             }
 
             RemovePendingTextures();
@@ -1007,7 +1008,10 @@ namespace Arction.WinForms.Charting.Maps
             bool run = false;
 
             // Wait for thread with request first
-            lock (this.m_stateLock)
+            object stateLock = this.m_stateLock;
+            if (stateLock == null)
+                return;
+            lock (stateLock)
             {
                 if (this.m_state == RequestState.UpdatePending)
                 {
@@ -1927,6 +1931,8 @@ namespace Arction.WinForms.Charting.Maps
                 this.m_bIsInCPC = true;
             }
 
+            try
+            {
             // Workers are re-bound to this layer and refreshed before the owner is notified, so
             // tile state is current when the chart redraws.
             RefreshWorkers();
@@ -1941,7 +1947,7 @@ namespace Arction.WinForms.Charting.Maps
             // for layer types other than Street and Satellite.
             this.m_activeWorkerCount = this.m_workerCount;
 
-            if (this.m_owner != null && this.m_owner.ParentNode != null && ExtensionsClass.IsUsable(this.m_owner.OwnerView.OwnerChart, false))
+            if (this.m_owner != null && this.m_owner.ParentNode != null && this.m_owner.OwnerView != null && ExtensionsClass.IsUsable(this.m_owner.OwnerView.OwnerChart, false))
             {
                 // Don't invoke when it is not safe to do so.
                 lock (this.m_owner.OwnerView.OwnerChart.StateLock)
@@ -1969,9 +1975,13 @@ namespace Arction.WinForms.Charting.Maps
                         notification.Argument, notification.Code, notification.Description);
                 }
             }
-            lock (this.m_oIsInCPC)
+            }
+            finally
             {
-                this.m_bIsInCPC = false;
+                lock (this.m_oIsInCPC)
+                {
+                    this.m_bIsInCPC = false;
+                }
             }
         }
 
