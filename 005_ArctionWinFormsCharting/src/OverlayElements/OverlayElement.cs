@@ -358,8 +358,9 @@ namespace Arction.WinForms.Charting.OverlayElements
 						m_fill.Dispose();
 					m_fill = value;
 					// Unlike the other setters, only the fill is re-validated against this element
-					// as its parent. A null value throws here.
-					m_fill.ylogk(this);
+					// as its parent. A null value clears the fill.
+					if (null != m_fill)
+						m_fill.ylogk(this);
 				}
 				xvryd(this, this, 0u, "");
 			}
