@@ -294,7 +294,8 @@ internal class ChartPrinter : System.IDisposable
    {
       this.chart.dsuxx = false;
       this.chart.dsvbi = false;
-      if (this.refreshImage || null == (object)this.chartImage)
+      bool newCapture = this.refreshImage || null == (object)this.chartImage;
+      if (newCapture)
       {
          if (this.rasterImage)
          {
@@ -349,7 +350,7 @@ internal class ChartPrinter : System.IDisposable
       // After a raster capture, the graphics device is rebuilt at the chart's screen size. A
       // double-size render is then shrunk back to the stored size, keeping the margins of the
       // active view.
-      if ((this.refreshImage || null == (object)this.chartImage) && this.rasterImage)
+      if (newCapture && this.rasterImage)
       {
          this.chart.m_rd.RecreateGraphicsDevice(this.chart.dsuza, this.chart.dsuyz, this.chart.dsvbn);
          this.chart.khrnm(false);
