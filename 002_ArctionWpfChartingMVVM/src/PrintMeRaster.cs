@@ -34,7 +34,7 @@ namespace Arction.Wpf.ChartingMVVM
             using (System.IO.Stream assemblyStream = asm.GetManifestResourceStream(m_strAssemblyName))            
             {
                 // If no resource matched, the name is null and GetManifestResourceStream throws.
-                m_overlay.m_fill.Bitmap.Image = System.Windows.Media.Imaging.BitmapFrame.Create(assemblyStream);
+                m_overlay.m_fill.Bitmap.Image = System.Windows.Media.Imaging.BitmapFrame.Create(assemblyStream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
             }
 
             m_overlay.m_fill.m_bitmapFill.m_owner = chart;
