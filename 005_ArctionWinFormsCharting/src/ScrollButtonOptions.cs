@@ -167,14 +167,14 @@ namespace Arction.WinForms.Charting
         /// </summary>
         [Description("Automatically size the scroll buttons. Width and height are set to match bar height.")]
         [DefaultValue(true)]
-        public bool AutoSize { get { return m_bAutoSize; } set { m_bAutoSize = value; if (value) { m_buttonShape.m_dWidth = m_owner.m_size.Height; m_buttonShape.m_dHeight = m_buttonShape.m_dWidth; } else { m_buttonShape.m_dWidth = (float)m_dWidth; m_buttonShape.m_dHeight = (float)m_dHeight; } Invalidate(this); } }
+        public bool AutoSize { get { return m_bAutoSize; } set { m_bAutoSize = value; if (value) { if (m_owner != null) m_buttonShape.m_dWidth = m_owner.m_size.Height; m_buttonShape.m_dHeight = m_buttonShape.m_dWidth; } else { m_buttonShape.m_dWidth = (float)m_dWidth; m_buttonShape.m_dHeight = (float)m_dHeight; } Invalidate(this); } }
 
         /// <summary>
         /// Width.
         /// </summary>
         [Description("Width.")]
         [DefaultValue(20)]
-        public double Width { get { return m_dWidth; } set { if (value < 1) value = 1; m_dWidth = value; if (m_bAutoSize) m_buttonShape.m_dWidth = m_owner.m_size.Width; else m_buttonShape.m_dWidth = m_dWidth; Invalidate(this); } }
+        public double Width { get { return m_dWidth; } set { if (value < 1) value = 1; m_dWidth = value; if (m_bAutoSize) { if (m_owner != null) m_buttonShape.m_dWidth = m_owner.m_size.Height; } else m_buttonShape.m_dWidth = m_dWidth; Invalidate(this); } }
 
         /// <summary>
         /// Arrow icons inside button.
