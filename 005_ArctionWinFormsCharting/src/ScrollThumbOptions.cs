@@ -29,7 +29,7 @@ namespace Arction.WinForms.Charting
         internal double m_dHeight;
         /// <summary>
         /// The owner is not saved with the chart. UpdateResources sets it again from m_parent, so
-        /// the AutoSize and Height setters need that call to have run before they can read m_owner.
+        /// the Height setter needs that call to have run before it can read m_owner.
         /// </summary>
         [NonSerialized]
         internal ScrollBarBase m_owner;
@@ -155,7 +155,10 @@ namespace Arction.WinForms.Charting
         {
             m_bAutoSize = arctionObject;
             if (m_bAutoSize)
-                m_buttonShape.m_dHeight = m_owner.m_size.Height;
+            {
+                if (m_owner != null)
+                    m_buttonShape.m_dHeight = m_owner.m_size.Height;
+            }
             else
                 m_buttonShape.m_dHeight = m_dHeight;
         }
