@@ -175,9 +175,8 @@ namespace Arction.WinForms.Charting.Serialization
             PropertyInfo[] fi = objSource.GetType().GetProperties();
 
             tmpIDMTarget.Collection = true;
-            tmpIDMTarget.Childs = new ItemDataSet[fi.Length];
-
-            int iCount = 0;
+            int iCount = tmpIDMTarget.Childs == null ? 0 : tmpIDMTarget.Childs.Length;
+            System.Array.Resize(ref tmpIDMTarget.Childs, iCount + fi.Length);
 
             foreach (PropertyInfo item in fi)
             {
@@ -236,6 +235,15 @@ namespace Arction.WinForms.Charting.Serialization
                     //Write object 
                     Type idType = Type.GetType(idMagicObj.TypeName, false, true);
                     if (idType == null)
+                    {
+                        foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+                        {
+                            idType = asm.GetType(idMagicObj.TypeName, false, true);
+                            if (idType != null)
+                                break;
+                        }
+                    }
+                    if (idType == null)
                         return null;
 
                     //Create new instance
@@ -281,6 +289,8 @@ namespace Arction.WinForms.Charting.Serialization
                 return;
 
             FieldInfo fi = t.GetField(idFieldObj.ItemName);
+            if (fi == null && !idFieldObj.Skipped)
+                fi = t.GetField(idFieldObj.ItemName, BindingFlags.NonPublic | BindingFlags.Instance);
             if (fi != null)
             {
                 object oValue = DeserializeFromBinTree(idFieldObj);
