@@ -233,7 +233,7 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
     }
 
     // When no point falls in the range, or every Y in it is zero with ignoreZeros set, the outputs
-    // stay at double.MaxValue and double.MinValue while the method still returns true.
+    // stay at double.MaxValue and double.MinValue and the method returns false.
     double dYMin = double.MaxValue;
     double dYMax = double.MinValue;
 
@@ -267,7 +267,7 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
 
     yMin = dYMin;
     yMax = dYMax;
-    return true;
+    return dYMin <= dYMax;
   }
 
   /// <summary>
