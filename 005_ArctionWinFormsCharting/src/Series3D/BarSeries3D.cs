@@ -744,9 +744,9 @@ namespace Arction.WinForms.Charting.Series3D
                     double barGroupWidth = m_dBarWidth + (0 < indexCount ? barSpacing : 0);
                     barSlotWidth = barGroupWidth * unitsPerPixelWidth;
 
-                    // Leftover width is spread between groups; maxIndexCount of 1 divides by zero
-                    // here, giving an infinite distance.
-                    groupDistance = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (maxIndexCount - 1);
+                    // Leftover width is spread between groups; with a single group the whole
+                    // leftover width is used.
+                    groupDistance = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (maxIndexCount > 1 ? maxIndexCount - 1 : 1);
                     double unitsToMoveBarZ = m_aValues[i].m_groupInfo.m_dTotalBarWidth + (indexCount - 1) * barSpacing + (0 < indexCount ? groupDistance : 0);
                     // Each index group gets an equal share of the view width, moved by its group
                     // index.
@@ -1510,6 +1510,8 @@ namespace Arction.WinForms.Charting.Series3D
                     for ( int i = 0; i < count; i++ )
                     {
                         var val = m_aValues[i];
+                        if ( val == null )
+                            continue;
 
                         var newLine = string.Format(@"{0}" + sep + @"{1}" + sep + @"{2}" + sep + @"{3}",
                                                           ChartTools.ToStringCSV(val.X, sepDec), ChartTools.ToStringCSV(val.Y, sepDec), ChartTools.ToStringCSV(val.Z, sepDec), val.Text);
