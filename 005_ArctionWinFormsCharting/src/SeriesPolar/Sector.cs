@@ -186,8 +186,14 @@ namespace Arction.WinForms.Charting.SeriesPolar
             }
             set
             {
-                // The value is ignored while the sector has no chart.
-                if (m_chart != null)
+                // Without a chart only the index is stored; the axis is resolved from it when
+                // the sector is attached.
+                if (m_chart == null)
+                {
+                    m_axisPolar = null;
+                    m_iAssignPolarAxisIndex = value;
+                }
+                else
                 {
                     AxisPolar oldAxis = m_axisPolar;
                     if (value == -1)
@@ -516,8 +522,6 @@ namespace Arction.WinForms.Charting.SeriesPolar
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            // ClipInsideGraph is reset to its default after loading.
-            m_bClipInsideGraph = m_bClipInsideGraphDefault;
             m_bDirtyDetectionBuffer = true;
             m_centerPoint = new PointFloat(-1f, -1f);
             m_rectDrawRR = default(RectangleRD);
