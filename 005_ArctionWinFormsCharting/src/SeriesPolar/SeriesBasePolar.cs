@@ -65,10 +65,9 @@ namespace Arction.WinForms.Charting.SeriesPolar {
         /// past the end of the list.
         /// </summary>
         internal override bool SetAssignsInternal(IChartNodeInt owner) {
-            bool res = base.SetAssignsInternal(owner);
-            // This captures m_owner after the base call has run, so the comparison below tests
-            // against that same value.
+            // This captures m_owner before the base call, so it still holds the previous parent.
             IChartNodeInt childSetsNewParent = m_owner;
+            bool res = base.SetAssignsInternal(owner);
             
             // The && binds tighter than ||. The null-axis test therefore triggers the lookup on
             // its own, whatever the index is.
@@ -78,7 +77,8 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                     // failure even if the base call succeeded.
                     return false;
                 }
-                if (m_viewBase.m_viewPolar.m_listAxesPolar != null && m_viewBase.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex) {
+                // A negative index leaves the series without an axis.
+                if (m_iAssignPolarAxisIndex >= 0 && m_viewBase.m_viewPolar.m_listAxesPolar != null && m_viewBase.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex) {
                     m_axisPolar = m_viewBase.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                     res = true;
                 }
@@ -582,6 +582,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                     MarkDataDirty();
                     return true;
                 }
+                ret = false;
             } catch {
                 ret = false;
             }
@@ -727,6 +728,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
             retPoint = new PointDouble3D(double.NaN, double.NaN, double.NaN);
             bool pointFound = false;
             float minDistance = float.MaxValue;
+            int trackedCount = Math.Min(m_iPointCount, m_PreCalculatedPF.Length);
 
             if (m_bPointsVisible) {
                 // In snap mode a marker hit returns at once through the view's nearest-point
@@ -748,7 +750,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                         pointHighlightPixels = 2;
                     }
 
-                    for (int i = 0; i < m_iPointCount; i++) {
+                    for (int i = 0; i < trackedCount; i++) {
                         PointFloat p = this.m_PreCalculatedPF[i];
                         // The hit box is the marker's half size plus half its border, around the
                         // truncated cached position. Every point is checked, and the last hit
@@ -772,7 +774,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                 if (m_viewBase.m_viewPolar.m_dataCursor.m_bSnapToNearestDataPoint) {
                     // In snap mode the nearest vertex is used. On ties the earlier index of a pair
                     // wins for p1, while p2 needs to be strictly nearer.
-                    for (int i = 0; i < m_iPointCount - 1; i++) {
+                    for (int i = 0; i < trackedCount - 1; i++) {
                         PointFloat p1 = this.m_PreCalculatedPF[i];
                         PointFloat p2 = this.m_PreCalculatedPF[i + 1];
                         float distance1 = MathRoutines.Distance(p1, pos);
@@ -794,7 +796,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                     // point on the line. Vertex distance is the fallback when the projection gives
                     // NaN or is not nearer.
                     if (!pointFound) {
-                        for (int i = 0; i < m_iPointCount - 1; i++) {
+                        for (int i = 0; i < trackedCount - 1; i++) {
                             PointFloat p1 = this.m_PreCalculatedPF[i];
                             PointFloat p2 = this.m_PreCalculatedPF[i + 1];
 
