@@ -135,10 +135,11 @@ namespace Arction.WinForms.Charting.SeriesSmith
 
 				m_PreCalculatedPF[i].X = aPointsFloat[i].X;
 				m_PreCalculatedPF[i].Y = aPointsFloat[i].Y;
+				pixelX += aPointsFloat[i].X;
+				pixelY += aPointsFloat[i].Y;
 			}
-			// pixelX and pixelY stay zero, so this reference point is (0, 0) for a nonzero count.
-			// With zero points it becomes 0/0, which is NaN in float math.
-			if(m_title.m_bVisible == true)
+			// The reference point is the average screen position of the points.
+			if(m_title.m_bVisible == true && m_iPointCount > 0)
 				m_textReference = new PointFloat(pixelX/m_iPointCount, pixelY/m_iPointCount);
 
 			#endregion -- Recalc coords ------
@@ -278,6 +279,7 @@ namespace Arction.WinForms.Charting.SeriesSmith
 				return new PointDouble3D(float.NaN, float.NaN, float.NaN);
 			PointDouble3D ptRawValue = new PointDouble3D(float.NaN, float.NaN, float.NaN);
 			SmithSeriesPoint[] aPoints = m_aPoints;
+			int trackedCount = Math.Min(m_iPointCount, m_PreCalculatedPF.Length);
 			ptRawValue = new PointDouble3D(float.NaN, float.NaN, float.NaN);
 
 			bool bSnapped = false;
@@ -312,7 +314,7 @@ namespace Arction.WinForms.Charting.SeriesSmith
 					if (m_mouseHighlight != Highlight.None)
 						iSnapping = 2;
 
-					for (int iPointIdx = 0; iPointIdx < m_iPointCount; iPointIdx++)				
+					for (int iPointIdx = 0; iPointIdx < trackedCount; iPointIdx++)				
 					{
 						Arction.RenderingDefinitions.PointFloat node = m_PreCalculatedPF[iPointIdx];
 
@@ -343,7 +345,7 @@ namespace Arction.WinForms.Charting.SeriesSmith
 				{
 					// Each inner vertex is checked twice, once as v2 and once as v1. With `<=` on
 					// d1, a tie at equal distance goes to the first index of that pair.
-					for (int i = 0; i < m_iPointCount - 1; i++)
+					for (int i = 0; i < trackedCount - 1; i++)
 					{
 						Arction.RenderingDefinitions.PointFloat v1 = m_PreCalculatedPF[i];
 						Arction.RenderingDefinitions.PointFloat v2 = m_PreCalculatedPF[i + 1];
@@ -370,7 +372,7 @@ namespace Arction.WinForms.Charting.SeriesSmith
 					// A marker box hit takes priority over the line test.
 					if (bSnapped == false)
 					{
-						for (int i = 0; i < m_iPointCount - 1; i++)
+						for (int i = 0; i < trackedCount - 1; i++)
 						{
 							Arction.RenderingDefinitions.PointFloat v1 = m_PreCalculatedPF[i];
 							Arction.RenderingDefinitions.PointFloat v2 = m_PreCalculatedPF[i + 1];
