@@ -636,8 +636,8 @@ namespace Arction.WinForms.Charting.SeriesXY
 		public void SortData(bool ascending)
 		{
 			// Values at or above zero come first, then negative values. With ascending, positives
-			// go from largest to smallest and negatives from the smallest (most negative) upward.
-			// For example, 3, -1, 5, -4 becomes 5, 3, -4, -1.
+			// go from smallest to largest and negatives from the largest (least negative) downward.
+			// For example, 3, -1, 5, -4 becomes 3, 5, -1, -4.
 			if (m_aValues is null || m_aValues.Length < 1)
 			{
 				return;
@@ -661,13 +661,13 @@ namespace Arction.WinForms.Charting.SeriesXY
 
 			if (ascending)
 			{
-				pos.Sort(CompareValuesYDescending);
-				neg.Sort(CompareValuesYAscending);
+				pos.Sort(CompareValuesYAscending);
+				neg.Sort(CompareValuesYDescending);
 			}
 			else
 			{
-				pos.Sort(CompareValuesYAscending);
-				neg.Sort(CompareValuesYDescending);
+				pos.Sort(CompareValuesYDescending);
+				neg.Sort(CompareValuesYAscending);
 			}
 
 			List<BarSeriesValue> sorted = new List<BarSeriesValue>(iLen);
@@ -1067,9 +1067,8 @@ namespace Arction.WinForms.Charting.SeriesXY
 			ptClosestSrc = new PointFloat(float.NaN, float.NaN);
 			fDistSqSrc = float.MaxValue;
 
-			// The length is read before the null check below, so a null value array throws here
-			// rather than returning NaN.
-			int iValuesLen = m_aValues.Length;
+			// A null value array gives a length of zero here and is caught by the check below.
+			int iValuesLen = m_aValues?.Length ?? 0;
 			int seg = this.m_axisX.GetSegmentIndex(ptClickScr.X);
 
 			PointDouble2D ptClosestValue = new PointDouble2D(double.NaN, double.NaN);
