@@ -597,7 +597,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
 
 				//Convert the screen coordinate back to value
-				qqffl.CoordToValue(MathRoutines.RoundToInt(xCoord), out var valueX, false, isDIP);
+				qqffl.CoordToValue(MathRoutines.RoundToInt(xCoord), out var valueX, false, false);
 
 
 				//fetch the minimum index of the data source block for the source data index
