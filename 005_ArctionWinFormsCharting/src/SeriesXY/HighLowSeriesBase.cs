@@ -1713,9 +1713,8 @@ namespace Arction.WinForms.Charting.SeriesXY
 					this.m_listColoredLineDrawData_lowPoints.Add(new DrawDataEntry(m_axisX.m_segment));
 			}
 
-			// This returns the last index even when a matching entry was found earlier in the
-			// list. The caller therefore gets the newest entry, not necessarily the matching one.
-			return this.m_listColoredLineDrawData_high.Count - 1;
+			// A matching entry keeps its index; a newly added one is the last in the list.
+			return drawDataIx < 0 ? this.m_listColoredLineDrawData_high.Count - 1 : drawDataIx;
 		}
 
 		double IDataReader.GetX(int index)
@@ -2571,7 +2570,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 					{
 						first = ordinal;
 					}
-					else if (x < thisX)
+					else
 					{
 						last = ordinal;
 					}
