@@ -299,6 +299,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                                 }
                             }
                             });
+                            vertical = false;
                         }
                     }
                     else if (m_fillStyle == IntensityFillStyle.Paletted && m_palette.m_steps.Count > 0)
