@@ -164,8 +164,8 @@ namespace Arction.WinForms.Charting.SeriesXY
 
         /// <summary>
         /// Scans every point. If no point falls in the X range, or every Y there is zero while
-        /// ignoreZeros is set, yMin stays double.MaxValue and yMax double.MinValue, yet the method
-        /// still returns true.
+        /// ignoreZeros is set, yMin stays double.MaxValue and yMax double.MinValue, and the method
+        /// returns false.
         /// </summary>
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
@@ -175,8 +175,8 @@ namespace Arction.WinForms.Charting.SeriesXY
             }
             double minimum = double.MaxValue;
             double maximum = double.MinValue;
-            int block = 0;
-            int blockStart = 0;
+            int block = this.m_iFirstBlock;
+            int blockStart = this.m_aiBlockStartIndices[block];
             for (int i = 0; i < this.m_iTotalPointCount; i++)
             {
                 PointDouble2D point;
@@ -204,7 +204,7 @@ namespace Arction.WinForms.Charting.SeriesXY
             }
             yMin = minimum;
             yMax = maximum;
-            return true;
+            return minimum <= maximum;
         }
 
         /// <summary>
@@ -648,7 +648,7 @@ namespace Arction.WinForms.Charting.SeriesXY
             {
                 int index = 0;
                 int block = this.m_iFirstBlock;
-                int blockStart = this.m_aiBlockStartIndices[index];
+                int blockStart = this.m_aiBlockStartIndices[block];
                 while (true)
                 {
                     PointDouble2D point;
