@@ -495,7 +495,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 			}
 
 			// With no point in range, or all skipped as zeros, the results stay at double.MaxValue
-			// and double.MinValue and true is still returned.
+			// and double.MinValue and false is returned.
 			double min = double.MaxValue;
 			double max = double.MinValue;
 
@@ -504,7 +504,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 			int end_wholeBlockIndex, end_blockPointIndex;
 			int end_pointIndex = mf_FindPointIndex(xRangeMax, out end_wholeBlockIndex, out end_blockPointIndex);
 			// Absolute index of the start block's first point, used as the walk hint for the loop.
-			int position = m_stackPointsCounts[start_wholeBlockIndex] + start_blockPointIndex;
+			int position = m_stackPointsCounts[start_wholeBlockIndex];
 
 			for (int i = start_pointIndex; i <= end_pointIndex; ++i)
 			{
@@ -528,7 +528,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 			yMin = min;
 			yMax = max;
 
-			return true;
+			return min <= max;
 		}
 
 		/// <summary>
