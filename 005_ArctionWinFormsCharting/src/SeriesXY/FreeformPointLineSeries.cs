@@ -205,6 +205,7 @@ namespace Arction.WinForms.Charting.SeriesXY
             lock (m_lockObject)
             {
                 m_aPoints = value;
+                m_iIndexOfFirstPointInArray = 0;
                 m_nSeriesPointCountToDraw = ptCount;
 
                 // If the new array is longer than the limit, only the newest m_iPointCountLimit
@@ -264,6 +265,8 @@ namespace Arction.WinForms.Charting.SeriesXY
             lock (m_lockObject)
             {
                 m_aPointsWithErrors = value;
+                m_iIndexOfFirstPointInArray = 0;
+                m_nSeriesPointCountToDraw = ptCount;
                 if (m_bPointCountLimitEnabled)
                 {
                     if (ptCount > m_iPointCountLimit)
@@ -444,8 +447,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                 {
                     //get number of points in array
                     int iArrLen = 0;
-                    // Only the active array is reshaped. The other array is replaced by null at
-                    // 508-509 when a new array is created.
+                    // Only the active array is reshaped; the other array is kept as it is.
                     if (m_pointsType == PointsType.Points)
                         iArrLen = m_aPoints.Length;
                     else
@@ -486,15 +488,16 @@ namespace Arction.WinForms.Charting.SeriesXY
                         }
 
                         // The limit was off, so data is stored oldest-first from index 0 and the
-                        // newest points are at the end of the array. Example: array length 250,
-                        // limit 100 copies indices 150..249.
+                        // newest points are the last counted ones. Example: 250 points, limit 100
+                        // copies indices 150..249.
                         if (m_bPointCountLimitEnabled == false)
                         {
                             //set new limit-appropriate values in the beginning of the array
+                            int iKeepCount = Math.Min(m_nSeriesPointCountToDraw, m_iPointCountLimit);
                             if (m_pointsType == PointsType.Points)
-                                Array.Copy(m_aPoints, iArrLen - m_iPointCountLimit, barrPoint, 0, m_iPointCountLimit);
+                                Array.Copy(m_aPoints, m_nSeriesPointCountToDraw - iKeepCount, barrPoint, 0, iKeepCount);
                             else
-                                Array.Copy(m_aPointsWithErrors, iArrLen - m_iPointCountLimit, barrErrorPoint, 0, m_iPointCountLimit);
+                                Array.Copy(m_aPointsWithErrors, m_nSeriesPointCountToDraw - iKeepCount, barrErrorPoint, 0, iKeepCount);
                         }
                         else if (m_iIndexOfFirstPointInArray == 0 && m_nSeriesPointCountToDraw < iArrLen)
                         {
@@ -553,8 +556,10 @@ namespace Arction.WinForms.Charting.SeriesXY
 
                         if (bCreateNewArray)
                         {
-                            m_aPoints = barrPoint;
-                            m_aPointsWithErrors = barrErrorPoint;
+                            if (barrPoint != null)
+                                m_aPoints = barrPoint;
+                            if (barrErrorPoint != null)
+                                m_aPointsWithErrors = barrErrorPoint;
                         }
                     }
                     else if (iArrLen < m_iPointCountLimit)
@@ -676,6 +681,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
                             m_aPointsWithErrors = barrErrorPoint;
                         }
+                        m_iIndexOfFirstPointInArray = 0;
                     }
                 }
             }
@@ -1235,7 +1241,10 @@ namespace Arction.WinForms.Charting.SeriesXY
             {
                 lock (m_lockObject)
                 {
-                    m_aPoints[index].X = xValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_aPoints[index].X = xValue;
+                    else
+                        m_aPointsWithErrors[index].X = xValue;
                 }
             }
         }
@@ -1251,7 +1260,10 @@ namespace Arction.WinForms.Charting.SeriesXY
             {
                 lock (m_lockObject)
                 {
-                    m_aPoints[index].Y = yValue;
+                    if (m_pointsType == PointsType.Points)
+                        m_aPoints[index].Y = yValue;
+                    else
+                        m_aPointsWithErrors[index].Y = yValue;
                 }
             }
         }
@@ -1716,12 +1728,14 @@ namespace Arction.WinForms.Charting.SeriesXY
             float coordX;
             float coordY;
 
-            // Every slot of the active array is converted, not only the first count entries.
+            // Only the first count entries of the active array are converted.
             if (m_aPoints.Length != 0 && m_pointsType == PointsType.Points)
             {
-                seriesPointCoords = new PointFloat[m_aPoints.Length];
+                seriesPointCoords = new PointFloat[m_nSeriesPointCountToDraw];
                 foreach (SeriesPoint pt in m_aPoints)
                 {
+                    if (seriesPointCounter >= m_nSeriesPointCountToDraw)
+                        break;
                     coordX = m_axisX.ValueToCoord(pt.X, false);
                     coordY = m_axisY.ValueToCoord(pt.Y, false);
                     PointFloat pf = new PointFloat(coordX, coordY);
@@ -1731,9 +1745,11 @@ namespace Arction.WinForms.Charting.SeriesXY
             }
             else if (m_aPointsWithErrors.Length != 0 && m_pointsType == PointsType.ErrorPoints)
             {
-                seriesPointCoords = new PointFloat[m_aPointsWithErrors.Length];
+                seriesPointCoords = new PointFloat[m_nSeriesPointCountToDraw];
                 foreach (SeriesErrorPoint pt in m_aPointsWithErrors)
                 {
+                    if (seriesPointCounter >= m_nSeriesPointCountToDraw)
+                        break;
                     coordX = m_axisX.ValueToCoord(pt.X, false);
                     coordY = m_axisY.ValueToCoord(pt.Y, false);
                     PointFloat pf = new PointFloat(coordX, coordY);
@@ -2038,9 +2054,11 @@ namespace Arction.WinForms.Charting.SeriesXY
             int seriesPointCounter = 0;
             if (m_aPoints.Length != 0 && m_pointsType == PointsType.Points)
             {
-                seriesPointsValues = new Double2[m_aPoints.Length];
+                seriesPointsValues = new Double2[m_nSeriesPointCountToDraw];
                 foreach (SeriesPoint pt in m_aPoints)
                 {
+                    if (seriesPointCounter >= m_nSeriesPointCountToDraw)
+                        break;
                     Double2 p = new Double2(pt.X, pt.Y);
                     seriesPointsValues[seriesPointCounter] = p;
                     seriesPointCounter++;
@@ -2048,9 +2066,11 @@ namespace Arction.WinForms.Charting.SeriesXY
             }
             else if (m_aPointsWithErrors.Length != 0 && m_pointsType == PointsType.ErrorPoints)
             {
-                seriesPointsValues = new Double2[m_aPointsWithErrors.Length];
+                seriesPointsValues = new Double2[m_nSeriesPointCountToDraw];
                 foreach (SeriesErrorPoint pt in m_aPointsWithErrors)
                 {
+                    if (seriesPointCounter >= m_nSeriesPointCountToDraw)
+                        break;
                     Double2 p = new Double2(pt.X, pt.Y);
                     seriesPointsValues[seriesPointCounter] = p;
                     seriesPointCounter++;
@@ -3666,6 +3686,8 @@ namespace Arction.WinForms.Charting.SeriesXY
                     {
                         Points = ptlist.ToArray();
                     }
+                    else
+                        ok = false;
                 }
                 else
                 {
@@ -3698,6 +3720,8 @@ namespace Arction.WinForms.Charting.SeriesXY
                     {
                         PointsWithErrors = ptlist.ToArray();
                     }
+                    else
+                        ok = false;
                 }
             }
             catch
