@@ -601,7 +601,10 @@ namespace Arction.WinForms.Charting.SeriesXY
             }
             lock (m_movingWindowLockPoint)
             {
-                m_points[index].X = xValue;
+                if (m_pointsType == PointsType.Points)
+                    m_points[index].X = xValue;
+                else
+                    m_pointsWithErrors[index].X = xValue;
             }
         }
 
@@ -662,7 +665,10 @@ namespace Arction.WinForms.Charting.SeriesXY
             }
             lock (m_movingWindowLockPoint)
             {
-                m_points[index].Y = yValue;
+                if (m_pointsType == PointsType.Points)
+                    m_points[index].Y = yValue;
+                else
+                    m_pointsWithErrors[index].Y = yValue;
             }
         }
         #endregion
@@ -3042,9 +3048,9 @@ namespace Arction.WinForms.Charting.SeriesXY
                 {
 
                     String[] elements = line.Split(new Char[] { cSeparator });
-                    // Error point rows need exactly three fields. Only X and Y are read into the
-                    // point.
-                    if (elements.Length != 3)
+                    // Error point rows need three or six fields. With three only X and Y are
+                    // read; with six, as SaveToCSV writes them, the error values are read too.
+                    if (elements.Length != 3 && elements.Length != 6)
                     {
                         return false;
                     }
@@ -3052,6 +3058,13 @@ namespace Arction.WinForms.Charting.SeriesXY
                         SeriesErrorPoint _pnt = new SeriesErrorPoint();
                         _pnt.X = ChartTools.GetDoubleValueFromCSV(elements[0]);
                         _pnt.Y = ChartTools.GetDoubleValueFromCSV(elements[1]);
+                        if (elements.Length == 6)
+                        {
+                            _pnt.ErrorXMinus = ChartTools.GetDoubleValueFromCSV(elements[2]);
+                            _pnt.ErrorXPlus = ChartTools.GetDoubleValueFromCSV(elements[3]);
+                            _pnt.ErrorYMinus = ChartTools.GetDoubleValueFromCSV(elements[4]);
+                            _pnt.ErrorYPlus = ChartTools.GetDoubleValueFromCSV(elements[5]);
+                        }
                         lsPointsWithErrors.Add(_pnt);
 
                     return true;
