@@ -543,9 +543,9 @@ namespace Arction.WinForms.Charting.SeriesXY
 		/// <returns>True if not same, false if same.</returns>
 		private bool CompareSteps(ValueRangePalette cmp)
 		{
-			// Returns true, meaning the steps differ, whenever either list is null; steps are
-			// compared by reference.
-			if (cmp.m_listSteps != null && m_palette.m_listSteps != null)
+			// Returns true, meaning the steps differ, whenever cmp or either list is null; steps
+			// are compared by reference.
+			if (cmp != null && cmp.m_listSteps != null && m_palette.m_listSteps != null)
 			{
 				if (this.m_palette.m_listSteps.Count == cmp.m_listSteps.Count)
 				{
@@ -1528,7 +1528,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 				// On a reversed axis pixel X falls as the index rises, so the comparison is
 				// flipped. The loop keeps the last point whose X is at or before pixelX in axis
 				// order, or index 0 if none is.
-				bool moveLow = reversed ? points[middle].mrevn < pixelX : !(pixelX < points[middle].mrevn);
+				bool moveLow = reversed ? pixelX <= points[middle].mrevn : !(pixelX < points[middle].mrevn);
 				if (moveLow)
 					low = middle;
 				else
