@@ -425,7 +425,7 @@ namespace Arction.WinForms.Charting.SeriesXY
             xMax = 0;
             yMin = 0;
             yMax = 0;
-            int pointCount = m_aPoints.Length;
+            int pointCount = (m_aPoints == null) ? 0 : m_aPoints.Length;
             // For an empty point array all outputs are zero and false is returned.
             if (pointCount < 1) return false;
 
@@ -1105,7 +1105,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
             // With no point inside the view, dMin stays double.MaxValue and dMax double.MinValue,
             // yet true is still returned.
-            int iPointsCount = m_aPoints.Length;
+            int iPointsCount = (m_aPoints == null) ? 0 : m_aPoints.Length;
             dMin = double.MaxValue;
             dMax = double.MinValue;
 
