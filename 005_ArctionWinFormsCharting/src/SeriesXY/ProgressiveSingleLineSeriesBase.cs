@@ -245,7 +245,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                         {
                             // Test that point is inside of this data range X-axis-wise - basically no need to handle BEGIN/END within one dataset!
                             // Comparing min and max range of dataset is faster than comparing points one-by-one.
-                            if ( !( xParam < data.m_Min ) && !( data.m_Max < xParam ) )
+                            if ( data != null && !( xParam < data.m_Min ) && !( data.m_Max < xParam ) )
                             {
                                 // Solve result from this data
                                 LineSeriesCoordinateSolveResult resFromData = SolveYCoordAtXCoordFromCoordinateData( xParam, data.m_arrData );
