@@ -610,16 +610,18 @@ namespace Arction.WinForms.Charting.SeriesXY
 					wr.WriteLine("\"Timestamp\"" + sasep.ToString() + "\"Value\"");
 					string fmt = "{0}" + sasep.ToString() + "{1}";
 					double t;
-					int i = 0, j = 0;
+					int i = baseSampleInternalIndex, j = 0;
 					for (int n = 0; n < pointCount; n++) {
 						t = m_dFirstSampleTimeStamp + (n) / m_dSamplingFrequency;
 						string v = string.Format(fmt, ChartTools.DoubleToString(t, sdsep), ChartTools.FloatToString(data[i][j], sdsep));
 						++j;
-						// The writer walks blocks in stored order from block 0 and moves on when a
-						// block's length is used up.
+						// The writer walks blocks in stored order from the first live block and moves
+						// on when a block's length is used up, wrapping around the ring.
 						if (data[i].Length <= j) {
 							j = 0;
 							++i;
+							if (blockCount <= i)
+								i = 0;
 						}
 						wr.WriteLine(v);
 					}
