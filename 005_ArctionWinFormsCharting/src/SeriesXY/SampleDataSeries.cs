@@ -441,11 +441,13 @@ namespace Arction.WinForms.Charting.SeriesXY
          float fThickness = (float)lineThickness;
 
          // data values
-         double[] aSamplesDouble = m_aSamplesDouble;
-         float[] aSamplesSingle = m_aSamplesSingle;
+         double[] aSamplesDouble;
+         float[] aSamplesSingle;
 
          lock (m_oSamplesSync)
          {
+            aSamplesDouble = m_aSamplesDouble;
+            aSamplesSingle = m_aSamplesSingle;
             double xStart = Math.Max(xMin, xAxisMinCoord);
 
             // If the whole series ends before the visible start, the method returns no table at
@@ -983,11 +985,13 @@ namespace Arction.WinForms.Charting.SeriesXY
          if (m_axisX == null || m_iSamplesCount < 1)
             return solveRes;
 
-         double[] aSamplesDouble = m_aSamplesDouble;
-         float[] aSamplesSingle = m_aSamplesSingle;
+         double[] aSamplesDouble;
+         float[] aSamplesSingle;
 
          lock (m_oSamplesSync)
          {
+            aSamplesDouble = m_aSamplesDouble;
+            aSamplesSingle = m_aSamplesSingle;
             // solve sample index in floating point
             double fSampleIndex = (x - m_dFirstSampleTimeStamp) * m_dSamplingFrequency;
             // truncate sample index
@@ -1977,9 +1981,15 @@ namespace Arction.WinForms.Charting.SeriesXY
          }
          set
          {
-            // Changing the format does not convert the existing samples. Data in the other array
-            // stays as it was.
-            m_enumSampleFormat = value;
+            // Changing the format does not convert the existing samples, so a different format
+            // restarts the sample count at zero.
+            lock (m_oSamplesSync)
+            {
+               if (m_enumSampleFormat != value)
+                  m_iSamplesCount = 0;
+               m_enumSampleFormat = value;
+               m_stat.PointCount = m_iSamplesCount;
+            }
             PerformAxisAutoScroll(this, this, 32u, "");
          }
       }
