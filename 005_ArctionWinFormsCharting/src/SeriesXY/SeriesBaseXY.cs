@@ -1309,7 +1309,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                         {
                             if (ClipDirection.X == clipAreaSorter[index].ClipDirection)
                             {
-                                end = clipAreaSorter[index].End;
+                                end = Math.Max(end, clipAreaSorter[index].End);
                             }
                             ++index;
                         }
@@ -1347,7 +1347,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                         {
                             if (ClipDirection.Y == clipAreaSorter[index].ClipDirection)
                             {
-                                end = clipAreaSorter[index].End;
+                                end = Math.Max(end, clipAreaSorter[index].End);
                             }
                             ++index;
                         }
@@ -1641,14 +1641,13 @@ namespace Arction.WinForms.Charting.SeriesXY
 
                     if (valueDifIsNaN)
                     {
-                        // A NaN candidate pushes low down and high up to the nearest valid values.
-                        // The loop conditions test the value before the index, so GetValue is
-                        // called with the index that is about to be checked.
-                        while (ChartTools.IsNaN(data.GetValue(low)) && 0 <= low)
+                        // A NaN candidate pushes low down and high up to the nearest valid values,
+                        // stopping at the first and last index.
+                        while (0 < low && ChartTools.IsNaN(data.GetValue(low)))
                         {
                             low--;
                         }
-                        while (ChartTools.IsNaN(data.GetValue(high)) && high < length)
+                        while (high < length - 1 && ChartTools.IsNaN(data.GetValue(high)))
                         {
                             high++;
                         }
@@ -1884,8 +1883,8 @@ namespace Arction.WinForms.Charting.SeriesXY
                         float pnt2_pntc = MathRoutines.DistanceBetweenPoints(decimated_pnt2, point_c);
 
                         float distFromBeginningToIntercept = pnt1_pntc + pnt2_pntc;
-                        // Distance from pnt2 to point c, as part of full line length.
-                        m_p_between_lineEnds = pnt2_pntc / distFromBeginningToIntercept;
+                        // Distance from pnt1 to point c, as part of full line length.
+                        m_p_between_lineEnds = pnt1_pntc / distFromBeginningToIntercept;
                     }
                 }
             }
