@@ -495,6 +495,12 @@ namespace Arction.WinForms.Charting.SeriesXY
             
             lock(m_dataLock)
             {
+                if(m_aDataPoints == null || m_aXValues == null)
+                {
+                    m_aDataPoints = new StockSeriesData[0];
+                    m_aXValues = new double[0];
+                }
+
                 if(m_iPointCount + points.Length > m_aDataPoints.Length)
                 {//resize buffer if needed
 
@@ -975,10 +981,20 @@ namespace Arction.WinForms.Charting.SeriesXY
                             ctr2->Range = new RendD.RectangleRD(xCoordFloat - halfitemwidth, ctopR, m_iItemWidth, cbottomR - ctopR);
                             float ctopL = m_lastCoordinates.Low.Y;
                             float cbottomL = m_lastCoordinates.High.Y;
-                            if(yLow < ctopL)
-                                ctopL = yLow;
-                            if(cbottomL < yHigh)
-                                cbottomL = yHigh;
+                            if(yAxisIsReversed)
+                            {
+                                if(yLow < ctopL)
+                                    ctopL = yLow;
+                                if(cbottomL < yHigh)
+                                    cbottomL = yHigh;
+                            }
+                            else
+                            {
+                                if(ctopL < yLow)
+                                    ctopL = yLow;
+                                if(yHigh < cbottomL)
+                                    cbottomL = yHigh;
+                            }
                             ctr2->Low = new RendD.PointFloat(xCoordFloat, ctopL);
                             ctr2->High = new RendD.PointFloat(xCoordFloat, cbottomL);
                             ctr2->Transaction = dataDraw.Transaction;
@@ -1148,7 +1164,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                             break;
                         }
                     }
-                    if(iSegment < 0)
+                    if(iSegment < 0 || m_listSegmentCoordinates.Count <= iSegment)
                         return new LineSeriesCoordinateSolveResult();
                
                     //Solve item coordinates from segment
@@ -2115,7 +2131,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
             int start = XValueToIndex(xRangeMin, 0);
             if(start < 0)
-                start = 0;
+                start = (m_iPointCount > 0 && m_aXValues[m_iPointCount - 1] < xRangeMin) ? m_iPointCount : 0;
 
             double localYMin = double.MaxValue;
             double localYMax = double.MinValue;
