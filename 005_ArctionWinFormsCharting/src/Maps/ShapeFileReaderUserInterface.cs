@@ -87,9 +87,9 @@ namespace Arction.WinForms.Charting.Maps
 				this.comboBoxEncoding.Items.Add(Configuration.Get(11335));
 				this.comboBoxEncoding.Items.Add(Configuration.Get(11388));
 				this.comboBoxEncoding.Items.Add(Configuration.Get(11378));
-				// Index 0 throws if the header item list is empty, which happens when there are no
-				// records or no titles.
-				this.comboBoxHeaderItem.SelectedIndex = 0;
+				// The header item list is empty when there are no records or no titles, so no
+				// index is selected then.
+				if (0 < this.comboBoxHeaderItem.Items.Count) this.comboBoxHeaderItem.SelectedIndex = 0;
 				// Setting the index raises OnChangeEncoding, which reads the header file again
 				// with the chosen encoding.
 				this.comboBoxEncoding.SelectedIndex = 0;
