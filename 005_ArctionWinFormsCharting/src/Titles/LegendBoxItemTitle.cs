@@ -127,14 +127,14 @@ namespace Arction.WinForms.Charting.Titles{
             set
             {
                 // The old font is disposed unless the same instance is assigned again; a null
-                // value throws at GetSharedFont below.
+                // value has no shared font, so the default font is used.
                 if (m_fontRef != null && (object)m_fontRef != (object)value)
                 {
                     m_fontRef.Dispose();
                 }
 
                 m_fontRef = value;
-                m_sharedFont = m_fontRef.GetSharedFont();
+                m_sharedFont = (m_fontRef != null) ? m_fontRef.GetSharedFont() : null;
                 // Falls back to the default font when the given font has no shared form; note that
                 // CreateFont also replaces m_fontRef.
                 if (m_sharedFont == null)
@@ -208,13 +208,27 @@ namespace Arction.WinForms.Charting.Titles{
                 Construct();
                 bRes = true;
             }
+            else if (m_title == null)
+            {
+                // After deserialization the font is restored but the inner title is not.
+                m_title = new BorderedFilledTitle(this);
+                m_title.m_strTitleText = m_strTitleText;
+                m_title.m_sharedFont = m_sharedFont;
+                if (m_title.m_fontRef != null)
+                {
+                    m_title.m_fontRef.Dispose();
+                }
+                m_title.m_fontRef = m_sharedFont.GetUIFont(m_title);
+                ChartTools.SetColorRD(ref m_title.m_colorRD, m_colorRD, ref m_title.m_colorUI);
+                bRes = true;
+            }
 
             return bRes;
         }
 
         /// <summary>
         /// Restores the render colour and shared font from the serialized fields; m_title stays
-        /// null until SetOwner calls Construct.
+        /// null until SetOwner rebuilds it.
         /// </summary>
         [System.Runtime.Serialization.OnDeserialized()]
         protected void OnDeserialized(StreamingContext context)
