@@ -227,10 +227,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 			if (me.m_fontCategoryRef == value && value != null)
 				return;
 			me.m_fontCategoryRef = value;
-			// GetSharedFont is called on the new value before any null test, so a null
-			// CategoryFont depends on that call's own null handling; a null result falls back to
-			// the built-in category font, otherwise the wrapper is bound to this legend box.
-			me.m_fontCategory = me.m_fontCategoryRef.GetSharedFont();
+			// A null CategoryFont has no shared font; a null result falls back to the built-in
+			// category font, otherwise the wrapper is bound to this legend box.
+			me.m_fontCategory = (value != null) ? me.m_fontCategoryRef.GetSharedFont() : null;
 			if (me.m_fontCategory == null)
 				me.SetDefaultCategoryFont();
 			else
