@@ -280,8 +280,8 @@ namespace Arction.Wpf.ChartingMVVM
                             dist = _GridSpacing / _GridLimitPerAxis * 0.5 - _OffsetLimit;
                         RD.PointFloat curr = ExtensionsClass.ToRenderingPoint(grl.CoordToValue(intsec.Value));
 
-                        // The first crossing line far enough from its neighbour is where the new
-                        // line attaches.
+                        // The walk stops at the first crossing line that lies closer than dist
+                        // to the last line; the new line attaches there.
                         if (prev.DistanceTo(curr) < dist)
                             break;
                     }
