@@ -119,7 +119,7 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
         // Called by initialize method.
         void InitDependencyProperties()
         {
-            this.SetCurrentValue(ShowSmithAxisIndicatorProperty, m_bShowColorIndicator);
+            this.SetCurrentValue(ShowSmithAxisIndicatorProperty, m_bShowSmithAxisIndicator);
             
 
             this.SetCurrentValue(DataCursor.ShowResultTableProperty, m_bShowResultTable);
@@ -439,10 +439,11 @@ namespace Arction.Wpf.ChartingMVVM.DataCursor
                 (ColorRD)System.Windows.Media.Color.FromArgb(255, 255, 255, 255),
                 labelArea,
                 dPointSize,
-                out m_ImiginaryDiam_Line,
+                out DrawData diamLabelLine,
                 out staticLabelimg,
                 ref dRotationAngleimg,
                 out pfBottomLineTranslate);
+            ExtensionsClass.DisposeDrawData(diamLabelLine);
         }
         #region Measure
         /// <summary>

@@ -233,12 +233,12 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
     }
 
     // When no point falls in the range, or every Y in it is zero with ignoreZeros set, the outputs
-    // stay at double.MaxValue and double.MinValue while the method still returns true.
+    // stay at double.MaxValue and double.MinValue and the method returns false.
     double dYMin = double.MaxValue;
     double dYMax = double.MinValue;
 
-    int currentBlockIndex = 0;
-    int bpc = 0;
+    int currentBlockIndex = m_iBlockFirst;
+    int bpc = m_aBlockPointCount[currentBlockIndex];
 
     // This is a full linear scan over every point, because free-form X values need not be sorted.
     for (int i = 0; i < m_iPointCount; i++)
@@ -267,7 +267,7 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
 
     yMin = dYMin;
     yMax = dYMax;
-    return true;
+    return dYMin <= dYMax;
   }
 
   /// <summary>
@@ -962,7 +962,7 @@ public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShift
     if (dataCursor.m_bSnapToNearestDataPoint)
     {
       int blockIndex = this.m_iBlockFirst;
-      int blockPointCount = m_aBlockPointCount[0];
+      int blockPointCount = m_aBlockPointCount[blockIndex];
 
       // No upper bound is needed, because GetPoint returns false once the index reaches the point
       // count.
