@@ -143,6 +143,16 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 		{
 			CreateFont();
 			m_colorUI = m_color.FromArgb();
+			CreateInnerTitle();
+
+			SetCurrentValue(ColorProperty, m_colorUI);
+		}
+
+		/// <summary>
+		/// The inner title does the drawing and shares this item's text, font and colour.
+		/// </summary>
+		private void CreateInnerTitle()
+		{
 			m_titleInt = new BorderedFilledTitle(this);
 			m_titleInt.m_strTitleText = m_strTitleText;
 			m_titleInt.m_font = m_font;
@@ -150,8 +160,6 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 				m_titleInt.m_fontRef.Dispose();
 			m_titleInt.m_fontRef = m_font.GetGraphicsResource(m_titleInt);
 			ChartTools.FromArgbReplace(ref m_titleInt.m_color, m_color, ref m_titleInt.m_colorUI);
-
-			SetCurrentValue(ColorProperty, m_colorUI);
 		}
 
 		/// <summary>
@@ -191,13 +199,7 @@ namespace Arction.Wpf.ChartingMVVM.Titles
 			}
 			else if (m_titleInt == null)
 			{
-				m_titleInt = new BorderedFilledTitle(this);
-				m_titleInt.m_strTitleText = m_strTitleText;
-				m_titleInt.m_font = m_font;
-				if (m_titleInt.m_fontRef != null)
-					m_titleInt.m_fontRef.Dispose();
-				m_titleInt.m_fontRef = m_font.GetGraphicsResource(m_titleInt);
-				ChartTools.FromArgbReplace(ref m_titleInt.m_color, m_color, ref m_titleInt.m_colorUI);
+				CreateInnerTitle();
 				changed = true;
 			}
 

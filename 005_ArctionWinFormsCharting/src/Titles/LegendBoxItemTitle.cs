@@ -88,6 +88,14 @@ namespace Arction.WinForms.Charting.Titles{
             m_colorUI = m_colorRD.GetUIColor();
             // The inner BorderedFilledTitle does the drawing; this node mirrors text, font and
             // colour into it.
+            CreateInnerTitle();
+        }
+
+        /// <summary>
+        /// Makes the inner title from this node's text, font and colour.
+        /// </summary>
+        private void CreateInnerTitle()
+        {
             m_title = new BorderedFilledTitle(this);
             m_title.m_strTitleText = m_strTitleText;
             m_title.m_sharedFont = m_sharedFont;
@@ -211,15 +219,7 @@ namespace Arction.WinForms.Charting.Titles{
             else if (m_title == null)
             {
                 // After deserialization the font is restored but the inner title is not.
-                m_title = new BorderedFilledTitle(this);
-                m_title.m_strTitleText = m_strTitleText;
-                m_title.m_sharedFont = m_sharedFont;
-                if (m_title.m_fontRef != null)
-                {
-                    m_title.m_fontRef.Dispose();
-                }
-                m_title.m_fontRef = m_sharedFont.GetUIFont(m_title);
-                ChartTools.SetColorRD(ref m_title.m_colorRD, m_colorRD, ref m_title.m_colorUI);
+                CreateInnerTitle();
                 bRes = true;
             }
 
