@@ -236,9 +236,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
     }
     internal void SetAmbientColor(Color color)
     {
-      m_emissiveColorUI = color;
-      this.SetCurrentValue(EmissiveColorProperty, m_emissiveColorUI);
-      m_material.m_emissiveColor = color.ToColorRD();
+      m_ambientColorUI = color;
+      this.SetCurrentValue(AmbientColorProperty, m_ambientColorUI);
+      m_material.m_ambientColor = color.ToColorRD();
     }
 
     internal void SetDiffuseColor(Color color)
