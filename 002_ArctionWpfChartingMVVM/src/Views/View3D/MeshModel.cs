@@ -68,15 +68,18 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
         private void m_onXAxisBindingChanged(Axis3DBinding newValue)
         {
             m_xAxisBinding = newValue;
-            // Assumes the parent is a View3D; with no parent viewport is null and this throws.
+            // Axes are picked only when the parent is a View3D; otherwise m_setParent picks them later.
             View3D viewport = m_parent as View3D;
-            if (m_xAxisBinding == Axis3DBinding.Primary)
+            if (viewport != null)
             {
-                m_XAxis = viewport.m_XAxisPrimary3D;
-            }
-            else
-            {
-                m_XAxis = viewport.m_XAxisSecondary3D;
+                if (m_xAxisBinding == Axis3DBinding.Primary)
+                {
+                    m_XAxis = viewport.m_XAxisPrimary3D;
+                }
+                else
+                {
+                    m_XAxis = viewport.m_XAxisSecondary3D;
+                }
             }
 
             PropertyHasChanged(this, this, 96, "");
@@ -86,13 +89,16 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
         {
             m_yAxisBinding = newValue;
             View3D viewport = m_parent as View3D;
-            if (m_yAxisBinding == Axis3DBinding.Primary)
+            if (viewport != null)
             {
-                m_YAxis = viewport.m_YAxisPrimary3D;
-            }
-            else
-            {
-                m_YAxis = viewport.m_YAxisSecondary3D;
+                if (m_yAxisBinding == Axis3DBinding.Primary)
+                {
+                    m_YAxis = viewport.m_YAxisPrimary3D;
+                }
+                else
+                {
+                    m_YAxis = viewport.m_YAxisSecondary3D;
+                }
             }
 
             PropertyHasChanged(this, this, 4192, "");
@@ -102,13 +108,16 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
         {
             m_zAxisBinding = newValue;
             View3D viewport = m_parent as View3D;
-            if (m_zAxisBinding == Axis3DBinding.Primary)
+            if (viewport != null)
             {
-                m_ZAxis = viewport.m_ZAxisPrimary3D;
-            }
-            else
-            {
-                m_ZAxis = viewport.m_ZAxisSecondary3D;
+                if (m_zAxisBinding == Axis3DBinding.Primary)
+                {
+                    m_ZAxis = viewport.m_ZAxisPrimary3D;
+                }
+                else
+                {
+                    m_ZAxis = viewport.m_ZAxisSecondary3D;
+                }
             }
 
             PropertyHasChanged(this, this, 96, "");
@@ -1445,10 +1454,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             imWorldMatrix.Invert();
 
             var pointer3D = new B.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
-            // The direction goes through TransformCoordinate like a point, so it picks up the
-            // inverse translation too. The hit test therefore receives whatever direction this
-            // gives.
-            B.Vector3.TransformCoordinate(ref pointer3D, ref imWorldMatrix, out pointer3D);
+            // The direction goes through TransformNormal, so only the inverse rotation and scale
+            // apply to it, not the translation.
+            B.Vector3.TransformNormal(ref pointer3D, ref imWorldMatrix, out pointer3D);
 
             var origin = new B.Vector3(ray.Position.X, ray.Position.Y, ray.Position.Z);
             B.Vector3.TransformCoordinate(ref origin, ref imWorldMatrix, out origin);
@@ -1723,7 +1731,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             p.m_onModelFileChanged(newValue);
             // Setting ModelFile loads the file at once; a missing file throws from the FileStream
             // constructor inside the property callback.
-            p.LoadFromFile(p.m_strModelFileName);
+            if (!string.IsNullOrEmpty(p.m_strModelFileName))
+            {
+                p.LoadFromFile(p.m_strModelFileName);
+            }
         }
 
         internal static void m_DP_onvisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
