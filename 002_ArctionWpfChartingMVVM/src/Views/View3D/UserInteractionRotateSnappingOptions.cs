@@ -94,8 +94,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
 
 		protected const SnapAngles m_eDefaultEnabledVertAngles = SnapAngles.a0;
 		/// <summary>
-		/// The default holds a0, but the SnapToVertAngle0 dependency property defaults to false, so
-		/// the getter and the property value can differ until the property is set.
+		/// The default holds a0, matching the SnapToVertAngle0 dependency property default of true.
 		/// </summary>
 		private SnapAngles m_eEnabledVertAngles = SnapAngles.a0;
 
@@ -197,7 +196,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
 			DependencyProperty.Register("SnapToVertAngle0",
 			typeof(System.Boolean),
 			typeof(UserInteractionRotateSnappingOptions),
-			new PropertyMetadata(false, OnPropertyChanged_SnapToVertAngle));
+			new PropertyMetadata(true, OnPropertyChanged_SnapToVertAngle));
 
 		public static readonly DependencyProperty SnapToVertAngle45Property =
 			DependencyProperty.Register("SnapToVertAngle45",
@@ -277,7 +276,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
 		/// can be also set via Xaml.
 		/// </summary>
 		[Description("Snap to vertical plane of angle 0.")]
-		[DefaultValue("fafalselse")]
+		[DefaultValue("True")]
 		public bool SnapToVertAngle0
 		{
 			// Reads the flag field instead of the dependency property value.
