@@ -75,8 +75,6 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             result.Concat((m_listSurfaceMeshSeries3D != null) ? m_listSurfaceMeshSeries3D.Cast<SurfaceMeshSeries3D>(m => m.Visible) : null);
             result.Concat(m_listWaterfallSeries3D);
             result.Concat(m_listPointLineSeries3D);
-            result.Concat((m_listSurfaceGridSeries3D != null) ? m_listSurfaceGridSeries3D.Cast<SurfaceGridSeries3D>(m => m.Visible) : null);
-            result.Concat((m_listSurfaceMeshSeries3D != null) ? m_listSurfaceMeshSeries3D.Cast<SurfaceMeshSeries3D>(m => m.Visible) : null);
             result.Concat(m_listBarSeries3D);
 
             return result;
