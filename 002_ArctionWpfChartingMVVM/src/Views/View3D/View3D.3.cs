@@ -380,6 +380,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
 			worker.m_left = rect.Left;
 			worker.m_top = rect.Top;
 
+			if (series.m_axisX3D == null || series.m_axisY3D == null || series.m_axisZ3D == null)
+				series.UpdateAxes();
+
 			worker.m_axisX3D = (Axes.AxisX3D)series.m_axisX3D;
 			Axes.AxisY3D axisY3D = (Axes.AxisY3D)series.m_axisY3D;
 			worker.m_axisZ3D = (Axes.AxisZ3D)series.m_axisZ3D;
