@@ -40,7 +40,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
       bool viewHandled = base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 
       if (viewHandled)
-        return false;
+        return true;
 
       UserInteractiveObject deviceOnObj = null;
 
