@@ -943,7 +943,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
         [Description("Framebox that shows the graph area, in extension to walls.")]
         public FrameBox FrameBox
         {
-            get => m_frameBox;
+            get => (FrameBox)GetValue(View3D.FrameBoxProperty);
             set => base.SetValue(View3D.FrameBoxProperty, value);
         }
         #endregion
