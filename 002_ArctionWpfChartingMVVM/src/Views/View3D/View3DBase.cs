@@ -163,8 +163,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             this.m_materialSuperRed.m_specularColor = RenderingDefinitions.ColorRD.FromArgb(255, 255, 255, 255);
             this.m_materialSuperRed.m_fSpecularPower = 1.0f;
 
-            // This material is not allocated here; OnDeserialized allocates it before setting the
+            // This material is allocated here, as OnDeserialized does before setting the
             // same colour.
+            this.m_materialSuperWhite = new RenderingEngine.RenderingEngineBase.Material();
             this.m_materialSuperWhite.m_diffuseColor = RenderingDefinitions.ColorRD.White;
 
             //Set initial values.
@@ -415,7 +416,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             {
                 float fDeviceAspect = 1.0f;
                 if ((this.m_lightningChart != null) && (this.m_lightningChart.m_iChartHeight > 0))
-                    fDeviceAspect = this.m_lightningChart.m_iChartWidth / this.m_lightningChart.m_iChartHeight;
+                    fDeviceAspect = (float)this.m_lightningChart.m_iChartWidth / this.m_lightningChart.m_iChartHeight;
                 float fViewXYPortAspect = 1.0f;
                 if (this.m_rectCameraViewport.Height > 0.0f)
                     fViewXYPortAspect = this.m_rectCameraViewport.Width / this.m_rectCameraViewport.Height;
