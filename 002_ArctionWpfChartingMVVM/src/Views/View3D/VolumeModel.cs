@@ -258,14 +258,13 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
         {
             m_xAxisBinding = value;
 
-            // The owner is cast without a null check. With no View3D owner, this line throws a
-            // NullReferenceException.
+            // With no View3D owner yet, the axis stays unresolved until SetOwner resolves it.
             View3D chart = this.m_Owner as View3D;
-            if (m_xAxisBinding == Axis3DBinding.Primary)
+            if (chart != null && m_xAxisBinding == Axis3DBinding.Primary)
             {
                 m_xAxis = chart.m_XAxisPrimary3D;
             }
-            else
+            else if (chart != null)
             {
                 m_xAxis = chart.m_XAxisSecondary3D;
             }
@@ -284,11 +283,11 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             m_yAxisBinding = value;
 
             View3D chart = this.m_Owner as View3D;
-            if (m_yAxisBinding == Axis3DBinding.Primary)
+            if (chart != null && m_yAxisBinding == Axis3DBinding.Primary)
             {
                 m_yAxis = chart.m_YAxisPrimary3D;
             }
-            else
+            else if (chart != null)
             {
                 m_yAxis = chart.m_YAxisSecondary3D;
             }
@@ -305,11 +304,11 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             m_zAxisBinding = value;
 
             View3D chart = this.m_Owner as View3D;
-            if (m_zAxisBinding == Axis3DBinding.Primary)
+            if (chart != null && m_zAxisBinding == Axis3DBinding.Primary)
             {
                 m_zAxis = chart.m_ZAxisPrimary3D;
             }
-            else
+            else if (chart != null)
             {
                 m_zAxis = chart.m_ZAxisSecondary3D;
             }
@@ -442,18 +441,20 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             }
             catch (OutOfMemoryException ex)
             {
-                // These catches use m_Chart without a null check. With no chart set, the report
-                // itself throws a NullReferenceException. Other exceptions, including the
+                // With no chart set, these catches report nothing. Other exceptions, including the
                 // ArgumentException from LoadFromBytes, are not caught here and reach the caller.
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "Not enough memory to process file", "", false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "Not enough memory to process file", "", false, ex);
             }
             catch (FileNotFoundException ex)
             {
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File was not found!", "", false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File was not found!", "", false, ex);
             }
             catch (DirectoryNotFoundException ex)
             {
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File was not found!", "", false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File was not found!", "", false, ex);
             }
         }
 
@@ -492,19 +493,23 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             }
             catch (OutOfMemoryException ex)
             {
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "Not enough memory to process files", ex.StackTrace, false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, "Not enough memory to process files", ex.StackTrace, false, ex);
             }
             catch (FileNotFoundException ex)
             {
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File is not found!", ex.StackTrace, false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File is not found!", ex.StackTrace, false, ex);
             }
             catch (DirectoryNotFoundException ex)
             {
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File is not found!", ex.StackTrace, false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File is not found!", ex.StackTrace, false, ex);
             }
             catch (Exception ex)
             {
-                m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, ex.Message, ex.StackTrace, false, ex);
+                if (m_Chart != null)
+                    m_Chart.ReportMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this, ex.Message, ex.StackTrace, false, ex);
             }
         }
 
@@ -826,10 +831,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                                 m_imgOutOfDate = false;
                             }
 
-                            // This also runs after an oversize rejection. CreateVolume is then
-                            // called with the oversize data, and any exception it throws is
-                            // reported by the catch below.
-                            if (m_volumeData == null)
+                            // After an oversize rejection, no volume is created here, and the
+                            // check below returns.
+                            if (m_volumeData == null && m_Chart.m_rd.MaxTextureSize() >= m_width && m_Chart.m_rd.MaxTextureSize() >= m_height)
                             {
                                 this.m_volumeData = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                             }
@@ -981,9 +985,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             invMat.Invert();
 
             SharpDX.Vector3 rayDir = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
-            // TransformCoordinate applies the translation to the direction as well. The direction
-            // passed on is therefore the transformed point, not a pure direction vector.
-            Vector3.TransformCoordinate(ref rayDir, ref invMat, out rayDir);
+            // TransformNormal ignores the translation, so the direction stays a pure direction
+            // vector.
+            Vector3.TransformNormal(ref rayDir, ref invMat, out rayDir);
             SharpDX.Vector3 rayPos = new SharpDX.Vector3(ray.Position.X, ray.Position.Y, ray.Position.Z);
             Vector3.TransformCoordinate(ref rayPos, ref invMat, out rayPos);
             SharpDX.Ray rayInVolumeSpace = new SharpDX.Ray(rayPos, rayDir);
