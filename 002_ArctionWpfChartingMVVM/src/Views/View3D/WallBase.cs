@@ -795,7 +795,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                     if (axisLstSorted[j].m_bVisible)
                     {
                         double dValue = axisLstSorted[j].m_dValue;
-                        if (axis.m_dMinimum <= dValue && dValue <= axis.m_dMaximum)
+                        if ((axisLstSorted[j].m_style == CustomTickStyle.None
+                            || axisLstSorted[j].m_style == CustomTickStyle.Grid)
+                            && axis.m_dMinimum <= dValue && dValue <= axis.m_dMaximum)
                         {
                             aNew[k++] = axisLstSorted[j].xmhzk;
                             // The second end point of the line is given the same colour as the
@@ -1653,10 +1655,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             SharpDX.Vector3 leftBottomVect;
             SharpDX.Vector3 rightBottomVect;
             
-            // Only the Right wall flips the normal to +X. All other walls that use this method get
+            // Only the Left wall flips the normal to +X. All other walls that use this method get
             // -X.
             var backSign = -1;
-            if (this.m_wallType == WallType.Right)
+            if (this.m_wallType == WallType.Left)
             {
                 backSign = 1;
             }
