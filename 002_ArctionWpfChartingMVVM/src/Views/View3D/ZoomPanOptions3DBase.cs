@@ -147,7 +147,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
       set { this.SetValue( RotationSensitivityProperty, value ); }
     }
     // Using a DependencyProperty as the backing store for RotationSensitivity.  This enables animation, styling, binding, etc...
-    public static readonly DependencyProperty RotationSensitivityProperty = ChartNode.CreateDependencyProperty<double, ZoomPanOptions3DBase>( "Rotation3DSensitivity", 1, RotationSensitivity_Changed, RotationSensitivity_Coerce, null );
+    public static readonly DependencyProperty RotationSensitivityProperty = ChartNode.CreateDependencyProperty<double, ZoomPanOptions3DBase>( "RotationSensitivity", 1, RotationSensitivity_Changed, RotationSensitivity_Coerce, null );
     internal double m_dRotationSensitivity = 1;
     internal static void RotationSensitivity_Changed( DependencyObject sender, DependencyPropertyChangedEventArgs e )
     {
@@ -179,7 +179,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
       set { this.SetValue( WheelZoomFactorProperty, value ); }
     }
     // Using a DependencyProperty as the backing store for WheelZoomFactor.  This enables animation, styling, binding, etc...
-    public static readonly DependencyProperty WheelZoomFactorProperty = ChartNode.CreateDependencyProperty<double, ZoomPanOptions3DBase>( "ZoomFactor", 1.1, ZoomFactor_Changed, ZoomFactor_Coerce, null );
+    public static readonly DependencyProperty WheelZoomFactorProperty = ChartNode.CreateDependencyProperty<double, ZoomPanOptions3DBase>( "WheelZoomFactor", 1.1, ZoomFactor_Changed, ZoomFactor_Coerce, null );
     internal double m_dZoomFactor = 1.1;
     internal static void ZoomFactor_Changed( DependencyObject sender, DependencyPropertyChangedEventArgs e )
     {
