@@ -99,19 +99,17 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewPie3D
         }
 
         /// <summary>
-        /// Serialization does not store the material struct, so it is rebuilt here. This resets
-        /// every color and the power to the construction defaults, not to the values that were
-        /// serialized.
+        /// Serialization does not store the material struct, so it is rebuilt here from the
+        /// restored cached colors and power.
         /// </summary>
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
             material.m_diffuseColor = ColorRD.White;
 
-            material.m_ambientColor = m_ambientColor = ColorRD.Black;
-            material.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-            material.m_specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5.0;
+            material.m_ambientColor = m_ambientColor;
+            material.m_emissiveColor = m_emissiveColor;
+            material.m_specularColor = m_specularColor;
             material.m_fSpecularPower = (float)m_power;
         }
 
