@@ -1768,9 +1768,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewPie3D {
 
             ViewPie3D source = sourceFreezable as ViewPie3D;
 
-            // The material is shared with the source by reference. The legend box and zoom options
-            // are cloned.
-            m_material = source.m_material;
+            // The material, legend box and zoom options are cloned.
+            if (source.m_material != null) {
+                m_material = (MaterialPie3D)source.m_material.Clone();
+            }
             m_bUserInteractiveDeviceOver = source.m_bUserInteractiveDeviceOver;
             m_listAnnotatationsOrderCountBeforeOnMouse = source.m_listAnnotatationsOrderCountBeforeOnMouse;
             m_iCountOfOnMouseMoveCoordOnSameLocation = source.m_iCountOfOnMouseMoveCoordOnSameLocation;
