@@ -663,7 +663,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewPolar
                     Sector sector = m_listSectors[i];
                     // Only sectors on the requested layer are tested: front sectors when front is
                     // true and behind sectors otherwise.
-                    if (sector.m_bIsBehind != !front && HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, sector))
+                    if (sector.m_bIsBehind != front && HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, sector))
                         return true;
                 }
             }
@@ -682,7 +682,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewPolar
                 {
                     Sector sector = m_listSectors[i];
                     // Button up and click select sectors with m_bIsBehind different from front,
-                    // the opposite of the test used for button down and move.
+                    // the same test used for button down and move.
                     if (sector.m_bIsBehind != front)
                         HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref interactedObjectFirst, ref bExit, sector);
                 }
