@@ -999,6 +999,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewSmith
                 NewAxis = new AxisSmith(view);
 
             view.m_Axis = NewAxis;
+            if (e.NewValue == null)
+                view.SetCurrentValue(AxisProperty, NewAxis);
             // Drawing data belonging to the new axis is released so it is rebuilt for this view.
             view.FreeNativeResources();
 
