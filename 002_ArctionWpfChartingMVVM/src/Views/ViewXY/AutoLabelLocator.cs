@@ -635,10 +635,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                             maxX_Locations[newLocationsCount] = locations[maxLocIndex];
                             maxX_WorldValueLocations[newLocationsCount] = worldValueLocations[maxLocIndex];
 
-                            // When only one slot is left to fill, the node stays linked. The ring
-                            // must not become empty, since nextIndex still has to point at a valid
-                            // candidate for slot 0.
-                            if (1 < newLocationsCount)
+                            // Every chosen node is unlinked. One fewer node is chosen than there
+                            // are candidates, so the ring never becomes empty and nextIndex can
+                            // still point at a valid candidate for slot 0.
+                            if (0 < newLocationsCount)
                             {
                                 Int32 nNextNode = nextNode[maxLocIndex];
                                 Int32 nPrevNode = prevNode[maxLocIndex];
