@@ -195,6 +195,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
             // the property callbacks that touch it would fail before that.
             m_updateTimer = new DispatcherTimer();
             m_updateTimer.Tick += OnTimerTick;
+            m_updateTimer.Interval = new TimeSpan(0, 0, 0, 0, (int)m_uiUpdateIntervalMs);
+            if (m_bEnabled)
+                m_updateTimer.Start();
         }
 
         #endregion
