@@ -799,7 +799,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                                     }
                                     else
                                     {
-                                        pls.m_iCursorTrackedMinIndex = -1;
+                                        pls.m_lDigitalCursorTrackedMinIndex = -1;
                                     }
                                 }
                             }
@@ -874,15 +874,15 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                             dWantedXValue = dcoordNext;
                         }
 
-                        // The flag is set before the call even though SetValueAtXAxis clears it at
-                        // the start, so code running during the call sees the snap request.
-                        m_bDoSnappingOnUpdate = true;
+                        // The flag is set after the call, because SetValueAtXAxis clears it at
+                        // the start, so the snap request stays pending for the next update.
                         SetValueAtXAxis(dWantedXValue);
+                        m_bDoSnappingOnUpdate = true;
                     }
                     else
                     {
-                        m_bDoSnappingOnUpdate = true;
                         SetValueAtXAxis(dcoordNext);
+                        m_bDoSnappingOnUpdate = true;
                         // Checked after the set, this is usually false. It is true only when the
                         // set did not reach the axis value.
                         bNeedNotify = (dcoordNext != m_dXValue);
