@@ -311,6 +311,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
             if (this.m_offset != null) bModified |= this.m_offset.yspxo (this);
 			else this.InitOffset ();
 
+			if (this.m_preferredSize != null) bModified |= this.m_preferredSize.yspxo (this);
+			else this.InitPreferredSize ();
+
 
 			return bModified;
 		}
