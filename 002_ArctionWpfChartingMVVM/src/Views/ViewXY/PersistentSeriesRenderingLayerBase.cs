@@ -102,7 +102,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
         /// Anti-aliasing property.
         /// </summary>
         public static readonly DependencyProperty AntiAliasingProperty =
-            DependencyProperty.Register(StringTable.Get(11956), typeof(bool), typeof(PersistentSeriesRenderingLayerBase), new PropertyMetadata(true, OnAntiAliasingPropertyChanged));
+            DependencyProperty.Register(StringTable.Get(11956), typeof(bool), typeof(PersistentSeriesRenderingLayerBase), new PropertyMetadata(false, OnAntiAliasingPropertyChanged));
         #endregion
 
         /// <summary>
@@ -238,6 +238,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 
 
 			PersistentRenderingResult result = PersistentRenderingResult.Ok;
+			bool synchronizationPrepared = false;
             try
             {
                 if (ownerView != null && ownerView.valueSynchronizationDataStorage != null)
@@ -273,6 +274,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 
 
                     ownerView.chartView.PrepareXAxisValueSynchronizedRendering(this);
+                    synchronizationPrepared = true;
 
                     List<PointLineSeriesBase> seriesBaseList = new List<PointLineSeriesBase>();
 
@@ -303,6 +305,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 
                     // Reset value synchronization to its previous settings
                     ownerView.chartView.RestoreXAxisValueSynchronization(this);
+                    synchronizationPrepared = false;
 
                     Render();
 
@@ -316,7 +319,14 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 
             }
             catch (Exception)
-            { }
+            {
+                if (synchronizationPrepared)
+                {
+                    // Reset value synchronization to its previous settings
+                    ownerView.chartView.RestoreXAxisValueSynchronization(this);
+                    Render();
+                }
+            }
 
             return PersistentRenderingResult.InvalidOwnerView;
         }
