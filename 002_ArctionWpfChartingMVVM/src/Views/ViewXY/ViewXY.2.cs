@@ -429,12 +429,20 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                 for (int i = annotationCount - 1; i >= 0; i--)
                 {
                     AnnotationXY annotation = m_chart.m_annotationsInDrawOrder[i];
-                    // Only annotations drawn in front of both series and axes take part. Their
-                    // state is not checked afterwards, so routing goes on even after one of them
-                    // reacts.
+                    // Only annotations drawn in front of both series and axes take part. The first
+                    // one that reacts is picked and ends routing.
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
                         annotation.ProcessDeviceEvent(eventArguments, eventType, DeviceEventKind.ButtonClicked, false, false, false);
+                        if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                        {
+                            m_pickInfo.m_pickedObject = annotation;
+                            if (annotation.m_bSelected)
+                            {
+                                DeselectOtherAnnotations(annotation);
+                            }
+                            return true;
+                        }
                     }
                 }
             }
