@@ -116,7 +116,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 			}
 
 			// get the axes for zooming and initialize their temporary zoom information
-			lzaxesY = new List<Axes.AxisY>(m_listYAxes.Count);
+			lzaxesY = new List<Axes.AxisY>(m_listYAxes != null ? m_listYAxes.Count : 0);
 
 
 			// The same rule applies to Y: an axis hit by the pinch is zoomed alone, otherwise all
@@ -215,7 +215,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 					// This walks the whole Y axis list rather than lzaxesY. Axes outside the
 					// pinched segment get their temporary range reset to the current range, so
 					// they report no change afterwards.
-					foreach (Axes.AxisY axisY in m_listYAxes)
+					foreach (Axes.AxisY axisY in m_listYAxes ?? new List<Axes.AxisY>())
 					{
 						if (!axisY.m_bZoomingEnabled)
 							continue;
@@ -298,7 +298,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 							InitTemporalZoomValues(ref start, ref end, lzaxesY);
 
 						float yStart = start.Y;
-						foreach (Axes.AxisY axisY in m_listYAxes)
+						foreach (Axes.AxisY axisY in m_listYAxes ?? new List<Axes.AxisY>())
 						{
 							if (!axisY.m_bZoomingEnabled)
 								continue;
@@ -335,7 +335,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 							InitTemporalZoomValues(ref start, ref end, lzaxesY);
 
 						float yStart = start.Y;
-						foreach (Axes.AxisY axisY in m_listYAxes)
+						foreach (Axes.AxisY axisY in m_listYAxes ?? new List<Axes.AxisY>())
 						{
 							if (!axisY.m_bZoomingEnabled)
 								continue;
@@ -522,10 +522,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 		/// <param name="byWheel">true if zoomed by mouse wheel</param>
 		private void InitAtEventRanges(List<Axes.AxisX> lzaxesX, List<Axes.AxisY> lzaxesY, bool toBeRedrawn, bool byWheel)
 		{
-			int countX = lzaxesX.Count;
-			// Both lists must be non-null here, and the only caller in this file passes null when
-			// an axis list is missing.
-			int countY = lzaxesY.Count;
+			int countX = lzaxesX != null ? lzaxesX.Count : 0;
+			// The only caller in this file passes null when an axis list is missing, and a null
+			// list counts as empty.
+			int countY = lzaxesY != null ? lzaxesY.Count : 0;
 			List<RangeChangeInfo> listRangeBoundsX = new List<RangeChangeInfo>(countX);
 			List<RangeChangeInfo> listRangeBoundsY = new List<RangeChangeInfo>(countY);
 
