@@ -330,8 +330,12 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                     // SetCurrentValue keeps the field and the dependency property in step without
                     // removing any binding.
                     axisX.SetCurrentValue(AxisX.MinimumProperty, axisX.m_dMinimum);
+                    axisX.m_dMaximum = middleX + newMinimumX / 2;
+                    axisX.SetCurrentValue(AxisX.MaximumProperty, axisX.m_dMaximum);
                     axisY.m_dMinimum = middleY - newMinimumY / 2;
                     axisY.SetCurrentValue(AxisY.MinimumProperty, axisY.m_dMinimum);
+                    axisY.m_dMaximum = middleY + newMinimumY / 2;
+                    axisY.SetCurrentValue(AxisY.MaximumProperty, axisY.m_dMaximum);
                 }
                 
             }
