@@ -904,8 +904,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 						}
 						else
 						{
-							affectingX.xmjmd = val2;
-							affectingX.xmjme = val1;
+							affectingX.xmjmd = Math.Min(val1, val2);
+							affectingX.xmjme = Math.Max(val1, val2);
 						}
 					}
 					else
@@ -939,8 +939,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 						}
 						else
 						{
-							affectingY.xmjmd = CoordSMin;
-							affectingY.xmjme = CoordSMax;
+							affectingY.xmjmd = Math.Min(CoordSMin, CoordSMax);
+							affectingY.xmjme = Math.Max(CoordSMin, CoordSMax);
 						}
 					}
 					else
