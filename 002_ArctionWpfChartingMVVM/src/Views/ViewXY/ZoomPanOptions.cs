@@ -185,13 +185,25 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
             // The field keeps the full mode, origin included, while the property is reset below to
             // the simple direction only.
             ZoomPanOptions This = (ZoomPanOptions)dependencyObject;
+            if (This.m_bRectangleZoomModeWriteBack)
+            {
+                return;
+            }
             This.m_rectangleZoomMode = (RectangleZoomMode)e.NewValue;
             // This only logs a message when the direction is Horizontal or Vertical and an aspect
             // ratio is set; the mode itself is never changed.
             This.EnsureValidRectangleZoomMode();
-            // Writing the simple direction back calls this callback again; a second pass would
-            // then overwrite the field with the simple mode and drop the origin part.
-            This.SetCurrentValue(RectangleZoomModeProperty, This.GetSimpleRectangleZoomMode);
+            // Writing the simple direction back calls this callback again; the flag makes that
+            // second pass return so the field keeps the origin part.
+            This.m_bRectangleZoomModeWriteBack = true;
+            try
+            {
+                This.SetCurrentValue(RectangleZoomModeProperty, This.GetSimpleRectangleZoomMode);
+            }
+            finally
+            {
+                This.m_bRectangleZoomModeWriteBack = false;
+            }
         }
         /// <summary>
         /// Define dependency property change callback.
@@ -314,6 +326,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
         internal WheelZooming m_mouseWheelZooming = WheelZooming.HorizontalAndVertical;
         // RectangleZooming:
         internal RectangleZoomMode m_rectangleZoomMode = RectangleZoomMode.HorizontalAndVertical;
+        [NonSerialized]
+        private bool m_bRectangleZoomModeWriteBack = false;
 
         // Modifiers:
         internal bool m_bAltEnabled = true;
