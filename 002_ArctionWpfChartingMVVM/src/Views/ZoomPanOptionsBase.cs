@@ -785,6 +785,14 @@ namespace Arction.Wpf.ChartingMVVM.Views
             {
                 changed |= this.m_zoomRectFill.SetOwner(this);
             }
+            if (this.m_zoomOutRectLine != null)
+            {
+                changed |= this.m_zoomOutRectLine.SetOwner(this);
+            }
+            if (this.m_rectangleZoomingThreshold != null)
+            {
+                changed |= this.m_rectangleZoomingThreshold.SetOwner(this);
+            }
             return changed;
         }
 
