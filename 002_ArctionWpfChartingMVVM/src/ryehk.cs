@@ -728,7 +728,7 @@ internal class ryehk : IDisposable
                         }
                         else if (drawToMem)
                         {
-                            xegxb.qeifw(geometry.kgsky, geometry.kgskt[j].X - geometry.kgslb / 2, geometry.kgskt[j].Y - geometry.kgslc / 2, geometry.kgslb, geometry.kgslc);
+                            xegxb.qeifw(brushWrap, geometry.kgskt[j].X - geometry.kgslb / 2, geometry.kgskt[j].Y - geometry.kgslc / 2, geometry.kgslb, geometry.kgslc);
                         }
                     }
 
@@ -3076,7 +3076,7 @@ internal class ryehk : IDisposable
         int pointCount = points.Length;
 
         PointFloat arrowStart = new PointFloat(points[0].X, points[0].Y);
-        PointFloat arrowEnd = new PointFloat(points[1].X, points[1].Y);
+        PointFloat arrowEnd = new PointFloat(points[pointCount - 1].X, points[pointCount - 1].Y);
 
         var tempDColor = lineStyle.xmhzk;
 
@@ -3948,6 +3948,7 @@ internal class ryehk : IDisposable
             if (properties.ClipAreas != null && properties.ClipAreas[i] != null)
             {
                 tdbrl(properties.StencilClearColor);
+                tdbpt();
                 tdbpq(properties.Fill as ryehh);
                 tdbpv(properties.ClipAreas[i] as ryehh);
                 tdbpu();
@@ -4179,7 +4180,7 @@ internal class ryehk : IDisposable
 
                     for (int n = 0; n < hajonta; n++)
                     {
-                        if (sampleBlocks[i][n] == null)
+                        if (sampleBlocks[i][olddrawIndex] == null)
                             break;
 
                         for (int eby = 0; eby < sampleBlocks[i][olddrawIndex].Length; eby++)
@@ -4229,7 +4230,7 @@ internal class ryehk : IDisposable
 
                     for (int n = 0; n < hajonta; n++)
                     {
-                        if (pointBlocks[i][n] == null)
+                        if (pointBlocks[i][olddrawIndex] == null)
                             break;
 
                         for (int eby = 0; eby < pointBlocks[i][olddrawIndex].GetLength(0); eby++)
