@@ -51,7 +51,7 @@ namespace Zalbezo.Common.DataTypes.Enums
 			// last one wins.
 			for ( var x = 0; x < strarr.Length; x++ )
 			{
-				if ( Enum.TryParse( strarr[x], true, out Channels1020 en ) )
+				if ( Enum.TryParse( strarr[x], true, out Channels1020 en ) && ( int ) en >= 0 && ( int ) en < 19 )
 				{
 					outmap[ ( int ) en ] = x;
 				}
@@ -74,9 +74,10 @@ namespace Zalbezo.Common.DataTypes.Enums
 			var a1 = -1;
 			var a2 = -1;
 
-			// The last label that contains "a1" or "a2" wins.
+			// The last label that contains "a1" or "a2" and no scalp channel name wins.
 			for ( var x = 0; x < strarr.Length; x++ )
 			{
+				if ( Enumerable.Range( 0, 19 ).Any( y => strarr[ x ].ToLower().Contains( ( ( Channels1020 ) y ).ToString().ToLower() ) ) ) continue;
 				if ( strarr[ x ].ToLower().Contains( "a1" ) ) a1 = x;
 				if ( strarr[ x ].ToLower().Contains( "a2" ) ) a2 = x;
 			}
