@@ -29,11 +29,16 @@ namespace Zalbezo.Common.DataTypes
 
             MutexSafeCall.WaitOne();
 
-            var funcResult = func.Invoke();
+            try
+            {
+                var funcResult = func.Invoke();
 
-            MutexSafeCall.ReleaseMutex();
-
-            return funcResult;
+                return funcResult;
+            }
+            finally
+            {
+                MutexSafeCall.ReleaseMutex();
+            }
         }
 
         /// <summary>
@@ -54,9 +59,14 @@ namespace Zalbezo.Common.DataTypes
                 return;
             }
 
-            action.Invoke();
-
-            MutexSafeCall.ReleaseMutex();
+            try
+            {
+                action.Invoke();
+            }
+            finally
+            {
+                MutexSafeCall.ReleaseMutex();
+            }
         }
 
         protected void SafeCall<T>(T value, Action<T> action)
@@ -73,9 +83,14 @@ namespace Zalbezo.Common.DataTypes
             }
 
             // A null action is skipped, but the lock is still taken and released.
-            action?.Invoke(value);
-
-            MutexSafeCall.ReleaseMutex();
+            try
+            {
+                action?.Invoke(value);
+            }
+            finally
+            {
+                MutexSafeCall.ReleaseMutex();
+            }
         }
 
         public virtual void Dispose()

@@ -27,6 +27,17 @@ namespace Program.Tests.CoreDomain
                 Assert.Throws<Exception>(() => controller.SetupSource(Rate, names, EngineKit.TempFolder())).Message);
         }
 
+        [Fact]
+        public void AFailedCallReleasesTheControllerForOtherThreads()
+        {
+            var names = EEG1020Helper.NordenixChannelNames19;
+            var flat = new RecordingChunk(names.Select(_ => new double[Rate]).ToArray(), names.ToArray(), Rate);
+            using var controller = new NFBControllerLight(new CommonSampleRateRecordingPlayer(flat, new RecordingPlayerSettings()));
+            Assert.Throws<Exception>(() => controller.Resume()); // not paused
+            var state = System.Threading.Tasks.Task.Run(controller.GetState);
+            Assert.True(state.Wait(TimeSpan.FromSeconds(5)));
+        }
+
         // At 256 Hz a feedback update is a chunk of 12 samples, so the feedback series runs at 21.3 Hz.
         private class SmoothingProbe : NFBControllerLight
         {
