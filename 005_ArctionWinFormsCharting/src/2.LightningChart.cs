@@ -1055,7 +1055,7 @@ namespace Arction.WinForms.Charting
 		{
 			this.dsuzl = this.dsuza;
 			this.dsuzk = this.dsuyz;
-			this.dsuyw = new Arction.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, (float)this.m_viewXY.m_iMarginTop, (float)(this.dsuza - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginLeft), (float)(this.dsuyz - this.m_viewXY.m_iMarginTop - this.m_viewXY.m_iMarginBottom));
+			this.dsuyw = new Arction.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, (float)this.m_viewXY.m_iMarginTop, (float)(this.dsuza - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), (float)(this.dsuyz - this.m_viewXY.m_iMarginTop - this.m_viewXY.m_iMarginBottom));
 		}
 	}
 }
