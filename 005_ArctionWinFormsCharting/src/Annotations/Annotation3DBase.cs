@@ -215,11 +215,12 @@ namespace Arction.WinForms.Charting.Annotations
             if (m_lineStyleTargetCrosshair != null && m_lineStyleTargetCrosshair != value)
                 m_lineStyleTargetCrosshair.Dispose();
             m_lineStyleTargetCrosshair = value;
+            // A null value is never stored. It is replaced by a new default LineStyle owned by
+            // this annotation.
             if (m_lineStyleTargetCrosshair != null)
                 m_lineStyleTargetCrosshair.ylogk(this);
-            // This runs unconditionally and replaces the assigned value with a new default
-            // LineStyle, disposing the value that was just assigned.
-            CreateTargetCrosshairLineStyle(); //Always use create.
+            else
+                CreateTargetCrosshairLineStyle();
         }
 
         /// <summary>
