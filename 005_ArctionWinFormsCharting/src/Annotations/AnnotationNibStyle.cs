@@ -62,9 +62,9 @@ namespace Arction.WinForms.Charting.Annotations
 		[OnDeserialized()]
 		private void OnDeserializedMethod(StreamingContext context)
 		{
-			// Rebuilds the non-serialized render color from the stored GDI+ color, since it is not
-			// restored by deserialization.
-			m_colorNib = m_colorUI.Convert();
+			// Rebuilds the non-serialized render color from the stored GDI+ color and alpha, since it
+			// is not restored by deserialization.
+			m_colorNib = new ColorRD((BYTE)m_iAlpha, m_colorUI.R, m_colorUI.G, m_colorUI.B);
 		}
 
 		/// <summary>
