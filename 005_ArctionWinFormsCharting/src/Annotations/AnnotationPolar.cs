@@ -289,6 +289,8 @@ namespace Arction.WinForms.Charting.Annotations
         /// <param name = "Coords">New screen location.</param>
         protected override void SetLocationFromAxisValues(PointFloat Coords)
         {
+	        if (this.m_axisPolar == null)
+		        return;
 	        // Half the radius is passed as the reference amplitude for the screen-to-value
 	        // conversion.
 	        double halfAmp = this.m_axisPolar.Radius / 2.0;
