@@ -227,7 +227,7 @@ namespace Arction.WinForms.Charting.Annotations
 		        Vector2 vv = new Vector2();
 		        // Shifts the location by the side being dragged, weighted by the anchor, so the
 		        // opposite edge stays in place.
-		        vv.X = (float)(m_pnAnchor.m_dX * ptLeftSpacePx - (1 - m_pnAnchor.m_dX) * ptRightSpacePx);
+		        vv.X = (float)(m_pnAnchor.m_dX * ptRightSpacePx - (1 - m_pnAnchor.m_dX) * ptLeftSpacePx);
 		        vv.Y = (float)(m_pnAnchor.m_dY * ptBottomSpacePx - (1 - m_pnAnchor.m_dY) * ptTopSpacePx);
 
 		        // Rotates the shift by the annotation angle so it follows rotated text; the sign
