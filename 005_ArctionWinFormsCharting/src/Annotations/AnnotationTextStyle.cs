@@ -117,6 +117,11 @@ namespace Arction.WinForms.Charting.Annotations
             get { return FontRef; }
             set
             {
+                if (value != null && value == FontRef)
+                {
+                    SetModified(this, this, 0, "");
+                    return;
+                }
                 // The value is dereferenced here before the null check below, so the null branch
                 // never guards this call.
                 SetFontSharedInternal(value.GetSharedFont());
