@@ -430,7 +430,7 @@ namespace Arction.WinForms.Charting
                     }
                 }
 
-                if (0 <= (int)m_title.m_enumAlign && (int)m_title.m_enumAlign <= 4)
+                if (m_title != null && 0 <= (int)m_title.m_enumAlign && (int)m_title.m_enumAlign <= 4)
                 {
                     if (m_viewXY.m_bAutoSpaceLegendBoxes && dsvec != null && topRequired < dsvec.hgyld + dsvgt + bottomRequired) topRequired = dsvec.hgyld + dsvgt + bottomRequired;
                 }
@@ -689,7 +689,7 @@ namespace Arction.WinForms.Charting
             {
                 yAxisAutoPlacement = al.m_YAxisAutoPlacement;
             }
-            bool YTitleAutoplacement = al.m_bYAxisTitleAutoplacement;
+            bool YTitleAutoplacement = al != null && al.m_bYAxisTitleAutoplacement;
 
             dsvgu.Clear();
             dsvgv.Clear();
