@@ -376,9 +376,13 @@ namespace Arction.WinForms.Charting
                     // are only panned by the map's translation, then recombined. This avoids
                     // reconverting every point.
                     TranslateConvert(region.m_aShadowsDwStore, map.m_fTranslateX, map.m_fTranslateY);
-                    List<DrawData> shadows_ = new List<DrawData>(region.m_aShadowsDwStore);
-                    region.m_aLabelLineDwStore = m_rd.CombineDrawData(shadows_, false, false);
-                    shadows_.Clear();
+                    if (region.m_aShadowsDwStore != null)
+                    {
+                        List<DrawData> shadows_ = new List<DrawData>(region.m_aShadowsDwStore);
+                        DrawData.Dispose(region.m_aLabelLineDwStore);
+                        region.m_aLabelLineDwStore = m_rd.CombineDrawData(shadows_, false, false);
+                        shadows_.Clear();
+                    }
 
                     if (region.m_aLabelDraw != null)
                     {
