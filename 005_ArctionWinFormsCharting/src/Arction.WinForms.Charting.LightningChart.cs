@@ -270,7 +270,7 @@ namespace Arction.WinForms.Charting
                     }
                 }
             }
-            if (m_viewXY.m_listYAxes != null)
+            if (m_viewXY != null && m_viewXY.m_listYAxes != null)
             {
                 var listAxes = m_viewXY.m_listYAxes;
                 foreach (AxisY oAxis in listAxes ?? Empty<AxisY>.Array)
@@ -1043,7 +1043,7 @@ namespace Arction.WinForms.Charting
             lock (SimpleInstancesLock)
             {
                 m_nBeginUpdateCountInternal--;
-                if (tSts == TokenStatus.Updating)
+                if (tSts == TokenStatus.Updating && m_nBeginUpdateCountInternal <= 0)
                 {
                     tSts = TokenStatus.Initialized;
                 }
