@@ -269,8 +269,15 @@ namespace Arction.WinForms.Charting.Axes
             m_drawDataAxis = null;
             m_drawDataAxisTitle = null;
             m_drawDataMajorTicks = null;
-            // The text batches are only released here, not disposed. Dispose is where they get
-            // disposed.
+            // The text batches are disposed and released here. The next render rebuilds them.
+            if (m_minorTexts != null)
+                m_minorTexts.Dispose();
+            if (m_majorTexts != null)
+                m_majorTexts.Dispose();
+            if (m_listTextsMajorCollected != null)
+                m_listTextsMajorCollected.DisposeAndClearItems();
+            if (m_listTextsMinorCollected != null)
+                m_listTextsMinorCollected.DisposeAndClearItems();
             m_minorTexts = null;
             m_listTextsMajorCollected = null;
             m_majorTexts = null;
@@ -1740,7 +1747,7 @@ namespace Arction.WinForms.Charting.Axes
         /// Alignment in the corner of 3D chart space.
         /// </summary>
         [Description("Alignment in the corner of 3D chart space.")]
-        [DefaultValue(AxisAlignment3D.Inside)]
+        [DefaultValue(AxisAlignment3D.Outside)]
         public AxisAlignment3D CornerAlignment
         {
             get
