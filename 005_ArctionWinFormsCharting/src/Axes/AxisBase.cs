@@ -1256,12 +1256,12 @@ namespace Arction.WinForms.Charting.Axes
 			}
 			set
 			{
-				// The day is clamped to 1..31 and the month to 1..12 before the origin ticks are
-				// worked out again.
+				// The day is clamped to the days of the origin month and the month to 1..12 before
+				// the origin ticks are worked out again.
 				if ( value < 1 )
 					value = 1;
-				else if ( value > 31 )
-					value = 31;
+				else if ( value > DateTime.DaysInMonth( m_iDateOriginYears, m_iDateOriginMonths ) )
+					value = DateTime.DaysInMonth( m_iDateOriginYears, m_iDateOriginMonths );
 				
 				m_iDateOriginDay = value;
 				UpdateDateOrigin();
@@ -1306,9 +1306,9 @@ namespace Arction.WinForms.Charting.Axes
 			}
 			set
 			{
-				// Negative years are raised to 0 before the origin is rebuilt.
-				if ( value < 0 )
-					value = 0;
+				// Years below 1 are raised to 1 before the origin is rebuilt.
+				if ( value < 1 )
+					value = 1;
 			
 				m_iDateOriginYears = value;
 				UpdateDateOrigin();
@@ -2033,7 +2033,7 @@ namespace Arction.WinForms.Charting.Axes
 				string subSecondTimeFormat;
 				string mainTimeFormat;
 				//count the fractional time format count (after dot separator)
-				int fractalDigitsCount = formatStringTime.LastIndexOf( 'f' ) - index + 1;
+				int fractalDigitsCount = formatStringTime.LastIndexOf( 'f' ) - index;
 
 				//cut the string before dot after seconds to use .NET functions for it, for example "HH:mm:ss" from "HH:mm:ss.##"
 				mainTimeFormat = formatStringTime.Substring( 0, index );
@@ -3329,9 +3329,9 @@ namespace Arction.WinForms.Charting.Axes
 				}
 
 				if ( valueType == AxisValueType.MapCoordsDegPadMinSecNESW )
-					labelValue = String.Format( "00°\\01\\'00\\\" " + suffix, degrees, minutes_1, seconds );
+					labelValue = String.Format( "{0:00}°{1:00}'{2:00}\" " + suffix, degrees, minutes_1, seconds );
 				else
-					labelValue = String.Format( "0°\\01\\'00\\\" " + suffix, degrees, minutes_1, seconds );
+					labelValue = String.Format( "{0}°{1:00}'{2:00}\" " + suffix, degrees, minutes_1, seconds );
 			}
 
 			return labelValue;
