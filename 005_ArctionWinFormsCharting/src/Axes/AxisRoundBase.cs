@@ -957,12 +957,12 @@ namespace Arction.WinForms.Charting.Axes
                 m_ViewBase = ownerViewPolar;
             }
 
-            // With a null owner this sets the view to null and then reads its ViewCenter.
+            // With a null owner this sets the view to null, and the ViewCenter is read only from a non-null view.
             if (!ReferenceEquals(m_ViewBase, owner))
             {
                 bResult = true;
                 m_ViewBase = owner as ViewRoundBase;
-                ViewCenter = m_ViewBase.ViewCenter;
+                if (m_ViewBase != null) ViewCenter = m_ViewBase.ViewCenter;
             }
 
             if (bRef)
