@@ -66,8 +66,8 @@ namespace Arction.WinForms.Charting.Axes
             this.m_iLineLength = 5;
             this.m_enumAlignment = Alignment.Near;
 
-            // Every new style starts white, even though the Color property declares Red as its
-            // default value.
+            // Every new style starts white, matching the default value declared on the Color
+            // property.
             SetColor(ExtensionsClass.ToColor(ColorRD.White));
         }
 
@@ -173,7 +173,7 @@ namespace Arction.WinForms.Charting.Axes
         /// </summary>
         [RefreshProperties(RefreshProperties.All)]
         [Description("Line color.")]
-        [DefaultValue(typeof(Color), "Red")]
+        [DefaultValue(typeof(Color), "White")]
         public Color Color
         {
             get
