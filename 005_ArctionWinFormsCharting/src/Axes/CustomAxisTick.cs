@@ -171,7 +171,7 @@ namespace Arction.WinForms.Charting.Axes
         /// Used to define visibility. 
         /// </summary>
         [Description("Used to define visibility.")]
-        [DefaultValue(false)]
+        [DefaultValue(true)]
         public Boolean Visible
         {
             get
