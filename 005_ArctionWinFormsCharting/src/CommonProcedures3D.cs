@@ -90,9 +90,10 @@ internal class CommonProcedures3D
 	internal static double AngleBetween(Vector3 vector1, Vector3 vector2)
 	{
 		// Returns radians in the range 0 to pi. A zero-length vector gives NaN, which is returned
-		// as 0. A rounding result just outside ±1 also gives NaN and so 0, even for vectors that
-		// are parallel or opposite.
-		double angle = System.Math.Acos(Vector3.Dot(vector1, vector2) / (vector1.Length() * vector2.Length()));
+		// as 0. A rounding result just outside ±1 is clamped, so vectors that are parallel or
+		// opposite give 0 or pi.
+		double cosine = Vector3.Dot(vector1, vector2) / (vector1.Length() * vector2.Length());
+		double angle = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, cosine)));
 		if (double.IsNaN(angle))
 		{
 			return 0.0;
