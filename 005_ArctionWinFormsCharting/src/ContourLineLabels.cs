@@ -155,6 +155,7 @@ namespace Arction.WinForms.Charting
         protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             this.RefreshColor(m_colorUI);
+            this.RefreshSharedFont(m_fontRef);
         }
         #endregion
 
