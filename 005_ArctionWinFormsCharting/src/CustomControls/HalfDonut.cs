@@ -1261,12 +1261,12 @@ namespace Arction.WinForms.Charting.CustomControls
         /// <param name="chart_update">Chart update needed?</param>
         internal void SetNeedle(double value, bool chart_update = true)
         {
-            // If the needle is hidden, the call returns before needleValue is stored, so values
-            // set while it is hidden are dropped.
+            // If the needle is hidden, the value is stored and applied when the needle is shown
+            // again.
+            needleValue = value;
             if (sectors.Count <= 1 || !showNeedle)
                 return;
             ChartUpdate(true);
-            needleValue = value;
             double div = EndandStartText();
 
 
@@ -1318,6 +1318,7 @@ namespace Arction.WinForms.Charting.CustomControls
             ChartUpdate(true);
             // The inner ring, its title text and the needle arrow are shown or hidden together.
             sectors[1].Visible = sectors[1].Title.Visible = lightningChart.ViewPolar.Annotations[0].Visible = showNeedle;  
+            if (showNeedle) { InvokeNeedleValue(); }
             ChartUpdate(false);
         }
         /// <summary>
