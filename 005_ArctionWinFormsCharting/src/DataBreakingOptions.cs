@@ -58,7 +58,7 @@ namespace Arction.WinForms.Charting
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_bValueIsNaN = true;
+            m_bValueIsNaN = double.IsNaN(m_dValue);
         }
 
         #region --- Enabled ---
