@@ -97,9 +97,9 @@ namespace Arction.WinForms.Charting.DataCursor
             if(target==DataCursorFreeDrawDataTarget.Cleanup)
             {
                 //free cached data
-                m_textHaircross.FreeContents();
+                m_textHaircross?.FreeContents();
                 m_textHaircross = null;
-                m_textTrackingPoint.FreeContents();
+                m_textTrackingPoint?.FreeContents();
                 m_textTrackingPoint = null;
             }
 
@@ -294,7 +294,7 @@ namespace Arction.WinForms.Charting.DataCursor
             // data is released and nothing is drawn.
             if (!m_bShowTrackingPoint || (m_trackingPointStyle.BitmapImage == null && m_trackingPointStyle.m_enumShape == Shape.Bitmap))
             {
-                m_textTrackingPoint.FreeContents();
+                m_textTrackingPoint?.FreeContents();
                 m_textTrackingPoint = null;
                 return;
             }
@@ -307,7 +307,7 @@ namespace Arction.WinForms.Charting.DataCursor
                 if(m_trackingPointStyle.TextureId<0 || renderingEngine.IsTextureDisposed(m_trackingPointStyle.TextureId))
                 {
                     //free prev drawdata .. it's invalid, next time will be created then again
-                    m_textTrackingPoint.FreeContents();
+                    m_textTrackingPoint?.FreeContents();
                     m_textTrackingPoint = null;
                     m_trackingPointStyle.TextureId = renderingEngine.CreateTexture(m_trackingPointStyle.m_bmpImage, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
@@ -319,7 +319,7 @@ namespace Arction.WinForms.Charting.DataCursor
                 if(m_trackingPointStyle.TextureId>0) {
                     m_trackingPointStyle.DestroyTexture();
                     //free prev drawdata .. invalid, not used
-                    m_textTrackingPoint.FreeContents();
+                    m_textTrackingPoint?.FreeContents();
                     m_textTrackingPoint = null;
                     
                 }
