@@ -887,6 +887,7 @@ namespace Arction.WinForms.Charting.DataCursor
             }
 
             var xMin = axisX.m_bReversed ? axisX.m_dMaximum : axisX.m_dMinimum;
+            var xMax = axisX.m_bReversed ? axisX.m_dMinimum : axisX.m_dMaximum;
             var zMin = axisZ.m_bReversed ? axisZ.m_dMaximum : axisZ.m_dMinimum;
             var zMax = axisZ.m_bReversed ? axisZ.m_dMinimum : axisZ.m_dMaximum;
 
@@ -895,9 +896,9 @@ namespace Arction.WinForms.Charting.DataCursor
             {
                 case AxisYLocation3D.FrontRight:
                     {
-                        // This uses the raw axis maximum, not the reversal-adjusted xMax used
-                        // elsewhere, so a reversed X axis places this indicator at the other edge.
-                        var drawPoint = m_view3D.jlukk(axisX, axisY, axisZ, axisX.m_dMaximum, pt.Y, zMin);
+                        // This uses the reversal-adjusted xMax, so a reversed X axis keeps this
+                        // indicator on the edge where the axis is drawn.
+                        var drawPoint = m_view3D.jlukk(axisX, axisY, axisZ, xMax, pt.Y, zMin);
 
                         //Apply 3D transform.
                         m_drawData.chsvw[0] = ExtensionsClass.xcxgx(m_view3D.lqesm(drawPoint, this.m_fTransformFactor));
@@ -938,7 +939,7 @@ namespace Arction.WinForms.Charting.DataCursor
                     }
                 case AxisYLocation3D.BackRight:
                     {
-                        var drawPoint = m_view3D.jlukk(axisX, axisY, axisZ, axisX.m_dMaximum, pt.Y, zMax);
+                        var drawPoint = m_view3D.jlukk(axisX, axisY, axisZ, xMax, pt.Y, zMax);
 
                         //Apply 3D transform.
                         m_drawData.chsvw[0] = ExtensionsClass.xcxgx(m_view3D.lqesm(drawPoint, this.m_fTransformFactor));
