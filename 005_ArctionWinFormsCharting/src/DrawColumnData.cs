@@ -51,7 +51,6 @@ namespace Arction.WinForms.Charting
             }
             else
             {
-                Debugger.Break();
                 // Wrapped range. For example, count 10, next 8 and last 1 give 1 + 1 + 10 - 8 = 4
                 // points.
                 m_visiblePoints = m_last + 1 + m_count - m_nextDataIndex;
