@@ -153,7 +153,7 @@ namespace Arction.WinForms.Charting.EventMarkers
 		[NonSerialized]
 		internal SymbolShapeInfo m_shapeInfo;
 
-		int m_mouseOverIndex = 0;
+		int m_mouseOverIndex = -1;
 
 		internal Arction.WinForms.Charting.Titles.EventMarkerTitle m_label;
 		internal CenterClipping m_CenterClipping = CenterClipping.Center;
