@@ -157,7 +157,7 @@ namespace Arction.WinForms.Charting.EventMarkers
         /// If true we need to calculate coordinates from values.
         /// </summary>        
         [NonSerialized]
-        private bool m_bCoordDirty = true;
+        private bool m_bCoordDirty = false;
 
         #endregion
 
