@@ -2479,14 +2479,16 @@ namespace Arction.WinForms.Charting
 			{
 				// For bitmap points, the shape is drawn directly with its top-left corner at the
 				// point, unlike the centred bitmap points in Draw.
-				Matrix oldTransform = m_g.Transform;
-				float offsetX = m_g.Transform.OffsetX;
-				float offsetY = m_g.Transform.OffsetY;
-				m_g.Transform = new Matrix();
-				m_g.RotateTransform((float)(-style.yddpr));
-				m_g.TranslateTransform(x + offsetX, y + offsetY, MatrixOrder.Append);
-				m_g.DrawImage((Image)RE.BitmapDataWinForms.GetImage(style.yddpy), 0, 0, style.yddqf, style.yddqg);
-				m_g.Transform = oldTransform;
+				Matrix oldTransform = BeginTransform(x, y, style.yddpr);
+				if (m_targetType == eexem.ovuwo)
+				{
+					m_exportWriter.upjmg((Image)RE.BitmapDataWinForms.GetImage(style.yddpy), 0, 0, style.yddqf, style.yddqg);
+				}
+				else
+				{
+					m_g.DrawImage((Image)RE.BitmapDataWinForms.GetImage(style.yddpy), 0, 0, style.yddqf, style.yddqg);
+				}
+				EndTransform(oldTransform);
 				return;
 			}
 			eexkt item = CreatePoints(new RD.PointFloat[] { new RD.PointFloat((float)x, (float)y) }, style, RD.PointColoringTarget.Off, null);
@@ -3062,6 +3064,7 @@ namespace Arction.WinForms.Charting
 				if (properties.ClipAreas != null && properties.ClipAreas[index] != null)
 				{
 					ClearStencil(properties.StencilClearColor);
+					ResetClipPaths();
 					AddClipArea(properties.Fill as eexkt);
 					AddClipOutItem(properties.ClipAreas[index] as eexkt);
 					ApplyClipPaths();
@@ -3070,7 +3073,7 @@ namespace Arction.WinForms.Charting
 				{
 					SetClipRectangle(clipRect);
 				}
-				Draw(multiSeries.bywav[index], true);
+				Draw(multiSeries.bywav[index], false);
 			}
 		}
 
@@ -3253,7 +3256,7 @@ namespace Arction.WinForms.Charting
 						{
 							// The loop stops at the first missing block. Sample X values come from
 							// the running point index and the sampling frequency.
-							if (sampleBlocks[series][block] == null)
+							if (sampleBlocks[series][blockIndex] == null)
 							{
 								break;
 							}
@@ -3269,6 +3272,7 @@ namespace Arction.WinForms.Charting
 								blockIndex = 0;
 							}
 						}
+						Array.Resize<PointFloat>(ref samplePoints, pointIndex);
 						CreateSeriesFromSamples(properties, scaling, multiSeries, seriesCount, series, line, samplePoints);
 					}
 					else if (xySeries[series] != null)
@@ -3290,7 +3294,7 @@ namespace Arction.WinForms.Charting
 						int blockCount = xyBlocks[series].GetLength(0);
 						for (int usedBlocks = RE.Tools.CalculateCountBetweenIndexes(blockIndex, properties.NewEndIndex[series], blockCount), block = 0; block < usedBlocks; block++)
 						{
-							if (xyBlocks[series][block] == null)
+							if (xyBlocks[series][blockIndex] == null)
 							{
 								break;
 							}
@@ -3339,6 +3343,7 @@ namespace Arction.WinForms.Charting
 			line.ihopb(screenPoints);
 			line.bywak = new Pen(Color.FromArgb(properties.Color[series].Color), (float)properties.LineWidth[series]);
 			line.bywak.LineJoin = LineJoin.Round;
+			DisposeItem(multiSeries.bywav[series]);
 			multiSeries.bywav[series] = line;
 		}
 
@@ -3366,6 +3371,7 @@ namespace Arction.WinForms.Charting
 			line.ihopb(screenPoints);
 			line.bywak = new Pen(Color.FromArgb(properties.Color[series].Color), (float)properties.LineWidth[series]);
 			line.bywak.LineJoin = LineJoin.Round;
+			DisposeItem(multiSeries.bywav[series]);
 			multiSeries.bywav[series] = line;
 		}
 
