@@ -28,6 +28,7 @@ namespace Arction.WinForms.Charting
         /// <summary>Default constructor.</summary>
         public GridOptionsSmith()
         {
+            init();
         }
 
         /// <summary>Constructor.</summary>
@@ -164,7 +165,7 @@ namespace Arction.WinForms.Charting
         {
             // The previous list is cleared before it is replaced, so a caller still holding that
             // list sees it emptied. A null value is replaced with a new empty list.
-            if (m_CustomGridVals != null)
+            if (m_CustomGridVals != null && !ReferenceEquals(m_CustomGridVals, vals))
             {
                 m_CustomGridVals.Clear();
             }
