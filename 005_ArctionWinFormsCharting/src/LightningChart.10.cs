@@ -411,7 +411,9 @@ namespace Arction.WinForms.Charting
 		{
 			// An int equals a double only for whole values, e.g. stored 800 against 800.0 returns
 			// true; a fractional size always counts as changed.
-			if (dsuya == width && dsuyb == height)
+			double pxWidth = scaleToPixels ? DpiHelper.DipToPx(width, false) : width;
+			double pxHeight = scaleToPixels ? DpiHelper.DipToPx(height, true) : height;
+			if (dsuya == pxWidth && dsuyb == pxHeight)
 			{
 				return true;
 			}
