@@ -383,12 +383,12 @@ namespace Arction.WinForms.Charting
                             iBarLeftX += m_viewXY.m_barViewOptions.m_iBarSpacing + iBarThickness;
                         }
 
-                        // A bar without a backbuffer ends the group. That bar and the bars after
-                        // it in this group get no rectangle. The left edge has already been
+                        // A bar without a backbuffer gets no rectangle. The bars after it in this
+                        // group are still placed. The left edge has already been
                         // advanced by this point.
                         if (barGroup.m_bars[i].m_pBarBackbuffer == null)
                         {
-                            break;
+                            continue;
                         }
 
                         barGroup.m_bars[i].m_pBarBackbuffer.m_rects.Add(rectFBar);
