@@ -117,7 +117,6 @@ namespace Arction.WinForms.Charting
                     if (series.m_pointsType == EPointsType3D.CompactPointsColor)
                     {
                         surfaceGridORSurfaceMeshORWaterfallEffectFound = true;
-                        break;
                     }
                 }
             }
