@@ -969,13 +969,13 @@ namespace Arction.WinForms.Charting
                 if (axis.m_bAutoDivSpacing && !f_logSplit && !axis.m_bCustomTicksEnabled)
                 {
                     // cqjey also returns a widest-number string, which becomes the label format
-                    // when auto formatting is on. Only Time goes to the time format here, while
-                    // the branch below also sends DateTime there.
+                    // when auto formatting is on. Time and DateTime go to the time format here,
+                    // as in the branch below.
                     axis.qqgqq = axis.cqjey(f_p1TickValue, f_p2TickValue, out f_strLabelWidestNumber);
 
                     if (axis.m_bAutoFormatLabels)
                     {
-                        if (axis.m_valueType == AxisValueType.Time)
+                        if (axis.m_valueType == AxisValueType.Time || axis.m_valueType == AxisValueType.DateTime)
                             f_strLabelsTimeFormat = f_strLabelWidestNumber;
                         else
                             f_strLabelsNumberFormat = f_strLabelWidestNumber;
@@ -1174,9 +1174,14 @@ namespace Arction.WinForms.Charting
                             }
 
                             CustomAxisTick f_customTick = null;
-                            if (i < f_iCount)
+                            for (int j = 0, k = 0; j < f_iCount; j++)
                             {
-                                f_customTick = f_listCustomTicks[i];
+                                CustomAxisTick f_candidate = f_listCustomTicks[j];
+                                if (f_candidate.m_bVisible && axis.m_dMinimum <= f_candidate.m_dValue && f_candidate.m_dValue <= axis.m_dMaximum && k++ == i)
+                                {
+                                    f_customTick = f_candidate;
+                                    break;
+                                }
                             }
 
                             if (f_customTick != null)
