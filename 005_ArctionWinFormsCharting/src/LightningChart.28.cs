@@ -994,7 +994,7 @@ namespace Arction.WinForms.Charting
                     segmentSpecificAxis = true;
                 }
 
-                if (axis.qqgto.olkpl != null && 0 <= axis.qqgto.olkpl.Count)
+                if (axis.qqgto.olkpl != null && 0 < axis.qqgto.olkpl.Count)
                 {
                     for (int k = 0; k < axis.qqgto.olkpl.Count; k++)
                     {
