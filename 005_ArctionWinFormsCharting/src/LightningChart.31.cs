@@ -470,10 +470,12 @@ namespace Arction.WinForms.Charting
             }
             Maps.LineLayer lineLayer = map.qqgij[layerIndex] as Maps.LineLayer;
             Maps.RegionLayer regionLayer = map.qqgij[layerIndex] as Maps.RegionLayer;
+            Map.DrawStyle lineDrawStyle = lineLayer != null ? lineLayer.m_lineDrawStyle : regionLayer.m_lineDrawStyle;
+            MapLayer.LayerType layerType = map.qqgij[layerIndex].m_layerType;
             AxisX axisX = map.qqfpx;
 
             ViewAspectRatio aspectRatio = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
-            if (lineLayer.m_lineDrawStyle == Map.DrawStyle.Hidden)
+            if (lineDrawStyle == Map.DrawStyle.Hidden)
             {
                 return null;
             }
@@ -540,15 +542,15 @@ namespace Arction.WinForms.Charting
                     ColorRD color = ColorRD.Black;
                     MapItemTitle title = null;
                     bool showTitle = true;
-                    if (lineLayer.m_layerType == MapLayer.LayerType.Other)
+                    if (layerType == MapLayer.LayerType.Other)
                     {
                         title = map.m_otherOptions.m_itemNameTextStyle;
                     }
-                    else if (lineLayer.m_layerType == MapLayer.LayerType.River)
+                    else if (layerType == MapLayer.LayerType.River)
                     {
                         title = map.m_riverOptions.m_itemNameTextStyle;
                     }
-                    else if (lineLayer.m_layerType == MapLayer.LayerType.Road)
+                    else if (layerType == MapLayer.LayerType.Road)
                     {
                         title = map.m_roadOptions.m_itemNameTextStyle;
                     }
@@ -623,7 +625,7 @@ namespace Arction.WinForms.Charting
                 {
                     line.qqgie = new DrawData[screenParts.Count];
                     LineStyle lineStyle = null;
-                    switch (lineLayer.m_layerType)
+                    switch (layerType)
                     {
                         case MapLayer.LayerType.Lake:
                             if (regionLayer.m_lineDrawStyle == Map.DrawStyle.Options)
@@ -662,8 +664,8 @@ namespace Arction.WinForms.Charting
                         default:
                             continue;
                     }
-                    float widthCoeff = (float)lineLayer.m_dLineWidthCoeff;
-                    if (lineLayer.m_bAutoAdjustLineWidth)
+                    float widthCoeff = lineLayer != null ? (float)lineLayer.m_dLineWidthCoeff : 1f;
+                    if (lineLayer != null && lineLayer.m_bAutoAdjustLineWidth)
                     {
                         double range = xMax - xMin;
                         if (range < yMax - yMin)
@@ -684,7 +686,7 @@ namespace Arction.WinForms.Charting
                         }
                     }
                     // Individual draw style replaces the layer's style with the line's own style.
-                    if (lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+                    if (lineDrawStyle == Map.DrawStyle.Individual)
                     {
                         lineStyle = line.m_lineStyle;
                     }
