@@ -1177,6 +1177,7 @@ namespace Arction.WinForms.Charting
                 // drawn here.
                 if (m_viewXY.m_currentYAxisTitles != null)
                 {
+                    ExtensionsClass.disposeAll(m_viewXY.m_currentYAxisTitles);
                     m_viewXY.m_currentYAxisTitles.Clear();
                 }
 
@@ -1191,11 +1192,11 @@ namespace Arction.WinForms.Charting
                 }
 
                 m_rd.SetClipRect(tmp);
-                // Text items are created per call and disposed once drawn.
+                // Text items are created per call and disposed once drawn. Left titles kept in
+                // m_currentYAxisTitles are disposed on the next render.
                 ExtensionsClass.disposeAll(labels.m_items);
                 ExtensionsClass.disposeAll(listRightLeftYAxisTitles);
                 ExtensionsClass.disposeAll(listLeftYAxisUnits);
-                ExtensionsClass.disposeAll(listLeftYAxisTitles);
             }
             catch (Exception ex)
             {
