@@ -32,6 +32,8 @@ namespace Arction.WinForms.Charting {
             {
                 Arction.WinForms.Charting.Axes.AxisX lXAxis = dsvgi[llAxis];
                 float lfAxisY = dsvgr[llAxis];
+                llThisAxisClipInner.Clear();
+                int liOuterStart = llThisAxisClipOuter.Count;
 
                 if (lXAxis != null)
                 {
@@ -83,9 +85,9 @@ namespace Arction.WinForms.Charting {
                         {
                             m_rd.DrawRotatedStringBatch(llLocalItems, false);
                         }
-                        if (0 < llThisAxisClipOuter.Count)
+                        if (liOuterStart < llThisAxisClipOuter.Count)
                         {
-                            m_viewXY.qqflc.AddRange(llThisAxisClipOuter);
+                            m_viewXY.qqflc.AddRange(llThisAxisClipOuter.GetRange(liOuterStart, llThisAxisClipOuter.Count - liOuterStart));
                         }
 
                         llLocalItems.xcxdm();
@@ -158,9 +160,9 @@ namespace Arction.WinForms.Charting {
                                 lXAxis.qqgtj.X = liClipX;
                                 lXAxis.qqgtj.Width = liClipWidth;
                             }
-                            if (0 < llThisAxisClipOuter.Count)
+                            if (liOuterStart < llThisAxisClipOuter.Count)
                             {
-                                m_viewXY.qqflc.AddRange(llThisAxisClipOuter);
+                                m_viewXY.qqflc.AddRange(llThisAxisClipOuter.GetRange(liOuterStart, llThisAxisClipOuter.Count - liOuterStart));
                             }
                             // The clip is cleared so that later drawing is not limited to this
                             // section.
