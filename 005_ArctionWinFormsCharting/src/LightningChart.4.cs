@@ -186,6 +186,8 @@ namespace Arction.WinForms.Charting {
             // enlarged width and height for its ellipse.
             float fillWidth = area.Width;
             float fillHeight = area.Height;
+            width = area.Width;
+            height = area.Height;
 
             var ptLocation = new PointFloat(area.X + fillWidth / 2.0f, area.Y + fillHeight / 2.0f);
 
@@ -222,15 +224,15 @@ namespace Arction.WinForms.Charting {
                     if (gradientFill == GradientFill.Cylindrical ||
                         gradientFill == GradientFill.Linear) {
 
+                        // `%` keeps the sign, so -30 stays -30 here and is corrected just
+                        // below. The combined direction, however, is passed on unchanged and
+                        // may be negative.
+                        dCylindricalAngle = fillStyle.m_dGradientDirection % 360.0;
+                        dGradientDirection = (rotation % 360.0 + dCylindricalAngle) % 360.0;
+
                         // The bounding-box enlargement is skipped only for square areas that are
                         // not legends. Those keep the plain area size whatever the direction.
                         if (legend || area.Width != area.Height) {
-
-                            // `%` keeps the sign, so -30 stays -30 here and is corrected just
-                            // below. The combined direction, however, is passed on unchanged and
-                            // may be negative.
-                            dCylindricalAngle = fillStyle.m_dGradientDirection % 360.0;
-                            dGradientDirection = (rotation % 360.0 + dCylindricalAngle) % 360.0;
                             float transformedWidth;
                             float transformedHeight;
                             transformedWidth = area.Width;
