@@ -1009,7 +1009,10 @@ namespace Arction.WinForms.Charting
                     {
                         series.qqgcj = pixelOffset;
                     }
-                    shift = GetScrollModeShiftPixelRounding(series, shift);
+                    if (series.m_bScrollModeShiftPixelRounding)
+                    {
+                        shift = GetScrollModeShiftPixelRounding(series, shift);
+                    }
                 }
 
                 // With lines visible, shift still holds the value computed in the line section, so
