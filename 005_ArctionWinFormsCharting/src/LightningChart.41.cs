@@ -242,11 +242,11 @@ namespace Arction.WinForms.Charting
 
                     // The intersection keeps the widened clip inside the axis area.
                     segmentClip.Intersect(axisRect);
-                    // A clip narrower than one pixel shows nothing. This returns from the whole
-                    // method, so series later in the list are not drawn in this call.
+                    // A clip narrower than one pixel shows nothing. This series is skipped, and
+                    // series later in the list are still drawn.
                     if (segmentClip.Width < 1)
                     {
-                        return;
+                        continue;
                     }
                     clipRect = segmentClip;
                 }
@@ -408,6 +408,10 @@ namespace Arction.WinForms.Charting
                             if (renderToTarget && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                             {
                                 m_rd.SetDepthStencilSurface(depthStencilSurface);
+                            }
+                            if (depthStencilSurface != null)
+                            {
+                                m_rd.DisposeSurface(depthStencilSurface);
                             }
                         }
                         drawData = null;
