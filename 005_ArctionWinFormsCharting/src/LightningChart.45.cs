@@ -418,11 +418,11 @@ namespace Arction.WinForms.Charting
             {
                 // These are the four strips around qqfll. For a control of 800 x 600 with qqfll
                 // (60, 20, 700, 540), the strips are left (0, 0, 60, 600), top (60, 0, 700, 20),
-                // right (760, 0, 40, 600) and bottom (0, 560, 700, 40).
+                // right (760, 0, 40, 600) and bottom (60, 560, 700, 40).
                 FRectangleF leftMargin = new FRectangleF(0f, 0f, this.m_viewXY.qqfll.Left, (float)this.dsuzb);
                 FRectangleF topMargin = new FRectangleF(this.m_viewXY.qqfll.Left, 0f, this.m_viewXY.qqfll.Width, this.m_viewXY.qqfll.Top);
                 FRectangleF rightMargin = new FRectangleF(this.m_viewXY.qqfll.Right, 0f, ((float)this.dsuzc) - this.m_viewXY.qqfll.Right, leftMargin.Height);
-                FRectangleF bottomMargin = new FRectangleF(0f, this.m_viewXY.qqfll.Bottom, topMargin.Width, ((float)this.dsuzb) - this.m_viewXY.qqfll.Bottom);
+                FRectangleF bottomMargin = new FRectangleF(this.m_viewXY.qqfll.Left, this.m_viewXY.qqfll.Bottom, topMargin.Width, ((float)this.dsuzb) - this.m_viewXY.qqfll.Bottom);
                 list.AddRange(new FRectangleF[] { leftMargin, topMargin, rightMargin, bottomMargin });
             }
             if ((annotation.qqffl != null) && (annotation.qqffl.m_enumScrollMode == XAxisScrollMode.Sweeping))
