@@ -185,7 +185,7 @@ namespace Arction.WinForms.Charting
 					// intensity scale is visible.
 					bool bIsIntensitySeriesStrip = (bHasIntensitySeries && legendBox.m_legendBoxIntensityScale.m_bVisible);
 
-					if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+					if (legendBox.m_layout == LegendBoxLayout.Vertical || legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
 					{
 						int iScrollBarValueX = (legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0);
 						int iScrollBarValueY = (legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0);
