@@ -41,7 +41,7 @@ namespace Arction.WinForms.Charting
                     // grid segment found
                     useGridSegments = true;
                 }
-                if (axis.qqgto.olkpl != null && 0 <= axis.qqgto.olkpl.Count)
+                if (axis.qqgto.olkpl != null && 0 < axis.qqgto.olkpl.Count)
                 {
                     // qqgtl is set before each khsbb call, so the call sees the index of the
                     // interval it is drawing. Each interval passes its own acfog..acfoh range
@@ -448,11 +448,12 @@ namespace Arction.WinForms.Charting
                 System.Drawing.Image targetImage = bkg.m_image != null ? (System.Drawing.Image)bkg.m_image.Clone() : null;
                 fill.m_enumLayout = BitmapFillLayout.Stretch;
                 fill.qqfdt = Arction.RenderingDefinitions.ColorRD.White;
-                fill.m_image = (System.Drawing.Image)targetImage.Clone();
+                fill.m_image = targetImage;
                 this.dsvhe.oawks(this.m_viewXY.qqfll);
                 this.dsvhe.oawlh(pointFocus, locationCoordinates, sizeCoords, fill, 0.0, 0);
                 // A new fill is created and disposed for every background image.
                 fill.Dispose();
+                targetImage.Dispose();
             }
         }
 
