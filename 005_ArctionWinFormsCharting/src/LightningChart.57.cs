@@ -123,7 +123,7 @@ namespace Arction.WinForms.Charting
                                 PointFloat[] pointsLow = null;
                                 int[] valuePointIndices = null;
                                 PointFloat[] points = series.lgyax(minX, maxX, this.dsuza, this.m_viewXY.m_iMarginLeft,
-                                    this.m_viewXY.m_iMarginRight, 0, minX, 1, out pointsLow, 0,
+                                    this.m_viewXY.m_iMarginRight, 0, shift, 1, out pointsLow, 0,
                                     out valuePointIndices);
                                 
                                 if (points != null)
