@@ -216,6 +216,9 @@ namespace Arction.WinForms.Charting
 
                     if (bHasGradient)
                         dsvhe.oawkb();
+
+                    if (barGradient != null)
+                        barGradient.Dispose();
                 }
 
                 //Draw bars.
