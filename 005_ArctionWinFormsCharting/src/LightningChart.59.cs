@@ -745,6 +745,7 @@ namespace Arction.WinForms.Charting
           }
 
           this.dsvhe.oawke(l, true);
+          l.Dispose();
 
           if (paintEventArgs != null)//Scale break support
           {
