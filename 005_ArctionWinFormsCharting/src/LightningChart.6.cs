@@ -377,7 +377,7 @@ namespace Arction.WinForms.Charting
 						colors [pointIndex] =	color;
 						points [pointIndex++] =	new PointFloat
 							(x + posX + stepX / 2,
-							 y + posY - stepY / 2);
+							 y + posY + stepY / 2);
 					}
 				}
 				
