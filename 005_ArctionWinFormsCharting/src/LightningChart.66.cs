@@ -521,10 +521,14 @@ namespace Arction.WinForms.Charting {
             }
         }
         /// <summary>
-        /// The bitmap is disposed after saving, and true is always returned.
+        /// The bitmap is disposed after saving, and true is returned. False is returned when no
+        /// capture is made.
         /// </summary>
         private bool SaveCaptureToFile( string fileName, BitmapAntialiasOptions aaOptions ) {
             var bitmap = CaptureToBitmap( aaOptions );
+            if ( bitmap == null ) {
+                return false;
+            }
             bitmap.Save( fileName );
             bitmap.Dispose();
 
