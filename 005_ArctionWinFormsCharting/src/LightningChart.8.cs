@@ -740,6 +740,7 @@ namespace Arction.WinForms.Charting
             {
                 RestoreUpdateType(updateType);
                 InvalidVectorRenderingViewDimension();
+                return false;
             }
 
             try
@@ -1093,7 +1094,7 @@ namespace Arction.WinForms.Charting
                                 }
                             }
                             RestoreUpdateType(updateType);
-                            return true;
+                            return false;
                         }
                     case TargetImageFormat.Emf:
                     case TargetImageFormat.Svg:
