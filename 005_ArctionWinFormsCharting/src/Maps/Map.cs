@@ -844,11 +844,12 @@ namespace Arction.WinForms.Charting.Maps
                 else if (aspectRatio == ViewAspectRatio.AutoLatitude)
                     ratio = AdjustRatioByLatitude(ratio, yCenter);
 
-                // For a tall plot the height follows from the width: ratio 0.5 and width 10 give
+                // For a tall plot the box grows until it matches: ratio 0.5 and width 10 give
                 // height 20.
                 if (ratio < 1.0)
                 {
-                    height = width / ratio;
+                    height = Math.Max(height, width / ratio);
+                    width = height * ratio;
                 }
                 else
                 {
@@ -1625,7 +1626,8 @@ namespace Arction.WinForms.Charting.Maps
             // count has no slot to clear.
             if (!System.IO.File.Exists(shpFilename))
             {
-                NullMapLayer(targetLayerIndex);
+                if (targetLayerIndex < m_pListLayers.Length)
+                    NullMapLayer(targetLayerIndex);
                 return MapConverter.ConversionResult.SHPFileNotFound;
             }
 
@@ -1677,12 +1679,14 @@ namespace Arction.WinForms.Charting.Maps
             }
             if (!System.IO.File.Exists(shpFilename))
             {
-                NullMapLayer(targetLayerIndex);
+                if (targetLayerIndex < m_pListLayers.Length)
+                    NullMapLayer(targetLayerIndex);
                 return MapConverter.ConversionResult.SHPFileNotFound;
             }
             if (!System.IO.File.Exists(configFile))
             {
-                NullMapLayer(targetLayerIndex);
+                if (targetLayerIndex < m_pListLayers.Length)
+                    NullMapLayer(targetLayerIndex);
                 return MapConverter.ConversionResult.ConfigurationFileNotFound;
             }
 
@@ -1919,7 +1923,8 @@ namespace Arction.WinForms.Charting.Maps
                 for (int i = targetLayerIndex+1; i < iMapLayers; i++)
                 {
                     pTempMapLayerArray[i] = m_pListLayers[i-1];
-                    pTempMapLayerArray[i].m_iPriority = i;
+                    if (pTempMapLayerArray[i] != null)
+                        pTempMapLayerArray[i].m_iPriority = i;
                 }
 
                 if (ExtensionsClass.IsChartAlive(m_chart, false))
@@ -2130,7 +2135,7 @@ namespace Arction.WinForms.Charting.Maps
 
                     MapHeader header = new MapHeader();
 
-                    BinaryReader binreader = new BinaryReader(File.Open(file, FileMode.Open));
+                    using (BinaryReader binreader = new BinaryReader(File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read)))
                     if (binreader != null)
                     {
                         int version = binreader.ReadInt32();
