@@ -205,11 +205,12 @@ namespace Arction.WinForms.Charting.Maps
 
     /// <summary>
     /// The old categories are disposed before the new list is taken. Passing the list that is
-    /// already set disposes and clears it too, leaving it empty.
+    /// already set keeps its categories as they are.
     /// </summary>
     private void SetPopulationCategories(System.Collections.Generic.List<PopulationCategory> val)
     {
-      ClearPopulationCategories();
+      if (!object.ReferenceEquals(val, m_listPopulationCategories))
+        ClearPopulationCategories();
 
       m_listPopulationCategories = val;
       // Set owner.
