@@ -199,9 +199,8 @@ namespace Arction.WinForms.Charting.Maps
 		/// </summary>
 		private void SetLabelStyle(MapItemTitle title)
 		{
-			// Assigning the title that is already held disposes it and then keeps the disposed
-			// object.
-			if (m_cityTitle != null)
+			// Assigning the title that is already held keeps it without disposing it.
+			if (m_cityTitle != null && !ReferenceEquals(m_cityTitle, title))
 			{
 				m_cityTitle.Dispose();
 			}
@@ -220,7 +219,7 @@ namespace Arction.WinForms.Charting.Maps
 		/// </summary>
 		private void SetPointDrawStyle(PointShapeStyle style)
 		{
-			if (m_pointStyle != null)
+			if (m_pointStyle != null && !ReferenceEquals(m_pointStyle, style))
 			{
 				m_pointStyle.Dispose();
 			}
