@@ -189,8 +189,8 @@ namespace Arction.WinForms.Charting.Maps
 
         private void SetLabelStyle(MapItemTitle labelStyle)
         {
-            // The old label style is disposed even when the same instance is assigned again.
-            // Passing the current instance therefore installs a disposed object.
+            // Assigning the same instance returns early, so the current label style is not disposed.
+            if (labelStyle == m_itemNameTextStyle) return;
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
             m_itemNameTextStyle = labelStyle;
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.ylogk(this);
