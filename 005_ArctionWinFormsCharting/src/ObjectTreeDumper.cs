@@ -58,7 +58,7 @@ internal class ObjectTreeDumper
         string childIndent = indent + eexkz.snhnm(15108);
         string result = "";
         Type type = obj.GetType();
-        string typeNamespace = type.Namespace;
+        string typeNamespace = type.Namespace ?? "";
 
         if (depth == 0)
         {
