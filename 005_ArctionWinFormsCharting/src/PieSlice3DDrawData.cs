@@ -50,7 +50,7 @@ namespace Arction.WinForms.Charting
             // The squared distance is enough to sort slices by depth, and no square root is taken.
             m_dCamToCenterOfMassDistSquared = Vector3.DistanceSquared(m_vForCenterSlicePart, camPos);
 
-            double dist = Vector3.DistanceSquared(m_vForCenterSlicePart, camPos);
+            double dist = Vector3.DistanceSquared(m_vForCenterSliceCenter, camPos);
             if (dist < m_dCamToCenterOfMassDistSquared)
                 m_dCamToCenterOfMassDistSquared = dist;
         }
