@@ -83,7 +83,7 @@ namespace Arction.WinForms.Charting
         }
 
         [Description("Enable sampling rate")]
-        [DefaultValue(typeof(int), "512")]
+        [DefaultValue(typeof(int), "256")]
         public int ManualSamplingRate
         {
             get { return m_manualSamplingRate; }
@@ -91,7 +91,7 @@ namespace Arction.WinForms.Charting
         }
 
         [Description("Target FPS the of Volume rendering visualisation.")]
-        [DefaultValue(typeof(int), "20")]
+        [DefaultValue(typeof(int), "25")]
         public int TargetFPS
         {
             get { return m_targetFPS; }
@@ -116,7 +116,7 @@ namespace Arction.WinForms.Charting
             }
         }
 
-        [Description("Inertness rate for the sampling rate."), DefaultValue(typeof(int), "100")]
+        [Description("Inertness rate for the sampling rate."), DefaultValue(typeof(int), "200")]
         public int Inerthness
         {
             get { return m_inerthness; }
