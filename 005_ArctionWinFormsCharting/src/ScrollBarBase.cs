@@ -410,6 +410,7 @@ namespace Arction.WinForms.Charting
         {
             //Check existence
             if (!m_bUserInteraction || !m_bVisible) { return false; }
+            if (!m_bEnabled) { StopRepeatTimer(); m_iState = ScrollBarState.Idle; return false; }
 
             //Check type
             bool bVertical = false;
@@ -1378,6 +1379,7 @@ namespace Arction.WinForms.Charting
                 // Maximum stays at least 1 above Minimum.
                 if (value <= m_dMinimum) { value = m_dMinimum + 1; }
                 m_dMaximum = value;
+                if (m_dValue > m_dMaximum) { m_dValue = m_dMaximum; }
                 if (maximum != m_dMaximum)
                 {
                     xvryd(this, this, 512, "");
