@@ -614,7 +614,7 @@ namespace Arction.WinForms.Charting.Series3D
         {
             // A negative index means no bar was hit at the last pointer test; the out values are
             // then zeroed and false is returned.
-            if (m_iCursorTrackingIndex < 0)
+            if (m_iCursorTrackingIndex < 0 || m_aValues == null || m_iCursorTrackingIndex >= m_iActualPointCount || m_aValues[m_iCursorTrackingIndex] == null)
             {
                 barValueIndex = -1;
                 xValue = 0;
