@@ -1049,9 +1049,9 @@ namespace Arction.WinForms.Charting.Series3D
                                 if (hitDistance < nearest)
                                 {
                                     nearest = hitDistance;
-                                    // Here the hit index is the position in m_pointBounds. Line
-                                    // hits and 2D point hits instead store the source Index.
-                                    m_lastHitTestIndex = i;
+                                    // The bounds follow m_worldPoints, so the hit index is that
+                                    // point's source Index, as for line hits and 2D point hits.
+                                    m_lastHitTestIndex = m_worldPoints[i].Index;
                                     m_hitPoint = true;
                                 }
                             }
@@ -1400,7 +1400,7 @@ namespace Arction.WinForms.Charting.Series3D
                 Arction.RenderingDefinitions.PointFloat3DWithIndex[] worldPoints = view.lqesl(this);
                 m_screenPoints = view.jlukr(worldPoints);
                 m_trackedIndex = -1;
-                m_sortedPointsDirty = false;
+                UpdateScreenCoordinates();
             }
 
             bool onLine = false;
