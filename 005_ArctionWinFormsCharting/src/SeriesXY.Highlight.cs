@@ -504,6 +504,8 @@ namespace Arction.WinForms.Charting
                                             dsvhe.oawjx(colorTransFilter);
                                             dsvhe.oawka(maskData);
                                             dsvhe.oawjz();
+                                            DrawData.Dispose(maskData);
+                                            DrawData.Dispose(colorTransFilter);
                                         }
 
                                         if (!attachColorTransFilter)
@@ -656,6 +658,8 @@ namespace Arction.WinForms.Charting
                                             dsvhe.oawjx(colorTransFilter);
                                             dsvhe.oawka(maskData);
                                             dsvhe.oawjz();
+                                            DrawData.Dispose(maskData);
+                                            DrawData.Dispose(colorTransFilter);
                                         }
 
                                         if (!attachColorTransFilter)
