@@ -826,11 +826,11 @@ namespace Arction.WinForms.Charting.SeriesXY
     internal static int ScaleToIntRange(double value, double maximum)
     {
       // This maps value/maximum linearly onto 0..2^31. Example: value 0.25 with maximum 1 gives
-      // 536870912. Results above 2^31 are clamped at 2^31 before the cast.
+      // 536870912. Results at or above int.MaxValue are clamped to int.MaxValue before the cast.
       double scaled = value * 2.147483648e+09 / maximum;
-      if (scaled > 2.147483648e+09)
+      if (scaled >= int.MaxValue)
       {
-        scaled = 2.147483648e+09;
+        scaled = int.MaxValue;
       }
       return (int)scaled;
     }
@@ -2762,12 +2762,12 @@ namespace Arction.WinForms.Charting.SeriesXY
       }
 
       // Subtractive stencil areas clip any point inside them that is not in a hole.
-      if (m_intensitySeriesStencil == null || m_intensitySeriesStencil.m_listSubtractiveStencilData == null || m_intensitySeriesStencil.m_listSubtractiveStencilData.Count < 1)
+      if (m_intensitySeriesStencil == null)
       {
         return false;
       }
 
-      for (int areaIndex = 0; areaIndex < m_intensitySeriesStencil.m_listSubtractiveStencilData.Count; areaIndex++)
+      for (int areaIndex = 0; m_intensitySeriesStencil.m_listSubtractiveStencilData != null && areaIndex < m_intensitySeriesStencil.m_listSubtractiveStencilData.Count; areaIndex++)
       {
         Maps.StencilArea area = m_intensitySeriesStencil.m_listSubtractiveStencilData[areaIndex];
         for (int i = 0; i < area.m_listDrawData.Count; i++)
@@ -2784,7 +2784,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
       // When additive areas exist, a point is kept only if it lies inside one of them. Landing in
       // an additive hole clips it at once.
-      if (m_intensitySeriesStencil.m_listAdditiveStencilData != null)
+      if (m_intensitySeriesStencil.m_listAdditiveStencilData != null && m_intensitySeriesStencil.m_listAdditiveStencilData.Count > 0)
       {
         bool insideAdditive = false;
         for (int areaIndex = 0; areaIndex < m_intensitySeriesStencil.m_listAdditiveStencilData.Count; areaIndex++)
