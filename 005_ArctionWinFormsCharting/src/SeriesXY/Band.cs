@@ -129,6 +129,7 @@ namespace Arction.WinForms.Charting.SeriesXY
         /// Moved by user.
         /// </summary>
         [Description("Moved by user.")]
+        [field: NonSerialized()]
         public virtual event EventHandler<EventArgs> DraggedByUser;
 
         /// <summary>
@@ -457,6 +458,11 @@ namespace Arction.WinForms.Charting.SeriesXY
         /// </summary>
         private void SetTitle(SeriesTitle newTitle)
         {
+            if (m_title == newTitle)
+            {
+                return;
+            }
+
             if (m_title != null)
             {
                 m_title.Dispose();
@@ -583,8 +589,11 @@ namespace Arction.WinForms.Charting.SeriesXY
             SetBorderColor(m_colorBorderUI);
 
 
-            // These lines assume the title and fill were serialized non-null.
-            m_title.m_colorToDraw = ExtensionsClass.FromColor(m_title.m_colorUI);
+            // These lines assume the fill was serialized non-null.
+            if (m_title != null)
+            {
+                m_title.m_colorToDraw = ExtensionsClass.FromColor(m_title.m_colorUI);
+            }
 
             m_fill.m_colorToDraw = ExtensionsClass.FromColor(m_fill.m_colorUI);
 
@@ -2104,7 +2113,7 @@ namespace Arction.WinForms.Charting.SeriesXY
         /// Minimum value.
         /// </summary>
         [Description("Minimum value for ValueBegin or ValueEnd.")]
-        [DefaultValue(typeof(double), "0")]
+        [DefaultValue(Double.MinValue)]
         public double MinLimit
         {
             get
@@ -2149,7 +2158,7 @@ namespace Arction.WinForms.Charting.SeriesXY
         /// Maximum value.
         /// </summary>
         [Description("Maximum value for ValueBegin or ValueEnd.")]
-        [DefaultValue(typeof(double), "10")]
+        [DefaultValue(Double.MaxValue)]
         public double MaxLimit
         {
             get
