@@ -235,6 +235,11 @@ namespace Arction.WinForms.Charting.SeriesXY
 
 		private void Setm_title(SeriesTitle value)
 		{
+			if (m_title == value)
+			{
+				return;
+			}
+
 			if (m_title != null)
 			{
 				m_title.Dispose();
@@ -277,6 +282,11 @@ namespace Arction.WinForms.Charting.SeriesXY
 
 		private void Setm_labelStyle(BarLabelsStyle value)
 		{
+			if (m_labelStyle == value)
+			{
+				return;
+			}
+
 			if (m_labelStyle != null)
 			{
 				m_labelStyle.Dispose();
