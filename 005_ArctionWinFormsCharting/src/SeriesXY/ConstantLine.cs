@@ -20,8 +20,8 @@ namespace Arction.WinForms.Charting.SeriesXY
 	{
 		internal SeriesTitle m_title; internal LineStyle m_lineStyle; internal double m_dValue;
 		/// <summary>
-		/// The drag permission is on by default even though the attribute on AllowMoveByUser
-		/// declares a default of false.
+		/// The drag permission is on by default, as the attribute on AllowMoveByUser
+		/// declares.
 		/// </summary>
 		internal bool m_bMouseMove = true;
 		internal bool m_bIsBehind;
@@ -296,7 +296,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// Allows moving the constant line by user.
 		/// </summary>
-		[DefaultValue(false)]
+		[DefaultValue(true)]
 		[Description("Allows moving the constant line by user.")]
 		public bool AllowMoveByUser
 		{
