@@ -490,6 +490,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                 // The count is reset before the copy so the new points start at index 0 instead of
                 // being appended.
                 this.qqfqo = 0;
+                this.m_stat.PointCount = 0;
                 this.AddPoints(value, false);
                 this.xvryd(this, this, 0x20, "");
             }
