@@ -892,7 +892,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                     mouseValuesPixelIndexX = (int)(((xMin - pointInViewRectangle.X) * xSteps) / (xMin - xMax));
                     if (xSteps <= mouseValuesPixelIndexX) mouseValuesPixelIndexX = xSteps - 1;
                     if (mouseValuesPixelIndexX < 0) mouseValuesPixelIndexX = 0;
-                    pointAtDataLocation.X = xMin - (mouse_dx * mouseValuesPixelIndexX) + (mouse_dx / 2);
+                    pointAtDataLocation.X = xMin - (mouse_dx * mouseValuesPixelIndexX) - (mouse_dx / 2);
                 } else
                 {
                     mouse_dx = (xMax - xMin) / m_iSizeX;
@@ -987,7 +987,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                     m_xAxisLink.getValueByViewPos((int)((mouseValuesPixelIndexX * mouse_dx) + xMin), out x, false);
 
                 if (reversedY)
-                    m_yAxisLink.getValueByViewPos((mouseValuesPixelIndexY * mouse_dy) - yMin, out y);
+                    m_yAxisLink.getValueByViewPos((mouseValuesPixelIndexY * mouse_dy) + yMin, out y);
                 else
                     m_yAxisLink.getValueByViewPos((yMax - (mouseValuesPixelIndexY * mouse_dy)), out y);
 
@@ -1170,7 +1170,7 @@ namespace Arction.WinForms.Charting.SeriesXY
             {
                 // The texture is rebuilt only on a real mode change, while the point ranges are
                 // rechecked on the next fill.
-                m_textureDirty = (value != m_bPixelRendering);
+                m_textureDirty |= (value != m_bPixelRendering);
                 m_bPixelRendering = value;
                 m_pixelRenderingDirty = true;
 
