@@ -111,6 +111,8 @@ namespace Arction.WinForms.Charting.SeriesXY
 		{
 			m_aMouseHighlightCaches = new List<MouseHighlightCacheEntry>();
 			m_oLockLineSegments = new object();
+			m_aHighlightCachePoints = new PointDouble2D[m_iCachePointCount];
+			m_aHighlightCachePointsDIP = new Arction.RenderingDefinitions.PointFloat[m_iCachePointCount];
 		}//OnDeserialized
 
 		protected override void Dispose(bool disposing)
@@ -302,6 +304,9 @@ namespace Arction.WinForms.Charting.SeriesXY
 		{
 			yMin = double.MaxValue;
 			yMax = double.MinValue;
+
+			if (m_aLineSegments == null)
+				return true;
 
 			foreach (SegmentLine segLine in m_aLineSegments)
 			{
@@ -882,6 +887,18 @@ namespace Arction.WinForms.Charting.SeriesXY
 			// Frees the previous draw data of this dimension first so that an early return leaves
 			// nothing stale.
 			FreeDrawData(dim, true);
+			if (dim == 0)
+			{
+				if (m_dateCacheHighlightedLines2 != null)
+					m_dateCacheHighlightedLines2.Dispose();
+				m_dateCacheHighlightedLines2 = null;
+			}
+			else
+			{
+				if (m_dateCacheRegularLines2 != null)
+					m_dateCacheRegularLines2.Dispose();
+				m_dateCacheRegularLines2 = null;
+			}
 
 			if ((ViewXY == null) || (ViewXY.m_rd == null))
 			{
