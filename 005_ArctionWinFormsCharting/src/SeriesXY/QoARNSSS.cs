@@ -310,6 +310,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                     this.Points = t.ToArray();
                     return true;
                 }
+                e = false;
             }
             catch
             {
