@@ -147,7 +147,10 @@ namespace Arction.WinForms.Charting.Views.View3D
             set
             {
                 ModelFileName_Set(value);
-                LoadFromFile(m_strModelFileName);
+                if (!string.IsNullOrEmpty(m_strModelFileName))
+                {
+                    LoadFromFile(m_strModelFileName);
+                }
             }
         }
 
@@ -749,14 +752,13 @@ namespace Arction.WinForms.Charting.Views.View3D
         private void XAxisBinding_Set(Axis3DBinding value)
         {
             m_xAxisBinding = value;
-            // This setter dereferences the parent, so changing a binding on a model without a
-            // View3D parent throws. UpdateAxisBindings checks for null instead.
+            // Without a View3D parent the axis is left for UpdateAxisBindings to pick later.
             View3D owner = this.m_parent as View3D;
-            if (m_xAxisBinding == Axis3DBinding.Primary)
+            if (owner != null && m_xAxisBinding == Axis3DBinding.Primary)
             {
                 m_AxisXForLayout = owner.m_XAxisPrimary3D;
             }
-            else
+            else if (owner != null)
             {
                 m_AxisXForLayout = owner.m_XAxisSecondary3D;
             }
@@ -769,11 +771,11 @@ namespace Arction.WinForms.Charting.Views.View3D
         {
             m_yAxisBinding = value;
             View3D owner = this.m_parent as View3D;
-            if (m_yAxisBinding == Axis3DBinding.Primary)
+            if (owner != null && m_yAxisBinding == Axis3DBinding.Primary)
             {
                 m_AxisYForLayout = owner.m_YAxisPrimary3D;
             }
-            else
+            else if (owner != null)
             {
                 m_AxisYForLayout = owner.m_YAxisSecondary3D;
             }
@@ -784,11 +786,11 @@ namespace Arction.WinForms.Charting.Views.View3D
         {
             m_zAxisBinding = value;
             View3D owner = this.m_parent as View3D;
-            if (m_zAxisBinding == Axis3DBinding.Primary)
+            if (owner != null && m_zAxisBinding == Axis3DBinding.Primary)
             {
                 m_AxisZForLayout = owner.m_ZAxisPrimary3D;
             }
-            else
+            else if (owner != null)
             {
                 m_AxisZForLayout = owner.m_ZAxisSecondary3D;
             }
@@ -1322,7 +1324,7 @@ namespace Arction.WinForms.Charting.Views.View3D
             // component makes the matrix singular and picking unreliable.
             inverseTransform.Invert();
             SharpDX.Vector3 direction = new SharpDX.Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
-            SharpDX.Vector3.TransformCoordinate(ref direction, ref inverseTransform, out direction);
+            SharpDX.Vector3.TransformNormal(ref direction, ref inverseTransform, out direction);
             SharpDX.Vector3 origin = new SharpDX.Vector3(pickRay.Position.X, pickRay.Position.Y, pickRay.Position.Z);
             SharpDX.Vector3.TransformCoordinate(ref origin, ref inverseTransform, out origin);
             SharpDX.Ray modelRay = new SharpDX.Ray(origin, direction);
