@@ -55,11 +55,11 @@ using SharpDX.Direct3D11;
         }
         void SetXAxisBinding(Axis3DBinding binding) {
             this.m_xAxisBinding = binding;
-            // The owner is expected to be a View3D when a binding is changed.
+            // Without a View3D owner the axis is left for UpdateAxes to pick later.
             View3D view = this.qqfec as View3D;
-            if (this.m_xAxisBinding == Axis3DBinding.Primary) {
+            if (view != null && this.m_xAxisBinding == Axis3DBinding.Primary) {
                 this.qqfpx = view.m_XAxisPrimary3D;
-            } else {
+            } else if (view != null) {
                 this.qqfpx = view.m_XAxisSecondary3D;
             }
             this.xvryd(this, this, 96u, "");
@@ -67,9 +67,9 @@ using SharpDX.Direct3D11;
         void SetYAxisBinding(Axis3DBinding binding) {
             this.m_yAxisBinding = binding;
             View3D view = this.qqfec as View3D;
-            if (this.m_yAxisBinding == Axis3DBinding.Primary) {
+            if (view != null && this.m_yAxisBinding == Axis3DBinding.Primary) {
                 this.qqfpy = view.m_YAxisPrimary3D;
-            } else {
+            } else if (view != null) {
                 this.qqfpy = view.m_YAxisSecondary3D;
             }
             this.xvryd(this, this, 4192u, "");
@@ -77,9 +77,9 @@ using SharpDX.Direct3D11;
         void SetZAxisBinding(Axis3DBinding binding) {
             this.m_zAxisBinding = binding;
             View3D view = this.qqfec as View3D;
-            if (this.m_zAxisBinding == Axis3DBinding.Primary) {
+            if (view != null && this.m_zAxisBinding == Axis3DBinding.Primary) {
                 this.qqfpz = view.m_ZAxisPrimary3D;
-            } else {
+            } else if (view != null) {
                 this.qqfpz = view.m_ZAxisSecondary3D;
             }
             this.xvryd(this, this, 96u, "");
@@ -221,11 +221,11 @@ using SharpDX.Direct3D11;
                 IBitmapData img = ChartTools.wxpmx(filePath);
                 this.LoadFromBitmapData(img, amountOfSlices);
             } catch (OutOfMemoryException ooMe) {
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, "Image or some of it's slices are too big to process.", "", false, ooMe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, "Image or some of it's slices are too big to process.", "", false, ooMe);
             } catch (global::System.IO.FileNotFoundException fNfe) {
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", "", false, fNfe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", "", false, fNfe);
             } catch (global::System.IO.DirectoryNotFoundException dNfe) {
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", "", false, dNfe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", "", false, dNfe);
             }
         }
 
@@ -263,13 +263,13 @@ using SharpDX.Direct3D11;
                 // Set only after a successful load. Any exception above skips this line.
                 this.m_ownsImages = true;
             } catch (OutOfMemoryException ooMe) {
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, "File not found.", ooMe.StackTrace, false, ooMe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, "File not found.", ooMe.StackTrace, false, ooMe);
             } catch (global::System.IO.FileNotFoundException fNfe) {
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", fNfe.StackTrace, false, fNfe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", fNfe.StackTrace, false, fNfe);
             } catch (global::System.IO.DirectoryNotFoundException dNfe) {
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", dNfe.StackTrace, false, dNfe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this, "File not found.", dNfe.StackTrace, false, dNfe);
             } catch (Exception eMe){
-                qqfed.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, eMe.Message, eMe.StackTrace, false, eMe);
+                qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, eMe.Message, eMe.StackTrace, false, eMe);
             }
         }
 
@@ -521,7 +521,7 @@ using SharpDX.Direct3D11;
                     }
                     // Covers the case where the volume was released while the image was not marked
                     // out of date.
-                    if (this.qqfsm == null) {
+                    if (this.qqfsm == null && qqfed.m_rd.MaxTextureSize() >= this.m_width && qqfed.m_rd.MaxTextureSize() >= this.m_height) {
                         this.qqfsm = qqfed.m_rd.CreateVolume(this.m_imgData, this.m_width, this.m_height, this.m_amountOfSlices);
                     }
                     if (this.qqfsm == null) {
@@ -646,7 +646,7 @@ using SharpDX.Direct3D11;
             SharpDX.Matrix m = qqfqf;
             m.Invert();
             SharpDX.Vector3 dir = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
-            Vector3.TransformCoordinate(ref dir, ref m, out dir);
+            Vector3.TransformNormal(ref dir, ref m, out dir);
             SharpDX.Vector3 pos = new SharpDX.Vector3(ray.Position.X, ray.Position.Y, ray.Position.Z);
             Vector3.TransformCoordinate(ref pos, ref m, out pos);
             SharpDX.Ray localRay = new SharpDX.Ray(pos, dir);
