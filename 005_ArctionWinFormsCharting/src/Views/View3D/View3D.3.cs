@@ -135,6 +135,9 @@ namespace Arction.WinForms.Charting.Views.View3D
         float l = rect.Left;
         float t = rect.Top;
 
+        if (series.m_AxisValuesConverterX == null || series.m_AxisValuesConverterY == null || series.m_AxisValuesConverterZ == null)
+          series.AssignAxisValuesConverter();
+
         // Cache axes and dims and variables for faster access in loops.
         Axes.AxisX3D xAxis = (Axes.AxisX3D)series.m_AxisValuesConverterX;
         Axes.AxisY3D yAxis = (Axes.AxisY3D)series.m_AxisValuesConverterY;
