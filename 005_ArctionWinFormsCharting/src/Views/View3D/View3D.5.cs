@@ -509,10 +509,10 @@ namespace Arction.WinForms.Charting.Views.View3D
             //World position
             this.m_userInteractiveDevicePositionWorld = this.TransposeScreenToUserCoordinates(new Vector2(mx, my));
 
-            // If the base view handles the move, this returns false and no 3D object is processed.
+            // If the base view handles the move, this returns true and no 3D object is processed.
             if (base.UserInteractiveDeviceMoved(eventArguments, eventType, chart))
             {
-                return false;
+                return true;
             }
 
             UserInteractiveObject ignoreUserInteraction = null;
