@@ -365,7 +365,7 @@ namespace Arction.WinForms.Charting.Views.View3D
 				//three components of real aspect ratio
 				float fDevice = 1f;
 				if (m_rBaseClone != null && m_rBaseClone.ScreenHeight > 0)
-					fDevice = m_rBaseClone.ScreenWidth / m_rBaseClone.ScreenHeight;
+					fDevice = (float)m_rBaseClone.ScreenWidth / m_rBaseClone.ScreenHeight;
 				float fWindow = 1f;
 				if (m_rectView.Height > 0f)
 					fWindow = m_rectView.Width / m_rectView.Height;
