@@ -244,17 +244,15 @@ namespace Arction.WinForms.Charting.Views.ViewPie3D
         }
 
         /// <summary>
-        /// After deserialization the material colors and power are reset to the defaults, not to
-        /// the values that were set before saving.
+        /// After deserialization the material is rebuilt from the restored colors and power.
         /// </summary>
         [OnDeserialized]
         protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             m_material.m_diffuseColor = ColorRD.White;
-            m_material.m_ambientColor = m_ambientColor = ColorRD.Black;
-            m_material.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-            m_material.m_specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5.0;
+            m_material.m_ambientColor = m_ambientColor;
+            m_material.m_emissiveColor = m_emissiveColor;
+            m_material.m_specularColor = m_specularColor;
             m_material.m_fSpecularPower = (float)m_power;
         }
 
