@@ -489,7 +489,7 @@ namespace Arction.WinForms.Charting.Views.ViewPolar
 				for (int i = (this.m_listSectors != null ? this.m_listSectors.Count : 0) - 1; i >= 0; i--)
 				{
 					Sector s = this.m_listSectors[i];
-					if (s.m_bIsBehind != (!front) && this.HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, s))
+					if (s.m_bIsBehind != front && this.HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, s))
 					{
 						return true;
 					}
