@@ -2466,7 +2466,7 @@ x31 < x41 && x31 < x42 && x32 < x41 && x32 < x42
                     sortedLocationsAsXY[iSlot] = locationsAsXY[iClosestIndex];
 
                     //Remove it from the remaining candidates.
-                    if (1 < iSlot)
+                    if (0 < iSlot)
                     {
                         int iNext = next[iClosestIndex];
                         int iBefore = previous[iClosestIndex];
