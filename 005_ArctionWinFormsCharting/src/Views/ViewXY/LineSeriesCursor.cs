@@ -798,8 +798,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
                                             solveOk = true;
 
                                             // For digital series the tracked index is compared and
-                                            // stored in ujsfm. On a failed solve, however,
-                                            // m_iTrackStartCoordinate is reset to -1.
+                                            // stored in ujsfm, and a failed solve resets it to -1.
                                             if (digitalLineSeries.ujsfm != solveResult.MinIndex)
                                             {
                                                 seriesSelectionMightChanged = true;
@@ -815,7 +814,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
                                         }
                                         else
                                         {
-                                            digitalLineSeries.m_iTrackStartCoordinate = -1;
+                                            digitalLineSeries.ujsfm = -1;
                                         }
                                     }
                                 }
