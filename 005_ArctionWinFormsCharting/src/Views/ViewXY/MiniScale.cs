@@ -249,7 +249,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 		internal override bool ylogk(IChartNodeInt Owner)
 		{
 			// Children are reattached to this node and any missing one is recreated, so after this
-			// call labels and offset are never null.
+			// call labels, offset and preferred size are never null.
 			bool modified = base.ylogk(Owner);
 
 			//labelX			
@@ -282,6 +282,14 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 			{
 				CreateDefaultOffset();                    //Offset wasn't instantiated				
 			}			
+			if (m_preferredSize != null)
+			{
+				modified |= m_preferredSize.ylogk(this);
+			}
+			else
+			{
+				CreateDefaultPreferredSize();
+			}
 			// Reports true when the base or any existing child reported a change; newly created
 			// defaults do not contribute.
 			return modified;
