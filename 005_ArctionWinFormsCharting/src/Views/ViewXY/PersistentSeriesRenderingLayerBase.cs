@@ -173,6 +173,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
             }
 
             PersistentRenderingResult result = PersistentRenderingResult.Ok;
+			bool layerPrepared = false;
 			try
 			{				
 				if ((m_ownerView != null)&&(m_ownerView.qqfec != null))
@@ -204,6 +205,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 
 					//Initialize rendering info.
 					m_ownerView.qqfed.khrxf(this);
+					layerPrepared = true;
 
 					List<PointLineSeriesBase> finalSeriesList = new List<PointLineSeriesBase>();
 
@@ -224,6 +226,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 
 					//Layer rendering finished.
 					m_ownerView.qqfed.khrxi(this);
+					layerPrepared = false;
 
 					RefreshChart(); //render and flip
 
@@ -232,7 +235,15 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 				result = PersistentRenderingResult.InvalidOwnerView;
 				return result;
 			}
-			catch (Exception) { }
+			catch (Exception)
+			{
+				if (layerPrepared)
+				{
+					//Layer rendering finished.
+					m_ownerView.qqfed.khrxi(this);
+					RefreshChart();
+				}
+			}
 			return PersistentRenderingResult.InvalidOwnerView;
 		}
 			
