@@ -428,16 +428,22 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 			}
 
 			int nAnnotations = m_LightningChartControl.m_listActiveAnnotations.Count;
-			// Annotations drawn in front get the event in zoom mode only if it is off. Their
-			// result is not checked here, so a front annotation never stops the chain at this
-			// step.
+			// Annotations drawn in front get the event in zoom mode only if it is off. The first
+			// one that reacts is picked and stops the chain.
 			if ( m_mouseEditMode != EditMode.Zoom && nAnnotations > 0 )
 			{
 				for ( i = nAnnotations - 1; 0 <= i; i-- )
 				{
 					AnnotationXY anno = m_LightningChartControl.m_listActiveAnnotations[ i ];
 					if ( anno.m_bVisible && !anno.m_bBehind && !anno.m_bRenderBehindAxes )
+					{
 						anno.HandleDeviceEvent( eventArguments, eventType, ModifierKeys.None, false, false, false );
+						if ( anno.m_interactionState != UserInteractiveObject.InteractionState.Idle )
+						{
+							m_userInteraction.m_dragUserInteractionObject = anno;
+							return true;
+						}
+					}
 				}
 			}
 
