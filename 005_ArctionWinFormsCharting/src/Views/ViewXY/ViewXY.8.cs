@@ -62,7 +62,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
             xAxes.Add(axisX);
         }
       }
-      yAxes = new List<AxisY>(m_listYAxes.Count);
+      yAxes = new List<AxisY>(m_listYAxes != null ? m_listYAxes.Count : 0);
       if (qqfkq != null)
         yAxes.Add(qqfkq);
       else if (qqfkr == null)
@@ -345,8 +345,8 @@ namespace Arction.WinForms.Charting.Views.ViewXY
       bool pushToZoomStack,
       bool byWheel)
     {
-      int count1 = xAxes.Count;
-      int count2 = yAxes.Count;
+      int count1 = xAxes != null ? xAxes.Count : 0;
+      int count2 = yAxes != null ? yAxes.Count : 0;
       List<RangeChangeInfo> rangeChangeInfoList1 = new List<RangeChangeInfo>(count1);
       List<RangeChangeInfo> rangeChangeInfoList2 = new List<RangeChangeInfo>(count2);
       for (int index = 0; index < count1; ++index)
