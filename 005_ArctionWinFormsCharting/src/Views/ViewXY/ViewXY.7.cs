@@ -835,8 +835,8 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 						}
 						else
 						{
-							axisX.qqgrd = x1;
-							axisX.qqgre = x0;
+							axisX.qqgrd = Math.Min(x0, x1);
+							axisX.qqgre = Math.Max(x0, x1);
 						}
 					}
 					else
@@ -870,8 +870,8 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 						}
 						else
 						{
-							axisY.qqgrd = y0;
-							axisY.qqgre = y1;
+							axisY.qqgrd = Math.Min(y0, y1);
+							axisY.qqgre = Math.Max(y0, y1);
 						}
 					}
 					else
