@@ -388,6 +388,14 @@ namespace Arction.WinForms.Charting.Views
             {
                 bUpdate |= m_zoomRectFill.SetOwners(this);
             }
+            if (m_zoomOutRectLine != null)
+            {
+                bUpdate |= m_zoomOutRectLine.SetOwners(this);
+            }
+            if (m_rectangleZoomingThreshold != null)
+            {
+                bUpdate |= m_rectangleZoomingThreshold.SetOwners(this);
+            }
             // True if this node or any reparented subnode reported a change.
             return bUpdate;
         }        
