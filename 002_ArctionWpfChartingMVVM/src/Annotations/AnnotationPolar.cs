@@ -267,6 +267,8 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
         /// <exclude/>
       protected override void SetLocationFromAxisValues(PointFloat Coords)
       {
+         if (m_axis == null)
+            return;
          // The center hole is given as a width, and the mapping expects its radius.
          double centerHoleRadius = m_axis.m_dWidthOfCenterHole / 2;
 
