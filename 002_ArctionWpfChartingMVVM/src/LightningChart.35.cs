@@ -517,7 +517,7 @@ namespace Arction.Wpf.ChartingMVVM
 
                 // The raw range 0 to 4 of ChartTitleAlignment picks the branch that also adds the
                 // title height to the legend space. It depends on the enum's numeric values.
-                if (0 <= (int)m_title.m_enumAlign && (int)m_title.m_enumAlign <= 4)
+                if (m_title != null && 0 <= (int)m_title.m_enumAlign && (int)m_title.m_enumAlign <= 4)
                 {
                     if (m_viewXY.m_bAutoSpaceLegendBoxes)
                     {
