@@ -470,6 +470,10 @@ namespace Arction.Wpf.ChartingMVVM.Axes
             ExtensionsClass.jdpbv(m_headDrawData);
             DrawData.DisposeAndNull(ref m_gridLinesDrawDataMinor);
             DrawData.DisposeAndNull(ref m_gridLinesDrawDataMajor);
+            if (m_textDrawItemMinimum != null) { m_textDrawItemMinimum.Dispose(); }
+            if (m_textDrawItemMaximum != null) { m_textDrawItemMaximum.Dispose(); }
+            if (m_batchTextDrawItemsMajor != null) { ExtensionsClass.DisposeAndClearArray(m_batchTextDrawItemsMajor); }
+            if (m_batchTextDrawItemsMinor != null) { ExtensionsClass.DisposeAndClearArray(m_batchTextDrawItemsMinor); }
 
             m_headLineDrawData = null;
             m_lastDrawDataMinorLng = null;
