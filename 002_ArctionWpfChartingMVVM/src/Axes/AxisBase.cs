@@ -1013,14 +1013,14 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 			// Prepare formatting
 			if( 0 < ixF )
 			{
-				// countF is the number of characters from the delimiter up to the last 'f'.
-				int countF = formatStringTime.LastIndexOf( 'f' ) - ixF + 1;
+				// countF is the number of characters after the delimiter up to the last 'f'.
+				int countF = formatStringTime.LastIndexOf( 'f' ) - ixF;
 				string sF = formatStringTime.Substring( 0, ixF );
 				double mintuesLastSecond = 0;
 
 				if( 1 < countF )
 				{
-					// Adding half a unit of the digit after the last one shown lets the
+					// Adding half a unit of the last digit shown lets the
 					// whole-second part round up together with the fraction. Example: countF 3
 					// adds 0.0005.
 					mintuesLastSecond = (int)(valueAtAxis + 5.0 / Math.Pow( 10, countF + 1 ));
@@ -4931,20 +4931,21 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 		}
 
 		/// <summary>
-		/// The date parts are clamped one at a time. A day of 31 in a short month passes this
-		/// coercion, and only the DateTime constructor checks it.
+		/// The date parts are clamped one at a time. The day is clamped to the days of the origin
+		/// month.
 		/// </summary>
 		internal static object CoerceDay( DependencyObject obj, object value )
 		{
 			int yert = ((int)value);
+			int days = DateTime.DaysInMonth( ((AxisBase)obj).m_iDateOriginYears, ((AxisBase)obj).m_iDateOriginMonths );
 			if( yert < 1 )
 			{
 				return 1;
 			}
 
-			if( 31 < yert )
+			if( days < yert )
 			{
-				return 31;
+				return days;
 			}
 			return yert;
 		}
@@ -4967,9 +4968,9 @@ namespace Arction.Wpf.ChartingMVVM.Axes
 		internal static object CoerceYear( DependencyObject obj, object value )
 		{
 			int yert = ((int)value);
-			if( yert < 0 )
+			if( yert < 1 )
 			{
-				return 0;
+				return 1;
 			}
 			return yert;
 		}
