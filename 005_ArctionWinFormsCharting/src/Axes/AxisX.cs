@@ -738,6 +738,7 @@ namespace Arction.WinForms.Charting.Axes
 			if (!(qqfed.dsvbr == 1f) & UseDIP)
 			{
 				int coordCount = scaler.Coords.Length;
+				scaler.Coords = (int[])scaler.Coords.Clone();
 				scaler.Scale = qqfed.dsvbr;
 				Parallel.For(0, coordCount, eexgo.kdxmq, scaler.ScaleCoord);
 			}
@@ -2061,7 +2062,7 @@ namespace Arction.WinForms.Charting.Axes
 				{
 					height += titleHeight;
 				}
-				else
+				else if (m_title != null)
 				{
 					// Decides which side this axis lands on. Alternating placements use the axis
 					// index's parity.
@@ -4378,7 +4379,7 @@ namespace Arction.WinForms.Charting.Axes
             }
             set
             {
-                if (m_listScaleBreaksFromUser != null)
+                if (m_listScaleBreaksFromUser != null && !ReferenceEquals(m_listScaleBreaksFromUser, value))
                 {
                     foreach (ScaleBreak item in m_listScaleBreaksFromUser)
                     {
