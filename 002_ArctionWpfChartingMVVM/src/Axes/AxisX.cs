@@ -1656,8 +1656,9 @@ namespace Arction.Wpf.ChartingMVVM.Axes
             {
                 int iLength = xCoords.Length;
                 float multi = xmhzi.rdxmv;
-                // Coordinates are scaled in place, so the caller's array is changed. Rounding is
-                // half away from zero.
+                xCoords = (int[])xCoords.Clone();
+                // Coordinates are scaled in a copy, so the caller's array is left unchanged.
+                // Rounding is half away from zero.
                 Parallel.For(0, iLength, ryedd.jsskx, (i) =>
                 {
                     float tmp = multi * xCoords[i];
