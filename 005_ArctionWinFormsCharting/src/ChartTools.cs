@@ -594,14 +594,16 @@ namespace Arction.WinForms.Charting
 					// The source stride is reused for the destination. Both bitmaps are 32bpp with
 					// the same width, so their strides are equal.
 					int idx = (y * srcStride) + (x * 4);
-					a = pSource[idx + 3];
-					// The source alpha is copied into all three color bytes and the output is made
-					// fully opaque. A transparency mask therefore becomes a visible gray image.
-					b = g = r = a;
-					pDest[idx + 0] = b;
-					pDest[idx + 1] = g;
-					pDest[idx + 2] = r;
-					pDest[idx + 3] = 255;
+					b = pSource[idx + 0];
+					g = pSource[idx + 1];
+					r = pSource[idx + 2];
+					// The gray value is the mean of the three color bytes. It is stored in the
+					// alpha byte and the color bytes are set to 255.
+					a = (byte)((b + g + r) / 3);
+					pDest[idx + 0] = 255;
+					pDest[idx + 1] = 255;
+					pDest[idx + 2] = 255;
+					pDest[idx + 3] = a;
 				}
 			}
 
@@ -622,7 +624,7 @@ namespace Arction.WinForms.Charting
 		public static Bitmap CreateMap(string filePath)
 		{
 			Bitmap[] imgs = LoadImages(filePath);
-			Bitmap res = CreateMap(imgs);
+			Bitmap res = imgs.Length > 0 ? CreateMap(imgs) : null;
 
 			//Release bitmaps and return result
 			foreach (Bitmap img in imgs)
@@ -1750,18 +1752,18 @@ namespace Arction.WinForms.Charting
 					int lastColorInt2 = paletteColorsIntArray[firstValueIndex + 1];
 
 					//Separate colors
-					int alfa1 = (int)firstColorInt2 & unchecked((int)0xFF000000);
+					int alfa1 = (int)(firstColorInt2 >> 24);
 					int red1 = (int)firstColorInt2 & 0x00FF0000;
 					int green1 = (int)firstColorInt2 & 0x0000FF00;
 					int blue1 = (int)firstColorInt2 & 0x000000FF;
 
-					int alfaDiff2 = (lastColorInt2 & unchecked((int)0xFF000000)) - alfa1;
+					int alfaDiff2 = (int)((uint)lastColorInt2 >> 24) - alfa1;
 					int redDiff2 = (lastColorInt2 & 0x00FF0000) - red1;
 					int greenDiff2 = (lastColorInt2 & 0x0000FF00) - green1;
 					int blueDiff2 = (lastColorInt2 & 0x000000FF) - blue1;
 
 					//Interpolate color parts for new color value
-					uint alfa2 = (uint)(alfa1 + (int)(diffPercents * alfaDiff2));
+					uint alfa2 = (uint)(alfa1 + (int)(diffPercents * alfaDiff2)) << 24;
 					uint red2 = (uint)(red1 + (int)(diffPercents * redDiff2));
 					uint green2 = (uint)(green1 + (int)(diffPercents * greenDiff2));
 					uint blue2 = (uint)(blue1 + (int)(diffPercents * blueDiff2));
@@ -2140,7 +2142,8 @@ namespace Arction.WinForms.Charting
 			double result = double.NaN;
 			try
 			{
-				double.TryParse(valueStr, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result);
+				if (!double.TryParse(valueStr, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result))
+					result = double.NaN;
 			}
 			catch
 			{
@@ -2665,9 +2668,8 @@ namespace Arction.WinForms.Charting
 		#region Convert angle to north
 		internal static double ConvertAngleToNorth(double angle, double lat)
 		{
-			// This returns 0 whenever lat is a multiple of 90, including 0. At the poles the
-			// cosine divisor would otherwise be 0.
-			if (lat % 90.0 == 0)
+			// This returns 0 at the poles, where the cosine divisor would otherwise be 0.
+			if (Math.Abs(lat % 180.0) == 90.0)
 				return 0;
 			// The metres are converted to degrees of longitude at this latitude. The length of the
 			// equator, 2π * 6371000 m, is reduced by cos(lat).
@@ -3078,7 +3080,7 @@ namespace Arction.WinForms.Charting
 							path = path + @"\" + fileName;
 					}
 					else
-						path += string.Format(@"\MachineInfo_{0}.txt", now);
+						path += string.Format(@"\MachineInfo_{0}.txt", now.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture));
 					using (StreamWriter outputFile = new StreamWriter(File.Create(path)))
 					{
 						outputFile.WriteLine(result);
@@ -3143,7 +3145,10 @@ namespace Arction.WinForms.Charting
 					foreach (PropertyInfo valueProperty in valueProperties)
 					{
 						object propertyValue = valueProperty.GetValue(val, null);
-						GatherListValues(result, valueProperty.Name, propertyValue);
+						if (propertyValue != null)
+							result = GatherListValues(result, valueProperty.Name, propertyValue);
+						else
+							result = result + Environment.NewLine + valueProperty.Name + ": null";
 					}
 				}
 			}
