@@ -1142,17 +1142,17 @@ namespace Arction.Wpf.ChartingMVVM
                     UInt32 a1 = (uint)argb[index];
                     UInt32 a2 = (uint)argb[(index + 1)];
 
-                    // Channels are blended in place, without shifting. The masks after the
-                    // addition drop any carry into the next channel.
-                    int r1a = (int)(a1 & (uint)0xff000000);
+                    // Colour channels are blended in place, without shifting; alpha is shifted
+                    // down so its difference keeps its sign. The masks drop any carry.
+                    int r1a = (int)(a1 >> 24);
                     int r1r = (int)(a1 & (uint)0x00ff0000);
                     int r1g = (int)(a1 & (uint)0x0000ff00);
                     int r1b = (int)(a1 & (uint)0x000000ff);
-                    int ra = (int)((a2) & (uint)0xff000000) - r1a;
+                    int ra = (int)(a2 >> 24) - r1a;
                     int rr = (int)((a2) & (uint)0x00ff0000) - r1r;
                     int rg = (int)((a2) & (uint)0x0000ff00) - r1g;
                     int rb = (int)((a2) & (uint)0x000000ff) - r1b;
-                    UInt32 tmpA = (uint)(r1a + (int)(relval * ra));
+                    UInt32 tmpA = (uint)(r1a + (int)(relval * ra)) << 24;
                     UInt32 tmpR = (uint)(r1r + (int)(relval * rr));
                     UInt32 tmpG = (uint)(r1g + (int)(relval * rg));
                     UInt32 tmpB = (uint)(r1b + (int)(relval * rb));
@@ -1452,9 +1452,12 @@ namespace Arction.Wpf.ChartingMVVM
             double rtVal = double.NaN;
             try
             {
-                double.TryParse(cSubstringDoubleFormat,
+                if (!double.TryParse(cSubstringDoubleFormat,
                     NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
-                    CultureInfo.InvariantCulture, out rtVal);
+                    CultureInfo.InvariantCulture, out rtVal))
+                {
+                    rtVal = double.NaN;
+                }
             }
             catch
             {
