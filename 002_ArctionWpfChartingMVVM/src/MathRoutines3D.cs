@@ -114,9 +114,9 @@ namespace Arction.Wpf.ChartingMVVM
 		/// <returns></returns>
 		internal static double GetAngleBetweenVectors(SharpDX.Vector3 v1, SharpDX.Vector3 v2)
 		{
-			// Rounding can push the cosine slightly beyond 1, and zero vectors divide by zero;
-			// either NaN is reported as angle 0.
-			double a=Math.Acos(( double )(SharpDX.Vector3.Dot(v1, v2) / ( v1.Length() * v2.Length() ) ));
+			// A cosine pushed slightly beyond +/-1 by rounding is clamped. Zero vectors divide by
+			// zero; that NaN is reported as angle 0.
+			double a=Math.Acos(Math.Max(-1.0, Math.Min(1.0, ( double )(SharpDX.Vector3.Dot(v1, v2) / ( v1.Length() * v2.Length() ) ))));
 			if(double.IsNaN(a))return 0;
 			return a;
 		}
