@@ -303,6 +303,7 @@ namespace Arction.WinForms.Charting.CustomControls
 			}
 			this.m_chartReference = chart;
 			m_optionsZooming = new ZoomBarOptions();
+			m_bDoAutoScaleInNextInvalidate = true;
 
 			AttachOptionsEvents();
 
@@ -324,6 +325,7 @@ namespace Arction.WinForms.Charting.CustomControls
 			}
 			this.m_chartReference = chart;
 			m_optionsZooming = options;
+			m_bDoAutoScaleInNextInvalidate = true;
 
 			AttachOptionsEvents();
 
