@@ -206,6 +206,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             }
             outerChart = chart;
             zoomBarOptions = new ZoomBarOptions();
+            isFirstEntry = true;
             addEventHandlers();
             InitializeInternalChart();
             mapRanges(outerChart.ViewXY.XAxes[0].Minimum,outerChart.ViewXY.XAxes[0].Maximum);
@@ -225,6 +226,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             }
             outerChart = chart;
             zoomBarOptions = options;
+            isFirstEntry = true;
             addEventHandlers();
             InitializeInternalChart();
             mapRanges(outerChart.ViewXY.XAxes[0].Minimum, outerChart.ViewXY.XAxes[0].Maximum);
