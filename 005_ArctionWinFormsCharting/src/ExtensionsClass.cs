@@ -1472,9 +1472,9 @@ namespace Arction.WinForms.Charting
 				case RendererDeviceType.None:
 				case RendererDeviceType.Auto:
 				case RendererDeviceType.AutoPreferD11:
+				case RendererDeviceType.AutoPreferD9:
 					return actual != RendererDeviceType.None;
 
-				case RendererDeviceType.AutoPreferD9:
 				case RendererDeviceType.HardwareOnlyD11:
 				case RendererDeviceType.HardwareOnlyD9:
 				case RendererDeviceType.SoftwareOnlyD11:
