@@ -329,9 +329,9 @@ namespace Arction.Wpf.ChartingMVVM
                             iWidthUnselectedRect += (m_viewXY.m_barViewOptions.m_iBarSpacing + iWidthBarUnselected);
                         }
 
-                        // A value with no xmipi ends this group's loop, so the values after it are
-                        // not recorded either.
-                        if (barValues.dapth[j].xmipi == null) break;
+                        // A value with no xmipi is not recorded. The values after it in this
+                        // group still are.
+                        if (barValues.dapth[j].xmipi == null) continue;
                         barValues.dapth[j].xmipi.gcdkn.Add(rectBar);
                         barValues.dapth[j].xmipi.gcdko.Add(barValueToBase);
                         barValues.dapth[j].xmipi.gcdkq.Add(barValues.daptg[j]);
