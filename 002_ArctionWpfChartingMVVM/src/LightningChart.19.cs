@@ -82,14 +82,11 @@ namespace Arction.Wpf.ChartingMVVM
 			{
 				foreach (PointLineSeries3D seriesInst in m_view3D.m_listPointLineSeries3D)
 				{
-					// The loop stops at the first CompactPointsColor series, so series after it
-					// are not initialized here.
 					if (seriesInst.xmhzh == null || seriesInst.xmhzi == null)
 						seriesInst.yspxo(m_view3D);
 					if (seriesInst.m_pointsType == PointsType3D.CompactPointsColor)
 					{
 						useLightingEffect = true;
-						break;
 					}
 				}
 			}
