@@ -1192,7 +1192,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 					if (axis3D.m_bAutoFormatLabels == true)
 					{
-						if (axis3D.m_valueType == AxisValueType.Time)
+						if (axis3D.m_valueType == AxisValueType.Time || axis3D.m_valueType == AxisValueType.DateTime)
 						{
 							timeFormat = dataLabelStr;
 						}
@@ -1393,9 +1393,7 @@ namespace Arction.Wpf.ChartingMVVM
 				{
 					Double axisValueFromList = axis3D.m_generatedAxisValues[valueIndex];
 					// Values outside the axis range are skipped, but valueIndex still counts them.
-					// The custom branch below picks its tick by this index. So it relies on
-					// m_generatedAxisValues and m_listSortedCustomTicks having the same order and
-					// length.
+					// The custom branch below picks the visible, in-range custom tick at this index.
 					if (!(axis3D.m_dMinimum <= axisValueFromList && axisValueFromList <= axis3D.m_dMaximum))
 					{
 						continue;
@@ -1431,9 +1429,14 @@ namespace Arction.Wpf.ChartingMVVM
 						}
 
 						CustomAxisTick customTick = null;
-						if (valueIndex < ticksCount)
+						for (int tick = 0, kept = 0; tick < ticksCount; tick++)
 						{
-							customTick = ticks[valueIndex];
+							CustomAxisTick candidate = ticks[tick];
+							if (candidate.m_bVisible && axis3D.m_dMinimum <= candidate.m_dValue && candidate.m_dValue <= axis3D.m_dMaximum && kept++ == valueIndex)
+							{
+								customTick = candidate;
+								break;
+							}
 						}
 
 						if (customTick != null
