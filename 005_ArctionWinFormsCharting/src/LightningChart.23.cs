@@ -42,7 +42,7 @@ namespace Arction.WinForms.Charting
                 Material result = default(Material);
                 result.m_ambientColor = material.m_ambientColor;
                 result.m_diffuseColor = material.m_diffuseColor;
-                result.m_emissiveColor = result.m_emissiveColor.CalculateGradient(
+                result.m_emissiveColor = material.m_emissiveColor.CalculateGradient(
                     colorMouseHighlight,
                     50.0
                 );
