@@ -38,7 +38,7 @@ namespace Arction.Wpf.ChartingMVVM
                 Arction.RenderingEngine.RenderingEngineBase.Material highlighted = default(Arction.RenderingEngine.RenderingEngineBase.Material);
                 highlighted.m_ambientColor = material.m_ambientColor;
                 highlighted.m_diffuseColor = material.m_diffuseColor;
-                highlighted.m_emissiveColor = highlighted.m_emissiveColor.CalculateGradient(emissiveColor, 50);
+                highlighted.m_emissiveColor = material.m_emissiveColor.CalculateGradient(emissiveColor, 50);
                 highlighted.m_fSpecularPower = material.m_fSpecularPower;
                 highlighted.m_specularColor = material.m_specularColor;
                 return highlighted;
