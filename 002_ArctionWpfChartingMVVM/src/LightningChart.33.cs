@@ -1093,7 +1093,7 @@ namespace Arction.Wpf.ChartingMVVM
                     bClipSet = true;
                 }
 
-                if (xa.m_segments.m_listGraphSegments != null && 0 <= xa.m_segments.m_listGraphSegments.Count)
+                if (xa.m_segments.m_listGraphSegments != null && 0 < xa.m_segments.m_listGraphSegments.Count)
                 {
                     for (int s = 0; s < xa.m_segments.m_listGraphSegments.Count; s++)
                     {
