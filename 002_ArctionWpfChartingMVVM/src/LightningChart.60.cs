@@ -158,11 +158,10 @@ namespace Arction.Wpf.ChartingMVVM
                     rdxsi.tdbqn(segmentClip);
                     clipSet = true;
                 }
-                if (axis.xmjoo.ywtpk != null && 0 <= axis.xmjoo.ywtpk.Count)
+                if (axis.xmjoo.ywtpk != null && 0 < axis.xmjoo.ywtpk.Count)
                 {
                     // xmjol holds the current entry index during each csmix call, and each entry
-                    // supplies its own minimum, maximum and scale segment. An empty list draws
-                    // nothing.
+                    // supplies its own minimum, maximum and scale segment.
                     for (int scaleIndex = 0; scaleIndex < axis.xmjoo.ywtpk.Count; scaleIndex++)
                     {
                         axis.xmjol = scaleIndex;
