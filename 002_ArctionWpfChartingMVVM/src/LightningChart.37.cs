@@ -517,12 +517,14 @@ namespace Arction.Wpf.ChartingMVVM
 
             LineLayer ll = map.m_store_vmi[iMapLayer] as LineLayer;
             RegionLayer rl = map.m_store_vmi[iMapLayer] as RegionLayer;
+            Map.DrawStyle lineDrawStyle = ll != null ? ll.m_lineDrawStyle : rl.m_lineDrawStyle;
+            MapLayer.LayerType layerType = map.m_store_vmi[iMapLayer].m_layerType;
             var axisX = map.m_store_axisX;
             var view = this.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
 
 
             //Transform and pre render series to DrawData
-            if (ll.m_lineDrawStyle == Map.DrawStyle.None)
+            if (lineDrawStyle == Map.DrawStyle.None)
                 return null;
 
 
@@ -606,11 +608,11 @@ namespace Arction.Wpf.ChartingMVVM
 
                     // Only Other, River and Road layers have a label style. Other types go on to
                     // the next path without a label.
-                    if (ll.m_layerType == MapLayer.LayerType.Other)
+                    if (layerType == MapLayer.LayerType.Other)
                         it = map.m_otherOptions.m_itemNameTextStyle;
-                    else if (ll.m_layerType == MapLayer.LayerType.River)
+                    else if (layerType == MapLayer.LayerType.River)
                         it = map.m_riverOptions.m_itemNameTextStyle;
-                    else if (ll.m_layerType == MapLayer.LayerType.Road)
+                    else if (layerType == MapLayer.LayerType.Road)
                         it = map.m_roadOptions.m_itemNameTextStyle;
                     else
                         continue;
@@ -690,7 +692,7 @@ namespace Arction.Wpf.ChartingMVVM
 
                     // The line style follows the layer type. Unhandled types leave this line with
                     // no draw data.
-                    switch (ll.m_layerType)
+                    switch (layerType)
                     {
                         case MapLayer.LayerType.Lake:
                             if (rl.m_lineDrawStyle == Map.DrawStyle.Options)
@@ -730,8 +732,8 @@ namespace Arction.Wpf.ChartingMVVM
                             continue;
                     }
 
-                    float areaCoeff = (float)ll.m_dLineWidthCoeff;
-                    if (ll.m_bAutoAdjustLineWidth)
+                    float areaCoeff = ll != null ? (float)ll.m_dLineWidthCoeff : 1f;
+                    if (ll != null && ll.m_bAutoAdjustLineWidth)
                     {
                         var x = maxV - minV;
                         if (x < maxV2 - minV2)
@@ -747,7 +749,7 @@ namespace Arction.Wpf.ChartingMVVM
                     }
 
                     // Individual style uses the line's own style instead of the layer options.
-                    if (ll.m_lineDrawStyle == Map.DrawStyle.Individual) ls = line.m_lineStyle;
+                    if (lineDrawStyle == Map.DrawStyle.Individual) ls = line.m_lineStyle;
 
                     // The shared options style width is overwritten for the draw calls below and
                     // must be restored after them, or the scaled width would compound on every
