@@ -35,6 +35,7 @@ namespace Arction.Wpf.ChartingMVVM
 				AxisX axis = this.rdxrm[iPoolAxisIndex];
 
 				float fPos = this.rdxrv[iPoolAxisIndex];
+				listDrawItemsLabelsAnim.Clear();
 
 				if (axis != null)
 				{
