@@ -281,6 +281,8 @@ namespace Arction.Wpf.ChartingMVVM
 
             float iWidth = rBack.Width;
             float iHeight = rBack.Height;
+            iRectWidth = rBack.Width;
+            iRectHeight = rBack.Height;
 
             PointFloat pChartCenterPosDraw = new PointFloat(rBack.X + (iWidth / 2.0f), rBack.Y + (iHeight / 2.0f));
             GradientFill enumGradientFillType = fillBack.m_enumGradientFillType;
@@ -308,15 +310,15 @@ namespace Arction.Wpf.ChartingMVVM
 
                     if (fillBack.m_enumGradientFillType == GradientFill.Cylindrical || fillBack.m_enumGradientFillType == GradientFill.Linear)
                     {
+                        // C# % keeps the sign, so dSumTotal can be negative. The direction is
+                        // normalised into 0..360 only afterwards, and dSumTotal is not.
+                        dGradientDirection = fillBack.m_dGradientDirection % 360.0;
+                        dSumTotal = (dAngle % 360.0 + dGradientDirection) % 360.0;
+
                         // The enlarged box is computed only for a circle clip or a non-square
                         // rectangle. A square without circle clip keeps its own size.
                         if (bCircleClip || rBack.Width != rBack.Height)
                         {
-                            // C# % keeps the sign, so dSumTotal can be negative. The direction is
-                            // normalised into 0..360 only afterwards, and dSumTotal is not.
-                            dGradientDirection = fillBack.m_dGradientDirection % 360.0;
-                            dSumTotal = (dAngle % 360.0 + dGradientDirection) % 360.0;
-
                             float iParamWidth = rBack.Width;
                             float iParamHeight = rBack.Height;
 
