@@ -1022,7 +1022,8 @@ namespace Arction.Wpf.ChartingMVVM
                     if (pointsShifted)
                         series.xmixl = scrollShiftX;
 
-                    shift = RoundScrollShift(series, shift);
+                    if (series.m_bScrollModeShiftPixelRounding)
+                        shift = RoundScrollShift(series, shift);
                 }
 
                 #endregion
