@@ -182,12 +182,12 @@ namespace Arction.Wpf.ChartingMVVM
                                     segmentBounds.Width -= 0.5f;
                                 }
                                 segmentBounds.Intersect(bounds);
-                                // This return leaves the whole method, not just this series, so
-                                // the series after it in the list are not drawn in this call.
+                                // Only this series is skipped; the series after it in the list
+                                // are still drawn.
                                 if (segmentBounds.Width < 1.0f)
                                 {
                                     // Nothing visible
-                                    return;
+                                    continue;
                                 }
                                 clipRect = segmentBounds;
                             }
@@ -346,6 +346,7 @@ namespace Arction.Wpf.ChartingMVVM
                                         {
                                             m_rd.SetDepthStencilSurface(depthStencilSurface);
                                         }
+                                        if (depthStencilSurface != null) { m_rd.DisposeSurface(depthStencilSurface); }
                                     }
 
                                     drawData = null;
