@@ -550,7 +550,7 @@ namespace Arction.WinForms.Charting
                                 float gap = -1f;
                                 bool reversed = axisX.m_bReversed;
                                 // gap stays -1 when acfok is negative.
-                                if (0 <= axisX.qqgts.acfok)
+                                if (axisX.qqgts != null && 0 <= axisX.qqgts.acfok)
                                 {
                                     gap = (float)axisX.qqgua[axisX.qqgts.acfok].m_dGap;
                                 }
