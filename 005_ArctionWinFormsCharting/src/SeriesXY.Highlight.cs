@@ -88,7 +88,7 @@ namespace Arction.WinForms.Charting
 								Boolean reversed = xAxis.m_bReversed;
 								// gap stays -1 when acfok is negative, and that value still enters
 								// the edge arithmetic below.
-								if (0 <= xAxis.qqgts.acfok)
+								if (xAxis.qqgts != null && 0 <= xAxis.qqgts.acfok)
 								{
 									gap = (float)xAxis.qqgua[xAxis.qqgts.acfok].m_dGap;
 								}
