@@ -579,7 +579,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     bool reversed = axisX.m_bReversed;
 
                                     // The gap stays -1 unless cunxf selects a valid entry.
-                                    if (0 <= axisX.xmjos.cunxf)
+                                    if (axisX.xmjos != null && 0 <= axisX.xmjos.cunxf)
                                     {
                                         gap = (float)axisX.xmjpa[axisX.xmjos.cunxf].m_dGap;
                                     }
