@@ -88,7 +88,7 @@ namespace Arction.Wpf.ChartingMVVM
                                 bool bReversedX = pAxisX.m_bReversed;
 
                                 //Scale acquire gap for this and next/previous scale.
-                                if (0 <= pAxisX.xmjos.cunxf)
+                                if (null != pAxisX.xmjos && 0 <= pAxisX.xmjos.cunxf)
                                     iToClipGraphWithGap = (float)pAxisX.xmjpa[pAxisX.xmjos.cunxf].m_dGap;
 
                                 //Left and right coordinates for clipping
