@@ -336,9 +336,7 @@ namespace Arction.Wpf.ChartingMVVM
                         for (float x = 0; x < width; x += stepX)
                         {
                             colors[j] = col;
-                            // Centres sit half a step above y, so the first row lies at top -
-                            // stepY / 2.
-                            points[j++] = new PointFloat(left + x + stepX / 2, top + y - stepY / 2);
+                            points[j++] = new PointFloat(left + x + stepX / 2, top + y + stepY / 2);
                         }
                     }
                 }
