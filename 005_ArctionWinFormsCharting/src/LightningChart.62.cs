@@ -537,7 +537,7 @@ namespace Arction.WinForms.Charting
 				if (useClip)
 				{
 					previousClip = dsvhe.oawkr();
-					dsvhe.oawks(oldClip);
+					dsvhe.oawks(clipRect);
 				}
 				float borderInset = 0;
 				if (borderType == BorderType.Inner)
