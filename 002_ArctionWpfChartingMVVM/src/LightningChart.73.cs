@@ -486,7 +486,7 @@ namespace Arction.Wpf.ChartingMVVM
 				if (clip)
 				{
 					currentClip = rdxsi.tdbqm();
-					rdxsi.tdbqn(previousClip);
+					rdxsi.tdbqn(clipRect);
 				}
 				float bitmapBorderWidth = 0f;
 				// Only an inner border's width is passed to the bitmap draw; other border types
