@@ -1334,11 +1334,9 @@ namespace Arction.Wpf.ChartingMVVM
 
 
 
-                    // Returns true even when the capture produced no bitmap and nothing was
-                    // written.
                     RestoreUpdateType(beforeVisualStateUpdateType);
 
-                    return true;
+                    return bitmap != null;
                 }
 
 
