@@ -98,9 +98,9 @@ namespace Arction.WinForms.Charting
                             dsvhe.oawkq(list);
                         }
 
-                        if (0 < tickListY.Count)
+                        if (0 < scaleBreakLabels.Count)
                         {
-                            m_viewXY.qqflc.AddRange(tickListY);
+                            m_viewXY.qqflc.AddRange(scaleBreakLabels);
                         }
 
                         //don't need this list any more:
