@@ -1115,7 +1115,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
                 if (xyRatioSurface < 1.0)
                 {
-                    yRange = xRange / xyRatioSurface;
+                    yRange = Math.Max(yRange, xRange / xyRatioSurface);
+                    xRange = yRange * xyRatioSurface;
                 }
                 else
                 {
@@ -1501,7 +1502,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             if (!File.Exists(shpFilename))
             {
                 // A missing file clears the target slot, but the array keeps its length.
-                RemoveLayer(targetLayerIndex);
+                if (targetLayerIndex < m_mapLayers.Length)
+                    RemoveLayer(targetLayerIndex);
 
                 return MapConverter.ConversionResult.SHPFileNotFound;
             }
@@ -1559,14 +1561,16 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
             if (!File.Exists(shpFilename))
             {
-                RemoveLayer(targetLayerIndex);
+                if (targetLayerIndex < m_mapLayers.Length)
+                    RemoveLayer(targetLayerIndex);
 
                 return MapConverter.ConversionResult.SHPFileNotFound;
             }
 
             if (!File.Exists(configFile))
             {
-                RemoveLayer(targetLayerIndex);
+                if (targetLayerIndex < m_mapLayers.Length)
+                    RemoveLayer(targetLayerIndex);
 
                 return MapConverter.ConversionResult.ConfigurationFileNotFound;
             }
@@ -1838,7 +1842,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 for (int k = targetLayerIndex + 1; k < iLayers2; k++)
                 {
                     tempNewMapLayers[k] = m_mapLayers[k - 1];
-                    tempNewMapLayers[k].m_iPriority = k;
+                    if (tempNewMapLayers[k] != null)
+                        tempNewMapLayers[k].m_iPriority = k;
                 }
 
                 // While the chart is loaded, the array is swapped only while resources are
@@ -2088,7 +2093,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                         MapHeader nextMapHeader = new MapHeader();
 
                         var mapStream = File.Open(sFile, FileMode.Open, FileAccess.Read, FileShare.Read);
-                        BinaryReader br = new BinaryReader(mapStream);
+                        using (BinaryReader br = new BinaryReader(mapStream))
                         if (br != null)
                         {
                             br.ReadInt32();
