@@ -119,6 +119,8 @@ namespace Arction.WinForms.Charting
 					if (!series.m_shadow.m_bVisible)
 					{
 						series.qqfuf = null;
+						if (transform != null)
+							transform.Dispose();
 						continue;
 					}
 
@@ -186,6 +188,8 @@ namespace Arction.WinForms.Charting
 
 					dsvhe.oawke(shadowShape, true);
 					dsvhe.oawks(previousClip);
+					if (transform != null)
+						transform.Dispose();
 				}
 
 				// fills and labels
@@ -303,6 +307,8 @@ namespace Arction.WinForms.Charting
 							}
 						}
 					}
+					if (transform != null)
+						transform.Dispose();
 
 					for (int barIndex = 0; barIndex < barCount; barIndex++)
 					{
