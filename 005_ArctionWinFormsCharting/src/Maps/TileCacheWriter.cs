@@ -50,7 +50,7 @@ namespace Arction.WinForms.Charting.Maps
         double _Task_Progress;
 
         [NonSerialized()]
-        int _Task_TileCount;
+        long _Task_TileCount;
 
         [NonSerialized()]
         int _Task_Tiles_Written;
@@ -233,18 +233,22 @@ namespace Arction.WinForms.Charting.Maps
 
             _Task_FROM_LEVEL = Math.Min(startZoomLevel, endZoomLevel);
             _Task_TO_LEVEL = Math.Max(startZoomLevel, endZoomLevel);
-            // Zoom is clamped to 0..23. The clamped range only controls when queueing stops; the
-            // start level and the tile count estimate use the raw arguments.
+            // Zoom is clamped to 0..23. The clamped range sets the start level, the tile count
+            // estimate and when queueing stops.
             if (_Task_FROM_LEVEL < 0) _Task_FROM_LEVEL = 0;
             if (23 < _Task_TO_LEVEL) _Task_TO_LEVEL = 23;
 
-            // Queueing starts at startZoomLevel as given, not at the smaller of the two levels. If
-            // endZoomLevel is lower, the level check in TimerTickFetchRegionBounds reports
-            // completion at once.
-            _Task_Zoom_Level = startZoomLevel; //for the first Time
+            // Queueing starts at the smaller of the two levels.
+            _Task_Zoom_Level = _Task_FROM_LEVEL; //for the first Time
 
 
-            _Tiles_To_Fetch.Clear();
+            lock (_Tiles_To_Fetch)
+            {
+                // Fetches of the stopped task must not save into the new task's folder.
+                foreach (Tile oldTile in _Tiles_To_Fetch)
+                    oldTile.Changed -= new Tile.ChangedHandler(tile_Changed);
+                _Tiles_To_Fetch.Clear();
+            }
 
             // The first batch is queued before the thread starts. With start true, the resume
             // position is set to the region's top-left tile.
@@ -252,7 +256,7 @@ namespace Arction.WinForms.Charting.Maps
             
             // The count covers whole world grids, not only the region, so the reported percentage
             // is a lower bound. For example, levels 1..2 give 2*2 + 4*4 = 20.
-            _Task_TileCount = EstimatedTileCount(startZoomLevel, endZoomLevel);
+            _Task_TileCount = EstimatedTileCount(_Task_FROM_LEVEL, _Task_TO_LEVEL);
             _Task_Tiles_Written = 0;
 
             _Fetch_Running_Task();
@@ -275,13 +279,13 @@ namespace Arction.WinForms.Charting.Maps
             if (_Running_OR_Finished != null)
                 _Running_OR_Finished.Set();
         }
-        int EstimatedTileCount(int fromLevel, int toLevel)
+        long EstimatedTileCount(int fromLevel, int toLevel)
         {
-            int zoomTileCount = 0;
+            long zoomTileCount = 0;
             for (int i = fromLevel; i <= toLevel; i++)
             {
                 int zoom = Tile.getMapDimension(i);
-                zoomTileCount += zoom * zoom;
+                zoomTileCount += (long)zoom * zoom;
             }
 
             return zoomTileCount;
@@ -337,8 +341,8 @@ namespace Arction.WinForms.Charting.Maps
                     bCancel = ev.Cancel;
                 }
 
-                // Here a Cancel of true keeps _bRunning true, the reverse of Save_Image.
-                _bRunning = bCancel;
+                // The task is complete, so the writer thread stops whether or not Cancel is set.
+                _bRunning = false;
 
                 if (_bRunning == false)
                     _Running_OR_Finished.Set();
@@ -468,7 +472,7 @@ namespace Arction.WinForms.Charting.Maps
                     listFetchingTiles.AddRange(_Tiles_To_Fetch);
                 }
                 
-                for (int i = 0; i < listFetchingTiles.Count; i++)
+                for (int i = 0; i < listFetchingTiles.Count && _bRunning; i++)
                 {
                     Tile tile = listFetchingTiles[i];
 
