@@ -57,7 +57,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         [NonSerialized]
         private int m_nCurrentZoomLevel;
         [NonSerialized]
-        private int m_nTotalTileCount;
+        private long m_nTotalTileCount;
         [NonSerialized]
         double m_dTileFetchProgress;
         [NonSerialized]
@@ -197,7 +197,13 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
             m_nCurrentZoomLevel = m_nStartZoomLevel;
 
-            m_tileList.Clear();
+            lock (m_tileList)
+            {
+                // Downloads of the stopped run must not save into the new run's folder.
+                foreach (Tile oldTile in m_tileList)
+                    oldTile.TileDownloadStatusChanged -= OnTileDownloadStatusChanged;
+                m_tileList.Clear();
+            }
             // The first batch is queued before the worker exists. m_workEvent is created in
             // StartWorkerThread, so the Set call must come after it.
             QueueNextTiles(true);
@@ -223,15 +229,15 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 m_workEvent.Set();
         }
 
-        private int CountTiles(int startLevel, int endLevel)
+        private long CountTiles(int startLevel, int endLevel)
         {
-            int n = 0;
+            long n = 0;
             for (int i = startLevel; i <= endLevel; i++)
             {
                 int worldNum = Tile.GetWorldNum(i);
                 // Each level holds GetWorldNum squared tiles. For example, if two levels have 2
                 // and 4 tiles per side, the total is 4 + 16 = 20.
-                n += worldNum * worldNum;
+                n += (long)worldNum * worldNum;
             }
             return n;
         }
@@ -277,7 +283,8 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                     Progress(this, args);
                     cancel = args.Cancel;
                 }
-                m_bRunning = cancel;
+                // The run is complete, so the worker stops whether or not Cancel is set.
+                m_bRunning = false;
                 if (!m_bRunning)
                 {
                     /// Tell fetcher thread to run.
@@ -396,7 +403,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                     tiles.Clear();
                     tiles.AddRange(m_tileList);
                 }
-                for (int i = 0; i < tiles.Count; i++)
+                for (int i = 0; i < tiles.Count && m_bRunning; i++)
                 {
                     Tile tile = tiles[i];
                     // Unsubscribing first prevents a second handler on a tile that is processed
