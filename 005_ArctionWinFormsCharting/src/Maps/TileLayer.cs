@@ -54,6 +54,7 @@ namespace Arction.WinForms.Charting.Maps
 
         internal bool m_bHEREUseProduction = true;
 
+        [NonSerialized]
         private object m_oIsInCPC = new object();
 
         #endregion
@@ -1064,6 +1065,7 @@ namespace Arction.WinForms.Charting.Maps
             bool update = false;
             int interval = 50;
 
+            lock (this.m_stateLock)
             lock (this.m_tiles)
             {
                 StopRefreshTimer();
@@ -1794,7 +1796,7 @@ namespace Arction.WinForms.Charting.Maps
         /// </summary>
         internal void ResetTileStates()
         {
-            lock (this.m_stateLock)
+            lock (this.m_tiles)
             {
                 foreach (DictionaryEntry entry in this.m_tiles)
                 {
@@ -1901,6 +1903,7 @@ namespace Arction.WinForms.Charting.Maps
 
             this.m_tileGrid = null;
 
+            this.m_oIsInCPC = new object();
         }
         #endregion
 
