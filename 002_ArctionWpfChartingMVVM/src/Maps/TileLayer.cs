@@ -138,6 +138,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         [NonSerialized]
         private double m_latMercatorMax = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Sinh(Math.PI)));
 
+        [NonSerialized]
         private object m_oIsInCPC = new object();
 
         #endregion  // Fields
@@ -917,6 +918,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         {
             bool redraw = false;
             int interval = 50;
+            lock (m_oStateLock)
             lock (m_hashtableMemCached)
             {
                 stopRefreshTimer();
@@ -1559,7 +1561,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
         internal void DiscardTiles()
         {
-            lock (m_oStateLock)
+            lock (m_hashtableMemCached)
             {
                 foreach (DictionaryEntry item in m_hashtableMemCached)
                 {
@@ -1647,6 +1649,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             m_transactionPostponeMs = 1000;
             m_latMercatorMax = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Sinh(Math.PI)));
             m_visibleTilesEstimator = null;
+            m_oIsInCPC = new object();
         }
 
         #endregion
