@@ -413,10 +413,14 @@ namespace Arction.WinForms.Charting.Maps
         /// </summary>
         private void Execute()
         {
+            ManualResetEvent evnt = this.m_evnt;
+            List<Tile> requestTiles = this.m_requestTilesInfos;
+            try
+            {
             while (this.m_bIsAlive)
             {
                 // Wait for thread start event
-                m_evnt.WaitOne();
+                evnt.WaitOne();
 
                 // Exit request thread
                 if (!this.m_bIsAlive)
@@ -426,18 +430,18 @@ namespace Arction.WinForms.Charting.Maps
 
                 // Reset after waking so the next StartDownload is needed for another pass; a Set
                 // during this pass is not lost before this point.
-                m_evnt.Reset();
+                evnt.Reset();
 
-                if (m_requestTilesInfos.Count == 0)
+                if (requestTiles.Count == 0)
                 {
                     continue;
                 }
 
                 // Make local list of the tiles (added from an indefinite threads from the main thread)
-                List<Tile> localTileInfos = new List<Tile>(m_requestTilesInfos.Count);
+                List<Tile> localTileInfos = new List<Tile>(requestTiles.Count);
                 lock (this.m_listLock)
                 {
-                    localTileInfos.AddRange(this.m_requestTilesInfos);
+                    localTileInfos.AddRange(requestTiles);
                 }
 
                 // Schedule tile downloads
@@ -472,6 +476,11 @@ namespace Arction.WinForms.Charting.Maps
                     layer.m_nRequestCount++;
                 }
             } // while loop
+            }
+            catch (ObjectDisposedException)
+            {
+                // The manager was disposed while this thread was running; the thread just ends.
+            }
         }
 
         /// <summary>
