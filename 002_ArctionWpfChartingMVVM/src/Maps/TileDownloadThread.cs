@@ -279,10 +279,14 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         /// </summary>
         private void DownloadLoop()
         {
+            ManualResetEvent evnt = waitEvent;
+            List<Tile> queue = tileQueue;
+            try
+            {
             while (isRunning)
             {
                 //Wait...
-                waitEvent.WaitOne();
+                evnt.WaitOne();
 
                 //Check again if was canceled
                 if (!isRunning)
@@ -292,18 +296,18 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 
                 // Reset before the queue is read, so a StartDownload call made during processing
                 // wakes the loop again.
-                waitEvent.Reset();
+                evnt.Reset();
 
-                if (tileQueue.Count != 0)
+                if (queue.Count != 0)
                 {
                     //Get download copy of list.
-                    List<Tile> tileList = new List<Tile>(tileQueue.Count);
+                    List<Tile> tileList = new List<Tile>(queue.Count);
 
                     lock (queueLock)
                     {
                         // A snapshot is taken under the lock so the callback can remove finished
                         // tiles from the live queue during the loop.
-                        tileList.AddRange(tileQueue);
+                        tileList.AddRange(queue);
                     }
 
                     // If the layer type changes partway, the remaining tiles are skipped because
@@ -336,6 +340,11 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                         layer.xmjfo++;
                     }
                 }
+            }
+            }
+            catch (ObjectDisposedException)
+            {
+                // The thread was disposed while this loop was running; the loop just ends.
             }
         }
 
