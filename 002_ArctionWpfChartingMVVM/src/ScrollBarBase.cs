@@ -505,6 +505,12 @@ namespace Arction.Wpf.ChartingMVVM
         {
             if (!m_bUserInteraction || !m_bVisible)
                 return false;
+            if (!m_bEnabled)
+            {
+                StopTimer();
+                m_interactionState = InteractionState.Idle;
+                return false;
+            }
 
             // Only the vertical and horizontal subclasses are supported. Orientation decides which
             // mouse axis and which button dimension the track math uses.
@@ -1420,6 +1426,7 @@ namespace Arction.Wpf.ChartingMVVM
                 return;
             sbMPC.m_dMaximum = newValue;
             sbMPC.CoerceValue(ScrollBarBase.MinimumProperty);
+            sbMPC.CoerceValue(ScrollBarBase.ValueProperty);
             sbMPC.NotifyChanged(512, null);
         }
 
