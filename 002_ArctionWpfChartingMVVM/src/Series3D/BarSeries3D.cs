@@ -517,7 +517,7 @@ namespace Arction.Wpf.ChartingMVVM.Series3D
         {
             // m_mouseOverInfoValueIndex is set by IsPositionOver and is reset to -1 after
             // deserialization.
-            if (m_mouseOverInfoValueIndex < 0)
+            if (m_mouseOverInfoValueIndex < 0 || m_aValues == null || m_mouseOverInfoValueIndex >= m_iActualPointCount || m_aValues[m_mouseOverInfoValueIndex] == null)
             {
                 barValueIndex = -1;
                 xValue = 0;
