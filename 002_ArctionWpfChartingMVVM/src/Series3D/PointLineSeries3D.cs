@@ -1435,7 +1435,7 @@ namespace Arction.Wpf.ChartingMVVM.Series3D
                                 if (intersection2 < intersectionPoints)
                                 {
                                     intersectionPoints = intersection2;
-                                    xmjbd = i;
+                                    xmjbd = xmjbs[i].Index;
                                     xmjbf = true;
                                 }
                             }
@@ -2350,7 +2350,7 @@ namespace Arction.Wpf.ChartingMVVM.Series3D
                 Arction.RenderingDefinitions.PointFloat3DWithIndex[] screenPoints = view.krkfd(this);
                 m_trackingPoints = view.ixlqv(screenPoints);
                 m_trackedIndex = -1;
-                xmjbu = false;
+                UpdateScreenPoints();
             }
 
             input.OnLine = false;
