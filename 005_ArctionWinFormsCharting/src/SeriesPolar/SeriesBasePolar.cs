@@ -22,7 +22,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
         /// <summary>
         /// Screen coordinates of each point from the last draw, same index as m_aPoints. The cursor
         /// search reads this cache rather than transforming again. A point clipped at the center
-        /// keeps the slot's previous value, or zero in a fresh array.
+        /// stores its clipped position.
         /// </summary>
         internal PointFloat[] m_PreCalculatedPF = new PointFloat[0];
 
@@ -165,8 +165,8 @@ namespace Arction.WinForms.Charting.SeriesPolar {
             float cx = 0;
             float cy = 0;
 
-            // The cache is reallocated only when the point count changes. Otherwise unclipped
-            // slots are overwritten in place.
+            // The cache is reallocated only when the point count changes. Otherwise every
+            // slot is overwritten in place.
             if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount) {
                 m_PreCalculatedPF = new PointFloat[m_iPointCount];
             }
@@ -182,8 +182,6 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                 if (m_CenterClipping != CenterClipping.None &&
                     !m_axisPolar.AmplitudeReversed &&
                     pnt.Amplitude < m_axisPolar.m_dDiameter / 2.0 / -angleToAmplitude + m_axisPolar.m_dMaxAmplitude) {
-                    // The cache is not written in the clipped branches. The cursor search
-                    // therefore sees stale or zero coordinates for clipped points.
                     m_axisPolar.Transform(pnt.Angle, m_axisPolar.m_dDiameter / 2.0 / -angleToAmplitude + m_axisPolar.m_dMaxAmplitude, centerX, angleToAmplitude, out px, out py, false);
                 } else if (m_CenterClipping != CenterClipping.None &&
                     m_axisPolar.AmplitudeReversed &&
@@ -191,8 +189,6 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                     m_axisPolar.Transform(pnt.Angle, m_axisPolar.m_dDiameter / 2.0 / angleToAmplitude + m_axisPolar.m_dMinAmplitude, centerX, angleToAmplitude, out px, out py, false);
                 } else {
                     m_axisPolar.Transform(pnt.Angle, pnt.Amplitude, centerX, angleToAmplitude, out px, out py, false);
-                    m_PreCalculatedPF[jj].X = px;
-                    m_PreCalculatedPF[jj].Y = py;
                 }
 
                 // The sums cover the drawn positions after clipping, and leave out the duplicated
@@ -202,6 +198,8 @@ namespace Arction.WinForms.Charting.SeriesPolar {
 
                 pointsPF[jj].X = px;
                 pointsPF[jj].Y = py;
+                m_PreCalculatedPF[jj].X = px;
+                m_PreCalculatedPF[jj].Y = py;
 
                 // The per-point palette key is the amplitude, angle or value, depending on the
                 // color style. It is left unset when plain line style is used.
