@@ -36,7 +36,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Screen coordinates of the points from the last draw-data build, one per live point.
         /// Cursor tracking reads these instead of recomputing them. A point that got center-clipped
-        /// keeps whatever value was stored there before.
+        /// stores its clipped position.
         /// </summary>
         internal PointFloat[] m_PreCalculatedPF = new PointFloat[0];
 
@@ -325,10 +325,6 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                 else
                 {
                     xmias.iawkm(p.Angle, p.Amplitude, fullcircumferenceDegs, fullcircumferenceRads, out endx, out endy, false);
-                    // Only unclipped points refresh the cursor-tracking cache, so clipped points
-                    // cannot be hit by the cursor at their clamped position.
-                    m_PreCalculatedPF[i].X = endx;
-                    m_PreCalculatedPF[i].Y = endy;
                 }
 
                 // These are running sums, not minimums. Dividing by the count below gives the
@@ -337,6 +333,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                 minY += endy;
                 coords[i].X = endx;
                 coords[i].Y = endy;
+                m_PreCalculatedPF[i].X = endx;
+                m_PreCalculatedPF[i].Y = endy;
 
                 if (colorStyle == PolarColorStyle.PalettedByAmplitude)
                     palettedAmpls[i] = (float)p.Amplitude;
