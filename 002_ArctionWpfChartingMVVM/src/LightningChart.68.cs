@@ -517,6 +517,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     rdxsi.tdbpv(gradient);
                                     rdxsi.tdbpu();
                                     Arction.RenderingEngine.DrawData.Dispose(gradient);
+                                    Arction.RenderingEngine.DrawData.Dispose(legendPlot);
                                 }
 
                                 if (!bIsLayoutUsingShadowHack) {
@@ -669,6 +670,7 @@ namespace Arction.Wpf.ChartingMVVM
                                     rdxsi.tdbpv(gradient);
                                     rdxsi.tdbpu();
                                     Arction.RenderingEngine.DrawData.Dispose(gradient);
+                                    Arction.RenderingEngine.DrawData.Dispose(legendPlot);
                                 }
 
                                 if (!bIsLayoutUsingShadowHack) {
