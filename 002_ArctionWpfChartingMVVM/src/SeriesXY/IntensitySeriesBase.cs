@@ -1332,13 +1332,13 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         /// </summary>
         internal static int ScaleToIntRange(double value, double range)
         {
-            // Maps value onto 0 to 2^31 in proportion to range, and clamps values above range to
-            // 2^31. For example, with value 5 and range 10 the result is 1073741824. The caller
-            // must pass a range other than zero.
+            // Maps value onto 0 to 2^31 in proportion to range, and clamps results at or above
+            // int.MaxValue to int.MaxValue. For example, with value 5 and range 10 the result is
+            // 1073741824. The caller must pass a range other than zero.
             double scaled = value * 2147483648.0 / range;
-            if (scaled > 2147483648.0)
+            if (scaled >= int.MaxValue)
             {
-                scaled = 2147483648.0;
+                scaled = int.MaxValue;
             }
 
             return (int)scaled;
@@ -3254,14 +3254,13 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 return true;
             }
 
-            // Without subtractive stencil data no position is reported as excluded.
-            if (this.m_intensitySeriesStencil == null || this.m_intensitySeriesStencil.m_listSubtractiveStencilData == null || this.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count < 1)
+            if (this.m_intensitySeriesStencil == null)
             {
                 return false;
             }
 
             // Check subtractive areas first.
-            for (int i = 0; i < this.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count; i++)
+            for (int i = 0; this.m_intensitySeriesStencil.m_listSubtractiveStencilData != null && i < this.m_intensitySeriesStencil.m_listSubtractiveStencilData.Count; i++)
             {
                 StencilArea stencilArea = this.m_intensitySeriesStencil.m_listSubtractiveStencilData[i];
 
@@ -3279,7 +3278,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             }
 
             // Check for additive areas.
-            if (this.m_intensitySeriesStencil.m_listAdditiveStencilData != null)
+            if (this.m_intensitySeriesStencil.m_listAdditiveStencilData != null && this.m_intensitySeriesStencil.m_listAdditiveStencilData.Count > 0)
             {
                 bool bSubtractivePartInThisAdditive = false;
                 for (int i = 0; i < this.m_intensitySeriesStencil.m_listAdditiveStencilData.Count; i++)
