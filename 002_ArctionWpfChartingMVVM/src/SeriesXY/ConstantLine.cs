@@ -423,7 +423,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         }
 
         [Description("Gets or sets if allows user to move the band. This is a dependency property.")]
-        [DefaultValue((bool)false)]
+        [DefaultValue((bool)true)]
         public bool AllowMoveByUser
         {
             get { return (bool)GetValue(AllowMoveByUserProperty); }
