@@ -3666,9 +3666,9 @@ namespace Arction.WinForms.Charting.SeriesXY
                     {
                         string[] vals = line.Split(firstPriority);
 
-                        // A line must split into exactly 4 fields, of which X and Y are taken.
-                        // Other field counts make the parser return false for that line.
-                        if (vals.Length != 4)
+                        // A line must split into 2 fields, as SaveToCSV writes, or 4; X and Y
+                        // are taken. Other field counts make the parser return false for that line.
+                        if (vals.Length != 2 && vals.Length != 4)
                             return false;
 
                         SeriesPoint pt = new SeriesPoint();
