@@ -949,7 +949,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 		{
 			int startIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
 			if (startIndex < 0)
-				startIndex = 0;
+				startIndex = this.m_nPoints;
 
 			double min = double.MaxValue;
 			double max = double.MinValue;
