@@ -1060,7 +1060,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         // ignoreZeros is set, values that are exactly zero are skipped.
         int firstPointIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
         if (firstPointIndex < 0)
-            firstPointIndex = 0;
+            firstPointIndex = this.m_iPointCount;
         double yMinTemp = double.MaxValue;
         double yMaxTemp = double.MinValue;
 
