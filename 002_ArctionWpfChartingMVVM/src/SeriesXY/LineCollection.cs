@@ -114,6 +114,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         {
             drawdataLine = new List<DrawDataRange>();
             objLock = new object();
+            m_aPoints = new PointDouble2D[m_iCachePointCount];
+            m_aScreenPoints = new PointFloatRD[m_iCachePointCount];
         }
         #region IDisposable Members
 
