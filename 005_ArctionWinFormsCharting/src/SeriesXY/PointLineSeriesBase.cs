@@ -913,9 +913,9 @@ namespace Arction.WinForms.Charting.SeriesXY
 						y -= (int)qqgcl.Y;
 						x -= (int)qqgcl.X;
 						int index = y * qqgcr + x;
-						// Negative offsets and indices past the map end count as a miss. An X
-						// beyond the row width wraps into the next row.
-						if (y < 0 || x < 0 || index >= qqgcq.Length)
+						// Negative offsets, an X beyond the row width and indices past the map
+						// end count as a miss.
+						if (y < 0 || x < 0 || x >= qqgcr || index >= qqgcq.Length)
 							return false;
 						else
 							return qqgcq[index];
@@ -1651,7 +1651,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 			{
 				// Falls back to the first stored entry when no index matches the nearest segment
 				// index.
-				int colorIndex = qqgcu[0];
+				int colorIndex = 0;
 				for (int i = 0; i < qqgcu.Length; i++)
 				{
 					if (qqgdo == qqgcu[i])
@@ -1754,7 +1754,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 							nearestPixel = intersection;
 							bBetweenPieces = true;
 
-							if (bReversedX)
+							if (!bReversedX)
 							{
 								pixelLeftSide = endPointA.X;
 								pixelRightSide = startPointB.X;
@@ -1839,14 +1839,14 @@ namespace Arction.WinForms.Charting.SeriesXY
 				}
 
 				List<bool> flags = qqhfw(clippedPoints, segmentPoints);
-				long nearestIndex = -1;
+				long nearestIndex = this.qqgdo;
 				qqhfu(clippedPoints, flags, first.mrevn, first.mrevt, first.mrevo, second.mrevn, second.mrevt, second.mrevo,
 					point, ref nearestPixel, ref nearestIndex, ref nearestCount, ref minDistance);
 				this.qqgdo = (int)nearestIndex;
 				// Returns the X of the last point written, which the caller uses to measure how
-				// far the search has moved from the cursor. If no segment was added, count is 0
-				// and this index is out of range.
-				return segmentPoints[count - 1].X;
+				// far the search has moved from the cursor. If no segment was added, the shared
+				// X of the two points is returned.
+				return 0 < count ? segmentPoints[count - 1].X : second.mrevn;
 			}
 
 			// Search the nearest point in one piece. Returns false when the search should stop.
@@ -1916,7 +1916,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 			// rectangle edge or when a piece reports it is done.
 			for (int i = pieceIndex; i < pieces.Count; i++)
 			{
-				if (clipRect.Right <= pieces[i].dadvm || !SearchPiece(pieces[i]))
+				if ((clipInfo != null && clipRect.Right <= pieces[i].dadvm) || !SearchPiece(pieces[i]))
 					break;
 			}
 			for (int i = pieceIndex - 1; 0 <= i; i--)
