@@ -1116,7 +1116,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 						int index = y * m_pixelMapWidth + x;
 
 						// Out of index checking
-						if (0 > y || 0 > x || m_pixelMap.Length <= index)
+						if (0 > y || 0 > x || m_pixelMapWidth <= x || m_pixelMap.Length <= index)
 							return false;
 
 						// Return current value
@@ -1711,7 +1711,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 			else if (HasCustomColoring() && this.m_trackedPointIndices != null)
 			{	// GRADIENT mapping.
 				// Find correct point.
-				int colorIndex = this.m_trackedPointIndices[0];
+				int colorIndex = 0;
 				for (int i = 0; i < this.m_trackedPointIndices.Length; i++)
 				{
 					if (this.xmiyq == this.m_trackedPointIndices[i])
@@ -1929,7 +1929,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 							throughScaleBreak = true;
 
 							// Check value direction.
-							if (reversed)
+							if (!reversed)
 							{
 								rangeBegin = firstEnd.X;
 								rangeEnd = secondBegin.X;
@@ -1960,7 +1960,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 							throughScaleBreak = true;
 
 							// Check value direction.
-							if (reversed)
+							if (!reversed)
 							{
 								rangeBegin = firstEnd.X;
 								rangeEnd = secondBegin.X;
@@ -1996,7 +1996,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
 			// Scan onwards
 			for (int i = partIndex; i < parts.Count; i++)
-				if (bounds.Right <= parts[i].pkrmp || !ScanPart(parts[i]))
+				if ((part != null && bounds.Right <= parts[i].pkrmp) || !ScanPart(parts[i]))
 					break;
 
 			// Scan backwards
@@ -2095,12 +2095,12 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 				List<bool> exactMatches = eyykh(crossings, scanCoords);
 
 				// Select nearest crossing.
-				long matchIndex = -1;
+				long matchIndex = this.xmiyq;
 				eyykf(crossings, exactMatches, first.tvklh, first.tvkln, first.tvkli, second.tvklh, second.tvkln, second.tvkli, position, ref nearest, ref matchIndex, ref matchCount, ref distance);
 				this.xmiyq = (int)matchIndex;
 
 				// Return last crossing.
-				return scanCoords[count - 1].X;
+				return 0 < count ? scanCoords[count - 1].X : second.tvklh;
 			}
 
 			bool ScanPart(ryeby<ryebx> breakPart)
