@@ -181,8 +181,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 			int index = 0;
 			if (pointCount == 0)
 				return -1;
-			// Timestamps after the last sample return -1. Callers clamp that to 0, so they then
-			// scan from the start.
+			// Timestamps after the last sample return -1. Callers then scan no samples.
 			if (m_dFirstSampleTimeStamp + ((pointCount - 1) / m_dSamplingFrequency) < sampleTimestamp)
 				return -1;
 			index = (int)((sampleTimestamp - m_dFirstSampleTimeStamp) * m_dSamplingFrequency);
@@ -221,12 +220,12 @@ namespace Arction.WinForms.Charting.SeriesXY
 				throw new System.ObjectDisposedException("", "GetMinMaxFromXRange() is called but series is already disposed.");
 			int index = getIndexAt(xRangeMin);
 			if (index < 0)
-				index = 0;
+				index = pointCount;
 			double minV = double.MaxValue;
 			double maxV = double.MinValue;
 			double tempVal;
 			// The range end is computed in long and clamped to the last index. When nothing
-			// matches, min stays double.MaxValue and max stays double.MinValue, yet true is still
+			// matches, min stays double.MaxValue and max stays double.MinValue, and false is
 			// returned.
 			long e = index + (long)((xRangeMax - xRangeMin) * m_dSamplingFrequency);
 			if ((pointCount - 1) < e)
@@ -245,14 +244,14 @@ namespace Arction.WinForms.Charting.SeriesXY
 			}
 			yMin = minV;
 			yMax = maxV;
-			return true;
+			return minV <= maxV;
 		}
 		public bool GetMinMaxFromXRangeIgnoreValue(out double yMin, out double yMax, double xRangeMin, double xRangeMax, double dIgnoreValue) {
 			if (isDisposed)
 				throw new System.ObjectDisposedException("", "GetMinMaxFromXRangeIgnoreValue() is called but series is already disposed.");
 			int index = getIndexAt(xRangeMin);
 			if (index < 0)
-				index = 0;
+				index = pointCount;
 			double minV = double.MaxValue, maxV = double.MinValue;
 			double tempVal;
 			long e = index + (long)((xRangeMax - xRangeMin) * m_dSamplingFrequency);
