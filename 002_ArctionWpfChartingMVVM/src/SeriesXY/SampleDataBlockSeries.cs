@@ -390,13 +390,13 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
         {
             if (m_isDisposed) throw new ObjectDisposedException(StringTable.Get(35625), StringTable.Get(35587));
-            // A start past the last sample gives -1, which is clamped to 0 so the scan begins at
-            // the first sample.
+            // A start past the last sample gives -1, which is set to the sample count so no
+            // sample is scanned.
             int startIndex = GetStartIndexAtX(xRangeMin);
-            if (startIndex < 0) startIndex = 0;
+            if (startIndex < 0) startIndex = m_iSampleCount;
 
             // If nothing qualifies (an empty range, or all zeros with ignoreZeros), the outputs
-            // stay at these sentinels while the method still returns true.
+            // stay at these sentinels and the method returns false.
             double min = double.MaxValue;
             double max = double.MinValue;
             {
@@ -432,14 +432,14 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             yMin = min;
             yMax = max;
 
-            return true;
+            return min <= max;
         }
 
         public bool GetMinMaxFromXRangeIgnoreValue(out double yMin, out double yMax, double xRangeMin, double xRangeMax, double dIgnoreValue)
         {
             if (m_isDisposed) throw new ObjectDisposedException(StringTable.Get(35827), StringTable.Get(35789));
             int startIndex = GetStartIndexAtX(xRangeMin);
-            if (startIndex < 0) startIndex = 0;
+            if (startIndex < 0) startIndex = m_iSampleCount;
 
             double min = double.MaxValue;
             double max = double.MinValue;
