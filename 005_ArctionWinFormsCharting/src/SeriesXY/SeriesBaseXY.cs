@@ -1192,7 +1192,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
                             if (-1 < diff_xAbs && diff_xAbs < 1)
                             {
-                                valueGraph = (int)(x2_local + (((x2_global - x) / diff_xAbs) * diff_yAbs));
+                                valueGraph = (int)((x_local + x2_local) / 2);
                             }
                             else
                             {
@@ -2183,6 +2183,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                     // The Y walk restarts for every X piece so that each piece is checked against
                     // all Y clip areas.
                     double prevYEnd = m_eyaxis.m_dMinimum;
+                    yTop = has_Y_reversed ? limits.Top : limits.Bottom;
                     for (int i = 0; i < m_clipAreasFiltered.Length; ++i)
                     {
                         ClipArea currArea = m_clipAreasFiltered[i];
