@@ -1781,7 +1781,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
                             if ( -1 < fX1 && fX1 < 1 )
                             {
-                                iCoordY = (int)( fY2 + ( fx2 - fX ) / fX1 * fX2 );
+                                iCoordY = (int)( ( fY1 + fY2 ) / 2 );
                             }
                             else
                             {
@@ -2243,6 +2243,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                     // The Y pass cuts each piece from the X pass against the Y clip areas, walking
                     // from the axis minimum upward.
                     double dLastClipAreaEndY = m_axisY.m_dMinimum;
+                    fBottomCoord_VOY = bYReversed == true ? invalidateRect.Top : invalidateRect.Bottom;
                     for ( int i = 0; i < aAreas.Length; i++ )
                     {
                         ClipArea area = aAreas[ i ];
