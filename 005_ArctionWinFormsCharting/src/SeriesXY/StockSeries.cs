@@ -1224,7 +1224,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                     }
                     else if(idx + 1 == hiIdx)
                     {
-                            b = coords[idx];
+                            b = coords[hiIdx];
                             tmp = (int)(b.Range.Left + b.Range.Right) / 2;
 
                         if(Math.Abs(tmp - xData) < Math.Abs(res.NearestX - xData))
@@ -1303,6 +1303,7 @@ namespace Arction.WinForms.Charting.SeriesXY
 
             m_bDefaultAppearance = false;
             GenerateColorPalettesForStockSeries(ref coords);
+            int offset = m_aItemWidths.Length - coords.Length;
 
             List<RendE.DrawData> dd = new List<RendE.DrawData>();
 
@@ -1322,13 +1323,12 @@ namespace Arction.WinForms.Charting.SeriesXY
 
                 //color selection
                 RendD.ColorRD col;
-                // Colors are read by the position p in this batch. This matches the stored arrays
-                // only when they were created by this batch, because later batches append after
-                // older entries.
+                // This batch's entries were appended last in the stored arrays, so position p is
+                // read past the older entries.
                 if(c.CloseAboveOpen)
-                    col = RendD.ColorRD.FromArgb(m_aBarUpColors[p]);
+                    col = RendD.ColorRD.FromArgb(m_aBarUpColors[offset + p]);
                 else
-                    col = RendD.ColorRD.FromArgb(m_aBarDownColors[p]);
+                    col = RendD.ColorRD.FromArgb(m_aBarDownColors[offset + p]);
 
                 //mouse highlight
                 if(IsHighlighted())
@@ -1356,7 +1356,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                 {
                     // In Bars style each item's tick width comes from the handler's item widths,
                     // not from m_iItemWidth.
-                    float localItemWidth = m_aItemWidths[p] / 2f;
+                    float localItemWidth = m_aItemWidths[offset + p] / 2f;
                     float bl = x - localItemWidth;
                     float br = x + localItemWidth;
                     float ytop = c.Range.Top;
@@ -2695,9 +2695,9 @@ namespace Arction.WinForms.Charting.SeriesXY
 
                 sw.WriteLine(header);
 
-                foreach(StockSeriesData dataPoint in m_aDataPoints)
+                for(int i = 0; i < m_iPointCount; i++)
                 {   
-                    data = dataPoint;
+                    data = m_aDataPoints[i];
 
                     string sLine = String.Format("\"{0}\""+cSeparator
                                                 +"{1}"+cSeparator
