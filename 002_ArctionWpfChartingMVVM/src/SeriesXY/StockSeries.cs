@@ -1364,9 +1364,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 return;
             // Tells IsPositionOver to use the per-item widths instead of m_iItemWidth.
             m_bDefaultAppearance = false;
-            // The handler's colours and widths are appended to the m_ai arrays in the same order
-            // as the objects, so index i here matches those arrays.
+            // The handler's colours and widths are appended last to the m_ai arrays in the same
+            // order as the objects, so index i is read past the older entries.
             DataPointsForCustomStockDataAppearance(ref aPoints);
+            int iOffset = m_aiItemWidths.Length - aPoints.Length;
 
             List<DrawData> listDrawData = new List<DrawData>();
             int iLen = aPoints.Length;
@@ -1384,7 +1385,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
                 aStick[1].X = fPointX;
                 aStick[1].Y = fLowY;
 
-                ColorRD color = point.CloseAboveOpen ? ColorRD.FromArgb(m_aiColorsBarUp[i]) : ColorRD.FromArgb(m_aiColorsBarDown[i]);
+                ColorRD color = point.CloseAboveOpen ? ColorRD.FromArgb(m_aiColorsBarUp[iOffset + i]) : ColorRD.FromArgb(m_aiColorsBarDown[iOffset + i]);
 
                 // Highlighting tints the item colour 50% toward the blink colour or the highlight
                 // colour. Blinking also counts on the chart.
@@ -1410,7 +1411,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
 
                 if (m_style == StockStyle.Bars)
                 {
-                    float fHalfWidth = m_aiItemWidths[i] / 2f;
+                    float fHalfWidth = m_aiItemWidths[iOffset + i] / 2f;
                     float fPointFromX = fPointX - fHalfWidth;
                     float fPointToX = fPointX + fHalfWidth;
                     float fPointCoordinateY_p1 = point.Range.Top;
