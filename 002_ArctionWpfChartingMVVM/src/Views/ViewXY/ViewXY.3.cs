@@ -36,8 +36,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 			// not processed.
 			if (xmhzi == null)return false;
 
-			// The field is true when the device is NOT over the graph, so overChart holds the
-			// inverse of its own name; every handler below receives this inverted value.
+			// The field is true when the device is over the graph, so overChart holds the inverse
+			// of its own name: the "outside graph" flag that every handler below takes.
 			bool overChart = !m_bUserInteractiveDeviceIsOverGraph;
 			// assignIdle stays true until some object claims the release; handlers then make later
 			// hits idle instead of taking over xmidx.hqqbf.
