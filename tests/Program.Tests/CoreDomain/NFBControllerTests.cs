@@ -28,14 +28,14 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
-        public void AFailedCallReleasesTheControllerForOtherThreads()
+        public async System.Threading.Tasks.Task AFailedCallReleasesTheControllerForOtherThreads()
         {
             var names = EEG1020Helper.NordenixChannelNames19;
             var flat = new RecordingChunk(names.Select(_ => new double[Rate]).ToArray(), names.ToArray(), Rate);
             using var controller = new NFBControllerLight(new CommonSampleRateRecordingPlayer(flat, new RecordingPlayerSettings()));
             Assert.Throws<Exception>(() => controller.Resume()); // not paused
             var state = System.Threading.Tasks.Task.Run(controller.GetState);
-            Assert.True(state.Wait(TimeSpan.FromSeconds(5)));
+            Assert.Same(state, await System.Threading.Tasks.Task.WhenAny(state, System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(5))));
         }
 
         // At 256 Hz a feedback update is a chunk of 12 samples, so the feedback series runs at 21.3 Hz.
