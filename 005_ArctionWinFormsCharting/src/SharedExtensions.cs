@@ -16,8 +16,9 @@ namespace Arction.WinForms.Charting
 			if (e is Enum)
 			{
 				Type type = e.GetType();
-				foreach (int val in Enum.GetValues(type))
+				foreach (object obj in Enum.GetValues(type))
 				{
+					int val = Convert.ToInt32(obj, System.Globalization.CultureInfo.InvariantCulture);
 					if (val == e.ToInt32(System.Globalization.CultureInfo.InvariantCulture))
 					{
 						var memInfo = type.GetMember(type.GetEnumName(val));
