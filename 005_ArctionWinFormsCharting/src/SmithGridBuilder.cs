@@ -318,13 +318,13 @@ class SmithGridBuilder
                 if (m_maxGridLabelValue >= 10)
                 {
                     if (magnitude < 0)
-                        labelValue = Math.Round(m_maxGridLabelValue, (int)Math.Floor(Math.Abs(magnitude)) + 1);
+                        labelValue = Math.Round(current, (int)Math.Floor(Math.Abs(magnitude)) + 1);
                     else
-                        labelValue = Math.Round(m_maxGridLabelValue);
+                        labelValue = Math.Round(current);
                 }
                 else
                 {
-                    labelValue = Math.Round(m_maxGridLabelValue, (int)Math.Floor(Math.Abs(magnitude)) + 1);
+                    labelValue = Math.Round(current, (int)Math.Floor(Math.Abs(magnitude)) + 1);
                 }
             }
             label += labelValue.ToString();
