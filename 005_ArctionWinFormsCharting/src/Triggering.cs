@@ -583,7 +583,9 @@ namespace Arction.WinForms.Charting
 
 			else if (node == m_staticXGridMinorOptions)
 			{
-				// The minor draw data reference is cleared here without being disposed.
+				// The minor draw data is disposed and its reference cleared.
+				if (m_drawDataMinor != null)
+					m_drawDataMinor.Dispose();
 				m_drawDataMinor = null;
 			}
 
