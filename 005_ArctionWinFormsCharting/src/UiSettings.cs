@@ -27,7 +27,7 @@ namespace Arction.WinForms.Charting
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if (disposing)
+			if (disposing && m_listeners != null)
 			{
 				lock (m_listeners)
 				{
