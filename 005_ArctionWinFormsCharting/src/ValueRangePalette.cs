@@ -214,7 +214,7 @@ namespace Arction.WinForms.Charting
 					if (sfBase.m_paletteOptions != null && sfBase.m_paletteOptions.m_bReversed == true)
 					{
 						pd = new PointDouble3D(0, m_dMinValue, 0);
-						maxY3d = (sfBase.m_owner as Views.View3D.View3D).Calc3DTo2DV2Point(pd.X, pd.Y, pd.Z, sfBase).Y;
+						maxY3d = sfBase.m_owner != null ? (sfBase.m_owner as Views.View3D.View3D).Calc3DTo2DV2Point(pd.X, pd.Y, pd.Z, sfBase).Y : m_dMinValue;
 
 						PaletteStep newPs = new PaletteStep(this);
 						newPs.m_dMaxValue = maxY3d;
@@ -326,7 +326,15 @@ namespace Arction.WinForms.Charting
 			set
 			{
 				//Dispose existing, if exists
-				DisposeSteps();
+				if (m_listSteps != null && !ReferenceEquals(m_listSteps, value))
+				{
+					foreach (PaletteStep ps in m_listSteps)
+					{
+						if (value == null || !value.Contains(ps))
+							ps.Dispose();
+					}
+					m_listSteps.Clear();
+				}
 
 				this.m_listSteps = value;
 				if (m_listSteps != null)
