@@ -281,7 +281,7 @@ namespace Arction.WinForms.Charting.Views.View3D
         /// Diffuse color of the light.
         /// </summary>
         [System.ComponentModel.Description("Diffuse color of the light.")]
-        [System.ComponentModel.DefaultValue(typeof(System.Drawing.Color), "LightGray")]
+        [System.ComponentModel.DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color DiffuseColor
         {
             get
