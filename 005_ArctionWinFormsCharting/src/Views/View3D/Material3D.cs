@@ -83,7 +83,7 @@ namespace Arction.WinForms.Charting.Views.View3D
         /// Ambient color of the material.
         /// </summary>
         [System.ComponentModel.Description("Ambient color.")]
-        [System.ComponentModel.DefaultValue(typeof(System.Drawing.Color), "LightGray")]
+        [System.ComponentModel.DefaultValue(typeof(System.Drawing.Color), "Black")]
         public System.Drawing.Color AmbientColor
         {
             get
@@ -92,8 +92,8 @@ namespace Arction.WinForms.Charting.Views.View3D
             }
             set
             {
-                // Colour setters do not call ApplyChangesToChart; only SpecularPower requests a
-                // redraw.
+                // Colour setters request a redraw through ApplyChangesToChart, as SpecularPower
+                // does.
                 SetAmbientColor(value);
             }
         }
@@ -178,6 +178,8 @@ namespace Arction.WinForms.Charting.Views.View3D
             m_ambientColorUI = value;
 
             m_material.m_ambientColor = m_ambientColorUI.As3C3();
+
+            ApplyChangesToChart();
         }
 
         void SetDiffuseColor(System.Drawing.Color value)
@@ -185,6 +187,8 @@ namespace Arction.WinForms.Charting.Views.View3D
             m_diffuseColorUI = value;
 
             m_material.m_diffuseColor = m_diffuseColorUI.As3C3();
+
+            ApplyChangesToChart();
         }
 
         void SetEmissiveColor(System.Drawing.Color value)
@@ -192,6 +196,8 @@ namespace Arction.WinForms.Charting.Views.View3D
             m_emissiveColorUI = value;
 
             m_material.m_emissiveColor = m_emissiveColorUI.As3C3();
+
+            ApplyChangesToChart();
         }
 
         void SetSpecularColor(System.Drawing.Color value)
@@ -199,6 +205,8 @@ namespace Arction.WinForms.Charting.Views.View3D
             m_specularColorUI = value;
 
             m_material.m_specularColor = m_specularColorUI.As3C3();
+
+            ApplyChangesToChart();
         }
 
         /// <summary>
