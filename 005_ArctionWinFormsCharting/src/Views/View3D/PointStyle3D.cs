@@ -148,23 +148,23 @@ namespace Arction.WinForms.Charting.Views.View3D
             if (src == m_size)
             {
                 // A cone or cylinder has a round base, so width and depth are forced equal. The
-                // edited dimension is overwritten by the other one, so a width edit is reverted to
-                // the depth.
+                // edited dimension is copied to the other one, so a width edit also sets the
+                // depth.
                 if (m_shape == PointShape3D.Cone || m_shape == PointShape3D.Cylinder) // Cone or cylinder shape
                 {
                     if (callMember == "set_Width")
-                        m_size.m_dWidth = m_size.m_dDepth;
-                    else if (callMember == "set_Depth")
                         m_size.m_dDepth = m_size.m_dWidth;
+                    else if (callMember == "set_Depth")
+                        m_size.m_dWidth = m_size.m_dDepth;
                 }
                 else if (m_shape == PointShape3D.Sphere)
                 {
                     // Sphere shape, if any size changed.
                     double dSize = 1.0;
-                    // For a sphere all three dimensions are made equal. A width edit takes the
+                    // For a sphere all three dimensions are made equal. A depth edit keeps the
                     // depth, a height edit keeps the height, and any other edit takes the width;
-                    // for example, setting Depth to 4 on a 10x10x10 size gives 10 in all three.
-                    if (callMember == "set_Width")
+                    // for example, setting Depth to 4 on a 10x10x10 size gives 4 in all three.
+                    if (callMember == "set_Depth")
                         dSize = m_size.m_dDepth;
                     else if (callMember == "set_Height")
                         dSize = m_size.m_dHeight;
