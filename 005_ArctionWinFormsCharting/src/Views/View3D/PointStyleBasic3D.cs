@@ -126,18 +126,18 @@ namespace Arction.WinForms.Charting.Views.View3D
                 if (m_shape == PointShape3D.Cone || m_shape == PointShape3D.Cylinder) // Cone or cylinder shape
                 {
                     if (callMember == "set_Width")
-                        m_size.m_dWidth = m_size.m_dDepth;
-                    else if (callMember == "set_Depth")
                         m_size.m_dDepth = m_size.m_dWidth;
+                    else if (callMember == "set_Depth")
+                        m_size.m_dWidth = m_size.m_dDepth;
                 }
                 else if (m_shape == PointShape3D.Sphere)
                 {
                     // Sphere shape, if any size changed.
                     double dSize = 1.0;
-                    // A width edit takes the depth and a height edit keeps the height; any other
+                    // A width edit keeps the width and a height edit keeps the height; any other
                     // member takes the width.
                     if (callMember == "set_Width")
-                        dSize = m_size.m_dDepth;
+                        dSize = m_size.m_dWidth;
                     else if (callMember == "set_Height")
                         dSize = m_size.m_dHeight;
                     else
