@@ -875,6 +875,7 @@ namespace Arction.WinForms.Charting.Views.View3D
             m_internal3DTranslatedPoints = new Vector3[0];
             m_internal3DRotatedPoints = new Vector3[0];
             m_internal3DPoint = new PointFloatXYZ();
+            m_iPointCount = m_aPoints != null ? m_aPoints.Length : 0;
         }
 
         internal void ResetMousePointsRotation()
