@@ -234,6 +234,9 @@ namespace Arction.WinForms.Charting.Views.View3D
             // Assumes the parent is a View3D; the cast gives null for any other parent.
             View3D view = this.m_parentChartNode as View3D;
 
+            if (view == null)
+                return;
+
             switch (m_xAxisBinding)
             {
                 case Axis3DBinding.Primary:
@@ -251,6 +254,9 @@ namespace Arction.WinForms.Charting.Views.View3D
 
             View3D view = this.m_parentChartNode as View3D;
 
+            if (view == null)
+                return;
+
             switch (m_yAxisBinding)
             {
                 case Axis3DBinding.Primary:
@@ -267,6 +273,9 @@ namespace Arction.WinForms.Charting.Views.View3D
             m_zAxisBinding = value;
 
             View3D view = this.m_parentChartNode as View3D;
+
+            if (view == null)
+                return;
 
             switch (m_zAxisBinding)
             {
