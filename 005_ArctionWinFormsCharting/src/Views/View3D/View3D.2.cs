@@ -995,6 +995,10 @@ namespace Arction.WinForms.Charting.Views.View3D
         /// <returns>Converted world ranges.</returns>
         public PointDouble3D ConvertSeriesValueRangesTo3DWorldRanges(SeriesBase3D series, double xValueRange, double yValueRange, double zValueRange)
         {
+			//ready data
+			if(series.qqfpx == null || series.qqfpy == null || series.qqfpz == null)
+				series.bucdt();
+
 			//Must not use log axes
 			if(series.qqfpx.m_scaleType == ScaleType.Logarithmic ||
 			   series.qqfpy.m_scaleType == ScaleType.Logarithmic ||
