@@ -536,16 +536,16 @@ namespace Arction.WinForms.Charting.Views.View3D
             }
             else
             {
-                // On a logarithmic scale the exponent of the minimum is divided by the factor and
-                // the exponent of the maximum is multiplied by it. With base 10, range 10..1000
-                // and factor 2, the exponents 1 and 3 become 0.5 and 6, giving about
-                // 3.16..1000000. This widens the range only while both exponents are positive.
+                // On a logarithmic scale the exponent range keeps its centre fixed and its
+                // half-range is scaled by the factor. With base 10, range 10..1000 and factor 2,
+                // the exponents 1 and 3 become 0 and 4, giving 1..10000.
                 double lowerLog = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
-                lowerLog /= zoomOutFactor;
+                double upperLog = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
+                double halfLogGrowth = (upperLog - lowerLog) / 2 * (zoomOutFactor - 1);
+                lowerLog -= halfLogGrowth;
                 double newMinimum = Math.Pow(axis.m_dLogBase, lowerLog);
 
-                double upperLog = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
-                upperLog *= zoomOutFactor;
+                upperLog += halfLogGrowth;
                 double newMaximum = Math.Pow(axis.m_dLogBase, upperLog);
 
                 // A large exponent times the factor can overflow Math.Pow to infinity, so the
