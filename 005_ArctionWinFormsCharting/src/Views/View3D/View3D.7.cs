@@ -45,7 +45,7 @@ namespace Arction.WinForms.Charting.Views.View3D
 
 				// Raised only after every polygon has been re-linked, so listeners see the
 				// finished list.
-				OnPropertyChanged(this, 0, 0u, "");
+				OnPropertyChanged(this, this, 0u, "");
 			}
 		}
 
