@@ -837,10 +837,10 @@ namespace Arction.WinForms.Charting.Views.View3D
 							break;
 					}
 
-					// When breaking by NaN, a point is treated as a gap if any coordinate passes
-					// CanDoubleBeConvertedToInt. Otherwise a point is a gap if any coordinate
+					// When breaking by NaN, a point is treated as a gap if any coordinate is
+					// NaN. Otherwise a point is a gap if any coordinate
 					// equals the gap value exactly. Gap points get no output slot, so io trails i.
-					if ((compareNaN && (ChartTools.CanDoubleBeConvertedToInt(tmpx) || ChartTools.CanDoubleBeConvertedToInt(tmpy) || ChartTools.CanDoubleBeConvertedToInt(tmpz))) ||
+					if ((compareNaN && (double.IsNaN(tmpx) || double.IsNaN(tmpy) || double.IsNaN(tmpz))) ||
 						(!compareNaN && (tmpx == gapValue || tmpy == gapValue || tmpz == gapValue))
 						)
 					{
