@@ -1287,12 +1287,14 @@ namespace Arction.WinForms.Charting.Views
 		#region protected virtual void FreeZoomDrawData()
 		protected virtual void FreeZoomDrawData()
 		{
-            // Both zoom draw data fields are dereferenced without a null check, and they are set
+            // Both zoom draw data fields may be null when no zoom was performed, and they are set
             // to null on the next lines. The same call is reached from Dispose, FreeDrawData and
             // state changes.
-            m_performMouseZooming.DisposeElements();
+            if (m_performMouseZooming != null)
+                m_performMouseZooming.DisposeElements();
 			m_performMouseZooming = null;
-            m_performMouseZoomingBackup.DisposeElements();
+            if (m_performMouseZoomingBackup != null)
+                m_performMouseZoomingBackup.DisposeElements();
 			m_performMouseZoomingBackup = null;
 		}
 		#endregion protected virtual void FreeZoomDrawData()
