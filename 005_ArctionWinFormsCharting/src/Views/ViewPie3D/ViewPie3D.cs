@@ -1152,6 +1152,11 @@ namespace Arction.WinForms.Charting.Views.ViewPie3D
                 return false;
             }
 
+            // When the button is released, the pending pan or rotate action and progress flag are
+            // cleared.
+            m_lastMouseButtonAction = UserInteractiveDeviceButtonAction3D.None;
+            m_bPanZoomInProgress = false;
+
             // Cache state.
             bool notOverAnything = !m_bUserInteractiveDeviceIsOverGraph;
             // setIdleOnOthers and bObjectActed are passed along every handler by reference, so the
@@ -1421,10 +1426,6 @@ namespace Arction.WinForms.Charting.Views.ViewPie3D
         internal override void PanZoomMouseMove()
         {
             base.PanZoomMouseMove();
-            // After the base pan or zoom step, the pending action and progress flag are cleared on
-            // the chart's pie view.
-            this.ChartBackground.m_viewPie3D.m_lastMouseButtonAction = UserInteractiveDeviceButtonAction3D.None;
-            this.ChartBackground.m_viewPie3D.m_bPanZoomInProgress = false;
         }
 
         /// <summary>
