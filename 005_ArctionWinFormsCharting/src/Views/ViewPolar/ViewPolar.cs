@@ -1522,12 +1522,15 @@ namespace Arction.WinForms.Charting.Views.ViewPolar
                 //dispose old axes
                 foreach (AxisPolar axis in m_listAxesPolar)
                 {
-                    if (axis != null)
+                    if (axis != null && (value == null || !value.Contains(axis)))
                     {
                         axis.Dispose();
                     }
                 }
-                m_listAxesPolar.Clear();
+                if (!ReferenceEquals(m_listAxesPolar, value))
+                {
+                    m_listAxesPolar.Clear();
+                }
 
                 m_listAxesPolar = value;
 
