@@ -132,7 +132,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private bool PaletteStepsDiffer(ValueRangePalette palette)
 		{			
-			if ((palette.m_listSteps != null)&&(m_palette.m_listSteps != null))
+			if ((palette != null)&&(palette.m_listSteps != null)&&(m_palette.m_listSteps != null))
 			{
 				if (m_palette.m_listSteps.Count == palette.m_listSteps.Count)
 				{					
