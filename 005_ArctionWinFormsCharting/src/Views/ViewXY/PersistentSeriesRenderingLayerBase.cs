@@ -208,6 +208,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 					layerPrepared = true;
 
 					List<PointLineSeriesBase> finalSeriesList = new List<PointLineSeriesBase>();
+					List<KeyValuePair<PointLineSeriesBase, ColorRD>> originalLineColors = new List<KeyValuePair<PointLineSeriesBase, ColorRD>>();
 
 					//Ensure all series to render are for associated X axis.
 					foreach (PointLineSeriesBase series in seriesList)
@@ -216,13 +217,20 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 						// InvalidXAxis but still renders the matching ones.
 						if (series.qqffl == this.m_xAxis) { finalSeriesList.Add(series); }
 						else { result = PersistentRenderingResult.InvalidXAxis; }
-                        // A fully transparent line colour is replaced with white on the series
-                        // itself, changing the caller's object.
-                        if(series.m_lineStyle.qqfef.A == 0) { series.m_lineStyle.qqfef = ColorRD.White; }
+                        // A fully transparent line colour is drawn as white for this render; the
+                        // series' own colour is restored afterwards.
+                        if(series.m_lineStyle.qqfef.A == 0) { originalLineColors.Add(new KeyValuePair<PointLineSeriesBase, ColorRD>(series, series.m_lineStyle.qqfef)); series.m_lineStyle.qqfef = ColorRD.White; }
 					}
 
 					//Render this layer's series.
-					m_ownerView.qqfed.khrxj(finalSeriesList, this.m_xAxis);
+					try
+					{
+						m_ownerView.qqfed.khrxj(finalSeriesList, this.m_xAxis);
+					}
+					finally
+					{
+						foreach (KeyValuePair<PointLineSeriesBase, ColorRD> entry in originalLineColors) { entry.Key.m_lineStyle.qqfef = entry.Value; }
+					}
 
 					//Layer rendering finished.
 					m_ownerView.qqfed.khrxi(this);
