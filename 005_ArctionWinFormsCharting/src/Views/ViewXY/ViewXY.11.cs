@@ -598,7 +598,8 @@ namespace Arction.WinForms.Charting.Views.ViewXY
                             }
                             else
                             {
-                                System.Diagnostics.Debugger.Break();
+                                if (System.Diagnostics.Debugger.IsAttached)
+                                    System.Diagnostics.Debugger.Break();
                             }
 
                             // A visible series with at least one point counts as a hit even when
