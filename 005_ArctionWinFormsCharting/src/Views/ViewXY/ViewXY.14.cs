@@ -608,10 +608,10 @@ namespace Arction.WinForms.Charting.Views.ViewXY
             {
                 RectangleZoomMode mode = m_rectangleZoomMode;
 
-                // With a fixed aspect ratio, only Horizontal and HorizontalAndVertical produce an
-                // informational message. The mode is still stored, and Vertical and the
+                // With a fixed aspect ratio, only Horizontal and Vertical produce an
+                // informational message. The mode is still stored, and HorizontalAndVertical and the
                 // About-origin modes pass without a message.
-                if ((mode == RectangleZoomMode.HorizontalAndVertical || mode == RectangleZoomMode.Horizontal) && qqfed != null)
+                if ((mode == RectangleZoomMode.Vertical || mode == RectangleZoomMode.Horizontal) && qqfed != null)
                 {
                     qqfed.khrnr(MessageSeverity.Information,
                         MessageType.InvalidPropertySetting, this, eexkz.snhnm(50528), null, false, null);
