@@ -459,11 +459,11 @@ namespace Arction.WinForms.Charting.Views.ViewXY
                     if (axis_.IsCategoryAxis(0))
                     {
                         double pxClampLength = graphKm2X * zoomFactor;
-                        // The same offset ob2An is used on both sides, so this pixel window is
-                        // symmetric around the cursor. The new range is then built from the
-                        // category values at those pixels.
+                        // The left side uses ob2An and the right side uses an2Ob, so the cursor
+                        // keeps its relative place in this pixel window. The new range is then
+                        // built from the category values at those pixels.
                         int pxClampMin = (int)((double)xMouse_ - ((double)pxClampLength * ob2An / graphKm2X));
-                        int pxClampMax = (int)((double)xMouse_ + ((double)pxClampLength * ob2An / graphKm2X));
+                        int pxClampMax = (int)((double)xMouse_ + ((double)pxClampLength * an2Ob / graphKm2X));
                         double enWeCursor;
                         axis_.CoordToValue(pxClampMin, out enWeCursor, true, false);
                         double enEsCursor;
