@@ -324,8 +324,8 @@ namespace Arction.WinForms.Charting.Views.ViewXY
                                 bModified = true;
                             }
 
-                            // This flag is set on every visible axis, whether or not it was hit.
-                            axisY.m_bDraggingOnRender = true;
+                            // This flag is cleared on every visible axis, whether or not it was hit.
+                            axisY.m_bDraggingOnRender = false;
                         }
                     }
 
@@ -591,9 +591,9 @@ namespace Arction.WinForms.Charting.Views.ViewXY
             for (int i = annotationCount - 1; 0 <= i; i--)
             {
                 AnnotationXY annotation = Annotations[i];
-                // Only annotations whose two flags both match the requested pass are handled, so
-                // each annotation is processed in just one pass.
-                if (annotation.m_bVisible && annotation.m_bBehind == bRenderBehind && annotation.m_bRenderBehindAxes == bRenderBehindAxis)
+                // Only annotations whose flags match the requested pass are handled; the behind
+                // series pass takes them whatever their axes flag, so each is processed in one pass.
+                if (annotation.m_bVisible && annotation.m_bBehind == bRenderBehind && (annotation.m_bRenderBehindAxes == bRenderBehindAxis || bRenderBehind))
                 {
                     HandleDeviceButtonUpAction(eventArguments, eventType, bOutsideGraph, ref bNoActiveGraphObjects, ref bModified, annotation);
                 }
