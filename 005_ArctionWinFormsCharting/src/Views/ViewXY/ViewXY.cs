@@ -1004,7 +1004,8 @@ namespace Arction.WinForms.Charting.Views.ViewXY
                 m_listPolygonSeries,
                 m_listSampleDataBlockSeries,
                 m_listLiteLineSeries,
-                m_listLiteFreeformLineSeries
+                m_listLiteFreeformLineSeries,
+                m_listDigitalLineSeries
             };
 
             return new SeriesEnumerator<SeriesBaseXY>(seriesList, false);
