@@ -29,7 +29,7 @@ m_rd.SetSamplerState(0,SamplerState.MagFilter,TextureFilter.Anisotropic);
 m_rd.SetSamplerState(0,SamplerState.MinFilter,TextureFilter.Anisotropic);
 m_rd.SetSamplerState(0,SamplerState.MipFilter,TextureFilter.None);
 foreach(MeshModel model in meshModels){
-if(model.m_bVisible&&model.m_meshModelRenderingOrder==renderingOrder&&model.qqfqa!=null){
+if(model!=null&&model.m_bVisible&&model.m_meshModelRenderingOrder==renderingOrder&&model.qqfqa!=null){
 // Empty means "nothing saved", so those colours are not written back after the draw.
 ColorRD fillEmissive=ColorRD.Empty;
 ColorRD wireframeEmissive=ColorRD.Empty;
