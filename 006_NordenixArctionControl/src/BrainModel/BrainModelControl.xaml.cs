@@ -41,6 +41,9 @@ namespace Nordenix.Arction.Control.BrainModel
         // LCX Chart.
         private LightningChart _chart;
 
+        // Chart already handed over for disposal when idle.
+        private LightningChart _disposingChart;
+
         //define color for non-highlited areas. Should be single fref source nof color.
         private static readonly Color DefaultColor = ColorFromArgb(100, 100, 100);
 
@@ -148,6 +151,7 @@ namespace Nordenix.Arction.Control.BrainModel
             // idle.
             _control?.chartGrid.Children.Clear();
             var chart = _chart;
+            _disposingChart = chart;
             LightningChartHelper.DisposeWhenIdle(chart, () =>
             {
                 // The field is cleared only if it still holds the chart being disposed, so a chart
@@ -358,7 +362,11 @@ namespace Nordenix.Arction.Control.BrainModel
         private void _createChart()
         {
             // The old chart is disposed here, so any caller holding it must not use it afterwards.
-            _chart?.Dispose();
+            if (_chart != null && _chart != _disposingChart)
+            {
+                _control?.chartGrid.Children.Remove(_chart);
+                _chart.Dispose();
+            }
             _chart = new LightningChart();
 
             // Initialize the chart view.
