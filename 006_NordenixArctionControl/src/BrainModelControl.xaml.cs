@@ -301,10 +301,10 @@ public partial class BrainModelControl : UserControl, IDisposable
 
     private int[] CalculateColorsByPalette()
     {
-        // Without data a one-element array is returned, which is shorter than the mesh vertex
+        // Without data the original per-vertex colours are returned, which match the mesh vertex
         // array that SetFill and SetWireframe pass on.
         if (BrainColors == null || Locations == null)
-            return new int[1];
+            return _originalColors;
         
         // The lock covers only this computation; the Dispatcher also runs it, and the shared
         // indices dictionary is written inside.
@@ -316,9 +316,9 @@ public partial class BrainModelControl : UserControl, IDisposable
             int[] _customColors = new int[modelGeometryLength];
             var ColorsLists = BrainColors.ToList();
             if (ColorsLists.IsNullOrEmpty())
-                return new int[1];
+                return _originalColors;
             if (ColorsLists[0].IsNullOrEmpty())
-                return new int[1];
+                return _originalColors;
             // Only the first column of BrainColors is used; min and max over it set the colour
             // scale, so a single distinct value gives min equal to max.
             var datalist = ColorsLists.Select(x => x[0]).ToList();
