@@ -1183,7 +1183,7 @@ namespace Nordenix.Arction.Control.Charts.Series.Feedback {
                     {
                         _model.ProtocolRanges = protocolRanges;
                     }
-                    else
+                    else if (protocolRanges != null)
                     {
                         // update the full protocol range, if there are new max and min found
                         for (int i = 0; i < _model.ProtocolRanges.Count; i++)
@@ -1411,8 +1411,10 @@ namespace Nordenix.Arction.Control.Charts.Series.Feedback {
         /// </summary>
         public void ClearChannelData()
         {
+            _model.FirstSampleTimeStamp = 0;
             _chart?.Dispatcher.InvokeAsync(new Action(() =>
             {
+                _lastTime = 0;
                 _chart.ViewXY.XAxes[0].ScrollPosition = 0;
                 _chart.ViewXY.XAxes[0].SetRange(0, _model.XLen);
 
