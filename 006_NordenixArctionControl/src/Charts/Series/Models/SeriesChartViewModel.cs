@@ -650,7 +650,10 @@ public class SeriesChartViewModel : BaseViewModel
 
         // The wheel delta is stored here because the zoom event gives no direction;
         // ViewXYOnBeforeZooming reads it to choose larger or smaller division.
+        _chart.PreviewMouseWheel -= ChartOnMouseWheel;
         _chart.PreviewMouseWheel += ChartOnMouseWheel;
+        _chart.MouseClick -= _predefinedMarkerRightClickHandler;
+        _chart.MouseClick -= _chartMouseClick;
 
         // Recording mode overrides the zoom options above and uses a right click handler that only
         // offers predefined markers; the recorded mode adds the media band and the right click
@@ -1122,14 +1125,16 @@ public class SeriesChartViewModel : BaseViewModel
 
     /// <summary>
     /// The band is drawn on the dispatcher while Min and Max are set on the calling thread right
-    /// away, so the band is created from whatever values the marker holds when the dispatched code
-    /// runs.
+    /// away, so the dispatched code sets this call's range on the marker again before creating the
+    /// band.
     /// </summary>
     private void _addAnnotationToSelectedPosition(MarkerModel marker, double xMin, double xMax)
     {
         _chart.Dispatcher.InvokeAsync(() =>
         {
             _chart.BeginUpdate();
+            marker.Min = xMin;
+            marker.Max = marker.MarkerType == MarkerType.Event ? xMin : xMax;
             _model.EventCounter++;
             LightningChartHelper.CreateBand(_chart, marker, _yAxis, _allChannels);
             _chart.EndUpdate();
@@ -1659,6 +1664,7 @@ public class SeriesChartViewModel : BaseViewModel
             // series as channels.
             for (var index = 0; index < inputChannelCount; index++)
             {
+                if (data.GetLength(0) <= index) break;
                 var sampleDataSeries = _chart.ViewXY.SampleDataSeries[index];
                 if (!_model.IsRecordingMode)
                     sampleDataSeries.Clear();
@@ -1679,7 +1685,9 @@ public class SeriesChartViewModel : BaseViewModel
                 }
                 catch
                 {
-                    // Returning here skips EndUpdate and DataLoaded for this call.
+                    // Without usable clean data the update is closed with only the original data.
+                    _chart.EndUpdate();
+                    DataLoaded = true;
                     return;
                 }
 
@@ -2048,8 +2056,12 @@ public class SeriesChartViewModel : BaseViewModel
             _chart.BeginUpdate();
             var band = _chart.ViewXY.Bands.Where(b => b.Tag.Equals(_mediaTimeBandTag)).FirstOrDefault();
 
-            // Returning here leaves the update opened by BeginUpdate without a matching EndUpdate.
-            if (band == null) return;
+            // Without a media band the update opened by BeginUpdate is closed and nothing moves.
+            if (band == null)
+            {
+                _chart.EndUpdate();
+                return;
+            }
             band.ValueBegin = position - 0.01;
             band.ValueEnd = position + 0.01;
             _chart.EndUpdate();
