@@ -579,7 +579,7 @@ namespace Nordenix.Arction.Control.Feedback.File
             var ms = new MemoryStream();
             bitmapStart.Save(ms, ImageFormat.Png);
             ms.Position = 0;
-            startKnob.Symbol.BitmapImage = BitmapFrame.Create(ms);
+            startKnob.Symbol.BitmapImage = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             ms.Dispose();
             ms = null;
 
@@ -609,7 +609,7 @@ namespace Nordenix.Arction.Control.Feedback.File
             ms = new MemoryStream();
             bitmapStart.Save(ms, ImageFormat.Png);
             ms.Position = 0;
-            endKnob.Symbol.BitmapImage = BitmapFrame.Create(ms);
+            endKnob.Symbol.BitmapImage = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             ms.Dispose();
 
             endKnob.XValue = _max;
