@@ -102,7 +102,7 @@ namespace Nordenix.Arction.Control.Helpers
                         ScrollModePointsKeepLevel = 1,
                         ScrollingStabilizing = true,
                         FirstSampleTimeStamp = 0,
-                        SamplingFrequency = 256,
+                        SamplingFrequency = samplingRate,
                         Title =
                     {
                         Color = channel.Color,
