@@ -104,6 +104,7 @@ namespace Nordenix.Arction.Control.Markers
         {
             OnLoadedCommandDef = new RelayCommand<MarkerControl>(OnLoadedCommand);
             IsRecordingMode = isRecordingMode;
+            _srate = srate;
             Markers = new ObservableCollection<MarkerModel>();
             SelectMarkerCommand = new RelayCommand<MarkerModel>(SelectMarkerHandler);
             SelectMarkerViewCommand = new RelayCommand(ViewSelectMarkerHandler);
