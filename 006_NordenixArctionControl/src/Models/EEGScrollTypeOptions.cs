@@ -9,14 +9,14 @@ namespace Nordenix.Arction.Control.Models
         public EEGScrollType ScrollType { get; set; }
 
         /// <summary>
-        /// The copy takes only ScrollType, so StepLength is reset to 0.
+        /// The copy takes both ScrollType and StepLength.
         /// </summary>
         public EEGScrollTypeOptions DeepCopy()
         {
             var json = new EEGScrollTypeOptions()
             {
                 ScrollType = ScrollType,
-
+                StepLength = StepLength,
             };
             return json;
         }
