@@ -20,7 +20,7 @@ namespace Nordenix.Arction.Control
         {
             var bitMap = new Bitmap(Width, Height, PixelFormat.Format32bppArgb);
             var bitmapData = bitMap.LockBits(new Rectangle(0, 0, Width, Height),
-                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
             var scan0 = bitmapData.Scan0;
             var dataLen = Width * 4;
             var idx = 0;
