@@ -287,7 +287,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
 
             // The knob markers exist only once CreateZoomBarChart has run. Index 0 is always the
             // begin knob and index 1 the end knob, matching the order they were added.
-            if (zoomBar.ViewXY.ChartEventMarkers.Count > 0)
+            if (zoomBar != null && zoomBar.ViewXY.ChartEventMarkers.Count > 0)
             {
                 zoomBar.BeginUpdate();
 
@@ -396,7 +396,6 @@ namespace Nordenix.Arction.Control.PolyGraph.File
 
         private void ZoomedEventHandler(object sender, ZoomedXYEventArgs e)
         {
-            Debugger.Break();
         }
 
         public void SetXAxisRange(double min, double max, bool force)
@@ -451,12 +450,13 @@ namespace Nordenix.Arction.Control.PolyGraph.File
 
         /// <summary>
         /// The stored position is reached by stepping right a whole number of times. With a 10 s
-        /// default and a position of 35 s, there are 3 steps. Each step uses the current scroll
-        /// options, so in Page mode it moves by the window length rather than DefaultXLen.
+        /// step and a position of 35 s, there are 3 steps. Each step uses the current scroll
+        /// options, so the count is taken from the same step length that each step moves by.
         /// </summary>
         private void _setZoombarFromPosition()
         {
-            var stepCount = (int)(_zoomBarPosition / DefaultXLen);
+            int stepLength = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : (ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3);
+            var stepCount = (int)(_zoomBarPosition / stepLength);
 
             for (var i = 0; i < stepCount; i++)
             {
@@ -825,7 +825,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
             MemoryStream ms = new MemoryStream();
             image.Save(ms, ImageFormat.Png);
             ms.Position = 0;
-            markerBegin.Symbol.BitmapImage = BitmapFrame.Create(ms);
+            markerBegin.Symbol.BitmapImage = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             ms.Dispose();
             ms = null;
             markerBegin.XValue = _min;
@@ -855,7 +855,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
             image.Save(ms, ImageFormat.Png);
             ms.Position = 0;
 
-            markerEnd.Symbol.BitmapImage = BitmapFrame.Create(ms);
+            markerEnd.Symbol.BitmapImage = BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             ms.Dispose();
             markerEnd.XValue = _max;
             markerEnd.Symbol.BitmapAlphaLevel = 200;
