@@ -283,6 +283,12 @@ namespace Nordenix.Arction.Control.PowerSpectralDensity
             // is null.
             _chart?.Dispatcher.InvokeAsync(() =>
             {
+                // The chart may be disposed between scheduling and running, so the series are
+                // rebuilt only if it still exists.
+                if (_chart == null)
+                {
+                    return;
+                }
                 _chart.BeginUpdate();
 
                 ulfValues.Clear();
@@ -315,12 +321,6 @@ namespace Nordenix.Arction.Control.PowerSpectralDensity
                     {
                         hfValues.Add(point);
                     }
-                }
-                // The chart may be disposed between scheduling and running, so the series are
-                // rebuilt only if it still exists.
-                if (_chart == null)
-                {
-                    return;
                 }
 
                 // All four series are replaced with fresh ones that hold the new band lists.
