@@ -444,11 +444,11 @@ namespace Nordenix.Arction.Control.QCheck
 
         public void Dispose()
         {
-            _control.gridChart.Children.Clear();
+            _control?.gridChart.Children.Clear();
             // The current chart is captured so the deferred callback clears _chart only if no
             // newer chart has replaced it in the meantime. The grid is emptied first, so the chart
-            // is detached from the control before it is disposed. This assumes OnLoadedCommand has
-            // already set _control.
+            // is detached from the control before it is disposed. If OnLoadedCommand has not set
+            // _control yet, there is no grid to empty.
             var chart = _chart;
             LightningChartHelper.DisposeWhenIdle(chart, () =>
             {
