@@ -768,7 +768,7 @@ namespace Nordenix.Arction.Control.StimulationTargeting
             }
            
             //Update acc to new area
-            int areaIndex = DesikanKillianyAtlas.Areas.FindIndex(x=>x.Name== e.AddedItems[0].ToString());
+            int areaIndex = DesikanKillianyList.Items.IndexOf(e.AddedItems[0]);
             
             stimulationTargetingPairs.ItemsSource = _getAreaPowers(areaIndex);
 
