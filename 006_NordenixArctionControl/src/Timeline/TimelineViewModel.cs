@@ -132,7 +132,7 @@ namespace Nordenix.Arction.Control.Timeline
             var bms = new MemoryStream();
             bitmap.Save(bms, ImageFormat.Png);
             bms.Position = 0;
-            knobRight.Symbol.BitmapImage = System.Windows.Media.Imaging.BitmapFrame.Create(bms);
+            knobRight.Symbol.BitmapImage = System.Windows.Media.Imaging.BitmapFrame.Create(bms, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
             bms.Dispose();
             knobRight.Symbol.BitmapAlphaLevel = 200;
             knobRight.Symbol.BitmapImageTintColor = System.Windows.Media.Color.FromArgb(255, 150, 255, 150);
