@@ -490,9 +490,9 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
         }
 
         /// <summary>
-        /// An empty or null list leaves an empty combo and clears the audio flag. A non-empty list
-        /// selects the first entry, which raises SelectionChanged and pushes that source to the
-        /// recorder service.
+        /// An empty or null list leaves an empty combo and clears the audio flag while audio is
+        /// recorded. A non-empty list selects the first entry, which raises SelectionChanged and
+        /// pushes that source to the recorder service.
         /// </summary>
         private void _setAudioSourceComboBox(List<string> audioSources)
         {
@@ -501,7 +501,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
                 this.AudioSourcesComboBox.ItemsSource = new List<string>();
 
                 this.AudioSourceMessage.Text = "Warning: No camera detected, and video recording will not be saved.";
-                this._isRecordAudioCheckboxEnableOkButton = false;
+                this._isRecordAudioCheckboxEnableOkButton = this.recordAudioCheckBox.IsChecked != true;
                 _setOkButtonIsEnable();
             }
             else
