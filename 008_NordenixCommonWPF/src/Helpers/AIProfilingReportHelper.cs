@@ -299,7 +299,7 @@ public class AIProfilingReportHelper
                         const string pafECMethodText = "The Posterior Dominant Rhythm (PDR) is calculated using the Corcoran method described in Corcoran et. al. (2018).";
                         string pafECMethodText2 = string.Empty;
                         const string pafECMethodTextAfterOther = " The PDR reflects processing speed and serves as a developmental marker. By age 10–15, the PDR matures into the 8–12 Hz range; in seniority, it begins to decline by approximately 0.5 Hz per decade. ";
-                        if (double.IsNaN(cloudProfilerResult.AlphaAsymmetry))
+                        if (double.IsNaN(cloudProfilerResult.PAF))
                         {
                             const string noPDREC = "For some recordings, The Posterior Dominant Rhythm (PDR) can not be calculated just using the EC recording. This happened for this recording and PDR could not be calculated";
                             aiFeaturesInformations.Add(new AIImageResultInformation { FilePath = pafImagePath, InformationText = noPDREC, InformationTextAfterSuperscript = pafECMethodText2, Title = "Posterior Dominant Rhythm (PDR) (Corcoran Method)", Footnote = "Corcoran (2012). Toward a reliable, automated method of individual posterior (PDR) quantification. Psychophysiology, 55(7)" });
