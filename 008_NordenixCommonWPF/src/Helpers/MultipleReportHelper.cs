@@ -141,7 +141,7 @@ namespace Nordenix.Common.WPF.Helpers
             if (MontageHelper.IsAvailableHeadMap(montageOptions.OutputSetting.OutputView, montageOptions.MontageType) && settingsService.IsIncludeTabularReport)
             {
                 var useGenderAwareZScores = settingsService.UseGenderAwareZScores;
-                var isFemale = patientInformation.Gender == GenderType.Female.ToString();
+                var isFemale = patientInformation?.Gender == GenderType.Female.ToString();
                 // This is a capacity hint only. The list roughly doubles when each table gets a
                 // Z-score companion.
                 var tabSize = includeZScores ? 18 : 9;
@@ -284,18 +284,21 @@ namespace Nordenix.Common.WPF.Helpers
         /// </summary>
         private static List<string> _order(List<string> fileNames, NFXDocumentAdapter adapter, MontageOptions montageOptions)
         {
-            // The array is sized by file count but indexed by channel position. Every file name
-            // must match a channel that falls within that count, or the index is out of range.
-            var names = new string[fileNames.Count];
+            // The array is sized by channel count and indexed by channel position. File names
+            // that match no channel are skipped, and unfilled positions are dropped.
             var channelNames =
                 adapter.GetChannelNames(montageOptions.MontageType, montageOptions.OutputSetting).Values.ToList();
+            var names = new string[channelNames.Count];
             foreach (var fileName in fileNames)
             {
                 var name = Path.GetFileNameWithoutExtension(fileName);
                 var i = channelNames.FindIndex(x => x.Equals(name));
-                names[i] = fileName;
+                if (i >= 0)
+                {
+                    names[i] = fileName;
+                }
             }
-            return names.ToList();
+            return names.Where(x => x != null).ToList();
         }
 
 
@@ -314,7 +317,7 @@ namespace Nordenix.Common.WPF.Helpers
                 // gender and montage. Otherwise alternateText receives the text that is shown in
                 // place of the Z-score pages.
                 if (!ZScoreHelper.GetZScoreAvailabilityForSelectedParameters(out alternateText, adapter.IsQ21Recording, adapter.DeviceType, adapter.Condition,
-                                                                            adapter.PatientAgeAtRecording, patientInformation.Gender, new PolyGraphFilteringAndMontageOptions()
+                                                                            adapter.PatientAgeAtRecording, patientInformation?.Gender, new PolyGraphFilteringAndMontageOptions()
                                                                             {
                                                                                 FilteringSettings = BasicFilteringOptions.DefaultOptions(),
                                                                                 MontageSettings = montageOptions.DeepCopy(),
