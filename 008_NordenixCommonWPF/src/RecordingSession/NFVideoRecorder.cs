@@ -300,8 +300,8 @@ public class NFVideoRecorder
         {
             string outputPath = _settings.OutputFilePath;
 
-            // The AVI and WAV are merged with ffmpeg, re-encoding to H.264/AAC. Only the exit is
-            // awaited, and the exit code is not checked.
+            // The AVI and WAV are merged with ffmpeg, re-encoding to H.264/AAC. The exit is
+            // awaited, and a non-zero exit code keeps the temp files.
             string arguments = $"-i \"{TempVideoFilePath}\" -i \"{TempAudioFilePath}\" " +
                                $" -c:v libx264 -preset fast -crf 23 -c:a aac \"{outputPath}\"";
 
@@ -316,6 +316,10 @@ public class NFVideoRecorder
             process.Start();
 
             await process.WaitForExitAsync(cancellationToken);
+            if (process.ExitCode != 0)
+            {
+                throw new InvalidOperationException($"ffmpeg exited with code {process.ExitCode}.");
+            }
         }
         else
         {
