@@ -473,10 +473,11 @@ namespace Nordenix.Common.WPF.Services
                     };
                 }
                 var json = await response.Content.ReadAsStringAsync(cancellationToken);
-                // IsSuccessful is not set here, unlike the other success paths in this class.
+                // IsSuccessful is set here, as on the other success paths in this class.
                 return new Zalbezo.Common.DataTypes.Results.DataResult<string>
                 {
-                    Data = json
+                    Data = json,
+                    IsSuccessful = true
                 };
             }
             catch (OperationCanceledException)
