@@ -1958,7 +1958,7 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
             try
             {
                 // Attempt to open the file to check existence
-                using (var fs = File.Open(settings.ReportLogoPath, FileMode.Open))
+                using (var fs = File.Open(settings.ReportLogoPath, FileMode.Open, FileAccess.Read))
                 {
                 }
             }
