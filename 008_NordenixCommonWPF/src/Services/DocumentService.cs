@@ -500,6 +500,7 @@ namespace Nordenix.Common.WPF.Services
 
             DocumentAdapter.UseOnlySelectedMarkersData(_dataProcessingService.MontageOptions, markerLabelIndices, out boundaryIndices, options.FilteringSettings);
             _selectedMarkerLabelIndices = markerLabelIndices;
+            _powerAnalysisCalculator.ResetCalculation();
             
             return true;
         }
