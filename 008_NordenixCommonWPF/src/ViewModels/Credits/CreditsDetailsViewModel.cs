@@ -72,7 +72,7 @@ namespace Nordenix.Common.WPF.ViewModels.Credits
         }
 
         /// <summary>
-        /// async void, so exceptions from the request or from JSON parsing are not caught and
+        /// async void, so exceptions from the request are not caught and
         /// IsLoading stays true.
         /// </summary>
         private async void _getCreditsDetailsAsync()
@@ -108,7 +108,15 @@ namespace Nordenix.Common.WPF.ViewModels.Credits
                 return;
             }
             // A body of JSON null deserializes to null and is reported as an error.
-            var remoteResult = JsonConvert.DeserializeObject<List<CreditsDetailsDto>>(response.Content);
+            List<CreditsDetailsDto> remoteResult;
+            try
+            {
+                remoteResult = JsonConvert.DeserializeObject<List<CreditsDetailsDto>>(response.Content);
+            }
+            catch (JsonException)
+            {
+                remoteResult = null;
+            }
             if (remoteResult == null)
             {
                 _messageBoxService.ShowError("Response is null", "Unexpected Error");
