@@ -122,7 +122,8 @@ namespace Nordenix.Common.WPF.ViewModels.DiagnosisList
 
             // The warning is shown only until it is accepted once; after that, more than three is
             // allowed without asking.
-            if (!_areMoreThan3DiagnosesSelected && SelectedDiagnoses.Count > 3)
+            if (!_areMoreThan3DiagnosesSelected && SelectedDiagnoses.Count > 3
+                && ((NotifyCollectionChangedEventArgs)e).Action == NotifyCollectionChangedAction.Add)
             {
                 if (_messageBoxService.ShowYesNo("Are you sure you want to select more than 3 diagnoses for the patient?", Zalbezo.Common.DataTypes.Enums.CustomDialogIcons.Warning) == Zalbezo.Common.DataTypes.Enums.CustomDialogResults.No)
                 {
