@@ -84,7 +84,7 @@ namespace Nordenix.Common.WPF.ViewModels.Media
 
             foreach (var item in mediaDefinitionsFromRecording)
             {
-                if (!MediaDefinitions.Any(md => md.Equals(item)))
+                if (!MediaDefinitions.Any(md => md.ToMediaDefinition().Equals(item)))
                 {
                     MediaDefinitions.Add(MediaDefinitionGridModel.FromMediaDefinition(item));
                 }
