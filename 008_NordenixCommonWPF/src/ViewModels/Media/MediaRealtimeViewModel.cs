@@ -48,8 +48,9 @@ namespace Nordenix.Common.WPF.ViewModels.Media
         public override void InvalidatePage()
         {
             base.InvalidatePage();
-            // Each call adds the handler again, so after several refreshes every frame is
-            // delivered several times; Dispose removes only one of them.
+            // Any earlier subscription is removed first, so each frame is delivered once
+            // and Dispose removes the only one.
+            _videoRecorderService.FrameCapturedEvent -= _frameCapturedEventHandler;
             _videoRecorderService.FrameCapturedEvent += _frameCapturedEventHandler;
         }
 
