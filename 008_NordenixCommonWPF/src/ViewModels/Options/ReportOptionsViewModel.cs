@@ -166,8 +166,8 @@ namespace Nordenix.Common.WPF.ViewModels.Options
                 return;
             }
             // A file already at the destination, possibly the source itself, is first copied to a
-            // uniquely named backup, and the copy is made from that backup so deleting the
-            // destination does not delete the source.
+            // uniquely named backup; when it is the source, the copy is made from that backup so
+            // deleting the destination does not delete the source.
             if (File.Exists(path))
             {
                 var oldFilename = Path.Combine(Environment.CurrentDirectory,"Resources", $"report_backup_{Guid.NewGuid()}_" + diag.SafeFileName);
@@ -184,7 +184,10 @@ namespace Nordenix.Common.WPF.ViewModels.Options
                 {
                     File.Delete(path);
                 }
-                selectedPath = oldFilename;
+                if (string.Equals(Path.GetFullPath(selectedPath), Path.GetFullPath(path), StringComparison.OrdinalIgnoreCase))
+                {
+                    selectedPath = oldFilename;
+                }
             }
             if (File.Exists(path))
             {
