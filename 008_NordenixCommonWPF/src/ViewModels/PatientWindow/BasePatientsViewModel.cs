@@ -33,7 +33,7 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
         public ObservableCollection<PatientDto> Patients { get; set; }
         public PatientDto SelectedPatient { get; set; }
         public bool IsBusy { get; set; }
-        void DeleteCommandHandler(object obj)
+        async void DeleteCommandHandler(object obj)
         {
             // The command parameter is the grid's DataContextHelper, and the row's record is the
             // patient.
@@ -44,12 +44,12 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
             ViewManager.RemovePatient(patient);
             // The list is reloaded before events are raised, so listeners see it without the
             // deleted patient.
-            RefreshPatientList().Wait();
+            await RefreshPatientList();
 
             EventAggregator.GetEvent<PatientInterComponentEvent>().Publish(new PatientInterComponentEventArgs()
             {
                 EventType = PatientInterComponentEventType.DeletedPatient,
-                Data = SelectedPatient
+                Data = patient
             });
 
             DeletePatientEvent?.Invoke(this, patient);
