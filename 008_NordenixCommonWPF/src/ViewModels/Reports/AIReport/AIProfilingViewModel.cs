@@ -551,9 +551,24 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
                     MessageBoxService.ShowError("Can not open the ERP file. ERP file may be corrupt or there are access violation issues on the file location or user application data folder.");
                     return result;
                 }
-                // If no eyes-open or eyes-closed file was picked, subjectName is still empty here.
-                // Any non-empty ERP name then sets the name warning.
+                // If no eyes-open or eyes-closed file was picked, the ERP file is the reference.
                 var subjectNameFromErp = sessionData.PatientInformation.FirstName + " " + sessionData.PatientInformation.LastName;;
+                if (isEyesOpen && isEyesClosed)
+                {
+                    subjectName = subjectNameFromErp;
+                    if (sessionData.AudioTaskSummary != null)
+                    {
+                        referenceDate = sessionData.AudioTaskSummary.RecordedOn;
+                    }
+                    else if (sessionData.VisualTaskSummary != null)
+                    {
+                        referenceDate = sessionData.VisualTaskSummary.RecordedOn;
+                    }
+                    else if (sessionData.MixedTaskSummary != null)
+                    {
+                        referenceDate = sessionData.MixedTaskSummary.RecordedOn;
+                    }
+                }
 
                 // The ERP name is added to the list shown to the user only when it differs from
                 // the reference name.
