@@ -431,10 +431,14 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
             AddErpTask(_erpDataController.VisualTaskFilePath, ERPTaskType.Visual, sessionData.VisualTaskSummary);
             AddErpTask(_erpDataController.MixedTaskFilePath, ERPTaskType.Mixed, sessionData.MixedTaskSummary);
 
-            // Without a date of birth, ErpFileAge keeps the value from the previous ERP file.
+            // Without a date of birth, ErpFileAge is cleared.
             if (sessionData.PatientInformation?.DateOfBirth != null)
             {
                 ErpFileAge = sessionData.PatientAgeAtRecording;
+            }
+            else
+            {
+                ErpFileAge = null;
             }
 
             FileSelectionEvent?.Invoke(this, EventArgs.Empty);
