@@ -94,8 +94,8 @@ public class AIReportComparisonGenerateViewModel : NordenixViewModelBase
     }
 
     /// <summary>
-    /// Computed from DumbPlotsMode but not raised by its setter, so bindings to this property read
-    /// it only once.
+    /// Computed from DumbPlotsMode and raised by its setter, so bindings to this property follow
+    /// mode changes.
     /// </summary>
     public bool DumbPlots => DumbPlotsMode == DumbPlotsMode.ReportAndAllPlots;
 
@@ -106,6 +106,7 @@ public class AIReportComparisonGenerateViewModel : NordenixViewModelBase
         {
             _dumbPlotsMode = value;
             RaisePropertyChanged(nameof(DumbPlotsMode));
+            RaisePropertyChanged(nameof(DumbPlots));
         }
     }
 
