@@ -21,12 +21,12 @@ public class AIReportComparisonSetSummaryViewModel : NordenixViewModelBase
     }
 
     /// <summary>
-    /// Takes the context's list without copying it, so Reset below also empties context.Sets.
+    /// Takes the context's list without copying it.
     /// </summary>
     public void Refresh(AIReportComparisonContext context) => Sets = context.Sets;
 
     /// <summary>
-    /// Clears the list without raising Sets, so bound views may not update.
+    /// Replaces the list with an empty one and raises Sets, leaving context.Sets untouched.
     /// </summary>
-    public void Reset() => _sets.Clear();
+    public void Reset() => Sets = new();
 }
