@@ -557,6 +557,8 @@ public class ClinicianFeedbackEntryViewModel : NordenixViewModelBase
 
         NeurofeedbackSessionDurationMinutes = entry.NeurofeedbackSessionDurationMinutes;
         NeurofeedbackPatientCooperation = entry.NeurofeedbackPatientCooperation;
+        NeurofeedbackDaysPerWeek = entry.NeurofeedbackDaysPerWeek;
+        NeurofeedbackTotalSessions = entry.NeurofeedbackTotalSessions;
         StimulationApplied = entry.StimulationApplied;
         // Custom is applied before sessions are loaded because turning custom on clears
         // StimulationSessions. Saved sessions are only restored in table mode.
@@ -572,6 +574,11 @@ public class ClinicianFeedbackEntryViewModel : NordenixViewModelBase
 
         StimulationCustomDetails = entry.StimulationCustomDetails;
         StimulationPatientCooperation = entry.StimulationPatientCooperation;
+        StimulationDaysPerWeek = entry.StimulationDaysPerWeek;
+        StimulationTotalSessions = entry.StimulationTotalSessions;
+        StimulationElectrodeSites = entry.StimulationElectrodeSites;
+        StimulationIntensityLevel = entry.StimulationIntensityLevel;
+        StimulationPemfPbmPlacements = entry.StimulationPemfPbmPlacements;
 
         foreach (var option in ObservedClinicalChangeOptions)
         {
