@@ -35,8 +35,8 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
 
         public List<Models.Enums.ERPTaskType> DetectedErpTypes { get; }
         /// <summary>
-        /// The OK command's CanExecute reads this, but nothing shown calls RaiseCanExecuteChanged,
-        /// so the button state may refresh only when WPF requeries.
+        /// The OK command's CanExecute reads this; it is re-raised whenever the picker reports a
+        /// property change.
         /// </summary>
         public bool IsValid => EEGERPFileSetPickerViewModel.AnyEOorECorERPSelected();
         public bool IsOkClicked { get; set; }
@@ -49,6 +49,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReportComparison
             {
                 CloseRequested?.Invoke(this, true);
             }, () => IsValid);
+            EEGERPFileSetPickerViewModel.PropertyChanged += (_, _) => OkCommand.RaiseCanExecuteChanged();
             CancelCommand = new DelegateCommand(() =>
             {
                 CloseRequested?.Invoke(this, false);
