@@ -109,8 +109,8 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             }
             catch (Exception ex)
             {
-                // After a failure outputData stays null, so the cancelled branch below also runs
-                // and overwrites this progress message.
+                // After a failure outputData stays null, so the method returns here to keep
+                // this progress message.
                 UpdateProgress("Error in Matlab: " + ex.Message);
                 InProgress = false;
                 RaisePropertyChanged(nameof(InProgress));
@@ -125,6 +125,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     logList = new System.Collections.Generic.List<string>() { logLocation };
                 }
                 await Common.Scenarios.Helpers.NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during EEG Group Study Analysis", false, logList, true);
+                return;
             }
 
             // Cancelled in MATLAB
