@@ -437,10 +437,12 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     _busyIndicatorService.SetBusyProgress(busyIndicator, 20, "Saving eeg plot charts completed");
 
                     var spectrum = calculator.GetSpectrum();
-                    // Without power data every remaining chart is skipped and the method returns
-                    // the empty ReportSettings created above.
+                    // Without power data every remaining chart is skipped, the busy indicator is
+                    // freed and the method returns null.
                     if (spectrum.Powers == null)
                     {
+                        settings = null;
+                        Application.Current.Dispatcher.Invoke(() => _busyIndicatorService.SetFree(busyIndicator));
                         return;
                     }
 
@@ -622,30 +624,26 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         }
 
                         // When clean data is required and not yet known to exist, .nfe and .nfb
-                        // files, and files with a "Clean" marker, leave the loop body here. Their
-                        // condition and date-of-birth checks below are not reached. Files already
-                        // marked as having clean data, or any file when clean data is not
-                        // required, take the else branch and are checked below.
+                        // files skip the clean marker check, and other files must have a "Clean"
+                        // marker. Every file then goes on to the condition and date-of-birth
+                        // checks below. Files already marked as having clean data, or any file
+                        // when clean data is not required, take the else branch.
                         if ( IsCleanDataOnly && !recording.IsExistCleanData)
                         {
                             FileInfo fi = new FileInfo(recording.FileName);
 
-                            if (fi.Extension == ".nfe" || fi.Extension == ".nfb")
+                            if (fi.Extension != ".nfe" && fi.Extension != ".nfb")
                             {
-                                continue;
+                                bool isExistCleanData = DocumentHelper.GetAnnotationDtos(nfXDocument.DocumentAnnotations, nfXDocument.DocumentSummary.MarkerLabels).Any(x => x.Name == "Clean");
+                                recording.IsExistCleanData = isExistCleanData;
+                                recording.Tooltip = string.Empty;
+                                if (!isExistCleanData)
+                                {
+                                    recording.BackgroundColor = Colors.DarkRed.ToString();
+                                    recording.Tooltip += "No Clean Marker Interval in the recording. ";
+                                    recording.IsValid = false;
+                                }
                             }
-
-                            bool isExistCleanData = DocumentHelper.GetAnnotationDtos(nfXDocument.DocumentAnnotations, nfXDocument.DocumentSummary.MarkerLabels).Any(x => x.Name == "Clean");
-                            recording.IsExistCleanData = isExistCleanData;
-                            recording.Tooltip = string.Empty;
-                            if (isExistCleanData)
-                            {
-                                continue;
-                            }
-
-                            recording.BackgroundColor = Colors.DarkRed.ToString();
-                            recording.Tooltip += "No Clean Marker Interval in the recording. ";
-                            recording.IsValid = false;
                         }
                         else
                         {
@@ -682,6 +680,9 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                 {
                     if (c.Exception != null)
                     {
+                        _updateProgress(string.Empty);
+                        _updateProgress(false);
+                        _updateReportButtonStatus();
                         await NordenixLogHelper.LogForDiagnosticsAsync(c.Exception,
                             "Error occurred while validating selected recordings.");
                     }
@@ -848,7 +849,10 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         _updateProgress($"Reporting File: {Path.GetFileName(record.FileName)}");
 
                         ReportSettings settings = await _generateAllReportImagesAndSettingsHeadless(_busyIndicatorService.InitBusyIndicator(), IsCleanDataOnly, adapter, record.FileName, true);
-                        settingsList.Add(settings);
+                        if (settings != null)
+                        {
+                            settingsList.Add(settings);
+                        }
                         _updateRecordingProgress(record.FileName, Colors.DarkGreen.ToString());
                     }
 
@@ -933,7 +937,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             var settings = await _generateAllReportImagesAndSettingsHeadless(busyIndicator, _isShowOnlySelectedMarkers, docAdapter, filePath, false);
             await Task.Run(() =>
             {
-                _generateReportFile(new List<ReportSettings> { settings }, reportFileName, askToShowReportFile);
+                _generateReportFile(new List<ReportSettings> { settings ?? new ReportSettings() }, reportFileName, askToShowReportFile);
                 _updateProgress(false);
 
                 try
