@@ -226,8 +226,12 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     _selectedEEGSessionType = value;
                     RaisePropertyChanged(nameof(SelectedEEGSessionType));
                     // Switching between baseline and session values reuses _latestResult and only
-                    // rebuilds the chart rows. The service is not called again.
-                    _compareMeasureAcrossSessions(false);
+                    // rebuilds the chart rows. The service is not called again, and nothing is
+                    // rebuilt while the result is out of date.
+                    if (!RequiresComparison)
+                    {
+                        _compareMeasureAcrossSessions(false);
+                    }
                 }
             }
         }
@@ -458,7 +462,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             }
 
             var files = openFileDialog.FileNames
-                                      .Where(f => !FeedbackFiles.Any(file => Equals(file, f)))
+                                      .Where(f => !FeedbackFiles.Any(file => Equals(file.FilePath, f)))
                                       .ToList();
             if (!files.Any())
             {
@@ -481,6 +485,8 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
 
             Task.Factory.StartNew(() =>
             {
+                try
+                {
                 foreach (var file in files)
                 {
                     _feedbackDocumentService.OpenDocumentFromFile(file, out _);
@@ -563,8 +569,15 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                         TotalTimeLength = _feedbackDocumentService.GetTotalTimeLength()
                     });
                 }
-
-                progressBar.StopProgress();
+                }
+                catch (Exception ex)
+                {
+                    allErrors.Add(ex.Message);
+                }
+                finally
+                {
+                    progressBar.StopProgress();
+                }
             });
             // The error and warning lists are read right after this call. They are only complete
             // once the worker has called StopProgress.
@@ -771,6 +784,10 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             if (RequiresExtractFiles)
             {
                 await _reloadFeedbackFilesAsync();
+                if (RequiresExtractFiles)
+                {
+                    return;
+                }
                 var progressBar = new CircularProgressBarPopup("Compare Measure", "Loading sessions...");
                 Exception? exception = null;
 
