@@ -153,8 +153,8 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
 
             ToggleBusy();
 
-            // Other components reload, and this view model gets the same event, which clears and
-            // reloads Patients as well.
+            // Other components reload, and this view model gets the same event, which reloads
+            // Patients as well.
             EventAggregator.GetEvent<PatientInterComponentEvent>()
                 .Publish(new PatientInterComponentEventArgs()
                 {
@@ -209,7 +209,8 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
                             or PatientInterComponentEventType.ImportPatients or PatientInterComponentEventType.ChangedWorkspace)
             {
                 // reset patients 
-                Patients.Clear();
+                if (eventArgs.EventType != PatientInterComponentEventType.ImportPatients)
+                    Patients.Clear();
                 await GetPatients();
             }
 
