@@ -81,6 +81,12 @@ namespace Nordenix.Common.WPF.Views.Media
             // A null path keeps the previous source loaded but stopped.
             if (e.NewValue == null)
                 return;
+            // An empty path clears the loaded video.
+            if (((string)e.NewValue).Length == 0)
+            {
+                mediaView.myMediaElement.Source = null;
+                return;
+            }
             // The string must be an absolute URI, or the Uri constructor throws.
             mediaView.myMediaElement.Source = new System.Uri((string)e.NewValue);
             mediaView._initializeMediaPlayer();
