@@ -126,6 +126,7 @@ namespace Nordenix.Common.WPF.Views.Media
                 {
                     _epochChangeSourceIsAnotherMediaPage = false;
                     timelineSlider.Value = position;
+                    _singleIntervalPlayTimer.Start();
                 }
                 else
                 {
