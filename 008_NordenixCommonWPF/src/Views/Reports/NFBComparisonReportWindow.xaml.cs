@@ -564,12 +564,13 @@ namespace Nordenix.Common.WPF.Views.Reports
                 // columns stay left-aligned with spacing 1.
                 grid.Headers.ApplyStyle(headerCellStyle);
                 grid.Columns[2].Format = centerStringFormat;
-                grid.Draw(page, 0, 125);
+                var gridResult = grid.Draw(page, 0, 125);
 
                 PatientInformation patientInformation = vm.PatientInformation;
-                // The patient block is placed at a fixed y of 310 on the first page, below the
-                // session grid drawn at y 125.
-                _addPatientInformationToPdf(page, patientInformation, 0, 310);
+                // The patient block is placed at y 310, or lower when the session grid drawn at
+                // y 125 extends past that, on the page where the grid ends.
+                _addPatientInformationToPdf(gridResult.Page, patientInformation, 0,
+                    Math.Max(310, gridResult.Bounds.Bottom + 10));
                 // Landscape section
                 PdfSection section = document.Sections.Add()!;
                 section.PageSettings.Size = PdfPageSize.A4;
