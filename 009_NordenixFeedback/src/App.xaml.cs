@@ -138,28 +138,19 @@ namespace Nordenix.Feedback
                     SimulateNFDevices ? typeof(NordenixGetSimConnections) : typeof(NordenixGetConnections));
             containerRegistry.RegisterSingleton<FeedbackToolbarsManager, FeedbackToolbarsManager>();
 
-            // The concrete type and each interface get separate registrations; whether they share
-            // one instance depends on Unity's mapping, so keep the three lines together.
-            containerRegistry.RegisterSingleton<FeedbackAppService, FeedbackAppService>();
-            containerRegistry.RegisterSingleton<IAppService, FeedbackAppService>();
-            containerRegistry.RegisterSingleton<IFeedbackAppService, FeedbackAppService>();
+            // The concrete type and each interface share one singleton instance.
+            containerRegistry.RegisterManySingleton<FeedbackAppService>(typeof(IAppService), typeof(IFeedbackAppService));
 
             containerRegistry.RegisterSingleton<ILicenseLocator, FeedbackLicenseLocator>();
             containerRegistry.RegisterSingleton<ILicenseService, FeedbackLicenseService>();
 
             containerRegistry.RegisterSingleton<IDeviceService, FeedbackDeviceService>();
             // Same concrete-plus-interface pattern as the app service.
-            containerRegistry.RegisterSingleton<FeedbackRecordingService, FeedbackRecordingService>();
-            containerRegistry.RegisterSingleton<IRecordingService, FeedbackRecordingService>();
-            containerRegistry.RegisterSingleton<IFeedbackRecordingService, FeedbackRecordingService>();
+            containerRegistry.RegisterManySingleton<FeedbackRecordingService>(typeof(IRecordingService), typeof(IFeedbackRecordingService));
 
-            containerRegistry.RegisterSingleton<FeedbackDataProcessingService, FeedbackDataProcessingService>();
-            containerRegistry.RegisterSingleton<IDataProcessingService, FeedbackDataProcessingService>();
-            containerRegistry.RegisterSingleton<IFeedbackDataProcessingService, FeedbackDataProcessingService>();
+            containerRegistry.RegisterManySingleton<FeedbackDataProcessingService>(typeof(IDataProcessingService), typeof(IFeedbackDataProcessingService));
 
-            containerRegistry.RegisterSingleton<FeedbackDocumentService, FeedbackDocumentService>();
-            containerRegistry.RegisterSingleton<IDocumentService, FeedbackDocumentService>();
-            containerRegistry.RegisterSingleton<IFeedbackDocumentService, FeedbackDocumentService>();
+            containerRegistry.RegisterManySingleton<FeedbackDocumentService>(typeof(IDocumentService), typeof(IFeedbackDocumentService));
 
             containerRegistry.RegisterSingleton<ITimeTracker, FeedbackTimeTrackingService>();
 
@@ -284,16 +275,24 @@ namespace Nordenix.Feedback
                 return;
             }
 
-            // Never reset, so after the first failure every later dispatcher exception is ignored
-            // silently.
+            // Reset once a known exception has been shown; the other path shuts the app down.
             _isHandlingException = true;
 
             var notification = SpecialExceptionUserNotifications.FindSpecialException(e.Exception);
             if (notification != null)
             {
 
-                _ = Application.Current.Dispatcher.InvokeAsync(()
-                    => Container.Resolve<IMessageBoxService>().ShowError(notification.UserMsg, notification.Caption));
+                _ = Application.Current.Dispatcher.InvokeAsync(() =>
+                {
+                    try
+                    {
+                        Container.Resolve<IMessageBoxService>().ShowError(notification.UserMsg, notification.Caption);
+                    }
+                    finally
+                    {
+                        _isHandlingException = false;
+                    }
+                });
 
             }
             else
