@@ -253,7 +253,8 @@ namespace Nordenix.Feedback.Docking
                         NordenixLogHelper.LogForDiagnosticsAsync(
                             new Exception(message: $"no success in LoadDockState"), $"Failure in  loading Dock State but reading and creating view models were ok.");
                     }
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                        System.Diagnostics.Debugger.Break();
 
                 }
             }
