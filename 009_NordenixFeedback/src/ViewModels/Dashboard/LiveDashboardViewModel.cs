@@ -1115,6 +1115,17 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
                 IsFeedbackPlaying = false;
             }
 
+            // The lag check counts recording time only: a pause stops it, and the resume starts
+            // its 45 seconds again.
+            if (newStateArgs.NewState == NFBState.Paused)
+            {
+                _feedbackCheckTimer?.Stop();
+            }
+            else if (newStateArgs.OldState == NFBState.Paused && newStateArgs.NewState == NFBState.FeedbackRecording)
+            {
+                _feedbackCheckTimer?.Start();
+            }
+
             _raiseCurrentStateChanges();
         }
 
@@ -1487,6 +1498,7 @@ namespace Nordenix.Feedback.ViewModels.Dashboard
         public override void Dispose()
         {
             base.Dispose();
+            _feedbackCheckTimer?.Stop();
             if (ViewManager == null)
             {
                 return;
