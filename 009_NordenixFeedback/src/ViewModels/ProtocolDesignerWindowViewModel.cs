@@ -83,6 +83,7 @@ public class ProtocolDesignerWindowViewModel : NordenixCommonDocumentComponent<N
         set
         {
             this._name = value;
+            this.IsSaved = false;
             this.RaisePropertyChanged(nameof(this.Name));
         }
     }
@@ -260,7 +261,7 @@ public class ProtocolDesignerWindowViewModel : NordenixCommonDocumentComponent<N
 
         // After a save, the saved path is remembered. Otherwise it is the loaded path, which may
         // be null.
-        this.LastProtocolFile = this.IsSaved ? this.LastSavedProtocolFile : this.LoadedProtocolFileName;
+        this.LastProtocolFile = this.LastSavedProtocolFile ?? this.LoadedProtocolFileName;
 
         return true;
     }
@@ -289,6 +290,7 @@ public class ProtocolDesignerWindowViewModel : NordenixCommonDocumentComponent<N
         if (feedbackPackage == null)
         {
             this.FeedbackPackages.Add(viewModel.FeedbackPackage);
+            this.IsSaved = false;
 
             return;
         }
@@ -305,6 +307,7 @@ public class ProtocolDesignerWindowViewModel : NordenixCommonDocumentComponent<N
         // Replacing by index keeps the package's position and raises a Replace change on the
         // collection.
         this.FeedbackPackages[index] = viewModel.FeedbackPackage;
+        this.IsSaved = false;
     }
     #endregion
 
@@ -325,7 +328,10 @@ public class ProtocolDesignerWindowViewModel : NordenixCommonDocumentComponent<N
     /// </summary>
     private void _removeMeasure(FeedbackPackage feedbackPackage)
     {
-        this.FeedbackPackages.Remove(feedbackPackage);
+        if (this.FeedbackPackages.Remove(feedbackPackage))
+        {
+            this.IsSaved = false;
+        }
     }
     #endregion
 
