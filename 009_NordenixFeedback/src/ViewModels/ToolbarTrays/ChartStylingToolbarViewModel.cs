@@ -186,14 +186,19 @@ namespace Nordenix.Feedback.ViewModels.ToolbarTrays
                 MessageBoxService.ShowError("Schema name cannot be empty");
                 return;
             }
+            if (ChartProperty.Schemas.Any(x => x.SchemaName == name))
+            {
+                MessageBoxService.ShowError("Schema name already exists");
+                return;
+            }
             // A JSON round trip gives the new schema its own copy of the selected one, so editing
             // it leaves the source schema untouched.
             var newModel = Newtonsoft.Json.JsonConvert.DeserializeObject<ChartStyleSchema>(JsonConvert.SerializeObject(ChartProperty.GetSelectedSchema()));
             newModel.SchemaName = name;
             ChartProperty.SelectedSchemaName = JsonConvert.DeserializeObject<string>(JsonConvert.SerializeObject(name));
             SelectedSchemaName = ChartProperty.SelectedSchemaName;
-            // The schema is selected by name before it is added. Creating a name that already
-            // exists adds a second schema with the same name.
+            // The schema is selected by name before it is added. Names already in use are
+            // rejected above.
             ChartProperty.Schemas.Add(newModel);
             UpdateSchemaList();
             RaisePropertyChanged(nameof(SelectedSchemaName));
@@ -273,6 +278,8 @@ namespace Nordenix.Feedback.ViewModels.ToolbarTrays
             RaisePropertyChanged(nameof(SelectedSchemaName));
             UpdateSchemaList();
             ViewManager.SetFeedbackChartStyle(ChartProperty);
+            SetChannelColors();
+            StyleChangedHandler();
             RaisePropertyChanged(nameof(ChartProperty));
         }
         #endregion
