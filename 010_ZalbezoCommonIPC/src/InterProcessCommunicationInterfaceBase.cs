@@ -87,10 +87,17 @@ namespace Zalbezo.Common.IPC
                 byte[] result;
                 if (_consumer.TryDequeueNoTimeout(out result))
                 {
-                    IPCMsgReady?.Invoke(this, new IPCMsgReceivedEventArgs()
+                    try
                     {
-                        Msg = result
-                    });
+                        IPCMsgReady?.Invoke(this, new IPCMsgReceivedEventArgs()
+                        {
+                            Msg = result
+                        });
+                    }
+                    catch (Exception)
+                    {
+                        // A failing handler drops only this message; the loop keeps receiving.
+                    }
                 }
                 else
                 {
