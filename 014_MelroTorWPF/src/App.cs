@@ -105,9 +105,7 @@ namespace MelroTor.WPF
         {
             containerRegistry.RegisterManySingleton<CommonSettingsService>(typeof(IBaseSettingsService), typeof(ICommonSettingsService));
             containerRegistry.RegisterSingleton<IBusyIndicatorService, BusyIndicatorService>();
-            containerRegistry.RegisterSingleton<EEGAppService>();
-            containerRegistry.RegisterSingleton<IAppService, EEGAppService>();
-            containerRegistry.RegisterSingleton<IEEGAppService, EEGAppService>();
+            containerRegistry.RegisterManySingleton<EEGAppService>(typeof(IAppService), typeof(IEEGAppService));
             containerRegistry.RegisterSingleton<IDataProcessingService, DataProcessingService>();
             containerRegistry.RegisterSingleton<IDocumentService, EEGDocumentService>();
             containerRegistry.RegisterSingleton<IMessageBoxService, ZalbezoWpfMessageBoxService>();
@@ -274,6 +272,7 @@ namespace MelroTor.WPF
                     var _dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
                     _dialogService.ShowError(notification.UserMsg, notification.Caption);
                 });
+                _isHandlingException = false;
                 return;
             }
 
