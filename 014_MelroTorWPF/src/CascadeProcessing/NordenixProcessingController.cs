@@ -224,9 +224,9 @@ namespace MelroTor.WPF.CascadeProcessing
 
                 foreach (var connection in _diagram.Connections.FindAll(c => c.SinkId == _diagram.BlockSettings.FirstOrDefault(bs => bs.Id == blockId).Id))
                 {
-                    // This looks up the position in the diagram's settings list and uses it to
-                    // index Blocks, so both lists must share the same order.
-                    var index = _diagram.BlockSettings.FindIndex(b => b.Id == connection.SinkId);
+                    // This looks up the position of the new block in Blocks, so the order of the
+                    // diagram's settings list does not matter.
+                    var index = Blocks.IndexOf(newBlock);
                     // Sinks must already hold a list for every source id, or the indexer throws.
                     Sinks[connection.SourceId].Add(new SinkListItem
                     {
