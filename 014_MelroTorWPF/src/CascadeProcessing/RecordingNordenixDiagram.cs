@@ -438,7 +438,7 @@ namespace MelroTor.WPF.CascadeProcessing
                 VoxelOutput = VoxelOutputType.PowerSpectrum,
 
                 OutputSelections = _subLoretaOptions.SelectedAreaIndex != -1
-                ? new List<LORETAOutputSelection>() { new LORETAOutputSelection { AtlasIndex = 2, AreaIndex = _subLoretaOptions.SelectedAreaIndex, CalculationType = VoxelCalculationType.Additive } }
+                ? new List<LORETAOutputSelection>() { new LORETAOutputSelection { AtlasIndex = 2, AreaIndex = _subLoretaOptions.SelectedAreaIndex, CalculationType = VoxelCalculationType.Average } }
                 : new List<LORETAOutputSelection>(),
             };
             Controller.UpdateBlockSettings(21, nameof(LORETABlockSettings.CalculationSettings), settings);
