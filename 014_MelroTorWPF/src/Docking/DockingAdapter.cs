@@ -178,6 +178,7 @@ namespace MelroTor.WPF.Docking
                     // default is copied over the user file only when a user file failed to load.
                     if (!_dockingManager.LoadDockState(reader) & layoutFileExists)
                     {
+                        reader.Dispose();
                         System.IO.File.Delete(userPath);
                         System.IO.File.Copy(defaultPath, userPath);
                         _dockingManager.LoadDockState(userPath);
