@@ -53,6 +53,7 @@ namespace MelroTor.WPF.Services
         private EEGRecordingController _control = null;
         private IEEGDataSource _source = null;
         private CancellationTokenSource _sourceCancellation = null;
+        private bool _videoStarted = false;
 
         private PlayStopState _playStopState = PlayStopState.ReadyToPlay;
 
@@ -229,6 +230,7 @@ namespace MelroTor.WPF.Services
             _sourceCancellation?.Dispose();
             _sourceCancellation = null;
             _source = null;
+            _control = null;
         }
 
         /// <summary>
@@ -451,6 +453,7 @@ namespace MelroTor.WPF.Services
                     // the SaveVideoPath folder.
                     this.RecordedVideoPath = System.IO.Path.ChangeExtension(System.IO.Path.Combine($"{this._settingsService.SaveVideoPath}", $"{nameprefix}"), ".avi");
                     this._videoRecorderService.Start(RecordedVideoPath);
+                    _videoStarted = true;
                 }
 
                 _playStopState = PlayStopState.Playing;
@@ -514,10 +517,11 @@ namespace MelroTor.WPF.Services
                 await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Recording source stop error", true, null, true);
             }
 
-            // The video is stopped and saved only when CanSaveVideo is true at this moment. If the
-            // setting changed during the recording, the recorder may be left running.
-            if (this.CanSaveVideo())
+            // The video is stopped and saved whenever it was started for this recording, even if
+            // the setting changed during the recording.
+            if (_videoStarted)
             {
+                _videoStarted = false;
                 try
                 {
                     await this._videoRecorderService.StopAsync();
