@@ -112,9 +112,9 @@ namespace MelroTor.WPF.ViewModels.Base
                 return typeof(SpectrumLiveViewModel);
             }
 
-            // NavigateToRealtimeSpectrum is already matched above, so this branch is reached only
-            // through the SpectrumFileViewModel class name.
-            if (typeIdentifier == NavigationController.NavigateToRealtimeSpectrum
+            // This branch is reached through NavigateToFileSpectrum or the SpectrumFileViewModel
+            // class name.
+            if (typeIdentifier == NavigationController.NavigateToFileSpectrum
                 || typeIdentifier == typeof(SpectrumFileViewModel).Name)
             {
                 return typeof(SpectrumFileViewModel);
