@@ -21,14 +21,16 @@ namespace MelroTor.WPF.ViewModels.Brain
         {
             // A range counts only if SelectionHelper accepts it; otherwise the whole recording is
             // used.
+            int from = _selectedFromIndex;
             int to = _selectedToIndex;
             if (!SelectionHelper.IsRangeSelected(_selectedFromIndex, _selectedToIndex))
             {
+                from = 0;
                 // Last sample index of the file, e.g. 60 s at 256 Hz gives 60 * 256 - 1 = 15359.
                 to = (ViewManager.TotalTimeLength * ViewManager.SamplingRate) - 1; // Use-all
             }
 
-            var colors = ViewManager.CalculateVoxels(_selectedFromIndex, to);
+            var colors = ViewManager.CalculateVoxels(from, to);
             UpdateColors(colors);
             UpdateLatestAreaActivity();
         }
