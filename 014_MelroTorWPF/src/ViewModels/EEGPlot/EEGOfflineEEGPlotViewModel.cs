@@ -100,11 +100,11 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
 
         private void _rvmOnSelectionChangedEvent(object sender, RangeChangeInfo e)
         {
-            // Whole seconds times the sampling rate give sample indices; the cast applies before
-            // the multiply, so NewMin 2.7 at 256 Hz gives 2 * 256 = 512, not 691.
+            // Seconds times the sampling rate give sample indices; the cast applies after
+            // the multiply, so NewMin 2.7 at 256 Hz gives 691.
             WindowedSelection newSelection = new WindowedSelection(
-                        (int)e.NewMin * ViewManager.SamplingRate,
-                        (int)e.NewMax * ViewManager.SamplingRate);
+                        (int)(e.NewMin * ViewManager.SamplingRate),
+                        (int)(e.NewMax * ViewManager.SamplingRate));
 
             ViewManager.SetWindowSelection(newSelection);
 
