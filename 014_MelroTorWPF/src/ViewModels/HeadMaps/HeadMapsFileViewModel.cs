@@ -169,8 +169,8 @@ namespace MelroTor.WPF.ViewModels.HeadMaps {
             var headMapSubTypes = new List<CustomHeadMapSubType> { CustomHeadMapSubType.Absolute };
             if (reportZScore) headMapSubTypes.Add(CustomHeadMapSubType.ZScore);
 
-            // Every enum value is visited, and each selection change redraws synchronously before
-            // the images are saved.
+            // Every enum value is visited, and each selection change redraws and waits for the
+            // active maps to be ready before the images are saved.
             foreach (CustomHeadMapType type in Enum.GetValues(typeof(CustomHeadMapType)).Cast<CustomHeadMapType>())
             {
                 foreach (var headMapSubType in headMapSubTypes) {
@@ -180,6 +180,9 @@ namespace MelroTor.WPF.ViewModels.HeadMaps {
                     SelectedHeadMapSubSelection = headMapSubType;
                     RaisePropertyChanged(nameof(SelectedHeadMapSubSelection));
                     OnSelectHeadMapType();
+                    do {
+                        Thread.Sleep(100);
+                    } while (HeadMaps.Any(h => h.IsActive && (!h.DataLoaded || !h.IsReadyImageData())));
                     HeadMaps.Where(x => x.IsActive).ForEach(x => {
                         //Prepare file name...
                         var postFix = SelectedHeadMapSelection.ToString().Contains("Hz") ? "AbsolutePower1Hz" : SelectedHeadMapSelection.ToString();
