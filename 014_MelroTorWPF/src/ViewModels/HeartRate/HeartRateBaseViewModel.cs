@@ -27,7 +27,7 @@ namespace MelroTor.WPF.ViewModels.HeartRate
         protected readonly TypeAssistant DivisionAndCenterAssistant;
         public double RMSSD { get; set; }
         public double SDNN { get; set; }
-        public string SignalStatusColor;
+        public string SignalStatusColor { get; set; }
         public string BadSignalColor { get; set; }
 
         public double PeakULF { get; set; }
@@ -156,7 +156,7 @@ namespace MelroTor.WPF.ViewModels.HeartRate
                 }
             }, false);
 
-            // SignalStatusColor is a field, so the change is announced by hand after it is reset
+            // The change to SignalStatusColor is announced by hand after it is reset
             // to Gray.
             RaisePropertyChanged(nameof(SignalStatusColor));
         }
