@@ -138,7 +138,7 @@ namespace MelroTor.WPF.ViewModels.HeartRate
 
         private async Task _analyzeCommandHandler()
         {
-            await Task.Factory.StartNew(ReDraw);
+            await Task.Factory.StartNew(ReDraw).Unwrap();
         }
         protected override async void OnInterComponentEvent(InterComponentEventArgs eventArgs)
         {
