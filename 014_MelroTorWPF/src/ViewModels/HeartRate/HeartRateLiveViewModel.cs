@@ -374,10 +374,11 @@ public class HeartRateLiveViewModel :
         }
 
         // Once time reaches the window end, the end moves to now plus 60 s. For example, at 60.4 s
-        // it becomes 120 while xMin stays put, so the visible span grows rather than scrolling.
+        // it becomes 120 and xMin moves to 60.4, so the visible span stays at 60 s.
         if (LastStopWatchValue >= xMax)
         {
             // Use 60 sec moving window for output trace
+            xMin = LastStopWatchValue;
             xMax = (int)(LastStopWatchValue + 60);
 
             Intensity?.SetXAxisRange(xMin, xMax, isLiveRecording);
