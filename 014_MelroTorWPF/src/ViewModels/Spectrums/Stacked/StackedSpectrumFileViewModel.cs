@@ -122,6 +122,12 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
         /// </summary>
         private async void Report()
         {
+            if (ViewManager.GetSpectrum().Powers == null)
+            {
+                EEGPrismHelper.PublishInterComponentEvent(EventAggregator, InterComponentEventType.AbsolutePowerStackedSpectrumReportCompleted);
+                return;
+            }
+
             SaveImage = true;
             await Task.Factory.StartNew(() =>
                         {
