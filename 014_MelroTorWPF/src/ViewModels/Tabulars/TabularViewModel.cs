@@ -226,8 +226,10 @@ namespace MelroTor.WPF.ViewModels.Tabulars
         {
             if (_control == null) return;
 
-            var rows = TabularData.Count;
-            var columns = Headers.Count;
+            var tabularData = TabularData;
+            var headers = Headers;
+            var rows = tabularData.Count;
+            var columns = headers.Count;
 
             var dynamicGrid = new Grid
             {
@@ -251,29 +253,29 @@ namespace MelroTor.WPF.ViewModels.Tabulars
 
             // Parallel.For only queues dispatcher work; the header TextBlocks are still created on
             // the UI thread.
-            System.Threading.Tasks.Parallel.For(0, Headers.Count, x =>
+            System.Threading.Tasks.Parallel.For(0, headers.Count, x =>
             {
                 Application.Current.Dispatcher.InvokeAsync(() =>
                 {
-                    var headerTextBox = new TextBlock { Margin = new Thickness(2.0), Text = Headers[x], FontSize = 14, FontWeight = FontWeights.Bold };
+                    var headerTextBox = new TextBlock { Margin = new Thickness(2.0), Text = headers[x], FontSize = 14, FontWeight = FontWeights.Bold };
                     Grid.SetRow(headerTextBox, 0);
                     Grid.SetColumn(headerTextBox, x);
                     dynamicGrid.Children.Add(headerTextBox);
                 });
             });
 
-            System.Threading.Tasks.Parallel.For(0, TabularData.Count, x =>
+            System.Threading.Tasks.Parallel.For(0, tabularData.Count, x =>
             {
                 Application.Current.Dispatcher.InvokeAsync(() =>
                 {
 
-                    var channelTextBox = new TextBlock { Margin = new Thickness(2.0), Text = TabularData[x].ChannelName, FontSize = 14, FontWeight = FontWeights.Bold };
+                    var channelTextBox = new TextBlock { Margin = new Thickness(2.0), Text = tabularData[x].ChannelName, FontSize = 14, FontWeight = FontWeights.Bold };
                     Grid.SetRow(channelTextBox, x + 1);
                     Grid.SetColumn(channelTextBox, 0);
                     dynamicGrid.Children.Add(channelTextBox);
-                    for (var i = 0; i < TabularData[x].Data.Count; i++)
+                    for (var i = 0; i < tabularData[x].Data.Count; i++)
                     {
-                        var data = TabularData[x].Data[i];
+                        var data = tabularData[x].Data[i];
                         var textbox = new TextBlock { Margin = new Thickness(2.0), Text = Math.Round(data, 2).ToString(CultureInfo.InvariantCulture) };
                         Grid.SetRow(textbox, x + 1);
                         Grid.SetColumn(textbox, i +1);
@@ -283,16 +285,16 @@ namespace MelroTor.WPF.ViewModels.Tabulars
             });
 
             var rectanglesList = new List<Border>();
-            for (var i = 0; i < TabularData.Count; i++)
+            for (var i = 0; i < tabularData.Count; i++)
             {
                 // Headers includes "Site", so Headers.Count - 1 is the number of value columns;
                 // each border goes under its value at column j + 1.
-                for (var j = 0; j < Headers.Count - 1; j++)
+                for (var j = 0; j < headers.Count - 1; j++)
                 {
                     Border border;
                     if (isZScore)
                     {
-                        var value = TabularData[i].Data[j];
+                        var value = tabularData[i].Data[j];
                         // Z-score cells are coloured by value from the shared palette; plain
                         // values get alternating grey rows instead.
                         Palette.GetColorByValue(value, out Color color);
