@@ -647,7 +647,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             ViewManager.PowerAnalysisProgressEvent += progressHandler;
 
             Exception exception = null;
-            await Task.Factory.StartNew(async () =>
+            await Task.Run(async () =>
             {
                 try
                 {
@@ -766,6 +766,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 // Switching marker mode clears the free interval, so the two selections never both
                 // apply.
                 _windowedSelection = new WindowedSelection(0, 0);
+                _isRangeSelected = false;
 
                 // A markers model must exist before ShowOnlySelected can be set on it.
                 if (CurrentAnalysisProps == null || CurrentAnalysisProps.SelectedMarkersModel == null)
