@@ -106,11 +106,10 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             ChannelColorsA.Clear();
             ChannelColorsB.Clear();
 
-            // Fewer than 19 channels makes this loop throw, and exactly 20 leaves channel 19 in no
-            // column.
-            if (ChannelColors.Count <= 20)
+            // Short schemas fill column A only as far as they go.
+            if (ChannelColors.Count <= 19)
             {
-                for (int i = 0; i < 19; i++)
+                for (int i = 0; i < Math.Min(19, ChannelColors.Count); i++)
                 {
                     ChannelColorsA.Add(ChannelColors[i]);
                 }
@@ -120,7 +119,10 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 for (int i = 0; i < 19; i++)
                 {
                     ChannelColorsA.Add(ChannelColors[i]);
-                    ChannelColorsB.Add(ChannelColors[19 + i]);
+                    if (19 + i < ChannelColors.Count)
+                    {
+                        ChannelColorsB.Add(ChannelColors[19 + i]);
+                    }
                 }
             }
 
