@@ -46,6 +46,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             {
                 // A device change re-applies the current settings so that FMax is checked against
                 // the new device's sampling rate.
+                GetOptions();
                 _applyFiltering();
             }
         }
