@@ -117,7 +117,7 @@ public class MarkersToolbarViewModel : MelroTorViewComponent<DashboardViewManage
                 ? FormatHelper.SecondsToElapsedFormat(
                     annotations
                         .Where(y => y.Name == x.Name)
-                        .Sum(y => (y.End - y.Start) / 256.0))
+                        .Sum(y => (y.End - y.Start) / (double)ViewManager.SamplingRate))
                 : null,
             Color = x.Color,
             IsRecordingMode = _isRecording,
