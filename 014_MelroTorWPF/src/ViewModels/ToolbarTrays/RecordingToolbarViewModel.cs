@@ -103,7 +103,15 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         {
             Application.Current.Dispatcher.InvokeAsync(async () =>
                            {
-                               await StopAsync(true);
+                               try
+                               {
+                                   await StopAsync(true);
+                               }
+                               catch (Exception ex)
+                               {
+                                   await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Stop failed after recording error.");
+                                   MessageBoxService.ShowError(ExceptionHelper.FormatExceptionString(ex));
+                               }
                            });
         }
 
@@ -287,12 +295,17 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             }
             catch (IOException e)
             {
-                // IOExceptions with any other message are swallowed here without logging or a
-                // message box.
+                // IOExceptions with any other message are logged and shown to the user.
                 if (e.Message.Contains("XDF file does not contain"))
                 {
                     MessageBoxService.ShowError(
                         "no data recorded. Please check amp power / connection.", "Acquisition Error");
+                }
+                else
+                {
+                    await NordenixLogHelper.LogForDiagnosticsAsync(
+                    e, "Stop failed when pressed stop button.", false);
+                    MessageBoxService.ShowError(ExceptionHelper.FormatExceptionString(e));
                 }
             }
             catch (Exception ex)
@@ -394,8 +407,13 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         private void _saveRecording()
         {
             // This relies on _initialData having been set by the RecordingStartedEvent handler. If
-            // that event carried no save path, _initialData is null or still holds the previous
-            // recording.
+            // that event carried no save path, _initialData is null and nothing is inserted.
+            if (_initialData == null)
+            {
+                EEGPrismHelper.PublishInterComponentEvent(this.EventAggregator, InterComponentEventType.RecordingEnded, null);
+                return;
+            }
+
             ApplicationHelper.SetCurrentRecordingFilePath(_initialData.TempFilePath);
 
             try
@@ -423,6 +441,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             {
                 // RecordingEnded is published even when inserting the data or the video fails, so
                 // listeners always see the recording end.
+                _initialData = null;
                 EEGPrismHelper.PublishInterComponentEvent(this.EventAggregator, InterComponentEventType.RecordingEnded, null);
             }
         }
