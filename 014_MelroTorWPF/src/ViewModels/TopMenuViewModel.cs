@@ -820,21 +820,19 @@ namespace MelroTor.WPF.ViewModels
             if (!_checkSaveDocument()) { return false;}
 
             bool isSave;
-            // A file-backed document is written back to its current path. The result of
-            // _saveDocument is not checked here, so isSave is true even if that write was
-            // cancelled or failed.
+            // A file-backed document is written back to its current path. A cancelled or
+            // failed write leaves isSave false.
             if (ApplicationHelper.OpenedByRecording)
             {
-                _saveDocument(ApplicationHelper.GetCurrentRecordingFilePath());
-                isSave = true;
+                isSave = _saveDocument(ApplicationHelper.GetCurrentRecordingFilePath());
             }
             else
             {
                 isSave = SaveDocument();
             }
-            // When the Save As path returns false, the method still returns true and skips the
+            // When the save returns false, the method returns false and skips the
             // patient-folder step.
-            if (!isSave) { return true; }
+            if (!isSave) { return false; }
             if (_settingsService.PatientAskSaving)
             {
                 var recordingFilePath = ApplicationHelper.GetCurrentRecordingFilePath();
@@ -979,9 +977,8 @@ namespace MelroTor.WPF.ViewModels
                     return false; 
                 }            
 
-                // The save check runs again inside the legacy branch. If it fails, nothing is
-                // exported, yet the path and title below are still updated and success is
-                // reported.
+                // The save check runs again inside the legacy branch. If it fails, or the
+                // export fails, nothing is exported and the method returns false.
                 if (_checkSaveDocument())
                 {
                     var exportResult = ViewManager.ExportAsNfeNfb(new NFXExportSettings
@@ -1002,9 +999,10 @@ namespace MelroTor.WPF.ViewModels
                         {
                             MessageBoxService.ShowError(exportResult.Exception.Message, "Export Error");
                         }
-
+                        return false;
                     }
                 }
+                else { return false; }
             }
             else if (ext == ".edf" || ext == ".xdf")/*When user tries to save an edf file, we automatically create an nfx file and save it in nfx format, creating a new file in the same url*/
             {
