@@ -157,7 +157,7 @@ public partial class DocumentDashboard : UserControl
     /// </summary>
     private void ScrollUp(ScrollViewer scroll)
     {
-        while (isScrollingUp && scroll.VerticalOffset > 0)
+        while (isScrollingUp && scroll.Dispatcher.Invoke(() => scroll.VerticalOffset > 0))
         {
             scroll.Dispatcher.Invoke(() => { scroll.LineUp(); });
             Thread.Sleep(250);
@@ -165,11 +165,11 @@ public partial class DocumentDashboard : UserControl
     }
 
     /// <summary>
-    /// Stops when isScrollingDown is cleared or VerticalOffset reaches ActualHeight.
+    /// Stops when isScrollingDown is cleared or VerticalOffset reaches ScrollableHeight.
     /// </summary>
     private void ScrollDown(ScrollViewer scroll)
     {
-        while (isScrollingDown && scroll.VerticalOffset < scroll.ActualHeight)
+        while (isScrollingDown && scroll.Dispatcher.Invoke(() => scroll.VerticalOffset < scroll.ScrollableHeight))
         {
             scroll.Dispatcher.Invoke(() => { scroll.LineDown(); });
             Thread.Sleep(250);
@@ -208,8 +208,10 @@ public partial class DocumentDashboard : UserControl
             else if (pos.Y > upBoundary && isScrollingUp)
                 isScrollingUp = false;
 
-            // Scrolling down starts only when the pointer is below the viewer's height.
-            if (pos.Y > scroll.ActualHeight && !isScrollingDown)
+            // Scrolling down starts only when the pointer is within the header height of the
+            // viewer's bottom edge.
+            var downBoundary = scroll.ActualHeight - upBoundary;
+            if (pos.Y > downBoundary && !isScrollingDown)
             {
                 Task.Run(() =>
                 {
@@ -217,7 +219,7 @@ public partial class DocumentDashboard : UserControl
                     ScrollDown(scroll);
                 });
             }
-            else if (pos.Y < scroll.ActualHeight && isScrollingDown)
+            else if (pos.Y < downBoundary && isScrollingDown)
                 isScrollingDown = false;
         }
 
