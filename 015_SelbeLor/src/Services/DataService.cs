@@ -284,10 +284,10 @@ namespace SelbeLor.Services
                 if (originalFilePath == null)
                     return false;
 
-                // Only asks about copying videos when the target lies in the same folder as the
-                // current file; any other folder, or a never-saved session, gets no copy.
+                // Only asks about copying videos when the target lies in a different folder from
+                // the current file; the same folder, or a never-saved session, gets no copy.
                 var isSameFolder = string.Equals(Directory.GetParent(originalFilePath).FullName, Directory.GetParent(filePath).FullName);
-                if (!isSameFolder)
+                if (isSameFolder)
                     return false;
 
                 var result = _messageBoxService.ShowYesNo("Do you want to copy the video(s) to the new location?",
