@@ -17,11 +17,13 @@ namespace System.IO.Compression
         public string FilenameInZip { get; }
     }
 
-    public class ZipStorer
+    public class ZipStorer : IDisposable
     {
         private readonly ZipArchive _archive;
 
         private ZipStorer(ZipArchive archive) => _archive = archive;
+
+        public void Dispose() => _archive.Dispose();
 
         /// <summary>Opens the archive at <paramref name="filename"/>; only reading is offered.</summary>
         public static ZipStorer Open(string filename, FileAccess access)

@@ -51,7 +51,7 @@ namespace SelbeLor.Services
             catch (Exception)
             {
                 // try with .net zipstorer for unix based zip files
-                var zip = ZipStorer.Open(filePath, FileAccess.Read);
+                using var zip = ZipStorer.Open(filePath, FileAccess.Read);
                 // When FastZip throws, the archive is read a second time with ZipStorer; if that
                 // fails too, the exception goes to the caller.
                 var dir = zip.ReadCentralDir(false);
