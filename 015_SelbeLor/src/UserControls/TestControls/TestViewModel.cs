@@ -110,7 +110,7 @@ namespace SelbeLor.UserControls.TestControls
                             // Throws if the bracketed text is not a whole number.
                             int xindex = int.Parse(f.Remove(f.Length - 1, 1));
                             if (xindex >= index)
-                                index++;
+                                index = xindex + 1;
                         }
                     }
                     selectedFileName = name + " (" + index + ")" + extension;
