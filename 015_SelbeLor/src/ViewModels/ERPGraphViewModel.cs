@@ -955,18 +955,19 @@ namespace SelbeLor.ViewModels
             try
             {
 
+                var fileDialog = new SaveFileDialog
+                {
+                    Title = "Save ERP Graph Report",
+                    DefaultExt = "pdf",
+                    Filter = "PDF(*.pdf)|*.pdf"
+                };
+                var dialogResult = fileDialog.ShowDialog();
+
                 await Task.Run(() =>
                 {
-                    var fileDialog = new SaveFileDialog
-                    {
-                        Title = "Save ERP Graph Report",
-                        DefaultExt = "pdf",
-                        Filter = "PDF(*.pdf)|*.pdf"
-                    };
-
                     // A cancelled dialog returns early. isSuccesful stays false and filePath stays
                     // empty.
-                    if (fileDialog.ShowDialog() == false)
+                    if (dialogResult == false)
                     {
                         return;
                     }
@@ -974,10 +975,25 @@ namespace SelbeLor.ViewModels
                     _busyIndicatorService.SetBusy(busyIndicator, "Export", "Exporting images...");
                     // _export is run to completion here so every image file is on disk before the
                     // folder is read below.
-                    var t = new Thread(() => _export(ChannelViewType, busyIndicator).GetAwaiter().GetResult());
+                    Exception exportException = null;
+                    var t = new Thread(() =>
+                    {
+                        try
+                        {
+                            _export(ChannelViewType, busyIndicator).GetAwaiter().GetResult();
+                        }
+                        catch (Exception ex)
+                        {
+                            exportException = ex;
+                        }
+                    });
                     t.SetApartmentState(ApartmentState.STA);
                     t.Start();
                     t.Join();
+                    if (exportException != null)
+                    {
+                        throw exportException;
+                    }
 
                     _busyIndicatorService.SetBusyProgress(busyIndicator, 50, "Creating pdf.");
                     filePath = fileDialog.FileName;
