@@ -38,7 +38,7 @@ namespace SelbeLor.ViewModels
         public LicenseOptionsViewModel LicenseVM { get; set; }
         public OptionsViewModel()
         {
-            if (RuntimeConfiguration.Mode == SelbeLorMode.OddBallOnly)
+            if (_settingsService != null && RuntimeConfiguration.Mode == SelbeLorMode.OddBallOnly)
             {
                 ERPTaskScheme = ERPTaskScheme.Oddball;
             }
@@ -248,6 +248,11 @@ namespace SelbeLor.ViewModels
             EmptyCacheCommand = new DelegateCommand(EmptyCache);
             OpenTemporaryRecordingsCommand = new DelegateCommand(_openTemporaryRecordings);
             ShowTemporaryRecordingsHelpInformationCommand = new DelegateCommand(_showTemporaryRecordingsHelpInformation);
+
+            if (RuntimeConfiguration.Mode == SelbeLorMode.OddBallOnly)
+            {
+                ERPTaskScheme = ERPTaskScheme.Oddball;
+            }
         }
 
         /// <summary>
