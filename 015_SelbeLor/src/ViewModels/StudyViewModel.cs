@@ -110,7 +110,7 @@ namespace SelbeLor.ViewModels
         /// </summary>
         public ObservableCollection<SessionStudy> SessionStudies => new ObservableCollection<SessionStudy>( StudiesFromService );
         
-        public bool NotLegacy => RuntimeConfiguration.Mode == SelbeLorMode.Legacy;
+        public bool NotLegacy => RuntimeConfiguration.Mode != SelbeLorMode.Legacy;
 
         public StudyViewModel(IEventAggregator eventAggregator, IStudyService studyService)
         {
