@@ -147,10 +147,13 @@ public class FilteringToolbarViewModel : NordenixCommonViewComponent<NFViewManag
 
     protected override void CommonInterComponentEventSubscription(CommonInterComponentEventArgs eventArgs)
     {
-        // Filtering is reapplied when the identity is applied, using the values currently held in
-        // this view model.
+        // Filtering is reapplied when the identity is applied, using the stored settings reloaded
+        // into this view model.
         if (eventArgs.EventType == CommonInterComponentEventType.IdentityApplying)
+        {
+            _getOptions();
             _applyFiltering();
+        }
     }
 
     public string Summarize
