@@ -70,7 +70,7 @@ namespace Zalbezo.Common.Devices.Nordenix
         private List<double[]> _receiveTwoSamples()
         {
             var receiveFilterData = ReceiveSingleMessageFromDevice(_selectedGenesisDevice, out var header, out _);
-            if (header.MessageType != CANBusMessageTypes.ImpedaceCh1)
+            if (header.MessageType != CANBusMessageTypes.ReceivedFilterTestData)
             {
                 throw new Exception("unexpected message type from GENESIS.");
             }
