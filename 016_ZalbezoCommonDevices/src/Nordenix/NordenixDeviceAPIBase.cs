@@ -140,6 +140,7 @@ namespace Zalbezo.Common.Devices.Nordenix
                     // propagates.
                     if (ex.Message.Equals("Invalid Message Type received. Is the device powered on?", StringComparison.InvariantCultureIgnoreCase) ||
                         ex.Message.Equals("Not a Slave message.", StringComparison.InvariantCultureIgnoreCase) ||
+                        ex.Message.Equals("No device from the requested type found", StringComparison.InvariantCultureIgnoreCase) ||
                         ex.Message.ToLower().Contains("bus error"))
                     {
                         continue;
