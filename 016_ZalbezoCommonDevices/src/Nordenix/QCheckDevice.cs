@@ -38,7 +38,7 @@ namespace Zalbezo.Common.Devices.Nordenix
                 dbVoltage = 0;
             }
 
-            var voltage = (short)(dbVoltage * SpiVoltageFactor);
+            var voltage = (short)Math.Min(dbVoltage * SpiVoltageFactor, Spi16BitMaxValue);
             // The count is limited to 16383, so any input above about 1.2499 V is sent as the same
             // value.
             if (voltage > Spi16BitMaxValue)
