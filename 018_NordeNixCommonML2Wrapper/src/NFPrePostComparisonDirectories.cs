@@ -56,10 +56,9 @@ namespace NordeNix.Common.ML2Wrapper
             var list = new List<string>(nRecording-1);
             for (var i = 1; i < nRecording; i++)
             {
-                // String concatenation runs left to right here, so i and 1 are appended as text: i
-                // = 1 gives "ZScoresChange11.jpeg", i = 2 gives "ZScoresChange21.jpeg". This
-                // differs from the percentage change names above.
-                list.Add(Path.Combine(HeadMapsFolder, "ZScoresChange" + i + 1 + ".jpeg"));
+                // Numbered from 2: i = 1 gives "ZScoresChange2.jpeg", i = 2 gives
+                // "ZScoresChange3.jpeg", matching the percentage change names above.
+                list.Add(Path.Combine(HeadMapsFolder, "ZScoresChange" + (i + 1) + ".jpeg"));
             }
             return list;
         }
