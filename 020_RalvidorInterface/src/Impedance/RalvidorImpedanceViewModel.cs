@@ -192,8 +192,8 @@ namespace RalvidorInterface.Impedance
             //when montage type = mon_fpz, remove fpz channel from view
             if(!data.Any(d=>d.Item1.ToLower().Equals(_fpzChannelLabel.ToLower())))
             {
-                // A missing Fpz or Oz in the data hides that circle, and nothing in this class
-                // shows it again.
+                // A missing Fpz or Oz in the data hides that circle until a later update includes
+                // it again.
                 ChannelDataList.Where(c => c.Label.Equals(_fpzChannelLabel)).FirstOrDefault().IsHidden = true;
             }
 
@@ -209,6 +209,7 @@ namespace RalvidorInterface.Impedance
                 if (channel != null)
                 {
                     channel.Value = channelData.Item2;
+                    channel.IsHidden = false;
                     // Recolours on every update, but existing colours are not recomputed when the
                     // sliders move.
                     channel.Color = _generateColor(channel.Value);
