@@ -60,13 +60,12 @@ namespace Nordenix.Common.CascadeProcessing.ERP
                 wr.WriteLine("Wait Time(s),Stimulus Time(s),Response Time(s),Reaction Speed(s),Go?,Result");
                 foreach (var erpModalityInfo in modalities)
                 {
-                    // Only the Go column is formatted with the invariant culture. In a culture
-                    // whose decimal separator is a comma, the numeric fields will break the CSV
-                    // columns.
-                    wr.Write(string.Format("{0:0.00},",erpModalityInfo.WarningTime));
-                    wr.Write(string.Format("{0:0.00},",erpModalityInfo.StimTime));
-                    wr.Write(string.Format("{0:0.00},",erpModalityInfo.ResponseTime));
-                    wr.Write(string.Format("{0:0.000},",erpModalityInfo.ReactionSpeed));
+                    // The numeric and Go columns are formatted with the invariant culture, so the
+                    // decimal separator never clashes with the CSV column separator.
+                    wr.Write(string.Format(CultureInfo.InvariantCulture, "{0:0.00},",erpModalityInfo.WarningTime));
+                    wr.Write(string.Format(CultureInfo.InvariantCulture, "{0:0.00},",erpModalityInfo.StimTime));
+                    wr.Write(string.Format(CultureInfo.InvariantCulture, "{0:0.00},",erpModalityInfo.ResponseTime));
+                    wr.Write(string.Format(CultureInfo.InvariantCulture, "{0:0.000},",erpModalityInfo.ReactionSpeed));
                     wr.Write(erpModalityInfo.Go.ToString(CultureInfo.InvariantCulture) + ",");
                     wr.WriteLine(string.Format("{0}",erpModalityInfo.Result));
                 }
