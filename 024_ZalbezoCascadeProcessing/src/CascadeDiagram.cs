@@ -100,10 +100,16 @@ namespace Zalbezo.CascadeProcessing
         /// <summary>
         /// Depth-first walk from a source. Each sink is checked against its direct upstream block
         /// and then walked on its own. First throws if an Id in a connection has no block settings.
-        /// A cycle reachable from the start block would recurse without end.
+        /// A block already walked is not walked again, so a cycle ends the walk.
         /// </summary>
         private CascadeConnectionError CheckConnectionValidity(int sourceId)
         {
+            return CheckConnectionValidity(sourceId, new HashSet<int>());
+        }
+
+        private CascadeConnectionError CheckConnectionValidity(int sourceId, HashSet<int> walkedIds)
+        {
+            walkedIds.Add(sourceId);
             ProcessingBlockSettingsBase source = BlockSettings.First(x => x.Id == sourceId);
             foreach (CascadeConnection item in Connections.Where(x => x.SourceId == sourceId))
             {
@@ -112,8 +118,10 @@ namespace Zalbezo.CascadeProcessing
                 if (err.AnyError)
                     return err;
 
-                // A block reached along several paths is checked once for each path.
-                err = CheckConnectionValidity(item.SinkId); //Recursively check the processing chain
+                // A block reached along several paths has each inbound link checked; its own chain is walked once.
+                if (walkedIds.Contains(item.SinkId))
+                    continue;
+                err = CheckConnectionValidity(item.SinkId, walkedIds); //Recursively check the processing chain
                 if (err.AnyError)
                     return err;
             }
