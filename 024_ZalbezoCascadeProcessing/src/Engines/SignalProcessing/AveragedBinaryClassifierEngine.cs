@@ -61,7 +61,7 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
 
             // Reached only once an epoch completes; the collected per-chunk artifact flags are
             // reduced to one value for the whole epoch, then reset for the next epoch.
-            ArtifactInfo epochArtifactInfo = _artifactInfos.SelectMostImportantArtifactInfo();
+            ArtifactInfo epochArtifactInfo = settings.TrackArtifact ? _artifactInfos.SelectMostImportantArtifactInfo() : ArtifactInfo.NoArtifact;
             _artifactInfos = new List<ArtifactInfo[]>(ChunksPerEpoch);
 
             // Artifact epochs are stored without running the classifier, so they still fill a slot
