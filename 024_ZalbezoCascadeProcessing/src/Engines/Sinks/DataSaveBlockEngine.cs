@@ -65,14 +65,14 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
         /// </summary>
         private void _doASCIIFileSaveProcessing(double[,] data)
         {
-            _txtDataBuffer.Add(data);
-            _txtBufSize += data.GetLength(1);
-            if (_txtBufSize < _inpRate*TxtBufSizeSeconds)
+            // not recording!
+            if (SaveFullPath.IsNullOrEmpty())
             {
                 return;
             }
-            // not recording!
-            if (SaveFullPath.IsNullOrEmpty())
+            _txtDataBuffer.Add(data);
+            _txtBufSize += data.GetLength(1);
+            if (_txtBufSize < _inpRate*TxtBufSizeSeconds)
             {
                 return;
             }
@@ -132,7 +132,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                 timeStamps[i] = _currSampleIndex / _inpRate;
                 _currSampleIndex++;
             }
-            _xdfWriter.WriteDoubleChunk(1, inpData, timeStamps);
+            _xdfWriter?.WriteDoubleChunk(1, inpData, timeStamps);
             return inpData;
         }
 
@@ -255,10 +255,12 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
             var settings = (DataSaveBlockSettings) Settings;
             // The base class builds a .txt path; only the extension is swapped to match the chosen
             // format.
-            if (propertyName.Equals(SavePathPropertyName))// change only extension
+            if (!propertyName.Equals(SavePathPropertyName))
             {
-                SaveFullPath = Path.ChangeExtension(SaveFullPath, settings.FileFormat.GetDescription());
+                return;
             }
+            // change only extension
+            SaveFullPath = Path.ChangeExtension(SaveFullPath, settings.FileFormat.GetDescription());
             // if it is a text file then we will add channel labels to it.
             // otherwise we add a header to xdf file.
             if (settings.FileFormat == FileFormat.CSV)
