@@ -153,18 +153,18 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                         {
                             case channel_format_t.cf_double64:
                             case channel_format_t.cf_float32:
-                                // Fractional nominal rates are truncated; a zero rate gives a
-                                // zero-length file chunk.
+                                // Fractional nominal rates are truncated; the file chunk holds at
+                                // least one sample.
                                 var srate = (int)streamInfo.nominal_srate();
                                 if (streamInfo.name() == settings.StreamToPlot)
                                 {
                                     _majorSamplingRate = srate;
-                                    // Chunk size follows only the plotted stream's rate, so other
-                                    // streams pull this many samples per tick too.
+                                    // Chunk size follows the plotted stream's rate; faster streams
+                                    // pull a larger chunk per tick.
                                     _samplesPerTick = TimingHelpers.CalcSamplesPerChunk(_majorSamplingRate,
                                         DesiredUpdatePeriod, out double chunkTime);
                                 }
-                                _fileBufferLength[i] = srate / 2;
+                                _fileBufferLength[i] = Math.Max(1, srate / 2);
                                 _fileBufferIndex[i] = 0;
                                 break;
                         }
@@ -189,8 +189,8 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                 }
             }
 
-            // Shared by all pulls in this tick; each pull overwrites it, and stamps are cropped to
-            // the count pulled.
+            // Each stream's pull gets one sized to its own chunk, and stamps are cropped to the
+            // count pulled.
             var timeStamps = new double[_samplesPerTick];
 
             // Copies samples into the stream's half-second buffer and writes a chunk each time it
@@ -269,12 +269,17 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                     }
 
                     var info = _streamInfos[i];
+                    var streamRate = (int)info.nominal_srate();
+                    var samplesPerTick = streamRate > _majorSamplingRate
+                        ? TimingHelpers.CalcSamplesPerChunk(streamRate, DesiredUpdatePeriod, out double _)
+                        : _samplesPerTick;
+                    timeStamps = new double[samplesPerTick];
                     switch (info.channel_format())
                     {
                         case channel_format_t.cf_float32:// EEG
                             // Rows are samples and columns are channels; the helper transposes
                             // them to one array per channel.
-                            var eegSamples = new float[_samplesPerTick, info.channel_count()];
+                            var eegSamples = new float[samplesPerTick, info.channel_count()];
                             int nS;
                             try
                             {
@@ -303,7 +308,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                             SaveSamples(eegSamplesList, i);
                             break;
                         case channel_format_t.cf_double64: // EEG
-                            var eegSamplesDouble = new double[_samplesPerTick, info.channel_count()];
+                            var eegSamplesDouble = new double[samplesPerTick, info.channel_count()];
                             try
                             {
                                 nS = streamInlet.pull_chunk(eegSamplesDouble, timeStamps, DesiredUpdatePeriod / 1000d);
@@ -331,7 +336,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                             SaveSamples(eegSamplesDoubleList, i);
                             break;
                         case channel_format_t.cf_string: // Saving only
-                            var arr = new string[_samplesPerTick, info.channel_count()];
+                            var arr = new string[samplesPerTick, info.channel_count()];
                             // Text streams are only saved, never plotted, and are pulled without
                             // waiting.
                             nS = streamInlet.pull_chunk(arr, timeStamps, 0);
@@ -387,7 +392,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
         protected override void TaskCancelled()
         {
 
-            for (var i = 0; i < _streamInlets.Length; i++)
+            for (var i = 0; i < (_streamInlets?.Length ?? 0); i++)
             {
                 if (_streamInlets[i] == null)
                 {
