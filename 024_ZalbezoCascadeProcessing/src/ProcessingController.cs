@@ -320,7 +320,7 @@ namespace Zalbezo.CascadeProcessing
 
             foreach (var block in Blocks)
             {
-                if (!block.IsRunning)
+                if (!_stopping && !block.IsRunning)
                 {
                     delay_finished = false;
                     // Strict less-than: with StartDelay 500, the block starts on the second check,
@@ -332,7 +332,7 @@ namespace Zalbezo.CascadeProcessing
                 }
             }
             // The timer is released only on a check that finds every block already running, one
-            // check after the last start.
+            // check after the last start, or on the first check after stopping has begun.
             if (delay_finished)
             {
                 DelayTime = 0;
