@@ -136,20 +136,20 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
         public override bool Validate(out string msg)
         {
 
-            // The normalization checks set a message but still return true.
+            // The normalization checks set a message and return false.
             if (Normalize)
             {
                 if (NormalizationBufferLengthms <= 10)
                 {
                     msg =
                         "Normalize buffer length can not be less than 10 milliseconds.\nPlease set it to a reasonable value that is larger than the expected chunk length.";
-                    return (true);
+                    return (false);
                 }
 
                 if (NormalizeMax <= NormalizeMin)
                 {
                     msg = "Normalize max can not be less than Normalize min.";
-                    return (true);
+                    return (false);
                 }
             }
             msg = "";
