@@ -194,7 +194,7 @@ Channel Data values can be separated by comma, space or tab characters.
 				return new ProcessingBlockLabels()
 				{
 					RowTitle = "Channels",
-					RowLabels = OverrideChanLabels ? ChanLabels.ToArray() : ChannelLabelsOfRecording.ToArray(),
+					RowLabels = OverrideChanLabels && ChanLabels != null ? ChanLabels.ToArray() : ChannelLabelsOfRecording.ToArray(),
 					DataFormat = Common.DataTypes.Enums.BlockOutputDataFormat.EachRowIsAChannel
 				};
 			}
