@@ -91,13 +91,11 @@ public static class WordDocumentExtensions
     /// </summary>
     private static List<string> SplitIntoTopLevelChunks(string html)
     {
-        // The zero-width lookahead splits before each opening block tag and keeps the tag in the
+        // Splits before each opening block tag at nesting depth zero and keeps the tag in the
         // following chunk, so "<p>a</p><p>b</p>" gives two chunks. Text before the first block tag
-        // becomes its own chunk. Closing tags and nested blocks such as a div inside a div are not
-        // tracked, so a nested block also starts a new chunk.
-        var chunks = Regex.Split(html,
-                @"(?=<(?:p|h[1-6]|ul|ol|dl|blockquote|hr|table|article|div|section)(?:\s[^>]*)?>)",
-                RegexOptions.IgnoreCase)
+        // becomes its own chunk. Closing tags are tracked, so a nested block such as a p inside a
+        // table cell stays inside its outer chunk.
+        var chunks = SplitAtTopLevelBlockTags(html)
             .Select(c => c.Trim())
             .Where(c => !string.IsNullOrWhiteSpace(c))
             .ToList();
@@ -107,6 +105,29 @@ public static class WordDocumentExtensions
             return new List<string> { html };
 
         return chunks;
+    }
+
+    private static IEnumerable<string> SplitAtTopLevelBlockTags(string html)
+    {
+        var depth = 0;
+        var start = 0;
+        foreach (Match m in Regex.Matches(html,
+                     @"<(/?)(p|h[1-6]|ul|ol|dl|blockquote|hr|table|article|div|section)(?:\s[^>]*)?>",
+                     RegexOptions.IgnoreCase))
+        {
+            if (m.Groups[1].Length > 0)
+            {
+                if (depth > 0) depth--;
+                continue;
+            }
+            if (depth == 0 && m.Index > start)
+            {
+                yield return html.Substring(start, m.Index - start);
+                start = m.Index;
+            }
+            if (!m.Groups[2].Value.Equals("hr", StringComparison.OrdinalIgnoreCase)) depth++;
+        }
+        yield return html.Substring(start);
     }
 
     /// <summary>
