@@ -260,7 +260,7 @@ namespace Nordenix.PowerReportSfNet5
 
                         // The condition goes into the page header only when a map group has more
                         // than 15 images, since such groups likely span several pages.
-                        SfFormattingHelper.AddHeader(currentSection, info.FileNames.Count > 15 ? condition : "");
+                        SfFormattingHelper.AddHeader(currentSection, info?.FileNames.Count > 15 ? condition : "");
                         if (s == 0)
                         {
                             paragraph = SfFormattingHelper.AddHeadingParagraph(section: currentSection, headingLevel: 1);
