@@ -675,7 +675,7 @@ namespace Nordenix.PowerReportSfNet5
             paraG = _wordDocument.Sections[0].AddParagraph();
             paraG.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
             // The 10-20 diagram is read from the program folder and must exist there.
-            using (var inputStyleFile = new FileStream(_getEEG1020Path(), FileMode.Open))
+            using (var inputStyleFile = new FileStream(_getEEG1020Path(), FileMode.Open, FileAccess.Read))
             {
                 var inView = paraG.AppendPicture(inputStyleFile);
                 inView.TextWrappingStyle = TextWrappingStyle.Inline;
