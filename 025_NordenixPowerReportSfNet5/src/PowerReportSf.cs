@@ -205,7 +205,7 @@ namespace Nordenix.PowerReportSfNet5
                     // stops the report.
                     try
                     {
-                        using var fileStream = new FileStream(templatePath, FileMode.Open, FileAccess.ReadWrite);
+                        using var fileStream = new FileStream(templatePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                         var wordDocument = new WordDocument(fileStream, FormatType.Automatic);
                         templateUsed = true;
                         if (_settingsService.UseFontsFromTemplate)
