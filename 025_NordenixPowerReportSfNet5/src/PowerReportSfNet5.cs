@@ -50,7 +50,9 @@ namespace Nordenix.PowerReportSfNet5
                     // Only whole dates count, so times of day never shift a dot. Dates are
                     // expected in ascending order, since the first and last entries define the
                     // span.
-                    timelineXCoordinates[i] = 80 + (float)(daysSinceFirstAssessment / totalDays) * lineAndTimeIntervalLengthPixels;
+                    timelineXCoordinates[i] = totalDays != 0
+                        ? 80 + (float)(daysSinceFirstAssessment / totalDays) * lineAndTimeIntervalLengthPixels
+                        : 80 + (float)i / (numberOfAssessments - 1) * lineAndTimeIntervalLengthPixels;
                 }
             }
 
