@@ -17,6 +17,7 @@ namespace Nordenix.Common.Scenarios.Controllers
         public static void InitializeApp(string appFolderName)
         {
             _appFolderName = appFolderName;
+            UserDockingLayoutFilePath = Path.Combine(AppFolder, "UserDockingLayout.xml");
             _initDirectories();
         }
 
