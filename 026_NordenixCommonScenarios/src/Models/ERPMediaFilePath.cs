@@ -56,6 +56,10 @@ namespace Nordenix.Common.Scenarios.Models
             {
                 MediaPaths = new List<ERPMediaFilePath>();
             }
+            if (MediaPaths.Count > 0)
+            {
+                return;
+            }
             for (int i = 0; i < 4; i++)
             {
                 foreach (StimType type in Enum.GetValues(typeof(StimType)).Cast<StimType>())
