@@ -39,7 +39,7 @@ namespace MelroTor.Persistence.Initializers
                 {
                     Directory.CreateDirectory(databaseFilePath);
                 }
-                catch (IOException e)
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                 {
                     await NordenixLogHelper.LogForDiagnosticsAsync(e, "Error occurred during database access. User informed.");
 
