@@ -54,14 +54,26 @@ namespace Nordenix.CoreUtils.CascadeProcessing
         }
 
         /// <summary>
-        /// Only the counter is stepped back and later indexes in IdMap are not shifted, so removing
-        /// any block but the last leaves IdMap pointing at the wrong positions.
+        /// The counter is stepped back and later indexes in IdMap are shifted down by one, so IdMap
+        /// keeps pointing at the right positions.
         /// </summary>
         protected void RemoveBlock(ProcessingBlockSettingsBase setting)
         {
+            int removedIndex;
+            var found = IdMap.TryGetValue(setting.Id, out removedIndex);
             Blocks.Remove(setting);
             IdMap.Remove(setting.Id);
             _currBlockIndex--;
+            if (found)
+            {
+                foreach (var key in IdMap.Keys.ToList())
+                {
+                    if (IdMap[key] > removedIndex)
+                    {
+                        IdMap[key]--;
+                    }
+                }
+            }
             RemoveConnection(setting.Id);
         }
 
