@@ -427,9 +427,9 @@ namespace Nordenix.CoreUtils.Ceregram
             string path = SessionXDFPath;
             _xdfWriter = new XDFWriter(path);
             _xdfWriter.WriteStreamHeader(lslStreamInfo, 1);
-            // The event and command headers are both written with id 2.
+            // The event header is written with id 2 and the command header with id 3.
             _xdfWriter.WriteStreamHeader(LSLStreamInfo.FromInletInfo(_eventStreamInfo), 2);
-            _xdfWriter.WriteStreamHeader(LSLStreamInfo.FromInletInfo(_commandStreamInfo), 2);
+            _xdfWriter.WriteStreamHeader(LSLStreamInfo.FromInletInfo(_commandStreamInfo), 3);
             _sampleIndex = 0;
 
             _timeoutCounter = 0;
@@ -465,6 +465,7 @@ namespace Nordenix.CoreUtils.Ceregram
             _commandStreamOutlet?.Dispose();
             _eventStreamInlet?.Dispose(); 
             base.Dispose();
+            _finalizeXDF();
         }
     }
 }
