@@ -48,11 +48,11 @@ namespace Nordenix.CoreUtils.DataProcessing
             {
                 return true;
             }
-            // Each of these three values must be non-null on this instance, or the comparison
+            // The first two of these values must be non-null on this instance, or the comparison
             // throws.
             bool montageEqual = MontageSettings.Equals(other.MontageSettings);
             bool filterOptionsEqual = FilteringOptions.Equals(other.FilteringOptions);
-            bool markerLabelEqual = MarkerLabelIndices.Equals(other.MarkerLabelIndices);
+            bool markerLabelEqual = object.Equals(MarkerLabelIndices, other.MarkerLabelIndices);
             // DataFlipped takes no part in equality.
             return montageEqual && filterOptionsEqual & markerLabelEqual;
         }
