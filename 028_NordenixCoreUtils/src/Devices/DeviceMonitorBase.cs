@@ -33,8 +33,14 @@ namespace Nordenix.CoreUtils.Devices
                 // The timer is stopped during Refresh so that a slow refresh cannot be overlapped
                 // by further Elapsed events. The 3 s gap counts from the end of each refresh.
                 _timer.Stop();
-                RefreshDevices(null);
-                _timer.Start();
+                try
+                {
+                    RefreshDevices(null);
+                }
+                finally
+                {
+                    _timer.Start();
+                }
             }
         }
 
