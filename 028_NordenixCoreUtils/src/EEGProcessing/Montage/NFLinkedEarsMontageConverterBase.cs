@@ -160,8 +160,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         }
 
         /// <summary>
-        /// This changes the list returned by GetBasicEEGLabels, which for the known views is an
-        /// EEG1020Helper list rather than a new one.
+        /// This changes the list returned by GetBasicEEGLabels, which the EEG1020Helper names
+        /// build anew on every call.
         /// </summary>
         public static List<string> GetBasicOutputLabels(MontageOutputSetting montageOutputSetting)
         {
