@@ -29,10 +29,12 @@ namespace Nordenix.CoreUtils.EEGProcessing
                 }
             };
 
-            // Adding df in floating point can drift, so the last step may miss fMax. Then the band
-            // count would not match _getNOfFrequencies and FrequencyAxis.
-            for (var f = df; f <= fMax; f += df)
+            // Each frequency is taken from its index, as in FrequencyAxis, so the band count
+            // matches _getNOfFrequencies and FrequencyAxis.
+            var nOfFrequencies = _getNOfFrequencies(df, fMax);
+            for (var i = 1; i < nOfFrequencies; i++)
             {
+                var f = i * df;
                 bands.Add(new BandDefinition
                 {
                     FMinHz = (f >= 0.5) ? (f - 0.5) : 0,
