@@ -72,7 +72,7 @@ namespace Nordenix.CoreUtils.Impedance
         {
             "FC2","REF2B","Fpz","FC1","PO3","GNDB",
             "PO4","TP9","TP10","FT10","FT9","CP2",
-            "Cz","Oz","CP6","CP1","CP5","FC6",
+            "CzB","Oz","CP6","CP1","CP5","FC6",
             "AF4","FC5","AF3"
         };
     }
