@@ -27,7 +27,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if (disposing)
+			if (disposing && m_listeners != null)
 			{
 				lock (m_listeners)
 				{
