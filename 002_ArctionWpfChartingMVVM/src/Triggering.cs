@@ -933,6 +933,11 @@ namespace Arction.Wpf.ChartingMVVM
 			else
 			if (sCaller == m_staticXGridMinorOptions)
 			{
+				if (m_drawDataMinor != null)
+				{
+					m_drawDataMinor.Dispose();
+				}
+
 				m_drawDataMinor = null;
 			}
 
