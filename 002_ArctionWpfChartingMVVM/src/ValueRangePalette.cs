@@ -122,7 +122,7 @@ namespace Arction.Wpf.ChartingMVVM
                         if (surf.xmila.m_bReversed == true)
                         {
                             PointDouble3D point = new PointDouble3D(0, m_dMinValue, 0);
-                            nextStepMaxValue = ((surf.xmhzh as View3D).ixlqm(point.X, point.Y, point.Z, surf)).Y;//Move to next slot plane.
+                            nextStepMaxValue = surf.xmhzh != null ? ((surf.xmhzh as View3D).ixlqm(point.X, point.Y, point.Z, surf)).Y : m_dMinValue;//Move to next slot plane.
 
                             PaletteStep copyStep_bak1 = new PaletteStep(this);
                             copyStep_bak1.m_dMaxValue = nextStepMaxValue;
