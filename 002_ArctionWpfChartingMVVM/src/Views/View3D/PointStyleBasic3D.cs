@@ -144,11 +144,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                     if (propertyName == ("Width"))
                     {
                         // Cone and cylinder keep width equal to depth, so the cross-section stays
-                        // round. A change reported as "Width" copies the current depth back into
-                        // width. In effect the depth wins; with depth 10, setting width to 25
-                        // snaps width back to 10.
-                        m_size.m_dWidth = m_size.m_dDepth;
-                        m_size.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_size.m_dWidth);
+                        // round. A change reported as "Width" copies the new width into depth;
+                        // with depth 10, setting width to 25 makes both 25.
+                        m_size.m_dDepth = m_size.m_dWidth;
+                        m_size.SetCurrentValue(SizeDoubleXYZ.DepthProperty, m_size.m_dDepth);
                     }
                     else if (propertyName == ("Diameter"))
                     {
@@ -166,9 +165,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                     double t = 1.0;
                     if (propertyName == ("Width"))
                     {
-                        // As in the cone case, a "Width" change is overridden by depth. With depth
-                        // 10, setting width to 30 leaves all three at 10.
-                        t = m_size.m_dDepth;
+                        // As in the cone case, a "Width" change carries over. With depth 10,
+                        // setting width to 30 makes all three 30.
+                        t = m_size.m_dWidth;
                     }
                     else if (propertyName == ("Height"))
                     {
