@@ -269,6 +269,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
 		public PointDouble3D ConvertSeriesValueRangesTo3DWorldRanges(Series3D.SeriesBase3D series, 
 			double xValueRange, double yValueRange, double zValueRange)
 		{
+			if (series.m_axisX3D == null || series.m_axisY3D == null || series.m_axisZ3D == null)
+				series.UpdateAxes();
+
 			// Logarithmic axes are rejected because the range is measured symmetrically around
 			// zero, which a log scale cannot map.
 			if (series.m_axisX3D.m_scaleType == ScaleType.Logarithmic || series.m_axisY3D.m_scaleType == ScaleType.Logarithmic || series.m_axisZ3D.m_scaleType == ScaleType.Logarithmic)
