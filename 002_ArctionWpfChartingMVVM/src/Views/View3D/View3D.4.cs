@@ -952,14 +952,15 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             }
             else        //DataScale.Logarithmic:
             {
-                // In logarithmic zoom-out the exponent of the minimum is divided by the factor and
-                // the exponent of the maximum is multiplied by it. For example, with base 10, min
-                // 10, max 1000 and factor 2, the exponents 1 and 3 become 0.5 and 6, giving about
-                // 3.16..1e6.
-                double exp = Math.Log(axis.m_dMinimum, axis.m_dLogBase) / axisZoomOutFactor;
-                double newMin = Math.Pow(axis.m_dLogBase, exp);
+                // In logarithmic zoom-out the exponent range is widened around its centre by the
+                // factor. For example, with base 10, min 10, max 1000 and factor 2, the exponents
+                // 1 and 3 become 0 and 4, giving 1..1e4.
+                double exp = Math.Log(axis.m_dMinimum, axis.m_dLogBase);
+                double expMax = Math.Log(axis.m_dMaximum, axis.m_dLogBase);
+                double growth = (expMax - exp) / 2.0 * (axisZoomOutFactor - 1.0);
+                double newMin = Math.Pow(axis.m_dLogBase, exp - growth);
 
-                exp = Math.Log(axis.m_dMaximum, axis.m_dLogBase) * axisZoomOutFactor;
+                exp = expMax + growth;
                 double newMax = Math.Pow(axis.m_dLogBase, exp);
 
                 // A large exponent can overflow Pow to infinity, so the maximum is held at
