@@ -301,7 +301,7 @@ namespace Arction.WinForms.Charting.Views.View3D
         /// Specular color of the light.
         /// </summary>
         [System.ComponentModel.Description("Specular color of the light.")]
-        [System.ComponentModel.DefaultValue(typeof(System.Drawing.Color), "Gray")]
+        [System.ComponentModel.DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color SpecularColor
         {
             get
