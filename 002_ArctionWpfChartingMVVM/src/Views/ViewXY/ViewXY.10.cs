@@ -716,7 +716,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                             }
                             else
                             {
-                                Debugger.Break();
+                                if (Debugger.IsAttached)
+                                    Debugger.Break();
                                 //error!
                             }
 
