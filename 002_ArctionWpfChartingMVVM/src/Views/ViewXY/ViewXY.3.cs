@@ -522,9 +522,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 				for (int i = annotationCount - 1; 0 <= i; i--)
 				{
 					AnnotationXY annotation = this.xmhzi.rdxqw[i];
-					// Only annotations whose layer flags match both behind and renderBehindAxes
-					// are handled, so each pass covers one layer.
-					if (annotation.m_bVisible && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == renderBehindAxes)
+					// Only annotations whose layer flags match the pass are handled; the behind pass
+					// takes them whatever their renderBehindAxes, so each pass covers one layer.
+					if (annotation.m_bVisible && annotation.m_bBehind == behind && (annotation.m_bRenderBehindAxes == renderBehindAxes || behind))
 						HandleDeviceButtonUpAction(eventArguments, eventType, overChart, ref assignIdle, ref objectFound, annotation);
 				}
 			}
