@@ -1008,6 +1008,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
 				m_listSampleDataBlockSeries,
 				m_listLiteLineSeries,
 				m_listLiteFreeformLineSeries,
+				m_listDigitalLineSeries,
 			}, false);
 		}
 		#endregion Get2DSeriesEnumerator
