@@ -707,7 +707,7 @@ namespace Arction.Wpf.ChartingMVVM
       {
         // If mesh module fails to load, it's not added to the list and null called
         // If directX fails to create mesh, null is called
-        if(!model.m_bVisible || model.m_meshModelRenderingOrder != order || model.m_driobj_meshModel == null)
+        if(model == null || !model.m_bVisible || model.m_meshModelRenderingOrder != order || model.m_driobj_meshModel == null)
         {
           continue;
         }
