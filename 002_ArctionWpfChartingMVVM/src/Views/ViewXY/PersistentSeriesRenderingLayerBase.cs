@@ -277,6 +277,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                     synchronizationPrepared = true;
 
                     List<PointLineSeriesBase> seriesBaseList = new List<PointLineSeriesBase>();
+                    List<KeyValuePair<PointLineSeriesBase, Arction.RenderingDefinitions.ColorRD>> originalLineColors = new List<KeyValuePair<PointLineSeriesBase, Arction.RenderingDefinitions.ColorRD>>();
 
                     // Series on a different X-axis are skipped, but the rest are still drawn. The
                     // result is then InvalidXAxis even though the others rendered.
@@ -291,17 +292,29 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                             result = PersistentRenderingResult.InvalidXAxis;
                         }
 
-                        // A fully transparent line colour is permanently changed to white on the
-                        // series itself, so that it stays visible in the layer.
+                        // A fully transparent line colour is drawn as white for this render, so
+                        // that it stays visible in the layer; the series' own colour is restored
+                        // afterwards.
                         if (item.m_lineStyle.m_color.A == 0)
                         {
+                            originalLineColors.Add(new KeyValuePair<PointLineSeriesBase, Arction.RenderingDefinitions.ColorRD>(item, item.m_lineStyle.m_color));
                             item.m_lineStyle.m_color = Arction.RenderingDefinitions.ColorRD.White;
                         }
 
                     }
 
                     // Draw new frame
-                    ownerView.chartView.DoPointLineSeriesXAxisValueSynchronizedRendering(seriesBaseList, this.xAxis);
+                    try
+                    {
+                        ownerView.chartView.DoPointLineSeriesXAxisValueSynchronizedRendering(seriesBaseList, this.xAxis);
+                    }
+                    finally
+                    {
+                        foreach (KeyValuePair<PointLineSeriesBase, Arction.RenderingDefinitions.ColorRD> entry in originalLineColors)
+                        {
+                            entry.Key.m_lineStyle.m_color = entry.Value;
+                        }
+                    }
 
                     // Reset value synchronization to its previous settings
                     ownerView.chartView.RestoreXAxisValueSynchronization(this);
