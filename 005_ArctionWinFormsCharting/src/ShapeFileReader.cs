@@ -167,7 +167,7 @@ namespace Arction.WinForms.Charting
                 bool btReadOK = false;
                 string filearg = files[ii];
 
-                this.m_reader = new BinaryReader(File.Open(filearg, FileMode.Open, FileAccess.Read));
+                this.m_reader = new BinaryReader(File.Open(filearg, FileMode.Open, FileAccess.Read, FileShare.Read));
                 
                 
                 //Create Shape file index
@@ -212,8 +212,8 @@ namespace Arction.WinForms.Charting
                                 {
                                     // The cell bytes are decoded with the layer's chosen encoding
                                     // before they are compared. A match clears the cell to null,
-                                    // and a later GetString on that cell will see null.
-                                    if (m_encoding.GetString(data.wxivp[nDbfIndexColumn]) == item)
+                                    // and a cell already cleared is skipped.
+                                    if (null != data.wxivp[nDbfIndexColumn] && m_encoding.GetString(data.wxivp[nDbfIndexColumn]) == item)
                                     {
                                         data.wxivp[nDbfIndexColumn] = null;
                                     }
@@ -316,7 +316,7 @@ namespace Arction.WinForms.Charting
             for (int ii = size - 1; 0 <= ii; ii--)
             {
                 bool btReadOK = false;
-                this.m_reader = new BinaryReader(File.Open(container.mgyji, FileMode.Open, FileAccess.Read));
+                this.m_reader = new BinaryReader(File.Open(container.mgyji, FileMode.Open, FileAccess.Read, FileShare.Read));
                
                 //Create Shape file index
                 int shapeType = this.ReadShapeFile(true, ii);
@@ -332,7 +332,7 @@ namespace Arction.WinForms.Charting
                 //If .dbf file was not found or other error occurred, skip the layer
                 if (null == dbfData)
                 {
-                    this.m_reader.Dispose();
+                    ChartTools.wxpnc(ref this.m_reader);
                     this.m_reader = null;
                     continue;
                 }
@@ -368,7 +368,7 @@ namespace Arction.WinForms.Charting
                         break;
                 }
 
-                this.m_reader.Dispose();
+                ChartTools.wxpnc(ref this.m_reader);
                 this.m_reader = null;
 
                 if (false == btReadOK)
@@ -1056,9 +1056,9 @@ namespace Arction.WinForms.Charting
             int start_pos = this.m_position;
 
             int nShapeType = this.ReadIntLittleEndian();
-            // A null record (type 0) with zero content is returned with PartCount 0, and
+            // A null record (type 0) is returned with PartCount 0, and
             // ReadPolylines keeps it as a placeholder. Any other type ends the read.
-            if (0 == nShapeType && 0 == pOb.Header.ContentLength)
+            if (0 == nShapeType)
                 return (pOb);
             else if (3 != nShapeType)
                 return (null);
@@ -1260,7 +1260,7 @@ namespace Arction.WinForms.Charting
             pOb.Box = new double[4];
 
             int nShapeType = this.ReadIntLittleEndian();
-            if (0 == nShapeType && 0 == pOb.Header.ContentLength)
+            if (0 == nShapeType)
                 return (pOb);
             if (5 != nShapeType)
                 return (null);
@@ -1417,7 +1417,7 @@ namespace Arction.WinForms.Charting
 
             //File location is always the same no matter where arg points to.
             string path = arg.Substring(0, arg.LastIndexOf(eexkz.snhnm(20740))) + eexkz.snhnm(20742);
-            this.m_reader = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read));
+            this.m_reader = new BinaryReader(File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read));
 
             this.m_reader.ReadByte(); //Valid dBase IV file
             this.m_reader.ReadByte(); //Last update Y/M/D
