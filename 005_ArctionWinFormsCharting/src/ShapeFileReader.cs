@@ -1585,6 +1585,8 @@ namespace Arction.WinForms.Charting
                 // intersection. An edge passing through with no vertex inside does not count.
                 for (int pp = 0; pp < shp.Parts.Length; pp++)
                 {
+                    if (null == shp.Parts[pp])
+                        continue;
                     foreach (PointDouble2D pnt in shp.Parts[pp])
                     {
                         if (true == PointInBox(nd.Box, pnt))
