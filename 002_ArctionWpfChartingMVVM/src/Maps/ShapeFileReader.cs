@@ -165,7 +165,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				bool success = false;
 				string fileName = fileNames[iterateOverAllFiles];
 
-				binaryReader = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read));
+				binaryReader = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read));
 				int fileTypeShx = ReadHeader(true, iterateOverAllFiles);
 
 				ChartTools.Dispose<BinaryReader>(ref binaryReader);
@@ -259,7 +259,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			}
 			readPosition = 0;
 			string dbfFileName = fileName.Substring(0, fileName.LastIndexOf("DBF_SUFFIX_SEPARATOR")) + "DBF_SUFFIX";
-			binaryReader = new BinaryReader(File.Open(dbfFileName, FileMode.Open, FileAccess.Read));
+			binaryReader = new BinaryReader(File.Open(dbfFileName, FileMode.Open, FileAccess.Read, FileShare.Read));
 			binaryReader.ReadByte();
 			binaryReader.ReadByte();
 			binaryReader.ReadByte();
@@ -429,7 +429,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			for (int iterateOverAllFiles = length - 1; 0 <= iterateOverAllFiles; iterateOverAllFiles--)
 			{
 				bool success = false;
-				binaryReader = new BinaryReader(File.Open(shapeFile.shp, FileMode.Open, FileAccess.Read));
+				binaryReader = new BinaryReader(File.Open(shapeFile.shp, FileMode.Open, FileAccess.Read, FileShare.Read));
 				int fileTypeShx = ReadHeader(true, iterateOverAllFiles);
 				encoding = shapeFile.layers[iterateOverAllFiles].encoding;
 				int getFieldName = -1;
@@ -1032,7 +1032,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			shapeMasterPolyLine.recordHeader = ReadRecordHeader();
 			int recordStart = readPosition;
 			int fileType = ReadInt32();
-			if (fileType == 0 && shapeMasterPolyLine.recordHeader.contentLength == 0)
+			if (fileType == 0)
 			{
 				return shapeMasterPolyLine;
 			}
@@ -1195,7 +1195,7 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 			shapeMasterPolygon.recordHeader = ReadRecordHeader();
 			shapeMasterPolygon.extent = new double[4];
 			int fileType = ReadInt32();
-			if (fileType == 0 && shapeMasterPolygon.recordHeader.contentLength == 0)
+			if (fileType == 0)
 			{
 				return shapeMasterPolygon;
 			}
