@@ -1045,10 +1045,11 @@ namespace Arction.WinForms.Charting.Views.View3D
                 return CreateReturnCode.NormalCountMismatchColorCount;
             }
 
-            // Texture coordinates are cleared because the triangle form carries none. The index
-            // and bitmap fields from an earlier Create stay as they are.
+            // Texture coordinates and indices are cleared because the triangle form carries none.
+            // The bitmap field from an earlier Create stays as it is.
             this.m_byteModelData = null;
             this.m_modelUVCoordinates = null;
+            this.m_modelIndices = null;
 
             this.m_modelPositions = new SharpDX.Vector3[positions.Length];
             if (normals != null)
@@ -1117,6 +1118,7 @@ namespace Arction.WinForms.Charting.Views.View3D
 
             this.m_byteModelData = null;
             this.m_modelUVCoordinates = null;
+            this.m_modelIndices = null;
 
             this.m_modelPositions = new SharpDX.Vector3[positions.Length];
             if (normals != null)
