@@ -463,10 +463,11 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                 return CreateReturnCode.NormalCountMismatchColorCount;
             }
 
-            // Unlike Create, this leaves m_indicesFromData and m_bitmapData unchanged and does not
-            // set m_bForceUpdate.
+            // Unlike Create, this leaves m_bitmapData unchanged and does not set m_bForceUpdate;
+            // the indices are cleared, as the triangle form carries none.
             m_dataBytes = null;
             m_textureCoordinates = null;
+            m_indicesFromData = null;
 
             m_verticesFromData = new Vector3[positions.Length];
             if (normals != null)
@@ -538,6 +539,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
 
             m_dataBytes = null;
             m_textureCoordinates = null;
+            m_indicesFromData = null;
 
             m_verticesFromData = new Vector3[positions.Length];
             if (normals != null)
