@@ -472,7 +472,7 @@ namespace Arction.WinForms.Charting.Views.View3D
             if (isZLinear)
               y[i, j] = scaleZ * (float)(val - minZ);
             else
-              y[i, j] = scaleZ * (float)zAxis.ConvertToPixelPosition(val, m_dimensions.m_dHeight);
+              y[i, j] = (float)zAxis.ConvertToPixelPosition(val, height);
           }
         });
       }
@@ -487,7 +487,7 @@ namespace Arction.WinForms.Charting.Views.View3D
             if (isZLinear)
               y[i, j] = scaleZ * (float)(val - minZ);
             else
-              y[i, j] = scaleZ * (float)zAxis.ConvertToPixelPosition(val, m_dimensions.m_dHeight);
+              y[i, j] = (float)zAxis.ConvertToPixelPosition(val, height);
           }
         });
       }
