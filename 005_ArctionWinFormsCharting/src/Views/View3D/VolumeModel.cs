@@ -230,9 +230,8 @@ using SharpDX.Direct3D11;
         }
 
         public bool LoadFromSlices(Bitmap[] imgs) {
-            // Bitmaps loaded earlier from a folder belong to this model and are disposed before
-            // being replaced. Arrays passed in by the caller are not owned, so the flag is
-            // cleared.
+            // Only slices that this model owns are disposed before being replaced. A folder load
+            // keeps no slices, and arrays passed in by the caller are not owned.
             if (this.m_ownsImages && this.qqfsk != null) {
                 foreach (Bitmap item in this.qqfsk) {
                     item.Dispose();
@@ -260,8 +259,8 @@ using SharpDX.Direct3D11;
                     // reports it as a warning instead of letting it escape.
                     throw new Exception("Unable to load feasible image data.");
                 }
-                // Set only after a successful load. Any exception above skips this line.
-                this.m_ownsImages = true;
+                // The folder bitmaps are not kept, so no slice array is held or owned.
+                this.qqfsk = null;
             } catch (OutOfMemoryException ooMe) {
                 qqfed?.khrnr(MessageSeverity.Warning, MessageType.VolumeModelError, this, "File not found.", ooMe.StackTrace, false, ooMe);
             } catch (global::System.IO.FileNotFoundException fNfe) {
@@ -577,11 +576,11 @@ using SharpDX.Direct3D11;
             float positionZ = qqfpz.cqjet(m_position.Z, view.m_dimensions.m_dDepth);
             Matrix scaleMatrix = Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
             // Builds the model's world matrix. With SharpDX's row-vector convention a vertex is
-            // rotated first, then scaled by Size, then moved to the axis-converted Position. For
+            // scaled by Size first, then rotated, then moved to the axis-converted Position. For
             // example, rotation 0, size (100, 100, 100) and position mapping to (10, 0, 0) take
             // the local point (0.5, 0, 0) to (60, 0, 0). Changing the multiplication order changes
             // where the volume appears and breaks the inverse used for hit testing.
-            qqfqf = rotationMatrix * scaleMatrix * Matrix.Translation(positionX, positionY, positionZ);
+            qqfqf = scaleMatrix * rotationMatrix * Matrix.Translation(positionX, positionY, positionZ);
         }
 
 
