@@ -900,10 +900,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
             float worldZ = m_zAxis.ValueToWorld(this.m_position.Z, chart.m_dimensions.m_dDepth);
 
             Matrix matScaling = Matrix.Scaling((float)m_size.m_dWidth, (float)m_size.m_dHeight, (float)m_size.m_dDepth);
-            // The order is rotation, then scale, then translation, using SharpDX's row-vector
+            // The order is scale, then rotation, then translation, using SharpDX's row-vector
             // order. GetBoundingBoxCorners builds the same rotation, so the two must change
             // together.
-            m_worldMatrix = matRotYawPitchRoll * matScaling * Matrix.Translation(worldX, worldY, worldZ);
+            m_worldMatrix = matScaling * matRotYawPitchRoll * Matrix.Translation(worldX, worldY, worldZ);
         }
 
         /// <summary>
