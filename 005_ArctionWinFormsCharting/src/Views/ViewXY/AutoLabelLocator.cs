@@ -825,10 +825,14 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 
                 AxisY yAxis = ivit.yAxis;
                 AxisX xAxis = ivit.xAxis;
-                // The first check reads local copies, and the second check uses those same locals,
-                // so axes resolved by ResolveAxes are not seen until the next call.
+                // The local copies are read again after ResolveAxes, so newly resolved axes are
+                // used in the same call.
                 if (yAxis == null || xAxis == null)
+                {
                     ivit.ResolveAxes();
+                    yAxis = ivit.yAxis;
+                    xAxis = ivit.xAxis;
+                }
                 if (yAxis == null || xAxis == null)
                     return;
 
