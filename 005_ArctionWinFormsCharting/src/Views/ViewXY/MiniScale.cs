@@ -33,8 +33,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 	public class MiniScale : ChartNode
 	{
 		/// <summary>
-		/// Default is false although the Visible property declares DefaultValue(true), so a
-		/// designer compares against a value the field never starts with.
+		/// Default is false, matching the DefaultValue(false) declared on the Visible property.
 		/// </summary>
 		internal bool m_bVisible = false;
 		internal bool m_bShowX = true; 
@@ -309,7 +308,7 @@ namespace Arction.WinForms.Charting.Views.ViewXY
 		/// Flag indicating whether the miniscale is visible on the chart or not.
 		/// </summary>
 		[Description("Is miniscale visible or not.")]		
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		public bool Visible
 		{
 			get
