@@ -198,6 +198,12 @@ namespace MelroTor.WPF.ViewModels.Spectrums
         /// </summary>
         private async void Report()
         {
+            if (ViewManager.GetSpectrum().Powers == null)
+            {
+                EEGPrismHelper.PublishInterComponentEvent(EventAggregator, InterComponentEventType.AbsolutePowerCombinedSpectrumReportCompleted);
+                return;
+            }
+
             try
             {
                 SaveImage = true;
