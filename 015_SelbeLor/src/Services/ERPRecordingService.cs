@@ -59,6 +59,7 @@ namespace SelbeLor.Services
         private IERPStimulusPresenter _stim;
 
         private bool _isCancelled;
+        private bool _videoStarted;
 
         #endregion Members
 
@@ -447,6 +448,7 @@ namespace SelbeLor.Services
                     // 20240101_120000.avi, stored in the controller's session folder.
                     RecordedVideoPath = Path.ChangeExtension(Path.Combine(sSessionFolder, videoName), ".avi");
                     _videoRecorderService.Start(RecordedVideoPath);
+                    _videoStarted = true;
                 }
 
                 _playStopState = PlayStopState.Playing;
@@ -497,8 +499,11 @@ namespace SelbeLor.Services
 
             _disposeControl();
             _control = null;
-            if (CanSaveVideo())
+            if (_videoStarted)
+            {
+                _videoStarted = false;
                 await _videoRecorderService.StopAsync();
+            }
 
             lock (_stoppingLock)
                 _stopping = false;
