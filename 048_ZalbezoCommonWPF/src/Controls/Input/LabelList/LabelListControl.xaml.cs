@@ -183,7 +183,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.LabelList
         /// </summary>
         private void ScrollUp(ScrollViewer scroll)
         {
-            while (isScrollingUp && scroll.VerticalOffset > 0)
+            while (isScrollingUp && Dispatcher.Invoke(() => scroll.VerticalOffset > 0))
             {
                 Dispatcher.Invoke(() =>
                 {
@@ -196,8 +196,8 @@ namespace Zalbezo.Common.WPF.Controls.Input.LabelList
 
         private void ScrollDown(ScrollViewer scroll)
         {
-            // The loop ends when the flag is cleared or VerticalOffset reaches ActualHeight.
-            while (isScrollingDown && scroll.VerticalOffset < scroll.ActualHeight)
+            // The loop ends when the flag is cleared or VerticalOffset reaches ScrollableHeight.
+            while (isScrollingDown && Dispatcher.Invoke(() => scroll.VerticalOffset < scroll.ScrollableHeight))
             {
                 Dispatcher.Invoke(() =>
                 {
@@ -209,9 +209,9 @@ namespace Zalbezo.Common.WPF.Controls.Input.LabelList
         }
 
         /// <summary>
-        /// Starts auto-scroll when the pointer enters above the header boundary or below the
-        /// viewport. It also rejects data that is not a LabelItem, or that comes from a different
-        /// source.
+        /// Starts auto-scroll when the pointer enters above the header boundary or within the header
+        /// height of the viewport's bottom. It also rejects data that is not a LabelItem, or that
+        /// comes from a different source.
         /// </summary>
         private void gridView_DragEnter(object sender, DragEventArgs e)
         {
@@ -250,7 +250,8 @@ namespace Zalbezo.Common.WPF.Controls.Input.LabelList
                     isScrollingUp = false;
                 }
 
-                if (point.Y > scroll.ActualHeight && !isScrollingDown)
+                double downBoundary = scroll.ActualHeight - headerHeight;
+                if (point.Y > downBoundary && !isScrollingDown)
                 {
                     Task.Run(() =>
                     {
@@ -258,7 +259,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.LabelList
                         ScrollDown(scroll);
                     });
                 }
-                else if (point.Y < scroll.ActualHeight && isScrollingDown)
+                else if (point.Y < downBoundary && isScrollingDown)
                 {
                     isScrollingDown = false;
                 }
