@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Zalbezo.CoreUtils.Helpers;
@@ -106,7 +107,7 @@ namespace Zalbezo.CoreUtils.Recording
 
                 // A header row is assumed when the first field is not a number; every other line
                 // is then parsed as data with the same field count.
-                var hasHeaderRow = !double.TryParse(lineValues[0], out _);
+                var hasHeaderRow = !double.TryParse(lineValues[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _);
                 // The first line fixes the channel count; later lines with fewer fields throw on
                 // indexing, and extra fields are ignored.
                 var numberChannels = lineValues.Length;
@@ -128,7 +129,7 @@ namespace Zalbezo.CoreUtils.Recording
                         dataChannels.Add(new DataChannel { Name = "CH" + i, SamplingRate = sRate });
 
                         // Fields that fail to parse become 0 rather than stopping the load.
-                        double.TryParse(lineValues[i], out var tempDouble);
+                        double.TryParse(lineValues[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var tempDouble);
                         data[i].Add(tempDouble);
                     }
                 }
@@ -146,7 +147,7 @@ namespace Zalbezo.CoreUtils.Recording
                     lineValues = line.Split(separators);
                     for (var i = 0; i < numberChannels; i++)
                     {
-                        double.TryParse(lineValues[i], out var tempDouble);
+                        double.TryParse(lineValues[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var tempDouble);
                         data[i].Add(tempDouble);
                     }
                 }
