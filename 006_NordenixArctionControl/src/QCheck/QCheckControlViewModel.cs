@@ -20,6 +20,8 @@ namespace Nordenix.Arction.Control.QCheck
     {
         private QCheckControl _control;
         private LightningChart _chart;
+        // Chart already handed over for disposal when idle.
+        private LightningChart _disposingChart;
         public readonly List<QCheckChannel> _channels;
         private FreeformPointLineSeries _channelsFreeformPointLineSeries;
         public ICommand OnLoadedCommandDef { get; set; }
@@ -142,7 +144,11 @@ namespace Nordenix.Arction.Control.QCheck
         {
             // Any previous chart is disposed before a new one is created, so only one chart
             // instance is ever alive per view-model.
-            _chart?.Dispose();
+            if (_chart != null && _chart != _disposingChart)
+            {
+                _control?.gridChart.Children.Remove(_chart);
+                _chart.Dispose();
+            }
             _chart = new LightningChart();
             _chart.ChartMessage += _chartMessageHandler;
             _chart.BeginUpdate();
@@ -450,6 +456,7 @@ namespace Nordenix.Arction.Control.QCheck
             // is detached from the control before it is disposed. If OnLoadedCommand has not set
             // _control yet, there is no grid to empty.
             var chart = _chart;
+            _disposingChart = chart;
             LightningChartHelper.DisposeWhenIdle(chart, () =>
             {
                 if (_chart == chart)
