@@ -213,7 +213,8 @@ public partial class DockingAdapter
                         {
                             NordenixLogHelper.LogForDiagnosticsAsync(new Exception("no success in LoadDockState"), "Failure in  loading Dock State but reading and creating view models were ok.", true);
                         }
-                        Debugger.Break();
+                        if (Debugger.IsAttached)
+                            Debugger.Break();
                     }
                     catch (IOException)
                     {
