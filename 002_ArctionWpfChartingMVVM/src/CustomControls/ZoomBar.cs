@@ -400,7 +400,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
                 
                 doImageFromResources().Save(memory, System.Drawing.Imaging.ImageFormat.Png);
                 memory.Position = 0;
-                eventMarker1.Symbol.BitmapImage = BitmapFrame.Create(memory);
+                eventMarker1.Symbol.BitmapImage = BitmapFrame.Create(memory, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
             eventMarker1.Symbol.BitmapAlphaLevel = 200;
             eventMarker1.Symbol.BitmapImageTintColor = Color.FromArgb(255,199,121,8);
@@ -420,7 +420,7 @@ namespace Arction.Wpf.ChartingMVVM.CustomControls
             using (MemoryStream memory = new MemoryStream()) {
                 doImageFromResources().Save(memory, System.Drawing.Imaging.ImageFormat.Png);
                 memory.Position = 0;
-                eventMarker2.Symbol.BitmapImage = BitmapFrame.Create(memory);
+                eventMarker2.Symbol.BitmapImage = BitmapFrame.Create(memory, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
             eventMarker2.Symbol.BitmapAlphaLevel = 200;
             eventMarker2.Symbol.BitmapImageTintColor = Color.FromArgb(255,199,121,8);
