@@ -1099,7 +1099,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                         // Load texture from file system.
                         using (FileStream objStream = new FileStream(sPath, FileMode.Open, FileAccess.Read))
                         {
-                            frame = BitmapFrame.Create(objStream);
+                            frame = BitmapFrame.Create(objStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                         }
                     }
                     catch
@@ -1117,7 +1117,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.View3D
                     {
                         if (objStream != null)
                         {
-                            frame = BitmapFrame.Create(objStream);
+                            frame = BitmapFrame.Create(objStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                         }
                     }
                 }
