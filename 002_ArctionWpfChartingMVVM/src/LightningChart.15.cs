@@ -71,7 +71,7 @@ namespace Arction.Wpf.ChartingMVVM
 
 			using (Stream stream = assembly.GetManifestResourceStream(path))
 			{
-				return BitmapFrame.Create(stream);	
+				return BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);	
 			}
 		}
 	
