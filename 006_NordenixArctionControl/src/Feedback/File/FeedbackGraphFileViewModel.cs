@@ -215,8 +215,9 @@ namespace Nordenix.Arction.Control.Feedback.File
 
                 // Only the marker count is checked, but the code always uses index 0 for the start
                 // knob and index 1 for the end knob. It also assumes that Bands[0] exists.
-                // CreateZoomBarChart adds the band and both knobs together.
-                if (barChart.ViewXY.ChartEventMarkers.Count > 0)
+                // CreateZoomBarChart adds the band and both knobs together; before it runs there
+                // is no zoom bar to update.
+                if (barChart != null && barChart.ViewXY.ChartEventMarkers.Count > 0)
                 {
                     barChart.BeginUpdate();
                     barChart.ViewXY.ChartEventMarkers[0].XValue = newBeginValue;
@@ -371,10 +372,11 @@ namespace Nordenix.Arction.Control.Feedback.File
 
         private void _setZoombarFromPosition()
         {
-            // The zoom bar is restored from the saved position by whole DefaultXLen steps to the
-            // right. Example: with a position of 25 and DefaultXLen 10, it shifts twice and the
-            // remainder is dropped.
-            int shiftCount = (int)(_zoomBarPosition / DefaultXLen);
+            // The zoom bar is restored from the saved position by whole steps to the right, each
+            // as long as the one ShiftZoomBar makes. Example: with a position of 25 and 10 s
+            // steps, it shifts twice and the remainder is dropped.
+            var shiftLen = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3;
+            int shiftCount = (int)(_zoomBarPosition / shiftLen);
             for (int i = 0; i < shiftCount; i++)
             {
                 ShiftZoomBar(Key.Right);
