@@ -73,5 +73,33 @@ namespace Program.Tests.Signal
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void AMessageWhoseHandlerThrowsDoesNotStopTheMessagesAfterIt()
+        {
+            var channelName = Guid.NewGuid().ToString();
+            using var main = new InterProcessCommunicationInterfaceBase(channelName, true);
+            var child = new IPCChildProcess(channelName);
+            var toChild = new BlockingCollection<byte[]>();
+            child.IPCMessageEventHandler += (s, e) =>
+            {
+                if (e.Data[0] == 5) throw new InvalidOperationException("the handler fails on this message");
+                toChild.Add(e.Data);
+            };
+            child.StartTask();
+            try
+            {
+                // Sent twice: the child's side runs two receive loops (its constructor and
+                // TaskLoopInitialWork both start one), and a failing message could end each.
+                main.SendMsg(new byte[] { 5, 5 });
+                main.SendMsg(new byte[] { 5, 5 });
+                main.SendMsg(new byte[] { 7, 1 });
+                Assert.Equal(new byte[] { 7, 1 }, Take(toChild));
+            }
+            finally
+            {
+                child.StopTask();
+            }
+        }
     }
 }
