@@ -86,13 +86,11 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
             }
         }
 
-        public void RemovePatient(PatientDto patient)
+        public async Task RemovePatient(PatientDto patient)
         {
             try
             {
-                // Blocks the calling thread until removal finishes; the wait wraps any service
-                // failure in an AggregateException, so the message shown is the wrapper's.
-                _patientService.RemoveAsync(patient.MaptoPatient()).Wait();
+                await _patientService.RemoveAsync(patient.MaptoPatient());
             }
             catch (Exception e)
             {

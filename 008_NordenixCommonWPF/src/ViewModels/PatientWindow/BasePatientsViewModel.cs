@@ -41,7 +41,7 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
 
             if (MessageBoxService.ShowYesNo($"Are you sure you want to delete {(patient.FirstName + " " + patient.LastName).TrimEnd()}?", "Confirm Deletion", CustomDialogIcons.Question) == CustomDialogResults.No) return;
 
-            ViewManager.RemovePatient(patient);
+            await ViewManager.RemovePatient(patient);
             // The list is reloaded before events are raised, so listeners see it without the
             // deleted patient.
             await RefreshPatientList();
