@@ -1,10 +1,17 @@
 using System.Linq;
 using MelroTor.WPF.ViewModels.DocumentDashboards;
+using Nordenix.Common.WPF.ViewModels.DiagnosisList;
 using Nordenix.CoreUtils.NFFile;
+using Prism.Ioc;
+using Prism.Unity;
+using Program.Tests.Licence;
 using Xunit;
+using Zalbezo.Common.DataTypes.Enums;
+using Zalbezo.CoreUtils.Services.Interfaces;
 
 namespace Program.Tests.Eeg
 {
+    [Collection("Licence settings")] // ContainerLocator is global
     public class RecordingInformationTests
     {
         /// <summary>
@@ -31,6 +38,27 @@ namespace Program.Tests.Eeg
             observations.SetSelectedObservations(null);
             Assert.Equal(2, edits);
             Assert.Empty(observations.SelectedObservations);
+        }
+
+        /// <summary>
+        /// More than three diagnoses are confirmed when one is added; removing one of five read from the recording
+        /// asks nothing and removes only that one.
+        /// </summary>
+        [Fact]
+        public void RemovingADiagnosisFromMoreThanThreeAsksNothingAndRemovesOnlyThatOne()
+        {
+            var messages = new AnsweringMessageBox(CustomDialogResults.No);
+            var container = new UnityContainerExtension();
+            container.RegisterInstance(typeof(IMessageBoxService), messages);
+            ContainerLocator.SetContainerExtension(container);
+            var diagnoses = new DiagnosisListComboBoxViewModel();
+            var five = diagnoses.DiagnosisTypeList.Skip(2).Take(5).ToList();
+            diagnoses.SetSelectedDiagnoses(five);
+
+            diagnoses.SelectedDiagnoses.Remove(five[2]);
+
+            Assert.Empty(messages.Shown);
+            Assert.Equal(five.Where(d => d != five[2]), diagnoses.SelectedDiagnoses);
         }
     }
 }
