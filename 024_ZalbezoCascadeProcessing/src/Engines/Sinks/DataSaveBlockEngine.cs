@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Zalbezo.CascadeProcessing.Settings.Sinks;
 using System.IO;
 using Zalbezo.Common.DataTypes.Attributes;
@@ -150,7 +151,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                 {
                     for (var j = 0; j < nRows; j++)
                     {
-                        w.Write(@"{0:+0.0000;-0.0000}" + ",", data[j, i]);
+                        w.Write(string.Format(CultureInfo.InvariantCulture, @"{0:+0.0000;-0.0000}" + ",", data[j, i]));
                     }
                     w.Write("\n");
                 }
