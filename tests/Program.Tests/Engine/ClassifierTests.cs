@@ -34,10 +34,11 @@ namespace Program.Tests.Engine
             return epoch;
         }
 
-        [Fact]
-        public void BinaryClassifierBlockClassifiesEachEpochWithTheModel()
+        /// <summary>
+        /// A model trained on the block's own epoch features: alpha (10 Hz) epochs are true, beta (22 Hz) false.
+        /// </summary>
+        private static string AlphaModel()
         {
-            // A model trained on the block's own epoch features: alpha (10 Hz) epochs are true, beta (22 Hz) false.
             var features = new EpochEEGFeaturesCalculator(
                 new ImportedChannelDefinition { Type = ChannelType.EEG, SamplingRate = Rate },
                 new EpochEEGClassification { SamplesPerEpoch = Rate, Nfft = Rate, BandDefinitions = BandDefinition.GardalorBandDefinitions(), WindowType = FFTWindowType.None });
@@ -54,10 +55,25 @@ namespace Program.Tests.Engine
                 .Append(ml.BinaryClassification.Trainers.SdcaLogisticRegression()).Fit(data);
             var modelPath = Path.Combine(EngineKit.TempFolder(), "alpha.zip");
             ml.Model.Save(model, data.Schema, modelPath);
+            return modelPath;
+        }
 
-            var settings = new BinaryClassifierBlockSettings { ModelPath = modelPath, EpochLength = 1 };
+        [Fact]
+        public void BinaryClassifierBlockClassifiesEachEpochWithTheModel()
+        {
+            var settings = new BinaryClassifierBlockSettings { ModelPath = AlphaModel(), EpochLength = 1 };
             Assert.Equal(new double[,] { { 1 } }, EngineKit.RunBlock(settings, Rate, Epoch(10, 101)));
             Assert.Equal(new double[,] { { -1 } }, EngineKit.RunBlock(settings, Rate, Epoch(22, 102)));
+        }
+
+        [Fact]
+        public void AveragedClassifierWithoutArtifactTrackingClassifiesEveryEpoch()
+        {
+            // With artifact tracking off every epoch counts as clean: one alpha epoch averaged alone is 100 % true.
+            var settings = new AveragedBinaryClassifierSettings { ModelPath = AlphaModel(), EpochLength = 1, NEpochs2Average = 1, TrackArtifact = false };
+            var output = EngineKit.RunBlock(settings, Rate, Epoch(10, 103));
+            Assert.NotNull(output);
+            Assert.Equal(100, output[0, 0]);
         }
     }
 }
