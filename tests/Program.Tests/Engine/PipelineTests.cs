@@ -97,6 +97,23 @@ namespace Program.Tests.Engine
         }
 
         [Fact]
+        public void StopEndsTheDelayedStartSoNoBlockStartsAgain()
+        {
+            var indicator = new Indicator();
+            var diagram = Chain("Delayed stop",
+                new SinusoidalSourceSettings { SamplingRate = 100, Frequency = 2, Amplitude = 1, ChannelCount = 1 },
+                new ArrayViewBlockSettings { Scale = 1, StartDelay = 500 });
+            var controller = new ProcessingController(diagram, EngineKit.Services(), indicator);
+            controller.Start();
+            // The view starts on the first timer check; stopping before the check that would release the timer.
+            Assert.True(EngineKit.WaitFor(() => indicator.Data.Any(d => d.BlockId == 1)));
+            controller.Stop();
+            var count = indicator.MetaData.Count;
+            System.Threading.Thread.Sleep(1200);
+            Assert.Equal(count, indicator.MetaData.Count);
+        }
+
+        [Fact]
         public void ControllerPausesResumesTakesSettingsWhileRunningAndStops()
         {
             var indicator = new Indicator();
