@@ -114,6 +114,25 @@ namespace Program.Tests.Engine
         }
 
         [Fact]
+        public void APlayTimeChangeOtherThanTheSavePathAddsNoSecondHeader()
+        {
+            var dir = EngineKit.TempFolder();
+            var diagram = Chain("Header",
+                new SinusoidalSourceSettings { SamplingRate = 100, Frequency = 2, Amplitude = 1, ChannelCount = 2 },
+                new DataSaveBlockSettings { FileName = "sine", FileFormat = FileFormat.CSV });
+            var controller = new ProcessingController(diagram, EngineKit.Services(dir), new Indicator());
+            controller.Start();
+            System.Threading.Thread.Sleep(300);
+            controller.UpdateBlockSettings(1, nameof(DataSaveBlockSettings.FileName), "other");
+            System.Threading.Thread.Sleep(300);
+            controller.Stop();
+
+            var lines = File.ReadAllLines(Path.Combine(controller.SessionFolderPath, "sine.csv"));
+            Assert.Single(lines, l => !l.StartsWith("+") && !l.StartsWith("-"));
+            Assert.True(lines.Length > 10, "saved lines: " + lines.Length);
+        }
+
+        [Fact]
         public void ControllerPausesResumesTakesSettingsWhileRunningAndStops()
         {
             var indicator = new Indicator();
