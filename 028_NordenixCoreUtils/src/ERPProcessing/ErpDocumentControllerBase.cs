@@ -325,7 +325,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
             {
                 try
                 {
-                    ZipStorer zip = ZipStorer.Open(filePath, FileAccess.Read);
+                    using ZipStorer zip = ZipStorer.Open(filePath, FileAccess.Read);
                     var dir = zip.ReadCentralDir(false);
                     string unzipRoot = Path.GetFullPath(appTempUnzipFolder);
                     if (!unzipRoot.EndsWith(Path.DirectorySeparatorChar.ToString()))
