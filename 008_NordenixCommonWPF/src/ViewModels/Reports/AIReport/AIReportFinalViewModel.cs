@@ -64,7 +64,7 @@ public class AIReportFinalViewModel : NordenixViewModelBase
     }
     
     /// <summary>
-    /// True only for ReportAndAllPlots. It is not re-raised when DumbPlotsMode changes.
+    /// True only for ReportAndAllPlots. It is raised again when DumbPlotsMode changes.
     /// </summary>
     public bool DumbPlots => DumbPlotsMode == DumbPlotsMode.ReportAndAllPlots;
 
@@ -75,6 +75,7 @@ public class AIReportFinalViewModel : NordenixViewModelBase
         {
             _dumbPlotsMode = value;
             RaisePropertyChanged(nameof(DumbPlotsMode));
+            RaisePropertyChanged(nameof(DumbPlots));
         }
     }
 
