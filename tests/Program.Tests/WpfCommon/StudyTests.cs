@@ -38,7 +38,7 @@ namespace Program.Tests.WpfCommon
 
         public static IEnumerable<object[]> GroupStudies() => new[]
         {
-            new object[] { (Func<StudyViewModelBase>)(() => new EEGGroupStudyViewModel()), "Cancelled in MATLAB." },
+            new object[] { (Func<StudyViewModelBase>)(() => new EEGGroupStudyViewModel()), "Error in Matlab: The type initializer for 'NordeNix.Common.ML2Wrapper.NordenixMatlabService' threw an exception." },
             new object[] { (Func<StudyViewModelBase>)(() => new ERPGroupStudyPageViewModel()), "Error in Matlab: The type initializer for 'NordeNix.Common.ML2Wrapper.NordenixMatlabService' threw an exception." },
         };
 
@@ -54,6 +54,8 @@ namespace Program.Tests.WpfCommon
             study.GetType().GetProperty("SourceFolder").SetValue(study, Path.GetRelativePath(Environment.CurrentDirectory, _folder));
             study.RunCommand.Execute();
             Assert.True(SpinWait.SpinUntil(() => !study.InProgress && study.ProgressMessage?.StartsWith(lastProgress) == true, 60000), study.ProgressMessage);
+            // The failure stays the last word: nothing overwrites it once the study has ended.
+            Assert.False(SpinWait.SpinUntil(() => !study.ProgressMessage.StartsWith(lastProgress), 1000), study.ProgressMessage);
 
             // This machine has no MATLAB runtime: the study ends without output and can be run again.
             Assert.False((bool)study.GetType().GetProperty("StudyReady").GetValue(study));
