@@ -20,6 +20,8 @@ namespace Nordenix.Arction.Control.QCheck
     {
         private QCheckControl _control;
         private LightningChart _chart;
+        // Chart already handed over for disposal when idle.
+        private LightningChart _disposingChart;
         public readonly List<QCheckChannel> _channels;
         private FreeformPointLineSeries _channelsFreeformPointLineSeries;
         public ICommand OnLoadedCommandDef { get; set; }
@@ -142,7 +144,11 @@ namespace Nordenix.Arction.Control.QCheck
         {
             // Any previous chart is disposed before a new one is created, so only one chart
             // instance is ever alive per view-model.
-            _chart?.Dispose();
+            if (_chart != null && _chart != _disposingChart)
+            {
+                _control?.gridChart.Children.Remove(_chart);
+                _chart.Dispose();
+            }
             _chart = new LightningChart();
             _chart.ChartMessage += _chartMessageHandler;
             _chart.BeginUpdate();
@@ -444,12 +450,13 @@ namespace Nordenix.Arction.Control.QCheck
 
         public void Dispose()
         {
-            _control.gridChart.Children.Clear();
+            _control?.gridChart.Children.Clear();
             // The current chart is captured so the deferred callback clears _chart only if no
             // newer chart has replaced it in the meantime. The grid is emptied first, so the chart
-            // is detached from the control before it is disposed. This assumes OnLoadedCommand has
-            // already set _control.
+            // is detached from the control before it is disposed. If OnLoadedCommand has not set
+            // _control yet, there is no grid to empty.
             var chart = _chart;
+            _disposingChart = chart;
             LightningChartHelper.DisposeWhenIdle(chart, () =>
             {
                 if (_chart == chart)

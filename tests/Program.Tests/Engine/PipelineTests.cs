@@ -97,6 +97,42 @@ namespace Program.Tests.Engine
         }
 
         [Fact]
+        public void StopEndsTheDelayedStartSoNoBlockStartsAgain()
+        {
+            var indicator = new Indicator();
+            var diagram = Chain("Delayed stop",
+                new SinusoidalSourceSettings { SamplingRate = 100, Frequency = 2, Amplitude = 1, ChannelCount = 1 },
+                new ArrayViewBlockSettings { Scale = 1, StartDelay = 500 });
+            var controller = new ProcessingController(diagram, EngineKit.Services(), indicator);
+            controller.Start();
+            // The view starts on the first timer check; stopping before the check that would release the timer.
+            Assert.True(EngineKit.WaitFor(() => indicator.Data.Any(d => d.BlockId == 1)));
+            controller.Stop();
+            var count = indicator.MetaData.Count;
+            System.Threading.Thread.Sleep(1200);
+            Assert.Equal(count, indicator.MetaData.Count);
+        }
+
+        [Fact]
+        public void APlayTimeChangeOtherThanTheSavePathAddsNoSecondHeader()
+        {
+            var dir = EngineKit.TempFolder();
+            var diagram = Chain("Header",
+                new SinusoidalSourceSettings { SamplingRate = 100, Frequency = 2, Amplitude = 1, ChannelCount = 2 },
+                new DataSaveBlockSettings { FileName = "sine", FileFormat = FileFormat.CSV });
+            var controller = new ProcessingController(diagram, EngineKit.Services(dir), new Indicator());
+            controller.Start();
+            System.Threading.Thread.Sleep(300);
+            controller.UpdateBlockSettings(1, nameof(DataSaveBlockSettings.FileName), "other");
+            System.Threading.Thread.Sleep(300);
+            controller.Stop();
+
+            var lines = File.ReadAllLines(Path.Combine(controller.SessionFolderPath, "sine.csv"));
+            Assert.Single(lines, l => !l.StartsWith("+") && !l.StartsWith("-"));
+            Assert.True(lines.Length > 10, "saved lines: " + lines.Length);
+        }
+
+        [Fact]
         public void ControllerPausesResumesTakesSettingsWhileRunningAndStops()
         {
             var indicator = new Indicator();
