@@ -375,7 +375,7 @@ namespace Nordenix.Arction.Control.Feedback.File
             // The zoom bar is restored from the saved position by whole steps to the right, each
             // as long as the one ShiftZoomBar makes. Example: with a position of 25 and 10 s
             // steps, it shifts twice and the remainder is dropped.
-            var shiftLen = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3;
+            var shiftLen = _shiftLength;
             int shiftCount = (int)(_zoomBarPosition / shiftLen);
             for (int i = 0; i < shiftCount; i++)
             {
@@ -467,6 +467,10 @@ namespace Nordenix.Arction.Control.Feedback.File
             ShiftZoomBar(key, false);
         }
 
+        // In Page mode the shift equals the window width. Otherwise it is StepLength, or 3 s
+        // when StepLength is 0 or less.
+        private int _shiftLength => ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3;
+
         private void ShiftZoomBar(Key key, bool fromMediaPage)
         {
             // This flag is set only while the band is being moved and is cleared at the end.
@@ -474,9 +478,7 @@ namespace Nordenix.Arction.Control.Feedback.File
             var zoomBarMin = _zoomBarChart.ViewXY.Bands[0].ValueBegin;
             var zoomBarMax = _zoomBarChart.ViewXY.Bands[0].ValueEnd;
 
-            // In Page mode the shift equals the window width. Otherwise it is StepLength, or 3 s
-            // when StepLength is 0 or less.
-            var shiftLen = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3;
+            var shiftLen = _shiftLength;
 
             if (key == Key.Left)
             {

@@ -455,7 +455,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
         /// </summary>
         private void _setZoombarFromPosition()
         {
-            int stepLength = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : (ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3);
+            int stepLength = _shiftLength;
             var stepCount = (int)(_zoomBarPosition / stepLength);
 
             for (var i = 0; i < stepCount; i++)
@@ -586,6 +586,11 @@ namespace Nordenix.Arction.Control.PolyGraph.File
         }
 
         private bool _zoomBarChangeFromMediaPage;
+
+        // In Page mode the shift is a whole window. Otherwise it is StepLength, falling back
+        // to 3 s when StepLength is zero or negative.
+        private int _shiftLength => ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : (ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3);
+
         private void ShiftZoomBar(Key key, bool fromMediaPage)
         {
             // The flag stays set only while the band values are written. Band change handlers that
@@ -594,9 +599,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
 
             double begin = _zoomBarChart.ViewXY.Bands[0].ValueBegin;
             double end = _zoomBarChart.ViewXY.Bands[0].ValueEnd;
-            // In Page mode the shift is a whole window. Otherwise it is StepLength, falling back
-            // to 3 s when StepLength is zero or negative.
-            int shiftAmount = ScrollOptions.ScrollType == EEGScrollType.OnePageAtATime ? XAxisLen : (ScrollOptions.StepLength > 0 ? ScrollOptions.StepLength : 3);
+            int shiftAmount = _shiftLength;
             if (key == Key.Left)
             {
                 // Near the start, the window snaps to 0 to XAxisLen instead of going negative.
