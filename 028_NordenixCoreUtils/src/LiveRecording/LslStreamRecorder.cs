@@ -106,6 +106,12 @@ namespace Nordenix.CoreUtils.LiveRecording
                         Thread.Sleep(100);
                     }
                 }
+
+                foreach (var stream in _streams)
+                {
+                    if (stream == null) continue;
+                    _flushNumeric(stream);
+                }
             }
             catch (Exception ex)
             {
@@ -136,11 +142,11 @@ namespace Nordenix.CoreUtils.LiveRecording
                 if (_writer != null)
                 {
                     // Numeric samples are written as double, so the header
-                    // states double64 for float streams.
+                    // states double64 for float and integer streams.
                     var fileInfo = LSLStreamInfo.FromInletInfo(info);
-                    // Float samples are widened to double before writing, so the header must
+                    // Float and integer samples are widened to double before writing, so the header must
                     // declare double64 to match.
-                    if (fileInfo.ChannelFormat == "float32")
+                    if (fileInfo.ChannelFormat != "string" && fileInfo.ChannelFormat != "double64")
                     {
                         fileInfo.ChannelFormat = "double64";
                     }
@@ -187,6 +193,10 @@ namespace Nordenix.CoreUtils.LiveRecording
                     _saveNumeric(stream, samples, timeStamps, pulled);
                     break;
                 }
+                case channel_format_t.cf_int8:
+                case channel_format_t.cf_int16:
+                case channel_format_t.cf_int32:
+                case channel_format_t.cf_int64:
                 case channel_format_t.cf_double64:
                 {
                     var buffer = new double[maxSample, nSample];
@@ -272,6 +282,27 @@ namespace Nordenix.CoreUtils.LiveRecording
                     stream.FileBufferIndex = 0;
                 }
             }
+        }
+
+        private void _flushNumeric(RecordedStream stream)
+        {
+            if (_writer == null || stream.StampsBuffer == null || stream.FileBufferIndex == 0) return;
+
+            var count = stream.FileBufferIndex;
+            var samples = new List<double[]>(stream.SamplesBuffer.Count);
+            foreach (var channelData in stream.SamplesBuffer)
+            {
+                var part = new double[count];
+                Array.Copy(channelData, part, count);
+                samples.Add(part);
+            }
+            var stamps = new double[count];
+            Array.Copy(stream.StampsBuffer, stamps, count);
+            lock (_writerLock)
+            {
+                _writer.WriteDoubleChunk(stream.StreamId, samples, stamps);
+            }
+            stream.FileBufferIndex = 0;
         }
 
         /// <summary>Stops the recording task and closes the LSL inlets. Does not close the xdf file.</summary>
