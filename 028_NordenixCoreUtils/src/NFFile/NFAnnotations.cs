@@ -30,7 +30,7 @@ namespace Nordenix.CoreUtils.NFFile
         {
             bool same = true;
             
-            var isAnnotationsNotNull = annotations != null;
+            var isAnnotationsNotNull = annotations?.NFMarkers != null;
             var isNfMarkersNotNull = NFMarkers != null;
             if (isAnnotationsNotNull && !isNfMarkersNotNull)
             {
@@ -45,8 +45,7 @@ namespace Nordenix.CoreUtils.NFFile
                 return true;
             }
             
-            // If this side's NFMarkers is null, only the other argument was checked above, so this
-            // line throws.
+            // Both marker lists are known to be non-null at this point.
             if (annotations.NFMarkers.Count != NFMarkers.Count)
             {
                 return false;
