@@ -285,14 +285,13 @@ namespace Nordenix.CoreUtils.NFFile
                 return false;
             }
 
-            // When both sides have no patient information the comparison stops here and reports
-            // equal, so recording information and markers are not compared at all.
+            // When both sides have no patient information there is nothing to compare here, and the
+            // comparison goes on with recording information and markers.
             if (_patientInformation == null && summary.PatientInfo == null)
             {
-                return true;
+                // nothing to compare for patient information
             }
-
-            if (!_patientInformation.IsSame(summary._patientInformation))
+            else if (!_patientInformation.IsSame(summary._patientInformation))
             {
                 items.Add("Patient information");
             }
@@ -308,14 +307,12 @@ namespace Nordenix.CoreUtils.NFFile
                 return false;
             }
 
-            // As with patient information, both missing ends the comparison as equal and skips the
-            // marker check.
+            // As with patient information, both missing leaves nothing to compare here.
             if (_recordingInformation == null && summary._recordingInformation == null)
             {
-                return true;
+                // nothing to compare for recording information
             }
-
-            if (!_recordingInformation.IsSame(summary._recordingInformation))
+            else if (!_recordingInformation.IsSame(summary._recordingInformation))
             {
                 items.Add("Recording information");
             }
@@ -333,7 +330,7 @@ namespace Nordenix.CoreUtils.NFFile
 
             if (MarkerLabels == null && summary.MarkerLabels == null)
             {
-                return true;
+                return !items.Any();
             }
 
             if (!MarkerLabels.IsSame(summary.MarkerLabels))
