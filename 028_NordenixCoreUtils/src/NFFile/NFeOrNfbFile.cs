@@ -24,7 +24,7 @@ namespace Nordenix.CoreUtils.NFFile
             header += "Patient Name \t" + MetaData.PatientName + "\r\n";
             header += string.Format("ID \t{0}\r\n", MetaData.PatientId);
             header += "Sex \t" + MetaData.Sex + "\r\n";
-            header += string.Format("DOB \t{0}\r\n", MetaData.DOB);
+            header += string.Format(CultureInfo.InvariantCulture, "DOB \t{0}\r\n", MetaData.DOB);
             header += "Handedness \t" + MetaData.Handedness + "\r\n";
             header += "Ethnicity \t" + MetaData.Ethnicity + "\r\n";
             header += "Diagnosis \t" + MetaData.Diagnosis + "\r\n";
@@ -45,7 +45,7 @@ namespace Nordenix.CoreUtils.NFFile
             // locale.
             var ciUs = CultureInfo.CreateSpecificCulture("en-US");
             header += "Date \t" + MetaData.RecordingDateTime.ToString("D", ciUs) + "\r\n";
-            header += "Time \t" + MetaData.RecordingDateTime.ToString("T", ciUs) + "\r\n";
+            header += "Time \t" + MetaData.RecordingDateTime.ToString("h:mm:ss tt", ciUs) + "\r\n";
             // Whole minutes at the fixed 256 Hz rate, truncated: 100000 samples give 390 s,
             // written as 6.
             int nrOfMins = (Data[0].Length / 256) / 60;
@@ -203,9 +203,9 @@ namespace Nordenix.CoreUtils.NFFile
                     metaData.NotchFilterFH = ReadNextStringField();
                     string dateStr = ReadNextStringField();
                     string timeStr = ReadNextStringField();
-                    // Parsed with the current culture; if it fails, RecordingDateTime keeps its
-                    // default value.
-                    if (DateTime.TryParse(dateStr + ", " + timeStr, out var dateTime))
+                    // Parsed with the en-US culture used when writing; if it fails, RecordingDateTime
+                    // keeps its default value.
+                    if (DateTime.TryParse(dateStr + ", " + timeStr, CultureInfo.CreateSpecificCulture("en-US"), DateTimeStyles.None, out var dateTime))
                     {
                         metaData.RecordingDateTime = dateTime;
                     }
@@ -222,7 +222,7 @@ namespace Nordenix.CoreUtils.NFFile
 
             var rawData = new byte[4];
 
-            var rawFile = File.Open(filePath, FileMode.Open);
+            var rawFile = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             using (BinaryReader reader = new BinaryReader(rawFile))
             {
                 // Whole 76-byte frames only; trailing bytes of a partial frame are ignored.
