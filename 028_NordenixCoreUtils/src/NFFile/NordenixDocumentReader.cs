@@ -781,8 +781,7 @@ namespace Nordenix.CoreUtils.NFFile
             doc.RecordingData.LoadAllData();
             doc.FeedbackStats.LoadAllData();
 
-            SaveNFXDocument(doc, filePathToSave);
-            return true;
+            return SaveNFXDocument(doc, filePathToSave).CanSave;
         }
 
         private struct mergedLabels
