@@ -206,6 +206,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 if (ret.IsNullOrEmpty())
                 {
                     BaselineRanges = CalculatorSettings.NFBProtocol.ExtractBaselineRanges(stats);
+                    _usedRanges = BaselineRanges.Adjust(feedbackSessionSettings.AbsoluteRangeStdFactor);
                 }
             }
 
@@ -395,6 +396,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
                     ProtocolStatistics feedbackStats = null;
                     double[,] filteredReferencedData;
                     double[,] cleanData = null;
+                    try
+                    {
 
                     if (State == NFBState.FeedbackRecording)
                     {
@@ -435,8 +438,12 @@ namespace Nordenix.CoreUtils.Neurofeedback
                         _xdfWriter?.WriteDoubleChunk(1, d.Data, times);
                     }
 
-                    // The mutex is released before NFBUpdate, so handlers run without holding it.
-                    MutexSafeCall.ReleaseMutex();
+                    }
+                    finally
+                    {
+                        // The mutex is released before NFBUpdate, so handlers run without holding it.
+                        MutexSafeCall.ReleaseMutex();
+                    }
 
                     NFBUpdate?.Invoke(this, new NFBUpdateArgs() { Time = (double)d.SampleIndex / CalculatorSettings.SamplingRate, 
                         Feedbacks = feedbackStats, FilteredReferencedData = filteredReferencedData,CleanData = cleanData});
@@ -583,6 +590,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
         private void _startFeedback(FeedbackSessionSettings feedbackSessionSettings)
         {
             _feedbackSessionSettings = feedbackSessionSettings;
+            _checkFeedbackSessionSettings();
             _usedRanges = BaselineRanges.Adjust(_feedbackSessionSettings.AbsoluteRangeStdFactor);
             _fvHistoryLength = (int)Math.Ceiling(_feedbackSessionSettings.MarginUpdateInterval * 1000 / RealUpdateInterval);
 
@@ -629,11 +637,19 @@ namespace Nordenix.CoreUtils.Neurofeedback
             CalculatorSettings.UpDateFromNFBSettings(settings);
             if (CalculatorSettings.UseExistingBaseline)
             {
-                var recording = RecordingChunk.FromXDFFile(BaselineXDFPath, out var _);
-                if (recording.Duration < CalculatorSettings.BaselineRecordingLengthSec - 1)
+                try
+                {
+                    var recording = RecordingChunk.FromXDFFile(BaselineXDFPath, out var _);
+                    if (recording.Duration < CalculatorSettings.BaselineRecordingLengthSec - 1)
+                    {
+                        MutexSafeCall.ReleaseMutex();
+                        return false;
+                    }
+                }
+                catch
                 {
                     MutexSafeCall.ReleaseMutex();
-                    return false;
+                    throw;
                 }
             }
 
@@ -868,6 +884,12 @@ namespace Nordenix.CoreUtils.Neurofeedback
                     // Data that arrives before WakeUp finishes is dropped.
                     if (!_wakeUpTask.IsCompleted)
                         break;
+
+                    if (_wakeUpTask.IsFaulted || _wakeUpTask.IsCanceled)
+                    {
+                        MutexSafeCall.ReleaseMutex();
+                        throw new Exception("WakeUp task did not complete.", _wakeUpTask.Exception);
+                    }
 
                     ReferencedFilteredLabels = _wakeUpTask.Result;
 
