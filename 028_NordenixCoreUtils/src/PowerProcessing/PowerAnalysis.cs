@@ -159,7 +159,7 @@ namespace Nordenix.CoreUtils.PowerProcessing
             // stored spectra.
             if (options.UseTimeDomainMethodForPowerCalculation ^ options.UseTimeDomainMethodForSpectrum)
             {
-                _nfSingleHzSpectralVariableCalculator.SetSpectrumInfo(options.SamplingRate, options.SamplingRate * options.SamplingRate);
+                _nfSingleHzSpectralVariableCalculator.SetSpectrumInfo(options.SamplingRate, options.SamplingRate * options.EpochLength);
                 var singleHzCalculationOptions = new PowerBasedSpectralVariableCalculationOptions
                 {
                     UseTimeDomainDataForPowerCalculation = options.UseTimeDomainMethodForPowerCalculation,
