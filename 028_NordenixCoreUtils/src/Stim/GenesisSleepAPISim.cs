@@ -11,7 +11,7 @@ namespace Nordenix.CoreUtils.Stim
     public class GenesisSleepAPISim : NObject,IGenesisSleepAPI
     {
         private Task _stimTask;
-        private readonly CancellationTokenSource _disconnectTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource _disconnectTokenSource = new CancellationTokenSource();
         private bool _isRunning = false;
         private double _dcLevelMilliAmps = 0;
 
@@ -19,6 +19,7 @@ namespace Nordenix.CoreUtils.Stim
         {
             await Task.Delay(200);
 
+            _disconnectTokenSource = new CancellationTokenSource();
             _stimTask = Task.Factory.StartNew(() =>
             {
                 double echoPhase = 0.0;
