@@ -11,7 +11,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit {
         private AgeInterpolatedZScores(int size) : base(size) { }
         public static AgeInterpolatedZScores FromFile(string filePath)
         {
-            using (var reader = new BinaryReader(File.Open(filePath, FileMode.Open)))
+            using (var reader = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 int header = reader.ReadInt32();
                 if (header != 0x180B)
