@@ -8,6 +8,8 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
     {
         private static readonly List<MontageStats> FemaleECStats;
         private static readonly List<MontageStats> FemaleEOStats;
+        private static readonly List<MontageStats> MaleECStats;
+        private static readonly List<MontageStats> MaleEOStats;
 
         protected override List<MontageStats> GetConditionStats(ZScoreCondition condition, bool isFemale)
         {
@@ -21,7 +23,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
                 return FemaleEOStats;
             }
 
-            return base.GetConditionStats(condition, false);
+            return condition == ZScoreCondition.EyesClosed ? MaleECStats : MaleEOStats;
         }
 
         static NFBlobAgeGenderBasedZScores()
@@ -39,7 +41,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
                             {
                                 if (genderIndex == 0)
                                 {
-                                    ECStats = stats;
+                                    MaleECStats = stats;
                                 }
                                 else
                                 {
@@ -48,7 +50,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
                             }
                             else if (genderIndex == 0)
                             {
-                                EOStats = stats;
+                                MaleEOStats = stats;
                             }
                             else
                             {
