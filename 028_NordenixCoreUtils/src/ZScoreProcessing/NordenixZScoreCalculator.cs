@@ -437,7 +437,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
         {
             BlobAgeBasedZScores = new NFBlobAgeBasedZScores();
 
-            using (var reader = new BinaryReader(File.Open("Data/stims.bin", FileMode.Open)))
+            using (var reader = new BinaryReader(File.Open("Data/stims.bin", FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 // The header value guards against reading a file in another layout.
                 if (reader.ReadInt32() != 9756)
