@@ -405,7 +405,7 @@ public partial class App : Prism.Unity.PrismApplication
     /// application may be in an unstable state after an unhandled exception.</remarks>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private async void CurrentDomain_UnhandledExceptionAsync(
+    private void CurrentDomain_UnhandledExceptionAsync(
         object sender,
         UnhandledExceptionEventArgs e)
     {
@@ -420,7 +420,7 @@ public partial class App : Prism.Unity.PrismApplication
             if (notification != null)
             {
                 // Show special message to user
-                Application.Current.Dispatcher.InvokeAsync(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     var msgBox = Container.Resolve<IMessageBoxService>();
                     msgBox.ShowError(notification.UserMsg, notification.Caption);
@@ -429,16 +429,16 @@ public partial class App : Prism.Unity.PrismApplication
                 return;
             }
 
-            await NordenixLogHelper.LogForDiagnosticsAsync(
+            Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync(
                 e.ExceptionObject as Exception,
-                "CurrentDomain_UnhandledException");
+                "CurrentDomain_UnhandledException")).GetAwaiter().GetResult();
         }
         catch (Exception ex)
         {
-            // If the logger itself throws here, the exception escapes this async void handler.
-            await NordenixLogHelper.LogForDiagnosticsAsync(
+            // If the logger itself throws here, the exception escapes this handler.
+            Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync(
                 ex,
-                "CurrentDomain_UnhandledException");
+                "CurrentDomain_UnhandledException")).GetAwaiter().GetResult();
         }
     }
 
