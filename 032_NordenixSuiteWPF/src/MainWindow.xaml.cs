@@ -346,11 +346,16 @@ namespace Nordenix.Suite.WPF
             {
                 // Velopack reports progress through the progressBar.SetProgress callback as the
                 // download proceeds.
-                await updateManager.DownloadUpdatesAsync(
-                    newVersion,
-                    progress: progressBar.SetProgress);
-
-                progressBar.StopProgress();
+                try
+                {
+                    await updateManager.DownloadUpdatesAsync(
+                        newVersion,
+                        progress: progressBar.SetProgress);
+                }
+                finally
+                {
+                    progressBar.StopProgress();
+                }
 
                 // Apply updates and restart the application
                 updateManager.ApplyUpdatesAndRestart(newVersion);
