@@ -61,13 +61,14 @@ public class WorkspaceViewManager : NFViewManagerBase
             {
                 patient.Id = 0;
                 await patientService.AddAsync(patient);
+                patientDto.Id = patient.Id;
             } else
             {
                 var existingPatient = await patientService.GetAsync(x =>
                     x.FirstName == patient.FirstName && 
                     x.LastName == patient.LastName && 
                     x.BirthDate == patient.BirthDate);
-                patientDto = PatientMapping.MaptoDTO(existingPatient) as ImportPatientDto;
+                patientDto.Id = existingPatient.Id;
 
             }
         }
@@ -77,11 +78,11 @@ public class WorkspaceViewManager : NFViewManagerBase
         }
     }
 
-    public int MovePatientRecordings(string oldWorkspacePath, ImportPatientDto patientDto)
+    public int MovePatientRecordings(string oldWorkspacePath, int oldPatientId, ImportPatientDto patientDto)
     {
         var patient = PatientMapping.MaptoPatient(patientDto);
         int numberOfFilesMoved = 0;
-        var oldPath = Services.SettingsService.PatientRecordingFolderFullName(patient.Id, oldWorkspacePath);
+        var oldPath = Services.SettingsService.PatientRecordingFolderFullName(oldPatientId, oldWorkspacePath);
         if (!Directory.Exists(oldPath))
         {
             return numberOfFilesMoved;
