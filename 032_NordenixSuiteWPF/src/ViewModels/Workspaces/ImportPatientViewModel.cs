@@ -1,5 +1,6 @@
 #region
 
+using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -211,14 +212,16 @@ namespace Nordenix.Suite.WPF.ViewModels.Workspaces
 
             ToggleBusy();
 
+            try
+            {
             // Recordings are moved from the folder that holds the chosen database file, not from
             // the file path itself.
             var databaseDirectoryPath = new FileInfo(SelectedDatabasePath).Directory.FullName;
 
             foreach (var patient in Patients.Where(x => x.IsSelected))
             {
-                // Patients are imported one at a time, awaiting each, so a failure stops the loop
-                // with the busy flag still set.
+                // Patients are imported one at a time, awaiting each, so a failure stops the loop.
+                var oldPatientId = patient.Id;
                 await ViewManager.ImportPatient(patient);
 
                 // Set before moving recordings so the row counts as imported even when no data is
@@ -228,13 +231,20 @@ namespace Nordenix.Suite.WPF.ViewModels.Workspaces
                 var countMoved = 0;
 
                 if (patient.IsSelectedMoveData)
-                    countMoved = ViewManager.MovePatientRecordings(databaseDirectoryPath, patient);
+                    countMoved = ViewManager.MovePatientRecordings(databaseDirectoryPath, oldPatientId, patient);
 
                 // Patients without move data still get a note, reading " 0 records moved".
                 patient.Description = $" {countMoved} records moved";
             }
-
-            ToggleBusy();
+            }
+            catch (Exception ex)
+            {
+                MessageBoxService.ShowWarning(ex.Message);
+            }
+            finally
+            {
+                ToggleBusy();
+            }
 
             // Other components are told to refresh after all imports have finished, not once per
             // patient.
@@ -306,7 +316,8 @@ namespace Nordenix.Suite.WPF.ViewModels.Workspaces
                 // would otherwise carry over.
                 Patients.Clear();
 
-                await GetPatients();
+                if (SelectedDatabasePath != null)
+                    await GetPatients();
             }
 
             base.OnPatientInterComponentEvent(eventArgs);
