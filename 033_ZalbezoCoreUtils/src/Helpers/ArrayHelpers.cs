@@ -1090,7 +1090,7 @@ namespace Zalbezo.CoreUtils.Helpers
         public static void SetZeroArea(double[,] arr, int ci, int cj, int zsize)
         {
             for (int i = ci - zsize; i <= ci + zsize; i++)
-                for (int j = cj - zsize; j < cj + zsize; j++)
+                for (int j = cj - zsize; j <= cj + zsize; j++)
                     arr[i, j] = 0;
         }
 
@@ -1337,8 +1337,8 @@ namespace Zalbezo.CoreUtils.Helpers
             // The grid side is the integer square root of the salt length. Points are placed every
             // nRow/len rows and nCol/len columns. With a 10x10 target and 4 salt values, len is 2
             // and the step is 5, so values land at [0,0], [0,5], [5,0] and [5,5]. If the
-            // dimensions are not multiples of len, more grid points are visited than there are
-            // salt values.
+            // dimensions are not multiples of len, only the first len grid points along each
+            // axis are filled.
             int len = (int)Math.Sqrt(salt.Length);
             int nRow = arr.GetLength(0);
             int nCol = arr.GetLength(1);
@@ -1347,8 +1347,8 @@ namespace Zalbezo.CoreUtils.Helpers
             int sin = arr.GetLength(1) / len;
 
             int k = 0;
-            for (int i = 0; i < nRow; i += sprev)
-                for (int j = 0; j < nCol; j += sin)
+            for (int i = 0; i < len * sprev; i += sprev)
+                for (int j = 0; j < len * sin; j += sin)
                     arr[i, j] = salt[k++];
         }
 
@@ -1439,7 +1439,7 @@ namespace Zalbezo.CoreUtils.Helpers
                 throw new ArgumentOutOfRangeException("Array has less than " + (iRow + 1) + " rows");
 
             double mean = iCols.Sum(el => arr[iRow, el]);
-            return (mean / nCol);
+            return (mean / iCols.Length);
         }
 
         /// <summary>
@@ -2424,8 +2424,8 @@ namespace Zalbezo.CoreUtils.Helpers
 
         /// <summary>
         /// The output is "length;" followed by the values separated by spaces. "N5" inserts group
-        /// separators, for example 1234.5 becomes "1,234.50000". This affects whether the text can
-        /// be parsed back.
+        /// separators, for example 1234.5 becomes "1,234.50000". Deserialize accepts these
+        /// separators.
         /// </summary>
         public static string Serialize(double[] arr)
         {
@@ -2862,9 +2862,8 @@ namespace Zalbezo.CoreUtils.Helpers
             string[] split = arrayStr.Split(';');
             int[] g_dims = split[0].Split(' ').Select(int.Parse).ToArray();
             // The values are parsed with the invariant culture. Thousands separators, as produced
-            // by the "N5" format in Serialize(double[]), are not allowed by double.Parse with its
-            // default number style.
-            double[] values = split[1].Split(' ').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            // by the "N5" format in Serialize(double[]), are allowed by the number style used here.
+            double[] values = split[1].Split(' ').Select(v => double.Parse(v, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture)).ToArray();
             Array result = null;
 
             switch (g_dims.Length)
