@@ -303,8 +303,8 @@ namespace Zalbezo.CoreUtils.Helpers
         private static List<CEDChannel> GetAllPossibleEEGChannels(out List<string> labels)
         {
             // Relative path, so it resolves against the current working directory. The line count
-            // is checked only to be greater than one, and every line, including the first, is
-            // parsed with an integer id in its first tab field.
+            // is checked only to be greater than one, and every line is parsed with an integer id
+            // in its first tab field, except a first line that is a column header.
             string[] cedFile = File.ReadAllLines("standard_1005.ced");
             if (cedFile.Length <= 1)
             {
@@ -317,6 +317,11 @@ namespace Zalbezo.CoreUtils.Helpers
             for (var i = 0; i < len; i++)
             {
                 string[] channelFields = cedFile[i].Split('\t');
+                if (i == 0 && !int.TryParse(channelFields[0], out _))
+                {
+                    continue;
+                }
+
                 var id = int.Parse(channelFields[0]);
                 string label = channelFields[1].Replace(" ", string.Empty).ToLower(global::System.Globalization.CultureInfo.InvariantCulture);
 
