@@ -7,9 +7,9 @@ namespace Zalbezo.CoreUtils.Helpers
     {
         public static int GetAge(this DateTime time, DateTime dob)
         {
-            // Uses a 365-day year and truncates, so leap days can make the result one year high
-            // close to a birthday.
-            int age = (int) ((time - dob).TotalDays / 365);
+            // Counts the whole calendar years elapsed since the date of birth.
+            int age = time.Year - dob.Year;
+            if (dob > time.AddYears(-age)) age--;
             return age;
         }
     }
