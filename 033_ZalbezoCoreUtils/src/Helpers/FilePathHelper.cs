@@ -262,12 +262,14 @@ namespace Zalbezo.CoreUtils.Helpers
             if (!File.Exists(path))
                 return path;
 
+            string escaped = path.Replace("{", "{{").Replace("}", "}}");
+
             // If path has extension then insert the number pattern just before the extension and return next filename
             if (Path.HasExtension(path))
-                return _getNextFilename(path.Insert(path.LastIndexOf(Path.GetExtension(path)), numberPattern));
+                return _getNextFilename(escaped.Insert(escaped.LastIndexOf(Path.GetExtension(escaped)), numberPattern));
 
             // Otherwise just append the pattern to the path and return next filename
-            return _getNextFilename(path + numberPattern);
+            return _getNextFilename(escaped + numberPattern);
         }
 
         /// <summary>
