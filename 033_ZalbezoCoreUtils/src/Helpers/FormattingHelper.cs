@@ -59,6 +59,7 @@ namespace Zalbezo.CoreUtils.Helpers
                 vali == 0)
             {
                 numberOfCahrInVal = 2;
+                vals = "-0";
             }
             else
             {
