@@ -55,6 +55,8 @@ namespace Zalbezo.CoreUtils.Helpers
                 {
                     sublist.Add(list[i + size * counter]);
                 }
+                if (counter == n - 1) // the last sublist also takes the remaining items
+                    sublist.AddRange(list.Skip(size * n));
                 output[counter] = sublist; //adding the list from the list
             }
 
