@@ -38,7 +38,7 @@ namespace Zalbezo.CoreUtils.Helpers
         public static void SerializeAsXmlString<T>(T obj, Stream stream)
         {
             var xml = ToXmlString(obj);
-            var buffer = Encoding.ASCII.GetBytes(xml);
+            var buffer = Encoding.UTF8.GetBytes(xml);
             using var writer = new BinaryWriter(stream);
             writer.Write(buffer.Length);
             writer.Write(buffer);
@@ -49,7 +49,7 @@ namespace Zalbezo.CoreUtils.Helpers
             using var reader = new BinaryReader(stream);
             int length = reader.ReadInt32();
             var buffer = reader.ReadBytes(length);
-            return FromXmlString<T>(Encoding.ASCII.GetString(buffer)); 
+            return FromXmlString<T>(Encoding.UTF8.GetString(buffer)); 
         }
         
         /// <summary>
