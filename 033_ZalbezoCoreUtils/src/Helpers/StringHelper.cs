@@ -263,7 +263,7 @@ namespace Zalbezo.CoreUtils.Helpers
         public static int Flatten(this string str, byte[] buffer, int startingIndex)
         {
             var nStringLength = str.Length;
-            if (buffer.Length <= startingIndex + sizeof(int) + str.Length)
+            if (buffer.Length < startingIndex + sizeof(int) + str.Length)
                 throw new DataException("string won't fit this buffer.");
 
 
@@ -282,7 +282,7 @@ namespace Zalbezo.CoreUtils.Helpers
         {
             // read length.
             var nStringLength = BitConverter.ToInt32(buffer, startingIndex);
-            if (buffer.Length <= startingIndex + sizeof(int) + nStringLength)
+            if (buffer.Length < startingIndex + sizeof(int) + nStringLength)
                 throw new DataException("string won't fit this buffer or invalid string length.");
 
             var stringBytes = new byte[nStringLength];
