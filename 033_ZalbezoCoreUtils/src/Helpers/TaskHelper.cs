@@ -21,7 +21,7 @@ namespace Zalbezo.CoreUtils.Helpers
                     }
                 catch (AggregateException)
                     {
-                        if (!task.IsCanceled && !task.IsFaulted) // if exception is about cancellation - it's okay
+                        if (!task.IsCanceled) // if exception is about cancellation - it's okay
                             throw; // we need to analyze exceptions if any.
                     }
                 task.Dispose(); // stopped successfully: we are no longer need task/thread/token 
