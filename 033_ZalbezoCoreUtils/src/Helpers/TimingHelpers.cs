@@ -35,7 +35,8 @@ namespace Zalbezo.CoreUtils.Helpers
             {
                 if (realFps < desiredFps)
                 {
-                    skipFrames--;
+                    if (skipFrames > 1)
+                        skipFrames--;
                     realFps = deviceFps / skipFrames;
                     break;
                 }
@@ -59,7 +60,8 @@ namespace Zalbezo.CoreUtils.Helpers
             {
                 if (realUpdatePeriod > desiredUpdatePeriod)
                 {
-                    samplesPerUpdate--;
+                    if (samplesPerUpdate > 1)
+                        samplesPerUpdate--;
 
                     realUpdatePeriod = samplesPerUpdate * samplePeriod;
                     break;
