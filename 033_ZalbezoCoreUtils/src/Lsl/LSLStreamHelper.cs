@@ -48,7 +48,9 @@ namespace Zalbezo.CoreUtils.Lsl
             {
                 // Labels are matched to Channels1020 names ignoring case; channels with other
                 // labels are dropped and their rows stay zero.
-                if (Enum.TryParse(eegstream.StreamInfo.Description.Channels[i].Label, true, out Channels1020 index))
+                if (Enum.TryParse(eegstream.StreamInfo.Description.Channels[i].Label, true, out Channels1020 index)
+                    && !int.TryParse(eegstream.StreamInfo.Description.Channels[i].Label, out _)
+                    && Enum.IsDefined(typeof(Channels1020), index))
                 {
                     for (int sampleInd = 0; sampleInd < nofsamples; sampleInd++)
                     {
