@@ -1,5 +1,6 @@
 using System;
 using Zalbezo.CoreUtils.Helpers;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -43,9 +44,9 @@ namespace Zalbezo.CoreUtils.Lsl
                     ElectrodeLocation channelLocation = null;
                     if (!chLoc.empty())
                     {
-                        double.TryParse(chLoc.child("X").child_value(), out double x);
-                        double.TryParse(chLoc.child("Y").child_value(), out double y);
-                        double.TryParse(chLoc.child("Z").child_value(), out double z);
+                        double.TryParse(chLoc.child("X").child_value(), NumberStyles.Float, CultureInfo.InvariantCulture, out double x);
+                        double.TryParse(chLoc.child("Y").child_value(), NumberStyles.Float, CultureInfo.InvariantCulture, out double y);
+                        double.TryParse(chLoc.child("Z").child_value(), NumberStyles.Float, CultureInfo.InvariantCulture, out double z);
 
                         channelLocation = new ElectrodeLocation { X = x, Y = y, Z = z };
                     }
