@@ -100,7 +100,7 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib.Annotation
         {
             // Math.Round rounds halves to even, e.g. Onset 75 with epochLength 30 gives start 2,
             // and Duration 45 gives a count of 2.
-            var numberOfEpochs = (int) System.Math.Round(Duration/epochLength);
+            var numberOfEpochs = System.Math.Max(1, (int) System.Math.Round(Duration/epochLength));
             return ArrayHelpers
                 .RangeInt((int) System.Math.Round(Onset/epochLength), numberOfEpochs)
                 .ToList();
