@@ -39,7 +39,7 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib
        
             var dUsCulture = new System.Globalization.CultureInfo("en-US");            
             DateTime dateTime;
-            if (DateTime.TryParseExact(splitPatientInfo[2], "dd-MMMM-yyyy", dUsCulture, System.Globalization.DateTimeStyles.None, out dateTime))
+            if (DateTime.TryParseExact(splitPatientInfo[2], new[] { "dd-MMM-yyyy", "dd-MMMM-yyyy" }, dUsCulture, System.Globalization.DateTimeStyles.None, out dateTime))
             {
                 retEdfPatientInfo.DOB = dateTime;
             }
