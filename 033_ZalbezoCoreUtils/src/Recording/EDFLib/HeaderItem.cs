@@ -31,9 +31,9 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib
         public override string ToAscii()
         {
             var asciiValue = "";
-            // A null Value gives AsciiLength spaces; PadRight never shortens, so a longer Value is
-            // written at its full length.
-            asciiValue = Value == null ? asciiValue.PadRight(AsciiLength, ' ') : Value.PadRight(AsciiLength, ' ');
+            // A null Value gives AsciiLength spaces; a longer Value is cut to AsciiLength
+            // characters.
+            asciiValue = Value == null ? asciiValue.PadRight(AsciiLength, ' ') : (Value.Length > AsciiLength ? Value.Substring(0, AsciiLength) : Value.PadRight(AsciiLength, ' '));
             return asciiValue;
         }
     }
@@ -77,9 +77,8 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib
 
         public override string ToAscii()
         {
-            // Each element is cut to AsciiLength but not padded, so shorter entries give fewer
-            // characters; a null Value throws.
-            return Value.Aggregate("", (current, strVal) => current + (strVal.Length > AsciiLength ? strVal.Substring(0, AsciiLength) : strVal));
+            // Each element is cut or padded to AsciiLength characters; a null Value throws.
+            return Value.Aggregate("", (current, strVal) => current + (strVal.Length > AsciiLength ? strVal.Substring(0, AsciiLength) : strVal.PadRight(AsciiLength, ' ')));
         }
     }
     public class VariableLengthInt : HeaderItem
@@ -97,7 +96,7 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib
             {
                 var temp = intValue.ToString();
                 if (temp.Length > AsciiLength) { temp = temp.Substring(0, AsciiLength); }
-                result += temp;
+                result += temp.PadRight(AsciiLength, ' ');
             }
             return result;
         }
@@ -118,7 +117,7 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib
                 // Invariant culture, as in FixedLengthDouble, so the separator stays '.'.
                 var temp = doubleValue.ToString(CultureInfo.InvariantCulture);
                 if (temp.Length > AsciiLength) { temp = temp.Substring(0, AsciiLength); }
-                result += temp;
+                result += temp.PadRight(AsciiLength, ' ');
             }
             return result;
         }
