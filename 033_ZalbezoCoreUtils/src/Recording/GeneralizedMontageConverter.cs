@@ -3,6 +3,7 @@ using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Interfaces;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -82,9 +83,9 @@ namespace Zalbezo.CoreUtils.Recording
                     double[] row = new double[columnCount];
                     for (int i = 0; i < columnCount; i++)
                     {
-                        // double.Parse uses the current culture, so a decimal point may be read
-                        // differently on other locales.
-                        row[i] = double.Parse(cols[i + 1]);
+                        // Weights are parsed with the invariant culture, so a decimal point is
+                        // read the same way on every locale.
+                        row[i] = double.Parse(cols[i + 1], CultureInfo.InvariantCulture);
                     }
                     convMatrix.Add(row);
                 }
