@@ -297,6 +297,7 @@ namespace Zalbezo.CoreUtils.Recording
                 chunks[i] = this._recordingChunk;
             }
             this._recordingChunk = RecordingChunk.Merge(chunks);
+            CurrentBin = -1;
         }
         public void Move(int binNo)
         {
