@@ -27,6 +27,12 @@ namespace Zalbezo.CoreUtils.Recording
         public void ScaleData(double[] scaleFactors)
         {
             _data.ScalarMultiplyInPlace(scaleFactors);
+            // While deserializing there is no chunk yet; it is built afterwards from the scaled data.
+            if (_theChunk != null)
+            {
+                _createTheChunk();
+                if (CurrentBin >= 0) Move(CurrentBin, true);
+            }
         }
 
         /// <summary>
@@ -149,7 +155,7 @@ namespace Zalbezo.CoreUtils.Recording
             // dropped. For example, 1000 samples at 256 Hz gives 3.
             return new LargeDataFileMetaData()
             {
-                RecordingStartDateTime = DateTime.Now,
+                RecordingStartDateTime = _channelDefinition.StartDateTime,
                 ChannelInfos = channelListToReturn,
                 TotalTimeLength = (int)Math.Ceiling(_data[0].Length / (_channelDefinition.SamplingRate))
             };
