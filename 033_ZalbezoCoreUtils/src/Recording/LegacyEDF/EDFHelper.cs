@@ -14,9 +14,9 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
     {
         public static void SetEDFDateTime(ref EDFFile oFileInfo)
         {
-            oFileInfo.StartDate = DateTime.Now.Day + "." + DateTime.Now.Month +
+            oFileInfo.StartDate = DateTime.Now.Day.ToString("00") + "." + DateTime.Now.Month.ToString("00") +
                                   "." + DateTime.Now.Year.ToString().Substring(2);
-            oFileInfo.StartTime = DateTime.Now.Hour + "." + DateTime.Now.Minute + "." + DateTime.Now.Second;
+            oFileInfo.StartTime = DateTime.Now.Hour.ToString("00") + "." + DateTime.Now.Minute.ToString("00") + "." + DateTime.Now.Second.ToString("00");
         }
 
         public static EDFFile RetrieveEDFFileInfo(string filename, string format)
@@ -324,9 +324,9 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                         ns.Transducer = v[1];
                         ns.PhysicalDimension = v[2];
                         if (v[3] != string.Empty)
-                            ns.PhysicalMaximum = Convert.ToInt16(v[3]);
+                            ns.PhysicalMaximum = Convert.ToDouble(v[3]);
                         if (v[4] != string.Empty)
-                            ns.PhysicalMinimum = Convert.ToInt16(v[4]);
+                            ns.PhysicalMinimum = Convert.ToDouble(v[4]);
                         if (v[5] != string.Empty)
                             ns.DigitalMaximum = Convert.ToInt16(v[5]);
                         if (v[6] != string.Empty)
@@ -356,7 +356,8 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
 
                     foreach (var item in fileInfo.Channels)
                     {
-                        double conversionFactor = item.DigitalMinimum / item.PhysicalMinimum;
+                        double conversionFactor = (item.PhysicalMaximum - item.PhysicalMinimum) /
+                                                  (item.DigitalMaximum - item.DigitalMinimum);
 
                         if (item.Data == null)
                         {
@@ -373,7 +374,7 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
 
                             var sa = tempString.Split('\t');
                             if (sa[1] != string.Empty)
-                                item.Data[i] = Math.Round(Convert.ToInt16(sa[1]) / conversionFactor, 1);
+                                item.Data[i] = Math.Round((Convert.ToInt16(sa[1]) - item.DigitalMinimum) * conversionFactor + item.PhysicalMinimum, 1);
                         }
                     }
                 }
@@ -501,9 +502,10 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
 
             var epochLength = (int)oFileInfo.Duration;
 
+            Channel annotationChannel = null;
             if (tALList != null)
             {
-                oFileInfo.Channels.Add(new Channel
+                annotationChannel = new Channel
                 {
                     Name = "EDF Annotations",
                     Transducer = string.Empty,
@@ -516,7 +518,8 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                     Reserved = string.Empty,
                     // number of samples in each record
                     Samples = EDFTALListHelper.GetMaxAnnotationSample(tALList),
-                });
+                };
+                oFileInfo.Channels.Add(annotationChannel);
                 oFileInfo.NumberOfSignals++;
             }
 
@@ -532,7 +535,7 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                 bw.Write(oFileInfo.StartDate.PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.StartTime.PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.HeaderBytes.ToString().PadRight(8).ToCharArray());
-                bw.Write(("EDF+C " + oFileInfo.Reserved).PadRight(44).ToCharArray());
+                bw.Write((oFileInfo.Reserved != null && oFileInfo.Reserved.StartsWith("EDF+") ? oFileInfo.Reserved : "EDF+C " + oFileInfo.Reserved).PadRight(44).ToCharArray());
                 bw.Write(oFileInfo.RecordCount.ToString().PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.Duration.ToString(CultureInfo.InvariantCulture).PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.NumberOfSignals.ToString().PadRight(4).ToCharArray());
@@ -656,6 +659,11 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
             }
             finally
             {
+                if (annotationChannel != null)
+                {
+                    oFileInfo.Channels.Remove(annotationChannel);
+                    oFileInfo.NumberOfSignals--;
+                }
                 bw?.Dispose();
             }
         }
