@@ -94,6 +94,7 @@ namespace Zalbezo.CoreUtils.Recording.MultiFile
             {
                 return null;
             }
+            channelsToImport = channelsToImport ?? Enumerable.Range(0, file.MetaData.ChannelInfos.Count).ToList();
             var data = new double[file.MetaData.ChannelInfos.Count][];
             foreach (var index in channelsToImport)
             {
@@ -207,7 +208,7 @@ namespace Zalbezo.CoreUtils.Recording.MultiFile
                 }
                 else
                 {
-                    _startingTimeSpanInSeconds = time + timeDifference - startingSecond;
+                    _startingTimeSpanInSeconds = Math.Min(Math.Min(time + timeDifference - startingSecond, chunkingDefinition.BinSize), offset + (int)duration - startingSecond);
                     var chunkSize = chunkingDefinition.BinSize - _startingTimeSpanInSeconds;
                     var endingTime = offset + (int)duration - (time + timeDifference);
                     if (endingTime < chunkSize)
@@ -263,7 +264,7 @@ namespace Zalbezo.CoreUtils.Recording.MultiFile
                         EpochSize = chunkingDefinition.EpochSize,
                         BinSize = (int)files[i - 1].BinSize
                     };
-                    _endingFile = largeFileFactory.GetLargeFile(files[i].FilePath, multiFileChunkingParameters, channelstToImport);
+                    _endingFile = largeFileFactory.GetLargeFile(files[i - 1].FilePath, multiFileChunkingParameters, channelstToImport);
                     _endingFileIndex = i - 1;
                     return;
                 }
