@@ -71,8 +71,9 @@ public class Normalizer : BufferedProcessorBase
 
             for (var iSample = 0; iSample < numSamples; iSample++)
             {
-                outputData[iChannel, iSample]
-                    = (data[iChannel, iSample] - localMean + localStd) * _range2 / localStd + _base;
+                outputData[iChannel, iSample] = localStd == 0
+                    ? _range2 + _base
+                    : (data[iChannel, iSample] - localMean + localStd) * _range2 / localStd + _base;
             }   
         }
         return outputData;
