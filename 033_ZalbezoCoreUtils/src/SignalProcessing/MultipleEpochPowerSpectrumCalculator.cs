@@ -88,7 +88,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
             }
 
             // Input shorter than one epoch gives a null result, but xAxis is still filled.
-            if (nEpoch <= 0)
+            if (nEpoch <= 0 || inputData[0].Length < epochLength)
             {
                 phases = null;
                 return null;
