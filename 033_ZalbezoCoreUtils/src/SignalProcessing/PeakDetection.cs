@@ -54,7 +54,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing
                 }).ToList();
             }
             else
-                return peaks.OrderByDescending(pair => Math.Abs(pair.Key - (int)orderSelection.Data)).ToList();
+                return peaks.OrderBy(pair => Math.Abs(pair.Key - (int)orderSelection.Data)).ToList();
         }
     }
 }
