@@ -43,7 +43,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
             {
                 System.IO.TextWriter tw = new System.IO.StreamWriter( settingsPath, false );
                 // The first line contains the fields that represent the values of the settings in the file
-                tw.Write("Bin," + SpikeDetectionSettings.GenerateCSVHeader());
+                tw.WriteLine("Bin," + SpikeDetectionSettings.GenerateCSVHeader());
 
                 // The settings file counts as one step out of channel count plus one; with no
                 // channels this divides by one.
@@ -82,10 +82,9 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
                         }
                         // One settings row per non-empty bin per channel, so the settings file
                         // repeats channels across bins. GenerateCSVHeader leads with "Channel",
-                        // and "Bin," is written in front of it, but the row starts with the
-                        // channel name and holds no bin value. The header also has no line break,
-                        // so the first row is appended to the header line.
-                        tw.Write(binSpikes[channelIndex].Settings.SerializeToCSVLine(exportInformation.ChannelNames[channelIndex]));
+                        // and "Bin," is written in front of it, so each row starts with the bin
+                        // number before the channel name.
+                        tw.Write((i + 1) + "," + binSpikes[channelIndex].Settings.SerializeToCSVLine(exportInformation.ChannelNames[channelIndex]));
                     }
                     tw2.Close();
                     // Percent climbs to 100 once the last channel is done; integer division rounds
@@ -155,10 +154,10 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
 			// 3601.00.
 			double time = (exportInformation.BinNumber - 1) * 3600.0 + (SampleIndex / ((double) exportInformation.MaximumSamplingRate));
 			// The fixed format pads to three integer digits and two decimals and follows the
-			// current culture's decimal separator.
-			sb.Append($"{time:000.00},");
-			sb.Append($"{PositiveAmplitude:000.00},");
-			sb.AppendLine($"{NegativeAmplitude:000.00}");
+			// invariant culture's decimal separator.
+			sb.Append(time.ToString("000.00", System.Globalization.CultureInfo.InvariantCulture) + ",");
+			sb.Append(PositiveAmplitude.ToString("000.00", System.Globalization.CultureInfo.InvariantCulture) + ",");
+			sb.AppendLine(NegativeAmplitude.ToString("000.00", System.Globalization.CultureInfo.InvariantCulture));
 
 			return sb.ToString();
 		}
