@@ -32,6 +32,16 @@ namespace Zalbezo.CoreUtils.XDF
         public SamplesChunk()
             : base(ChunkTag.Samples)
         {
+            _channelFormat = FormatOf(typeof(T));
+        }
+
+        private static liblsl.channel_format_t FormatOf(Type t)
+        {
+            if (t == typeof(double)) return liblsl.channel_format_t.cf_double64;
+            if (t == typeof(float)) return liblsl.channel_format_t.cf_float32;
+            if (t == typeof(int)) return liblsl.channel_format_t.cf_int32;
+            if (t == typeof(string)) return liblsl.channel_format_t.cf_string;
+            return liblsl.channel_format_t.cf_undefined;
         }
 
         public SamplesChunk(ulong chunkLength, liblsl.channel_format_t format)
@@ -102,6 +112,7 @@ namespace Zalbezo.CoreUtils.XDF
 
         public SamplesChunk(BinaryReader br, ulong chunkLength, int nChan) : base(ChunkTag.Samples, chunkLength)
         {
+            _channelFormat = liblsl.channel_format_t.cf_double64;
             StreamId = br.ReadInt32();
             ulong numSamples = ReadVariableLength(br);
             CheckLength(br, numSamples, (ulong)(1 + Math.Max(nChan, 0)));
