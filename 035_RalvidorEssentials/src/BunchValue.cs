@@ -213,10 +213,15 @@ namespace Ralvidor.Essentials
                 else
                 {
                     // Publication happens on the value after the last slot, and that value itself
-                    // is dropped rather than tested as a marker.
+                    // is tested as a marker that may start the next packet.
                     Actualize();
                     DataIndex = -1;
                     MarkerSearchCount = 0;
+                    if (IsMarker(d))
+                    {
+                        DataIndex = 0;
+                        SetValue(_attrIndex, d);
+                    }
                 }
             }
             return GetActiveValue(Index);
