@@ -157,7 +157,7 @@ namespace Ralvidor.Essentials
                     if (Math.Abs(cb) < 0.0000001) cb = 0;
                     if (cb != 0)
                     {
-                        p_ = Math.Atan(X * Math.Sin(C) / cb);
+                        p_ = Math.Atan(X * Math.Sin(C) / cb) + d_;
                         p_ = p_ * 180d / Math.PI + 90.0;
                     }
                     else cond3 = true;
