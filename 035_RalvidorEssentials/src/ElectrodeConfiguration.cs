@@ -45,10 +45,10 @@ namespace Ralvidor.Essentials
         ChannelSetAdv_BFB8 = 0x10000000000, // 0x00100 0000 0000 Набор двух каналов BFB.
         ChannelSetAdv_BFB16 = 0x20000000000, // 0x00200 0000 0000 Набор двух каналов BFB.
         /// <summary>
-        /// This spans 0xFF000000000. ChannelSetBioAdv_Pulse at 0x1000000000 lies below it, so it is
+        /// This spans 0xFE000000000. ChannelSetBioAdv_Pulse at 0x1000000000 lies below it, so it is
         /// not included.
         /// </summary>
-        ChannelSetAdv_BFB_Mask = 0xFF000000000, // 0x00FF0 0000 0000 Маска набора каналов ТБС.
+        ChannelSetAdv_BFB_Mask = 0xFE000000000, // 0x00FE0 0000 0000 Маска набора каналов ТБС.
         AlignMode201 = 0x00010000, // 0x00001 0000 Выравнивание электродов по ячейкам 2-0-1
         AlignMode202 = 0x00020000, // 0x00002 0000 Выравнивание электродов по ячейкам 2-0-2
         AlignModeFree = 0x00040000, // 0x00004 0000 Выравнивание электродов не по ячейкам
@@ -65,7 +65,7 @@ namespace Ralvidor.Essentials
         RefModeFree = 0x01000000, // 0x01000 0000 Местоположение электрода заземления (для режимов AA и AAP) не определено
         RefMode_Mask = 0xFF000000,  // 0xFF000 0000 Маска опорного режимов
         /// <summary>
-        /// The value is 0xFF00000FFF0. It leaves out BIO, alignment, reference and Pulse bits.
+        /// The value is 0xFE00000FFF0. It leaves out BIO, alignment, reference and Pulse bits.
         /// </summary>
         ChannelElectrodeConfigMask = ChannelSetEEG_Mask | ChannelSetAdv_BFB_Mask
     }
