@@ -856,11 +856,14 @@ public void ProcessDataChannel(int[] Data, int ChannelIndex, int DataIndex, long
                             if (I >= ChannelCount) I -= ChannelCount;
                             count++;
                         }
-                        double hist = sum / count;
+                        if (count > 0)
+                        {
+                            double hist = sum / count;
 
-                        double[] history = new double[] { hist, 0 };
-                        flt.SetHistoryData(history);
-                        flt.SetState(FilterState.Adapted);
+                            double[] history = new double[] { hist, 0 };
+                            flt.SetHistoryData(history);
+                            flt.SetState(FilterState.Adapted);
+                        }
                     }
                 }
 
