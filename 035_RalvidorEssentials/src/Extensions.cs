@@ -52,7 +52,7 @@ namespace Ralvidor.Essentials
         {
             byte[] v = new byte[Length];
             if (StartIndex < 0) StartIndex = 0;
-            if (StartIndex >= Length) return null;
+            if (Length <= 0) return null;
             bool end = false;
             for (int i = 0; i < Length; i++)
             {
