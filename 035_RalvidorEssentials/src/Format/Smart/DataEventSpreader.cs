@@ -15,8 +15,8 @@ namespace Ralvidor.Essentials.Format.Smart
         public DataEventSpreader(int SamplingFrequency, int SpreadValuePercent = 5)
         {
             // Spread length is a percentage of the sampling rate. For example, 5 percent of 1000
-            // Hz gives 50 ticks. Integer division can give 0, and then Decrement never reaches
-            // zero and the entry is never removed.
+            // Hz gives 50 ticks. Integer division can give 0; such an entry is still removed
+            // after its first Spread pass.
             SpreadTickCount = SpreadValuePercent * SamplingFrequency / 100;
             list = new List<EventSpread>();
         }
@@ -222,7 +222,7 @@ namespace Ralvidor.Essentials.Format.Smart
             public bool Decrement()
             {
                 RemainTicks--;
-                return RemainTicks == 0;
+                return RemainTicks <= 0;
             }
             public void Extend(int RemainTicks)
             {
