@@ -169,9 +169,9 @@ namespace Ralvidor.Essentials.Smart
 
 			public uint GetSerialNumber()
 			{
-				// deviceNum is a signed short; values above 32767 sign-extend on the cast to uint,
-				// e.g. 0x8000 becomes 0xFFFF8000.
-				return (uint)infodevice__.deviceNum;
+				// deviceNum is a signed short; it is read as an unsigned 16-bit value before widening,
+				// e.g. 0x8000 becomes 0x00008000.
+				return (uint)(ushort)infodevice__.deviceNum;
 			}
 
 			public short GetFirmwareMajor()
