@@ -16,9 +16,9 @@ namespace Ralvidor.Essentials.Smart {
             SetParameters(1, 4, 8, 3, 1);
             SubTypePosition = 2;
             ServiceDataPosition = 5;
-            // Signal data starts at 11, one byte before the SignalDataPack8 layout, although the
+            // Signal data starts at 10, two bytes before the SignalDataPack8 layout, although the
             // parameters are identical.
-            SignalDataPosition = 11;
+            SignalDataPosition = 10;
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Ralvidor.Essentials.Smart {
             ServiceData[1] = (int) ByteProcess.GetUInt4(contents_, ServiceDataPosition); // digital marks are encoded in 4 bytes
             ServiceData[2] = (int) ByteProcess.GetUInt4(contents_, ServiceDataPosition + 4);
             ServiceData[3] = (int) ByteProcess.GetUInt4(contents_, ServiceDataPosition + 6);
-            // Channel c is read at 11 + c * BPS; with a BPS of 3, channel 1 starts at 14.
+            // Channel c is read at 10 + c * BPS; with a BPS of 3, channel 1 starts at 13.
             for (int c = 0; c < TotalSignalChannelCount; c++)
                 Signal[c] = ByteProcess.GetInt3(contents_, SignalDataPosition + c * BPS);
         }
