@@ -39,9 +39,9 @@ namespace Ralvidor.Essentials.Smart
                     if (i == 0)
                     {
                         // For the first chip the sub-type is moved to bits 24 to 31 and combined
-                        // with srvdata shifted right by 24, which keeps only the sign-extension
-                        // bits of the 3-byte value.
-                        ServiceData[j] = (int)((srvdata >> 24) | (subtype << 24));
+                        // with srvdata shifted right by 8, since GetInt3 returns the 3-byte value
+                        // in bits 8 to 31.
+                        ServiceData[j] = (int)((srvdata >> 8) | ((uint)subtype << 24));
                     }
                     else
                         ServiceData[j] = (int)srvdata;
