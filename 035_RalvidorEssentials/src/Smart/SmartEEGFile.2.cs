@@ -449,7 +449,7 @@ namespace Ralvidor.Essentials.Smart
         /// <summary>
         /// Длина паспорта.
         /// </summary>
-        const int SertifLength = 32;
+        const int SertifLength = 24;
         /// <summary>
         /// Длина диагноза;
         /// </summary>
