@@ -133,8 +133,6 @@ namespace Ralvidor.Essentials.Smart
                 Mode = SmartHeaderMode.Standard;
                 HeaderSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(SmartFileHeader));
             }
-            // SignatureStartIndex is set only by the extended check. A file that passes only the
-            // standard signature check still reaches this throw.
             if (SignatureStartIndex == -1 || HeaderSize <= 0)
                 throw (new Exception(ExceptionMessage_SmartHeader_SignatureUnknown));
             // The rest of the header is read into the same buffer after the 20 bytes already
@@ -458,6 +456,8 @@ namespace Ralvidor.Essentials.Smart
                     // Blocks are packed in list order until one is empty or would exceed
                     // HeaderLengthMax. That block and all later ones are left out. Approved
                     // records which blocks were included for the copy pass.
+                    foreach (var item in ExtDataBlockList)
+                        item.Approved = false;
                     foreach (var ExtBlock in ExtDataBlockList)
                     {
                         if (ExtBlock.contents != null && ExtBlock.contents.Length > 0)
