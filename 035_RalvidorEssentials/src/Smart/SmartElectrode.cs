@@ -298,6 +298,7 @@ namespace Ralvidor.Essentials.Smart
                 case 94:
                 case 95:
                 case 96:
+                case 99:
                     return 4;
                 case 97:
                     return 1;
@@ -434,7 +435,7 @@ namespace Ralvidor.Essentials.Smart
             int ib = 0;
             for(int i = 0; i < uidlist.Length; i++)
             {
-                if(ib >= 0 && ib < ByteCount)
+                if(ib >= 0 && ib < ByteCount && ib < buffer.Length)
                 {
                     if ((buffer[ib] & (1 << b)) > 0)
                     {
