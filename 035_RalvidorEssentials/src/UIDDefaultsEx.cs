@@ -493,20 +493,20 @@ namespace Ralvidor.Essentials
         }
 
         /// <summary>
-        /// Matching is done on the trimmed, upper-cased input. LastUID is exclusive. The scan walks
+        /// Matching is done on the trimmed input, ignoring case unless CaseSensitive is set. LastUID is exclusive. The scan walks
         /// UID values in order and returns the first match, so an alias shared by several rows (for
         /// example "N" on N, N1 and N2, or "A1|M1" on A1 and A1_ACT) resolves to the lowest UID
         /// value in the range. If nothing matches, NOP is returned.
         /// </summary>
         public static UID GetUIDByName(string UIDName, UID FirstUID, UID LastUID, bool CaseSensitive = false)
         {
-            string name = UIDName.Trim().ToUpper();
+            string name = UIDName.Trim();
             // "AA" and "ECG" are resolved before the table scan, so they never reach a row that
             // carries the same text.
-            if (name == "AA")
+            if (name.ToUpper() == "AA")
                 return UID.AADIFF;
             else
-                if (name == "ECG")
+                if (name.ToUpper() == "ECG")
                 return UID.BIO1;
 
             // Values inside a family range that have no own row still match, because the range
@@ -744,7 +744,7 @@ namespace Ralvidor.Essentials
 			{
 				USTID subType = GetSubType(uid);
 				if(subType == USTID.BIOBase)
-                    return (UID)((int)uid - 500 + 650);
+                    return IsBION((UID)((int)uid - 500 + 650)) ? (UID)((int)uid - 500 + 650) : UID.NOP;
                 else if(subType == USTID.BIOSup)
                     return (UID)((int)uid - 650 + 500);
 			}
