@@ -28,7 +28,7 @@ namespace Zalbezo.Common.Features.SingleChannel.BatchCalculators.RangedSpectrum
         public EpochRangedSpectrumCalculator(ImportedChannelDefinition channelDefinition, EpochRangedSpectrumCalculatorSpecification specification) : base(channelDefinition, specification)
         {
             // Minus one marks a bound not yet found; if FMaxHz is never reached within the bins,
-            // _iBinEnd stays -1.
+            // _iBinEnd falls back to the last bin.
             _iBinStart = -1;
             _iBinEnd = -1;
             for (var i = 0; i < NTotalBinCount; i++)
@@ -49,6 +49,11 @@ namespace Zalbezo.Common.Features.SingleChannel.BatchCalculators.RangedSpectrum
 
                 _iBinEnd = i;
                 break;
+            }
+
+            if (_iBinEnd < 0)
+            {
+                _iBinEnd = NTotalBinCount - 1;
             }
         }
 
