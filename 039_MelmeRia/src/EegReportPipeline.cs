@@ -486,6 +486,8 @@ Output instructions (follow exactly):
             ApplyStylesToExistingContent(document);
 
             // ── 4. Save back to the copy ──────────────────────────────
+            fs.SetLength(0);
+            fs.Position = 0;
             document.Save(fs, FormatType.Docx);
             Console.WriteLine($"✓ Final report saved: {outputPath}");
         }
