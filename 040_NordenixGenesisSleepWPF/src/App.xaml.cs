@@ -180,6 +180,7 @@ namespace Nordenix.GenesisSleep.WPF
         //------------------------------------------------------------------------------------------
         async void App_DispatcherUnhandledExceptionAsync(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
+            e.Handled = true;
             var notification = SpecialExceptionUserNotifications.FindSpecialException(e.Exception);
             if (notification != null)
             {
@@ -191,6 +192,7 @@ namespace Nordenix.GenesisSleep.WPF
 
             await NordenixLogHelper.LogForDiagnosticsAsync(e.Exception, "Uncaught exception-App Crashes",
                 bCopyLogFilesToErrorLog: true);
+            Application.Current.Shutdown();
         }
 
         #endregion
