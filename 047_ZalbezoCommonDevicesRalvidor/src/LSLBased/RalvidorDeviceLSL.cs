@@ -285,7 +285,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
             foreach (var emitterDescription in _mResource.EmitterFactory)
             {
                 int dataIndex = emitterDescription.HardwareIndex;
-                if (dataIndex < 0) continue;
+                if (dataIndex < 0) { currEmitterInd++; continue; }
                 int ch = dataIndex;
                 if (dataIndex >= 0)
                 {
@@ -319,7 +319,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
             else
             {
                 if (ticks <= 0)
-                    throw new Exception("ticks zero.");
+                    return true;
                 // The outlet is created lazily on the first signal chunk and reused until the
                 // worker disposes it. Its channel count and labels come from every emitter,
                 // including those with no data.
