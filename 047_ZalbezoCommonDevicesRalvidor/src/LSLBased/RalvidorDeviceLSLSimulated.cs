@@ -228,7 +228,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                 return;
             }
 
-            StopSignal = true;
+            StopSignal = StartedFlag;
             // This waits at most 60 x 50 ms, about 3 s, for the acquisition loop to reset
             // StopSignal.
             for (int i = 0; StopSignal && i < 60; i++) // wait max 60 times each for 50ms
