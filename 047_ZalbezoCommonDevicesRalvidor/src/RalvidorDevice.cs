@@ -90,6 +90,7 @@ namespace Zalbezo.Common.Devices.Ralvidor
         /// </summary>
         public string Start(bool testMode = false, bool impedanceMode = false)
         {
+            _nTickMiss = 0;
             if (!_device.Open(_selectedDescription))
             {
                 return $"Device Open failed: {_device.HALError.Code}";
