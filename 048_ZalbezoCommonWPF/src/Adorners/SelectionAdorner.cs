@@ -53,6 +53,7 @@ namespace Zalbezo.Common.WPF.Adorners
             _uiElement = element;
             _utilizer = utilizer;
             startPoint = dragStartPoint;
+            endPoint = dragStartPoint;
             isFreeFormSelection = options.IsFreeFormSelection;
             isLineDrawnForRectangularSelection = options.IsLineDrawnForRectangularSelection;
             rubberbandPen = new Pen(options.PenBrush ?? Brushes.LightSlateGray, 1.0);
@@ -77,6 +78,7 @@ namespace Zalbezo.Common.WPF.Adorners
 
             // GetAdornerLayer returns null when the element has no adorner layer, so the removal
             // is skipped in that case.
+            Mouse.OverrideCursor = null;
             var layer = AdornerLayer.GetAdornerLayer(_uiElement);
             layer?.Remove(this);
         }
@@ -143,6 +145,7 @@ namespace Zalbezo.Common.WPF.Adorners
                 // Rectangular mode ends on the first left release. The utilizer receives the
                 // rectangle, and the adorner removes itself.
                 _utilizer.Select(new Rect(startPoint, endPoint));
+                Mouse.OverrideCursor = null;
 
                 if (IsMouseCaptured)
                 {
@@ -188,6 +191,7 @@ namespace Zalbezo.Common.WPF.Adorners
                     p.Y > polygon[0].Y - 5)
                 {
                     _utilizer.Select(polygon);
+                    Mouse.OverrideCursor = null;
 
                     if (IsMouseCaptured)
                     {
