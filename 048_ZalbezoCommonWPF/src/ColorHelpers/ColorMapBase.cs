@@ -96,6 +96,13 @@ namespace Zalbezo.Common.WPF.ColorHelpers
                     retVal[j, 3] = (int)Math.Round((j - i0) * (b[i] - b[i - 1]) / (i1 - i0) + b[i - 1]);
                 }
             }
+            if (cmapLength > 0)
+            {
+                retVal[ColorMapLength - 1, 0] = AlphaValue;
+                retVal[ColorMapLength - 1, 1] = (int)r[cmapLength - 1];
+                retVal[ColorMapLength - 1, 2] = (int)g[cmapLength - 1];
+                retVal[ColorMapLength - 1, 3] = (int)b[cmapLength - 1];
+            }
 
             return retVal;
         }
