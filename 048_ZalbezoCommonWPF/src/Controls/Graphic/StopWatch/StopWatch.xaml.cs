@@ -130,11 +130,11 @@ PropertyMetadata(OnIsRunningChanged));
         /// <summary>
         /// Draws Timer as hh:mm:ss, each part padded to two characters. For example, 3725 gives
         /// 01:02:05. The padding gives the Incremental methods their two-character strings. The
-        /// base value is reset to 0 here.
+        /// base value is set to Timer here.
         /// </summary>
         private void Initiate_StopWatch()
         {
-            _oldTimerValue = 0;
+            _oldTimerValue = Timer;
             Seconds = (Timer % 60).ToString();
             if (Seconds.Length == 1)
             {
@@ -210,10 +210,11 @@ PropertyMetadata(OnIsRunningChanged));
         }
         private void Dispatcher_Timer()
         {
-            // Runs once per second. It repaints only the digits that can have changed. The seconds
+            // Runs once per second. It first repaints the digits that can have changed. The seconds
             // units digit is drawn every tick. The seconds tens digit is drawn when the units
-            // digit turns '0'. Minutes are drawn only at seconds 0 to 9. Hours are drawn only in
-            // the seconds-0 tick of minutes 0 to 9.
+            // digit turns '0'. Minutes are drawn at seconds 0 to 9. Hours are drawn in
+            // the seconds-0 tick of minutes 0 to 9. Then every digit is drawn from the current
+            // time, so a late tick leaves no digit stale.
             EventHandler handler = (o, e) =>
             {
                 Seconds = System.DateTime.Now.Second.ToString();
@@ -274,13 +275,21 @@ PropertyMetadata(OnIsRunningChanged));
                     PassControls("S_1_P_1", Secs[0]);
                     PassControls("S_0_P_1", '0');
                 }
+                Set_Seconds(Seconds);
+                Set_Minutes(Minutes);
+                Set_Hours(Hours);
 
             };
             // This DispatcherTimer constructor starts the timer straight away on this control's
-            // dispatcher. Each switch of IsRunning to true in Time mode creates another one.
-            new DispatcherTimer(new
+            // dispatcher. Each switch of IsRunning to true in Time mode stops the previous one first.
+            if (_clockTimer != null)
+            {
+                _clockTimer.Stop();
+            }
+            _clockTimer = new DispatcherTimer(new
             TimeSpan(0, 0, 0, 1), DispatcherPriority.Normal, handler, Dispatcher);
         }
+        private DispatcherTimer _clockTimer;
         /// <summary>
         /// Carries move from seconds to minutes to hours. Each later step runs only when the
         /// earlier one carried.
@@ -595,6 +604,10 @@ e)
             var s = sender as StopWatch;
             if (s != null && s.IsRunning && s.TimerType == Common.WPF.Controls.Graphic.StopWatch.TimerType.StopWatch )
             {
+                if (s.Timer < s._oldTimerValue)
+                {
+                    s.Initiate_StopWatch();
+                }
                 // The difference is taken before the stored value is updated. If the two steps
                 // were swapped, the difference would always be 0.
                 s.AddTimeToStopWatch(s.Timer - s._oldTimerValue);
@@ -628,6 +641,10 @@ e)
                 else
                 {
                     s._oldTimerValue = 0;
+                    if (s._clockTimer != null)
+                    {
+                        s._clockTimer.Stop();
+                    }
                 }
             }
         }
