@@ -176,6 +176,11 @@ public class ColorBarWritableBitmapControl : WritabeBitmapControl
     {
         var n = _rectangles.Count();
         var width_p = base.GetWidthAndHeight(width, out var height);
+        if (width_p <= 0)
+        {
+            Height = height;
+            return width_p;
+        }
         var width2 = Math.Max(width_p, n);
         var ratio = (1.0 * width2) / (1.0 * width_p);
         Height = (int)(ratio * height);
@@ -185,6 +190,7 @@ public class ColorBarWritableBitmapControl : WritabeBitmapControl
     protected override void OnSizeChanged()
     {
         var n = _rectangles.Count();
+        if (n == 0) return;
         var left_part = LeftPart;
         var right_part = RightPart;
         var start = 0;
