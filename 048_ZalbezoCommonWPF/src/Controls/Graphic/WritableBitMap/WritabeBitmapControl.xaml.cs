@@ -30,6 +30,7 @@ public abstract partial class WritabeBitmapControl : UserControl
         InitializeComponent();
         _invalidateLock = new object();
         ChildResourcesLock = new object();
+        Unloaded += (s, e) => CompositionTarget.Rendering -= OnRendering;
     }
 
     /// <summary>
@@ -46,8 +47,12 @@ public abstract partial class WritabeBitmapControl : UserControl
 
     private void WritabeBitmapControl_OnLoaded(object sender, RoutedEventArgs evt)
     {
-        CompositionTarget.Rendering += (s, e) =>
-        {
+        CompositionTarget.Rendering -= OnRendering;
+        CompositionTarget.Rendering += OnRendering;
+    }
+
+    private void OnRendering(object s, EventArgs e)
+    {
             lock (_invalidateLock)
             {
                 if (!_invalidate) return;
@@ -64,7 +69,6 @@ public abstract partial class WritabeBitmapControl : UserControl
             {
                 _invalidate = false;
             }
-        };
     }
 
         
