@@ -48,6 +48,8 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 		private System.Windows.Media.Imaging.WriteableBitmap _WriteableBmp;
 
 		private NotifyCollectionChangedEventHandler _PlotSourceChangedHandler;
+
+		private EventHandler _RenderingHandler;
 		
 		// a plot source must always have some initial data, vm does not support empty cases
 
@@ -57,6 +59,16 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 		public WritableBitmapPlotControl() : base()
 		{
 			this.InitializeComponent();
+			this.Unloaded += this._DetachRendering;
+		}
+
+		private void _DetachRendering(object sender, RoutedEventArgs ev)
+		{
+			if (this._RenderingHandler != null)
+			{
+				CompositionTarget.Rendering -= this._RenderingHandler;
+				this._RenderingHandler = null;
+			}
 		}
 
 		
@@ -116,6 +128,8 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 				// recomputes them.
 				parentcontrol._ReplaceCollection((ObservableCollection<double>)e.NewValue);
 			}
+			else
+				parentcontrol?._RemoveAllDataPoints();
 
 
 		}
@@ -169,7 +183,7 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 		}
 
 		/// <summary>
-		/// Index 0 needs Lines[1], so a replace on a one-point plot fails there.
+		/// Index 0 also updates Lines[1] when the plot has more than one point.
 		/// </summary>
 		private void _ReplaceDataPoint(int index, double val)
 		{
@@ -179,14 +193,13 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 			if (0 == index)
 			{
 				this.Lines[0].Y2 = yval;
-				this.Lines[1].Y1 = yval;
+				if (this.Lines.Count > 1)
+					this.Lines[1].Y1 = yval;
 			}
 			else if (index == (this.Lines.Count - 1))
 			{
 				this.Lines[index].Y2  = yval;
-				// The last point also feeds the start of line 0, which closes the trace as a ring
-				// of segments.
-				this.Lines[0].Y1 = yval;
+				// The last point has no following line, so only its own segment changes.
 			}
 			else
 			{
@@ -277,9 +290,11 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs ev)
 		{
-			// Subscribed on every Loaded, so a control loaded again adds another handler; each
-			// handler still redraws only when _Invalidate is set.
-			CompositionTarget.Rendering += delegate(object s, EventArgs e)
+			// Subscribed once per load and removed again on Unloaded; the handler redraws only
+			// when _Invalidate is set.
+			if (this._RenderingHandler != null)
+				return;
+			this._RenderingHandler = delegate(object s, EventArgs e)
 			{
 				if ((this._Invalidate))
 				{
@@ -287,6 +302,7 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 					this._Invalidate = false;
 				}
 			};
+			CompositionTarget.Rendering += this._RenderingHandler;
 		}
 	}
 }
