@@ -48,6 +48,7 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 		private System.Windows.Media.Imaging.WriteableBitmap _WriteableBmp;
 		private NotifyCollectionChangedEventHandler _PlotsHandler;
 		private NotifyCollectionChangedEventHandler _PlotChangeHandler;
+		private ReplaceRangEventHandler _RangeReplacedHandler;
 		
 		/// <summary>
 		/// Matches by reference, because several plots may hold equal values; a sender that is not
@@ -135,17 +136,28 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 						// rebuilt and not just the new plot's.
 						parentControl._RegenerateCoordinates();
 						break;
-					// Remove, Replace and Reset of plots leave _Lines unchanged, so the handlers
-					// stay attached and _Lines can stop matching Plots.
+					// Remove, Replace and Reset of plots move the handlers to the current plots
+					// and rebuild _Lines from Plots.
 					case NotifyCollectionChangedAction.Remove:
+						foreach (var info in parentControl._Lines)
+						{
+							info.Source.PlotCollection.CollectionChanged -= PlotChangeHandler;
+							info.Source.PlotCollection.ItemRangeReplaced -= ItemsReplacedHandler;
+						}
+						foreach (var pvm in parentControl.Plots)
+						{
+							pvm.PlotCollection.CollectionChanged += PlotChangeHandler;
+							pvm.PlotCollection.ItemRangeReplaced += ItemsReplacedHandler;
+						}
+						parentControl._RegenerateAllLines(parentControl.Plots);
 						break;
 					case NotifyCollectionChangedAction.Replace:
-						break;
+						goto case NotifyCollectionChangedAction.Remove;
 					case NotifyCollectionChangedAction.Move:
 						// for now moving the order is not supported
 						throw new Exception("Move within Collection not supported");
 					case NotifyCollectionChangedAction.Reset:
-						break;
+						goto case NotifyCollectionChangedAction.Remove;
 				}
 			};
 			
@@ -155,9 +167,9 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 				asColl.CollectionChanged -= parentControl?._PlotsHandler;
 				foreach (var pvm in asColl)
 				{
-					// Only CollectionChanged is detached here; the range-replaced handler has no
-					// stored delegate to remove.
+					// Both the CollectionChanged and the range-replaced handlers are detached here.
 					pvm.PlotCollection.CollectionChanged -= parentControl?._PlotChangeHandler;
+					pvm.PlotCollection.ItemRangeReplaced -= parentControl?._RangeReplacedHandler;
 				}
 			}
 			
@@ -168,13 +180,15 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 				{
 					parentControl._PlotsHandler = collectionHandler;
 					parentControl._PlotChangeHandler = PlotChangeHandler;
+					parentControl._RangeReplacedHandler = ItemsReplacedHandler;
 				}
 				asColl.CollectionChanged += collectionHandler;
 				foreach (var pvm in asColl)
 				{
-					// Plots present at assignment get no range-replaced handler; only plots added
-					// later through collectionHandler get one.
+					// Plots present at assignment get the same handlers as plots added later
+					// through collectionHandler.
 					pvm.PlotCollection.CollectionChanged += PlotChangeHandler;
+					pvm.PlotCollection.ItemRangeReplaced += ItemsReplacedHandler;
 				}
 
 				
