@@ -89,7 +89,7 @@ namespace Zalbezo.Common.WPF.Controls.Input
             if (fileDialog.ShowDialog() == true)
             {
                 var x = new XmlSerializer(typeof(ObservableCollection<BandDefinition>));
-                using (var fileRead = new FileStream(fileDialog.FileName, FileMode.Open))
+                using (var fileRead = new FileStream(fileDialog.FileName, FileMode.Open, FileAccess.Read))
                 {
                     // Replaces the collection instance, so any handlers attached to the old
                     // collection no longer see changes.
