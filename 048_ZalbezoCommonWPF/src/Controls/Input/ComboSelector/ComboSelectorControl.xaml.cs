@@ -204,15 +204,15 @@ public partial class ComboSelectorControl : UserControl
             IsDisabled = ReadOnlyList.Any(y => y == desc)
         }).ToList();
 
-        // Hidden entries are removed by description, so indices in the ordering list refer to
-        // positions in this filtered list.
-        selectableEnumValues = selectableEnumValues.Where(x => HidingList.TrueForAll(y => y != x.Description)).ToList();
-
         List<SelectableEnumValue> ordered = new List<SelectableEnumValue>();
         foreach (int i in enumOrderingList)
         {
             ordered.Add(selectableEnumValues[i]);
         }
+
+        // Hidden entries are removed by description after ordering, so indices in the ordering
+        // list refer to positions in the full description list.
+        ordered = ordered.Where(x => HidingList.TrueForAll(y => y != x.Description)).ToList();
         var selectedEnum = ordered.FirstOrDefault(x => x.IsSelected);
 
         // When no listed entry matches, a non-empty DefaultSelectedValue is appended as an extra
