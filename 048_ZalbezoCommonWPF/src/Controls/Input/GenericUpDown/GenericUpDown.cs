@@ -108,11 +108,11 @@ namespace Zalbezo.Common.WPF.Controls.Input.GenericUpDown
             if (!HandleNullSpin())
             {
                 // When the value only commits on Enter, spinning edits the pending text and leaves
-                // Value alone. Result is assumed non-null here because HandleNullSpin returned
-                // false.
+                // Value alone. Empty text falls back to Value, which is non-null here because
+                // HandleNullSpin returned false.
                 if (UpdateValueOnEnterKey)
                 {
-                    int? result = ConvertTextToValue(TextBox.Text);
+                    int? result = ConvertTextToValue(TextBox.Text) ?? Value;
                     // The step is coerced to the range, e.g. 3 - 5 with Minimum 0 gives 0.
                     int? newValue = CoerceValueMinMax(result.Value - Increment.Value);
                     TextBox.Text = newValue.ToString();
@@ -136,7 +136,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.GenericUpDown
             {
                 if (UpdateValueOnEnterKey)
                 {
-                    int? result = ConvertTextToValue(TextBox.Text);
+                    int? result = ConvertTextToValue(TextBox.Text) ?? Value;
                     int? newValue = CoerceValueMinMax(result.Value + Increment.Value);
                     TextBox.Text = newValue.ToString();
                 }
