@@ -440,6 +440,9 @@ namespace Zalbezo.Common.WPF.Controls.Input.LabelList
             {
                 item.OnSelectionChanged = OnSelectionChanged;
             }
+
+            _isAllSelected = Labels.Any() && Labels.All(c => c.IsSelected);
+            OnPropertyChanged(nameof(IsAllSelected));
         }
 
         public void SetLabelActions(List<LabelAction> labelActions)
