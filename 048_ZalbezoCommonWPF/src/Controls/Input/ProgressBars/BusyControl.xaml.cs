@@ -47,11 +47,11 @@ namespace Zalbezo.Common.WPF.Controls.Input.ProgressBars
 		}
 
 		/// <summary>
-		/// A null Message throws here, because ToString is called on the new value.
+		/// A null Message clears the text.
 		/// </summary>
 		private static void OnMessageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			(d as BusyControl).ProgressDescription.Text = e.NewValue.ToString();
+			(d as BusyControl).ProgressDescription.Text = e.NewValue?.ToString();
 		}
 
 		private static void OnIsBusyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -179,6 +179,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.ProgressBars
 		/// </summary>
 		public void SetBusy(bool dontWait = false)
 		{
+			UpdateButtonStatus();
 			if (dontWait) _busy(); else timer.Start();
 		}
 
