@@ -23,12 +23,15 @@ namespace Zalbezo.Common.WPF.Controls.Input.RangeSlider
 			_track = (Rectangle)slider.Template.FindName("HorizontalTrackRectangle", slider);
 
 			_dragStarts = dragStarts;
-			// Capturing here sends the following mouse events to the overlay, so OnMouseUp runs
+			// Capturing once the overlay is loaded sends the following mouse events to the overlay, so OnMouseUp runs
 			// even if the button is released off the slider.
-			if (!this.IsMouseCaptured)
+			this.Loaded += (sender, args) =>
 			{
-				this.CaptureMouse();
-			}
+				if (!this.IsMouseCaptured)
+				{
+					this.CaptureMouse();
+				}
+			};
 		}
 
 		protected override void OnMouseLeave(MouseEventArgs e)
