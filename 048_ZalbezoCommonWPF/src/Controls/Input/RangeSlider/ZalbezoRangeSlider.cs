@@ -102,7 +102,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.RangeSlider
 		/// </summary>
 		private void RangeSlider_MouseLeave(object sender, MouseEventArgs e)
 		{
-			Mouse.OverrideCursor = Cursors.Arrow;
+			Mouse.OverrideCursor = null;
 		}
 	}
 }
