@@ -21,8 +21,8 @@ public partial class MIDIPlayer : UserControl
         this.InitializeComponent();
         this.IsNotPlaying = true;
         
-        // DataContext gets a copy of the boolean, so later changes to IsNotPlaying never reach the
-        // bindings.
+        // DataContext gets a copy of the boolean; the IsNotPlaying setter replaces it on every change
+        // so the bindings follow.
         this.DataContext = IsNotPlaying;
     }
 
@@ -45,7 +45,17 @@ public partial class MIDIPlayer : UserControl
         set => SetValue(VolumeProperty, value.ToString());
     }
 
-    private bool IsNotPlaying { get; set; }
+    private bool isNotPlaying;
+
+    private bool IsNotPlaying
+    {
+        get => isNotPlaying;
+        set
+        {
+            isNotPlaying = value;
+            Dispatcher.Invoke(() => this.DataContext = value);
+        }
+    }
     
     private void Button_Click(object sender, RoutedEventArgs e)
     {
