@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Windows.Controls;
@@ -37,6 +38,24 @@ namespace Zalbezo.Common.WPF.Extensions
                 // Remove the event handler
                 comboBox.ItemContainerGenerator.StatusChanged -= eventHandler;
                 comboBox.DropDownOpened -= eventHandler;
+
+                // Measure each item container and keep the widest
+                foreach (var item in comboBox.Items)
+                {
+                    var comboBoxItem = comboBox.ItemContainerGenerator.ContainerFromItem(item) as ComboBoxItem;
+                    if (comboBoxItem == null)
+                    {
+                        continue;
+                    }
+
+                    comboBoxItem.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                    if (comboBoxItem.DesiredSize.Width > comboBoxWidth)
+                    {
+                        comboBoxWidth = comboBoxItem.DesiredSize.Width;
+                    }
+                }
+
+                comboBox.Width = comboBoxWidth;
 
                 // Now collapse
                 provider.Collapse();
