@@ -56,7 +56,7 @@ namespace Zalbezo.Common.WPF.Extensions
 
             // For a nullable enum, the array has one extra leading slot and the descriptions are
             // copied in from index 1.
-            Array tempArray = Array.CreateInstance(actualEnumType, enumValues.Length + 1);
+            Array tempArray = Array.CreateInstance(enumValues.GetType().GetElementType(), enumValues.Length + 1);
             enumValues.CopyTo(tempArray, 1);
             return tempArray;
         }
