@@ -18,8 +18,8 @@ namespace Zalbezo.Common.WPF.ValueConverters
                 return interval.Item1;
 
             var x1 = interval.Item1;
-            // This is (max - min) / 5, not a midpoint: for (0, 100) it is 20.
-            var x2 = (interval.Item2 - interval.Item1) / 5.0;
+            // This is min + (max - min) / 5, not a midpoint: for (0, 100) it is 20.
+            var x2 = interval.Item1 + (interval.Item2 - interval.Item1) / 5.0;
             var x3 = interval.Item2;
 
             var C = x2 - x1;
@@ -53,7 +53,7 @@ namespace Zalbezo.Common.WPF.ValueConverters
                 return interval.Item1;
 
             var x1 = interval.Item1;
-            var x2 = (interval.Item2 - interval.Item1) / 5.0;
+            var x2 = interval.Item1 + (interval.Item2 - interval.Item1) / 5.0;
             var x3 = interval.Item2;
 
             var C = x2 - x1;
