@@ -7,7 +7,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
     {
         static NFBlobAgeBasedZScores()
         {
-            using (FileStream fs = File.Open(Path.Combine("Data", "BlobAgeFit.bin"), FileMode.Open))
+            using (FileStream fs = File.Open(Path.Combine("Data", "BlobAgeFit.bin"), FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (var reader = new BinaryReader(fs , Encoding.Default,false))
                 {
