@@ -28,7 +28,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing.BlobAgeFit
 
         static NFBlobAgeGenderBasedZScores()
         {
-            using (FileStream fs = File.Open(Path.Combine("Data", "BlobAgeGenderFit.bin"), FileMode.Open))
+            using (FileStream fs = File.Open(Path.Combine("Data", "BlobAgeGenderFit.bin"), FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (var reader = new BinaryReader(fs , Encoding.Default,false))
                 {
