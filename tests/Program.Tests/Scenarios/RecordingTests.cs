@@ -24,6 +24,8 @@ using Zalbezo.Common.Devices.Nordenix;
 using Zalbezo.Common.Devices.Minozo;
 using Zalbezo.Common.Services.DSP;
 using Zalbezo.CoreUtils.SignalProcessing.Filters.Contract;
+using Zalbezo.CoreUtils.Lsl;
+using Zalbezo.CoreUtils.XDF;
 
 namespace Program.Tests.Scenarios
 {
@@ -184,6 +186,30 @@ namespace Program.Tests.Scenarios
             Assert.Equal(EEGRecordingController.HeartRateDataRate, hearts.First().DataRate);
             var rates = hearts.SelectMany(update => Enumerable.Range(0, update.Data.GetLength(1)).Select(i => update.Data[1, i])).ToList();
             Assert.Equal(75, rates.Last(), 0.5);
+        }
+
+        [Fact]
+        public void AnAdditionalIntegerLslStreamIsRecordedUpToItsLastSample()
+        {
+            // A 100 Hz counter on LSL, recorded beside the signal as the recording controller does; the file is written in half seconds.
+            var name = "Counter" + Guid.NewGuid().ToString("N");
+            var path = Path.Combine(EngineKit.TempFolder(), "extra.xdf");
+            using var outlet = new liblsl.StreamOutlet(new liblsl.StreamInfo(name, "Counter", 1, 100, liblsl.channel_format_t.cf_int32, name));
+            var writer = new XDFWriter(path);
+            var recorder = new LslStreamRecorder(new List<string> { name }, writer, new object(), 2, () => false);
+            recorder.Start();
+            for (var i = 1; i <= 160; i++)
+            {
+                outlet.push_sample(new[] { i });
+                Thread.Sleep(10);
+            }
+            Thread.Sleep(300);
+            recorder.Dispose();
+            writer.Dispose();
+
+            var counter = RecordingChunk.GetFirstStreamFromXDFFile(path, "Counter").Channels[0].Data;
+            Assert.True(counter.Length > 100);
+            Assert.Equal(Enumerable.Range(161 - counter.Length, counter.Length).Select(i => (double)i), counter);
         }
     }
 }
