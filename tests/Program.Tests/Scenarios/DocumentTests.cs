@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using MelroTor.Scenarios.Document;
@@ -104,6 +105,25 @@ namespace Program.Tests.Scenarios
                 // EDF stores 16-bit samples over the channel's range; the others keep floats.
                 Assert.Equal(data[4][3], read[4][3], name.EndsWith(".edf") ? 1 : 4);
                 Assert.Equal(data[18].Skip(100).Take(50), read[18].Skip(100).Take(50), (x, y) => Math.Abs(x - y) <= (name.EndsWith(".edf") ? 0.1 : 1e-4));
+            }
+        }
+
+        [Fact]
+        public void NfeSavedOnADayFirstMachineReadsBackItsDates()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var path = Path.Combine(EngineKit.TempFolder(), "de.nfe");
+                var dates = new NfBMetaData { DOB = new DateTime(1990, 3, 5), RecordingDateTime = new DateTime(2024, 3, 1, 9, 30, 0) };
+                new NfeOrNfbFile { Data = Enumerable.Range(0, 19).Select(_ => new float[256]).ToList(), MetaData = dates }.ToFile(path);
+                var read = NfeOrNfbFile.FromFile(path).MetaData;
+                Assert.Equal((dates.DOB, dates.RecordingDateTime), (read.DOB, read.RecordingDateTime));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
