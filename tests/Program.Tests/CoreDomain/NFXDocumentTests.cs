@@ -95,6 +95,17 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
+        public void RecordingChangeOfADocumentWithoutPatientIsOfferedForSaving()
+        {
+            var document = Recording();
+            document.DocumentSummary.PatientInfo = null;
+            document.ResetLatestSaves();
+            Assert.Equal(SaveStatus.DoNotSave, document.AnyChangeToBeSaved());
+            document.DocumentSummary.RecordingInfo.Technician = "Other";
+            Assert.Equal(SaveStatus.SaveFile, document.AnyChangeToBeSaved());
+        }
+
+        [Fact]
         public void EdfExportReadsBackWithPatientAndMarkers()
         {
             var path = TempFile(".edf");
