@@ -96,13 +96,14 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
                 {
                     patient.Id = 0;
                     await patientService.AddAsync(patient);
+                    patientDto.Id = patient.Id;
                 }
                 else
                 {
                     // Duplicates are matched by first name, last name and birth date only; the
-                    // looked-up patient replaces the local parameter, which callers never see.
+                    // caller's row takes the looked-up patient's id.
                     var pat = await patientService.GetAsync(x => x.FirstName == patient.FirstName && x.LastName == patient.LastName && x.BirthDate == patient.BirthDate);
-                    patientDto = PatientMapping.MaptoDTO(pat) as ImportPatientDto;
+                    patientDto.Id = pat.Id;
                 }
             }
             catch (Exception e)
@@ -118,13 +119,12 @@ namespace Nordenix.Common.WPF.Models.ViewManagers
         /// Returns the number of files copied; files are copied, not moved, and sources stay in the
         /// old workspace.
         /// </summary>
-        public int MovePatientRecordings(string oldWorkspacePath, ImportPatientDto patientDto)
+        public int MovePatientRecordings(string oldWorkspacePath, int oldPatientId, ImportPatientDto patientDto)
         {
             var importedPatient = PatientMapping.MaptoPatient(patientDto);
             int fileCount = 0;
-            // The folder is derived from the DTO's patient id, which must be the id used under the
-            // old workspace.
-            var oldFolder = Services.SettingsService.PatientRecordingFolderFullName(importedPatient.Id, oldWorkspacePath);
+            // The old folder is derived from the patient's id under the old workspace.
+            var oldFolder = Services.SettingsService.PatientRecordingFolderFullName(oldPatientId, oldWorkspacePath);
             if (!Directory.Exists(oldFolder))
                 return fileCount;
             // A null workspace path resolves to the current workspace.

@@ -133,6 +133,7 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
             // that patient's import has finished.
             foreach (var importPatient in Patients.Where(x => x.IsSelected))
             {
+                var oldPatientId = importPatient.Id;
                 await ViewManager.ImportPatient(importPatient);
 
                 // Set before the move so a patient still shows as imported when no recordings were
@@ -143,7 +144,7 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
 
                 if (importPatient.IsSelectedMoveData)
                 {
-                    movingDataCount = ViewManager.MovePatientRecordings(selectedDirectory, importPatient);
+                    movingDataCount = ViewManager.MovePatientRecordings(selectedDirectory, oldPatientId, importPatient);
                 }
 
                 // Reports zero when moving was not requested, so every imported row gets a
