@@ -125,6 +125,8 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
 
             ToggleBusy();
 
+            try
+            {
             // Recordings are moved from the folder that holds the chosen database file, not from
             // the file itself.
             var selectedDirectory = new System.IO.FileInfo(SelectedDatabasePath).Directory.FullName;
@@ -151,8 +153,15 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
                 // description.
                 importPatient.Description = $" {movingDataCount} records moved";
             }
-
-            ToggleBusy();
+            }
+            catch (Exception ex)
+            {
+                MessageBoxService.ShowWarning(ex.Message);
+            }
+            finally
+            {
+                ToggleBusy();
+            }
 
             // Other components reload, and this view model gets the same event, which reloads
             // Patients as well.
@@ -212,7 +221,8 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
                 // reset patients 
                 if (eventArgs.EventType != PatientInterComponentEventType.ImportPatients)
                     Patients.Clear();
-                await GetPatients();
+                if (SelectedDatabasePath != null)
+                    await GetPatients();
             }
 
             base.OnPatientInterComponentEvent(eventArgs);
