@@ -146,28 +146,26 @@ namespace Nordenix.GenesisSleep.WPF
         /// Last-chance handler for non-UI threads. ExceptionObject is cast to Exception, and the
         /// catch logs any failure raised while handling it.
         /// </summary>
-        async void CurrentDomain_UnhandledExceptionAsync(object sender, UnhandledExceptionEventArgs e)
+        void CurrentDomain_UnhandledExceptionAsync(object sender, UnhandledExceptionEventArgs e)
         {
             try
             {
                 var notification = SpecialExceptionUserNotifications.FindSpecialException((Exception)e.ExceptionObject);
                 if (notification != null)
                 {
-                    // The runtime may be terminating here, so the message box might not get a
-                    // chance to show.
-                    Application.Current.Dispatcher.InvokeAsync(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                         Container.Resolve<IMessageBoxService>()
                             .ShowError(notification.UserMsg, notification.Caption));
                     return;
                 }
 
-                await NordenixLogHelper.LogForDiagnosticsAsync((Exception)e.ExceptionObject,
-                    "CurrentDomain_UnhandledException", bCopyLogFilesToErrorLog: true);
+                Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync((Exception)e.ExceptionObject,
+                    "CurrentDomain_UnhandledException", bCopyLogFilesToErrorLog: true)).GetAwaiter().GetResult();
             }
             catch (Exception exceptionNew)
             {
-                await NordenixLogHelper.LogForDiagnosticsAsync(exceptionNew, "CurrentDomain_UnhandledException",
-                    bCopyLogFilesToErrorLog: true);
+                Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync(exceptionNew, "CurrentDomain_UnhandledException",
+                    bCopyLogFilesToErrorLog: true)).GetAwaiter().GetResult();
             }
         }
 
