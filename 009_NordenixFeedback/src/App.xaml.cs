@@ -232,9 +232,9 @@ namespace Nordenix.Feedback
             }
         }
         /// <summary>
-        /// The runtime still terminates after this event, so the awaited logging may not finish.
+        /// The runtime still terminates after this event, so the logging is waited for here.
         /// </summary>
-        private async void CurrentDomain_UnhandledExceptionAsync(object? sender, UnhandledExceptionEventArgs e)
+        private void CurrentDomain_UnhandledExceptionAsync(object? sender, UnhandledExceptionEventArgs e)
         {
             try
             {
@@ -244,17 +244,17 @@ namespace Nordenix.Feedback
                 var notification = SpecialExceptionUserNotifications.FindSpecialException((Exception)e.ExceptionObject);
                 if (notification != null)
                 {
-                    _ = Application.Current.Dispatcher.InvokeAsync(()
+                    Application.Current.Dispatcher.Invoke(()
                         => Container.Resolve<IMessageBoxService>().ShowError(notification.UserMsg, notification.Caption));
                 }
                 else
                 {
-                    await NordenixLogHelper.LogForDiagnosticsAsync((Exception)e.ExceptionObject, "CurrentDomain_UnhandledException");
+                    Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync((Exception)e.ExceptionObject, "CurrentDomain_UnhandledException")).GetAwaiter().GetResult();
                 }
             }
             catch (Exception ex)
             {
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "CurrentDomain_UnhandledException");
+                Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync(ex, "CurrentDomain_UnhandledException")).GetAwaiter().GetResult();
             }
         }
 
