@@ -207,25 +207,25 @@ namespace MelroTor.WPF
                 await NordenixLogHelper.LogForDiagnosticsAsync(e.Exception, "TaskScheduler_UnobservedTaskException", false);
         }
 
-        private async void CurrentDomain_UnhandledExceptionAsync(object sender, UnhandledExceptionEventArgs e)
+        private void CurrentDomain_UnhandledExceptionAsync(object sender, UnhandledExceptionEventArgs e)
         {
             try
             {
                 SpecialUserNotificationInfo notification = SpecialExceptionUserNotifications.FindSpecialException((Exception)e.ExceptionObject);
                 if (notification != null)
                 {
-                    Current.Dispatcher.InvokeAsync(() =>
+                    Current.Dispatcher.Invoke(() =>
                     {
                         var _dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
                         _dialogService.ShowError(notification.UserMsg, notification.Caption);
                     });
                 }
                 else
-                    await NordenixLogHelper.LogForDiagnosticsAsync((Exception)e.ExceptionObject, "CurrentDomain_UnhandledException", false);
+                    Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync((Exception)e.ExceptionObject, "CurrentDomain_UnhandledException", false)).GetAwaiter().GetResult();
             }
             catch(Exception ex)
             {
-                await NordenixLogHelper.LogForDiagnosticsAsync(ex, "CurrentDomain_UnhandledException", false);
+                Task.Run(() => NordenixLogHelper.LogForDiagnosticsAsync(ex, "CurrentDomain_UnhandledException", false)).GetAwaiter().GetResult();
             }
         }
 
