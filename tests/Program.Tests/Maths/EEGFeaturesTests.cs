@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Xunit;
 using Zalbezo.Common.DataTypes.Eeg;
 using Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG;
+using Zalbezo.Common.Features.SingleChannel.BatchCalculators.RangedSpectrum;
 using Zalbezo.CoreUtils.Recording;
 using Zalbezo.CoreUtils.SignalProcessing;
 
@@ -79,6 +80,26 @@ namespace Program.Tests.Maths
             Assert.Equal(0f, f[titles.IndexOf("Raw Kurtosis")]);
             Assert.Equal(0f, f[titles.IndexOf("Skewness")]);
             Assert.Equal(1f, f[titles.IndexOf("Longest Flat Signal")]);
+        }
+
+        [Fact]
+        public void RangedSpectrumUpToTheNyquistFrequencyRunsToTheLastBin()
+        {
+            // 64 Hz, Nfft 64, one point a bin: bins 0..31 Hz, so no bin reaches 32 Hz and 8..32 Hz is bins 8..31.
+            var calculator = new EpochRangedSpectrumCalculator(new ImportedChannelDefinition { SamplingRate = 64 },
+                new EpochRangedSpectrumCalculatorSpecification
+                {
+                    SamplesPerEpoch = 64, Nfft = 64, WindowType = FFTWindowType.Hamming, GroupingCount = 1, FMinHz = 8, FMaxHz = 32
+                });
+            var x = new double[64];
+            for (int n = 0; n < 64; n++)
+                x[n] = 2 * Math.Cos(2 * Math.PI * 10 * n / 64);
+
+            var f = calculator.CalculateEpochFeatures(x);
+            var titles = calculator.GetFeatureTitles();
+            Assert.Equal(24, f.Length);
+            Assert.Equal(24, titles.Count);
+            Assert.Equal(1.07672, f[2], 4);   // bin 10, as in FeaturesOfA10HzCosine
         }
     }
 }
