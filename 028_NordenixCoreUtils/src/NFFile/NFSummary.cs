@@ -155,11 +155,8 @@ namespace Nordenix.CoreUtils.NFFile
                 // patient still yields a number instead of failing.
                 var pDateOfBirth = PatientInfo?.DateOfBirth ?? new DateTime(2000, 1, 1);
                 var pRecordingTime = RecordingInfo?.RecordingTime ?? DateTime.Today;
-                var dif = pRecordingTime - pDateOfBirth;
-                // Whole years by dividing days by 365 and truncating, ignoring leap days. Born
-                // 2000-01-01 and recorded 2020-12-31 gives 7670 days / 365 = 21.01, so 21. Near a
-                // birthday this can differ by one from the calendar age used for export.
-                var age = (int)(dif.TotalDays / 365);
+                // Whole calendar years, the same age as used for export.
+                var age = pRecordingTime.GetAge(pDateOfBirth);
                 return age;
             }
         }
