@@ -109,10 +109,8 @@ namespace Nordenix.CoreUtils.DataProcessing
             {
                 var startDate = PatientInformation?.DateOfBirth ?? new DateTime(2000, 1, 1);
                 var recordedOn = GetRecordedOn();
-                // Whole days divided by 365, so leap days push the result up slightly over long
-                // spans; for example 14,610 days gives 40. The cast binds to TotalDays before the
-                // division.
-                var age = (int)(recordedOn - startDate).TotalDays / 365;
+                // Whole calendar years elapsed since the date of birth.
+                var age = recordedOn.GetAge(startDate);
                 return age;
             }
         }
