@@ -100,24 +100,25 @@ namespace Zalbezo.Common.DataTypes.LocalDb
         public DateTime DOE { get; set; }
 
         /// <summary>
-        /// Age is measured at the date of evaluation (DOE), using 365-day years with leap days
-        /// ignored. Only an age of 15 or more counts as adult.
+        /// Age is measured at the date of evaluation (DOE), in whole calendar years. Only an age
+        /// of 15 or more counts as adult.
         /// </summary>
-        public bool IsAdult => (DOE - DOB).Days / 365 > 14;
+        public bool IsAdult => CalcAge() > 14;
 
         public int CalcAge()
         {
-            // Whole years from birth to evaluation, using the same 365-day approximation. An unset
-            // DOE makes the result negative.
-            return (DOE - DOB).Days / 365;
+            // Whole calendar years from birth to evaluation. An unset DOE makes the result
+            // negative.
+            var age = DOE.Year - DOB.Year;
+            return DOB > DOE.AddYears(-age) ? age - 1 : age;
         }
 
         public PatientAgeGroup CalcAgeGroup()
         {
             // Unlike CalcAge, this uses today's date, not DOE, so the group can differ from the
             // age at evaluation.
-            var age = DateTime.Now - DOB;
-            var ageinYears = age.Days / 365;
+            var ageinYears = DateTime.Now.Year - DOB.Year;
+            if (DOB > DateTime.Now.AddYears(-ageinYears)) ageinYears--;
             if (ageinYears < 6)
                 return PatientAgeGroup.Grade1;
             if (ageinYears > 14)
