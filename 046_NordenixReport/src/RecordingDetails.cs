@@ -96,11 +96,7 @@ namespace Nordenix.Report
             get
             {
                 // Uses the current local time, so the result changes between runs.
-                var daysAtReportTime = (DateTime.Now - DOB).TotalDays;
-                // Divides by 365 and cuts off the fraction. For example, 3652.5 days gives 10.006,
-                // so the age is 10. Leap days can push a birthday a few days early.
-                var age = daysAtReportTime/365.0;
-                return (int)age;
+                return DateTime.Now.GetAge(DOB);
             }
         }
 
