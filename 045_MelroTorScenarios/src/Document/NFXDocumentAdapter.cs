@@ -748,10 +748,8 @@ namespace MelroTor.Scenarios.Document
         public void SetAgeOverDOB(int age)
         {
             PatientInformation info = GetPatientInformation();
-            // Approximates age in years as 365 days each plus one leap day per 4 years, using
-            // integer division. For age 10 this gives 3650 + 2 = 3652 days after the birth date.
-            long diffToDOB = TimeSpan.FromDays(365).Ticks * age + TimeSpan.FromDays(age / 4).Ticks;
-            DateTime newRecTime = info.DateOfBirth.AddTicks(diffToDOB);
+            // The recording moves to the birthday on which the patient turns the given age.
+            DateTime newRecTime = info.DateOfBirth.AddYears(age);
             _nfxDocument.DocumentSummary.RecordingInfo.RecordingTime = newRecTime;
         }
 
