@@ -94,6 +94,15 @@ namespace Program.Tests.CoreDomain
             Assert.Throws<NotSupportedException>(() => new NordenixDocumentReader().CreateFromFilePath(typeof(NFXDocumentTests).Assembly.Location));
         }
 
+        /// <summary>Born 1990-05-17, recorded a week before the 34th birthday: 33 for the norms and the export.</summary>
+        [Fact]
+        public void AgeAtRecordingAWeekBeforeTheBirthdayIsTheCalendarAge()
+        {
+            var summary = Recording().DocumentSummary;
+            summary.RecordingInfo.RecordingTime = new DateTime(2024, 5, 10);
+            Assert.Equal((33, 33), (summary.PatientAgeAtRecording, summary.GetXDFSubject().Age));
+        }
+
         [Fact]
         public void RecordingChangeOfADocumentWithoutPatientIsOfferedForSaving()
         {
