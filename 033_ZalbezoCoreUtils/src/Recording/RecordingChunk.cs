@@ -224,8 +224,8 @@ namespace Zalbezo.CoreUtils.Recording
         /// </summary>
         public static RecordingChunk GetRecordingChunkFromStream<T>(LSLStream<double, T> dStream, LSLStream<float, T> fStream, List<string> channels) where T : LSLStreamInfoBase
         {
-            // When both streams are given, the float stream supplies rate, channel count and
-            // length, but the values are still read from the double stream.
+            // When both streams are given, the float stream supplies rate, channel count, length
+            // and values.
             var useFStream = fStream != null;
             
             if (dStream != null && dStream.Samples == null)
@@ -247,7 +247,7 @@ namespace Zalbezo.CoreUtils.Recording
                 var data = new double[dataLength];
                 for (var j = 0; j < dataLength; j++)
                 {
-                    data[j] =  dStream.Samples[i][j];
+                    data[j] = useFStream ? fStream.Samples[i][j] : dStream.Samples[i][j];
                 }
 
                 var channelName = channels == null
@@ -611,9 +611,12 @@ namespace Zalbezo.CoreUtils.Recording
         {
             if (!IsCommonRate)
                 throw new InvalidConstraintException("recording must be common rate");
-            // The index check runs before the negative-index default, so a negative min with a
-            // negative max passes only because -1 is not greater than -1; a negative min with a
-            // non-negative max of at least zero also passes the check.
+            // A negative max means the last sample of the first channel; it is set before the
+            // index check, and a negative min with any valid max passes the check.
+            if (indexMax < 0)
+            {
+                indexMax = Channels[0].Data.Length - 1;
+            }
             _checkIndexMinMax(indexMin, indexMax);
 
             if (channels == null)
@@ -979,9 +982,9 @@ namespace Zalbezo.CoreUtils.Recording
 
                 for (var i = range.StartSampleIndex; i <= range.EndSampleIndex; i++)
                 {
-                    // Values use the current culture's number format, which may write a comma as
-                    // the decimal mark.
-                    var row = Channels.Aggregate("", (current, t) => current + (t.Data[i] + ","));
+                    // Values use the invariant number format, so the decimal mark is always a
+                    // point.
+                    var row = Channels.Aggregate("", (current, t) => current + (t.Data[i].ToString(CultureInfo.InvariantCulture) + ","));
 
                     writer.WriteLine(row);
                 }
