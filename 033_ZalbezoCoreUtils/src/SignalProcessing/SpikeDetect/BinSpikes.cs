@@ -31,7 +31,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
             // Writes a "<name>Settings<ext>" file next to the target: a header, then one line per
             // exported channel that has settings.
             TextWriter settingWriter = new StreamWriter(((directoryName == null) ? Path.Combine(fileNamePath + "Settings" + extension) : Path.Combine(directoryName, fileNamePath + "Settings" + extension)), false);
-            settingWriter.Write(SpikeDetectionSettings.GenerateCSVHeader());
+            settingWriter.WriteLine(SpikeDetectionSettings.GenerateCSVHeader());
             // numSpikeFiles + 1 steps, because the settings file counts as one.
             ProgressActionEvent?.Invoke(this, new ZalbezoProgressEventArgs { Message = "Creating Spike Settings File...", Percent = 100/(numSpikeFiles+1) });
             for (var ch=0; ch<numSpikeFiles; ch++)
