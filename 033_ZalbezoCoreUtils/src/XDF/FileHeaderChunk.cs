@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 
 namespace Zalbezo.CoreUtils.XDF
 {
@@ -10,9 +11,8 @@ namespace Zalbezo.CoreUtils.XDF
 
         public FileHeaderChunk(BinaryReader br, ulong chunkLength) : base(ChunkTag.FileHeader, chunkLength)
         {
-            var c = new char[chunkLength - fixedPartSize];
-            br.Read(c, 0, c.Length);
-            chunkData = new string(c);
+            var c = br.ReadBytes((int)(chunkLength - fixedPartSize));
+            chunkData = Encoding.UTF8.GetString(c);
         }
 
         public FileHeaderChunk() : base(ChunkTag.FileHeader)
@@ -28,7 +28,7 @@ namespace Zalbezo.CoreUtils.XDF
         public override void SetText(string text)
         {
             chunkData = text;
-            ChunkLength = (ulong)chunkData.Length + fixedPartSize;
+            ChunkLength = (ulong)Encoding.UTF8.GetByteCount(chunkData) + fixedPartSize;
         }
 
         public override void WriteChunk(BinaryWriter bw)
