@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 
 namespace Zalbezo.CoreUtils.XDF
 {
@@ -12,9 +13,8 @@ namespace Zalbezo.CoreUtils.XDF
         public StreamFooterChunk(BinaryReader br, ulong chunkLength) : base(ChunkTag.StreamFooter, chunkLength)
         {
             StreamID = br.ReadInt32();
-            var c = new char[chunkLength - fixedPartSize];
-            br.Read(c, 0, c.Length);
-            chunkData = new string(c);
+            var c = br.ReadBytes((int)(chunkLength - fixedPartSize));
+            chunkData = Encoding.UTF8.GetString(c);
         }
 
         public StreamFooterChunk() : base(ChunkTag.StreamFooter)
@@ -29,7 +29,7 @@ namespace Zalbezo.CoreUtils.XDF
         public override void SetText(string text)
         {
             chunkData = text;
-            ChunkLength = (ulong)chunkData.Length + fixedPartSize;
+            ChunkLength = (ulong)Encoding.UTF8.GetByteCount(chunkData) + fixedPartSize;
         }
 
         public override void WriteChunk(BinaryWriter bw)
