@@ -530,8 +530,8 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
             try
             {
                 bw.Write(oFileInfo.Version.PadRight(8).ToCharArray());
-                bw.Write(oFileInfo.PatientInfo.PadRight(80).ToCharArray());
-                bw.Write(oFileInfo.RecordInfo.PadRight(80).ToCharArray());
+                bw.Write(oFileInfo.PatientInfo.PadRight(80).Substring(0, 80).ToCharArray());
+                bw.Write(oFileInfo.RecordInfo.PadRight(80).Substring(0, 80).ToCharArray());
                 bw.Write(oFileInfo.StartDate.PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.StartTime.PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.HeaderBytes.ToString().PadRight(8).ToCharArray());
@@ -540,7 +540,7 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                 bw.Write(oFileInfo.Duration.ToString(CultureInfo.InvariantCulture).PadRight(8).ToCharArray());
                 bw.Write(oFileInfo.NumberOfSignals.ToString().PadRight(4).ToCharArray());
                 foreach (var item in oFileInfo.Channels)
-                    bw.Write(item.Name.PadRight(16).ToCharArray());
+                    bw.Write(item.Name.PadRight(16).Substring(0, 16).ToCharArray());
                 foreach (var item in oFileInfo.Channels)
                     bw.Write(item.Transducer.PadRight(80).ToCharArray());
                 foreach (var item in oFileInfo.Channels)
