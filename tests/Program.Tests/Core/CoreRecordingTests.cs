@@ -60,6 +60,21 @@ namespace Program.Tests.Core
         }
 
         [Fact]
+        public void MovingToTheLastBinAfterLoadingAllDataGivesThatBinOnly()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".edf");
+            var cz = Ramp(96, 500);
+            new RecordingChunk { Channels = new DataChannelList { new DataChannel { Name = "Cz", SamplingRate = 8, Data = cz } } }.ToEDFFile(file);
+
+            var large = new LargeEDFFile(file, new LargeFileChunkingDefinition { BinSize = 5, EpochSize = 1 });
+            large.LoadAllData();
+            Assert.Equal(cz, large.CurrentChunk.Channels[0].Data);
+            large.Move(2);
+            Assert.Equal(cz.Skip(80), large.CurrentChunk.Channels[0].Data);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void XdfWithEegAndMarkerStreamsReadsBackChannelsSamplesAndEvents()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xdf");
