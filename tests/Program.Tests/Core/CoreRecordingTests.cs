@@ -159,5 +159,15 @@ namespace Program.Tests.Core
             Assert.Equal(10.0, peaks[0][1]);
             Assert.Equal(6.0, peaks[1][0]);
         }
+
+        [Fact]
+        public void PowerSpectrumOfInputShorterThanOneOverlappedEpochIsNull()
+        {
+            // 200 samples, short of one 256-sample epoch by less than the 128-sample hop.
+            var power = new MultipleEpochPowerSpectrumCalculator(new FFTNumeric()).GetPowerSpectrumMultipleEpochs(
+                new List<double[]> { Sine(10, 20, 128, 200) }, 128,
+                new EpochPowerSpectrumCalculationSpecification { EpochLength = 2, OverLapPercent = 50 }, out _, out _);
+            Assert.Null(power);
+        }
     }
 }
