@@ -831,12 +831,12 @@ namespace Ralvidor.Essentials.Smart
             return ids__.deviceID;
         }
         /// <summary>
-        /// deviceNum is a signed short cast to uint, so a negative value sign-extends. For example,
-        /// -1 becomes 4294967295.
+        /// deviceNum is a signed short read as an unsigned 16-bit value before widening. For
+        /// example, -1 becomes 65535.
         /// </summary>
         public uint GetSerialNumber()
         {
-            return (uint)ids__.deviceNum;
+            return (uint)(ushort)ids__.deviceNum;
         }
         public short GetFirmwareMajor()
         {
