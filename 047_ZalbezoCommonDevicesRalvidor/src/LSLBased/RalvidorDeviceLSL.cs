@@ -376,7 +376,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                 AddMessage("connect first.");
                 return;
             }
-            StopSignal = true;
+            StopSignal = StartedFlag;
             for (int i = 0; StartedFlag && i < 100; i++)
             {
                 Thread.Sleep(50);
