@@ -52,6 +52,24 @@ namespace Program.Tests.Devices
         }
 
         [Fact]
+        public void SimulatedDeviceStreamsWhenStartedAfterAStopWhileIdle()
+        {
+            var device = new SimulatedRalvidor();
+            device.Connect(false, out var properties);
+            device.StopAndDisconnect();
+
+            device.Start(RalvidorMode.EEG, properties.DefaultSamplingRate, properties.DefaultReferenceType);
+            try
+            {
+                Assert.Single(liblsl.resolve_stream("name", "Ralvidor LSL", 1, 5.0));
+            }
+            finally
+            {
+                device.StopAndDisconnect();
+            }
+        }
+
+        [Fact]
         public void SimulatedImpedanceModeReportsEveryChannelWithoutStreaming()
         {
             var device = new SimulatedRalvidor();
