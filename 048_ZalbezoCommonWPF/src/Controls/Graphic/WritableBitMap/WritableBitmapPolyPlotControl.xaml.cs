@@ -49,6 +49,7 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 		private NotifyCollectionChangedEventHandler _PlotsHandler;
 		private NotifyCollectionChangedEventHandler _PlotChangeHandler;
 		private ReplaceRangEventHandler _RangeReplacedHandler;
+		private EventHandler _RenderingHandler;
 		
 		/// <summary>
 		/// Matches by reference, because several plots may hold equal values; a sender that is not
@@ -196,6 +197,11 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 				parentControl._RegenerateAllLines(asColl);
 				
 			}
+			else if (parentControl != null)
+			{
+				parentControl._Lines = null;
+				parentControl._Invalidate = true;
+			}
 
 
 		}
@@ -213,14 +219,14 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 			if (dataIndex == 0)
 			{
 				thesePlotLines[0].Y2 = newY;
-				// As in the single-plot control, a one-point plot throws here and the last point
-				// also sets the start of line 0.
-				thesePlotLines[1].Y1 = newY;
+				// As in the single-plot control, Lines[1] exists only when the plot has more than one
+				// point, and the last point has no following line.
+				if (thesePlotLines.Count > 1)
+					thesePlotLines[1].Y1 = newY;
 			}
 			else if (dataIndex == thesePlotLines.Count - 1)
 			{
 				thesePlotLines[dataIndex].Y2 = newY;
-				thesePlotLines[0].Y1 = newY;
 			}
 			else
 			{
@@ -317,17 +323,21 @@ namespace Zalbezo.Common.WPF.Controls.Graphic.WritableBitMap
 		public WritableBitmapPolyPlotControl() : base()
 		{
 			this.InitializeComponent();
+			this.Unloaded += (s, e) => { CompositionTarget.Rendering -= this._RenderingHandler; this._RenderingHandler = null; };
 		}
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs evt)
 		{
-			CompositionTarget.Rendering += delegate(object s, EventArgs e)
+			if (this._RenderingHandler != null)
+				return;
+			this._RenderingHandler = delegate(object s, EventArgs e)
 			{
 				if (!(this._Invalidate))
 					return;
 				this._UpdateBitmap();
 				this._Invalidate = false;
 			};
+			CompositionTarget.Rendering += this._RenderingHandler;
 		}
 		
 		
