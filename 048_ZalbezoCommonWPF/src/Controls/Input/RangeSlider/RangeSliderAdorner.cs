@@ -36,7 +36,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.RangeSlider
 
 		protected override void OnMouseLeave(MouseEventArgs e)
 		{
-			Mouse.OverrideCursor = Cursors.Arrow;
+			Mouse.OverrideCursor = null;
 		}
 
 		protected override void OnMouseUp(MouseButtonEventArgs e)
