@@ -942,6 +942,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
                                 {
                                     BaselineRanges = CalculatorSettings.NFBProtocol.ExtractBaselineRanges(statsResult);
                                 }
+                                else
+                                    throw new Exception(ret);
                                 return ret;
                             });
 
