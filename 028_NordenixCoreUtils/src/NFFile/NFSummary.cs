@@ -155,11 +155,8 @@ namespace Nordenix.CoreUtils.NFFile
                 // patient still yields a number instead of failing.
                 var pDateOfBirth = PatientInfo?.DateOfBirth ?? new DateTime(2000, 1, 1);
                 var pRecordingTime = RecordingInfo?.RecordingTime ?? DateTime.Today;
-                var dif = pRecordingTime - pDateOfBirth;
-                // Whole years by dividing days by 365 and truncating, ignoring leap days. Born
-                // 2000-01-01 and recorded 2020-12-31 gives 7670 days / 365 = 21.01, so 21. Near a
-                // birthday this can differ by one from the calendar age used for export.
-                var age = (int)(dif.TotalDays / 365);
+                // Whole calendar years, the same age as used for export.
+                var age = pRecordingTime.GetAge(pDateOfBirth);
                 return age;
             }
         }
@@ -285,14 +282,13 @@ namespace Nordenix.CoreUtils.NFFile
                 return false;
             }
 
-            // When both sides have no patient information the comparison stops here and reports
-            // equal, so recording information and markers are not compared at all.
+            // When both sides have no patient information there is nothing to compare here, and the
+            // comparison goes on with recording information and markers.
             if (_patientInformation == null && summary.PatientInfo == null)
             {
-                return true;
+                // nothing to compare for patient information
             }
-
-            if (!_patientInformation.IsSame(summary._patientInformation))
+            else if (!_patientInformation.IsSame(summary._patientInformation))
             {
                 items.Add("Patient information");
             }
@@ -308,14 +304,12 @@ namespace Nordenix.CoreUtils.NFFile
                 return false;
             }
 
-            // As with patient information, both missing ends the comparison as equal and skips the
-            // marker check.
+            // As with patient information, both missing leaves nothing to compare here.
             if (_recordingInformation == null && summary._recordingInformation == null)
             {
-                return true;
+                // nothing to compare for recording information
             }
-
-            if (!_recordingInformation.IsSame(summary._recordingInformation))
+            else if (!_recordingInformation.IsSame(summary._recordingInformation))
             {
                 items.Add("Recording information");
             }
@@ -333,7 +327,7 @@ namespace Nordenix.CoreUtils.NFFile
 
             if (MarkerLabels == null && summary.MarkerLabels == null)
             {
-                return true;
+                return !items.Any();
             }
 
             if (!MarkerLabels.IsSame(summary.MarkerLabels))

@@ -60,6 +60,21 @@ namespace Program.Tests.Core
         }
 
         [Fact]
+        public void MovingToTheLastBinAfterLoadingAllDataGivesThatBinOnly()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".edf");
+            var cz = Ramp(96, 500);
+            new RecordingChunk { Channels = new DataChannelList { new DataChannel { Name = "Cz", SamplingRate = 8, Data = cz } } }.ToEDFFile(file);
+
+            var large = new LargeEDFFile(file, new LargeFileChunkingDefinition { BinSize = 5, EpochSize = 1 });
+            large.LoadAllData();
+            Assert.Equal(cz, large.CurrentChunk.Channels[0].Data);
+            large.Move(2);
+            Assert.Equal(cz.Skip(80), large.CurrentChunk.Channels[0].Data);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void XdfWithEegAndMarkerStreamsReadsBackChannelsSamplesAndEvents()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xdf");
@@ -143,6 +158,16 @@ namespace Program.Tests.Core
             var peaks = new SpectrumHelper(rate, calculator.FFTLength).CalculatePeakFrequencies(power, bands);
             Assert.Equal(10.0, peaks[0][1]);
             Assert.Equal(6.0, peaks[1][0]);
+        }
+
+        [Fact]
+        public void PowerSpectrumOfInputShorterThanOneOverlappedEpochIsNull()
+        {
+            // 200 samples, short of one 256-sample epoch by less than the 128-sample hop.
+            var power = new MultipleEpochPowerSpectrumCalculator(new FFTNumeric()).GetPowerSpectrumMultipleEpochs(
+                new List<double[]> { Sine(10, 20, 128, 200) }, 128,
+                new EpochPowerSpectrumCalculationSpecification { EpochLength = 2, OverLapPercent = 50 }, out _, out _);
+            Assert.Null(power);
         }
     }
 }

@@ -125,6 +125,8 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
 
             ToggleBusy();
 
+            try
+            {
             // Recordings are moved from the folder that holds the chosen database file, not from
             // the file itself.
             var selectedDirectory = new System.IO.FileInfo(SelectedDatabasePath).Directory.FullName;
@@ -133,6 +135,7 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
             // that patient's import has finished.
             foreach (var importPatient in Patients.Where(x => x.IsSelected))
             {
+                var oldPatientId = importPatient.Id;
                 await ViewManager.ImportPatient(importPatient);
 
                 // Set before the move so a patient still shows as imported when no recordings were
@@ -143,15 +146,22 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
 
                 if (importPatient.IsSelectedMoveData)
                 {
-                    movingDataCount = ViewManager.MovePatientRecordings(selectedDirectory, importPatient);
+                    movingDataCount = ViewManager.MovePatientRecordings(selectedDirectory, oldPatientId, importPatient);
                 }
 
                 // Reports zero when moving was not requested, so every imported row gets a
                 // description.
                 importPatient.Description = $" {movingDataCount} records moved";
             }
-
-            ToggleBusy();
+            }
+            catch (Exception ex)
+            {
+                MessageBoxService.ShowWarning(ex.Message);
+            }
+            finally
+            {
+                ToggleBusy();
+            }
 
             // Other components reload, and this view model gets the same event, which reloads
             // Patients as well.
@@ -211,7 +221,8 @@ namespace Nordenix.Common.WPF.ViewModels.Workspaces
                 // reset patients 
                 if (eventArgs.EventType != PatientInterComponentEventType.ImportPatients)
                     Patients.Clear();
-                await GetPatients();
+                if (SelectedDatabasePath != null)
+                    await GetPatients();
             }
 
             base.OnPatientInterComponentEvent(eventArgs);
