@@ -502,7 +502,15 @@ namespace SelbeLor.Services
             if (_videoStarted)
             {
                 _videoStarted = false;
-                await _videoRecorderService.StopAsync();
+                try
+                {
+                    await _videoRecorderService.StopAsync();
+                }
+                catch (Exception ex)
+                {
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "_videoRecorderService StopAsync error", true, null, true);
+                    _messageBoxService.ShowError("Failed to stop and save the video.", "Video Stop Error");
+                }
             }
 
             lock (_stoppingLock)
