@@ -116,7 +116,7 @@ namespace Arction.Wpf.ChartingMVVM
 		{
 			// A cosine pushed slightly beyond +/-1 by rounding is clamped. Zero vectors divide by
 			// zero; that NaN is reported as angle 0.
-			double a=Math.Acos(Math.Max(-1.0, Math.Min(1.0, ( double )(SharpDX.Vector3.Dot(v1, v2) / ( v1.Length() * v2.Length() ) ))));
+			double a=MathRoutines.AngleBetween(v1, v2);
 			if(double.IsNaN(a))return 0;
 			return a;
 		}
