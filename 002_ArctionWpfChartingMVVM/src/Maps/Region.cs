@@ -352,21 +352,6 @@ namespace Arction.Wpf.ChartingMVVM.Maps
         }
 
         /// <summary>
-        /// Fills the whole buffer, reading repeatedly until every byte has arrived.
-        /// </summary>
-        private static void ReadFully(System.IO.BinaryReader reader, byte[] buffer)
-        {
-            int iOffset = 0;
-            while (iOffset < buffer.Length)
-            {
-                int iRead = reader.Read(buffer, iOffset, buffer.Length - iOffset);
-                if (iRead <= 0)
-                    throw new System.IO.EndOfStreamException();
-                iOffset += iRead;
-            }
-        }
-
-        /// <summary>
         /// Reads iBorderCount rings, each an Int32 point count followed by X,Y float pairs. A ring
         /// with zero points stays null in m_aaBorderPointsArea, so consumers must allow null
         /// entries.
@@ -391,8 +376,9 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                     m_aaBorderPointsArea[i] = new PointFloat[iPointCount];
                     // Validated above, so this size cannot exceed int.MaxValue. For example 10
                     // points give 10*4*2 = 80 bytes.
-                    aReadBytes = new byte[iPointCount * iBytesInFloat * 2];
-                    ReadFully(reader, aReadBytes);
+                    aReadBytes = reader.ReadBytes(iPointCount * iBytesInFloat * 2);
+                    if (aReadBytes.Length < iPointCount * iBytesInFloat * 2)
+                        throw new System.IO.EndOfStreamException();
                     index = 0;
                     for (int j = 0; j < iPointCount; j++)
                     {
@@ -431,9 +417,10 @@ namespace Arction.Wpf.ChartingMVVM.Maps
                 // Vertices are stored flat, with triangle i occupying entries i*3 to i*3+2.
                 m_aaBorderPointsRings[j] = new PointFloat[iPointCount * 3];
 
-                byte[] aReadBytes = new byte[iPointCount * iBytesInFloat * 2 * 3];
+                byte[] aReadBytes = reader.ReadBytes(iPointCount * iBytesInFloat * 2 * 3);
+                if (aReadBytes.Length < iPointCount * iBytesInFloat * 2 * 3)
+                    throw new System.IO.EndOfStreamException();
                 Int32 index = 0;
-                ReadFully(reader, aReadBytes);
                 float x = 0.0f, y = 0.0f;
                 for (int i = 0; i < iPointCount; i++)
                 {
