@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Zalbezo.CoreUtils.Helpers;
 using Zalbezo.CoreUtils.Lsl;
 using static Zalbezo.CoreUtils.Lsl.liblsl;
 using Zalbezo.CoreUtils.XDF;
@@ -289,15 +290,8 @@ namespace Nordenix.CoreUtils.LiveRecording
             if (_writer == null || stream.StampsBuffer == null || stream.FileBufferIndex == 0) return;
 
             var count = stream.FileBufferIndex;
-            var samples = new List<double[]>(stream.SamplesBuffer.Count);
-            foreach (var channelData in stream.SamplesBuffer)
-            {
-                var part = new double[count];
-                Array.Copy(channelData, part, count);
-                samples.Add(part);
-            }
-            var stamps = new double[count];
-            Array.Copy(stream.StampsBuffer, stamps, count);
+            var samples = stream.SamplesBuffer.GetSubData(0, count - 1);
+            var stamps = stream.StampsBuffer.Crop(count);
             lock (_writerLock)
             {
                 _writer.WriteDoubleChunk(stream.StreamId, samples, stamps);
