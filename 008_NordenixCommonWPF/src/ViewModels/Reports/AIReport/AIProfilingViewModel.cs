@@ -556,18 +556,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports.AIReport
                 if (isEyesOpen && isEyesClosed)
                 {
                     subjectName = subjectNameFromErp;
-                    if (sessionData.AudioTaskSummary != null)
-                    {
-                        referenceDate = sessionData.AudioTaskSummary.RecordedOn;
-                    }
-                    else if (sessionData.VisualTaskSummary != null)
-                    {
-                        referenceDate = sessionData.VisualTaskSummary.RecordedOn;
-                    }
-                    else if (sessionData.MixedTaskSummary != null)
-                    {
-                        referenceDate = sessionData.MixedTaskSummary.RecordedOn;
-                    }
+                    referenceDate = sessionData.GetRecordedOn();
                 }
 
                 // The ERP name is added to the list shown to the user only when it differs from
