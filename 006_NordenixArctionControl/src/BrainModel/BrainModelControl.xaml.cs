@@ -41,9 +41,6 @@ namespace Nordenix.Arction.Control.BrainModel
         // LCX Chart.
         private LightningChart _chart;
 
-        // Chart already handed over for disposal when idle.
-        private LightningChart _disposingChart;
-
         //define color for non-highlited areas. Should be single fref source nof color.
         private static readonly Color DefaultColor = ColorFromArgb(100, 100, 100);
 
@@ -151,7 +148,6 @@ namespace Nordenix.Arction.Control.BrainModel
             // idle.
             _control?.chartGrid.Children.Clear();
             var chart = _chart;
-            _disposingChart = chart;
             LightningChartHelper.DisposeWhenIdle(chart, () =>
             {
                 // The field is cleared only if it still holds the chart being disposed, so a chart
@@ -361,11 +357,11 @@ namespace Nordenix.Arction.Control.BrainModel
         /// </summary>
         private void _createChart()
         {
-            // The old chart is disposed here, so any caller holding it must not use it afterwards.
-            if (_chart != null && _chart != _disposingChart)
+            // The old chart is disposed when idle, so any caller holding it must not use it afterwards.
+            if (_chart != null)
             {
                 _control?.chartGrid.Children.Remove(_chart);
-                _chart.Dispose();
+                _chart.DisposeWhenIdle();
             }
             _chart = new LightningChart();
 

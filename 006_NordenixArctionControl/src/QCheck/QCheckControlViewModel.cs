@@ -20,8 +20,6 @@ namespace Nordenix.Arction.Control.QCheck
     {
         private QCheckControl _control;
         private LightningChart _chart;
-        // Chart already handed over for disposal when idle.
-        private LightningChart _disposingChart;
         public readonly List<QCheckChannel> _channels;
         private FreeformPointLineSeries _channelsFreeformPointLineSeries;
         public ICommand OnLoadedCommandDef { get; set; }
@@ -142,12 +140,12 @@ namespace Nordenix.Arction.Control.QCheck
 
         private void CreateChart()
         {
-            // Any previous chart is disposed before a new one is created, so only one chart
-            // instance is ever alive per view-model.
-            if (_chart != null && _chart != _disposingChart)
+            // Any previous chart is handed over for disposal when idle before a new one is created,
+            // so the view-model holds only one chart instance.
+            if (_chart != null)
             {
                 _control?.gridChart.Children.Remove(_chart);
-                _chart.Dispose();
+                _chart.DisposeWhenIdle();
             }
             _chart = new LightningChart();
             _chart.ChartMessage += _chartMessageHandler;
@@ -456,7 +454,6 @@ namespace Nordenix.Arction.Control.QCheck
             // is detached from the control before it is disposed. If OnLoadedCommand has not set
             // _control yet, there is no grid to empty.
             var chart = _chart;
-            _disposingChart = chart;
             LightningChartHelper.DisposeWhenIdle(chart, () =>
             {
                 if (_chart == chart)
