@@ -7,7 +7,7 @@ namespace Nordenix.Common.Scenarios.Controllers
     {
         private static string _appFolderName = string.Empty;
 
-        public static string UserDockingLayoutFilePath =
+        public static string UserDockingLayoutFilePath =>
             Path.Combine(AppFolder, "UserDockingLayout.xml");
 
         public static string AppFolder => Path.Combine(CommonFolder, _appFolderName);
@@ -17,7 +17,6 @@ namespace Nordenix.Common.Scenarios.Controllers
         public static void InitializeApp(string appFolderName)
         {
             _appFolderName = appFolderName;
-            UserDockingLayoutFilePath = Path.Combine(AppFolder, "UserDockingLayout.xml");
             _initDirectories();
         }
 
