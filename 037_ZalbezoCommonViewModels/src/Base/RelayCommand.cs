@@ -12,7 +12,7 @@ namespace Zalbezo.Common.ViewModels.Base
         #region Properties
 
         private readonly Action mAction;
-        private readonly Action<object> editLicence;
+        private readonly Action<object> parameterAction;
 
         #endregion
 
@@ -23,9 +23,9 @@ namespace Zalbezo.Common.ViewModels.Base
             mAction = action;
         }
 
-        public RelayCommand(Action<object> editLicence)
+        public RelayCommand(Action<object> parameterAction)
         {
-            this.editLicence = editLicence;
+            this.parameterAction = parameterAction;
         }
 
         #endregion
@@ -48,7 +48,7 @@ namespace Zalbezo.Common.ViewModels.Base
             if (mAction != null)
                 mAction();
             else
-                editLicence?.Invoke(parameter);
+                parameterAction?.Invoke(parameter);
         }
 
         #endregion
