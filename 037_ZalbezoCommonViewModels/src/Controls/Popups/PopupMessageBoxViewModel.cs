@@ -483,16 +483,16 @@ public class PopupMessageBoxViewModel : BaseViewModel
         }
 
         /// <summary>
-        /// Backed by removeDontShowAgain and starts false.
+        /// Backed by doNotShowMessageAgain and starts false.
         /// </summary>
         public bool DoNotShowMessageAgain
         {
-            get => removeDontShowAgain;
+            get => doNotShowMessageAgain;
             set
             {
-                if (removeDontShowAgain == value)
+                if (doNotShowMessageAgain == value)
                     return;
-                removeDontShowAgain = value;
+                doNotShowMessageAgain = value;
                 OnPropertyChanged(nameof(DoNotShowMessageAgain));
             }
         }
@@ -601,7 +601,7 @@ public class PopupMessageBoxViewModel : BaseViewModel
         private CustomDialogIcons                   icon;
         private CustomDialogButtons                 button;
         private CustomDialogResults                 result;
-        private             bool                       removeDontShowAgain = false;
+        private             bool                       doNotShowMessageAgain = false;
         private             bool              _showAgainVisibility = false;
         private             bool              _canClose = false;
 
