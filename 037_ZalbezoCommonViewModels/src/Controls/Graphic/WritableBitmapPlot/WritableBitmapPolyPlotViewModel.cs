@@ -65,15 +65,15 @@ public class WritableBitmapPolyPlotViewModel : BaseViewModel
 	    // start.
 	    foreach (var chaname in channames)
 	    {
-		    var tmp = new ObservableChunkCollection<double>();
+		    var plotCollection = new ObservableChunkCollection<double>();
 
 		    for (var i = 0; i < plotlengths; i++)
-			    tmp.Add(0);
+			    plotCollection.Add(0);
 
 		    Plots.Add(new WritableBitmapPlotViewModel()
 		    {
 			    ChannelName    = chaname,
-			    PlotCollection = tmp
+			    PlotCollection = plotCollection
 		    });
 	    }
     }
