@@ -54,14 +54,14 @@ namespace Zalbezo.Common.IPC
             base.StartTask();
         }
 
-        public void SendMsg(byte[] obj)
+        public void SendMsg(byte[] msg)
         {
             if (_producer == null)
                 return;
             try
             {
                 // Send failures are swallowed, so a message can be lost silently.
-                _producer.Enqueue(obj);
+                _producer.Enqueue(msg);
             }
             catch (Exception)
             {
