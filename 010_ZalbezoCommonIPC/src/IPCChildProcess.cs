@@ -95,11 +95,10 @@ namespace Zalbezo.Common.IPC
             {
                 _watchDogHang = true;
             }
-            var data = msg;
 
             var evtArgs = new IPCMessageEventArguments
             {
-                Data = data
+                Data = msg
             };
 
             IPCMessageEventHandler?.Invoke(this, evtArgs);
