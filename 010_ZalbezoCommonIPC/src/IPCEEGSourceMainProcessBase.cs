@@ -105,14 +105,14 @@ namespace Zalbezo.Common.IPC
                         break;
                     }
 
-                    var listOfData = (msg.Length-1)/4;
+                    var valueCount = (msg.Length-1)/4;
 
                     // The buffer is reallocated when the channel count changes, such as when
                     // switching between EEG and impedance streams.
-                    if (_samples == null || _samples.GetLength(0) != listOfData)
-                        _samples = new double[listOfData, _samplesPerTick];
+                    if (_samples == null || _samples.GetLength(0) != valueCount)
+                        _samples = new double[valueCount, _samplesPerTick];
 
-                    for (var channel = 0; channel < listOfData; channel++)
+                    for (var channel = 0; channel < valueCount; channel++)
                     {
                         // Samples fill column _sampleIndex, so the array is [channel, sample].
                         _samples[channel, _sampleIndex] = BitConverter.ToSingle(msg, 1 + channel * 4);
@@ -141,7 +141,7 @@ namespace Zalbezo.Common.IPC
                     }
                     // A new array is allocated instead of being cleared because subscribers keep a
                     // reference to the one just raised.
-                    _samples = new double[listOfData, _samplesPerTick];
+                    _samples = new double[valueCount, _samplesPerTick];
                     _sampleIndex = 0;
                     break;
                 default:
