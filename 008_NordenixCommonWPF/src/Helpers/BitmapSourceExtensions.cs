@@ -13,7 +13,7 @@ namespace Nordenix.Common.WPF.Helpers
     {
         public static BitmapSource ToBitmapSource(this Mat mat)
         {
-            System.ArgumentNullException.ThrowIfNull((object)mat, nameof(mat));
+            System.ArgumentNullException.ThrowIfNull(mat, nameof(mat));
 
             return BitmapSource.Create(
                 mat.Width,

@@ -355,7 +355,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 foreach (WTableCell cell in table.Rows[0].Cells)
                 {
                     cell.CellFormat.VerticalAlignment = Syncfusion.DocIO.DLS.VerticalAlignment.Middle;
-                    ((IWParagraph)(object)((WTextBody)cell).ChildEntities[0]).ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
+                    ((IWParagraph)cell.ChildEntities[0]).ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
                 }
 
                 for (int i = 1; i < protocolTotalCount + 1; i++)
@@ -377,7 +377,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                     {
                         WTableCell cell = table.Rows[i].Cells[j];
                         cell.CellFormat.VerticalAlignment = Syncfusion.DocIO.DLS.VerticalAlignment.Middle;
-                        ((IWParagraph)(object)((WTextBody)cell).ChildEntities[0]).ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
+                        ((IWParagraph)cell.ChildEntities[0]).ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Center;
                     }
                 }
 
