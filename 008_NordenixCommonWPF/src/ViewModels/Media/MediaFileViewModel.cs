@@ -40,9 +40,9 @@ namespace Nordenix.Common.WPF.ViewModels.Media
             ContainerLocator.Current.Resolve<ICommonSettingsService>();
         }
 
-        protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs obj)
+        protected override void OnCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
-            switch (obj.EventType)
+            switch (eventArgs.EventType)
             {
                 case CommonInterComponentEventType.MoveToNextInterval:
                     // Set here but never read in this class.

@@ -33,11 +33,11 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
         public ObservableCollection<PatientDto> Patients { get; set; }
         public PatientDto SelectedPatient { get; set; }
         public bool IsBusy { get; set; }
-        async void DeleteCommandHandler(object obj)
+        async void DeleteCommandHandler(object parameter)
         {
             // The command parameter is the grid's DataContextHelper, and the row's record is the
             // patient.
-            var patient = (obj as Syncfusion.UI.Xaml.Grid.Cells.DataContextHelper).Record as PatientDto;
+            var patient = (parameter as Syncfusion.UI.Xaml.Grid.Cells.DataContextHelper).Record as PatientDto;
 
             if (MessageBoxService.ShowYesNo($"Are you sure you want to delete {(patient.FirstName + " " + patient.LastName).TrimEnd()}?", "Confirm Deletion", CustomDialogIcons.Question) == CustomDialogResults.No) return;
 
@@ -72,9 +72,9 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
             return Patients.ToList();
         }
 
-        private void Loaded(DataGrid obj)
+        private void Loaded(DataGrid dataGrid)
         {
-            _dataGrid = obj;
+            _dataGrid = dataGrid;
         }
         async Task GetPatientList()
         {

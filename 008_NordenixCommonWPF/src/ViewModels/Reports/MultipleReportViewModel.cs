@@ -756,10 +756,10 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             });
         }
 
-        private void _deleteSelectedRecord(string obj)
+        private void _deleteSelectedRecord(string fileName)
         {
             // The file name must be present in the list, or RemoveAt receives -1 and throws.
-            var index = SelectedRecords.ToList().FindIndex(x => x.FileName == obj);
+            var index = SelectedRecords.ToList().FindIndex(x => x.FileName == fileName);
             SelectedRecords.RemoveAt(index);
             _adjustReportChannelViewTypes();
             RaisePropertyChanged(nameof(SelectedRecords));

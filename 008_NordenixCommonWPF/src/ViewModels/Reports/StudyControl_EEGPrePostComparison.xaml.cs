@@ -83,10 +83,10 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
         /// Removes the first entry whose path equals the argument, then rechecks whether the study
         /// can run.
         /// </summary>
-        private void _deleteSelectedRecord(string obj)
+        private void _deleteSelectedRecord(string filePath)
         {
 
-            var index = SelectedCleanSetFiles.ToList().FindIndex(x => x.FilePath == obj);
+            var index = SelectedCleanSetFiles.ToList().FindIndex(x => x.FilePath == filePath);
 
             SelectedCleanSetFiles.RemoveAt(index);
             RaisePropertyChanged(nameof(SelectedCleanSetFiles));
@@ -720,10 +720,10 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             RaisePropertyChanged(nameof(ProgressMessage));
         }
 
-        private void _deleteSelectedRecord(string obj)
+        private void _deleteSelectedRecord(string filePath)
         {
 
-            var index = SelectedCleanSetFiles.ToList().FindIndex(x => x.FilePath == obj);
+            var index = SelectedCleanSetFiles.ToList().FindIndex(x => x.FilePath == filePath);
 
             SelectedCleanSetFiles.RemoveAt(index);
             RaisePropertyChanged(nameof(SelectedCleanSetFiles));

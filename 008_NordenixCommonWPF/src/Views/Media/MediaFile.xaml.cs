@@ -186,9 +186,9 @@ namespace Nordenix.Common.WPF.Views.Media
             return new TimeSpan(0, 0, 0, (int)(timeElapsed), miliSeconds);
         }
 
-        private void _onCommonInterComponentEvent(CommonInterComponentEventArgs obj)
+        private void _onCommonInterComponentEvent(CommonInterComponentEventArgs eventArgs)
         {
-            switch (obj.EventType)
+            switch (eventArgs.EventType)
             {
                 case CommonInterComponentEventType.EEGPLotFileOpened:
                     {
