@@ -125,7 +125,6 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
             // roll out our own comparator
             if (looukpPropertyType == null) return;
 
-            var originalValue = value;
             var isDirty = false;
 
             // Dates compare by day only, so a time part does not mark the form dirty. An
@@ -135,7 +134,7 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
                 if (DateTime.TryParse(value, out DateTime newDate))
                     isDirty = oldDate.Date != newDate.Date;
             }
-            else isDirty = !(looukpPropertyType.GetValue(original)?.ToString() ?? string.Empty).Equals(originalValue);
+            else isDirty = !(looukpPropertyType.GetValue(original)?.ToString() ?? string.Empty).Equals(value);
 
             // The flag reflects only the most recently edited field, not the whole form.
             if (IsDirty != isDirty)
