@@ -106,11 +106,11 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
                 return;
 
             // fix stored values for enums
-            var looukpPropertyType = original.GetType().GetProperties().FirstOrDefault(x => x.Name == name);
+            var lookupProperty = original.GetType().GetProperties().FirstOrDefault(x => x.Name == name);
             // Enum fields arrive as display descriptions and are turned into enum names to match
             // the stored text.
-            if (looukpPropertyType != null && looukpPropertyType.PropertyType.IsEnum)
-                value = EnumHelpers.GetValueFromDescription(value, looukpPropertyType.PropertyType).ToString();
+            if (lookupProperty != null && lookupProperty.PropertyType.IsEnum)
+                value = EnumHelpers.GetValueFromDescription(value, lookupProperty.PropertyType).ToString();
 
             // clean up displayed values
             if (value != null)
@@ -123,18 +123,18 @@ namespace Nordenix.Common.WPF.ViewModels.PatientWindow
             }
 
             // roll out our own comparator
-            if (looukpPropertyType == null) return;
+            if (lookupProperty == null) return;
 
             var isDirty = false;
 
             // Dates compare by day only, so a time part does not mark the form dirty. An
             // unparsable new date leaves it clean.
-            if (DateTime.TryParse(looukpPropertyType.GetValue(original)?.ToString(), out DateTime oldDate))
+            if (DateTime.TryParse(lookupProperty.GetValue(original)?.ToString(), out DateTime oldDate))
             {
                 if (DateTime.TryParse(value, out DateTime newDate))
                     isDirty = oldDate.Date != newDate.Date;
             }
-            else isDirty = !(looukpPropertyType.GetValue(original)?.ToString() ?? string.Empty).Equals(value);
+            else isDirty = !(lookupProperty.GetValue(original)?.ToString() ?? string.Empty).Equals(value);
 
             // The flag reflects only the most recently edited field, not the whole form.
             if (IsDirty != isDirty)
