@@ -284,7 +284,7 @@ namespace Nordenix.Common.WPF.Services
             {
                 // A 100 ms open-and-record test at 44.1 kHz mono. Any failure, including a busy
                 // device, reports false. This blocks the caller for that time.
-                using var waveIn = new WaveInEvent { DeviceNumber = index, WaveFormat = new WaveFormat(44100, 1) };
+                using var waveIn = new WaveInEvent { DeviceNumber = index, WaveFormat = new WaveFormat(NFVideoRecorder.AudioSamplingRate, 1) };
                 waveIn.DataAvailable += (s, e) => { };
                 waveIn.StartRecording();
                 Thread.Sleep(100);
