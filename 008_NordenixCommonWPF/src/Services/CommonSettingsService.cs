@@ -2509,8 +2509,8 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         }
 
         // Ensure the Default schema is present; if not, add it with a white background.
-        ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
-        if (darkSchema == null)
+        ChartStyleSchema? defaultSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
+        if (defaultSchema == null)
         {
             var style = ColorHelper.GetChannelWithBlackColors(channelNames, false);
             var property = new ChartStyleDto(style) { ChartViewStyle = _getDefaultChartViewStyleDto(), };
@@ -2527,10 +2527,10 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
 
             shouldUpdate = true; // Mark for update.
         }
-        else if (!darkSchema.ChartProperty.ChartViewStyle.Color.Equals(Colors.White))
+        else if (!defaultSchema.ChartProperty.ChartViewStyle.Color.Equals(Colors.White))
         {
             // Overwrite the background with white if it's not already white.
-            darkSchema.ChartProperty.ChartViewStyle = _getDefaultChartViewStyleDto();
+            defaultSchema.ChartProperty.ChartViewStyle = _getDefaultChartViewStyleDto();
         }
 
         // Ensure the Rainbow schema is present; if not, add it.
@@ -2613,8 +2613,8 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
         var additionalHorizontalMarginName = additionalHorizontalMargins.ElementAt(2);
 
         // Ensure the Default schema is present; if not, add it with a white background.
-        ChartStyleSchema? darkSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
-        if (darkSchema == null)
+        ChartStyleSchema? defaultSchema = styles.Schemas.FirstOrDefault(s => s.SchemaName == ThemeType.Default.ToString());
+        if (defaultSchema == null)
         {
             var style = ColorHelper.GetChannelWithBlackColors(channelNames, false);
             foreach (var additionalHorizontalMargin in additionalHorizontalMargins)
@@ -2638,10 +2638,10 @@ public class CommonSettingsService : ICommonSettingsService, IBaseSettingsServic
 
             shouldUpdate = true; // Mark for update.
         }
-        else if (darkSchema.ChartProperty.ChartViewStyle.Color != Colors.White)
+        else if (defaultSchema.ChartProperty.ChartViewStyle.Color != Colors.White)
         {
             // Overwrite the background with white if it's not already white.
-            darkSchema.ChartProperty.ChartViewStyle = _getDefaultChartViewStyleDto();
+            defaultSchema.ChartProperty.ChartViewStyle = _getDefaultChartViewStyleDto();
         }
 
         // Ensure the Rainbow schema is present; if not, add it.
