@@ -248,7 +248,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             {
                 NordenixPowerReportBase pr = new PowerReportSf(_settingsService);
 
-                ((NordenixPowerReportBase)pr).GenerateMultiRecordingReport(fileName, settingsList);
+                pr.GenerateMultiRecordingReport(fileName, settingsList);
                 if (askToShowReportFile)
                 {
                     _askShowReportFile(fileName);

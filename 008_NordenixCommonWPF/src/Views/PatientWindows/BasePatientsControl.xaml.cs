@@ -44,7 +44,7 @@ namespace Nordenix.Common.WPF.Views.PatientWindows
             // Cancels every selection change not started by a double tap, so single clicks and
             // keyboard moves leave the selection unchanged.
             if (!isDoubleTapped)
-                ((CancelEventArgs)e).Cancel = true;
+                e.Cancel = true;
         }
 
         private void DataGrid_CellDoubleTapped(object sender, GridCellDoubleTappedEventArgs e)

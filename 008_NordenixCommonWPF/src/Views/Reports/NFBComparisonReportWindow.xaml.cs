@@ -80,7 +80,7 @@ namespace Nordenix.Common.WPF.Views.Reports
                 // Missing patient fields become empty cells rather than failing in AppendText.
                 if (textStr == null)
                     textStr = string.Empty;
-                IWParagraph paragraph = ((WTextBody)table[i, j]).AddParagraph();
+                IWParagraph paragraph = table[i, j].AddParagraph();
                 paragraph.ParagraphFormat.HorizontalAlignment = Syncfusion.DocIO.DLS.HorizontalAlignment.Left;
                 paragraph.AppendText(textStr).CharacterFormat.FontSize = 11f;
             }
