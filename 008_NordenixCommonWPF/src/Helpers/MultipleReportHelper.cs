@@ -63,10 +63,10 @@ namespace Nordenix.Common.WPF.Helpers
                 // the marked time in seconds. For example, 15360 samples at 256 Hz gives 60 s. The
                 // argument is true only when the adapter reports an HR channel index of zero or
                 // more.
-                var markerCount = (double)adapter.GetSeazonedData(adapter.HRChannelIndex >= 0)[0].Length / samplingRate;
+                var markedSeconds = (double)adapter.GetSeazonedData(adapter.HRChannelIndex >= 0)[0].Length / samplingRate;
                 // Only markers flagged as view-selected are listed, joined by commas.
                 analysisType = "Selected Markers: " + string.Join(", ", selectedMarkersModel.SelectedMarkers.Where(x => x.IsViewSelected).Select(x => x.Name)).TrimEnd();
-                timeSpan = SecondsToElapsedFormat(markerCount);
+                timeSpan = SecondsToElapsedFormat(markedSeconds);
             }
             else
             {
