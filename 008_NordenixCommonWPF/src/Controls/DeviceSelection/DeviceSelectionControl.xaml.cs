@@ -232,7 +232,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
         /// </summary>
         private void _refreshLSLSourceDeviceList(List<Zalbezo.CoreUtils.Lsl.LSLStreamInfo> streamInfos)
         {
-            var LSLSourceDevicesViewModel = new System.Collections.ObjectModel.ObservableCollection<LSLSourceDeviceViewModel>();
+            var lslSourceDevicesVm = new System.Collections.ObjectModel.ObservableCollection<LSLSourceDeviceViewModel>();
 
             if (streamInfos == null || !streamInfos.Any())
             {
@@ -251,7 +251,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
                 for (int i = 0; i < streamInfos.Count; i++)
                 {
                     var streamInfo = streamInfos[i];
-                    LSLSourceDevicesViewModel.Add(new LSLSourceDeviceViewModel
+                    lslSourceDevicesVm.Add(new LSLSourceDeviceViewModel
                     {
                         DeviceName = streamInfo.Name,
                         IsChecked = streamSources != null && 
@@ -265,7 +265,7 @@ namespace Nordenix.Common.WPF.Controls.DeviceSelection
             Application.Current.Dispatcher.Invoke(() =>
             {
                 this.lSLSourceDevicesMessage.Text = "";
-                this.lSLSourceDevicesDataGrid.ItemsSource = LSLSourceDevicesViewModel;
+                this.lSLSourceDevicesDataGrid.ItemsSource = lslSourceDevicesVm;
             });
         }
 
