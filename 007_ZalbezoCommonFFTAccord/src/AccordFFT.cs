@@ -31,36 +31,36 @@ namespace Zalbezo.Common.FFTAccord
 
         public float[] GetMag()
         {
-            int freq = _fftBuffer!.Length / 2;
-            float[]? temp = new float[ freq ];
+            int binCount = _fftBuffer!.Length / 2;
+            float[]? magnitudes = new float[ binCount ];
             // The DC bin has no mirror bin, so it is divided by N only. Other bins are doubled to
             // fold in their negative-frequency twin; N=8 gives bins 0..3.
-            temp[ 0 ] = ( float )( _fftBuffer[ 0 ].Magnitude / _fftBuffer.Length );
-            for( int i = 1 ; i < freq ; i++ )
-                temp[ i ] = ( float )( _fftBuffer[ i ].Magnitude * 2.0 / _fftBuffer.Length );
-            return temp;
+            magnitudes[ 0 ] = ( float )( _fftBuffer[ 0 ].Magnitude / _fftBuffer.Length );
+            for( int i = 1 ; i < binCount ; i++ )
+                magnitudes[ i ] = ( float )( _fftBuffer[ i ].Magnitude * 2.0 / _fftBuffer.Length );
+            return magnitudes;
         }
 
         public float[] GetPower()
         {
-            int freq = _fftBuffer!.Length / 2;
-            float[]? temp = new float[ freq ];
+            int binCount = _fftBuffer!.Length / 2;
+            float[]? powers = new float[ binCount ];
             // Power is the squared amplitude, so the doubling of other bins becomes 4/N².
-            temp[ 0 ] = ( float )( _fftBuffer[ 0 ].MagnitudeSquared( ) / _fftBuffer.Length /
+            powers[ 0 ] = ( float )( _fftBuffer[ 0 ].MagnitudeSquared( ) / _fftBuffer.Length /
                                    _fftBuffer.Length );
-            for( int i = 1 ; i < freq ; i++ )
-                temp[ i ] = ( float )( _fftBuffer[ i ].MagnitudeSquared( ) * 4.0 / _fftBuffer.Length /
+            for( int i = 1 ; i < binCount ; i++ )
+                powers[ i ] = ( float )( _fftBuffer[ i ].MagnitudeSquared( ) * 4.0 / _fftBuffer.Length /
                                        _fftBuffer.Length );
-            return temp;
+            return powers;
         }
 
         public float[] GetPhase()
         {
-            int freq = _fftBuffer!.Length / 2;
-            float[]? temp = new float[ freq ];
-            for( int i = 0 ; i < freq ; i++ )
-                temp[ i ] = ( float )_fftBuffer[ i ].Phase;
-            return temp;
+            int binCount = _fftBuffer!.Length / 2;
+            float[]? phases = new float[ binCount ];
+            for( int i = 0 ; i < binCount ; i++ )
+                phases[ i ] = ( float )_fftBuffer[ i ].Phase;
+            return phases;
         }
     }
 }
