@@ -104,7 +104,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
         {
             _timer.Stop();
             _timer.Elapsed -= _timerElapsed;
-            ((IDisposable)_timer).Dispose();
+            _timer.Dispose();
             return _modalityResults;
         }
 

@@ -59,7 +59,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 			FilterPackIIRSettings settings = new FilterPackIIRSettings(NotchType.None, true, -1, smoothingCutOffFreq, false, 3);
 			// The smoothing filter runs on the per-chunk feedback series, so its sampling rate is
 			// chunks per second, e.g. 256 Hz / 16 samples per chunk = 16 Hz.
-			var filter = new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / (double)SamplesPerChunk); 
+			var filter = new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / SamplesPerChunk); 
 			return filter;
 		}
 

@@ -46,7 +46,7 @@ namespace Nordenix.CoreUtils.PowerProcessing {
                 var calculator = new PowerBasedSpectralVariableCalculator(new BandDefinitions() {
                     Bands = new List<BandDefinition>() { definition }
                 });
-                calculator.SetSpectrumInfo((double)_data.Spectrum.SamplingRate, _data.Spectrum.FreqAxis);
+                calculator.SetSpectrumInfo(_data.Spectrum.SamplingRate, _data.Spectrum.FreqAxis);
                 return calculator.FindPeaks(new List<double[]> { cData }, 0, orderSelection)[0];
             };
 

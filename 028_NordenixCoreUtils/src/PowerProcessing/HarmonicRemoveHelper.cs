@@ -49,7 +49,7 @@ namespace Nordenix.CoreUtils.PowerProcessing {
                         // The bin is replaced by the mean of its two neighbours. Indices are
                         // processed in list order, so adjacent target bins see already-replaced
                         // values.
-                        s[x] = ((double)s[x - 1] + (double)s[x+1]) / 2d;
+                        s[x] = (s[x - 1] + s[x+1]) / 2d;
                     }
                 });
             });

@@ -36,7 +36,7 @@ namespace Nordenix.CoreUtils.CascadeProcessing.Engines
                     ProcMetaData = new BlockMetaData
                     {
                         DataRate = InputMetaData[0].ProcMetaData.DataRate,
-                        MetaData = (LocalTimeMetaData)givenMetaData
+                        MetaData = givenMetaData
                     }
                 };
             }
