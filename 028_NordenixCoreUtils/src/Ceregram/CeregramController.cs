@@ -115,8 +115,7 @@ namespace Nordenix.CoreUtils.Ceregram
             }
 
             _xdfWriter?.WriteIntegerChunk(2, new List<int[]>(1) { sample }, null);
-            var ret = sample[0];
-            return ret;
+            return sample[0];
         }
 
         /// <summary>
@@ -424,8 +423,7 @@ namespace Nordenix.CoreUtils.Ceregram
             // left open.
             if (_xdfWriter is not null)
               throw new Exception("bug: XDF writer must be null here.");
-            string path = SessionXDFPath;
-            _xdfWriter = new XDFWriter(path);
+            _xdfWriter = new XDFWriter(SessionXDFPath);
             _xdfWriter.WriteStreamHeader(lslStreamInfo, 1);
             // The event header is written with id 2 and the command header with id 3.
             _xdfWriter.WriteStreamHeader(LSLStreamInfo.FromInletInfo(_eventStreamInfo), 2);

@@ -22,9 +22,7 @@ namespace Nordenix.CoreUtils.Controllers
                 string localAppDataFolder = System.Environment.GetFolderPath(
                     Environment.SpecialFolder.LocalApplicationData);
 
-                string folder = Path.Combine(localAppDataFolder, "NordenixCommon");
-
-                return folder;
+                return Path.Combine(localAppDataFolder, "NordenixCommon");
             }
         }
 

@@ -110,8 +110,7 @@ namespace Nordenix.CoreUtils.DataProcessing
                 var startDate = PatientInformation?.DateOfBirth ?? new DateTime(2000, 1, 1);
                 var recordedOn = GetRecordedOn();
                 // Whole calendar years elapsed since the date of birth.
-                var age = recordedOn.GetAge(startDate);
-                return age;
+                return recordedOn.GetAge(startDate);
             }
         }
 

@@ -156,8 +156,7 @@ namespace Nordenix.CoreUtils.NFFile
                 var pDateOfBirth = PatientInfo?.DateOfBirth ?? new DateTime(2000, 1, 1);
                 var pRecordingTime = RecordingInfo?.RecordingTime ?? DateTime.Today;
                 // Whole calendar years, the same age as used for export.
-                var age = pRecordingTime.GetAge(pDateOfBirth);
-                return age;
+                return pRecordingTime.GetAge(pDateOfBirth);
             }
         }
 

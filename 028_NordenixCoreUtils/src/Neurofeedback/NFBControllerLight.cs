@@ -59,8 +59,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 			FilterPackIIRSettings settings = new FilterPackIIRSettings(NotchType.None, true, -1, smoothingCutOffFreq, false, 3);
 			// The smoothing filter runs on the per-chunk feedback series, so its sampling rate is
 			// chunks per second, e.g. 256 Hz / 16 samples per chunk = 16 Hz.
-			var filter = new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / SamplesPerChunk); 
-			return filter;
+			return new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / SamplesPerChunk); 
 		}
 
 		protected override List<string> WakeUp()
@@ -279,8 +278,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 		{
 			// Plain mean over all channel and bin pairs; the division order gives the same result
 			// as one division by channels × bins.
-			double mean = freqMask.Sum(iFreq => channelMask.Sum(iChannel => _bufferPower[iChannel][iFreq])) / channelMask.Length / freqMask.Length;
-			return mean;
+			return freqMask.Sum(iFreq => channelMask.Sum(iChannel => _bufferPower[iChannel][iFreq])) / channelMask.Length / freqMask.Length;
 		}
 
 		private double[,] _calcFeedback()
