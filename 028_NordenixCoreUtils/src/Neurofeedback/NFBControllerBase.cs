@@ -419,7 +419,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 
                         // Stream 3 holds the feedback statistics. It only exists in session files,
                         // and _xdfWriter is null outside recording.
-                        _xdfWriter?.WriteDoubleChunk(3, lslChunk, null);
+                        _xdfWriter?.WriteDoubleChunk(NFBXDFFile.FeedbackStreamId, lslChunk, null);
 
                     }
                     else
@@ -779,7 +779,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 ChannelFormat = "string",
                 SourceId = "NoSourceId",
             };
-            _xdfWriter.WriteStreamHeader(info, 2);
+            _xdfWriter.WriteStreamHeader(info, NFBXDFFile.MarkerEventsStreamId);
 
             if (isBaseline)
                 return;
@@ -813,7 +813,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 ChannelFormat = "double64",
                 SourceId = "NoSourceId",
             };
-            _xdfWriter.WriteStreamHeader(info, 3);
+            _xdfWriter.WriteStreamHeader(info, NFBXDFFile.FeedbackStreamId);
 
             StartFeedbackOutlet(info);
 
@@ -828,11 +828,11 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 ChannelFormat = "string",
                 SourceId = "NoSourceId",
             };
-            _xdfWriter.WriteStreamHeader(info, 4);
+            _xdfWriter.WriteStreamHeader(info, NFBXDFFile.EventsStreamId);
 
             // The first event in a session file records the baseline ranges at time 0.
             var baselineRangeText = "Baseline Range: " + CalculatorSettings.NFBProtocol.GetStatString(BaselineRanges);
-            _xdfWriter.WriteStringChunk(4, new List<string[]>(1) { new[] { baselineRangeText } }, new double[] { 0 });
+            _xdfWriter.WriteStringChunk(NFBXDFFile.EventsStreamId, new List<string[]>(1) { new[] { baselineRangeText } }, new double[] { 0 });
             _events = new NFBSessionEvents { new NFBSessionEvent { SampleIndex = 0, EventDescription = baselineRangeText } };
         }
 
@@ -846,7 +846,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
             // samples at 250 Hz and SecondsAgo 3, the stamp is 7 s.
             var stamp = Math.Max(0, _sampleIndex / (double)CalculatorSettings.SamplingRate - request.SecondsAgo);
 
-            _xdfWriter.WriteStringChunk(2, new List<string[]>(1) { new[] { request.MarkerName } }, new double[] { stamp });
+            _xdfWriter.WriteStringChunk(NFBXDFFile.MarkerEventsStreamId, new List<string[]>(1) { new[] { request.MarkerName } }, new double[] { stamp });
         }
 
         public void CancelLastPredefinedMarker()
@@ -856,7 +856,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
             var stamp = _sampleIndex / (double)CalculatorSettings.SamplingRate;
             // Written as a marker of its own at the current time. Earlier markers stay in the file
             // unchanged.
-            _xdfWriter.WriteStringChunk(2, new List<string[]>(1) { new[] { MarkerConsts.CancelLastPredefinedMarkerName } }, new double[] { stamp});
+            _xdfWriter.WriteStringChunk(NFBXDFFile.MarkerEventsStreamId, new List<string[]>(1) { new[] { MarkerConsts.CancelLastPredefinedMarkerName } }, new double[] { stamp});
         }
 
         protected virtual void StartFeedbackOutlet(LSLStreamInfo feedbackStreamInfo)
