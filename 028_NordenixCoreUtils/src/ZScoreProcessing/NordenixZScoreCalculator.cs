@@ -250,7 +250,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
 
             // Band 10 is always replaced with the local score after the fit measures run.
             NgFitMeasures.GetRelativePower(specs, res);
-            NFBandScore(10);
+            NFBandScore(GammaBandIndex);
             if (_settings.UseNFStatsForDelta)
                 NFBandScore(0);
 
@@ -395,7 +395,7 @@ namespace Nordenix.CoreUtils.ZScoreProcessing
             // Fit measures fill every band; band 10, and band 0 when the delta setting is on, are
             // then replaced.
             NgFitMeasures.GetBandScore(specs.Data, res, specs);
-            NFBandScore(10);
+            NFBandScore(GammaBandIndex);
             //special handling of Delta.
             if (_settings.UseNFStatsForDelta)
                 NFBandScore(0);
