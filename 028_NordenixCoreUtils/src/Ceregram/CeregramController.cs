@@ -97,12 +97,12 @@ namespace Nordenix.CoreUtils.Ceregram
                     return -1;
                 }
 
-                double _local_clock = liblsl.local_clock();
+                double localClock = liblsl.local_clock();
                 // time_correction maps the sender timestamp onto the local clock, so the age check
                 // compares like with like.
                 double actualArrivalTime = t + _eventStreamInlet.time_correction();
 
-                if (_local_clock - actualArrivalTime > 10)
+                if (localClock - actualArrivalTime > 10)
                 {
                     Console.WriteLine("Event arrival time is too old");
                     return -1;

@@ -154,7 +154,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
                 // Relative paths are taken against the archive's folder, matching how
                 // _getVideoPath resolves them on open.
                 bool updateAudioTaskTrialVideo = sessionData.AudioTaskSummary?.VideoSaveStatus == ERPSaveStatus.LoadedUpdated;
-                bool updateVideoTaskTrialVideo = sessionData.VisualTaskSummary?.VideoSaveStatus == ERPSaveStatus.LoadedUpdated;
+                bool updateVisualTaskTrialVideo = sessionData.VisualTaskSummary?.VideoSaveStatus == ERPSaveStatus.LoadedUpdated;
                 bool updateMixedTaskTrialVideo = sessionData.MixedTaskSummary?.VideoSaveStatus == ERPSaveStatus.LoadedUpdated;
                 if (updateAudioTaskTrialVideo)
                 {
@@ -162,7 +162,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
                     sessionData.AudioTaskSummary.VideoPath = path;
                     sessionData.AudioTaskSummary.VideoSaveStatus = ERPSaveStatus.LoadedNotUpdated;
                 }
-                if (updateVideoTaskTrialVideo)
+                if (updateVisualTaskTrialVideo)
                 {
                     string path = FilePathHelper.GetRelativePath(Directory.GetParent(filePath).FullName, sessionData.VisualTaskSummary.VideoPath);
                     sessionData.VisualTaskSummary.VideoPath = path;

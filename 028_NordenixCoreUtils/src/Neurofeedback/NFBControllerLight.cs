@@ -143,10 +143,10 @@ namespace Nordenix.CoreUtils.Neurofeedback
 
 						case MeasureType.SurfacePowerRatio:
 							MeasureParameters mParameters2 = new MeasureParameters();
-							var spbMeasure2 = (Nordenix.CoreUtils.Neurofeedback.Protocol.SurfacePowerRatio)measure;
-							mParameters2.FreqMask = _baselineSpectrumPackage.GetFreqMask(spbMeasure2.Band1.FMin, spbMeasure2.Band1.FMax);
-							mParameters2.FreqMask2 = _baselineSpectrumPackage.GetFreqMask(spbMeasure2.Band2.FMin, spbMeasure2.Band2.FMax);
-							mParameters2.ChannelMask = ChannelHelper.GetChannelMask(_usedChannelNames, spbMeasure2.Sites);
+							var sprMeasure = (Nordenix.CoreUtils.Neurofeedback.Protocol.SurfacePowerRatio)measure;
+							mParameters2.FreqMask = _baselineSpectrumPackage.GetFreqMask(sprMeasure.Band1.FMin, sprMeasure.Band1.FMax);
+							mParameters2.FreqMask2 = _baselineSpectrumPackage.GetFreqMask(sprMeasure.Band2.FMin, sprMeasure.Band2.FMax);
+							mParameters2.ChannelMask = ChannelHelper.GetChannelMask(_usedChannelNames, sprMeasure.Sites);
 
 							var bands2 = _baselineSpectrumPackage.MeanOverChannels(mParameters2.ChannelMask);
 							var meanBand2 = RecordingSpectrumPackage.MeanOverFrequencies(bands2, mParameters2.FreqMask);

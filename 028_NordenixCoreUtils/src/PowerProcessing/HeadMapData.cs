@@ -33,10 +33,10 @@ namespace Nordenix.CoreUtils.PowerProcessing {
                 }
             }
 
-            var min = data.StandardDeviation();
+            var std = data.StandardDeviation();
             var mean = data.Mean();
-            var maxx = mean + min;
-            var minn = mean - min;
+            var maxx = mean + std;
+            var minn = mean - std;
             
             max = maxx;
             return minn;

@@ -53,8 +53,8 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         /// </summary>
         private void _applyAverageReference(double[] data, double[] converted, HashSet<int> excludedChannels)
         {
-            var z       = excludedChannels.Count;
-            var numGood = data.Length - z;
+            var excludedCount = excludedChannels.Count;
+            var numGood = data.Length - excludedCount;
 
             // Sum of good channels only, e.g. data {1,2,3,10} with channel 3 excluded gives total
             // 6.
