@@ -24,13 +24,13 @@ namespace Nordenix.Common.Scenarios.Models
 
         public string GetPathForStim(bool isVisual, StimType stimType, int stimIndex)
         {
-            var filePath = MediaPaths.Find(x => x.IsVisual == isVisual && stimType == x.StimType && stimIndex == x.Index);
-            return filePath.FilePath == Default ? filePath.DefaultPath : filePath.FilePath;
+            var mediaPath = MediaPaths.Find(x => x.IsVisual == isVisual && stimType == x.StimType && stimIndex == x.Index);
+            return mediaPath.FilePath == Default ? mediaPath.DefaultPath : mediaPath.FilePath;
         }
         public void SetPathForStim(bool isVisual, StimType stimType, int stimIndex, string? filePath = null)
         {
-            var filePathObj = MediaPaths.Find(x => x.IsVisual == isVisual && stimType == x.StimType && stimIndex == x.Index);
-            filePathObj.FilePath = filePath ?? Default;
+            var mediaPath = MediaPaths.Find(x => x.IsVisual == isVisual && stimType == x.StimType && stimIndex == x.Index);
+            mediaPath.FilePath = filePath ?? Default;
         }
         public List<string> GetImagePaths(StimType stimType)
         {
@@ -38,8 +38,8 @@ namespace Nordenix.Common.Scenarios.Models
         }
         public void SetEnableForStim(bool isVisual, StimType stimType, int stimIndex, bool isEnabled)
         {
-            var filePath = MediaPaths.Find(x => x.IsVisual == isVisual && stimType == x.StimType && stimIndex == x.Index);
-            filePath.IsEnabled = isEnabled;
+            var mediaPath = MediaPaths.Find(x => x.IsVisual == isVisual && stimType == x.StimType && stimIndex == x.Index);
+            mediaPath.IsEnabled = isEnabled;
         }
         public List<bool> GetEnabledStims(bool isVisual, StimType stimType)
         {
