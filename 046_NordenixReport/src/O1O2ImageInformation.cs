@@ -55,12 +55,12 @@ namespace Nordenix.Report
             // the last one wins.
             foreach (var file in spectrumImageInformation.FileNames)
             {
-                var fileWithoutIndex = Path.GetFileNameWithoutExtension(file);
-                if (fileWithoutIndex.ToLower(CultureInfo.InvariantCulture).Contains("o1"))
+                var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file);
+                if (fileNameWithoutExtension.ToLower(CultureInfo.InvariantCulture).Contains("o1"))
                 {
                     _o1FileName = file;
                 }
-                else if (fileWithoutIndex.ToLower(CultureInfo.InvariantCulture).Contains("o2"))
+                else if (fileNameWithoutExtension.ToLower(CultureInfo.InvariantCulture).Contains("o2"))
                 {
                     // If no file matches, that name stays null and the path property will throw
                     // when Path.Combine is given the null.
