@@ -659,8 +659,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
             // The real interval can differ from the desired 50 ms because a chunk has to hold a
             // whole number of samples.
             SamplesPerChunk = TimingHelpers.CalcSamplesPerChunk(CalculatorSettings.SamplingRate,
-                desiredUpdateInterval, out var ou);
-            RealUpdateInterval = ou;
+                desiredUpdateInterval, out var realUpdatePeriod);
+            RealUpdateInterval = realUpdatePeriod;
 
             // Resizes the chunk buffer and drops any partly filled chunk, so that recording starts
             // on a chunk boundary.
@@ -687,10 +687,10 @@ namespace Nordenix.CoreUtils.Neurofeedback
                _wakeAndCalculateBaselineTask = Task.Factory.StartNew(() =>
                 {
                     WakeUp();
-                    var ret = CalculateBaselineParams(BaselineXDFPath, out var xxx);
+                    var ret = CalculateBaselineParams(BaselineXDFPath, out var stats);
                     if (ret.IsNullOrEmpty())
                     {
-                        BaselineRanges = CalculatorSettings.NFBProtocol.ExtractBaselineRanges(xxx);
+                        BaselineRanges = CalculatorSettings.NFBProtocol.ExtractBaselineRanges(stats);
                     }
                     else
                         throw new Exception(ret);
@@ -894,8 +894,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
                     ReferencedFilteredLabels = _wakeUpTask.Result;
 
                     var desiredUpdateInterval = CalculatorSettings.NFBProtocol.IsSourceProtocol ? DesiredUpdateIntervalSourceProtocol : DesiredUpdateIntervalSurfaceOnlyProtocol;
-                    SamplesPerChunk = TimingHelpers.CalcSamplesPerChunk(CalculatorSettings.SamplingRate, desiredUpdateInterval, out var ou);
-                    RealUpdateInterval = ou;
+                    SamplesPerChunk = TimingHelpers.CalcSamplesPerChunk(CalculatorSettings.SamplingRate, desiredUpdateInterval, out var realUpdatePeriod);
+                    RealUpdateInterval = realUpdatePeriod;
 
                     this._chunk = new double[CalculatorSettings.ChannelNames.Count, SamplesPerChunk];
 
