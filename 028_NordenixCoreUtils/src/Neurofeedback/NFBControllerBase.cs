@@ -223,9 +223,9 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 // Hz cutoff.
                 var smoothingCutOffFreq = 1 / feedbackSessionSettings.Smoothing;
 
-                foreach (var feedbackRealtimeStatse in _realtimeStats)
+                foreach (var feedbackRealtimeStats in _realtimeStats)
                 {
-                    feedbackRealtimeStatse.SmoothingFilter = GetSmoothingFilter(smoothingCutOffFreq);
+                    feedbackRealtimeStats.SmoothingFilter = GetSmoothingFilter(smoothingCutOffFreq);
                 }
             }
             _feedbackSessionSettings = feedbackSessionSettings;
