@@ -58,9 +58,9 @@ namespace Nordenix.CoreUtils.ERPProcessing
         {
             var map = new List<int>(4);
             var index = 0;
-            foreach (var enumerateStimulation in enableStimulations)
+            foreach (var stimulationEnabled in enableStimulations)
             {
-                if(enumerateStimulation)
+                if(stimulationEnabled)
                     map.Add(index);
                 ++index;
             }
