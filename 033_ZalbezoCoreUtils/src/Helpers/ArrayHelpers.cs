@@ -2530,7 +2530,7 @@ namespace Zalbezo.CoreUtils.Helpers
         public static void SaveAsBinary2DFloat(this double[] vec, BinaryWriter writer)
         {
             int nn = vec.Length;
-            writer.Write((int)1);
+            writer.Write(1);
             writer.Write(nn);
 
             for (int i = 0; i < nn; i++)

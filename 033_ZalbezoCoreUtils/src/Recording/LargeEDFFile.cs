@@ -258,7 +258,7 @@ namespace Zalbezo.CoreUtils.Recording
             }
             // The bin start is measured from the crop offset. The end is limited to
             // Offset+Duration.
-            double unifiedStartTime = ((double)binNo) * BinSize + Offset;
+            double unifiedStartTime = binNo * BinSize + Offset;
             double unifiedEndTime = unifiedStartTime + BinSize;
             int totalOffsetPlusDuration = Offset + Duration;
             if (unifiedEndTime > totalOffsetPlusDuration)

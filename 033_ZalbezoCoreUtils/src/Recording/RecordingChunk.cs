@@ -813,7 +813,7 @@ namespace Zalbezo.CoreUtils.Recording
             var recordLengthSec = talList?.RecordLength ?? 4;
             // Only whole records are written; a 10 s recording with 4 s records gives 2 records
             // and the last 2 s fall outside the header's count.
-            var nRecords = (int) Math.Floor((double) (Channels[0].TimeLength / recordLengthSec));
+            var nRecords = (int) Math.Floor(Channels[0].TimeLength / recordLengthSec);
 
             if (info == null)
             {
