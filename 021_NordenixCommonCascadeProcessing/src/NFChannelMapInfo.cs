@@ -251,8 +251,7 @@ namespace Nordenix.Common.CascadeProcessing
         public double[] Map(double[] data, MontageOutputSetting outputSetting)
         {
             int[] map = GetMap(outputSetting);
-            var outputData = VectorHelper.GetMappedVector(data, map);
-            return outputData;
+            return VectorHelper.GetMappedVector(data, map);
         }
 
         /// <summary>

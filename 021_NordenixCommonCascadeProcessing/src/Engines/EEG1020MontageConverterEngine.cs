@@ -25,8 +25,7 @@ namespace Nordenix.Common.CascadeProcessing.Engines{
 
         protected override double[,] DoProcessing(List<double[,]> inputData)
         {
-            var res = _montageConverter.Convert(inputData[0], _viewSetting);
-            return res;
+            return _montageConverter.Convert(inputData[0], _viewSetting);
         }
 
         public override void PlayTimePropertyChanged(string propertyName, object value)

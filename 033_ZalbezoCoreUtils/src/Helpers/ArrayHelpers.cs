@@ -2704,8 +2704,7 @@ namespace Zalbezo.CoreUtils.Helpers
         {
             using (var reader = new BinaryReader(File.Open(fileName, FileMode.Open)))
             {
-                var data = FromBinaryReader3DJaggedFloat(reader);
-                return data;
+                return FromBinaryReader3DJaggedFloat(reader);
             }
         }
         /// <summary>

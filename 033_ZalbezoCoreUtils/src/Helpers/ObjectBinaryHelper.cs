@@ -28,8 +28,7 @@ namespace Zalbezo.CoreUtils.Helpers
             ms.Seek(0, System.IO.SeekOrigin.Begin);
             try
             {
-                object obj = bf.Deserialize(ms);
-                return obj;
+                return bf.Deserialize(ms);
             }
             catch (System.Exception)
             {

@@ -73,8 +73,7 @@ namespace Zalbezo.CoreUtils.Helpers
         {
             using var file = File.OpenRead(loadPath);
             var binaryFormatter = new BinaryFormatter {Binder = binder};
-            var obj = (T)binaryFormatter.Deserialize(file);
-            return obj;
+            return (T)binaryFormatter.Deserialize(file);
         }
 
         /// <summary>
@@ -84,8 +83,7 @@ namespace Zalbezo.CoreUtils.Helpers
         public static T LoadFromStream<T>(FileStream fileStream, System.Runtime.Serialization.SerializationBinder binder = null)
         {
             var binaryFormatter = new BinaryFormatter { Binder = binder };
-            var obj = (T)binaryFormatter.Deserialize(fileStream);
-            return obj;
+            return (T)binaryFormatter.Deserialize(fileStream);
         }
     }
 

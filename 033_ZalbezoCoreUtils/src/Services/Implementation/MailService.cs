@@ -27,8 +27,7 @@ public class MailService : IMailService
         var client = new RestClient(options);
         var request = GetRequest(settings);
         
-        var responseTask = await client.ExecuteAsync(request);
-        return responseTask;
+        return await client.ExecuteAsync(request);
     }
 
     private RestRequest GetRequest(MailSettings settings)
