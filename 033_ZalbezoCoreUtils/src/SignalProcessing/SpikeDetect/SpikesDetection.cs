@@ -62,8 +62,8 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
 
                     // Opened with append false, so an existing file of the same name is
                     // overwritten.
-                    System.IO.TextWriter tw2 = new System.IO.StreamWriter(fileName, false);
-                    tw2.Write(Spike.GetCSVHeader());
+                    System.IO.TextWriter spikeFileWriter = new System.IO.StreamWriter(fileName, false);
+                    spikeFileWriter.Write(Spike.GetCSVHeader());
                     for (int i = 0; i < Count; i++)
                     {
                         BinSpikes binSpikes = this[i];
@@ -78,7 +78,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
                         };
                         foreach (var spike in binSpikes[channelIndex])
                         {
-                            tw2.Write(spike.GetCSVLine(info));
+                            spikeFileWriter.Write(spike.GetCSVLine(info));
                         }
                         // One settings row per non-empty bin per channel, so the settings file
                         // repeats channels across bins. GenerateCSVHeader leads with "Channel",
@@ -86,7 +86,7 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
                         // number before the channel name.
                         tw.Write((i + 1) + "," + binSpikes[channelIndex].Settings.SerializeToCSVLine(exportInformation.ChannelNames[channelIndex]));
                     }
-                    tw2.Close();
+                    spikeFileWriter.Close();
                     // Percent climbs to 100 once the last channel is done; integer division rounds
                     // each step down.
                     ProgressActionEvent?.Invoke( this, new ZalbezoProgressEventArgs { Message = ( channelIndex + 1 ) + "/" + channelCount + " of Spike Files created.", Percent = 100 * ( channelIndex + 1 ) / channelCount } );
@@ -389,14 +389,13 @@ namespace Zalbezo.CoreUtils.SignalProcessing.SpikeDetect
 					}
 				}
                 
-                // Despite its name, this holds the following node, read before the current one may
-                // be removed.
-                var prevSpikesNode = spikesNode.Next;
+                // Read before the current node may be removed.
+                var nextSpikesNode = spikesNode.Next;
                 
                 if (spikesNode.Value.PeakToPeakAmp < threshold2)
                     spikes.Remove(spikesNode);
 
-                spikesNode = prevSpikesNode;
+                spikesNode = nextSpikesNode;
             }
 
             spikesNode = spikes.First;
