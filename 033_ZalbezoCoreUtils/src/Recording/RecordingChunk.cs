@@ -402,14 +402,14 @@ namespace Zalbezo.CoreUtils.Recording
                     continue;
                 }
 
-                var hib = new DataChannel
+                var channel = new DataChannel
                 {
                     Name = edfData.Channels[i].Name,
                     Data = edfData.Channels[i].Data,
                     SamplingRate = (int) (edfData.Channels[i].Samples / edfData.Duration),
                 };
 
-                edfChannels.Add(hib);
+                edfChannels.Add(channel);
             }
 
             var record = new RecordingChunk {Channels = edfChannels};
