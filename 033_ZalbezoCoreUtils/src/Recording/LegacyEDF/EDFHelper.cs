@@ -442,15 +442,15 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
 
                 int bufferSize = 5;
 
-                Byte value1 = 0x00;
-                byte value2 = 0x14; // DEC-20
-                byte value3 = 0x15; // DEC-21
+                Byte zeroByte = 0x00;
+                byte annotationSeparator = 0x14; // DEC-20
+                byte durationSeparator = 0x15; // DEC-21
                 string str = "+0";
                 byte[] bytes = Encoding.ASCII.GetBytes(str);
                 bw.Write(bytes);
-                bw.Write(value2);
-                bw.Write(value2);
-                bw.Write(value1);
+                bw.Write(annotationSeparator);
+                bw.Write(annotationSeparator);
+                bw.Write(zeroByte);
 
                 foreach (var annotationsList in tALList)
                 {
@@ -459,21 +459,21 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                         bytes = Encoding.ASCII.GetBytes("+" + (annotation.Onset.ToString(CultureInfo.InvariantCulture)));
                         bw.Write(bytes);
                         bufferSize += 1 + annotation.Onset.ToString(CultureInfo.InvariantCulture).Length;
-                        bw.Write(value3);
+                        bw.Write(durationSeparator);
                         bufferSize += 1;
                         bytes = Encoding.ASCII.GetBytes(annotation.Duration.ToString(CultureInfo.InvariantCulture));
                         bw.Write(bytes);
                         bufferSize += annotation.Duration.ToString(CultureInfo.InvariantCulture).Length;
 
-                        bw.Write(value2);
+                        bw.Write(annotationSeparator);
                         bufferSize++;
                         foreach (var ann in annotation.Annotations)
                         {
                             bytes = Encoding.ASCII.GetBytes(ann);
                             bw.Write(bytes);
                             bufferSize += ann.Length;
-                            bw.Write(value2);
-                            bw.Write(value1);
+                            bw.Write(annotationSeparator);
+                            bw.Write(zeroByte);
                             bufferSize += 2;
                         }
                     }
@@ -482,7 +482,7 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                 if (bufferSize % 2 == 1)
                 {
                     bufferSize++;
-                    bw.Write(value1);
+                    bw.Write(zeroByte);
                 }
 
                 bw.Seek(472, SeekOrigin.Begin);
@@ -599,9 +599,9 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                             var epochOffset = (i) * epochLength;
                             var epochTALList = EDFTALListHelper.GetEpochEDFTALLists(tALList, i, epochLength);
 
-                            Byte value1 = 0x00;
-                            byte value2 = 0x14; // DEC-20
-                            byte value3 = 0x15; // DEC-21
+                            Byte zeroByte = 0x00;
+                            byte annotationSeparator = 0x14; // DEC-20
+                            byte durationSeparator = 0x15; // DEC-21
                             string str = "+";
                             byte[] _BufferOut = Encoding.ASCII.GetBytes(str);
                             bw.Write(_BufferOut);
@@ -611,9 +611,9 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                             _BufferOut = Encoding.ASCII.GetBytes(str);
                             bw.Write(_BufferOut);
                             bufferSize += str.Length;
-                            bw.Write(value2);
-                            bw.Write(value2);
-                            bw.Write(value1);
+                            bw.Write(annotationSeparator);
+                            bw.Write(annotationSeparator);
+                            bw.Write(zeroByte);
                             bufferSize += 3;
 
                             foreach (var annotation in epochTALList)
@@ -623,22 +623,22 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                                         "+" + (annotation.Onset.ToString(CultureInfo.InvariantCulture)));
                                 bw.Write(_BufferOut);
                                 bufferSize += 1 + annotation.Onset.ToString(CultureInfo.InvariantCulture).Length;
-                                bw.Write(value3);
+                                bw.Write(durationSeparator);
                                 bufferSize += 1;
                                 _BufferOut =
                                     Encoding.ASCII.GetBytes(annotation.Duration.ToString(CultureInfo.InvariantCulture));
                                 bw.Write(_BufferOut);
                                 bufferSize += annotation.Duration.ToString(CultureInfo.InvariantCulture).Length;
 
-                                bw.Write(value2);
+                                bw.Write(annotationSeparator);
                                 bufferSize++;
                                 foreach (var ann in annotation.Annotations)
                                 {
                                     _BufferOut = Encoding.ASCII.GetBytes(ann);
                                     bw.Write(_BufferOut);
                                     bufferSize += ann.Length;
-                                    bw.Write(value2);
-                                    bw.Write(value1);
+                                    bw.Write(annotationSeparator);
+                                    bw.Write(zeroByte);
                                     bufferSize += 2;
                                 }
                             }
@@ -648,7 +648,7 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                             {
                                 for (int j = 0; j < emptyArraySize; j++)
                                 {
-                                    bw.Write(value1);
+                                    bw.Write(zeroByte);
                                 }
                             }
                         }
