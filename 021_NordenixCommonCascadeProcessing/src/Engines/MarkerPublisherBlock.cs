@@ -39,7 +39,7 @@ namespace Nordenix.Common.CascadeProcessing.Engines
 
         public override void PlayTimePropertyChanged(string propertyName, object value)
         {
-            if (propertyName.Contains("RecordingSavePath"))
+            if (propertyName.Contains(SaverBlockEngineBase.SavePathPropertyName))
             {
                 // Reset when a recording path is set, so boundary markers are measured from the
                 // start of the recording.
