@@ -47,12 +47,12 @@ namespace Zalbezo.CascadeProcessing
                 // Any positive StartDelay switches Start to the timer path for all blocks.
                 if (setting.StartDelay > 0)
                     DelayedStart = true;
-                var tmp = setting.FromSettingsBase(_services);
-                Blocks.Add(tmp);
-                tmp.DataOutputReady += OnBlockDataOutputReady;
-                tmp.TaskExceptionOccurred += OnBlockTaskException;
-                tmp.MetaDataReady += OnBlockOnMetaData;
-                tmp.MessageForLogger += OnBlockLogMessage;
+                var block = setting.FromSettingsBase(_services);
+                Blocks.Add(block);
+                block.DataOutputReady += OnBlockDataOutputReady;
+                block.TaskExceptionOccurred += OnBlockTaskException;
+                block.MetaDataReady += OnBlockOnMetaData;
+                block.MessageForLogger += OnBlockLogMessage;
             }
 
             foreach (var connection in _diagram.Connections)

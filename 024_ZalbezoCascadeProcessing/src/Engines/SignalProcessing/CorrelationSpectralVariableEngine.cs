@@ -183,10 +183,10 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
         {
             double timeDomainSamplingRate = InputMetaData[0].ProcMetaData.DataRate;
             _spectrumInfo = (SpectrumMetaData)InputMetaData[0].ProcMetaData.MetaData;
-            var temp = (CorrelationSpectralVariableSettings)Settings;
+            var settings = (CorrelationSpectralVariableSettings)Settings;
             // The band bin indices are fixed here from the upstream FFT length and rate, so
             // processing depends on this metadata having arrived first.
-            BandDefinition bd = temp.BandDefinitions[temp.SelectedBandIndex];
+            BandDefinition bd = settings.BandDefinitions[settings.SelectedBandIndex];
             var helper = new SpectrumHelper(_spectrumInfo.TimeDomainSamplingRate, _spectrumInfo.Nfft);
             _bandFreqIndices = helper.CalcBandFreqIndices(bd);
 
