@@ -141,9 +141,7 @@ namespace Zalbezo.CascadeProcessing
 
         protected int GetSenderBlockIndex(object sender)
         {
-            var senderIdx =
-                Blocks.FindIndex((block) => block == (ProcessingBlockBase)sender);
-            return senderIdx;
+            return Blocks.FindIndex((block) => block == (ProcessingBlockBase)sender);
         }
         /// <summary>
         /// Event Handler for Block's Output Data Ready.
