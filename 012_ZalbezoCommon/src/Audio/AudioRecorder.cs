@@ -69,9 +69,9 @@ namespace Zalbezo.Common.Audio
             if (MediaFoundationEncoder.SelectMediaType(AudioSubtypes.MFAudioFormat_WMAudioV8, new WaveFormat(16000, 1), 16000) == null) throw new Exception("Could not create wma encoder.");
             // The raw bytes are read as 8 kHz, 16-bit mono PCM, which must match the format WaveIn
             // actually captured.
-            using (RawSourceWaveStream MS = new RawSourceWaveStream(new MemoryStream(_audioRecording.ToArray()), new WaveFormat(8000, 16, 1)))
+            using (RawSourceWaveStream rawStream = new RawSourceWaveStream(new MemoryStream(_audioRecording.ToArray()), new WaveFormat(8000, 16, 1)))
             {
-                MediaFoundationEncoder.EncodeToWma(MS, fullfilepath, 16000);
+                MediaFoundationEncoder.EncodeToWma(rawStream, fullfilepath, 16000);
             }
             _cleanUp();
         }
