@@ -46,7 +46,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
 
         protected override double[,] DoProcessing(List<double[,]> inputdata)
         {
-            var _redrawAxis = false;
+            var redrawAxis = false;
 
             // Limits follow channel 0 only; the other channels may go outside them.
             var row = ArrayHelpers.GetRow(inputdata[0], 0); //take 0th channel only
@@ -56,7 +56,7 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                 if(min < _axisMin)
                 {
                     _axisMin = min;
-                    _redrawAxis = true;
+                    redrawAxis = true;
                 }
             }
 
@@ -65,14 +65,14 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
                 var max = row.Max();
                 if (max > _axisMax)
                 {
-                    _redrawAxis = true;
+                    redrawAxis = true;
                     _axisMax = max;
                 }
             }
 
             // A flat signal would give a zero-height axis, so the range is widened by 0.01 each
             // way.
-            if (_redrawAxis && Math.Abs(_axisMax - _axisMin) < double.Epsilon)
+            if (redrawAxis && Math.Abs(_axisMax - _axisMin) < double.Epsilon)
             {
                 _axisMax += 0.01;
                 _axisMin -= 0.01;
@@ -99,12 +99,12 @@ namespace Zalbezo.CascadeProcessing.Engines.Sinks
 
                 // The X axis is resolved from the first input's metadata only once.
                 _xaxisResolved = true;
-                _redrawAxis = true;
+                redrawAxis = true;
             }
 
 
 
-            if (_redrawAxis)
+            if (redrawAxis)
             {
 
                 OnMetaDataReady(new MetaDataEventArgs

@@ -603,13 +603,13 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
                             byte annotationSeparator = 0x14; // DEC-20
                             byte durationSeparator = 0x15; // DEC-21
                             string str = "+";
-                            byte[] _BufferOut = Encoding.ASCII.GetBytes(str);
-                            bw.Write(_BufferOut);
+                            byte[] bytes = Encoding.ASCII.GetBytes(str);
+                            bw.Write(bytes);
 
                             int bufferSize = 1;
                             str = epochOffset.ToString();
-                            _BufferOut = Encoding.ASCII.GetBytes(str);
-                            bw.Write(_BufferOut);
+                            bytes = Encoding.ASCII.GetBytes(str);
+                            bw.Write(bytes);
                             bufferSize += str.Length;
                             bw.Write(annotationSeparator);
                             bw.Write(annotationSeparator);
@@ -618,24 +618,24 @@ namespace Zalbezo.CoreUtils.Recording.LegacyEDF
 
                             foreach (var annotation in epochTALList)
                             {
-                                _BufferOut =
+                                bytes =
                                     Encoding.ASCII.GetBytes(
                                         "+" + (annotation.Onset.ToString(CultureInfo.InvariantCulture)));
-                                bw.Write(_BufferOut);
+                                bw.Write(bytes);
                                 bufferSize += 1 + annotation.Onset.ToString(CultureInfo.InvariantCulture).Length;
                                 bw.Write(durationSeparator);
                                 bufferSize += 1;
-                                _BufferOut =
+                                bytes =
                                     Encoding.ASCII.GetBytes(annotation.Duration.ToString(CultureInfo.InvariantCulture));
-                                bw.Write(_BufferOut);
+                                bw.Write(bytes);
                                 bufferSize += annotation.Duration.ToString(CultureInfo.InvariantCulture).Length;
 
                                 bw.Write(annotationSeparator);
                                 bufferSize++;
                                 foreach (var ann in annotation.Annotations)
                                 {
-                                    _BufferOut = Encoding.ASCII.GetBytes(ann);
-                                    bw.Write(_BufferOut);
+                                    bytes = Encoding.ASCII.GetBytes(ann);
+                                    bw.Write(bytes);
                                     bufferSize += ann.Length;
                                     bw.Write(annotationSeparator);
                                     bw.Write(zeroByte);
