@@ -41,7 +41,7 @@ namespace Zalbezo.CascadeProcessing.Settings.SignalManipulation
         }
         public override int MaxPortCount
         {
-            get { return 7; }
+            get { return Maxcombine; }
         }
         public override bool HasOutput
         {
