@@ -57,9 +57,9 @@ namespace Zalbezo.Common.Services.DSP
                 {
                     // SamplingRate is truncated before scaling, so 250.7 Hz gives 250 * 30 = 7500
                     // samples.
-                    var zeros = (int) SamplingRate * DCPrimingLength;
-                    var priming = new double[zeros];
-                    for (var i = 0; i < zeros; i++)
+                    var primingCount = (int) SamplingRate * DCPrimingLength;
+                    var priming = new double[primingCount];
+                    for (var i = 0; i < primingCount; i++)
                     {
                         priming[i] = data[0];
                     }
@@ -87,9 +87,9 @@ namespace Zalbezo.Common.Services.DSP
                 {
                     // This path primes with 20 seconds, not DCPrimingLength, so the two entry
                     // points settle the high-pass differently.
-                    var zeros = (int)SamplingRate * 20;
-                    var priming = new double[zeros];
-                    for (var i = 0; i < zeros; i++)
+                    var primingCount = (int)SamplingRate * 20;
+                    var priming = new double[primingCount];
+                    for (var i = 0; i < primingCount; i++)
                     {
                         priming[i] = data[0];
                     }
