@@ -96,7 +96,7 @@ namespace MelroTor.WPF.ViewModels.HeadMaps {
             var messageType = (Messages)msg.Code;
             switch (messageType) {
                 case Messages.ReportCharts:
-                    __reportCharts();
+                    ReportCharts();
                     break;
             }
         }
@@ -138,7 +138,7 @@ namespace MelroTor.WPF.ViewModels.HeadMaps {
         /// available, as z-scores. Blocks the calling thread while maps load, so it must not run on
         /// the UI thread.
         /// </summary>
-        private void __reportCharts() {
+        private void ReportCharts() {
             //Start graphic rendering before save option is performed.
             OnSelectHeadMapType();
 
