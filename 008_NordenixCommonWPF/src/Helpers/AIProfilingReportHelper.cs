@@ -609,7 +609,7 @@ public class AIProfilingReportHelper
         }
 
         var powerAnalysisCalculator = new PowerAnalysisCalculator(adapter);
-        powerAnalysisCalculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
+        powerAnalysisCalculator.Calculate(null, new ADSPService(), new CancellationTokenSource());
         var patientInformation = adapter.GetPatientInformation();
         var zScoreAvailabilityForSelectedParameters = settingsService.IsIncludeZScoreReport && ZScoreHelper.GetZScoreAvailabilityForSelectedParameters(out _, adapter.IsQ21Recording, adapter.DeviceType, adapter.Condition, adapter.PatientAgeAtRecording, patientInformation.Gender, new PolyGraphFilteringAndMontageOptions {FilteringSettings = BasicFilteringOptions.DefaultOptions(), MontageSettings = montageOptions.DeepCopy() });
         // The non-normalised head maps are always produced. Z-scored maps are added only when

@@ -25,7 +25,7 @@ namespace Program.Tests.Scenarios
             var progress = new List<int>();
             calculator.OnProgressEvent += (_, e) => progress.Add((int)e.Percent);
 
-            calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
+            calculator.Calculate(null, new ADSPService(), new CancellationTokenSource());
 
             Assert.True(calculator.IsLatestAnalysisSpectrumComputed());
             Assert.Equal(100, progress.Last());
@@ -36,7 +36,7 @@ namespace Program.Tests.Scenarios
             Assert.Equal(19 * 19, whole[Alpha][18] / whole[Alpha][0], 0);
 
             var secondHalf = new FreeSelectionInformation { FromIndex = 15 * 256, ToIndex = 30 * 256 - 1 };
-            calculator.Calculate2(secondHalf, new ADSPService(), new CancellationTokenSource());
+            calculator.Calculate(secondHalf, new ADSPService(), new CancellationTokenSource());
 
             var spectrum = calculator.GetSpectrum();
             Assert.Equal(19, spectrum.Powers.Count);
@@ -50,7 +50,7 @@ namespace Program.Tests.Scenarios
 
             // The whole recording is then taken from the cache: progress jumps to 100 at once.
             progress.Clear();
-            calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
+            calculator.Calculate(null, new ADSPService(), new CancellationTokenSource());
             Assert.Equal(new[] { 100 }, progress);
             Assert.Equal(whole[Alpha], calculator.GetAbsolutePower()[Alpha]);
 
@@ -58,9 +58,9 @@ namespace Program.Tests.Scenarios
             var fresh = new PowerAnalysisCalculator(adapter);
             var cancelled = new CancellationTokenSource();
             cancelled.Cancel();
-            fresh.Calculate2(null, new ADSPService(), cancelled);
+            fresh.Calculate(null, new ADSPService(), cancelled);
             Assert.False(fresh.IsLatestAnalysisSpectrumComputed());
-            Assert.Throws<Exception>(() => fresh.Calculate2(new FreeSelectionInformation { FromIndex = 0, ToIndex = 0 }, new ADSPService(), new CancellationTokenSource()));
+            Assert.Throws<Exception>(() => fresh.Calculate(new FreeSelectionInformation { FromIndex = 0, ToIndex = 0 }, new ADSPService(), new CancellationTokenSource()));
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace Program.Tests.WpfCommon
             var adapter = DocumentKit.Open(DocumentKit.WriteNfe(EngineKit.TempFolder(), 30, c => DocumentKit.Sine(9, c + 1, 30)));
             adapter.SetSeazonedData(DocumentKit.LinkedEarsViewA());
             var calculator = new PowerAnalysisCalculator(adapter);
-            calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
+            calculator.Calculate(null, new ADSPService(), new CancellationTokenSource());
 
             var absolute = MultipleReportHelper.GetAbsoluteRangesForHeadMaps(HeadMapType.AbsolutePowerBand, calculator,
                 ZScoreCondition.EyesClosed, MontageType.LinkedEars, 33, 3);

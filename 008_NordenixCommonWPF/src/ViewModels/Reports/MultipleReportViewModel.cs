@@ -398,7 +398,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     var calculator = new PowerAnalysisCalculator(adapter);
                     // The spectrum is calculated before any data is read, because GetSpectrum and
                     // the head maps below take their values from this calculator.
-                    calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
+                    calculator.Calculate(null, new ADSPService(), new CancellationTokenSource());
 
                     var allChannelData = adapter.GetSeazonedData(_settingsService.IsIncludeHR && (c >= 0));
                     if (allChannelData == null)

@@ -29,7 +29,7 @@ namespace MelroTor.WPF.Models.ViewManagers
             var freeSelection = base.GetFreeSelectionInformation();
             // A new DSP service is created for each run; the selection is read before the
             // calculation starts.
-            Services.DocumentService.PowerAnalysisCalculator.Calculate2(freeSelection,new ADSPService() ,cancellationTokenSource);
+            Services.DocumentService.PowerAnalysisCalculator.Calculate(freeSelection,new ADSPService() ,cancellationTokenSource);
         }
         public EvaluationResult Evaluate(CancellationTokenSource cts)
         {

@@ -31,7 +31,7 @@ public class PowerAnalysisCalculator
     private readonly NFXDocumentAdapter _documentAdapter;
 
     /// <summary>
-    /// Chooses which cached pair the getters return; it is set on every Calculate2 call, including
+    /// Chooses which cached pair the getters return; it is set on every Calculate call, including
     /// cache hits.
     /// </summary>
     private bool _latestAnalysisIsWholeData;
@@ -56,7 +56,7 @@ public class PowerAnalysisCalculator
 
 
     /// <summary>
-    /// Can return null after ResetCalculation, until Calculate2 runs again.
+    /// Can return null after ResetCalculation, until Calculate runs again.
     /// </summary>
     private PowerAnalysis _getLatestAnalysis()
     {
@@ -221,7 +221,7 @@ public class PowerAnalysisCalculator
     /// Runs the analysis unless it is already cached. A null selection means the whole recording,
     /// or the marked segments when marker labels are set.
     /// </summary>
-    public void Calculate2(FreeSelectionInformation selectionInformation, IDSPServices dspService, CancellationTokenSource cancellationTokenSource)
+    public void Calculate(FreeSelectionInformation selectionInformation, IDSPServices dspService, CancellationTokenSource cancellationTokenSource)
     {
         if (cancellationTokenSource.IsCancellationRequested)
         {

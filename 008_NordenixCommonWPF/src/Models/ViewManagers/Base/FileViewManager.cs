@@ -137,7 +137,7 @@ namespace Nordenix.Common.WPF.Models.ViewManagers.Base
         {
             var freeSelection = GetFreeSelectionInformation();
             Services
-                .DocumentService.PowerAnalysisCalculator.Calculate2(freeSelection, new ADSPService(),
+                .DocumentService.PowerAnalysisCalculator.Calculate(freeSelection, new ADSPService(),
                     cancellationTokenSource);
  
         }

@@ -71,7 +71,7 @@ namespace MelroTor.WPF.Models.ViewManagers.Toolbars
         public void PowerAnalyze(CancellationTokenSource cancellationTokenSource)
         {
             var freeSelection = base.GetFreeSelectionInformation();
-            Services.DocumentService.PowerAnalysisCalculator.Calculate2(freeSelection,new ADSPService(), cancellationTokenSource);
+            Services.DocumentService.PowerAnalysisCalculator.Calculate(freeSelection,new ADSPService(), cancellationTokenSource);
         }
 
         /// <summary>
