@@ -364,16 +364,16 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 		{
 			try
 			{
-				var main = new HeadMapWindow(SettingsService, frequency);
-				App.BindPopupToMainWindow(main);
-				main.ShowDialog();
+				var headMapWindow = new HeadMapWindow(SettingsService, frequency);
+				App.BindPopupToMainWindow(headMapWindow);
+				headMapWindow.ShowDialog();
 			}
 			catch (Exception ex)
 			{
-				var t = SpecialExceptionUserNotifications.FindSpecialException(ex);
-				if (t != null)
+				var notification = SpecialExceptionUserNotifications.FindSpecialException(ex);
+				if (notification != null)
 				{
-					Application.Current.Dispatcher.InvokeAsync(() => MessageBoxService.ShowError(t.UserMsg, t.Caption));
+					Application.Current.Dispatcher.InvokeAsync(() => MessageBoxService.ShowError(notification.UserMsg, notification.Caption));
 					return;
 				}
 				// Only exceptions with a known user message are shown; others are rethrown.
@@ -417,10 +417,10 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 					grid.Children.Add(e);
 				});
 			});
-			var spectrum1 = _control as RealtimeStackedSpectrum;
-			if (spectrum1 != null)
+			var realtimeSpectrum = _control as RealtimeStackedSpectrum;
+			if (realtimeSpectrum != null)
 			{
-				double width = (spectrum1.ActualWidth) - 20;
+				double width = (realtimeSpectrum.ActualWidth) - 20;
 				grid.Width = width < 0 ? 0 : width;
 
 				// A width of zero or less means the control isn't laid out yet; _isInit stays
@@ -442,15 +442,15 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 				}
 				grid.Height = defaultHeight;
 
-				spectrum1.Channels.Children.Clear();
-				spectrum1.Channels.Children.Add(grid);
+				realtimeSpectrum.Channels.Children.Clear();
+				realtimeSpectrum.Channels.Children.Add(grid);
 			}
 			else
 			{
-				var fileVM = _control as FileStackedSpectrum;
-				if (fileVM != null)
+				var fileSpectrum = _control as FileStackedSpectrum;
+				if (fileSpectrum != null)
 				{
-					double width = fileVM.ActualWidth - 20;
+					double width = fileSpectrum.ActualWidth - 20;
 					grid.Width = width < 0 ? 0 : width;
 
 					_isInit = width > 0;
@@ -468,7 +468,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 					}
 					grid.Height = defaultHeight;
 					
-					var spectrum = fileVM;
+					var spectrum = fileSpectrum;
 					spectrum.Channels.Children.Clear();
 					spectrum.Channels.Children.Add(grid);
 				}
