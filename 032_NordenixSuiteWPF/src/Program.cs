@@ -18,9 +18,9 @@ namespace Nordenix.Suite.WPF
             {
                 // Velopack hooks must be registered before Run; Run handles installer invocations
                 // and may exit the process before the UI starts.
-                var app = VelopackApp.Build();
+                var velopackApp = VelopackApp.Build();
 
-                app.OnBeforeUninstallFastCallback(v =>
+                velopackApp.OnBeforeUninstallFastCallback(v =>
                 {
                     if (ApplicationHelper.IsTestChannel())
                         return;
@@ -29,7 +29,7 @@ namespace Nordenix.Suite.WPF
                     try { Directory.Delete(CommonAppResourcesController.CommonFolder, true); }
                     catch (Exception) { }
                 });
-                app.Run();
+                velopackApp.Run();
 
                 //check if agreement accepted
                 string accepted = ApplicationHelper.GetEulaAcceptancePath();
@@ -53,9 +53,9 @@ namespace Nordenix.Suite.WPF
 
                 //showing the agreement window is mostly a remedy that WPF sometimes doesn't know which is
                 //the first window, and this way we can guarantee which is the first
-                App app2 = new App();
-                app2.InitializeComponent();
-                app2.Run();
+                App app = new App();
+                app.InitializeComponent();
+                app.Run();
             }
             catch (Exception e)
             {
