@@ -175,9 +175,9 @@ public class BrainDataCalculator
         // With a single output column, only the first band slot is filled and the others stay 0.
         if (allBrodMans.GetLength(1) == 1)
         {
-            var r1 = new double[Zalbezo.Common.DataTypes.Eeg.BandDefinition.NordenixBandDefinitions().Bands.Count];
-            r1[0] = allBrodMans[0, 0];
-            return r1;
+            var activityLevels = new double[Zalbezo.Common.DataTypes.Eeg.BandDefinition.NordenixBandDefinitions().Bands.Count];
+            activityLevels[0] = allBrodMans[0, 0];
+            return activityLevels;
         }
         else
         {
@@ -192,8 +192,8 @@ public class BrainDataCalculator
                 TimeDomainData = allBrodMans.GetRowsAsList([0]),
                 PowerSpectrum = null,
             };
-            var relativePower = calculator.Calculate(options);
-            var powers = relativePower.GetColumn(0);
+            var bandPowers = calculator.Calculate(options);
+            var powers = bandPowers.GetColumn(0);
             return powers;
         }
     }
