@@ -405,16 +405,16 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 				{
 					var cvm = ChannelVMList[x];
 
-					var e = new Spectrum
+					var spectrumControl = new Spectrum
 					{
 						Margin = new Thickness(1),
 						DataContext = cvm
 					};
-					Grid.SetRow(e, cvm.Row);
-					Grid.SetRowSpan(e, cvm.RowSpan);
-					Grid.SetColumn(e, cvm.Column);
-					Grid.SetColumnSpan(e, cvm.ColumnSpan);
-					grid.Children.Add(e);
+					Grid.SetRow(spectrumControl, cvm.Row);
+					Grid.SetRowSpan(spectrumControl, cvm.RowSpan);
+					Grid.SetColumn(spectrumControl, cvm.Column);
+					Grid.SetColumnSpan(spectrumControl, cvm.ColumnSpan);
+					grid.Children.Add(spectrumControl);
 				});
 			});
 			var realtimeSpectrum = _control as RealtimeStackedSpectrum;
