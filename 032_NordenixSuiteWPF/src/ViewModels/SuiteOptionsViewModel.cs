@@ -120,16 +120,16 @@ namespace Nordenix.Suite.WPF.ViewModels
 
     private void _changeDatabaseHandler()
     {
-      var folderBrowser = new OpenFileDialog
+      var fileDialog = new OpenFileDialog
       {
         Title = "Select Database File",
         Filter = "SQLite Database File (*.db)|*.db"
       };
 
-      if (folderBrowser.ShowDialog() != true)
+      if (fileDialog.ShowDialog() != true)
         return;
 
-      string selectedPath = Path.GetDirectoryName(folderBrowser.FileName);
+      string selectedPath = Path.GetDirectoryName(fileDialog.FileName);
       // The database folder and the backup folder must differ; the check is case-insensitive
       // because Windows paths are. Only the folder is compared, not the file name.
       if (string.Equals(selectedPath, _settingService.BackupFolderPath, StringComparison.OrdinalIgnoreCase))
@@ -141,7 +141,7 @@ namespace Nordenix.Suite.WPF.ViewModels
       // The folder and the file name are stored separately, and CurrentDatabasePath is read back
       // from the settings service after both are set.
       _settingService.WorkspacePath = selectedPath;
-      string newDatabaseFileName = Path.GetFileName(folderBrowser.FileName);
+      string newDatabaseFileName = Path.GetFileName(fileDialog.FileName);
       _settingService.DBFileName = newDatabaseFileName;
       RaisePropertyChanged(nameof(CurrentDatabasePath));
       // Other components are told the workspace moved so they can reopen patient data from the new
