@@ -365,19 +365,19 @@ namespace Nordenix.Suite.WPF.ViewModels.Workspaces
                 }
 
                 // Looks up the previous list so results from an earlier import survive the reload.
-                var patientIsImported = Patients.FirstOrDefault(x =>
+                var previousPatient = Patients.FirstOrDefault(x =>
                     x.FirstName == patient.FirstName && x.LastName == patient.LastName &&
                     x.BirthDate == patient.BirthDate);
 
-                if (patientIsImported != null)
+                if (previousPatient != null)
                 {
-                    patient.IsImported = patientIsImported.IsImported;
+                    patient.IsImported = previousPatient.IsImported;
 
                     // Green overrides the duplicate red once a patient is imported, though
                     // IsDuplicated stays true.
                     if (patient.IsImported) patient.Color = System.Windows.Media.Colors.Green.ToString();
 
-                    patient.Description = patientIsImported.Description;
+                    patient.Description = previousPatient.Description;
                 }
             });
 
