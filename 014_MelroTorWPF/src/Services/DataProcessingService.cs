@@ -119,8 +119,7 @@ namespace MelroTor.WPF.Services
             // The filtering options are passed by reference while the montage options are copied.
             var filteringOptions = FilteringOptions;
             var montageOptions = MontageOptions.DeepCopy();
-            var options = new PolyGraphFilteringAndMontageOptions { FilteringSettings = filteringOptions, MontageSettings = montageOptions };
-            return options;
+            return new PolyGraphFilteringAndMontageOptions { FilteringSettings = filteringOptions, MontageSettings = montageOptions };
         }
     }
 }

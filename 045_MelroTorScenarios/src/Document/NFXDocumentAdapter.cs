@@ -589,13 +589,12 @@ namespace MelroTor.Scenarios.Document
         public SeazonedData GetASpecialSeazonedData(SeazonedDataOptions options)
         {
             List<double[]> res = _getMontagedAndFilteredData(options, out List<MarkerBoundaryIndiceModel> boundaryIndices);
-            SeazonedData spesialSeazonedData = new SeazonedData
+            return new SeazonedData
             {
                 BoundaryIndices = boundaryIndices,
                 Data = res,
                 Options = options
             };
-            return spesialSeazonedData;
         }
 
         public void SetSeazonedData(SeazonedDataOptions options)

@@ -274,8 +274,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums
             // Copies each channel's power list to an array, in channel order, as FeedData expects.
             for (var i = 0; i < channelsPowerCount; i++)
             {
-                var power2 = ps[i].ToArray();
-                powers.Add(power2);
+                powers.Add(ps[i].ToArray());
             }
             SVM.FeedData(powers, false);
             EEGPrismHelper.PublishInterComponentEvent(EventAggregator, InterComponentEventType.CombinedSpectrumRedrawComplete);

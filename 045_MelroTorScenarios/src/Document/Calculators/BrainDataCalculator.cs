@@ -193,8 +193,7 @@ public class BrainDataCalculator
                 PowerSpectrum = null,
             };
             var bandPowers = calculator.Calculate(options);
-            var powers = bandPowers.GetColumn(0);
-            return powers;
+            return bandPowers.GetColumn(0);
         }
     }
 }

@@ -178,9 +178,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 		protected double[,] GenerateNullData()
 		{
 			var countOfValueHolder = ChannelVMList.Count;
-			var arr = new double[countOfValueHolder, 1];
-
-			return arr;
+			return new double[countOfValueHolder, 1];
 		}
 
 		protected void FeedData(double[,] dataData, bool isOnUiThread = false)
@@ -468,9 +466,8 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 					}
 					grid.Height = defaultHeight;
 					
-					var spectrum = fileSpectrum;
-					spectrum.Channels.Children.Clear();
-					spectrum.Channels.Children.Add(grid);
+					fileSpectrum.Channels.Children.Clear();
+					fileSpectrum.Channels.Children.Add(grid);
 				}
 			}
 		}
