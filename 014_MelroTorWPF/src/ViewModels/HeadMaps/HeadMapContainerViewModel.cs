@@ -52,9 +52,9 @@ public class HeadMapContainerViewModel : BaseContainerViewModel<HeadMapsLiveView
         {
             case CommonInterComponentEventType.ChartStyleUpdated:
 
-                // The payload is cast through object, so anything other than a ChartStyleDto
+                // The payload is cast, so anything other than a ChartStyleDto
                 // throws here.
-                var chartStyleDto = (Nordenix.Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto)(object)eventArgs.Data;
+                var chartStyleDto = (Nordenix.Arction.Control.Models.Dtos.ChartStyles.ChartStyleDto)eventArgs.Data;
 
                 FileVM.UpdateChartStyle(chartStyleDto);
                 LiveVM.UpdateChartStyle(chartStyleDto);
