@@ -218,8 +218,8 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                     return;
                 }
 
-                var isOutputTemplateSelected = NFReportHelper.CheckTemplateCompatibility(_settingsService, MessageBoxService);
-                if (!isOutputTemplateSelected.IsSuccessful)
+                var reportTemplateValidationResult = NFReportHelper.CheckTemplateCompatibility(_settingsService, MessageBoxService);
+                if (!reportTemplateValidationResult.IsSuccessful)
                 {
                     return;
                 }
@@ -301,11 +301,11 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
             if (CollectionHelper.IsNullOrEmpty(requiredPatientInfo.Information) == false)
             {
-                var dlg = MessageBoxService.ShowOkCancel(requiredPatientInfo.Information, string.Empty, CustomDialogIcons.Question,
+                var answer = MessageBoxService.ShowOkCancel(requiredPatientInfo.Information, string.Empty, CustomDialogIcons.Question,
                     new[] { "Continue with default Date of Birth", "Go to Dashboard" });
 
                 // Cancel is the result of the "Go to Dashboard" button.
-                if (dlg == CustomDialogResults.Cancel)
+                if (answer == CustomDialogResults.Cancel)
                 {
                     _dockingLayout.Navigate(NavigationController.NavigateToDocumentDashboard);
                     return;
