@@ -199,8 +199,8 @@ namespace MelroTor.WPF
             {
                 Current.Dispatcher.InvokeAsync(() =>
                 {
-                    var _dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
-                    _dialogService.ShowError(notification.UserMsg, notification.Caption);
+                    var dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
+                    dialogService.ShowError(notification.UserMsg, notification.Caption);
                 });
             }
             else
@@ -216,8 +216,8 @@ namespace MelroTor.WPF
                 {
                     Current.Dispatcher.Invoke(() =>
                     {
-                        var _dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
-                        _dialogService.ShowError(notification.UserMsg, notification.Caption);
+                        var dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
+                        dialogService.ShowError(notification.UserMsg, notification.Caption);
                     });
                 }
                 else
@@ -269,8 +269,8 @@ namespace MelroTor.WPF
             {
                 await Current.Dispatcher.InvokeAsync(() =>
                 {
-                    var _dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
-                    _dialogService.ShowError(notification.UserMsg, notification.Caption);
+                    var dialogService = ContainerLocator.Current.Resolve<IMessageBoxService>();
+                    dialogService.ShowError(notification.UserMsg, notification.Caption);
                 });
                 _isHandlingException = false;
                 return;
