@@ -160,7 +160,7 @@ namespace MelroTor.WPF.Services
                 IncludePowerMaps = includePowerMaps,
                 IncludeLORETA = includeLoreta,
                 IncludeHeartRate = includeHeartRate,
-                HRChannelIndex = 19
+                HRChannelIndex = App.HRChannelIndexWhileRecording
             };
 
             // For an LSL source the plotted stream already exists, so it is not republished. Every
