@@ -256,13 +256,13 @@ namespace MelroTor.WPF.ViewModels.HeartRate
 
                             await FeedHeartRateCalculatorData(hrvAnalyzerOutputData.HrvTimeStats);
 
-                            var x1 = 0;
+                            var firstTimestamp = 0;
                             var lastTimestamp = hrvAnalyzerOutputData.HrvTimeStats.TimeEven_s.LastOrDefault();
-                            Intensity.SetXAxisRange(x1, lastTimestamp, false);
-                            Intensity?.UpdateFirstSampleTimeStamp(x1);
+                            Intensity.SetXAxisRange(firstTimestamp, lastTimestamp, false);
+                            Intensity?.UpdateFirstSampleTimeStamp(firstTimestamp);
                             Intensity.FitY();
-                            HeartRateProcessor.SetXAxisRange(x1, lastTimestamp, false);
-                            HeartRateProcessor?.UpdateFirstSampleTimeStamp(x1);
+                            HeartRateProcessor.SetXAxisRange(firstTimestamp, lastTimestamp, false);
+                            HeartRateProcessor?.UpdateFirstSampleTimeStamp(firstTimestamp);
 
                         }
 
