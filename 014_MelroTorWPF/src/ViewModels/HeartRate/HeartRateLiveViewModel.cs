@@ -358,17 +358,17 @@ public class HeartRateLiveViewModel :
 
         // A jump of more than one second from the last tick is treated as a new timeline. The
         // window start moves to the current time and the end resets to 60.
-        var isLiveRecording = Math.Abs(seconds - LastStopWatchValue) > 1;
+        var isTimeJump = Math.Abs(seconds - LastStopWatchValue) > 1;
 
         // xMin also latches on the first tick, while it is still zero.
-        if (xMin == 0 || isLiveRecording)
+        if (xMin == 0 || isTimeJump)
         {
             xMin = seconds;
         }
 
         LastStopWatchValue = seconds;
 
-        if (isLiveRecording)
+        if (isTimeJump)
         {
             xMax = 60;
         }
@@ -381,10 +381,10 @@ public class HeartRateLiveViewModel :
             xMin = LastStopWatchValue;
             xMax = (int)(LastStopWatchValue + 60);
 
-            Intensity?.SetXAxisRange(xMin, xMax, isLiveRecording);
+            Intensity?.SetXAxisRange(xMin, xMax, isTimeJump);
             Intensity?.UpdateFirstSampleTimeStamp(xMin);
 
-            HeartRateProcessor?.SetXAxisRange(xMin, xMax, isLiveRecording);
+            HeartRateProcessor?.SetXAxisRange(xMin, xMax, isTimeJump);
             HeartRateProcessor?.UpdateFirstSampleTimeStamp(xMin);
         }
 
