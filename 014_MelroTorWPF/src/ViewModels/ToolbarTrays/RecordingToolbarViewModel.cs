@@ -84,12 +84,11 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             }
         }
 
-        public bool IsPlaybackOrRecording
+        public bool IsPlaybackInRecordingMode
         {
             get
             {
-                // Despite the name, this is true only when playback is the selected source and the
-                // view is in recording mode.
+                // True only when playback is the selected source and the view is in recording mode.
                 return _deviceService.SelectedEEGSource == EEGDeviceSelectionType.Playback &&
                        IsRecordingMode;
             }
@@ -162,8 +161,8 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
         private void UpdateIsEnablePlay()
         {
             var anyDeviceAvailable = _deviceService.AnyDeviceAvailable;
-            PlayPauseButtonIcon = this._playStopState == PlayStopState.Playing ? "Solid_Pause" : IsPlaybackOrRecording ? "Solid_Play" : "Solid_RecordVinyl";
-            IsEnablePlay = anyDeviceAvailable || IsPlaybackOrRecording;
+            PlayPauseButtonIcon = this._playStopState == PlayStopState.Playing ? "Solid_Pause" : IsPlaybackInRecordingMode ? "Solid_Play" : "Solid_RecordVinyl";
+            IsEnablePlay = anyDeviceAvailable || IsPlaybackInRecordingMode;
             UpdatePlayButtonTooltip();
             RaisePropertyChanged(nameof(PlayPauseButtonIcon));
             RaisePropertyChanged(nameof(IsEnablePlay));
@@ -389,7 +388,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
 
         private void _playStopStateChanged()
         {
-            PlayPauseButtonIcon = this._playStopState == PlayStopState.Playing ? "Solid_Pause" : IsPlaybackOrRecording ? "Solid_Play" : "Solid_RecordVinyl";
+            PlayPauseButtonIcon = this._playStopState == PlayStopState.Playing ? "Solid_Pause" : IsPlaybackInRecordingMode ? "Solid_Play" : "Solid_RecordVinyl";
             RaisePropertyChanged(nameof(IsTimeSetEnabled));
             RaisePropertyChanged(nameof(IsPlaying));
             RaisePropertyChanged(nameof(PlayPauseButtonIcon));
