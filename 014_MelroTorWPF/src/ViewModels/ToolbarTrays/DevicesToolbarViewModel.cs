@@ -123,8 +123,8 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
             {
                 // Only exceptions that map to a known user notification are handled; any other
                 // exception is rethrown with monitoring left stopped.
-                var special_notification = SpecialExceptionUserNotifications.FindSpecialException(e);
-                if (special_notification == null)
+                var notification = SpecialExceptionUserNotifications.FindSpecialException(e);
+                if (notification == null)
                 {
                     // not a special exception, pass it along
                     throw;
@@ -134,7 +134,7 @@ namespace MelroTor.WPF.ViewModels.ToolbarTrays
                 // handler returns without waiting for it to close.
                 System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                 {
-                    _messageBoxService.ShowError(special_notification.UserMsg, special_notification.Caption);
+                    _messageBoxService.ShowError(notification.UserMsg, notification.Caption);
                 });
 
                 // After a handled failure the device list is refreshed and monitoring is not
