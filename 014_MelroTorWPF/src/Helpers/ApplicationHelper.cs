@@ -67,8 +67,7 @@ namespace MelroTor.WPF.Helpers
         {
             // The feed address comes from the UpdateFeedUrl app setting.
             var updateManager = new UpdateManager(ConfigurationManager.AppSettings["UpdateFeedUrl"]);
-            var updateInfo = await updateManager.CheckForUpdatesAsync();
-            return updateInfo;
+            return await updateManager.CheckForUpdatesAsync();
         }
     }
 }
