@@ -64,9 +64,9 @@ namespace MelroTor.WPF.Models.ViewManagers
         {
             try
             {
-                var aaa = await Services.PatientService.GetAllAsync(null);
+                var patients = await Services.PatientService.GetAllAsync(null);
 
-                return new List<PatientDto>(aaa.Select(x => x.MaptoDTO()));
+                return new List<PatientDto>(patients.Select(x => x.MaptoDTO()));
             }
             catch (Exception e)
             {
@@ -240,9 +240,9 @@ namespace MelroTor.WPF.Models.ViewManagers
         {
             try
             {
-                var xxx = await Services.PatientService.GetAllAsync(null);
+                var patients = await Services.PatientService.GetAllAsync(null);
 
-                return new List<PatientDto>(xxx.Select(x => x.MaptoDTO()));
+                return new List<PatientDto>(patients.Select(x => x.MaptoDTO()));
             }
             catch (Exception e)
             {
