@@ -229,8 +229,8 @@ namespace MelroTor.WPF.Models.ViewManagers
         /// </summary>
         public string SecondsToElapsedFormat(double second)
         {
-            var tsStatic = TimeSpan.FromSeconds(second);
-            return string.Format("{0:D2}:{1:D2}:{2:D2}", tsStatic.Hours, tsStatic.Minutes, tsStatic.Seconds);
+            var timespan = TimeSpan.FromSeconds(second);
+            return string.Format("{0:D2}:{1:D2}:{2:D2}", timespan.Hours, timespan.Minutes, timespan.Seconds);
         }
 
         /// <summary>

@@ -128,8 +128,8 @@ namespace MelroTor.WPF.Models.ViewManagers.Toolbars
 
         private static string SecondsToElapsedFormat(double second)
         {
-            var tsStatic = TimeSpan.FromSeconds(second);
-            return $"{tsStatic.Hours:D2}:{tsStatic.Minutes:D2}:{tsStatic.Seconds:D2}";
+            var timespan = TimeSpan.FromSeconds(second);
+            return $"{timespan.Hours:D2}:{timespan.Minutes:D2}:{timespan.Seconds:D2}";
         }
 
 
