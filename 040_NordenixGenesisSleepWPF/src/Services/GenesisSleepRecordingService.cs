@@ -43,12 +43,12 @@ public class GenesisSleepRecordingService : IRecordingService, IProcessor, IIndi
     {
         get
         {
-            bool b = false;
+            bool isStopping = false;
             lock (_stoppingLock)
             {
-                b = _isStopping;
+                isStopping = _isStopping;
             }
-            return b;
+            return isStopping;
         }
     }
 
