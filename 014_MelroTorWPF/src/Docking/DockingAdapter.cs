@@ -185,11 +185,11 @@ namespace MelroTor.WPF.Docking
                     }
                     // Activate the EEG plot container if it exists
                     var eegPlotName = "EEGPlotContainerViewModel";
-                    var eegPlottContainerControlers = _dockingManager.Children.OfType<DocumentWrapper>();
-                    var eegPlotControler = eegPlottContainerControlers.FirstOrDefault(d => d.Name == eegPlotName);
-                    if (eegPlotControler != null)
+                    var documentWrappers = _dockingManager.Children.OfType<DocumentWrapper>();
+                    var eegPlotWrapper = documentWrappers.FirstOrDefault(d => d.Name == eegPlotName);
+                    if (eegPlotWrapper != null)
                     {
-                        _dockingManager.ActivateWindow(eegPlotControler.Name);
+                        _dockingManager.ActivateWindow(eegPlotWrapper.Name);
                     }
                 }
                 catch (System.IO.IOException ex) when ((ex.HResult & 0xFFFF) == 32 || (ex.HResult & 0xFFFF) == 33) { }
