@@ -17,7 +17,7 @@ namespace MelroTor.WPF.Controls
         /// Returns the selected patient's Id, not a list position, or -1 when no patient is
         /// selected.
         /// </summary>
-        public int GetSelectedIndex()
+        public int GetSelectedPatientId()
         {
             if (_patientsViewModel.SelectedPatient == null)
             {
@@ -56,7 +56,7 @@ namespace MelroTor.WPF.Controls
 
         private void CancelClicked(object sender, RoutedEventArgs e)
         {
-            // Clears the selection so that GetSelectedIndex returns -1 after Cancel.
+            // Clears the selection so that GetSelectedPatientId returns -1 after Cancel.
             _patientsViewModel.SelectPatient(null);
             Close();
         }
