@@ -138,10 +138,10 @@ public partial class DocumentDashboard : UserControl
                 // Recorded before DoDragDrop because DoDragDrop blocks until the drop, and Drop
                 // reads startIndex.
                 startIndex = dataGrid.SelectedIndex;
-                var _data = new DataObject("MarkerViewModel", item as MarkerViewModel);
+                var data = new DataObject("MarkerViewModel", item as MarkerViewModel);
                 if (_dragDropEnabled)
                 {
-                    DragDrop.DoDragDrop(draggedItem, _data, DragDropEffects.Move);
+                    DragDrop.DoDragDrop(draggedItem, data, DragDropEffects.Move);
                     // DoDragDrop has returned, so the drag has ended; this stops any auto-scroll
                     // loop that is still running.
                     isScrollingUp = false;
@@ -233,7 +233,7 @@ public partial class DocumentDashboard : UserControl
 
     private void gridView_Drop(object sender, DragEventArgs e)
     {
-        var oldIndex = -1;
+        var targetIndex = -1;
 
         // Cleared first so the auto-scroll loops stop even if the drop is rejected below.
         isScrollingUp = false;
@@ -261,14 +261,14 @@ public partial class DocumentDashboard : UserControl
 
         //Move Data in the collection
         var viewModel = this.DataContext as DocumentDashboardViewModel;
-        var viewModelDataGrid = viewModel.Markers;
+        var markers = viewModel.Markers;
 
         // Target position is the index of the marker under the drop point; the move runs only when
         // both indices are valid.
-        oldIndex = viewModelDataGrid.IndexOf(item as MarkerViewModel);
+        targetIndex = markers.IndexOf(item as MarkerViewModel);
 
-        if (viewModelDataGrid.Count > startIndex && startIndex >= 0 && oldIndex >= 0)
-            viewModelDataGrid.Move(startIndex, oldIndex);
+        if (markers.Count > startIndex && startIndex >= 0 && targetIndex >= 0)
+            markers.Move(startIndex, targetIndex);
 
         // Runs after every accepted drop, including a drop onto the same row.
         viewModel.ReOrderMarkerIndices();
