@@ -127,8 +127,8 @@ namespace MelroTor.WPF.ViewModels.Export
             AnalysisTimeTypes = new ObservableCollection<AnalysisTimeType>(analysisTimeTypeEnum);
             SelectedAnalysisTimeType = AnalysisTimeTypes.FirstOrDefault();
 
-            var channelViewTypeType = System.Enum.GetValues<ChannelViewType>();
-            ChannelViewTypes = new ObservableCollection<ChannelViewType>(channelViewTypeType);
+            var channelViewTypeEnum = System.Enum.GetValues<ChannelViewType>();
+            ChannelViewTypes = new ObservableCollection<ChannelViewType>(channelViewTypeEnum);
             // Setting 20-10 here locks the montage list from the start.
             SelectedChannelViewType = ChannelViewType.ViewA;
         }
