@@ -69,8 +69,8 @@ namespace MelroTor.WPF.Models.ViewManagers.BrainModels
 
             // A new calculator is built on each call from the current surface data and selected
             // area.
-            var _brainDataCalculator = new BrainDataCalculator(Services.DocumentService.GetViewASurfaceDataModel(), Services.SettingsService.SubLoretaOptions.SelectedAreaIndex, new Zalbezo.Common.Services.DSP.ADSPService());
-            _lastResult = _brainDataCalculator.Calculate(fromIndex, toIndex);
+            var calculator = new BrainDataCalculator(Services.DocumentService.GetViewASurfaceDataModel(), Services.SettingsService.SubLoretaOptions.SelectedAreaIndex, new Zalbezo.Common.Services.DSP.ADSPService());
+            _lastResult = calculator.Calculate(fromIndex, toIndex);
             return _lastResult;
         }
 
