@@ -201,10 +201,10 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 			Process.Start(info);
 		}
 
-		private void _deleteMediaDefinition(MediaDefinitionGridModel obj)
+		private void _deleteMediaDefinition(MediaDefinitionGridModel mediaDefinition)
 		{
-			MediaDefinitions.Remove(obj);
-			ViewManager.RemoveMediaDefinition(obj.FilePath);
+			MediaDefinitions.Remove(mediaDefinition);
+			ViewManager.RemoveMediaDefinition(mediaDefinition.FilePath);
 			PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.MediaChanged, null);
 			RaisePropertyChanged("CanAddMediaDefinition");
 		}
@@ -313,7 +313,7 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 			}
 		}
 
-		void Loaded(System.Windows.Controls.DataGrid obj)
+		void Loaded(System.Windows.Controls.DataGrid dataGrid)
 		{
 		}
 
@@ -322,11 +322,11 @@ namespace MelroTor.WPF.ViewModels.DocumentDashboards
 			actionToBeInvoked.OnActionInvokedForAll.Invoke();
 		}
 
-		void InvokeAction(object obj)
+		void InvokeAction(object parameter)
 		{
 			// The command parameter is expected to be an object array of [LabelAction, double time
 			// in milliseconds]. Any other shape throws an invalid cast exception.
-			var actionParams = (object[])obj;
+			var actionParams = (object[])parameter;
 			var actionToBeInvoked = (LabelAction)actionParams[0];
 			var currentTimeMiliseconds = (double)actionParams[1];
 			actionToBeInvoked.OnActionInvoked.Invoke(currentTimeMiliseconds);

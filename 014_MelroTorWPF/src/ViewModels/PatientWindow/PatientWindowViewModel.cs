@@ -34,15 +34,15 @@ namespace MelroTor.WPF.ViewModels.PatientWindow
         /// Copies the patient through a JSON round trip so edits in the form do not touch the
         /// instance held in the patient list. Only members Newtonsoft.Json serializes are copied.
         /// </summary>
-        internal static PatientDto DeepClone(PatientDto obj)
+        internal static PatientDto DeepClone(PatientDto patient)
         {
-            if (obj == null)
+            if (patient == null)
             {
                 return null;
             }
 
-            var str = JsonConvert.SerializeObject(obj);
-            return JsonConvert.DeserializeObject<PatientDto>(str);
+            var json = JsonConvert.SerializeObject(patient);
+            return JsonConvert.DeserializeObject<PatientDto>(json);
         }
         #endregion
 
@@ -75,9 +75,9 @@ namespace MelroTor.WPF.ViewModels.PatientWindow
         public BaseAddPatientViewModel AddPatientVM { get; set; } = new BaseAddPatientViewModel();
         #endregion
 
-        private void Loaded(DataGrid obj)
+        private void Loaded(DataGrid dataGrid)
         {
-            _dataGrid = obj;
+            _dataGrid = dataGrid;
         }
 
         public PatientWindowViewModel() : base()

@@ -213,9 +213,9 @@ namespace MelroTor.WPF.ViewModels.Tabulars
 #endregion
 
         #region Private Methods and Operators
-        private void OnLoadedCommandHandler(Views.Tabulars.Tabular obj)
+        private void OnLoadedCommandHandler(Views.Tabulars.Tabular control)
         {
-            _control = obj;
+            _control = control;
         }
 
         /// <summary>
