@@ -28,10 +28,10 @@ namespace RalvidorInterface
             {
                 // Goes through the window's dispatcher because the message can change from a
                 // device event raised off the UI thread.
-                this.Dispatcher.Invoke((System.Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     MessageScrollViewer.ScrollToEnd();
-                }));
+                });
             }
         }
     }

@@ -125,7 +125,7 @@ namespace Ralvidor.Essentials
         public static uint[] ConvertToLogScale(uint[] p_, double LogBase)
         {
             // Bases above the default spread the palette over 100 entries instead of 60.
-            int TargetNumColors = (int)60;
+            int TargetNumColors = 60;
 
             if (LogBase > LogBaseDefault) TargetNumColors = 100;
 
@@ -147,7 +147,7 @@ namespace Ralvidor.Essentials
                 // past the edge do occur.
                 int DiscreteX = (int)(r_corr * (double)len / dScale);
                 if (DiscreteX < 0) DiscreteX = 0;
-                if (DiscreteX > len - 1) DiscreteX = (int)(len - 1); // таки выскакивает!
+                if (DiscreteX > len - 1) DiscreteX = len - 1; // таки выскакивает!
                 CP[i] = p_[DiscreteX];
             }
             return CP;

@@ -17,7 +17,7 @@ namespace Ralvidor.Essentials.Nonin {
         // 3 and byte 4, and puts 0x7F in its top byte on a mismatch.
         byte sum = 0; for (int i = 0; i < 4; i++) sum += contents[i];
         byte isSum = (byte)((contents[4] == sum) ? 0x00 : 0x7F);
-        ServiceData = (byte)(contents[0]) | (contents[3] << 8) | (contents[4] << 16) | (isSum << 24);
+        ServiceData = contents[0] | (contents[3] << 8) | (contents[4] << 16) | (isSum << 24);
       }
     }
   }

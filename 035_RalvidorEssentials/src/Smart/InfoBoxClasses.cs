@@ -390,7 +390,7 @@ namespace Ralvidor.Essentials.Smart
         /// </summary>
         public static string GetString(this WifiSecurityType SecType)
         {
-            switch ((WifiSecurityType)SecType)
+            switch (SecType)
             {
                 case WifiSecurityType.OPEN:
                     return Sec_OPEN;

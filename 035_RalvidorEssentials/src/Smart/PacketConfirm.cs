@@ -22,11 +22,11 @@ namespace Ralvidor.Essentials.Smart
         public override string ToString()
         {
             var strbld = new StringBuilder();
-            strbld.Append((object)packetType);
+            strbld.Append(packetType);
             strbld.Append(" CMD ");
-            strbld.Append((object)Command);
+            strbld.Append(Command);
             strbld.Append(" STATUS ");
-            strbld.Append((object)Status);
+            strbld.Append(Status);
             return strbld.ToString();
         }
     }

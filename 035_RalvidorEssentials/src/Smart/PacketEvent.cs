@@ -215,10 +215,10 @@ namespace Ralvidor.Essentials.Smart
         public override string ToString()
         {
             var strbld = new StringBuilder();
-            strbld.Append((object)packetType);
+            strbld.Append(packetType);
             strbld.Append(" ");
             var evtype = (SmartConst.EventType)DataType;
-            strbld.Append((object)evtype);
+            strbld.Append(evtype);
             strbld.Append(" ");
             // Switches on the raw type; every listed case is also built in the constructor, so the
             // parser exists for it.

@@ -30,7 +30,7 @@ namespace Ralvidor.Essentials.Smart
             int i;
 
             int serviceData1 = (contents_[SubTypePosition]);
-            ServiceData[0] = (int)serviceData1;
+            ServiceData[0] = serviceData1;
 
             ServiceData[1] = (int)ByteProcess.GetUInt4(contents_, ServiceDataPosition);
             ServiceData[2] = (int)ByteProcess.GetUInt4(contents_, ServiceDataPosition + 4);
