@@ -133,7 +133,7 @@ namespace Ralvidor.Essentials.Smart
         {
             // Null or empty Contents throws here. A one-byte packet checks the same byte for both
             // delimiters.
-            return (Contents[0] == 0xA5 && Contents[Contents.Length - 1] == 0x5A);
+            return (Contents[0] == SmartConst.START_DELIMITER && Contents[Contents.Length - 1] == SmartConst.END_DELIMITER);
         }
 
         public PacketBase()

@@ -24,7 +24,7 @@ namespace Ralvidor.Essentials.Smart
             SmartConst.PacketType pt = SmartConst.PacketType.PACK_COMMAND;
             // The checksum byte uses the same wrapping sum of bytes 1..3 that CheckSumValid
             // checks.
-            byte[] sign = { (byte)0xA5, (byte)pt, (byte)cmd, datalen, (byte)((byte)pt + (byte)cmd + datalen) };
+            byte[] sign = { SmartConst.START_DELIMITER, (byte)pt, (byte)cmd, datalen, (byte)((byte)pt + (byte)cmd + datalen) };
             // Five header bytes, the data, and one end delimiter. Example: 3 data bytes give a
             // 9-byte packet.
             Contents = new byte[sign.Length + datalen + 1];
@@ -32,7 +32,7 @@ namespace Ralvidor.Essentials.Smart
             if (datalen > 0)
                 data.CopyTo(Contents, sign.Length);
             // Set last, after the data copy, so the 0x5A end delimiter is always the final byte.
-            Contents[Contents.Length - 1] = (byte)0x5A;
+            Contents[Contents.Length - 1] = SmartConst.END_DELIMITER;
         }
 
         public override string ToString()

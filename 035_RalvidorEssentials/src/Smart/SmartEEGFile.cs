@@ -169,7 +169,7 @@ namespace Ralvidor.Essentials.Smart
                     throw (new Exception(ExceptionMessage_SmartHeader_SignalDelimiterSearchError));
 
                 byte Trailer = DataPackageArr[idx];
-                if (Trailer == 0xA5)
+                if (Trailer == SmartConst.START_DELIMITER)
                 {
                     byte SignalPacketTypeTmp = DataPackageArr[idx + 1];
                     byte SignalPacketDataSizeTmp = DataPackageArr[idx + 2];
@@ -372,7 +372,7 @@ namespace Ralvidor.Essentials.Smart
                 // again. Without this, the read would loop on the same position.
                 for (int i = 1; i < PacketBytes.Length; i++)
                 {
-                    if (PacketBytes[i] == 0xA5)
+                    if (PacketBytes[i] == SmartConst.START_DELIMITER)
                     {
                         newPos = i;
                         break;
