@@ -12,27 +12,18 @@ namespace Zalbezo.Common.Statistic
 	{
 		public double Mean(double[] data)
 		{
-			double mean1;
-
-			mean1 = Measures.Mean(data);
-			return mean1;
+			return Measures.Mean(data);
 		}
 
 		public double Median(double[] data, bool alreadySorted = false)
 		{
-			double median;
-
-			median = Measures.Median(data, alreadySorted);
-			return median;
+			return Measures.Median(data, alreadySorted);
 		}
 
 		public double StandardDeviation(double[] data, double mean)
 		{
-			double sd;
-
 			// The true argument asks for the unbiased sample estimate.
-			sd = Measures.StandardDeviation(data, mean, true);
-			return sd;
+			return Measures.StandardDeviation(data, mean, true);
 		}
 
 		public int[] MarkOutliers(double[] data)
@@ -91,8 +82,7 @@ namespace Zalbezo.Common.Statistic
 			try
 			{
 				Accord.Statistics.Testing.TTest test = new TTest(sampleDifferences);
-				var result = test.PValue <= pValue;
-				return result;
+				return test.PValue <= pValue;
 			}
 			catch (Exception e)
 			{
@@ -105,8 +95,7 @@ namespace Zalbezo.Common.Statistic
 			try
 			{
 				Accord.Statistics.Testing.TwoSampleTTest test = new TwoSampleTTest(samples1, samples2);
-				var result = test.PValue <= pValue;
-				return result;
+				return test.PValue <= pValue;
 			}
 			catch (Exception e)
 			{
