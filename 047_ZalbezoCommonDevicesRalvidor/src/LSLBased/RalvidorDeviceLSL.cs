@@ -48,24 +48,24 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                 return false;
             }
             _device = new DeviceInput();
-            List<ProtocolClassID> protCompletionList = new List<ProtocolClassID>
+            List<ProtocolClassID> protocolList = new List<ProtocolClassID>
             {
                 ProtocolClassID.SmartLowLevelC,
                 ProtocolClassID.SmartCheck0
             };
             DeviceDescription deviceDescription = null;
-            foreach (var protCompletion in protCompletionList)
+            foreach (var protocol in protocolList)
             {
                 // Fails outright if the SmartLowLevel wrapper check fails, without trying the
                 // SmartCheck0 protocol.
-                if (protCompletion== ProtocolClassID.SmartLowLevelC &&
+                if (protocol== ProtocolClassID.SmartLowLevelC &&
                     (!SmartLowLevelWrapper.Check() && !SmartLowLevelWrapper.Check()))
                 {
                     AddMessage("SmartLowLevel.DLL x64 compability and/or accessibility failed.");
                     return false;
                 }
                 List<DeviceDescription> deviceList = new List<DeviceDescription>();
-                _device.Enumerate(HardwareClassID.S24, protCompletion, ref deviceList);
+                _device.Enumerate(HardwareClassID.S24, protocol, ref deviceList);
                 if (deviceList != null && deviceList.Count > 0)
                 {
                     // device list debug print if any
@@ -133,7 +133,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                             // one sampling rate; an empty list would throw here or at the freqList
                             // index below.
                             _mResource.EmitterFactory.RefMode = refModes[0];
-                            List<double> freqList = _mResource.GetSamplingFrequencyList(protCompletion, false);
+                            List<double> freqList = _mResource.GetSamplingFrequencyList(protocol, false);
                             if (verbose)
                             {
                                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("Supported frequencies: ");
