@@ -368,8 +368,7 @@ namespace Ralvidor.Essentials
 
         public TickInterval GetExact(long ExpandedOffset)
         {
-            TickInterval i = GetExpandedInterval(ExpandedOffset, true);
-            return i;
+            return GetExpandedInterval(ExpandedOffset, true);
         }
 
 

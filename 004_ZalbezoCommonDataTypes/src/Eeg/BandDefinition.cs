@@ -146,8 +146,7 @@ namespace Zalbezo.Common.DataTypes.Eeg
 		{
 			// Only the list is copied. The BandDefinition objects are shared, so editing one band
 			// also changes the original.
-			var ret = new BandDefinitions { Bands = new List<BandDefinition>( Bands ) };
-			return ret;
+			return new BandDefinitions { Bands = new List<BandDefinition>( Bands ) };
 		}
 	}
 }

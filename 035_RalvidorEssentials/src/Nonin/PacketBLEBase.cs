@@ -20,8 +20,7 @@ namespace Ralvidor.Essentials.Nonin {
     {
       // Shallow copy: fields are copied as they stand, so any array or object reference is shared
       // with the clone.
-      object Result = this.MemberwiseClone();
-      return Result;
+      return this.MemberwiseClone();
     }
   }
 }

@@ -122,8 +122,7 @@ namespace Ralvidor.Essentials.Nonin {
           // Data[0] is the ID code and Data[1] the result; 255 is returned when the packet is not
           // a matching timeout answer or has no result byte.
           if (Data != null && Data.Length > 1) {
-            int Result = Data[1];
-            return Result;
+            return Data[1];
           }
         }
       }

@@ -597,8 +597,7 @@ namespace Ralvidor.Essentials.Smart
 
             // This is a shallow copy. All reference fields are strings, which are immutable, so
             // changing the copy's fields does not affect the original.
-            WifiSettings Res = this.MemberwiseClone() as WifiSettings;
-            return Res;
+            return this.MemberwiseClone() as WifiSettings;
         }
         public override string ToString()
         {

@@ -64,8 +64,7 @@ namespace Ralvidor.Essentials.Smart
                 {
                     if (Contents.Length > 2)
                     {
-                        byte dt = Contents[2];
-                        return dt;
+                        return Contents[2];
                     }
                 }
                 // 0 is returned both for a too-short packet and for a real data type of 0, so it
@@ -85,8 +84,7 @@ namespace Ralvidor.Essentials.Smart
                 {
                     if (Contents.Length > 3)
                     {
-                        int st = Contents[3];
-                        return st;
+                        return Contents[3];
                     }
                 }
                 // As with DataType, 0 also stands for a packet too short to carry byte 3.

@@ -1042,8 +1042,7 @@ namespace Ralvidor.Essentials.Smart
         {
             long flen = stream.Length;
             long len = flen - this.HeaderSize;
-            int res = (int)(len / SignalPacketSize);
-            return res;
+            return (int)(len / SignalPacketSize);
         }
 
 
