@@ -62,14 +62,14 @@ namespace Zalbezo.Common.Devices.Minozo.Octavia
             const int UInt28Range = 268435456;
             const int MSB = 0x40;
             byte[] val;
-            var val2 = (byte) ((val = BitConverter.GetBytes((long)(frequencyHz * UInt28Range / 8e6)))[1] & 0x3f | 0x40);
-            var val1 = val[0];
-            _sendSPIDataMessage((byte) (channelIndex + 5), val2, val1);
+            var highByte = (byte) ((val = BitConverter.GetBytes((long)(frequencyHz * UInt28Range / 8e6)))[1] & 0x3f | 0x40);
+            var lowByte = val[0];
+            _sendSPIDataMessage((byte) (channelIndex + 5), highByte, lowByte);
             // Bits 14 and up are shifted down by 64 to form the upper 14-bit half.
             val = BitConverter.GetBytes(BitConverter.ToInt32(new [] {(byte) (val[1] & 0xC0), val[2], val[3], (byte)0x00}, 0) / 64);
-            val2 = (byte)(val[1] | MSB);
-            val1 = val[0];
-            _sendSPIDataMessage((byte)(channelIndex + 5), val2, val1);
+            highByte = (byte)(val[1] | MSB);
+            lowByte = val[0];
+            _sendSPIDataMessage((byte)(channelIndex + 5), highByte, lowByte);
         }
 
         public void SendPhase(int channelIndex)
