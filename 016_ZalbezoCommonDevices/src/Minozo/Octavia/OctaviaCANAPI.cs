@@ -62,7 +62,7 @@ namespace Zalbezo.Common.Devices.Minozo.Octavia
             const int UInt28Range = 268435456;
             const int MSB = 0x40;
             byte[] val;
-            var highByte = (byte) ((val = BitConverter.GetBytes((long)(frequencyHz * UInt28Range / 8e6)))[1] & 0x3f | 0x40);
+            var highByte = (byte) ((val = BitConverter.GetBytes((long)(frequencyHz * UInt28Range / 8e6)))[1] & 0x3f | MSB);
             var lowByte = val[0];
             _sendSPIDataMessage((byte) (channelIndex + 5), highByte, lowByte);
             // Bits 14 and up are shifted down by 64 to form the upper 14-bit half.
