@@ -207,7 +207,7 @@ namespace Zalbezo.Common.Inverse.SourceModel
 
             var magnitudes = new double[areaCount, nSourceCalculations];
             // Walks the voxel rows in the order Reset concatenated the areas, one voxel per row.
-            int arCenter = 0;
+            int areaOffset = 0;
             for (var i = 0; i < areaCount; i++)
             {
                 var selection = CalculationSettings.OutputSelections[i];
@@ -219,7 +219,7 @@ namespace Zalbezo.Common.Inverse.SourceModel
                     {
                         for (var k = 0; k < nAreaVoxels; k++)
                         {
-                            magnitudes[i, j] += SourceMagnitudes[arCenter + k, j];
+                            magnitudes[i, j] += SourceMagnitudes[areaOffset + k, j];
                         }
 
                         // An area with no voxels would divide by zero and give NaN.
@@ -229,11 +229,11 @@ namespace Zalbezo.Common.Inverse.SourceModel
                     else
                     {
                         // Uses the local index of the voxel nearest the area's centroid.
-                        magnitudes[i, j] = SourceMagnitudes[arCenter + area.CenterVoxelLocalIndex, j];
+                        magnitudes[i, j] = SourceMagnitudes[areaOffset + area.CenterVoxelLocalIndex, j];
                     }
                 }
 
-                arCenter = arCenter + nAreaVoxels;
+                areaOffset = areaOffset + nAreaVoxels;
 
             }
 
