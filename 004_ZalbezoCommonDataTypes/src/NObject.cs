@@ -31,9 +31,7 @@ namespace Zalbezo.Common.DataTypes
 
             try
             {
-                var funcResult = func.Invoke();
-
-                return funcResult;
+                return func.Invoke();
             }
             finally
             {

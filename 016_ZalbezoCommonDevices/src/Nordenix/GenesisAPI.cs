@@ -273,12 +273,11 @@ namespace Zalbezo.Common.Devices.Nordenix
             var dataBuffer = new byte[8];
             for (byte i = 0; i < 11; ++i)
             {
-                var i1 = i;
                 for (byte j = 0; j < 8; ++j)
                 {
                     // Select coefficient number and byte number
                     dataBuffer[3] = FilterCoefficientSelectRegister;
-                    dataBuffer[4] = i1;
+                    dataBuffer[4] = i;
                     SendMessage(_selectedGenesisDevice, CANBusMessageTypes.SendSlaveRegister, dataBuffer, 0);
                     dataBuffer[3] = FilterCoefficientByteNumberSelectRegister;
                     dataBuffer[4] = j;
@@ -286,7 +285,7 @@ namespace Zalbezo.Common.Devices.Nordenix
 
                     // Load correct coeff value
                     dataBuffer[3] = FilterCoefficientByteValueRegister;
-                    dataBuffer[4] = coefficients[i1][j];
+                    dataBuffer[4] = coefficients[i][j];
                     SendMessage(_selectedGenesisDevice, CANBusMessageTypes.SendSlaveRegister, dataBuffer, 0);
                     // transfer to LPF 
                     dataBuffer[3] = FIRFilterControlStatusRegister;
