@@ -168,8 +168,8 @@ namespace Ralvidor.Essentials.Smart
                 if (idx + 5 > DataPackageArr.Length)
                     throw (new Exception(ExceptionMessage_SmartHeader_SignalDelimiterSearchError));
 
-                byte Trailer = DataPackageArr[idx];
-                if (Trailer == SmartConst.START_DELIMITER)
+                byte SyncByte = DataPackageArr[idx];
+                if (SyncByte == SmartConst.START_DELIMITER)
                 {
                     byte SignalPacketTypeTmp = DataPackageArr[idx + 1];
                     byte SignalPacketDataSizeTmp = DataPackageArr[idx + 2];
