@@ -34,7 +34,7 @@ namespace Ralvidor.Essentials.Smart
                     {
                         // The type is read from byte 1. Packets shorter than two bytes, or with an
                         // undefined type code, report PACK_UNKNOWN.
-                        byte pt = this.Contents[1];
+                        byte pt = this.Contents[SmartConst.PacketTypePosition];
                         if (Enum.IsDefined(typeof(SmartConst.PacketType), pt))
                             return (SmartConst.PacketType)pt;
                     }
@@ -64,7 +64,7 @@ namespace Ralvidor.Essentials.Smart
                 {
                     if (Contents.Length > 2)
                     {
-                        return Contents[2];
+                        return Contents[SmartConst.PacketDataTypePosition];
                     }
                 }
                 // 0 is returned both for a too-short packet and for a real data type of 0, so it
@@ -84,7 +84,7 @@ namespace Ralvidor.Essentials.Smart
                 {
                     if (Contents.Length > 3)
                     {
-                        return Contents[3];
+                        return Contents[SmartConst.PacketStatusPosition];
                     }
                 }
                 // As with DataType, 0 also stands for a packet too short to carry byte 3.
@@ -115,10 +115,10 @@ namespace Ralvidor.Essentials.Smart
         public bool CheckSumValid()
         {
             // Requires at least five bytes. Null or shorter Contents throws.
-            byte header = Contents[1];
-            byte data = Contents[2];
-            byte dsize = Contents[3];
-            byte CRC = Contents[4];
+            byte header = Contents[SmartConst.PacketTypePosition];
+            byte data = Contents[SmartConst.PacketDataTypePosition];
+            byte dsize = Contents[SmartConst.PacketStatusPosition];
+            byte CRC = Contents[SmartConst.PacketCheckSumPosition];
             // The sum wraps modulo 256. Example: 0x80 + 0x90 + 0x05 = 0x115, stored as 0x15.
             byte calcCRC = (byte)(header + data + dsize);
             return calcCRC == CRC;

@@ -308,7 +308,7 @@ namespace Ralvidor.Essentials.Smart
             PacketSignals Packet = null;
             if (ReadedLength == (SignalPacketSize))
             {
-                SmartConst.PacketType ServiceByte = (SmartConst.PacketType)PacketBytes[1];
+                SmartConst.PacketType ServiceByte = (SmartConst.PacketType)PacketBytes[SmartConst.PacketTypePosition];
                 if (SmartConst.IsSignalPacket(ServiceByte))
                 {
                     byte SignalPacketLength = PacketBytes[3];
