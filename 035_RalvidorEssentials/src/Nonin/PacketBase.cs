@@ -21,9 +21,9 @@ namespace Ralvidor.Essentials.Nonin {
     /// Header bytes read from Contents: [1] opcode, [2] data size, [3] ID code; each reads 0 when
     /// Contents is null or too short.
     /// </summary>
-    public byte OpCode { get { if (Contents != null) { if (Contents.Length > 1) return Contents[1]; } return 0; } }
-    public int DataSize { get { if (Contents != null) { if (Contents.Length > 2) { int size = Contents[2]; return size; } } return 0; } }
-    public byte IDCode { get { if (Contents != null) { if (Contents.Length > 3) return Contents[3]; } return 0; } }
+    public byte OpCode { get { if (Contents != null) { if (Contents.Length > 1) return Contents[NoninConst.PacketOperationCodePosition]; } return 0; } }
+    public int DataSize { get { if (Contents != null) { if (Contents.Length > 2) { int size = Contents[NoninConst.PacketDataSizePosition]; return size; } } return 0; } }
+    public byte IDCode { get { if (Contents != null) { if (Contents.Length > 3) return Contents[NoninConst.PacketIDCodePosition]; } return 0; } }
     public byte[] Contents { get; protected set; }
     public int ContentsLength { get { return Contents != null ? Contents.Length : 0; } }
 

@@ -20,9 +20,9 @@ namespace Ralvidor.Essentials.Nonin {
         int DataLen = NoninConst.PacketInfoPosition + dataSize + 1/*SUM*/;
         Result = new byte[DataLen];
         Result[0] = NoninConst.STX;
-        Result[1] = (byte)op;
+        Result[NoninConst.PacketOperationCodePosition] = (byte)op;
         // The length byte counts the payload plus the checksum byte, so a 2-byte payload gives 3.
-        Result[2] = (byte)(dataSize+1);
+        Result[NoninConst.PacketDataSizePosition] = (byte)(dataSize+1);
         // Payload is written from offset 3, the position where replies carry the ID code.
         int index = NoninConst.PacketInfoPosition - 1;
         for (int i = 0; i < dataSize; i++) {
@@ -43,8 +43,8 @@ namespace Ralvidor.Essentials.Nonin {
         // Without a payload the frame is four bytes: STX, opcode, zero length, ETX.
         Result = new byte[NoninConst.PacketInfoPosition + dataSize];
         Result[0] = NoninConst.STX;
-        Result[1] = (byte)op;
-        Result[2] = dataSize;
+        Result[NoninConst.PacketOperationCodePosition] = (byte)op;
+        Result[NoninConst.PacketDataSizePosition] = dataSize;
         Result[3] = NoninConst.ETX;
       }
       Contents = new byte[Result.Length];
