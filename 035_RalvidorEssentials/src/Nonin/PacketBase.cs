@@ -22,7 +22,7 @@ namespace Ralvidor.Essentials.Nonin {
     /// Contents is null or too short.
     /// </summary>
     public byte OpCode { get { if (Contents != null) { if (Contents.Length > 1) return Contents[NoninConst.PacketOperationCodePosition]; } return 0; } }
-    public int DataSize { get { if (Contents != null) { if (Contents.Length > 2) { int size = Contents[NoninConst.PacketDataSizePosition]; return size; } } return 0; } }
+    public int DataSize { get { if (Contents != null) { if (Contents.Length > 2) return Contents[NoninConst.PacketDataSizePosition]; } return 0; } }
     public byte IDCode { get { if (Contents != null) { if (Contents.Length > 3) return Contents[NoninConst.PacketIDCodePosition]; } return 0; } }
     public byte[] Contents { get; protected set; }
     public int ContentsLength { get { return Contents != null ? Contents.Length : 0; } }
