@@ -704,7 +704,7 @@ public class FilterManager
   public static List<IFilter> ComputeNotchArray(double SamplingFrequency, SoftFilter Notch, bool HighPrecision = true)
   {
     IFilter cfltr = null;
-    int Order =  ((int) Notch.Flags & 255);
+    int Order =  ((int) Notch.Flags & (int)FilterFlags.Order_Mask);
     List<IFilter> nfltr = new List<IFilter>();
 
     double Freq = Notch.Freq;
@@ -713,14 +713,14 @@ public class FilterManager
         nfltr.Add(cfltr);
     else return null;
 
-     if (((int)Notch.Flags & 0x100) > 0) // 2nd harm
+     if (((int)Notch.Flags & (int)FilterFlags.SecondaryComponent) > 0) // 2nd harm
      {
       double f2 = Notch.Freq*2;
       cfltr = ComputeSingleNotch(SamplingFrequency, f2, Notch.Delta, Order, HighPrecision);
       if (cfltr != null) nfltr.Add(cfltr);
      }
 
-     if (((int)Notch.Flags & 0x200) > 0) // 3rd harm
+     if (((int)Notch.Flags & (int)FilterFlags.TertialyComponent) > 0) // 3rd harm
      {
       double f2 = Notch.Freq*3;
       cfltr = ComputeSingleNotch(SamplingFrequency, f2, Notch.Delta, Order, HighPrecision);
