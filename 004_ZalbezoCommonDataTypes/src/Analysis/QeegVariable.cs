@@ -90,8 +90,8 @@ namespace Zalbezo.Common.DataTypes.Analysis
 
             // Both masks are reset to 19 entries, matching Channels1020 values 0 to 18; a larger
             // value would throw IndexOutOfRangeException below.
-            mask_1D = new int[19];
-            mask_2D = new int[19, 19];
+            mask_1D = new int[DataProc.NCHAN1020];
+            mask_2D = new int[DataProc.NCHAN1020, DataProc.NCHAN1020];
 
             // Duplicates are dropped and the indices sorted ascending, so {Cz, Fp1, Cz} becomes
             // [0, 17].
@@ -113,7 +113,7 @@ namespace Zalbezo.Common.DataTypes.Analysis
 
             Type = type;
 
-            mask_2D = new int[19, 19];
+            mask_2D = new int[DataProc.NCHAN1020, DataProc.NCHAN1020];
 
             // Self-pairs are skipped, and (a,b) and (b,a) land in the same cell, so duplicates and
             // order do not matter.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Zalbezo.Common.DataTypes.Analysis;
 
 namespace Zalbezo.Common.DataTypes.Enums
 {
@@ -40,9 +41,9 @@ namespace Zalbezo.Common.DataTypes.Enums
 		public static EEG1020ChannelMap Generate1020ChanIndexMap( string[] strarr )
 		{
 			// defaults for top level array
-			var outmap = new int[ 19 ];
+			var outmap = new int[ DataProc.NCHAN1020 ];
 
-			for ( var x = 0; x < 19; x++ )
+			for ( var x = 0; x < DataProc.NCHAN1020; x++ )
 			{
 				outmap[ x ] = x;
 			}
@@ -51,14 +52,14 @@ namespace Zalbezo.Common.DataTypes.Enums
 			// last one wins.
 			for ( var x = 0; x < strarr.Length; x++ )
 			{
-				if ( Enum.TryParse( strarr[x], true, out Channels1020 en ) && ( int ) en >= 0 && ( int ) en < 19 )
+				if ( Enum.TryParse( strarr[x], true, out Channels1020 en ) && ( int ) en >= 0 && ( int ) en < DataProc.NCHAN1020 )
 				{
 					outmap[ ( int ) en ] = x;
 				}
 				else
 				{
 					// fuzzy matching
-					for ( var y = 0; y < 19; y++ )
+					for ( var y = 0; y < DataProc.NCHAN1020; y++ )
 					{
 						// Substring matching takes the first enum value whose name appears in the
 						// label, so enum order decides ties.
@@ -77,7 +78,7 @@ namespace Zalbezo.Common.DataTypes.Enums
 			// The last label that contains "a1" or "a2" and no scalp channel name wins.
 			for ( var x = 0; x < strarr.Length; x++ )
 			{
-				if ( Enumerable.Range( 0, 19 ).Any( y => strarr[ x ].ToLower().Contains( ( ( Channels1020 ) y ).ToString().ToLower() ) ) ) continue;
+				if ( Enumerable.Range( 0, DataProc.NCHAN1020 ).Any( y => strarr[ x ].ToLower().Contains( ( ( Channels1020 ) y ).ToString().ToLower() ) ) ) continue;
 				if ( strarr[ x ].ToLower().Contains( "a1" ) ) a1 = x;
 				if ( strarr[ x ].ToLower().Contains( "a2" ) ) a2 = x;
 			}
