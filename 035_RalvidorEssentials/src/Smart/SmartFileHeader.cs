@@ -74,8 +74,7 @@ namespace Ralvidor.Essentials.Smart
 
         public byte[] GetContents()
         {
-            int sz = ContentsLength;
-            byte[] data = new byte[sz];
+            byte[] data = new byte[ContentsLength];
             fixed (byte* p = Contents)
                 for (int i = 0; i < MainDataLength; i++)
                     data[i] = p[i];

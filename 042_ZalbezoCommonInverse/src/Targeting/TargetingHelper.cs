@@ -156,8 +156,7 @@ namespace Zalbezo.Common.Inverse.Targeting
                     // Each name is stored as an Int32 character count followed by that many
                     // characters.
                     var numberOfCharacters = reader.ReadInt32();
-                    var str = new string(reader.ReadChars(numberOfCharacters));
-                    _channels[i] = str;
+                    _channels[i] = new string(reader.ReadChars(numberOfCharacters));
                 }
 
                 _permutations = ArrayHelpers.ReadIntegerFromBinaryReader(reader);

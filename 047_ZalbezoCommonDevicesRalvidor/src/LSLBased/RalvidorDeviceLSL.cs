@@ -303,8 +303,7 @@ namespace Zalbezo.Common.Devices.Ralvidor.LSLBased
                         var impDescr = (_mResource.ImpedanceArray).GetElement(emitterDescription.UID);
                         if (impDescr != null)
                         {
-                            double val = impDescr.ResultValue;
-                            impedances.Add(new Tuple<string, double>(emitterDescription.UID.ToString(), val));
+                            impedances.Add(new Tuple<string, double>(emitterDescription.UID.ToString(), impDescr.ResultValue));
                         }
                     }
                     currEmitterInd++;

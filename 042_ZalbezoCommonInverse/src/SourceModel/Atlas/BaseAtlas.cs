@@ -124,8 +124,7 @@ namespace Zalbezo.Common.Inverse.SourceModel.Atlas
                 {
                     var area = new AtlasArea();
                     var numberOfCharacters = reader.ReadInt32();
-                    var s = new string(reader.ReadChars(numberOfCharacters));
-                    area.AreaName = s;
+                    area.AreaName = new string(reader.ReadChars(numberOfCharacters));
                     var nVoxel = reader.ReadInt32();
                     area.VoxelIndices = new int[nVoxel];
                     for (int j = 0; j < nVoxel; j++)
