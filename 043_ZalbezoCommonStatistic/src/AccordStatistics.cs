@@ -30,9 +30,9 @@ namespace Zalbezo.Common.Statistic
 		{
 			var pairs = data.Select((x, i) => new KeyValuePair<int, double>(i, x)).ToList();
 
-			bool outlierFound = false;
+			bool allOutliersFound = false;
 			var foundOutliersIndexes = new List<int>();
-			while (!outlierFound)
+			while (!allOutliersFound)
 			{
 				double maxDiff = 0;
 				int maxIndex = -1;
@@ -61,7 +61,7 @@ namespace Zalbezo.Common.Statistic
 				}
 				else
 				{
-					outlierFound = true;
+					allOutliersFound = true;
 				}
 			}
 
