@@ -394,8 +394,8 @@ namespace Ralvidor.Essentials
 
         public long GetCollapsedOffset(long ExpandedOffset)
         {
-            bool x = false;
-            return GetCollapsedOffset(ExpandedOffset, ref x,false);
+            bool Swallowed = false;
+            return GetCollapsedOffset(ExpandedOffset, ref Swallowed,false);
         }
 
         /// <summary>
