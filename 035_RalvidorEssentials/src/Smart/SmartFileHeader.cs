@@ -158,10 +158,10 @@ namespace Ralvidor.Essentials.Smart
             try
             {
 
-                var randomBytes = new byte[16];
+                var guidBytes = new byte[16];
                 var b = Convert.FromBase64String(c);
-                Buffer.BlockCopy(b, 0, randomBytes, 0, b.Length);
-                gg = new System.Guid(randomBytes);
+                Buffer.BlockCopy(b, 0, guidBytes, 0, b.Length);
+                gg = new System.Guid(guidBytes);
             }
             catch (Exception)
             {
@@ -178,14 +178,14 @@ namespace Ralvidor.Essentials.Smart
             System.Guid gg = new System.Guid();
             try
             {
-                var randomBytes = new byte[16];
+                var guidBytes = new byte[16];
                 var b = Convert.FromBase64String(c);
                 // A 12-character string decodes to 9 bytes and the remaining 7 bytes of the array
                 // stay zero, so a Guid read back from _Shifr matches the written one only in its
                 // first 9 bytes. Input that decodes to more than 16 bytes makes BlockCopy throw,
                 // and the catch then returns Guid.Empty as a string.
-                Buffer.BlockCopy(b, 0, randomBytes, 0, b.Length);
-                gg = new System.Guid(randomBytes);
+                Buffer.BlockCopy(b, 0, guidBytes, 0, b.Length);
+                gg = new System.Guid(guidBytes);
             }
             catch (Exception)
             {
