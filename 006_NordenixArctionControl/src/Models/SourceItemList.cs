@@ -29,7 +29,7 @@ namespace Nordenix.Arction.Control.Models
         /// </summary>
         public List<ShortcutItem> GetShortcuts()
         {
-            List<string> list = new()
+            List<string> frontal = new()
             {
                 "caudalmiddlefrontal L",
                 "caudalmiddlefrontal R",
@@ -50,7 +50,7 @@ namespace Nordenix.Arction.Control.Models
                 "frontalpole L",
                 "frontalpole R"
             };
-            List<string> list2 = new()
+            List<string> frontalLeft = new()
             {
                 "caudalmiddlefrontal L",
                 "rostralmiddlefrontal L",
@@ -62,7 +62,7 @@ namespace Nordenix.Arction.Control.Models
                 "parstriangularis L",
                 "frontalpole L"
             };
-            List<string> list3 = new()
+            List<string> frontalRight = new()
             {
                 "caudalmiddlefrontal R",
                 "rostralmiddlefrontal R",
@@ -74,7 +74,7 @@ namespace Nordenix.Arction.Control.Models
                 "parstriangularis R",
                 "frontalpole R"
             };
-            List<string> list4 = new()
+            List<string> temporal = new()
             {
                 "superiortemporal L",
                 "superiortemporal R",
@@ -91,7 +91,7 @@ namespace Nordenix.Arction.Control.Models
                 "temporalpole L",
                 "temporalpole R"
             };
-            List<string> list5 = new()
+            List<string> temporalLeft = new()
             {
                 "superiortemporal L",
                 "middletemporal L",
@@ -101,7 +101,7 @@ namespace Nordenix.Arction.Control.Models
                 "transversetemporal L",
                 "temporalpole L"
             };
-            List<string> list6 = new()
+            List<string> temporalRight = new()
             {
                 "superiortemporal R",
                 "middletemporal R",
@@ -111,7 +111,7 @@ namespace Nordenix.Arction.Control.Models
                 "transversetemporal R",
                 "temporalpole R"
             };
-            List<string> list7 = new()
+            List<string> central = new()
             {
                 "precentral L",
                 "precentral R",
@@ -120,9 +120,9 @@ namespace Nordenix.Arction.Control.Models
                 "paracentral L",
                 "paracentral R"
             };
-            List<string> list8 = new() { "precentral L", "postcentral L", "paracentral L" };
-            List<string> list9 = new() { "precentral R", "postcentral R", "paracentral R" };
-            List<string> list10 = new()
+            List<string> centralLeft = new() { "precentral L", "postcentral L", "paracentral L" };
+            List<string> centralRight = new() { "precentral R", "postcentral R", "paracentral R" };
+            List<string> parietal = new()
             {
                 "inferiorparietal L",
                 "inferiorparietal R",
@@ -133,21 +133,21 @@ namespace Nordenix.Arction.Control.Models
                 "precuneus L",
                 "precuneus R"
             };
-            List<string> list11 = new()
+            List<string> parietalLeft = new()
             {
                 "inferiorparietal L",
                 "superiorparietal L",
                 "supramarginal L",
                 "precuneus L"
             };
-            List<string> list12 = new()
+            List<string> parietalRight = new()
             {
                 "inferiorparietal R",
                 "superiorparietal R",
                 "supramarginal R",
                 "precuneus R"
             };
-            List<string> list13 = new()
+            List<string> occipital = new()
             {
                 "lateraloccipital L",
                 "lateraloccipital R",
@@ -158,14 +158,14 @@ namespace Nordenix.Arction.Control.Models
                 "pericalcarine L",
                 "pericalcarine R"
             };
-            List<string> list14 = new()
+            List<string> occipitalLeft = new()
             {
                 "lateraloccipital L",
                 "lingual L",
                 "cuneus L",
                 "pericalcarine L"
             };
-            List<string> list15 = new()
+            List<string> occipitalRight = new()
             {
                 "lateraloccipital R",
                 "lingual R",
@@ -175,11 +175,11 @@ namespace Nordenix.Arction.Control.Models
             // The order of the groups here is the order in which the shortcuts are listed.
             return new List<ShortcutItem>
             {
-                new("Frontal", list, list2, list3),
-                new("Temporal", list4, list5, list6),
-                new("Central", list7, list8, list9),
-                new("Parietal", list10, list11, list12),
-                new("Occipital", list13, list14, list15)
+                new("Frontal", frontal, frontalLeft, frontalRight),
+                new("Temporal", temporal, temporalLeft, temporalRight),
+                new("Central", central, centralLeft, centralRight),
+                new("Parietal", parietal, parietalLeft, parietalRight),
+                new("Occipital", occipital, occipitalLeft, occipitalRight)
             };
         }
 
