@@ -22,7 +22,7 @@ namespace Nordenix.Arction.Control.Models
             this.AutoFormatLabels = false;
             // Row count is the largest ChannelIndex plus one; Max throws on an empty list, so at
             // least one channel is needed.
-            int num = channels.Max<ChannelInfo>((System.Func<ChannelInfo, int>)(c => c.ChannelIndex)) + 1;
+            int rowCount = channels.Max<ChannelInfo>((System.Func<ChannelInfo, int>)(c => c.ChannelIndex)) + 1;
             this.CustomTicksEnabled = useCustomMajorTicks;
             this.InitCustomTicksWithName(channels);
             this.LabelsAngle = labelAngle;
@@ -35,10 +35,10 @@ namespace Nordenix.Arction.Control.Models
             this.MajorGrid.Color = Colors.LightGray;
             // With several rows the range runs from -1 to count, which leaves half a row of space
             // at each edge; with one row the range is left as it is.
-            if (num > 1)
-                this.MajorDivCount = num;
-            if (num > 1)
-                this.SetRange(-1.0, (double)num);
+            if (rowCount > 1)
+                this.MajorDivCount = rowCount;
+            if (rowCount > 1)
+                this.SetRange(-1.0, (double)rowCount);
             this.MinorGrid.Visible = false;
             this.MinorGrid.Pattern = (LinePattern)0b11111111_11111111;
             this.MinorGrid.Color = Colors.LightGray;
