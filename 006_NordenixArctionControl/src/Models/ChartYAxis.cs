@@ -22,7 +22,7 @@ namespace Nordenix.Arction.Control.Models
             this.AutoFormatLabels = false;
             // Row count is the largest ChannelIndex plus one; Max throws on an empty list, so at
             // least one channel is needed.
-            int rowCount = channels.Max<ChannelInfo>((System.Func<ChannelInfo, int>)(c => c.ChannelIndex)) + 1;
+            int rowCount = channels.Max(c => c.ChannelIndex) + 1;
             this.CustomTicksEnabled = useCustomMajorTicks;
             this.InitCustomTicksWithName(channels);
             this.LabelsAngle = labelAngle;
@@ -38,7 +38,7 @@ namespace Nordenix.Arction.Control.Models
             if (rowCount > 1)
                 this.MajorDivCount = rowCount;
             if (rowCount > 1)
-                this.SetRange(-1.0, (double)rowCount);
+                this.SetRange(-1.0, rowCount);
             this.MinorGrid.Visible = false;
             this.MinorGrid.Pattern = (LinePattern)0b11111111_11111111;
             this.MinorGrid.Color = Colors.LightGray;
