@@ -85,7 +85,7 @@ namespace Nordenix.Arction.Control.Markers
         /// <summary>
         /// The default marker type is a single point, so its end index equals its start index.
         /// </summary>
-        public int MaxIndex => this.MarkerType != default(MarkerType)
+        public int MaxIndex => this.MarkerType != MarkerType.Event
             ? (int)(this.Max * this._sRate)
             : this.MinIndex;
 
