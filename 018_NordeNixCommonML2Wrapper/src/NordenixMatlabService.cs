@@ -16,12 +16,12 @@ namespace NordeNix.Common.ML2Wrapper
     private static Task<INordenixMatlabLib> _libTask;
     private static INFBCalculation _nfbLib;
     private static readonly bool Ver2026AInstalled;
-    private static readonly bool Ver2024AIInstalled;
+    private static readonly bool Ver2024AInstalled;
 
     static NordenixMatlabService()
     {
       Ver2026AInstalled = MatlabRuntimeDetector.FindRuntime2026A() != null;
-      Ver2024AIInstalled = MatlabRuntimeDetector.FindRuntime2024A() != null;
+      Ver2024AInstalled = MatlabRuntimeDetector.FindRuntime2024A() != null;
     }
 
     public static INFBCalculation GetNFBLib()
@@ -30,7 +30,7 @@ namespace NordeNix.Common.ML2Wrapper
       if (_nfbLib != null) return _nfbLib;
       if (Ver2026AInstalled)
         _nfbLib = new Nordenix.Common.MDAWrapper.Neurofeedback.NFMatlabNFBLibDataAPI();
-      else if (Ver2024AIInstalled)
+      else if (Ver2024AInstalled)
         _nfbLib = new Neurofeedback.NFMatlabNFBLib();
       else
         throw new InvalidProgramException("Matlab runtime not found");
@@ -57,7 +57,7 @@ namespace NordeNix.Common.ML2Wrapper
             : throw new Exception("Failed to initialize NordenixMatlabLibDataAPI");
         }
   
-        if (!Ver2024AIInstalled)
+        if (!Ver2024AInstalled)
           throw new InvalidProgramException("Matlab runtime not found");
 
         var lib2024 = new NordenixMatlabLib();
