@@ -61,9 +61,7 @@ namespace NordeNix.Common.ML2Wrapper.HRV
             if (reader.ReadInt32() != 0xfe9b)
                 throw new Exception("HRV process output file header error.");
 
-            var hp = ExternalSerializationHelper.Deserialize<HRVAnalyzerOutputData>(reader);
-
-            return hp;
+            return ExternalSerializationHelper.Deserialize<HRVAnalyzerOutputData>(reader);
         }
     }
 }
