@@ -7,10 +7,9 @@ namespace NorleVex {
     private object _matlab;
     public EnchantedArithmetic(MATLABProvider _matlab, double seed) {
       this._matlab = _matlab;
-      dynamic _temp10001 = this;
       // RunOptions(1, ...) asks the MATLAB constructor for one output, which becomes the wrapped
       // object.
-      _temp10001._objrep = (MATLABArray)((dynamic)this._matlab).EnchantedArithmetic(new RunOptions(1, false), seed);
+      this._objrep = (MATLABArray)((dynamic)this._matlab).EnchantedArithmetic(new RunOptions(1, false), seed);
     }
     private EnchantedArithmetic() {
     }
@@ -19,10 +18,9 @@ namespace NorleVex {
         return ((dynamic)_matlab).matlab.@internal.engine.getProperty(_objrep, "Val");
       }
       set {
-        dynamic _temp10002 = this;
         // setProperty returns the updated object, and that return value replaces the stored
         // reference.
-        _temp10002._objrep = ((dynamic)_matlab).matlab.@internal.engine.setProperty(_objrep, "Val", value);
+        this._objrep = ((dynamic)_matlab).matlab.@internal.engine.setProperty(_objrep, "Val", value);
       }
     }
     public void Substract(double val) {
@@ -86,8 +84,7 @@ namespace NorleVex {
       }
       // A failed cast or a failed MATLAB comparison returns false instead of throwing.
       try {
-        dynamic _temp10003 = (EnchantedArithmetic)obj;
-        return (bool)(this == _temp10003);
+        return this == (EnchantedArithmetic)obj;
       } catch {
         return false;
       }
