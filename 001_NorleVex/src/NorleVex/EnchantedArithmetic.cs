@@ -66,7 +66,7 @@ namespace NorleVex {
     /// Unlike the overload above, this one requests one output and hands it back as a MATLABArray.
     /// </summary>
     public void isvalid(out object validity) {
-      validity = (object)(MATLABArray)((dynamic)_objrep).isvalid(new RunOptions(1, false));
+      validity = (MATLABArray)((dynamic)_objrep).isvalid(new RunOptions(1, false));
     }
     /// <summary>
     /// Equality is delegated to MATLAB eq on both wrappers; obj1 must not be null, since its
@@ -90,7 +90,7 @@ namespace NorleVex {
       }
     }
     public bool Equals(EnchantedArithmetic obj) {
-      return (bool)(this == obj);
+      return this == obj;
     }
     public override int GetHashCode() {
       // The hash comes from the MATLAB runtime's keyHash of the wrapped object, so equal instances
