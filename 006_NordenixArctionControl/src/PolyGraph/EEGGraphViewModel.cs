@@ -233,8 +233,8 @@ namespace Nordenix.Arction.Control.PolyGraph
                 return;
             }
 
-            var char_ = keyName[0];
-            var match = PredefinedLiveMarkers.All.FirstOrDefault((PredefinedLiveMarkerDefinition m) => m.Shortcut == char_);
+            var shortcutKey = keyName[0];
+            var match = PredefinedLiveMarkers.All.FirstOrDefault((PredefinedLiveMarkerDefinition m) => m.Shortcut == shortcutKey);
             if (match == null)
             {
                 return;
