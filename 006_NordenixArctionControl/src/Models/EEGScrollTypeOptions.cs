@@ -13,12 +13,11 @@ namespace Nordenix.Arction.Control.Models
         /// </summary>
         public EEGScrollTypeOptions DeepCopy()
         {
-            var json = new EEGScrollTypeOptions()
+            return new EEGScrollTypeOptions()
             {
                 ScrollType = ScrollType,
                 StepLength = StepLength,
             };
-            return json;
         }
     }
 }
