@@ -54,7 +54,7 @@ namespace Zalbezo.Common.WPF.ColorHelpers
             // Each row holds red, green and blue fractions in the range 0..1, ordered from the
             // lowest to the highest data value. The table needs exactly 64 rows for the conversion
             // below.
-            double[,] jetColorMap = new double[64, 3]
+            double[,] jetColorMap = new double[ColorMapLength, 3]
             {
                         { 0         ,           0   ,     0.5156},
                         {     0     ,       0       ,   0.5781},
@@ -129,11 +129,11 @@ namespace Zalbezo.Common.WPF.ColorHelpers
         {
             // The output has 64 rows of alpha, red, green, blue. The input table must have at
             // least 64 rows, or indexing throws.
-            int[,] colormap = new int[64, 4];
-            for( int i = 0; i < 64; i++ )
+            int[,] colormap = new int[ColorMapLength, 4];
+            for( int i = 0; i < ColorMapLength; i++ )
             {
                 // Every entry is fully opaque.
-                colormap[i, 0] = 255;
+                colormap[i, 0] = AlphaValue;
                 // The cast truncates rather than rounds. For example, 0.5156 * 255 = 131.478
                 // becomes 131, and 1 becomes 255.
                 colormap[i, 1] = (int)( 255 * bryMap[i, 0] );
@@ -152,7 +152,7 @@ namespace Zalbezo.Common.WPF.ColorHelpers
         {
             // Rows are red, green and blue fractions from the low end to the high end of the
             // scale. The table must have the same 64-row layout the conversion expects.
-            double[,] bryMap = new double[64, 3]
+            double[,] bryMap = new double[ColorMapLength, 3]
             {
                     {0.698	,0.8588	,0.9216},
                     {0.6667	,0.8461	,0.9216},

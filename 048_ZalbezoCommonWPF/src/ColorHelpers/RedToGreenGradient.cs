@@ -36,7 +36,7 @@ namespace Zalbezo.Common.WPF.ColorHelpers
                     gVal = 255;
                 }
 
-                cmap[i, 0] = 255; // A
+                cmap[i, 0] = AlphaValue; // A
                 cmap[i, 1] = rVal; // R
                 cmap[i, 2] = gVal; // G
                 cmap[i, 3] = 0; // B
@@ -50,7 +50,7 @@ namespace Zalbezo.Common.WPF.ColorHelpers
                 {
                     rVal = 0;
                 }
-                cmap[i, 0] = 255; // A
+                cmap[i, 0] = AlphaValue; // A
                 cmap[i, 1] = rVal; // R
                 cmap[i, 2] = gVal; // G
                 cmap[i, 3] = 0; // B
