@@ -433,7 +433,7 @@ namespace Nordenix.Arction.Control
             double start = marker.Min;
             // MarkerType 0 is treated as a point marker and drawn as a band 0.05 units wide on the
             // X axis, so it stays visible.
-            double end = ((int)marker.MarkerType == 0) ? (start + 0.05) : marker.Max;
+            double end = (marker.MarkerType == MarkerType.Event) ? (start + 0.05) : marker.Max;
             System.Windows.Media.Color markersColor = System.Drawing.ColorTranslator.FromHtml(marker.GetOriginalColor()).ToPublicColor();
 
             // The band always uses the first X axis.
