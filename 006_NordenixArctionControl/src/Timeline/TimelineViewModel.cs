@@ -142,8 +142,8 @@ namespace Nordenix.Arction.Control.Timeline
             knobRight.Symbol.Width = 20;
             knobRight.Symbol.Height = 75;
             knobRight.Offset.X = 10;
-            ((TitleBase)knobRight.Label).Text = String.Empty;
-            ((TitleBase)knobRight.Label).Shadow.Style = TextShadowStyle.Glow;
+            knobRight.Label.Text = String.Empty;
+            knobRight.Label.Shadow.Style = TextShadowStyle.Glow;
 
             knobRight.DraggedByUser -= KnobMovedByMouse;
             knobRight.DraggedByUser += KnobMovedByMouse;

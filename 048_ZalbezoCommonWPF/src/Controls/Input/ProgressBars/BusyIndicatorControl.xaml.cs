@@ -21,7 +21,7 @@ namespace Zalbezo.Common.WPF.Controls.Input.ProgressBars
 			typeof(BusyIndicatorControl), new PropertyMetadata(OnIsBusyChanged));
 
 		public static readonly DependencyProperty MessageProperty = DependencyProperty.Register(nameof(Message),
-			typeof(string), typeof(BusyIndicatorControl), new PropertyMetadata(((string)("work is continuing"))));
+			typeof(string), typeof(BusyIndicatorControl), new PropertyMetadata("work is continuing"));
 
 		public static readonly DependencyProperty PercentProperty = DependencyProperty.Register(nameof(Percent),
 			typeof(string), typeof(BusyIndicatorControl), new PropertyMetadata("0"));
