@@ -272,12 +272,12 @@ namespace Nordenix.Arction.Control.StimulationTargeting
         {
             // The vertex-to-row map is read before the charts are built. The control cannot be
             // created without this file.
-            string json = Environment.CurrentDirectory + "\\data\\LCMV5003BrainLocationIndices.json";
+            string indicesFilePath = Environment.CurrentDirectory + "\\data\\LCMV5003BrainLocationIndices.json";
             //Check if the file exists
-            if (File.Exists(json))
+            if (File.Exists(indicesFilePath))
             {
                 //Read json efficiently
-                using (StreamReader reader = new StreamReader(json))
+                using (StreamReader reader = new StreamReader(indicesFilePath))
                 {
                     var jsonString = reader.ReadToEnd();
                     _indices = JsonConvert.DeserializeObject<Dictionary<int, int>>(jsonString);
