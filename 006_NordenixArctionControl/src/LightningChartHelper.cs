@@ -398,25 +398,25 @@ namespace Nordenix.Arction.Control
 
         private static string _getBandTitleText(MarkerModel marker, Dictionary<int, string> allChannels)
         {
-            string str = marker.Name;
+            string title = marker.Name;
             var count = marker.Channels?.Count ?? 0;
             // A marker with no channels, or with every channel selected, shows only its name.
             if (count == 0 || count == allChannels.Count)
-                return str;
+                return title;
 
             // Fewer than 10 channels are listed by name, in allChannels order; channels missing
             // from allChannels are skipped. Larger selections show only a count.
             if (count < 10)
             {
                 HashSet<int> channelSet = new(marker.Channels);
-                List<string> list = allChannels.Where((KeyValuePair<int, string> x) => channelSet.Contains(x.Key)).Select((KeyValuePair<int, string> x) => x.Value).ToList();
-                str = str + " - " + string.Join(", ", list);
+                List<string> channelNames = allChannels.Where((KeyValuePair<int, string> x) => channelSet.Contains(x.Key)).Select((KeyValuePair<int, string> x) => x.Value).ToList();
+                title = title + " - " + string.Join(", ", channelNames);
             }
             else
             {
-                str = $"{str} - {count} channels selected";
+                title = $"{title} - {count} channels selected";
             }
-            return str;
+            return title;
         }
 
         /// <summary>
