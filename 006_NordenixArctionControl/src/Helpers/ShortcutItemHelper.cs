@@ -51,11 +51,9 @@ namespace Nordenix.Arction.Control.Helpers
                 return;
             }
             var allChannels = dict[area];
-            ChannelMapHelper.SplitChannels(allChannels, out var leftChannels, out var rightChannels);
+            ChannelMapHelper.SplitChannels(allChannels, out var rightChannels, out var leftChannels);
 
-            // The right channels go before the left ones here, matching the argument order the
-            // ShortcutItem constructor takes.
-            list.Add(new ShortcutItem(displayName, allChannels, rightChannels, leftChannels));
+            list.Add(new ShortcutItem(displayName, allChannels, leftChannels, rightChannels));
         }
     }
 }
