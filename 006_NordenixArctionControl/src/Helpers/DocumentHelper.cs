@@ -30,7 +30,7 @@ namespace Nordenix.Arction.Control.Helpers
                     Name = markerLabel.Name,
                     Start = x.Start,
                     LabelIndex = x.LabelIndex,
-                    MarkerType = (MarkerType)(markerLabel.Type == 1 ? 0 : 1),
+                    MarkerType = markerLabel.Type == 1 ? MarkerType.Event : MarkerType.Interval,
                     Channels = x.Channels
                 });
             });
