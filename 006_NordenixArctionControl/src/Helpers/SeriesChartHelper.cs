@@ -19,13 +19,13 @@ namespace Nordenix.Arction.Control.Helpers
         /// </summary>
         public static List<ChannelInfo> SetChannels(Dictionary<KeyValuePair<int, string>, Color> channelInfos, double division, int center)
         {
-            List<ChannelInfo> temp = new();
+            List<ChannelInfo> channels = new();
             foreach (var info in channelInfos)
             {
                 var keyValue = info.Key;
                 var channelIndex = keyValue.Key;
                 var channelName = keyValue.Value;
-                temp.Add(new()
+                channels.Add(new()
                 {
                     Name = channelName,
                     ChannelIndex = channelIndex,
@@ -34,7 +34,7 @@ namespace Nordenix.Arction.Control.Helpers
                     Center = center,
                 });
             }
-            return temp;
+            return channels;
         }
     }
 }
