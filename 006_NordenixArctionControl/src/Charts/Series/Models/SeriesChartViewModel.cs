@@ -703,10 +703,10 @@ public class SeriesChartViewModel : BaseViewModel
         var viewXY = _chart.ViewXY;
         var clickPoint = e.GetPosition(_chart);
         var xValue = clickPoint.X;
-        if (!viewXY.XAxes[0].CoordToValue((int)xValue, out var yValue, true, true)) return;
+        if (!viewXY.XAxes[0].CoordToValue((int)xValue, out var axisValue, true, true)) return;
         foreach (var band in viewXY.Bands)
         {
-            if (yValue < band.ValueBegin || yValue > band.ValueEnd) continue;
+            if (axisValue < band.ValueBegin || axisValue > band.ValueEnd) continue;
             // The marker is matched by its end value only, so two markers ending at the same time
             // resolve to the first one.
             var marker = _annotations.Where(a => a.Max == band.ValueEnd).FirstOrDefault();
