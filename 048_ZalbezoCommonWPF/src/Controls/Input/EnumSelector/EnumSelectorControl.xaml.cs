@@ -165,14 +165,13 @@ namespace Zalbezo.Common.WPF.Controls.Input.EnumSelector
         
         SelectableEnumValue CreateSelectableEnumValue(string x, int i)
         {
-            SelectableEnumValue se = new SelectableEnumValue()
+            return new SelectableEnumValue()
             {
                 ToolTip = EnumToolTips[i],
                 Description = x,
                 IsSelected = x == SelectedValue,
                 IsDisabled = (OptionsEnabled && (OptionalList?.Contains(i) ?? false))
             };
-            return se;
         }
     }
 }
