@@ -731,21 +731,18 @@ namespace Nordenix.Arction.Control.RealtimeSpectrum
                 LineSeriesValueSolveResult v = viewXYPointLineSeries.SolveYValueAtXValue(position.X);
                 if (v.SolveStatus == LineSeriesSolveStatus.Success)
                 {
-                    // The names are swapped here. nearY actually holds the point's X and nearX
-                    // holds its Y. The label and the marker use them consistently in that swapped
-                    // sense.
-                    double nearY = viewXYPointLineSeries.Points[v.NearestDataPointIndex].X;
-                    double nearX = viewXYPointLineSeries.Points[v.NearestDataPointIndex].Y;
+                    double nearX = viewXYPointLineSeries.Points[v.NearestDataPointIndex].X;
+                    double nearY = viewXYPointLineSeries.Points[v.NearestDataPointIndex].Y;
 
-                    result.Add(new PointDoubleXY(nearY, nearX));
+                    result.Add(new PointDoubleXY(nearX, nearY));
 
                     var tag = viewXYPointLineSeries.Tag.ToString();
-                    text += $"\n{tag.PadRight(maxLength)}:{Math.Round(nearX, 3)}";
+                    text += $"\n{tag.PadRight(maxLength)}:{Math.Round(nearY, 3)}";
                     if (mark != null)
                     {
                         mark.Visible = visible;
-                        mark.XValue = nearY;
-                        mark.YValue = nearX;
+                        mark.XValue = nearX;
+                        mark.YValue = nearY;
                     }
                 }
                 else
