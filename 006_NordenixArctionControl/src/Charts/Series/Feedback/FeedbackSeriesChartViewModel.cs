@@ -1050,10 +1050,8 @@ namespace Nordenix.Arction.Control.Charts.Series.Feedback {
                                 Title = { Text = $"NormalizedRangeMin_{i}" },
                             };
 
-                            // Despite its variable name, this series carries the unsmoothed
-                            // feedback, per its tag and title. Its offset is what _feedbackIndexes
-                            // stores.
-                            var smoothed = new SampleDataSeries(_chart.ViewXY, _xAxis, _yAxisList[2])
+                            // Its offset is what _feedbackIndexes stores.
+                            var unsmoothed = new SampleDataSeries(_chart.ViewXY, _xAxis, _yAxisList[2])
                             {
                                 AllowUserInteraction = false,
                                 SamplingFrequency = sampleRate,
@@ -1062,7 +1060,7 @@ namespace Nordenix.Arction.Control.Charts.Series.Feedback {
                                 Tag = $"Unsmoothed{i}",
                                 Title = { Text = $"F{i + 1}_Unsmoothed" },
                             };
-                            var feedback = new SampleDataSeries(_chart.ViewXY, _xAxis, _yAxisList[2])
+                            var smoothed = new SampleDataSeries(_chart.ViewXY, _xAxis, _yAxisList[2])
                             {
                                 AllowUserInteraction = false,
                                 SamplingFrequency = sampleRate,
@@ -1082,11 +1080,11 @@ namespace Nordenix.Arction.Control.Charts.Series.Feedback {
                             seriesList.Add(normalizedMax);
                             seriesList.Add(normalizedMin);
 
-                            seriesList.Add(smoothed);
+                            seriesList.Add(unsmoothed);
                             var feedbackIndex = seriesList.Count - 1;
                             _feedbackIndexes.Add(feedbackIndex);
                             _feedbackVisibilities.Add(feedbackIndex, true);
-                            seriesList.Add(feedback);
+                            seriesList.Add(smoothed);
 
 
                             // This list is added once per feedback, even when the feedback has no
