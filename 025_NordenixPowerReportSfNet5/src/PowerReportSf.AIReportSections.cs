@@ -369,9 +369,8 @@ namespace Nordenix.PowerReportSfNet5
         private int _addERPGroup(AISingleReportSettings reportSettings, CloudProfilerResult cloudProfilerResult, IWSection firstSection, int headingLevel)
         {
             int nRecommendationsAdded = 0;
-            // Casts the stored scheme number to ERPTaskScheme for display; an undefined value
-            // yields a null name.
-            string erpTaskSchemeName = Enum.GetName(typeof(ERPTaskScheme), (ERPTaskScheme)cloudProfilerResult.ErpPacPlvResult.TaskScheme);
+            // An undefined scheme value yields a null name.
+            string erpTaskSchemeName = Enum.GetName(typeof(ERPTaskScheme), cloudProfilerResult.ErpPacPlvResult.TaskScheme);
             SfFormattingHelper.AddHeadingParagraph(firstSection, headingLevel).AppendText("PLV/PAC");
             var table = firstSection.AddTable();
             int tableNRows = 8;

@@ -54,7 +54,7 @@ namespace Nordenix.PowerReportSfNet5
                 // index, so the table must already have been sized by ResetCells.
                 void AddText2Table(int i, int fz, string textStr)
                 {
-                    IWParagraph ga = ((WTextBody)table[i, fz]).AddParagraph();
+                    IWParagraph ga = table[i, fz].AddParagraph();
                     ga.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Left;
                     ga.AppendText(textStr).CharacterFormat.FontSize = 11;
                 }
@@ -187,15 +187,13 @@ namespace Nordenix.PowerReportSfNet5
                 // The filtering caption is built from settings[0] only and reused under every
                 // recording's plot.
                 string filteringOptions = "EEG Plot Filtering Options; No Filtering";
-                // When filtering is not bypassed, FilteringOptions is cast to
-                // FilterPackIIRSettings. Any other settings type throws InvalidCastException here.
                 if (!settings[0].EEGPlotInfo.FilteringOptions.ByPassFiltering)
                 {
-                    filteringOptions = "EEG Plot Filtering Options; NotchType:" + ((FilterPackIIRSettings)settings[0].EEGPlotInfo.FilteringOptions).NotchType.GetDescription() + ", BandPassEnabled: " + ((FilterPackIIRSettings)settings[0].EEGPlotInfo.FilteringOptions).BandPassEnabled;
+                    filteringOptions = "EEG Plot Filtering Options; NotchType:" + settings[0].EEGPlotInfo.FilteringOptions.NotchType.GetDescription() + ", BandPassEnabled: " + settings[0].EEGPlotInfo.FilteringOptions.BandPassEnabled;
                     // FMin and FMax are only shown when band pass is enabled.
-                    if (((FilterPackIIRSettings)settings[0].EEGPlotInfo.FilteringOptions).BandPassEnabled)
+                    if (settings[0].EEGPlotInfo.FilteringOptions.BandPassEnabled)
                     {
-                        filteringOptions += ", FMin: " + ((FilterPackIIRSettings)settings[0].EEGPlotInfo.FilteringOptions).FMin + ", FMax: " + ((FilterPackIIRSettings)settings[0].EEGPlotInfo.FilteringOptions).FMax;
+                        filteringOptions += ", FMin: " + settings[0].EEGPlotInfo.FilteringOptions.FMin + ", FMax: " + settings[0].EEGPlotInfo.FilteringOptions.FMax;
                     }
                 }
                 if (settings.Count == 1)

@@ -628,10 +628,10 @@ namespace Nordenix.PowerReportSfNet5
 
 			// When the first head map carries alternate text, that text replaces the whole
 			// summary, including the other head maps.
-			if (!CollectionHelper.IsNullOrEmpty(((MultiImageInformation)headMaps[0]).AlternateText))
+			if (!CollectionHelper.IsNullOrEmpty(headMaps[0].AlternateText))
 			{
 				paragraph = SfFormattingHelper.AddTextParagraph(section);
-				paragraph.AppendText(((MultiImageInformation)headMaps[0]).AlternateText);
+				paragraph.AppendText(headMaps[0].AlternateText);
 				return;
 			}
 
