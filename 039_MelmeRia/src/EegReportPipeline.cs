@@ -513,7 +513,7 @@ Output instructions (follow exactly):
     string          explanation)
     {
         // Resolve owner body and current position
-        WTextBody body = ((TextBodyItem)headingPara).OwnerTextBody
+        WTextBody body = headingPara.OwnerTextBody
                          ?? throw new InvalidOperationException("Cannot resolve text body");
 
         // Every chart is inserted directly below the heading. Each later chart therefore lands
