@@ -51,12 +51,10 @@ public class DevicesToolbarViewModel : BindableBase
 
         DeviceListCommand = new DelegateCommand(DeviceSelection);
 
-        // Resolved from the container instead of injected, and cast to IDeviceMonitoringService
-        // below, so the registered implementation must implement both interfaces or the
-        // constructor throws.
+        // Resolved from the container instead of injected.
         _deviceService = ContainerLocator.Current.Resolve<IDeviceService>();
-        ((IDeviceMonitoringService)_deviceService).QCheckAvailabilityChanged += _deviceService_QCheckAvailabilityChanged;
-        ((IDeviceMonitoringService)_deviceService).Q21EEGDeviceAvailabilityEventHandler += _deviceServiceOnQ21EEGDeviceAvailabilityEventHandler;
+        _deviceService.QCheckAvailabilityChanged += _deviceService_QCheckAvailabilityChanged;
+        _deviceService.Q21EEGDeviceAvailabilityEventHandler += _deviceServiceOnQ21EEGDeviceAvailabilityEventHandler;
         _deviceService.LSLSourceAvailabilityEventHandler += _deviceService_LSLSourceAvailabilityEventHandler;
         QCheckContent = "Impedance";
 
@@ -70,7 +68,7 @@ public class DevicesToolbarViewModel : BindableBase
     /// </summary>
     private void _updateImpedanceButtonStatus()
     {
-        bool QcheckAvailable = ((IDeviceMonitoringService)_deviceService).AnyQCheckDevice();
+        bool QcheckAvailable = _deviceService.AnyQCheckDevice();
         bool Q21WithImpedance = _deviceService.AreAllQ21DevicesImpedanceCapable();
         IsImpedanceAvailable = QcheckAvailable || Q21WithImpedance;
         RaisePropertyChanged("IsImpedanceAvailable");
