@@ -472,13 +472,13 @@ namespace Nordenix.PowerReportSfNet5
                 var table = section.AddTable();
 
                 // if either the image or the text is missing
-                var hasImage = string.IsNullOrEmpty(aiImageResult.AdditionalImageFilePath);
-                var hasText = string.IsNullOrEmpty(aiImageResult.InformationText);
-                var hasFootnote = string.IsNullOrEmpty(aiImageResult.Footnote);
+                var isAdditionalImageMissing = string.IsNullOrEmpty(aiImageResult.AdditionalImageFilePath);
+                var isTextMissing = string.IsNullOrEmpty(aiImageResult.InformationText);
+                var isFootnoteMissing = string.IsNullOrEmpty(aiImageResult.Footnote);
 
                 // When the additional image or the text is absent, one row suffices. With both
                 // present, the text moves to a second row of width 500 under the images.
-                if (hasImage || hasText)
+                if (isAdditionalImageMissing || isTextMissing)
                 {
                     // Create a new row
                     table.ResetCells(1, 2);
@@ -514,7 +514,7 @@ namespace Nordenix.PowerReportSfNet5
                 }
 
 
-                if (!hasImage)
+                if (!isAdditionalImageMissing)
                 {
                     using (var imageFileStream = new FileStream(aiImageResult.AdditionalImageFilePath, FileMode.Open))
                     {
@@ -526,13 +526,13 @@ namespace Nordenix.PowerReportSfNet5
                     }
                 }
 
-                if (!hasText)
+                if (!isTextMissing)
                 {
                     // The text goes beside the main image when there is no additional image, and
                     // otherwise into the second row.
-                    var informationParagraph = hasImage ? table[0, 1].AddParagraph() : table[1, 0].AddParagraph();
+                    var informationParagraph = isAdditionalImageMissing ? table[0, 1].AddParagraph() : table[1, 0].AddParagraph();
                     informationParagraph.AppendText(aiImageResult.InformationText);
-                    if (!hasFootnote)
+                    if (!isFootnoteMissing)
                     {
                         IWFootnote footnote = informationParagraph.AppendFootnote(FootnoteType.Footnote);
 
