@@ -259,10 +259,10 @@ namespace Nordenix.PowerReportSfNet5
             //row 1
             int medianMs = (int)Math.Round(erpReactionTimeStats.MedianAbsolute * 1000.0);
             // Only the upper bound of the reference range is shown, as "< bound".
-            int t1 = (int)Math.Round(erpReactionTimeStats.MedianReferenceRange.Item2 * 1000.0);
+            int medianBoundMs = (int)Math.Round(erpReactionTimeStats.MedianReferenceRange.Item2 * 1000.0);
             _addTextToTable(table, 1, 0, "Median (millisecond)", string.Empty, Syncfusion.Drawing.Color.Black);
             _addTextToTable(table, 1, 1, medianMs + " ms", string.Empty, Syncfusion.Drawing.Color.Black);
-            _addTextToTable(table, 1, 2, "< " + t1.ToString() + " ms", string.Empty, Syncfusion.Drawing.Color.Black);
+            _addTextToTable(table, 1, 2, "< " + medianBoundMs.ToString() + " ms", string.Empty, Syncfusion.Drawing.Color.Black);
             //row 2
             _addTextToTable(table, 2, 0, "Median (Percentile)", string.Empty, Syncfusion.Drawing.Color.Black);
             // The median percentile uses the invariant culture, but the variance percentile in row
@@ -271,10 +271,10 @@ namespace Nordenix.PowerReportSfNet5
             _addTextToTable(table, 2, 2, "> " + percentileReference, string.Empty, Syncfusion.Drawing.Color.Black);
             //row 3
             int varMs = (int)Math.Round(erpReactionTimeStats.VarianceAbsolute * 1000.0);
-            int var = (int)Math.Round(erpReactionTimeStats.VariancenReferenceRange.Item2 * 1000.0);
+            int varianceBoundMs = (int)Math.Round(erpReactionTimeStats.VariancenReferenceRange.Item2 * 1000.0);
             _addTextToTable(table, 3, 0, "Variance (millisecond)", string.Empty, Syncfusion.Drawing.Color.Black);
             _addTextToTable(table, 3, 1, varMs + " ms", string.Empty, Syncfusion.Drawing.Color.Black);
-            _addTextToTable(table, 3, 2, "< " + var.ToString() + " ms", string.Empty, Syncfusion.Drawing.Color.Black);
+            _addTextToTable(table, 3, 2, "< " + varianceBoundMs.ToString() + " ms", string.Empty, Syncfusion.Drawing.Color.Black);
             _addTextToTable(table, 4, 0, "Variance  (Percentile)", string.Empty, Syncfusion.Drawing.Color.Black);
             _addTextToTable(table, 4, 1, erpReactionTimeStats.VariancePercentile.ToString(), string.Empty, Syncfusion.Drawing.Color.Black);
             _addTextToTable(table, 4, 2, "> " + percentileReference, string.Empty, Syncfusion.Drawing.Color.Black);

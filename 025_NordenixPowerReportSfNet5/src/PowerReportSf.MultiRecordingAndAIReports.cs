@@ -50,13 +50,13 @@ namespace Nordenix.PowerReportSfNet5
 
                 IWTable table = firstSection.AddTable();
 
-                // Writes left-aligned 11 pt text into row i, column fz. Cells are looked up by
+                // Writes left-aligned 11 pt text into the cell at row, col. Cells are looked up by
                 // index, so the table must already have been sized by ResetCells.
-                void AddText2Table(int i, int fz, string textStr)
+                void AddText2Table(int row, int col, string textStr)
                 {
-                    IWParagraph ga = table[i, fz].AddParagraph();
-                    ga.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Left;
-                    ga.AppendText(textStr).CharacterFormat.FontSize = 11;
+                    IWParagraph cellParagraph = table[row, col].AddParagraph();
+                    cellParagraph.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Left;
+                    cellParagraph.AppendText(textStr).CharacterFormat.FontSize = 11;
                 }
 
 
@@ -439,10 +439,10 @@ namespace Nordenix.PowerReportSfNet5
             // A null AICharts list counts as no charts, because the null-conditional comparison
             // gives false.
             var shouldAddAiChart = reportSettings.AICharts?.Count > 0;
-            var shouldAddIimpression = !string.IsNullOrEmpty(reportSettings.Impression);
+            var shouldAddImpression = !string.IsNullOrEmpty(reportSettings.Impression);
             // One "Clinical Impression" heading covers both the chart text and the impression
             // markdown, and it is added only when at least one of them exists.
-            if (shouldAddAiChart || shouldAddIimpression)
+            if (shouldAddAiChart || shouldAddImpression)
             {
                 paragraph = SfFormattingHelper.AddHeadingParagraph(section: currentSection, headingLevel: headingLevel2);
                 paragraph.AppendText("Clinical Impression");
@@ -452,7 +452,7 @@ namespace Nordenix.PowerReportSfNet5
                 _addAIChartsTextExplanation(reportSettings.AICharts, currentSection);
             }
 
-            if (shouldAddIimpression)
+            if (shouldAddImpression)
             {
                 await _wordDocument.InsertMarkdownIntoDocument(reportSettings.Impression);
             }

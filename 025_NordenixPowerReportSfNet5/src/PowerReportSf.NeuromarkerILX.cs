@@ -252,14 +252,14 @@ namespace Nordenix.PowerReportSfNet5
                 {
                     SfFormattingHelper.AddHeadingParagraph(S, 2).AppendText("Eyes Closed");
                     SfFormattingHelper.AddHeadingParagraph(S, 3).AppendText("Head Maps");
-                    var ercCommonChannels = reportSettings.ComparisonProfilerResult.ECCommonChannels;
+                    var ecCommonChannels = reportSettings.ComparisonProfilerResult.ECCommonChannels;
                     // This mirrors the eyes-open block, using the eyes-closed common channels.
-                    var ercDirs = new NFPrePostComparisonDirectories(ecComparisonReportFolder, ercCommonChannels.Count);
+                    var ecDirs = new NFPrePostComparisonDirectories(ecComparisonReportFolder, ecCommonChannels.Count);
                     var headMapMultiItemInfo = new MultiImageTagInformation
                     {
                         Title = "Band HeadMap Comparisons",
                         AlternateText = "No comparison data",
-                        FolderName = ercDirs.HeadMapsFolder,
+                        FolderName = ecDirs.HeadMapsFolder,
                         FileNames = NFPrePostComparisonDirectories.BandHeadMapFileNames,
                         Tags = NFPrePostComparisonDirectories.BandHeadMapTags
                     };
@@ -268,7 +268,7 @@ namespace Nordenix.PowerReportSfNet5
                     SfFormattingHelper.AddHeadingParagraph(S, 3).AppendText("Absolute Power Changes");
                     // There is one percentage-change image per later assessment. The heading
                     // numbers follow the same i + 2 rule as in eyes open.
-                    var percentageChangeFileNames = ercDirs.GetPercentageChangeImagePaths(reportSettings.AssessmentCount);
+                    var percentageChangeFileNames = ecDirs.GetPercentageChangeImagePaths(reportSettings.AssessmentCount);
                     var filesCount = percentageChangeFileNames.Count;
                     for (int i = 0; i < filesCount; i++)
                     {
@@ -281,8 +281,8 @@ namespace Nordenix.PowerReportSfNet5
                     {
                         Title = "Channel Spectrum Comparisons",
                         AlternateText = "No comparison",
-                        FolderName = ercDirs.ChannelSpectrumsFolder,
-                        FileNames = ercDirs.ChannelSpectrumFileNames
+                        FolderName = ecDirs.ChannelSpectrumsFolder,
+                        FileNames = ecDirs.ChannelSpectrumFileNames
                     };
                     _addImageGroup(spectrumMultiItemInfo, S);
                 }

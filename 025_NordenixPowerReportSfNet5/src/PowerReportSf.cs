@@ -53,13 +53,13 @@ namespace Nordenix.PowerReportSfNet5
 
             // 3. Band power percentage changes
             wSection.AddHeadingParagraph(1, "Band Power Percentage Changes");
-            int size3 = settings.PercentageChangeImagesPath.Count;
+            int percentageChangeCount = settings.PercentageChangeImagesPath.Count;
 
-            for (int i = 0; i < size3; i++)
+            for (int i = 0; i < percentageChangeCount; i++)
             {
                 // The numbered subheading is added only when there is more than one post-treatment
                 // round. With a single round, the images go straight under the section heading.
-                if (size3 > 1) wSection.AddHeadingParagraph(2, $"Pre-Treatment to Post-{i + 1}");
+                if (percentageChangeCount > 1) wSection.AddHeadingParagraph(2, $"Pre-Treatment to Post-{i + 1}");
                 // Missing image files are skipped silently, and no placeholder text is added.
                 if (File.Exists(settings.PercentageChangeImagesPath[i]))
                 {
@@ -78,7 +78,7 @@ namespace Nordenix.PowerReportSfNet5
                 {
                     // The z-score list is indexed by the percentage-change count, so it must hold
                     // at least that many paths.
-                    for (int k = 0; k < size3; k++)
+                    for (int k = 0; k < percentageChangeCount; k++)
                     {
                         if (File.Exists(settings.BandPowerZScoreChangeImagesPath[k]))
                         {
