@@ -64,7 +64,7 @@ namespace Nordenix.PowerReportSfNet5
             //--
             _addDisclaimer(S, headingLevel: 1);
             //--
-            var cumulativeSection = 0;
+            var currentFootnoteIndex = 0;
 
             {//Patient Information
                 SfFormattingHelper.AddHeadingParagraph(S).AppendText("Patient Information");
@@ -112,8 +112,8 @@ namespace Nordenix.PowerReportSfNet5
                 if (!string.IsNullOrEmpty(erpImageFile) && File.Exists(erpImageFile))
                 {
                     SfFormattingHelper.AddHeadingParagraph(S, 2).AppendText("ERP Amplitude");
-                    using (var erpErspstream = new FileStream(erpImageFile, FileMode.Open))
-                        _addPageWidthPicture(S, erpErspstream);
+                    using (var erpImageStream = new FileStream(erpImageFile, FileMode.Open))
+                        _addPageWidthPicture(S, erpImageStream);
                 }
 
                 if (!string.IsNullOrEmpty(erpErspImagePath) && File.Exists(erpErspImagePath))
@@ -189,7 +189,7 @@ namespace Nordenix.PowerReportSfNet5
                         _addPageWidthPicture(S, ecFeaturesIMGStream);
                 }
                 //--FOOF + ASP
-                cumulativeSection = _addAperiodicPart(foofFeaturesPlotPath, S, 2, cumulativeSection);
+                currentFootnoteIndex = _addAperiodicPart(foofFeaturesPlotPath, S, 2, currentFootnoteIndex);
                 //--HRV
                 if (!string.IsNullOrEmpty(ecHrvPlotPath) && File.Exists(ecHrvPlotPath))
                 {
@@ -302,8 +302,8 @@ namespace Nordenix.PowerReportSfNet5
                     if (!string.IsNullOrEmpty(erpReactionTimesPlotPath) && File.Exists(erpReactionTimesPlotPath))
                     {
                         SfFormattingHelper.AddHeadingParagraph(S, 3).AppendText("Reaction Time");
-                        using (var ecHrvIMGStream = new FileStream(erpReactionTimesPlotPath, FileMode.Open))
-                            _addPageWidthPicture(S, ecHrvIMGStream);
+                        using (var erpReactionTimesIMGStream = new FileStream(erpReactionTimesPlotPath, FileMode.Open))
+                            _addPageWidthPicture(S, erpReactionTimesIMGStream);
                     }
                     var spectrumMultiItemInfo = new MultiImageInformation
                     {
