@@ -104,7 +104,7 @@ public class OfflineFeedbackViewModel : NordenixFeedbackDocumentComponent<Feedba
         {
             // The pattern variable is not used afterwards; the check only drops events whose
             // payload is not a session type.
-            if (eventArgs.Data is not FeedbackEEGSessionType feedbackEEGFilterType)
+            if (eventArgs.Data is not FeedbackEEGSessionType feedbackEEGSessionType)
                 return;
 
             RaisePropertyChanged(nameof(IsFeedbackAvailable));
