@@ -68,10 +68,10 @@ public class AudioTestViewModel : TestViewModel
     {
         // The parameter must be a numeric string. A bad value or an out-of-range index throws here
         // or on the list access. Only Play errors are caught and shown to the user.
-        int index1 = int.Parse(index);
+        int soundIndex = int.Parse(index);
         try
         {
-            _players[index1].Play();
+            _players[soundIndex].Play();
         }
         catch (Exception ex)
         {
@@ -83,10 +83,10 @@ public class AudioTestViewModel : TestViewModel
     }
     void DefaultSound(string index)
     {
-        int index1 = int.Parse(index);
+        int soundIndex = int.Parse(index);
         // Passing null as the path restores the stim's default sound, then the lists are
         // refreshed.
-        SettingsService.SetPathForStim(false, StimType, index1, null);
+        SettingsService.SetPathForStim(false, StimType, soundIndex, null);
 
         RaisePropertyChanges();
     }
@@ -106,10 +106,10 @@ public class AudioTestViewModel : TestViewModel
             {
                 return;
             }
-            int index1 = int.Parse(index);
+            int soundIndex = int.Parse(index);
             // The stored path points to the copy, not the file the user picked.
             string filePath = CopyToStimsFolder(openFileDialog.FileName);
-            SettingsService.SetPathForStim(false, StimType, index1, filePath);
+            SettingsService.SetPathForStim(false, StimType, soundIndex, filePath);
             RaisePropertyChanges();
         }
     }
