@@ -551,9 +551,8 @@ namespace Nordenix.PowerReportSfNet5
                     var resultsHeading = SfFormattingHelper.AddHeadingParagraph(section, headingLevel+1);
                     resultsHeading.AppendText("Results");
 
-                    var summaryText = nfaiSummary.SummaryText;
                     // The markdown is inserted through the document rather than the section.
-                    await wordDocument.InsertMarkdownIntoDocument(summaryText);
+                    await wordDocument.InsertMarkdownIntoDocument(nfaiSummary.SummaryText);
 
                     var hasNfbRecs = !string.IsNullOrEmpty(nfaiSummary.NFBRecommendation?.RecommendationHtml);
                     var hasStimRecs = !string.IsNullOrEmpty(nfaiSummary.StimRecommendation?.RecommendationFormatted);

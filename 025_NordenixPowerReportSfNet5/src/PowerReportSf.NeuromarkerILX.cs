@@ -382,8 +382,7 @@ namespace Nordenix.PowerReportSfNet5
                         using (var imageStream = new FileStream(profileCompareImageFileName, FileMode.Open))
                         {
                             _addPageWidthPicture(S, imageStream);
-                            var summaryMarkDown = item.SummaryText;
-                            await _wordDocument.InsertMarkdownIntoDocument(summaryMarkDown);
+                            await _wordDocument.InsertMarkdownIntoDocument(item.SummaryText);
                             // The recommendation heading appears only when at least one of the NFB
                             // or stimulation texts is non-empty. The flags are passed on so only
                             // the present parts are written.
