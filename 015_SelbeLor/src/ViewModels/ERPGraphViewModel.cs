@@ -485,10 +485,10 @@ namespace SelbeLor.ViewModels
         /// </summary>
         private double _calculateMaxYRange(List<ChannelAveragedERP> seazonedERPDataAllChannels)
         {
-            var ss = seazonedERPDataAllChannels.SelectMany(channelERP => channelERP)
+            var allValues = seazonedERPDataAllChannels.SelectMany(channelERP => channelERP)
                 .SelectMany(singleConditionERP => singleConditionERP, (channelERP, value) => value);
-            double maxValue = ss.Max();
-            double minValue = ss.Min();
+            double maxValue = allValues.Max();
+            double minValue = allValues.Min();
             double maxAbsValue = Math.Max(Math.Abs(maxValue), Math.Abs(minValue));
             return Math.Max(Math.Ceiling(maxAbsValue / 5) * 5, 5);
         }
@@ -697,8 +697,8 @@ namespace SelbeLor.ViewModels
                         cvm.SetFillArea(false);
                         // A montage label such as "Fp1-A1" becomes the title "Fp1". _export uses
                         // the same text for image file names.
-                        var ss = channelNames[i].Split("-").FirstOrDefault();
-                        cvm.SetTitle(ss);
+                        var channelTitle = channelNames[i].Split("-").FirstOrDefault();
+                        cvm.SetTitle(channelTitle);
 
                         var chartStyleDto = new ChartStyleDto(_channelColors)
                         {
@@ -755,12 +755,12 @@ namespace SelbeLor.ViewModels
             }
 
             var montageConverter = NFLinkedEarsMontageConverterBase.Factory(MontageType.LinkedEars, NFChannelMapInfo.FactoryQ21SingleSource(), new List<Int32>());
-            var l = montageConverter.GetOutputLabels(new MontageOutputSetting
+            var outputLabels = montageConverter.GetOutputLabels(new MontageOutputSetting
             {
                 IncludeHR = false,
                 OutputView = channelViewType
             });
-            return l.Values.ToList();
+            return outputLabels.Values.ToList();
         }
 
         public override bool IsNavigationTarget(NavigationContext navigationContext)

@@ -277,7 +277,7 @@ namespace SelbeLor.ViewModels
         }
         private void _exportXDF(string taskType)
         {
-            ERPTaskType t = _textToTaskType(taskType);
+            ERPTaskType erpTaskType = _textToTaskType(taskType);
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog()
             {
                 Title = "Export xdf file",
@@ -291,7 +291,7 @@ namespace SelbeLor.ViewModels
 
             try
             {
-                _dataService.ExportXDF(saveFileDialog.FileName, t);
+                _dataService.ExportXDF(saveFileDialog.FileName, erpTaskType);
                 _messageBoxService.ShowInformation("Exporting to XDF file completed.");
             }
             catch (Exception e)
