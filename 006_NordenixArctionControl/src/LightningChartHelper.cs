@@ -398,25 +398,25 @@ namespace Nordenix.Arction.Control
 
         private static string _getBandTitleText(MarkerModel marker, Dictionary<int, string> allChannels)
         {
-            string str = marker.Name;
+            string title = marker.Name;
             var count = marker.Channels?.Count ?? 0;
             // A marker with no channels, or with every channel selected, shows only its name.
             if (count == 0 || count == allChannels.Count)
-                return str;
+                return title;
 
             // Fewer than 10 channels are listed by name, in allChannels order; channels missing
             // from allChannels are skipped. Larger selections show only a count.
             if (count < 10)
             {
                 HashSet<int> channelSet = new(marker.Channels);
-                List<string> list = allChannels.Where((KeyValuePair<int, string> x) => channelSet.Contains(x.Key)).Select((KeyValuePair<int, string> x) => x.Value).ToList();
-                str = str + " - " + string.Join(", ", list);
+                List<string> channelNames = allChannels.Where((KeyValuePair<int, string> x) => channelSet.Contains(x.Key)).Select((KeyValuePair<int, string> x) => x.Value).ToList();
+                title = title + " - " + string.Join(", ", channelNames);
             }
             else
             {
-                str = $"{str} - {count} channels selected";
+                title = $"{title} - {count} channels selected";
             }
-            return str;
+            return title;
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace Nordenix.Arction.Control
             double start = marker.Min;
             // MarkerType 0 is treated as a point marker and drawn as a band 0.05 units wide on the
             // X axis, so it stays visible.
-            double end = ((int)marker.MarkerType == 0) ? (start + 0.05) : marker.Max;
+            double end = (marker.MarkerType == MarkerType.Event) ? (start + 0.05) : marker.Max;
             System.Windows.Media.Color markersColor = System.Drawing.ColorTranslator.FromHtml(marker.GetOriginalColor()).ToPublicColor();
 
             // The band always uses the first X axis.

@@ -64,7 +64,7 @@ namespace Nordenix.PowerReportSfNet5
             //--
             _addDisclaimer(S, headingLevel: 1);
             //--
-            var cumulativeSection = 0;
+            var currentFootnoteIndex = 0;
 
             {//Patient Information
                 SfFormattingHelper.AddHeadingParagraph(S).AppendText("Patient Information");
@@ -112,8 +112,8 @@ namespace Nordenix.PowerReportSfNet5
                 if (!string.IsNullOrEmpty(erpImageFile) && File.Exists(erpImageFile))
                 {
                     SfFormattingHelper.AddHeadingParagraph(S, 2).AppendText("ERP Amplitude");
-                    using (var erpErspstream = new FileStream(erpImageFile, FileMode.Open))
-                        _addPageWidthPicture(S, erpErspstream);
+                    using (var erpImageStream = new FileStream(erpImageFile, FileMode.Open))
+                        _addPageWidthPicture(S, erpImageStream);
                 }
 
                 if (!string.IsNullOrEmpty(erpErspImagePath) && File.Exists(erpErspImagePath))
@@ -189,7 +189,7 @@ namespace Nordenix.PowerReportSfNet5
                         _addPageWidthPicture(S, ecFeaturesIMGStream);
                 }
                 //--FOOF + ASP
-                cumulativeSection = _addAperiodicPart(foofFeaturesPlotPath, S, 2, cumulativeSection);
+                currentFootnoteIndex = _addAperiodicPart(foofFeaturesPlotPath, S, 2, currentFootnoteIndex);
                 //--HRV
                 if (!string.IsNullOrEmpty(ecHrvPlotPath) && File.Exists(ecHrvPlotPath))
                 {
@@ -252,14 +252,14 @@ namespace Nordenix.PowerReportSfNet5
                 {
                     SfFormattingHelper.AddHeadingParagraph(S, 2).AppendText("Eyes Closed");
                     SfFormattingHelper.AddHeadingParagraph(S, 3).AppendText("Head Maps");
-                    var ercCommonChannels = reportSettings.ComparisonProfilerResult.ECCommonChannels;
+                    var ecCommonChannels = reportSettings.ComparisonProfilerResult.ECCommonChannels;
                     // This mirrors the eyes-open block, using the eyes-closed common channels.
-                    var ercDirs = new NFPrePostComparisonDirectories(ecComparisonReportFolder, ercCommonChannels.Count);
+                    var ecDirs = new NFPrePostComparisonDirectories(ecComparisonReportFolder, ecCommonChannels.Count);
                     var headMapMultiItemInfo = new MultiImageTagInformation
                     {
                         Title = "Band HeadMap Comparisons",
                         AlternateText = "No comparison data",
-                        FolderName = ercDirs.HeadMapsFolder,
+                        FolderName = ecDirs.HeadMapsFolder,
                         FileNames = NFPrePostComparisonDirectories.BandHeadMapFileNames,
                         Tags = NFPrePostComparisonDirectories.BandHeadMapTags
                     };
@@ -268,7 +268,7 @@ namespace Nordenix.PowerReportSfNet5
                     SfFormattingHelper.AddHeadingParagraph(S, 3).AppendText("Absolute Power Changes");
                     // There is one percentage-change image per later assessment. The heading
                     // numbers follow the same i + 2 rule as in eyes open.
-                    var percentageChangeFileNames = ercDirs.GetPercentageChangeImagePaths(reportSettings.AssessmentCount);
+                    var percentageChangeFileNames = ecDirs.GetPercentageChangeImagePaths(reportSettings.AssessmentCount);
                     var filesCount = percentageChangeFileNames.Count;
                     for (int i = 0; i < filesCount; i++)
                     {
@@ -281,8 +281,8 @@ namespace Nordenix.PowerReportSfNet5
                     {
                         Title = "Channel Spectrum Comparisons",
                         AlternateText = "No comparison",
-                        FolderName = ercDirs.ChannelSpectrumsFolder,
-                        FileNames = ercDirs.ChannelSpectrumFileNames
+                        FolderName = ecDirs.ChannelSpectrumsFolder,
+                        FileNames = ecDirs.ChannelSpectrumFileNames
                     };
                     _addImageGroup(spectrumMultiItemInfo, S);
                 }
@@ -302,8 +302,8 @@ namespace Nordenix.PowerReportSfNet5
                     if (!string.IsNullOrEmpty(erpReactionTimesPlotPath) && File.Exists(erpReactionTimesPlotPath))
                     {
                         SfFormattingHelper.AddHeadingParagraph(S, 3).AppendText("Reaction Time");
-                        using (var ecHrvIMGStream = new FileStream(erpReactionTimesPlotPath, FileMode.Open))
-                            _addPageWidthPicture(S, ecHrvIMGStream);
+                        using (var erpReactionTimesIMGStream = new FileStream(erpReactionTimesPlotPath, FileMode.Open))
+                            _addPageWidthPicture(S, erpReactionTimesIMGStream);
                     }
                     var spectrumMultiItemInfo = new MultiImageInformation
                     {
@@ -382,8 +382,7 @@ namespace Nordenix.PowerReportSfNet5
                         using (var imageStream = new FileStream(profileCompareImageFileName, FileMode.Open))
                         {
                             _addPageWidthPicture(S, imageStream);
-                            var summaryMarkDown = item.SummaryText;
-                            await _wordDocument.InsertMarkdownIntoDocument(summaryMarkDown);
+                            await _wordDocument.InsertMarkdownIntoDocument(item.SummaryText);
                             // The recommendation heading appears only when at least one of the NFB
                             // or stimulation texts is non-empty. The flags are passed on so only
                             // the present parts are written.

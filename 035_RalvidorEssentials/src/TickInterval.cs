@@ -368,8 +368,7 @@ namespace Ralvidor.Essentials
 
         public TickInterval GetExact(long ExpandedOffset)
         {
-            TickInterval i = GetExpandedInterval(ExpandedOffset, true);
-            return i;
+            return GetExpandedInterval(ExpandedOffset, true);
         }
 
 
@@ -395,8 +394,8 @@ namespace Ralvidor.Essentials
 
         public long GetCollapsedOffset(long ExpandedOffset)
         {
-            bool x = false;
-            return GetCollapsedOffset(ExpandedOffset, ref x,false);
+            bool Swallowed = false;
+            return GetCollapsedOffset(ExpandedOffset, ref Swallowed,false);
         }
 
         /// <summary>

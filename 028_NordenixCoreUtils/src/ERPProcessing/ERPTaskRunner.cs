@@ -58,9 +58,9 @@ namespace Nordenix.CoreUtils.ERPProcessing
         {
             var map = new List<int>(4);
             var index = 0;
-            foreach (var enumerateStimulation in enableStimulations)
+            foreach (var stimulationEnabled in enableStimulations)
             {
-                if(enumerateStimulation)
+                if(stimulationEnabled)
                     map.Add(index);
                 ++index;
             }
@@ -104,7 +104,7 @@ namespace Nordenix.CoreUtils.ERPProcessing
         {
             _timer.Stop();
             _timer.Elapsed -= _timerElapsed;
-            ((IDisposable)_timer).Dispose();
+            _timer.Dispose();
             return _modalityResults;
         }
 

@@ -223,9 +223,9 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 // Hz cutoff.
                 var smoothingCutOffFreq = 1 / feedbackSessionSettings.Smoothing;
 
-                foreach (var feedbackRealtimeStatse in _realtimeStats)
+                foreach (var feedbackRealtimeStats in _realtimeStats)
                 {
-                    feedbackRealtimeStatse.SmoothingFilter = GetSmoothingFilter(smoothingCutOffFreq);
+                    feedbackRealtimeStats.SmoothingFilter = GetSmoothingFilter(smoothingCutOffFreq);
                 }
             }
             _feedbackSessionSettings = feedbackSessionSettings;
@@ -419,7 +419,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 
                         // Stream 3 holds the feedback statistics. It only exists in session files,
                         // and _xdfWriter is null outside recording.
-                        _xdfWriter?.WriteDoubleChunk(3, lslChunk, null);
+                        _xdfWriter?.WriteDoubleChunk(NFBXDFFile.FeedbackStreamId, lslChunk, null);
 
                     }
                     else
@@ -659,8 +659,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
             // The real interval can differ from the desired 50 ms because a chunk has to hold a
             // whole number of samples.
             SamplesPerChunk = TimingHelpers.CalcSamplesPerChunk(CalculatorSettings.SamplingRate,
-                desiredUpdateInterval, out var ou);
-            RealUpdateInterval = ou;
+                desiredUpdateInterval, out var realUpdatePeriod);
+            RealUpdateInterval = realUpdatePeriod;
 
             // Resizes the chunk buffer and drops any partly filled chunk, so that recording starts
             // on a chunk boundary.
@@ -687,10 +687,10 @@ namespace Nordenix.CoreUtils.Neurofeedback
                _wakeAndCalculateBaselineTask = Task.Factory.StartNew(() =>
                 {
                     WakeUp();
-                    var ret = CalculateBaselineParams(BaselineXDFPath, out var xxx);
+                    var ret = CalculateBaselineParams(BaselineXDFPath, out var stats);
                     if (ret.IsNullOrEmpty())
                     {
-                        BaselineRanges = CalculatorSettings.NFBProtocol.ExtractBaselineRanges(xxx);
+                        BaselineRanges = CalculatorSettings.NFBProtocol.ExtractBaselineRanges(stats);
                     }
                     else
                         throw new Exception(ret);
@@ -779,7 +779,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 ChannelFormat = "string",
                 SourceId = "NoSourceId",
             };
-            _xdfWriter.WriteStreamHeader(info, 2);
+            _xdfWriter.WriteStreamHeader(info, NFBXDFFile.MarkerEventsStreamId);
 
             if (isBaseline)
                 return;
@@ -813,7 +813,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 ChannelFormat = "double64",
                 SourceId = "NoSourceId",
             };
-            _xdfWriter.WriteStreamHeader(info, 3);
+            _xdfWriter.WriteStreamHeader(info, NFBXDFFile.FeedbackStreamId);
 
             StartFeedbackOutlet(info);
 
@@ -828,11 +828,11 @@ namespace Nordenix.CoreUtils.Neurofeedback
                 ChannelFormat = "string",
                 SourceId = "NoSourceId",
             };
-            _xdfWriter.WriteStreamHeader(info, 4);
+            _xdfWriter.WriteStreamHeader(info, NFBXDFFile.EventsStreamId);
 
             // The first event in a session file records the baseline ranges at time 0.
             var baselineRangeText = "Baseline Range: " + CalculatorSettings.NFBProtocol.GetStatString(BaselineRanges);
-            _xdfWriter.WriteStringChunk(4, new List<string[]>(1) { new[] { baselineRangeText } }, new double[] { 0 });
+            _xdfWriter.WriteStringChunk(NFBXDFFile.EventsStreamId, new List<string[]>(1) { new[] { baselineRangeText } }, new double[] { 0 });
             _events = new NFBSessionEvents { new NFBSessionEvent { SampleIndex = 0, EventDescription = baselineRangeText } };
         }
 
@@ -846,7 +846,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
             // samples at 250 Hz and SecondsAgo 3, the stamp is 7 s.
             var stamp = Math.Max(0, _sampleIndex / (double)CalculatorSettings.SamplingRate - request.SecondsAgo);
 
-            _xdfWriter.WriteStringChunk(2, new List<string[]>(1) { new[] { request.MarkerName } }, new double[] { stamp });
+            _xdfWriter.WriteStringChunk(NFBXDFFile.MarkerEventsStreamId, new List<string[]>(1) { new[] { request.MarkerName } }, new double[] { stamp });
         }
 
         public void CancelLastPredefinedMarker()
@@ -856,7 +856,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
             var stamp = _sampleIndex / (double)CalculatorSettings.SamplingRate;
             // Written as a marker of its own at the current time. Earlier markers stay in the file
             // unchanged.
-            _xdfWriter.WriteStringChunk(2, new List<string[]>(1) { new[] { MarkerConsts.CancelLastPredefinedMarkerName } }, new double[] { stamp});
+            _xdfWriter.WriteStringChunk(NFBXDFFile.MarkerEventsStreamId, new List<string[]>(1) { new[] { MarkerConsts.CancelLastPredefinedMarkerName } }, new double[] { stamp});
         }
 
         protected virtual void StartFeedbackOutlet(LSLStreamInfo feedbackStreamInfo)
@@ -894,8 +894,8 @@ namespace Nordenix.CoreUtils.Neurofeedback
                     ReferencedFilteredLabels = _wakeUpTask.Result;
 
                     var desiredUpdateInterval = CalculatorSettings.NFBProtocol.IsSourceProtocol ? DesiredUpdateIntervalSourceProtocol : DesiredUpdateIntervalSurfaceOnlyProtocol;
-                    SamplesPerChunk = TimingHelpers.CalcSamplesPerChunk(CalculatorSettings.SamplingRate, desiredUpdateInterval, out var ou);
-                    RealUpdateInterval = ou;
+                    SamplesPerChunk = TimingHelpers.CalcSamplesPerChunk(CalculatorSettings.SamplingRate, desiredUpdateInterval, out var realUpdatePeriod);
+                    RealUpdateInterval = realUpdatePeriod;
 
                     this._chunk = new double[CalculatorSettings.ChannelNames.Count, SamplesPerChunk];
 

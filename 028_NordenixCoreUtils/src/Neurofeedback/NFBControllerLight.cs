@@ -59,8 +59,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 			FilterPackIIRSettings settings = new FilterPackIIRSettings(NotchType.None, true, -1, smoothingCutOffFreq, false, 3);
 			// The smoothing filter runs on the per-chunk feedback series, so its sampling rate is
 			// chunks per second, e.g. 256 Hz / 16 samples per chunk = 16 Hz.
-			var filter = new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / (double)SamplesPerChunk); 
-			return filter;
+			return new SimpleFilterIIR(settings, (double)CalculatorSettings.SamplingRate / SamplesPerChunk); 
 		}
 
 		protected override List<string> WakeUp()
@@ -144,10 +143,10 @@ namespace Nordenix.CoreUtils.Neurofeedback
 
 						case MeasureType.SurfacePowerRatio:
 							MeasureParameters mParameters2 = new MeasureParameters();
-							var spbMeasure2 = (Nordenix.CoreUtils.Neurofeedback.Protocol.SurfacePowerRatio)measure;
-							mParameters2.FreqMask = _baselineSpectrumPackage.GetFreqMask(spbMeasure2.Band1.FMin, spbMeasure2.Band1.FMax);
-							mParameters2.FreqMask2 = _baselineSpectrumPackage.GetFreqMask(spbMeasure2.Band2.FMin, spbMeasure2.Band2.FMax);
-							mParameters2.ChannelMask = ChannelHelper.GetChannelMask(_usedChannelNames, spbMeasure2.Sites);
+							var sprMeasure = (Nordenix.CoreUtils.Neurofeedback.Protocol.SurfacePowerRatio)measure;
+							mParameters2.FreqMask = _baselineSpectrumPackage.GetFreqMask(sprMeasure.Band1.FMin, sprMeasure.Band1.FMax);
+							mParameters2.FreqMask2 = _baselineSpectrumPackage.GetFreqMask(sprMeasure.Band2.FMin, sprMeasure.Band2.FMax);
+							mParameters2.ChannelMask = ChannelHelper.GetChannelMask(_usedChannelNames, sprMeasure.Sites);
 
 							var bands2 = _baselineSpectrumPackage.MeanOverChannels(mParameters2.ChannelMask);
 							var meanBand2 = RecordingSpectrumPackage.MeanOverFrequencies(bands2, mParameters2.FreqMask);
@@ -279,8 +278,7 @@ namespace Nordenix.CoreUtils.Neurofeedback
 		{
 			// Plain mean over all channel and bin pairs; the division order gives the same result
 			// as one division by channels × bins.
-			double mean = freqMask.Sum(iFreq => channelMask.Sum(iChannel => _bufferPower[iChannel][iFreq])) / channelMask.Length / freqMask.Length;
-			return mean;
+			return freqMask.Sum(iFreq => channelMask.Sum(iChannel => _bufferPower[iChannel][iFreq])) / channelMask.Length / freqMask.Length;
 		}
 
 		private double[,] _calcFeedback()

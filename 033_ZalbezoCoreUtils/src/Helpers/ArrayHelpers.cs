@@ -2530,7 +2530,7 @@ namespace Zalbezo.CoreUtils.Helpers
         public static void SaveAsBinary2DFloat(this double[] vec, BinaryWriter writer)
         {
             int nn = vec.Length;
-            writer.Write((int)1);
+            writer.Write(1);
             writer.Write(nn);
 
             for (int i = 0; i < nn; i++)
@@ -2704,8 +2704,7 @@ namespace Zalbezo.CoreUtils.Helpers
         {
             using (var reader = new BinaryReader(File.Open(fileName, FileMode.Open)))
             {
-                var data = FromBinaryReader3DJaggedFloat(reader);
-                return data;
+                return FromBinaryReader3DJaggedFloat(reader);
             }
         }
         /// <summary>

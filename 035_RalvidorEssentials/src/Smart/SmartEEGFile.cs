@@ -168,8 +168,8 @@ namespace Ralvidor.Essentials.Smart
                 if (idx + 5 > DataPackageArr.Length)
                     throw (new Exception(ExceptionMessage_SmartHeader_SignalDelimiterSearchError));
 
-                byte Trailer = DataPackageArr[idx];
-                if (Trailer == 0xA5)
+                byte SyncByte = DataPackageArr[idx];
+                if (SyncByte == SmartConst.START_DELIMITER)
                 {
                     byte SignalPacketTypeTmp = DataPackageArr[idx + 1];
                     byte SignalPacketDataSizeTmp = DataPackageArr[idx + 2];
@@ -308,7 +308,7 @@ namespace Ralvidor.Essentials.Smart
             PacketSignals Packet = null;
             if (ReadedLength == (SignalPacketSize))
             {
-                SmartConst.PacketType ServiceByte = (SmartConst.PacketType)PacketBytes[1];
+                SmartConst.PacketType ServiceByte = (SmartConst.PacketType)PacketBytes[SmartConst.PacketTypePosition];
                 if (SmartConst.IsSignalPacket(ServiceByte))
                 {
                     byte SignalPacketLength = PacketBytes[3];
@@ -372,7 +372,7 @@ namespace Ralvidor.Essentials.Smart
                 // again. Without this, the read would loop on the same position.
                 for (int i = 1; i < PacketBytes.Length; i++)
                 {
-                    if (PacketBytes[i] == 0xA5)
+                    if (PacketBytes[i] == SmartConst.START_DELIMITER)
                     {
                         newPos = i;
                         break;
@@ -1042,8 +1042,7 @@ namespace Ralvidor.Essentials.Smart
         {
             long flen = stream.Length;
             long len = flen - this.HeaderSize;
-            int res = (int)(len / SignalPacketSize);
-            return res;
+            return (int)(len / SignalPacketSize);
         }
 
 

@@ -248,7 +248,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             {
                 NordenixPowerReportBase pr = new PowerReportSf(_settingsService);
 
-                ((NordenixPowerReportBase)pr).GenerateMultiRecordingReport(fileName, settingsList);
+                pr.GenerateMultiRecordingReport(fileName, settingsList);
                 if (askToShowReportFile)
                 {
                     _askShowReportFile(fileName);
@@ -398,7 +398,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     var calculator = new PowerAnalysisCalculator(adapter);
                     // The spectrum is calculated before any data is read, because GetSpectrum and
                     // the head maps below take their values from this calculator.
-                    calculator.Calculate2(null, new ADSPService(), new CancellationTokenSource());
+                    calculator.Calculate(null, new ADSPService(), new CancellationTokenSource());
 
                     var allChannelData = adapter.GetSeazonedData(_settingsService.IsIncludeHR && (c >= 0));
                     if (allChannelData == null)
@@ -756,10 +756,10 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             });
         }
 
-        private void _deleteSelectedRecord(string obj)
+        private void _deleteSelectedRecord(string fileName)
         {
             // The file name must be present in the list, or RemoveAt receives -1 and throws.
-            var index = SelectedRecords.ToList().FindIndex(x => x.FileName == obj);
+            var index = SelectedRecords.ToList().FindIndex(x => x.FileName == fileName);
             SelectedRecords.RemoveAt(index);
             _adjustReportChannelViewTypes();
             RaisePropertyChanged(nameof(SelectedRecords));

@@ -64,9 +64,9 @@ namespace MelroTor.WPF.Models.ViewManagers
         {
             try
             {
-                var aaa = await Services.PatientService.GetAllAsync(null);
+                var patients = await Services.PatientService.GetAllAsync(null);
 
-                return new List<PatientDto>(aaa.Select(x => x.MaptoDTO()));
+                return new List<PatientDto>(patients.Select(x => x.MaptoDTO()));
             }
             catch (Exception e)
             {
@@ -229,8 +229,8 @@ namespace MelroTor.WPF.Models.ViewManagers
         /// </summary>
         public string SecondsToElapsedFormat(double second)
         {
-            var tsStatic = TimeSpan.FromSeconds(second);
-            return string.Format("{0:D2}:{1:D2}:{2:D2}", tsStatic.Hours, tsStatic.Minutes, tsStatic.Seconds);
+            var timespan = TimeSpan.FromSeconds(second);
+            return string.Format("{0:D2}:{1:D2}:{2:D2}", timespan.Hours, timespan.Minutes, timespan.Seconds);
         }
 
         /// <summary>
@@ -240,9 +240,9 @@ namespace MelroTor.WPF.Models.ViewManagers
         {
             try
             {
-                var xxx = await Services.PatientService.GetAllAsync(null);
+                var patients = await Services.PatientService.GetAllAsync(null);
 
-                return new List<PatientDto>(xxx.Select(x => x.MaptoDTO()));
+                return new List<PatientDto>(patients.Select(x => x.MaptoDTO()));
             }
             catch (Exception e)
             {

@@ -178,9 +178,7 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 		protected double[,] GenerateNullData()
 		{
 			var countOfValueHolder = ChannelVMList.Count;
-			var arr = new double[countOfValueHolder, 1];
-
-			return arr;
+			return new double[countOfValueHolder, 1];
 		}
 
 		protected void FeedData(double[,] dataData, bool isOnUiThread = false)
@@ -364,16 +362,16 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 		{
 			try
 			{
-				var main = new HeadMapWindow(SettingsService, frequency);
-				App.BindPopupToMainWindow(main);
-				main.ShowDialog();
+				var headMapWindow = new HeadMapWindow(SettingsService, frequency);
+				App.BindPopupToMainWindow(headMapWindow);
+				headMapWindow.ShowDialog();
 			}
 			catch (Exception ex)
 			{
-				var t = SpecialExceptionUserNotifications.FindSpecialException(ex);
-				if (t != null)
+				var notification = SpecialExceptionUserNotifications.FindSpecialException(ex);
+				if (notification != null)
 				{
-					Application.Current.Dispatcher.InvokeAsync(() => MessageBoxService.ShowError(t.UserMsg, t.Caption));
+					Application.Current.Dispatcher.InvokeAsync(() => MessageBoxService.ShowError(notification.UserMsg, notification.Caption));
 					return;
 				}
 				// Only exceptions with a known user message are shown; others are rethrown.
@@ -405,22 +403,22 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 				{
 					var cvm = ChannelVMList[x];
 
-					var e = new Spectrum
+					var spectrumControl = new Spectrum
 					{
 						Margin = new Thickness(1),
 						DataContext = cvm
 					};
-					Grid.SetRow(e, cvm.Row);
-					Grid.SetRowSpan(e, cvm.RowSpan);
-					Grid.SetColumn(e, cvm.Column);
-					Grid.SetColumnSpan(e, cvm.ColumnSpan);
-					grid.Children.Add(e);
+					Grid.SetRow(spectrumControl, cvm.Row);
+					Grid.SetRowSpan(spectrumControl, cvm.RowSpan);
+					Grid.SetColumn(spectrumControl, cvm.Column);
+					Grid.SetColumnSpan(spectrumControl, cvm.ColumnSpan);
+					grid.Children.Add(spectrumControl);
 				});
 			});
-			var spectrum1 = _control as RealtimeStackedSpectrum;
-			if (spectrum1 != null)
+			var realtimeSpectrum = _control as RealtimeStackedSpectrum;
+			if (realtimeSpectrum != null)
 			{
-				double width = (spectrum1.ActualWidth) - 20;
+				double width = (realtimeSpectrum.ActualWidth) - 20;
 				grid.Width = width < 0 ? 0 : width;
 
 				// A width of zero or less means the control isn't laid out yet; _isInit stays
@@ -442,15 +440,15 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 				}
 				grid.Height = defaultHeight;
 
-				spectrum1.Channels.Children.Clear();
-				spectrum1.Channels.Children.Add(grid);
+				realtimeSpectrum.Channels.Children.Clear();
+				realtimeSpectrum.Channels.Children.Add(grid);
 			}
 			else
 			{
-				var fileVM = _control as FileStackedSpectrum;
-				if (fileVM != null)
+				var fileSpectrum = _control as FileStackedSpectrum;
+				if (fileSpectrum != null)
 				{
-					double width = fileVM.ActualWidth - 20;
+					double width = fileSpectrum.ActualWidth - 20;
 					grid.Width = width < 0 ? 0 : width;
 
 					_isInit = width > 0;
@@ -468,9 +466,8 @@ namespace MelroTor.WPF.ViewModels.Spectrums.Stacked
 					}
 					grid.Height = defaultHeight;
 					
-					var spectrum = fileVM;
-					spectrum.Channels.Children.Clear();
-					spectrum.Channels.Children.Add(grid);
+					fileSpectrum.Channels.Children.Clear();
+					fileSpectrum.Channels.Children.Add(grid);
 				}
 			}
 		}
