@@ -165,9 +165,8 @@ namespace Nordenix.CoreUtils.LiveRecording
         private void _pull(RecordedStream stream)
         {
             var info = stream.Info;
-            // This is the channel count despite the name; the buffers are laid out as samples by
-            // channels.
-            var nSample = info.channel_count();
+            // The buffers are laid out as samples by channels.
+            var nChannel = info.channel_count();
             // One extra sample gives room for jitter within the 40 ms pull; irregular streams
             // still get one sample.
             var maxSample = Math.Max(1, (int)(info.nominal_srate() * PullPeriodMs / 1000.0) + 1);
@@ -177,12 +176,12 @@ namespace Nordenix.CoreUtils.LiveRecording
             {
                 case channel_format_t.cf_float32:
                 {
-                    var buffer = new float[maxSample, nSample];
+                    var buffer = new float[maxSample, nChannel];
                     var pulled = stream.Inlet.pull_chunk(buffer, timeStamps, 0.04);
                     if (pulled <= 0) return;
 
-                    var samples = new List<double[]>(nSample);
-                    for (var channel = 0; channel < nSample; channel++)
+                    var samples = new List<double[]>(nChannel);
+                    for (var channel = 0; channel < nChannel; channel++)
                     {
                         var channelData = new double[pulled];
                         for (var sampleIndex = 0; sampleIndex < pulled; sampleIndex++)
@@ -200,12 +199,12 @@ namespace Nordenix.CoreUtils.LiveRecording
                 case channel_format_t.cf_int64:
                 case channel_format_t.cf_double64:
                 {
-                    var buffer = new double[maxSample, nSample];
+                    var buffer = new double[maxSample, nChannel];
                     var pulled = stream.Inlet.pull_chunk(buffer, timeStamps, 0.04);
                     if (pulled <= 0) return;
 
-                    var samples = new List<double[]>(nSample);
-                    for (var channel = 0; channel < nSample; channel++)
+                    var samples = new List<double[]>(nChannel);
+                    for (var channel = 0; channel < nChannel; channel++)
                     {
                         var channelData = new double[pulled];
                         for (var sampleIndex = 0; sampleIndex < pulled; sampleIndex++)
@@ -219,14 +218,14 @@ namespace Nordenix.CoreUtils.LiveRecording
                 }
                 case channel_format_t.cf_string:
                 {
-                    var buffer = new string[maxSample, nSample];
+                    var buffer = new string[maxSample, nChannel];
                     // String pulls do not wait, so markers do not slow down the numeric pulls.
                     // They are written even while paused.
                     var pulled = stream.Inlet.pull_chunk(buffer, timeStamps, 0.0 /* do not wait for strings */);
                     if (pulled <= 0 || _writer == null) return;
 
-                    var samples = new List<string[]>(nSample);
-                    for (var channel = 0; channel < nSample; channel++)
+                    var samples = new List<string[]>(nChannel);
+                    for (var channel = 0; channel < nChannel; channel++)
                     {
                         var channelData = new string[pulled];
                         for (var sampleIndex = 0; sampleIndex < pulled; sampleIndex++)
