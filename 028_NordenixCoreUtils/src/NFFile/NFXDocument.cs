@@ -538,8 +538,7 @@ namespace Nordenix.CoreUtils.NFFile
                 int raw = 0;
                 int boundaryIndex = 0;
 
-                // Despite its name, this is the sample period in seconds, not a frequency.
-                double samplingFrequency = 1.0 / nominalSamplingRate;
+                double samplePeriod = 1.0 / nominalSamplingRate;
 
                 for (int i = 0; i < totalNumberOfChunks; i++)
                 {
@@ -552,7 +551,7 @@ namespace Nordenix.CoreUtils.NFFile
                     // At 250 Hz, sample 500 is stamped 500 * 0.004 = 2 s. The boundary events
                     // below use the same scale.
                     double[] timeStamp =
-                        Elementwise.Multiply(ArrayHelpers.Range(raw, raw + selectedElements - 1), samplingFrequency);
+                        Elementwise.Multiply(ArrayHelpers.Range(raw, raw + selectedElements - 1), samplePeriod);
                     writer.WriteDoubleChunk(1, partialData, timeStamp);
                     
                     // boundaryIndex is declared outside the chunk loop, so each boundary is
@@ -565,7 +564,7 @@ namespace Nordenix.CoreUtils.NFFile
                         int boundaryIndice = exportData.BoundaryDataIndices[boundaryIndex].BoundaryIndice;
                         if (boundaryIndice < raw || boundaryIndice >= (raw + 100))
                             break;
-                        writer.WriteStringChunk(2, new List<string[]>{new []{MarkerConsts.BoundaryMarkerName}}, new []{boundaryIndice * samplingFrequency});
+                        writer.WriteStringChunk(2, new List<string[]>{new []{MarkerConsts.BoundaryMarkerName}}, new []{boundaryIndice * samplePeriod});
                     }
 
                     raw += 100;
