@@ -85,7 +85,7 @@ namespace Nordenix.PowerReportSfNet5
                 // a footnote-style caption, when both flags are set.
                 if (addFootnoteExplanation && !string.IsNullOrWhiteSpace(aiChart.Explanation))
                 {
-                    _addImageFootnote(currentSection, aiChart.Explanation);
+                    _addImageCaption(currentSection, aiChart.Explanation);
                 }
             }
         }
@@ -96,10 +96,9 @@ namespace Nordenix.PowerReportSfNet5
         }
         
         /// <summary>
-        /// Despite the name, this writes a centred 9 pt italic grey caption paragraph, not a Word
-        /// footnote.
+        /// Writes a centred 9 pt italic grey caption paragraph, not a Word footnote.
         /// </summary>
-        private static void _addImageFootnote(IWSection currentSection, string text)
+        private static void _addImageCaption(IWSection currentSection, string text)
         {
             IWParagraph explanationParagraph = currentSection.AddParagraph();
             explanationParagraph.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;

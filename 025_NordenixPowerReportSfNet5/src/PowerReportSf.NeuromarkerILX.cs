@@ -138,7 +138,7 @@ namespace Nordenix.PowerReportSfNet5
                     // This text describes how the all-profiles image is laid out. If bar order
                     // changes in the plot, this text must change with it.
                     var profilesFootnote = "Within each profile group, results are arranged left to right in order — the leftmost bar shows Assessment 1, and the rightmost bar shows the most recent assessment.";
-                    _addImageFootnote(S, profilesFootnote);
+                    _addImageCaption(S, profilesFootnote);
                     // The table is built only when the all-profiles image exists. Both need the
                     // same summaries and assessment count to stay in line with each other.
                     _addComparisonProfilesSummaryTable(S, reportSettings.NFAISummaries, reportSettings.AssessmentCount);
