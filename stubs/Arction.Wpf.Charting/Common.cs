@@ -168,7 +168,7 @@ namespace Arction.Wpf.Charting
     public enum RectFillStyle { None, Color, ColorOnly, Gradient }
     public enum RectangleZoomMode { None }
     public enum RendererDeviceType { Cpu }
-    public enum RightToLeftZoomActionXY { None, NONE, RevertAxisRanges, ZoomOut }
+    public enum RightToLeftZoomActionXY { None, RevertAxisRanges, ZoomOut }
     public enum SampleFormat { DoubleArray, SingleFloat }
     public enum SeriesEventMarkerHorizontalPosition { Center }
     public enum SeriesEventMarkerVerticalPosition { Center }

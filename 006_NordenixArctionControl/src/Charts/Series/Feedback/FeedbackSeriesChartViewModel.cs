@@ -427,7 +427,7 @@ namespace Nordenix.Arction.Control.Charts.Series.Feedback {
             _chart.ViewXY.YAxes[1].ZoomingEnabled = false;
             _chart.ViewXY.YAxes[2].ZoomingEnabled = false;
 
-            _chart.ViewXY.ZoomPanOptions.RightToLeftZoomAction = RightToLeftZoomActionXY.NONE;
+            _chart.ViewXY.ZoomPanOptions.RightToLeftZoomAction = RightToLeftZoomActionXY.None;
             _chart.ViewXY.ZoomPanOptions.AltEnabled = false;
             _chart.ViewXY.ZoomPanOptions.CtrlEnabled = false;
             _chart.ViewXY.ZoomPanOptions.ShiftEnabled = false;
