@@ -145,7 +145,7 @@ namespace Ralvidor.Essentials
                 // Each target entry samples the source palette at its log-corrected position
                 // relative to the 60-ohm edge. The index clamp below is required because positions
                 // past the edge do occur.
-                int DiscreteX = (int)(r_corr * (double)len / dScale);
+                int DiscreteX = (int)(r_corr * len / dScale);
                 if (DiscreteX < 0) DiscreteX = 0;
                 if (DiscreteX > len - 1) DiscreteX = len - 1; // таки выскакивает!
                 CP[i] = p_[DiscreteX];

@@ -12,7 +12,7 @@ namespace Zalbezo.Common.DataTypes.Graphics
         /// <summary>
         /// 171 / 1024 is about 0.167.
         /// </summary>
-        public static double SEALEVEL = (double)SEABYTE / (double)HEIGHT_RANGE;
+        public static double SEALEVEL = (double)SEABYTE / HEIGHT_RANGE;
 
         // This follows the spreadsheet set forth in ASANoise.xls.
         //The frequency band 8*256 is added to the test images. This

@@ -224,7 +224,7 @@ namespace Zalbezo.CoreUtils.Recording
         /// </summary>
         private void _updateNumberOfBins()
         {
-            double binCountDbl = ((double)Duration) / BinSize;
+            double binCountDbl = Duration / BinSize;
             int nob = (int)(Duration / BinSize);
             if (binCountDbl % 1 == 0)
             {
