@@ -914,8 +914,8 @@ namespace Arction.Wpf.ChartingMVVM.Annotations
                     }
 
                     TDrawData pDD = null;
-                    // The shadow is built with the fill colour.
-                    this.RenderingEngine.m_renderer.CreateTriangleDrawData(ref pDD, pts2, ColorRD.FromArgb(this.m_iFillColorArgb), false);
+                    // The shadow is built with the shadow colour.
+                    this.RenderingEngine.m_renderer.CreateTriangleDrawData(ref pDD, pts2, m_shadow.m_colorRD, false);
                     this.m_drawShadowData = pDD as TriangleDrawData;
                 }
 
