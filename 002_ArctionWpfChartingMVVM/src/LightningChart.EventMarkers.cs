@@ -368,7 +368,7 @@ namespace Arction.Wpf.ChartingMVVM
 			if (alVertexOffsets != null && alVertexOffsets.Length == 1)
 				wtfPolyRAbor = rdxsi.tdbqe(apfCoords, true, 1f, (LinePattern)(-1), 1, 0, alVertexOffsets[0], LineJointMitering.Default, false, false);
 			else
-				rdxsi.tdbqf(apfCoords, true, 1f, (LinePattern)(-1), 1, 0, alVertexOffsets[0], LineJointMitering.Default, false, false, alVertexOffsets, ref wtfPolyRAbor);
+				rdxsi.tdbqf(apfCoords, true, 1f, (LinePattern)(-1), 1, 0, 0, LineJointMitering.Default, false, false, alVertexOffsets, ref wtfPolyRAbor);
 
 			// Set GraphArea on Render Target
 			RectangleRD rectDefaultForThisAxis = rdxsi.tdbqm(), newRectDefaultForThisAxis =
