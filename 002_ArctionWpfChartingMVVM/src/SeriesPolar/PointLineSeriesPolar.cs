@@ -296,14 +296,12 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
 			PointLineSeriesPolar series = (PointLineSeriesPolar)d;
 
 			string value = (string)e.NewValue;
-			// UnitsText writes the same legend format field as PaletteValueFormat, so whichever of
-			// the two was set last is the one in effect.
-			if (series.m_strLegendBoxValuesFormat == value)
+			if (series.m_strUnitsText == value)
 			{
 				return;
 			}
 
-			series.m_strLegendBoxValuesFormat = value;
+			series.m_strUnitsText = value;
 			// UpdateFlags.None is passed, so setting this text asks for no data or visual rebuild.
 			series.ckvgs(UpdateFlags.None, null);
 		}
@@ -338,8 +336,6 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
 			PointLineSeriesPolar series = (PointLineSeriesPolar)d;
 
 			string value = (string)e.NewValue;
-			// Compares against the shared legend format field, so this returns early if UnitsText
-			// already holds the same string.
 			if (series.m_strLegendBoxValuesFormat == value)
 			{
 				return;
