@@ -875,10 +875,10 @@ namespace Arction.Wpf.ChartingMVVM.SeriesXY
             {
                 ret = true;
 
-                // Both start at double.MinValue; if the axis is missing or a time-axis conversion
-                // fails, SetValues is still called with these values.
-                double newBeginVal = double.MinValue;
-                double newEndVal = double.MinValue;
+                // Both start at the current values; if the axis is missing or a time-axis
+                // conversion fails, SetValues leaves the band where it is.
+                double newBeginVal = m_dValueBegin;
+                double newEndVal = m_dValueEnd;
                 if (m_enumBinding == AxisBinding.XAxis)
                 {
                     if (m_axisX != null)
