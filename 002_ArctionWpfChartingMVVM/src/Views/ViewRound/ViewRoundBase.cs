@@ -2004,7 +2004,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
                     return true;
                 }
 
-                if (HandleHorizontalScrollBarsDeviceMove(eventArguments, bIsOutsideGraphArea, lastMouseOverElement))
+                if (HandleVerticalScrollBarsDeviceMove(eventArguments, bIsOutsideGraphArea, lastMouseOverElement))
                 {
                     return true;
                 }
