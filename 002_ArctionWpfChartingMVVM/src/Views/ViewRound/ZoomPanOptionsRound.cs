@@ -288,9 +288,6 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
             // NonSerialized fields are not restored by the formatter, so the static default is set
             // again here.
             s_defZoomPadding = new Thickness(30d);
-            // After deserialization the padding field always holds 30 on every side, whatever the
-            // property held before.
-            m_ppZoomPadding = s_defZoomPadding;
         }
         #endregion Serialization
     }
