@@ -531,13 +531,12 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewXY
                 return;
             }
             s.m_iSegmentsGap = iSegmentsGap;
-            // Here the title registrations are made first and then dropped, which is the opposite
-            // of the order used when the layout mode changes.
+            // Title change registrations are dropped and rebuilt, as when the layout mode changes.
             if (s.m_owner != null)
             {
                 ViewXY view = s.m_owner as ViewXY;
-                view.RegisterTitleDirties(false);
                 view.UnRegisterTitleDirties();
+                view.RegisterTitleDirties(false);
             }
             s.Refresh();
         }
