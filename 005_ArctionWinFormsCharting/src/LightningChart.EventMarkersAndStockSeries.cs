@@ -462,7 +462,7 @@ namespace Arction.WinForms.Charting
                         // Stick width and curve length are swapped out only for the
                         // InternalCalculate call and put back right after, so the series keeps its
                         // own values once the coordinates are built.
-                        series.m_dStickWidthPx = rangeStart;
+                        series.m_dStickWidthPx = stickWidth;
                         savedCurveLength = series.m_iCurveLengthPx;
                         series.m_iCurveLengthPx = -1;
                         coordinates = series.InternalCalculate(rangeStart, rangeEnd, dsuza,
