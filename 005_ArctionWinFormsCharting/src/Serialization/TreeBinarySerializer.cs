@@ -83,14 +83,6 @@ namespace Arction.WinForms.Charting.Serialization
                 tmpIDMroot.TypeName = tmpType.FullName;
 
 
-                //Check proccess ID here...
-                tmpIDMroot.Skipped = isProccIDSame(obj, m_iProcessKey);
-                if (tmpIDMroot.Skipped)
-                {
-                    return tmpIDMroot;
-                }
-
-
                 bool bBinaryEnabled = tmpType.IsSerializable;
 
                 if (bBinaryEnabled)
@@ -107,6 +99,14 @@ namespace Arction.WinForms.Charting.Serialization
 
                 if (!bBinaryEnabled)
                 {
+                    //Check proccess ID here... Only objects walked field by field can loop; a
+                    //binary dump is whole, so a string or object met again is dumped again.
+                    tmpIDMroot.Skipped = isProccIDSame(obj, m_iProcessKey);
+                    if (tmpIDMroot.Skipped)
+                    {
+                        return tmpIDMroot;
+                    }
+
                     ProcessFields(obj, tmpIDMroot);
                     ProcessProperties(obj, tmpIDMroot);
                 }
