@@ -734,12 +734,12 @@ namespace Arction.WinForms.Charting.Views.View3D
                     break;
             }
 
-            // The drag axis is re-locked from the view matrix still holding the previous
-            // orientation. The projection is rebuilt before the view, so the final products use
-            // the preset's projection.
-            LockPointerDeviceHorizRotationAxis();
+            // The projection is rebuilt before the view, so the final products use the preset's
+            // projection. The drag axis is re-locked after the view matrix, which the
+            // ZXY_Extrinsic drag axis is read from.
             UpdateProjectionMatrix();
             UpdateViewMatrix();
+            LockPointerDeviceHorizRotationAxis();
         }
         /// <summary>
         /// Updates camera rotation caused by some change that affects angles.
