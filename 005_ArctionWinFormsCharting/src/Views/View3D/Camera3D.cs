@@ -574,10 +574,10 @@ namespace Arction.WinForms.Charting.Views.View3D
 				return;
 
 			m_eOrientationMode = value;
-            // The drag axis is derived differently per mode, so it is re-locked before the view
-            // matrix is rebuilt.
-            LockPointerDeviceHorizRotationAxis();
+            // The drag axis is derived differently per mode, so it is re-locked after the view
+            // matrix is rebuilt, which the ZXY_Extrinsic drag axis is read from.
 			UpdateViewMatrix();
+            LockPointerDeviceHorizRotationAxis();
 
 			xvryd(this, this, 0, "");
 		}
