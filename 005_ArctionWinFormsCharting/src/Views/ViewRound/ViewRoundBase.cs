@@ -1755,7 +1755,7 @@ namespace Arction.WinForms.Charting.Views.ViewRound
                 }
 
                 // 3. Scroll bars.
-                if (HandleHorizontalScrollBarsDeviceMove(eventArguments, bIsOutsideGraphArea, mibHandled))
+                if (HandleVerticalScrollBarsDeviceMove(eventArguments, bIsOutsideGraphArea, mibHandled))
                 {
                     return true;
                 }
