@@ -137,9 +137,10 @@ namespace Arction.WinForms.Charting.Views.ViewRound
         {
             //Re-init default values make sure that they are reference equal 
             ZoomPanOptionsRound.m_pDefaultZoomPadding = new Padding(30);
-            // After deserialization the padding is reset to the default of 30 on every side. Any
-            // padding value that was stored in the stream is replaced.
-            m_ppZoomPadding = ZoomPanOptionsRound.m_pDefaultZoomPadding;
+            // Only a restored padding equal to the default takes the default; any other padding
+            // that was stored in the stream is kept.
+            if (m_ppZoomPadding == ZoomPanOptionsRound.m_pDefaultZoomPadding)
+                m_ppZoomPadding = ZoomPanOptionsRound.m_pDefaultZoomPadding;
         }
 
         #endregion
