@@ -151,11 +151,6 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
             Type type = obj.GetType();
 
             ret.TypeName = type.FullName;
-            ret.Skipped = CheckSkip(obj, Key);
-            if (ret.Skipped)
-            {
-                return ret; //No need to go futher on this object & childs
-            }
             bool serialized = type.IsSerializable;
             if (serialized)
             {
@@ -170,6 +165,13 @@ namespace Arction.Wpf.ChartingMVVM.Serialization
             }
             if (!serialized)
             {
+                // Only objects walked field by field can loop; a binary dump is whole, so a
+                // string or object met again is dumped again.
+                ret.Skipped = CheckSkip(obj, Key);
+                if (ret.Skipped)
+                {
+                    return ret; //No need to go futher on this object & childs
+                }
                 FieldSerialization(obj, ret);
                 PropertySerialization(obj, ret);
             }
