@@ -1230,10 +1230,10 @@ namespace Arction.WinForms.Charting.SeriesXY
                 update = true;
 
 
-                // Both values start at double.MinValue. If the bound axis is null, or the X
-                // conversions fail, SetValues receives these as the result.
-                double dMouseDragValueBegin = double.MinValue;
-                double dMouseDragValueEnd = double.MinValue;
+                // Both values start at the current values. If the bound axis is null, or the X
+                // conversions fail, SetValues leaves the band where it is.
+                double dMouseDragValueBegin = m_dValueBegin;
+                double dMouseDragValueEnd = m_dValueEnd;
 
 
                 if (m_enumBinding == AxisBinding.YAxis)
@@ -1493,7 +1493,7 @@ namespace Arction.WinForms.Charting.SeriesXY
                                             float mouseDragValueBegin_forThatLimit = m_axisX.ValueToCoord(m_dMinLimit) + d;
                                             double mouseDragValueBegin = 0;
                                             // If this conversion fails, only the clamped edge gets
-                                            // a real value and the other keeps double.MinValue.
+                                            // a real value and the other keeps its current value.
                                             if (m_axisX.CoordToValue((int)mouseDragValueBegin_forThatLimit, out mouseDragValueBegin) == true)
                                             {
                                                 dMouseDragValueEnd = mouseDragValueBegin;
