@@ -288,6 +288,10 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
             // NonSerialized fields are not restored by the formatter, so the static default is set
             // again here.
             s_defZoomPadding = new Thickness(30d);
+            // Only a restored padding equal to the default takes the default; any other padding
+            // that was stored in the stream is kept.
+            if (m_ppZoomPadding == s_defZoomPadding)
+                m_ppZoomPadding = s_defZoomPadding;
         }
         #endregion Serialization
     }
