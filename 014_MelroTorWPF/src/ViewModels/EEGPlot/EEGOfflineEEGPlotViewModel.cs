@@ -112,13 +112,16 @@ namespace MelroTor.WPF.ViewModels.EEGPlot
             EEGPrismHelper.PublishInterComponentEvent(EventAggregator, InterComponentEventType.WindowSelection, newSelection);
         }
 
-        private async void _report()
+        private async Task _report()
         {
             // The current range is kept across the redraw and then cleared on the UI thread once
-            // the redraw has finished.
-            LastRange = RVM.GetRange();
-
-            await ReDraw();
+            // the redraw has finished. Reading the range and redrawing touch the chart, so both
+            // run on the UI thread, and the redraw is awaited from here.
+            await Application.Current.Dispatcher.Invoke(() =>
+            {
+                LastRange = RVM.GetRange();
+                return ReDraw();
+            });
 
             await Application.Current.Dispatcher.InvokeAsync(() =>
             {
