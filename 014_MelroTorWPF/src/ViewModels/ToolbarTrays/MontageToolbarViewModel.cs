@@ -41,6 +41,8 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
     private Dictionary<ChannelViewType, bool> _channelViewTypeVisibilities = new();
 
     private List<int> _averageReferenceExcludedChannels = new();
+
+    private readonly object _applyLock = new object();
     
     private bool _hrChannelExist;
     #endregion
@@ -466,35 +468,40 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
             // before the options are applied.
             Task.Run(() =>
             {
-                // The properties are read when the task runs, not when apply was requested, so a
-                // later change can be picked up.
-                var montageOptions = new MontageOptions
+                // Applies run one at a time, so one started while another is still running
+                // waits for it instead of applying beside it.
+                lock (_applyLock)
                 {
-                    MontageType = MontageTypeInPopup,
-                    AverageReferenceExcludedChannels = _averageReferenceExcludedChannels,
-                    OutputSetting = new MontageOutputSetting
+                    // The properties are read when the task runs, not when apply was requested, so a
+                    // later change can be picked up.
+                    var montageOptions = new MontageOptions
                     {
-                        IncludeHR = _hrChannelExist,
-                        OutputView = ChannelViewType
-                    }
-                };
-                ViewManager.SetMontageOptions(montageOptions);
+                        MontageType = MontageTypeInPopup,
+                        AverageReferenceExcludedChannels = _averageReferenceExcludedChannels,
+                        OutputSetting = new MontageOutputSetting
+                        {
+                            IncludeHR = _hrChannelExist,
+                            OutputView = ChannelViewType
+                        }
+                    };
+                    ViewManager.SetMontageOptions(montageOptions);
 
-                _busyIndicatorService.SetBusyProgress(indicator, 35, "Updating Filtering and Montage...");
-                IsApplyEnabled = false;
-                RaisePropertyChanged(nameof(IsApplyEnabled));
+                    _busyIndicatorService.SetBusyProgress(indicator, 35, "Updating Filtering and Montage...");
+                    IsApplyEnabled = false;
+                    RaisePropertyChanged(nameof(IsApplyEnabled));
 
-                // Refreshes the popup value and label from the options that were just set.
-                SetMontageType();
+                    // Refreshes the popup value and label from the options that were just set.
+                    SetMontageType();
                 
-                ViewManager.ReApplyFilteringAndMontageOptions();
+                    ViewManager.ReApplyFilteringAndMontageOptions();
 
-                _busyIndicatorService.SetBusyProgress(indicator, 100, "Filtering and Montage Options Applied.");
-                NordenixLogHelper.AddUserAction($"Montage Options Changed. Montage Type: {MontageTypeInPopup}, OutputView: {ChannelViewType}.");
-                // Published after the reapply so listeners see the updated filtering and montage.
-                PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.FilteringAndMontageOptionsChanged, null);
-                _busyIndicatorService.SetFree(indicator, false, true);
-                return;
+                    _busyIndicatorService.SetBusyProgress(indicator, 100, "Filtering and Montage Options Applied.");
+                    NordenixLogHelper.AddUserAction($"Montage Options Changed. Montage Type: {MontageTypeInPopup}, OutputView: {ChannelViewType}.");
+                    // Published after the reapply so listeners see the updated filtering and montage.
+                    PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.FilteringAndMontageOptionsChanged, null);
+                    _busyIndicatorService.SetFree(indicator, false, true);
+                    return;
+                }
             });
         }
         catch (Exception)
