@@ -32,11 +32,11 @@ namespace Nordenix.Common.WPF.Services
             if (_isPersist && _busyIndicatorPopup != null)
                 return null;
 
-            _isPersist = isPersist;
-            // The old popup is closed at once without the delay. This runs before the flag check
-            // on a persistent popup only when that popup is already gone.
+            // The old popup is closed at once without the delay. The new flag is set after it,
+            // because SetFree clears the flag.
             if (overridePrevious && !_isPersist)
                 SetFree(_busyIndicatorPopup, false, true);
+            _isPersist = isPersist;
 
             Application.Current.Dispatcher.Invoke(() =>
             {
