@@ -12,6 +12,7 @@ namespace SelbeLor.CascadeProcessing
         StopWatch = 5,
         BasicFiltering = 1,
         ERPTask = 4,
-        PolyGraph = 6
+        PolyGraph = 6,
+        TaskPolyGraph = 7
     }
 }

@@ -106,7 +106,7 @@ namespace SelbeLor.CascadeProcessing
 
             var polyGraph = new PolyGraphBlockSettings
             {
-                Id = (int)ERPBlocks.BasicFiltering,
+                Id = (int)ERPBlocks.TaskPolyGraph,
                 Tag = "PolyGraph",
                 //Add the adorner which will cause the primitive to be drawn
                 DisplayAdorner = true
@@ -137,10 +137,13 @@ namespace SelbeLor.CascadeProcessing
                 eeg1020MontageConverter.ChannelMapInfo = settings.LSLChannelMapInfo.GetNFChannelMapInfo();
             }
 
+            // The ids given above name other blocks here: BasicFiltering is the montage converter,
+            // StopWatch the digital filter and PolyGraph the stop watch. The source feeds the stop
+            // watch and the montage converter, which feeds the filter, which feeds the polygraph.
             AddConnection((int)ERPBlocks.EEGSource, (int)ERPBlocks.PolyGraph, 0);
             AddConnection((int)ERPBlocks.EEGSource, (int)ERPBlocks.BasicFiltering, 0);
             AddConnection((int)ERPBlocks.BasicFiltering, (int)ERPBlocks.StopWatch, 0);
-            AddConnection((int)ERPBlocks.StopWatch, (int)ERPBlocks.ERPTask, 0);
+            AddConnection((int)ERPBlocks.StopWatch, (int)ERPBlocks.TaskPolyGraph, 0);
 
             // Without a publisher only the stream named StreamNameToPlot supplies plot channels;
             // if no stream matches, ChannelNames is empty.
