@@ -1073,8 +1073,8 @@ namespace Nordenix.Arction.Control.RealtimeSpectrum
         public void SaveImage(string fileName)
         {
             var currentTheme = _chartSpectrum.ColorTheme;
-            // The area colours are captured after the export colours are applied, so the restore
-            // loop below puts back those same export colours, not the earlier ones.
+            // The export colours leave the area series untouched, so the area colours captured
+            // here are the chart's own, which the loop below puts back after the theme.
             _chartSpectrum.BeginUpdate();
             SpectrumChartHelper.SetSpectrumSaveImageColors(_chartSpectrum);
             var listFrom = _chartSpectrum.ViewXY.AreaSeries.Select(x => x.Fill.Color).ToList();
