@@ -95,25 +95,26 @@ namespace SelbeLor.ViewModels
         }
 
         /// <summary>
-        /// Maps the service's state change onto the play/stop control. The field is first set to
-        /// the new state and then overwritten per branch, so the order of the checks matters.
+        /// Maps the service's state change onto the play/stop control. The field takes the new
+        /// state; a pause shows the play option and skips the state-changed hook, a resume shows
+        /// the pause option.
         /// </summary>
         void _recordingService_PlayStopStateChangedEvent(object sender, PlayStopStateEventModel e)
         {
             PlayStopState = e.NewState;
-            // Leaving ReadyToPlay means a start or resume succeeded; the control is told to show its
-            // pause option.
+            // Leaving ReadyToPlay means a start succeeded; the control is told to show its pause
+            // option.
             if (e.OldState == PlayStopState.ReadyToPlay)
             {
                 PlayStopViewModel.ChangeState(PlayStopCommand.Pause);
             }
-            else if (PlayStopState == PlayStopState.Playing)
+            else if (PlayStopState == PlayStopState.Paused)
             {
                 PlayStopState = PlayStopState.Paused;
                 PlayStopViewModel.ChangeState(PlayStopCommand.StartPlaying);
                 return;
             }
-            else if (PlayStopState == PlayStopState.Paused)
+            else if (PlayStopState == PlayStopState.Playing)
             {
                 PlayStopViewModel.ChangeState(PlayStopCommand.Pause);
                 PlayStopState = PlayStopState.Playing;

@@ -15,6 +15,8 @@ using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.Devices;
 using Nordenix.CoreUtils.ERPProcessing;
 using Nordenix.CoreUtils.LiveRecording;
+using MelroTor.Scenarios.Models;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Unity;
 using Program.Tests.Licence;
@@ -278,6 +280,36 @@ namespace Program.Tests.Erp
             reopened.LoadStudyFromFile(studyFile);
             Assert.Equal(3, reopened.Sessions.Count);
             Assert.Equal(200.0, reopened.Sessions[1].VisualTaskStudy.AverageReactionTime, 6);
+        }
+
+        /// <summary>A task page with nothing of its own: the play/stop logic that every page takes from IndicatorPage.</summary>
+        private class Page : IndicatorPage
+        {
+            public int StateChanges;
+            public Page(IERPRecordingService service) : base(new EventAggregator(), null, null, null, service, null) { }
+            public override void InitializeTask() { }
+            protected override void OnStop(bool saveFile) { }
+            public override void OpenEEGPlot() { }
+            public override void OpenMediaWindow() { }
+            public override bool CanOpenEEGPlot => true;
+            public override bool CanOpenMediaWindow => false;
+            public override void PlayStopStateChanged() => StateChanges++;
+        }
+
+        [Fact]
+        public void PlayStopControlFollowsTheRecordingThroughAPauseAndAResume()
+        {
+            var service = DispatchProxy.Create<IERPRecordingService, Recording>();
+            var page = new Page(service);
+            page.OnNavigatedTo(null);
+            var changed = (EventHandler<PlayStopStateEventModel>)((Recording)(object)service).Calls
+                .Single(c => c.Name == "add_" + nameof(IERPRecordingService.PlayStopStateChangedEvent)).Args[0];
+
+            changed(service, new PlayStopStateEventModel(PlayStopState.ReadyToPlay, PlayStopState.Playing));
+            changed(service, new PlayStopStateEventModel(PlayStopState.Playing, PlayStopState.Paused));
+            Assert.Equal((PlayStopState.Paused, "Play"), (page.PlayStopState, page.PlayStopViewModel.PlayOrPause));
+            changed(service, new PlayStopStateEventModel(PlayStopState.Paused, PlayStopState.Playing));
+            Assert.Equal((PlayStopState.Playing, "Pause", 2), (page.PlayStopState, page.PlayStopViewModel.PlayOrPause, page.StateChanges));
         }
 
         /// <summary>Records the calls that the recovery page makes to the data service and the region manager.</summary>
