@@ -154,7 +154,7 @@ namespace Zalbezo.CoreUtils.Helpers
         {
             return DataMapPath(
                 "Patients",
-                patient.DOB.ToString("yyyymmdd") + "_" + patient.FirstName + "_" + patient.LastName + "\\");
+                patient.DOB.ToString("yyyyMMdd") + "_" + patient.FirstName + "_" + patient.LastName + "\\");
         }
 
         public static void CreateOrUpdatePatientDataDirectory(Patient patient, bool fNew)

@@ -75,6 +75,13 @@ namespace Program.Tests.Core
             Assert.Throws<FileNotFoundException>(() => CSVHelper.ConvertCsvToJson(file));
         }
 
+        [Fact]
+        public void PatientFolderNameHoldsTheMonthOfBirth()
+        {
+            var patient = new Zalbezo.Common.DataTypes.LocalDb.Patient { FirstName = "Ann", LastName = "Lee", DOB = new DateTime(1980, 3, 15) };
+            Assert.EndsWith("19800315_Ann_Lee\\", FileSystemHelper.GetPatientDataDirectory(patient));
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
