@@ -9,6 +9,7 @@ using Zalbezo.CoreUtils.Lsl;
 using Zalbezo.CoreUtils.Lsl.MetaData;
 using Zalbezo.CoreUtils.Recording;
 using Zalbezo.CoreUtils.Recording.EDFLib;
+using Zalbezo.CoreUtils.Recording.EDFLib.Annotation;
 using Zalbezo.CoreUtils.SignalProcessing;
 using Zalbezo.CoreUtils.SignalProcessing.SpikeDetect;
 using Zalbezo.CoreUtils.XDF;
@@ -158,6 +159,14 @@ namespace Program.Tests.Core
             var peaks = new SpectrumHelper(rate, calculator.FFTLength).CalculatePeakFrequencies(power, bands);
             Assert.Equal(10.0, peaks[0][1]);
             Assert.Equal(6.0, peaks[1][0]);
+        }
+
+        [Fact]
+        public void AnnotationInTheSecondHalfOfAnEpochIsListedUnderThatEpoch()
+        {
+            var tals = new EDFTALList { new RecordTALList { new TimeStampedAnnotationsList { Onset = 50, Annotations = new List<string> { "Eyes closed" } } } };
+            var epoch = Assert.Single(Assert.Single(tals.GetFullAnnotationList(30)).Item2);
+            Assert.Single(tals.GetEpochEDFTALLists(epoch, 30));
         }
 
         [Fact]

@@ -98,11 +98,12 @@ namespace Zalbezo.CoreUtils.Recording.EDFLib.Annotation
 
         public List<int> GetEpochIndices(int epochLength)
         {
-            // Math.Round rounds halves to even, e.g. Onset 75 with epochLength 30 gives start 2,
-            // and Duration 45 gives a count of 2.
+            // The start is the epoch whose half-open window holds the onset, e.g. Onset 50 with
+            // epochLength 30 gives start 1. Math.Round rounds halves to even, so Duration 45 gives
+            // a count of 2.
             var numberOfEpochs = System.Math.Max(1, (int) System.Math.Round(Duration/epochLength));
             return ArrayHelpers
-                .RangeInt((int) System.Math.Round(Onset/epochLength), numberOfEpochs)
+                .RangeInt((int) System.Math.Floor(Onset/epochLength), numberOfEpochs)
                 .ToList();
         }
 
