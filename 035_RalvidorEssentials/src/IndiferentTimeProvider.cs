@@ -29,8 +29,8 @@ namespace Ralvidor.Essentials
     public class IndiferentTimeProvider
     {
         /// <summary>
-        /// Created only in Start. Calling Stop or GetTime with PerfomanceCounter before Start would
-        /// dereference null.
+        /// Created only in Start. Calling Stop or GetTime with PerfomanceCounter or Counter before
+        /// Start would dereference null.
         /// </summary>
         Stopwatch watch;
 
@@ -66,12 +66,15 @@ namespace Ralvidor.Essentials
         /// </summary>
         public System.DateTime GetTime(ProvidedTimeMode Mode)
         {
-            // Only PerfomanceCounter adds elapsed time. Counter and SystemTime both return the
-            // start time.
+            // PerfomanceCounter and Counter add the time elapsed since Start; SystemTime is the
+            // current system time.
             switch (Mode)
             {
                 case ProvidedTimeMode.PerfomanceCounter:
+                case ProvidedTimeMode.Counter:
                     return StartDateTime.AddMilliseconds(watch.ElapsedMilliseconds);
+                case ProvidedTimeMode.SystemTime:
+                    return System.DateTime.Now;
                 default:
                     return StartDateTime;
             }

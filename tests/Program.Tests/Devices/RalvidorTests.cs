@@ -101,6 +101,17 @@ namespace Program.Tests.Devices
             Assert.Equal("No devices found", error);
         }
 
+        [Fact]
+        public void TimeProviderCounterAndSystemTimeAdvanceAfterTheStart()
+        {
+            var time = new IndiferentTimeProvider();
+            var start = DateTime.Now.AddHours(-1);
+            time.Start(start);
+            Thread.Sleep(30);
+            Assert.InRange(time.GetTime(ProvidedTimeMode.Counter), start.AddMilliseconds(20), start.AddSeconds(5));
+            Assert.InRange(time.GetTime(ProvidedTimeMode.SystemTime), DateTime.Now.AddSeconds(-5), DateTime.Now);
+        }
+
         private class FirstImpedanceReport
         {
             private readonly ManualResetEventSlim _reported = new ManualResetEventSlim();
