@@ -16,8 +16,9 @@ namespace Ralvidor.Essentials.Smart {
             SetParameters(1, 4, 4, 3, 1);
             SubTypePosition = 2;
             ServiceDataPosition = 5;
-            // Signal starts at 9, directly after the four bytes of digital marks at 5.
-            SignalDataPosition = 9;
+            // The 15 data bytes run from 5 to 19: three one-byte service fields at 5 to 7, then
+            // the signal, which starts at 8 and ends with the data, as in the other layouts.
+            SignalDataPosition = 8;
         }
 
         /// <summary>
@@ -35,13 +36,13 @@ namespace Ralvidor.Essentials.Smart {
             // subtype is encoded in 1 byte
             int subtype = contents_[SubTypePosition];
             ServiceData[0] = subtype;
-            // The cast from the unsigned value wraps above int.MaxValue into negative numbers.
-            ServiceData[1] = (int) ByteProcess.GetUInt4(contents_, ServiceDataPosition); // digital marks are encoded in 4 bytes
-            ServiceData[2] = (int) ByteProcess.GetUInt4(contents_, ServiceDataPosition + 4);
-            ServiceData[3] = (int) ByteProcess.GetUInt4(contents_, ServiceDataPosition + 6);
+            // Each service field is a single byte, so it falls in the range 0 to 255.
+            ServiceData[1] = contents_[ServiceDataPosition];
+            ServiceData[2] = contents_[ServiceDataPosition + 1];
+            ServiceData[3] = contents_[ServiceDataPosition + 2];
             for (int c = 0; c < TotalSignalChannelCount; c++) {
                 // Channel c is read at SignalDataPosition + c * BPS; with a BPS of 3, channel 1
-                // starts at 12.
+                // starts at 11.
                 Signal[c] = ByteProcess.GetInt3(contents_, SignalDataPosition + c * BPS);
             }
         }
