@@ -506,7 +506,8 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
 
         /// <summary>
         /// The level is pushed right after StartStim so the device gets the current Level at once;
-        /// errors are shown and logged, then thrown again.
+        /// errors are shown and logged and go no further, as thrown out of the async void command
+        /// they would end the program.
         /// </summary>
         private async Task _start()
         {
@@ -520,7 +521,6 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
             {
                 MessageBoxService.ShowError(ex.Message, "Start Error");
                 await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Genesis Sleep Start Error");
-                throw;
             }
         }
 
@@ -569,7 +569,6 @@ namespace Nordenix.GenesisSleep.WPF.ViewModels
             {
                 MessageBoxService.ShowError(ex.Message, "Stop Error");
                 await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Genesis Sleep Stop Error");
-                throw;
             }
         }
 

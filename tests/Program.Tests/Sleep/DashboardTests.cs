@@ -6,6 +6,8 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Unity;
 using Program.Tests.Licence;
+using Zalbezo.CascadeProcessing.Contracts;
+using Zalbezo.Common.Devices.Minozo;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
 using Zalbezo.CoreUtils.Services.Interfaces;
@@ -20,13 +22,13 @@ namespace Program.Tests.Sleep
     [Collection("Licence settings")] // ContainerLocator is global
     public class DashboardTests
     {
-        private static DashboardViewModel NewDashboard(AnsweringMessageBox messages)
+        private static DashboardViewModel NewDashboard(AnsweringMessageBox messages, IGenesisSleepAPI api = null)
         {
             var container = new UnityContainerExtension();
             container.RegisterSingleton(typeof(IEventAggregator), typeof(EventAggregator));
             container.RegisterInstance(typeof(IMessageBoxService), messages);
             ContainerLocator.SetContainerExtension(container);
-            return new DashboardViewModel(messages, new GenesisSleepAPISim(), new GenesisSleepSettingsService(),
+            return new DashboardViewModel(messages, api ?? new GenesisSleepAPISim(), new GenesisSleepSettingsService(),
                 new GenesisSleepVersionService());
         }
 
@@ -44,6 +46,24 @@ namespace Program.Tests.Sleep
             Assert.Equal("255", dashboard.SerialNumber);
             Assert.True(dashboard.IsEnablePlay);
             Assert.Empty(messages.Shown);
+        }
+
+        [Fact]
+        public void StartThatTheControllerRefusesShowsTheErrorAndThrowsNoFurther()
+        {
+            // No adapter here, so the real stimulator is not found and the controller refuses to start. The start
+            // command is async void: an exception it throws again would end the program (here: fail the test).
+            var messages = new AnsweringMessageBox(CustomDialogResults.OK);
+            using var genesis = new GenesisSleepAPI();
+            using var dashboard = NewDashboard(messages, genesis);
+            dashboard.RefreshCommand.Execute();
+            SpinWait.SpinUntil(() => dashboard.IsRefreshEnabled, 5000);
+            Assert.Equal("Device not found", dashboard.CurrentStateText);
+
+            dashboard.StartCommand.Execute();
+
+            Assert.Single(messages.Shown);
+            Assert.False(dashboard.IsPlaying);
         }
 
         [Fact]
