@@ -70,14 +70,17 @@ namespace Zalbezo.Common.WPF.Controls.Input.GenericUpDown
                 return Value;
             }
 
-            // When parsing fails, result holds whatever TextToValue left in its out parameter and
-            // IsInvalid is set. That result still passes through the range handling below.
-            int result = ConvertTextToValueCore(text);
+            // When parsing fails, IsInvalid is set and the current value is kept.
+            int? result = ConvertTextToValueCore(text);
+            if (result == null)
+            {
+                return Value;
+            }
             // With clipping on, out-of-range input snaps to the nearest bound, e.g. 150 with
             // Maximum 100 becomes 100. With clipping off, the current value is kept.
             if (ClipValueToMinMax)
             {
-                return GetClippedMinMaxValue(result);
+                return GetClippedMinMaxValue(result.Value);
             }
             return IsBetweenMinMax(result) ? result : Value;
         }
@@ -216,14 +219,15 @@ namespace Zalbezo.Common.WPF.Controls.Input.GenericUpDown
             return value1 > value2;
         }
 
-        private int ConvertTextToValueCore(string text)
+        private int? ConvertTextToValueCore(string text)
         {
             int result;
             // The return value of the subclass parser decides validity. Only failure is flagged
-            // here, and the flag is cleared elsewhere.
+            // here, and gives null; the flag is cleared elsewhere.
             if (!TextToValue(text, out result))
             {
                 IsInvalid = true;
+                return null;
             }
             return result;
         }
