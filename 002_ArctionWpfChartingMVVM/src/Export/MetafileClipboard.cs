@@ -54,12 +54,12 @@ namespace Arction.Wpf.ChartingMVVM.Export
                 {
                     if (OpenClipboard(hWnd))
                     {
-                        // The clipboard is closed only after EmptyClipboard succeeds.
+                        // The clipboard is closed whether or not EmptyClipboard succeeds.
                         if (EmptyClipboard())
                         {
                             bSuccess = SetClipboardData(CF_ENHMETAFILE, mfHandle).Equals(mfHandle);
-                            CloseClipboard();
                         }
+                        CloseClipboard();
                     }
                 }
                 // The original handle is deleted whether or not the copy reached the clipboard.
