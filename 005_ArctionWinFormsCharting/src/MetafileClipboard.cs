@@ -71,9 +71,9 @@ namespace Arction.WinForms.Charting
 							// On success SetClipboardData returns the same handle that was passed
 							// in.
 							success = hRes.Equals(hEmfToClipboard);
-
-							CloseClipboard();
 						}
+
+						CloseClipboard();
 					}
 				}
 
