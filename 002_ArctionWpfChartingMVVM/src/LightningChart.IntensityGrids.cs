@@ -66,7 +66,7 @@ namespace Arction.Wpf.ChartingMVVM
                 if (iCount1 > iColorStepCountMax) iColorStepCountMax = iCount1;
                 if (isi != null)
                     isi.InvalidatePalette(m_viewXY);
-                if (isi.HasStencil())
+                if (isi.UsesValueColoring())
                 {
                     bAnyOfTheIntensityGridsHasFancyStencil = true;
                 }
@@ -75,7 +75,7 @@ namespace Arction.Wpf.ChartingMVVM
             // Prepare only when have intensity series.
             Object effect = null;
             // The CLUT effect is sized by the largest palette step count. Example: visible
-            // palettes with 3 and 12 steps load it with 12. If no visible series has a stencil,
+            // palettes with 3 and 12 steps load it with 12. If no visible series colours by value,
             // effect stays null and nothing is loaded.
             if (bAnyOfTheIntensityGridsHasFancyStencil)
             {
@@ -121,9 +121,9 @@ namespace Arction.Wpf.ChartingMVVM
                 bool bFastGridZoneRendering = false;
 
                 // CLUT effect must be set even if it is not used because otherwise DrawWithDrawData fails after text drawing, if there is no data.
-                if (isi.HasStencil())
+                if (isi.UsesValueColoring())
                 {
-                    // Only series with a stencil use the CLUT effect, and such a series is skipped
+                    // Only series that colour by value use the CLUT effect, and such a series is skipped
                     // entirely if the effect did not load. All other series run with no effect
                     // set.
                     bFastGridZoneRendering = true;
