@@ -621,8 +621,11 @@ namespace Arction.Wpf.ChartingMVVM
 					break;
 				case TargetImageFormat.Wmf:
 				case TargetImageFormat.Emf:
-					encoder = new WmpBitmapEncoder();
-					break;
+					// No bitmap encoder writes a metafile, so these are written by the vector save.
+					ChartTools.SafeDeleteFile(strFileName);
+					PerformMetaFileSave(fileFormat == TargetImageFormat.Emf ? RenderingContext.EMF : RenderingContext.WMF, strFileName);
+					if (fileFormat == TargetImageFormat.Emf) ConvertMetafileFromSVGToEMFInPlace(strFileName);
+					return true;
 				default:
 					encoder = new BmpBitmapEncoder();
 					break;
