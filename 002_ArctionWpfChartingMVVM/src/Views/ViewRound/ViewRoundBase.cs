@@ -2685,7 +2685,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
 						// Every completed zoom pushes its resulting state, so the top entry
 						// usually equals the current view. In that case it is skipped and the
 						// entry below it is used.
-						if (poppedZoomAreaUC.m_pucCenter == m_pucZoomCenter && poppedZoomAreaUC.m_dZoomScale == m_dZoomScale) //New item, pop again.
+						if (poppedZoomAreaUC.m_pucCenter.X == m_pucZoomCenter.X && poppedZoomAreaUC.m_pucCenter.Y == m_pucZoomCenter.Y && poppedZoomAreaUC.m_dZoomScale == m_dZoomScale) //New item, pop again.
 						{
 							if (0 < m_zoomHistory.Count)
 							{
@@ -2782,8 +2782,9 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
             
             if(bChangeStack)
             {
-				// Records the state after the zoom, so PopFromZoomStack can return to it.
-				m_zoomHistory.Push(new ZoomingAreaUC() { m_pucCenter = m_pucZoomCenter, m_dZoomScale = (float)m_dZoomScale });
+				// Records the state after the zoom, so PopFromZoomStack can return to it. The center
+				// is copied, because the live center is changed in place.
+				m_zoomHistory.Push(new ZoomingAreaUC() { m_pucCenter = new PointUnitCircle(m_pucZoomCenter.X, m_pucZoomCenter.Y), m_dZoomScale = (float)m_dZoomScale });
 			}
 
 		}
@@ -2975,8 +2976,8 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
 
 		#region Zoom Related
 		/// <summary>
-		/// An entry in the zoom history. It keeps a reference to the center, so it is compared by
-		/// reference when popped.
+		/// An entry in the zoom history. It keeps a copy of the center, so it is compared by value
+		/// when popped.
 		/// </summary>
 		private struct ZoomingAreaUC
 		{

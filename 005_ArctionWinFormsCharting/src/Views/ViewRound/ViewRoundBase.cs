@@ -2456,7 +2456,7 @@ namespace Arction.WinForms.Charting.Views.ViewRound
                         // If the top of the stack equals the current state, popping it would
                         // change nothing, so the entry beneath is used instead. If there is no
                         // entry beneath, the code falls back to zooming to the labels area.
-                        if ((object)zsi.ZoomCenter == (object)m_pucZoomCenter && zsi.ZoomScale == m_dZoomScale)
+                        if (zsi.ZoomCenter.X == m_pucZoomCenter.X && zsi.ZoomCenter.Y == m_pucZoomCenter.Y && zsi.ZoomScale == m_dZoomScale)
                         {
                             if (m_zoomStack.Count > 0)
                             {
@@ -2530,8 +2530,9 @@ namespace Arction.WinForms.Charting.Views.ViewRound
             {
                 ZoomToRect(zoomRect);
             }
+            // The center is copied, because the live center is changed in place.
             if (pushZoomStack)
-                m_zoomStack.Push(new ZoomStackInfo() { ZoomCenter = m_pucZoomCenter, ZoomScale = (float)m_dZoomScale });
+                m_zoomStack.Push(new ZoomStackInfo() { ZoomCenter = new PointUnitCircle(m_pucZoomCenter.X, m_pucZoomCenter.Y), ZoomScale = (float)m_dZoomScale });
         }
 
         /// <summary>
