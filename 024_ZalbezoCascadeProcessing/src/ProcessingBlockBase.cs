@@ -144,7 +144,6 @@ namespace Zalbezo.CascadeProcessing
                     return false;
                 }
                 // Each cycle that has data but still lacks metadata counts toward the limit.
-                // InputDataIndex is advanced even though nothing is dequeued.
                 if (!_allMetaDataReceived)
                 {
                     _dataFlowCountWithoutMetaData++;
@@ -152,7 +151,6 @@ namespace Zalbezo.CascadeProcessing
                     {
                         throw new DiagramException("Meta Data not received");
                     }
-                    InputDataIndex++;
                     return false;
                 }
 

@@ -1,5 +1,8 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using Xunit;
+using Zalbezo.CascadeProcessing;
 using Zalbezo.CascadeProcessing.Settings.MathOperations;
 using Zalbezo.CascadeProcessing.Settings.SignalManipulation;
 
@@ -32,6 +35,29 @@ namespace Program.Tests.Engine
         {
             var settings = new ScalarMultiplyBlockSettings { ScaleFactor = -2 };
             Assert.Equal(new double[,] { { -2, -4, -6 }, { -8, -10, -12 } }, EngineKit.RunBlock(settings, 100, (double[,])A.Clone()));
+        }
+
+        [Fact]
+        public void DataQueuedBeforeTheMetadataIsTakenInStepOnceItArrives()
+        {
+            var engine = new ScalarMultiplyBlockSettings { ScaleFactor = 2 }.FromSettingsBase(EngineKit.Services());
+            var outputs = new BlockingCollection<double[,]>();
+            engine.DataOutputReady += (_, e) => outputs.Add(e.ProcResult.Data);
+            engine.AddInputPort(null);
+            engine.StartTask();
+            try
+            {
+                // The chunk waits a few 8 ms cycles for the metadata, fewer than the limit of 10.
+                engine.SendData(0, new DataFlow { Index = 0, Data = (double[,])A.Clone() });
+                Thread.Sleep(40);
+                engine.IncomingMetaData(0, new MetaDataEventArgs { ProcMetaData = new BlockMetaData { DataRate = 100 } });
+                Assert.True(outputs.TryTake(out var output, 5000));
+                Assert.Equal(new double[,] { { 2, 4, 6 }, { 8, 10, 12 } }, output);
+            }
+            finally
+            {
+                engine.StopTask();
+            }
         }
 
         [Fact]
