@@ -49,7 +49,7 @@ namespace Program.Tests.Engine
             {
                 // The chunk waits a few 8 ms cycles for the metadata, fewer than the limit of 10.
                 engine.SendData(0, new DataFlow { Index = 0, Data = (double[,])A.Clone() });
-                Thread.Sleep(40);
+                Thread.Sleep(20);
                 engine.IncomingMetaData(0, new MetaDataEventArgs { ProcMetaData = new BlockMetaData { DataRate = 100 } });
                 Assert.True(outputs.TryTake(out var output, 5000));
                 Assert.Equal(new double[,] { { 2, 4, 6 }, { 8, 10, 12 } }, output);
