@@ -37,5 +37,9 @@ namespace Nordenix.CoreUtils.DataProcessing
             // Copies the value fields; ByPassFiltering is carried over.
             return new BasicFilteringOptions(NotchType, BandPassEnabled, FMin, FMax, DCPriming, NotchBandwidth, ByPassFiltering);
         }
+
+        // Built from the values that Equals compares (ByPassFiltering is not one), so equal options
+        // hash alike.
+        public override int GetHashCode() => HashCode.Combine(NotchType, BandPassEnabled, FMin, FMax, DCPriming, NotchBandwidth);
     }
 }

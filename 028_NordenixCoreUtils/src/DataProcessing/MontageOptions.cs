@@ -78,5 +78,8 @@ namespace Nordenix.CoreUtils.DataProcessing
             // A null OutputSetting on this instance throws here.
             return MontageType.Equals(other.MontageType) && OutputSetting.Equals(other.OutputSetting) && intListEqual;
         }
+
+        // Built from the values that Equals compares, so equal options hash alike.
+        public override int GetHashCode() => HashCode.Combine(MontageType, OutputSetting?.OutputView, OutputSetting?.IncludeHR, AverageReferenceExcludedChannels?.Count);
     }
 }

@@ -52,7 +52,7 @@ namespace Nordenix.CoreUtils.DataProcessing
             // throws.
             bool montageEqual = MontageSettings.Equals(other.MontageSettings);
             bool filterOptionsEqual = FilteringOptions.Equals(other.FilteringOptions);
-            bool markerLabelEqual = object.Equals(MarkerLabelIndices, other.MarkerLabelIndices);
+            bool markerLabelEqual = MarkerLabelIndices?.Equals(other.MarkerLabelIndices) ?? other.MarkerLabelIndices == null;
             // DataFlipped takes no part in equality.
             return montageEqual && filterOptionsEqual & markerLabelEqual;
         }
@@ -60,8 +60,9 @@ namespace Nordenix.CoreUtils.DataProcessing
         public override bool Equals(object obj) => Equals(obj as SeazonedDataOptions);
 
         /// <summary>
-        /// Throws if any of the three parts is null, and, like Equals, leaves DataFlipped out.
+        /// Built from the values that Equals compares, so an equal copy hashes alike. Throws if the
+        /// filtering or montage options are null, and, like Equals, leaves DataFlipped out.
         /// </summary>
-        public override int GetHashCode() => MarkerLabelIndices.GetHashCode() + FilteringOptions.GetHashCode() + MontageSettings.GetHashCode();
+        public override int GetHashCode() => (MarkerLabelIndices?.Count ?? 0) + FilteringOptions.GetHashCode() + MontageSettings.GetHashCode();
     }
 }

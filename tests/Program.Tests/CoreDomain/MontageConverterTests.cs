@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.EEGProcessing.Montage;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
+using Zalbezo.CoreUtils.Helpers;
 
 namespace Program.Tests.CoreDomain
 {
@@ -83,6 +85,21 @@ namespace Program.Tests.CoreDomain
             var single = NFLinkedEarsMontageConverterBase.Factory(MontageType.AverageReference, NFChannelMapInfo.FactoryQ21SingleSource(), null);
             Assert.Equal("recording is not compatible for CapB view.",
                 Assert.Throws<Exception>(() => single.Convert(new double[20, 1], new MontageOutputSetting { OutputView = ChannelViewType.ViewB })).Message);
+        }
+
+        [Fact]
+        public void MontagedDataOptionsFindTheirDeepCopyInAHashSet()
+        {
+            var options = new SeazonedDataOptions
+            {
+                MontageSettings = new MontageOptions { MontageType = MontageType.AverageReference, AverageReferenceExcludedChannels = new List<int> { 0, 1 }, OutputSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewA } },
+                FilteringOptions = BasicFilteringOptions.DefaultOptions(),
+                MarkerLabelIndices = new EquatableList<int> { 2 }
+            };
+            Assert.Contains(options.DeepCopy(), new HashSet<SeazonedDataOptions> { options });
+            // The whole recording: no marker labels.
+            options.MarkerLabelIndices = null;
+            Assert.Contains(options.DeepCopy(), new HashSet<SeazonedDataOptions> { options });
         }
     }
 }
