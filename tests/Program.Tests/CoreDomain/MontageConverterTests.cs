@@ -77,6 +77,20 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
+        public void AverageReferencePresetLeavesItsChannelsOutOfEachCapsAverage()
+        {
+            // Average Reference-1 leaves Fp1, Fp2, O1 and O2, and Fpz and Oz of cap B, out of the average.
+            var excluded = new[] { "Fp1", "Fp2", "O1", "O2", "Fpz", "Oz" };
+            foreach (var (view, group) in new[] { (ChannelViewType.ViewA, EEG1020Helper.NordenixChannelNames19), (ChannelViewType.ViewB, EEG1020Helper.NordenixChannelNamesGroupB) })
+            {
+                var values = Convert(MontageType.AverageReference1, view, Sample()).Values;
+                var good = group.Except(excluded).ToList();
+                for (var i = 0; i < group.Count; i++)
+                    Assert.Equal(Value(group[i]) - good.Where(n => n != group[i]).Average(Value), values[i], 6);
+            }
+        }
+
+        [Fact]
         public void UnsupportedViewsAndMontagesAreRefused()
         {
             Assert.Throws<NotImplementedException>(() => Convert(MontageType.AverageReference, ChannelViewType.ViewRaw, Sample()));

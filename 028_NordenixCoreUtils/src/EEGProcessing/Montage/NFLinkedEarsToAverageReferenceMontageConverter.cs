@@ -22,10 +22,13 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
             _excludedChannelsBView = new HashSet<int>();
             _excludedChannelsABView = new HashSet<int>();
 
-            // The AB view has lenAB channels, of which indices below lenB are CapA channels and
-            // the rest are CapB channels shifted by lenB.
-            var lenB  = Enum.GetValues(typeof(NordenixChannelOrder)).Length;
+            // The AB view has lenAB channels, in an order that interleaves the caps (Fp1, Fp2, AF3,
+            // AF4, F3, ...), so each excluded channel's index in its own cap is found by its name.
+            // A recording without the AB view has CapA alone, and its indices count CapA channels.
             var lenAB = Enum.GetValues(typeof(NordenixChannelOrderViewAB)).Length;
+            var namesAB = ChannelMapInfo.Map37 == null ? EEG1020Helper.NordenixChannelNames19 : EEG1020Helper.NordenixChannelNames37;
+            var namesA = EEG1020Helper.NordenixChannelNames19;
+            var namesB = EEG1020Helper.NordenixChannelNamesGroupB;
 
             // With no exclusions all three sets stay empty, so every channel joins the average.
             if (excludedChannels == null || !excludedChannels.Any())
@@ -37,10 +40,12 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
                 if (ch < lenAB)
                 {
                     _excludedChannelsABView.Add(ch);
-                    if (ch < lenB)
-                        _excludedChannelsAView.Add(ch);
+                    if (ch >= namesAB.Count)
+                        continue;
+                    if (namesA.Contains(namesAB[ch]))
+                        _excludedChannelsAView.Add(namesA.IndexOf(namesAB[ch]));
                     else
-                        _excludedChannelsBView.Add(ch - lenB);
+                        _excludedChannelsBView.Add(namesB.IndexOf(namesAB[ch]));
                 }
             }
         }
