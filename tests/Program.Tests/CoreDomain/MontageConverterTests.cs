@@ -91,6 +91,14 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
+        public void LaplacianTablesHoldAListForEachOfThe19Electrodes()
+        {
+            Assert.Equal(NFLinkedEarsToLaplacianMontageConverter.GetViewAChannelNeighbors(NordenixChannelOrder.Pz), NFLinkedEarsToLaplacianMontageConverter.GetAllViewAChannelNeighbors()[18]);
+            Assert.Equal(19, NFLinkedEarsToLaplacianMontageConverter.GetAllViewAChannelVerticalGroups().Count);
+            Assert.Equal(19, NFLinkedEarsToLaplacianMontageConverter.GetAllViewAChannelHorizontalGroups().Count);
+        }
+
+        [Fact]
         public void UnsupportedViewsAndMontagesAreRefused()
         {
             Assert.Throws<NotImplementedException>(() => Convert(MontageType.AverageReference, ChannelViewType.ViewRaw, Sample()));

@@ -72,7 +72,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var res = new List<List<NordenixChannelOrder>>(19);
 
-            for (var i = NordenixChannelOrder.Fp1; i < NordenixChannelOrder.Pz; i++)
+            for (var i = NordenixChannelOrder.Fp1; i <= NordenixChannelOrder.Pz; i++)
                 res.Add(GetViewAChannelNeighbors(i));
 
             return res;
@@ -86,7 +86,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var res = new List<List<NordenixChannelOrder>>(19);
 
-            for (var i = NordenixChannelOrder.Fp1; i < NordenixChannelOrder.Pz; i++)
+            for (var i = NordenixChannelOrder.Fp1; i <= NordenixChannelOrder.Pz; i++)
                 res.Add(GetViewAChannelVerticalGroup(i));
 
             return res;
@@ -99,7 +99,7 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         {
             var res = new List<List<NordenixChannelOrder>>(19);
 
-            for (var i = NordenixChannelOrder.Fp1; i < NordenixChannelOrder.Pz; i++)
+            for (var i = NordenixChannelOrder.Fp1; i <= NordenixChannelOrder.Pz; i++)
                 res.Add(GetViewAChannelHorizontalGroup(i));
 
             return res;
