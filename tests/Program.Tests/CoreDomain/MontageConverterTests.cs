@@ -90,6 +90,21 @@ namespace Program.Tests.CoreDomain
             }
         }
 
+        [Theory]
+        [InlineData(MontageType.AnteriorPosteriorBipolarMontage)]
+        [InlineData(MontageType.TransverseBipolarMontage)]
+        [InlineData(MontageType.CircumferenceBipolarMontage)]
+        public void CombinedViewGridHasACellForEachChannel(MontageType montage)
+        {
+            var converter = NFLinkedEarsMontageConverterBase.Factory(montage, NFChannelMapInfo.FromChannelNameList(Names.ToList()), new List<int>());
+            var setting = new MontageOutputSetting { OutputView = ChannelViewType.ViewAAndB, IncludeHR = true };
+            var grid = converter.GetSubPlotLocations(ChannelViewType.ViewAAndB, converter.GetTotalOutputChannelCount(setting));
+            var cells = grid.SubPlotCoordinates;
+            Assert.Equal(converter.GetEEGOutputChannelCount(setting), cells.Count);
+            Assert.Equal(cells.Count, cells.Select(c => (c.Row, c.Column)).Distinct().Count());
+            Assert.All(cells, c => Assert.True(c.Row < grid.NumberOfRows && c.Column < grid.NumberOfColumns));
+        }
+
         [Fact]
         public void LaplacianTablesHoldAListForEachOfThe19Electrodes()
         {

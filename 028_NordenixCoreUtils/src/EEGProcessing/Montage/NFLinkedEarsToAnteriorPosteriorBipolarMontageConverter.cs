@@ -283,14 +283,19 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         public override MultiGraphSubplotInfo GetSubPlotLocations(ChannelViewType viewType)
         {
+            // ViewAAndB produces 38 channels, more than either cap's grid holds, so it gets the plain
+            // grid with one cell for each output channel, in output order.
+            if (viewType == ChannelViewType.ViewAAndB)
+            {
+                return MultiGraphSubplotInfo.GetDefault1020SubPlotInfo(viewType, GetEEGOutputChannelCount(new MontageOutputSetting { OutputView = viewType }));
+            }
+
             // [ChannelNumber, subPlotNumberRow, plotNumberCol, startRow, startCol]
             int[,] subPlotLocations;
             int rows;
             int cols;
 
-            // ViewAAndB reuses the cap A grid, which has only 18 cells, even though ViewAAndB produces 38
-            // channels.
-            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
+            if (viewType == ChannelViewType.ViewA)
             {
                 // Each row is {row, rowSpan, column, columnSpan} of one output channel, in output
                 // order. The chain's position along the head becomes the row, and its lateral

@@ -155,13 +155,19 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
 
         public override MultiGraphSubplotInfo GetSubPlotLocations(ChannelViewType viewType)
         {
+            // ViewAAndB has 16 ring links, more than either cap's 10-cell grid holds, so it gets the
+            // plain grid with one cell for each link, in output order.
+            if (viewType == ChannelViewType.ViewAAndB)
+            {
+                return MultiGraphSubplotInfo.GetDefault1020SubPlotInfo(viewType, GetEEGOutputChannelCount(new MontageOutputSetting { OutputView = viewType }));
+            }
+
             // [ChannelNumber, subPlotNumberRow, plotNumberCol, startRow, startCol]
             int[,] subPlotLocations;
             int rows;
             int cols;
 
-            // ViewAAndB reuses the 10-cell cap A grid, so six of its 16 ring links get no cell.
-            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
+            if (viewType == ChannelViewType.ViewA)
             {
                 // Each cell is placed so that the links trace the ring around the head. The first
                 // cell is at row 0, column 5, and the ring runs down the right side and back up

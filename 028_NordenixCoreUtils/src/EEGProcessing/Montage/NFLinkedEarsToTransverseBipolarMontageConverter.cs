@@ -269,12 +269,17 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         /// </summary>
         public override MultiGraphSubplotInfo GetSubPlotLocations(ChannelViewType viewType)
         {
+            // ViewAAndB has 30 outputs, more than either cap's grid holds, so it gets the plain grid
+            // with one cell for each output channel, in output order.
+            if (viewType == ChannelViewType.ViewAAndB)
+            {
+                return MultiGraphSubplotInfo.GetDefault1020SubPlotInfo(viewType, GetEEGOutputChannelCount(new MontageOutputSetting { OutputView = viewType }));
+            }
+
             int[,] subplotCoordinates;
             int numOfRows, numOfCols;
 
-            // ViewAAndB uses this 17-cell grid even though it has 30 outputs. Only the first 17
-            // channels get a cell.
-            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
+            if (viewType == ChannelViewType.ViewA)
             {
                 // Each tile is two columns wide. The offset starts shift the first and last rows
                 // by one column to centre them, for example 2 and 4 in an 8-column grid.
