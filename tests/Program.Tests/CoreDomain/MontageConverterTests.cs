@@ -94,6 +94,7 @@ namespace Program.Tests.CoreDomain
         [InlineData(MontageType.AnteriorPosteriorBipolarMontage)]
         [InlineData(MontageType.TransverseBipolarMontage)]
         [InlineData(MontageType.CircumferenceBipolarMontage)]
+        [InlineData(MontageType.DoubleBananaMontage)]
         public void CombinedViewGridHasACellForEachChannel(MontageType montage)
         {
             var converter = NFLinkedEarsMontageConverterBase.Factory(montage, NFChannelMapInfo.FromChannelNameList(Names.ToList()), new List<int>());

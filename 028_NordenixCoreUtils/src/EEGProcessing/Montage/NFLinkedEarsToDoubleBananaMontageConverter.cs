@@ -334,11 +334,17 @@ namespace Nordenix.CoreUtils.EEGProcessing.Montage
         /// </summary>
         public override MultiGraphSubplotInfo GetSubPlotLocations(ChannelViewType viewType)
         {
-            // ViewAAndB shares the conventional grid. The 18 rows match the 18 values
-            // written by the ViewA conversion. The third value separates the chains: 0 and
-            // 4 for the temporal chains, 1 and 3 for the parasagittal chains, and 2 for the
-            // central chain.
-            if (viewType == ChannelViewType.ViewA || viewType == ChannelViewType.ViewAAndB)
+            // ViewAAndB writes the 38 values of the mixed montage, more than any grid below
+            // holds, so it gets the plain grid with one cell for each output channel, in output
+            // order.
+            if (viewType == ChannelViewType.ViewAAndB)
+            {
+                return MultiGraphSubplotInfo.GetDefault1020SubPlotInfo(viewType, GetEEGOutputChannelCount(new MontageOutputSetting { OutputView = viewType }));
+            }
+            // The 18 rows match the 18 values written by the ViewA conversion. The third value
+            // separates the chains: 0 and 4 for the temporal chains, 1 and 3 for the parasagittal
+            // chains, and 2 for the central chain.
+            if (viewType == ChannelViewType.ViewA)
             {
                 // conventional double banana
                 int[,] subPlotCoordinates = {           {0, 1, 0, 1},
