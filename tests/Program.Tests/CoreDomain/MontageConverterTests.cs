@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Settings;
+using Nordenix.CoreUtils.DataProcessing;
 using Nordenix.CoreUtils.EEGProcessing.Montage;
 using Xunit;
 using Zalbezo.Common.DataTypes.Enums;
+using Zalbezo.CoreUtils.Helpers;
 
 namespace Program.Tests.CoreDomain
 {
@@ -75,6 +77,44 @@ namespace Program.Tests.CoreDomain
         }
 
         [Fact]
+        public void AverageReferencePresetLeavesItsChannelsOutOfEachCapsAverage()
+        {
+            // Average Reference-1 leaves Fp1, Fp2, O1 and O2, and Fpz and Oz of cap B, out of the average.
+            var excluded = new[] { "Fp1", "Fp2", "O1", "O2", "Fpz", "Oz" };
+            foreach (var (view, group) in new[] { (ChannelViewType.ViewA, EEG1020Helper.NordenixChannelNames19), (ChannelViewType.ViewB, EEG1020Helper.NordenixChannelNamesGroupB) })
+            {
+                var values = Convert(MontageType.AverageReference1, view, Sample()).Values;
+                var good = group.Except(excluded).ToList();
+                for (var i = 0; i < group.Count; i++)
+                    Assert.Equal(Value(group[i]) - good.Where(n => n != group[i]).Average(Value), values[i], 6);
+            }
+        }
+
+        [Theory]
+        [InlineData(MontageType.AnteriorPosteriorBipolarMontage)]
+        [InlineData(MontageType.TransverseBipolarMontage)]
+        [InlineData(MontageType.CircumferenceBipolarMontage)]
+        [InlineData(MontageType.DoubleBananaMontage)]
+        public void CombinedViewGridHasACellForEachChannel(MontageType montage)
+        {
+            var converter = NFLinkedEarsMontageConverterBase.Factory(montage, NFChannelMapInfo.FromChannelNameList(Names.ToList()), new List<int>());
+            var setting = new MontageOutputSetting { OutputView = ChannelViewType.ViewAAndB, IncludeHR = true };
+            var grid = converter.GetSubPlotLocations(ChannelViewType.ViewAAndB, converter.GetTotalOutputChannelCount(setting));
+            var cells = grid.SubPlotCoordinates;
+            Assert.Equal(converter.GetEEGOutputChannelCount(setting), cells.Count);
+            Assert.Equal(cells.Count, cells.Select(c => (c.Row, c.Column)).Distinct().Count());
+            Assert.All(cells, c => Assert.True(c.Row < grid.NumberOfRows && c.Column < grid.NumberOfColumns));
+        }
+
+        [Fact]
+        public void LaplacianTablesHoldAListForEachOfThe19Electrodes()
+        {
+            Assert.Equal(NFLinkedEarsToLaplacianMontageConverter.GetViewAChannelNeighbors(NordenixChannelOrder.Pz), NFLinkedEarsToLaplacianMontageConverter.GetAllViewAChannelNeighbors()[18]);
+            Assert.Equal(19, NFLinkedEarsToLaplacianMontageConverter.GetAllViewAChannelVerticalGroups().Count);
+            Assert.Equal(19, NFLinkedEarsToLaplacianMontageConverter.GetAllViewAChannelHorizontalGroups().Count);
+        }
+
+        [Fact]
         public void UnsupportedViewsAndMontagesAreRefused()
         {
             Assert.Throws<NotImplementedException>(() => Convert(MontageType.AverageReference, ChannelViewType.ViewRaw, Sample()));
@@ -83,6 +123,21 @@ namespace Program.Tests.CoreDomain
             var single = NFLinkedEarsMontageConverterBase.Factory(MontageType.AverageReference, NFChannelMapInfo.FactoryQ21SingleSource(), null);
             Assert.Equal("recording is not compatible for CapB view.",
                 Assert.Throws<Exception>(() => single.Convert(new double[20, 1], new MontageOutputSetting { OutputView = ChannelViewType.ViewB })).Message);
+        }
+
+        [Fact]
+        public void MontagedDataOptionsFindTheirDeepCopyInAHashSet()
+        {
+            var options = new SeazonedDataOptions
+            {
+                MontageSettings = new MontageOptions { MontageType = MontageType.AverageReference, AverageReferenceExcludedChannels = new List<int> { 0, 1 }, OutputSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewA } },
+                FilteringOptions = BasicFilteringOptions.DefaultOptions(),
+                MarkerLabelIndices = new EquatableList<int> { 2 }
+            };
+            Assert.Contains(options.DeepCopy(), new HashSet<SeazonedDataOptions> { options });
+            // The whole recording: no marker labels.
+            options.MarkerLabelIndices = null;
+            Assert.Contains(options.DeepCopy(), new HashSet<SeazonedDataOptions> { options });
         }
     }
 }
