@@ -3265,11 +3265,11 @@ namespace Arction.WinForms.Charting.Axes
 				{
 					if ( valueAtAxisTMP > 0 )
 					{
-						suffix = "W";
+						suffix = "E";
 					}
 					else if ( valueAtAxisTMP < 0 )
 					{
-						suffix = "E";
+						suffix = "W";
 						calculateCoordsFormat = -1;
 					}
 				}
@@ -3284,11 +3284,11 @@ namespace Arction.WinForms.Charting.Axes
 				{
 					if ( valueAtAxisTMP > 0 )
 					{
-						suffix = "W";
+						suffix = "E";
 					}
 					else if ( valueAtAxisTMP < 0 )
 					{
-						suffix = "E";
+						suffix = "W";
 						calculateCoordsFormat = -1;
 					}
 				}
