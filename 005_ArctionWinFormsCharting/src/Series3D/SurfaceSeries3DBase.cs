@@ -2141,17 +2141,15 @@ namespace Arction.WinForms.Charting.Series3D
 				if (output.Item1)
 				{
 					String[] headerStrings = output.Item2.Split(cSeparator);
-					if (headerStrings.Length != 4)
+					if (headerStrings.Length != 5)
 					{
 						return false;
 					}
 
-					string xSubString = headerStrings[0].Substring(2);
-					xSubString = xSubString.Remove(xSubString.Length - 1);
+					string xSubString = headerStrings[0].Substring(3);
 					m_iSizeX = Int32.Parse(xSubString);
 
-					string zSubString = headerStrings[2].Substring(2);
-					zSubString = zSubString.Remove(zSubString.Length - 1);
+					string zSubString = headerStrings[2].Substring(3);
 					m_iSizeZ = Int32.Parse(zSubString);
 
 					// m_iSizeX and m_iSizeZ are already overwritten from the header when this
