@@ -1151,22 +1151,22 @@ namespace Arction.WinForms.Charting.SeriesXY
 
          if (loadResult.Item1)
          {
-            // The first stamp must be set before SamplesDouble or SamplesSingle is assigned,
-            // because their setter computes XMax from it.
+            // The first stamp and the frequency must be set before SamplesDouble or SamplesSingle
+            // is assigned, because their setter computes XMax from them.
             m_dFirstSampleTimeStamp = dFirstTimeStamp;
 
             if (m_enumSampleFormat == SampleFormat.DoubleFloat)
             {
-               SamplesDouble = aSamplesDouble.ToArray();
                // The frequency is derived as (n - 1) / span. For 11 rows from 0 to 1 s this gives
                // 10 Hz. With a single row, or equal first and last stamps, the division by zero
                // gives NaN or infinity.
                m_dSamplingFrequency = (aSamplesDouble.Count - 1) / (dLastTimeStamp - m_dFirstSampleTimeStamp);
+               SamplesDouble = aSamplesDouble.ToArray();
             }
             else if (m_enumSampleFormat == SampleFormat.FloatSingle)
             {
-               SamplesSingle = aSamplesSingle.ToArray();
                m_dSamplingFrequency = (aSamplesSingle.Count - 1) / (dLastTimeStamp - m_dFirstSampleTimeStamp);
+               SamplesSingle = aSamplesSingle.ToArray();
             }
             return true;
          }
