@@ -316,10 +316,10 @@ namespace Arction.Wpf.ChartingMVVM {
                             else if (intersections.Count == 2) {
                                 double angle1 = 360 - Extensions.Extensions.RadToDeg(center.AngleToPoint(intersections[0], true));
                                 double angle2 = 360 - Extensions.Extensions.RadToDeg(center.AngleToPoint(intersections[1], true));
-                                // With two intersections the larger screen angle becomes the
+                                // With two intersections the smaller screen angle becomes the
                                 // start, so the visible piece keeps the same direction as the
                                 // whole arc.
-                                if (angle1 > angle2) {
+                                if (angle1 < angle2) {
                                     pBegin = intersections[0];
                                     pEnd = intersections[1];
                                     RG.StartNormal = angle1;

@@ -309,9 +309,9 @@ class SmithGridRound
                     {
                         double firstAngle = 360 - center.AngleToPoint(crossings[0], true).RadToDeg();
                         double secondAngle = 360 - center.AngleToPoint(crossings[1], true).RadToDeg();
-                        // With two crossings the larger angle becomes the start, so the arc keeps
+                        // With two crossings the smaller angle becomes the start, so the arc keeps
                         // the same direction as the unclipped one.
-                        if (firstAngle > secondAngle)
+                        if (firstAngle < secondAngle)
                         {
                             start = crossings[0];
                             end = crossings[1];
