@@ -1415,7 +1415,7 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
                 {
                     if (m_lstTitlesRenderedDuringLastFrame[i].m_objectRelated is TitleBase)
                     {
-                        TitleBase title = m_lstTitlesRenderedDuringLastFrame[i].m_titleRelated as TitleBase;
+                        TitleBase title = m_lstTitlesRenderedDuringLastFrame[i].m_objectRelated as TitleBase;
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, title))
                         {
                             return true;

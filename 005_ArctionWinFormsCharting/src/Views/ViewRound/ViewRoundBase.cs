@@ -1134,7 +1134,7 @@ namespace Arction.WinForms.Charting.Views.ViewRound
                 {
                     if (m_listSeriesTitleTexts[i].m_objectRelated is TitleBase)
                     {
-                        TitleBase ca = m_listSeriesTitleTexts[i].m_titleRelated as TitleBase;
+                        TitleBase ca = m_listSeriesTitleTexts[i].m_objectRelated as TitleBase;
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, ca))
                         {
                             return true;
