@@ -73,12 +73,11 @@ namespace Nordenix.Arction.Control.RealtimeSpectrum
             get => _channelNames;
             set
             {
-                // The new set counts as unchanged when it has the same length and the same first
-                // name, and then nothing is rebuilt. Two lists that differ only after the first
-                // entry are treated as equal. A null value throws here as soon as a previous set
+                // The new set counts as unchanged when it holds the same names in the same order,
+                // and then nothing is rebuilt. A null value throws here as soon as a previous set
                 // exists.
                 if (_channelNames != null && _channelNames.Length == value.Length &&
-                    value.Length != default && value[0] == _channelNames[0])
+                    value.Length != default && value.SequenceEqual(_channelNames))
                 {
                     return;
                 }
