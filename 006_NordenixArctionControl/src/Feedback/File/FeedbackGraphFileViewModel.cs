@@ -78,7 +78,7 @@ namespace Nordenix.Arction.Control.Feedback.File
         private double _min;
         private double _max;
         private double _totalTimeLength;
-        private RangeChangeInfo _rangeChangeInfo;
+        private RangeChangeInfo _rangeChangeInfo = new RangeChangeInfo();
         private double _zoomBarPosition;
         private bool _zoomBarChangeFromMediaPage = false;
         #endregion

@@ -45,7 +45,7 @@ namespace Nordenix.Arction.Control.PolyGraph.File
         private double _min;
         private double _max;
         private double _totalTimeLength;
-        private RangeChangeInfo _rangeChangeInfo;
+        private RangeChangeInfo _rangeChangeInfo = new RangeChangeInfo();
 
         /// <summary>
         /// Tag written on the <see cref="SeriesXY.Band"/>s added on the zoombar by <see cref="Markers.MarkerModel">Markers.</see>
