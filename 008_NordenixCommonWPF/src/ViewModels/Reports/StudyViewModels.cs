@@ -518,6 +518,7 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
             SelectRecordsCommand = new DelegateCommand(_selectRecords);
             OpenReportLocationTooltip = "Report not generated yet.";
             RaisePropertyChanged(nameof(OpenReportLocationTooltip));
+            SelectedCleanSetFiles = new ObservableCollection<CleanSetFileModel>();
 
             // Sets the initial status text shown before any run.
             _updateProgress("Not started.");
