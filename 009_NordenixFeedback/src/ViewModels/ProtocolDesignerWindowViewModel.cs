@@ -422,6 +422,7 @@ public class ProtocolDesignerWindowViewModel : NordenixCommonDocumentComponent<N
             // IsSaved and the saved path are set only after the service reports success.
             this.IsSaved = true;
             this.LastSavedProtocolFile = filePath;
+            this.LoadedProtocolFileName = filePath;
 
             if (this.MessageBoxService
                 .ShowYesNo("The Protocol is successfully saved. Do you want to close Protocol Designer?",
