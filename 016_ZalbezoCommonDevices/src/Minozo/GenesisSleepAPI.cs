@@ -124,6 +124,10 @@ namespace Zalbezo.Common.Devices.Minozo
         /// </summary>
         public void Start()
         {
+            if (_timer != null)
+            {
+                Stop();
+            }
             _currentBuffer = new double[CURR_BUF_SIZE];
             _api.EnableOutput(false);
             if (_waveformGenerationMethod == WaveformGenerationMethod.UsingHardware)
@@ -134,10 +138,6 @@ namespace Zalbezo.Common.Devices.Minozo
             else
             {
                 _api.SelectMode(GenesisAPI.TDCSMode.ContinuousDcValue);
-            }
-            if (_timer != null)
-            {
-                Stop();
             }
             _timer = new Timer(100.0); // milliseconds
             _timer.Elapsed += TimerOnElapsed;
