@@ -22,6 +22,8 @@ namespace Zalbezo.Common.Audio
 
         public void Start()
         {
+            _stopping = false;
+            _audioRecording.Clear();
             try
             {
                 _waveIn = new WaveInEvent();
