@@ -140,8 +140,8 @@ namespace MelroTor.WPF.ViewModels
 
         private void _recordingService_PlayStopStateChangedEvent(object sender, PlayStopStateEventModel e)
         {
-            // Any state other than Pause counts as playing, including a stop.
-            IsRecordingPlaying = e.NewState != PlayStopState.Paused;
+            // Only Playing counts as playing; a pause or a stop does not.
+            IsRecordingPlaying = e.NewState == PlayStopState.Playing;
             RaisePropertyChanged(nameof(IsRecordingPlaying));
         }
 
