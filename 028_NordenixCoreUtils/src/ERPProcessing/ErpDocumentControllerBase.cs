@@ -430,14 +430,20 @@ namespace Nordenix.CoreUtils.ERPProcessing
         }
 
         /// <summary>
-        /// Returns the resolved path and a message. A missing video is looked for by file name in
-        /// the archive's folder; if absent there too, the path becomes empty and the message
-        /// explains why.
+        /// Returns the resolved path and a message. A relative path is read from the archive's
+        /// folder, as saving stores it. A missing video is looked for by file name in the
+        /// archive's folder; if absent there too, the path becomes empty and the message explains
+        /// why.
         /// </summary>
         private Tuple<string, string> _getVideoPath(string filePath, string videoPath)
         {
             string message = string.Empty;
-            if (!File.Exists(videoPath))
+            string storedVideoPath = FilePathHelper.GetAbsolutePath(Directory.GetParent(filePath).FullName, videoPath);
+            if (File.Exists(storedVideoPath))
+            {
+                videoPath = storedVideoPath;
+            }
+            else
             {
                 string justFileName = Path.GetFileName(videoPath);
                 string possibleVideoPath = Path.Combine(Directory.GetParent(filePath).FullName, justFileName);
