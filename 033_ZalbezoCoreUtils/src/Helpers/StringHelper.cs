@@ -147,6 +147,9 @@ namespace Zalbezo.CoreUtils.Helpers
                             break;
                         }
                     }
+
+                    if (isMatch)
+                        break;
                 }
 
                 if (!isMatch)

@@ -82,6 +82,15 @@ namespace Program.Tests.Core
             Assert.EndsWith("19800315_Ann_Lee\\", FileSystemHelper.GetPatientDataDirectory(patient));
         }
 
+        [Fact]
+        public void SynonymContainsMapsEachItemOnce()
+        {
+            // "start" also matches "restart" in the second synonym list: the first list found is taken.
+            var actions = new List<string[]> { new[] { "start", "begin" }, new[] { "restart" }, new[] { "stop", "end" } };
+            Assert.True(actions.Contains(new List<string> { "start", "end" }, out List<Tuple<int, int>> map));
+            Assert.Equal(new[] { Tuple.Create(0, 0), Tuple.Create(2, 1) }, map);
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
