@@ -66,6 +66,16 @@ namespace Program.Tests.Maths
         }
 
         [Fact]
+        public void FractalExponentOfARampIsOne()
+        {
+            // A straight line has curve length (63 / k) at every delay k: log length against log(1/k) has slope 1.
+            var ramp = new double[64];
+            for (int n = 0; n < 64; n++)
+                ramp[n] = n;
+            Assert.Equal(1.0, Calculator().FractalExponent(ramp), 6);
+        }
+
+        [Fact]
         public void FlatZeroEpochGivesNumbersNotNaN()
         {
             // No spectrum: relative powers and ratios fall back to 0, undefined moments are stored as 0,

@@ -414,10 +414,10 @@ namespace Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG
                 xvals[i]  = Math.Log( 1.0 / (i+1));
             }
 
-            // Linear fit of log length against log(1/k); p[0] is the intercept the method returns.
+            // Linear fit of log length against log(1/k); its slope p[1] is the exponent.
             var p = Fit.Polynomial(xvals, yvals, 1);
 
-            return p[0];
+            return p[1];
         }
  
     }
