@@ -205,6 +205,10 @@ namespace Zalbezo.Common.Devices.Minozo
                     }
                 }
             });
+            _eegStreamTask.ContinueWith(t =>
+            {
+                ExceptionOccurred?.Invoke(this, new TaskExceptionEventArgs() { Ex = t.Exception });
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
 
