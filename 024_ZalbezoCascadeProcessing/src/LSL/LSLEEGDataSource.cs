@@ -211,7 +211,10 @@ namespace Zalbezo.CascadeProcessing.LSL
                         }
                     });
                 }
-            });
+            }).ContinueWith(t =>
+            {
+                ExceptionOccurred?.Invoke(this, new TaskExceptionEventArgs() { Ex = t.Exception });
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>

@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Nordenix.Common.CascadeProcessing;
 using Nordenix.Common.CascadeProcessing.Engines;
 using Nordenix.Common.CascadeProcessing.Settings;
 using Xunit;
 using Zalbezo.CascadeProcessing;
+using Zalbezo.CascadeProcessing.LSL;
 using Zalbezo.CascadeProcessing.Settings.SignalProcessing;
 using Zalbezo.CascadeProcessing.Settings.Sinks;
 using Zalbezo.CascadeProcessing.Settings.Sources;
@@ -62,6 +64,19 @@ namespace Program.Tests.Engine
             var eeg = xdf.GetDoubleStreamByStreamId(1);
             Assert.Equal(2, eeg.Samples.Length);
             Assert.InRange(eeg.Samples[0].Max(), 2.5, 3.0001);
+        }
+
+        [Fact]
+        public void LslSourceReportsAStreamWhoseIntegerFormatItCannotRead()
+        {
+            var name = "EngineInt-" + Guid.NewGuid().ToString("N");
+            using var outlet = new liblsl.StreamOutlet(new liblsl.StreamInfo(name, "EEG", 2, 100, liblsl.channel_format_t.cf_int32, name));
+            using var source = new LSLEEGDataSource(name);
+            var failure = new TaskCompletionSource<Exception>();
+            source.ExceptionOccurred += (_, e) => failure.TrySetResult(e.Ex);
+            source.StartEEGStream(null);
+            Assert.True(failure.Task.Wait(10000), "the unreadable stream was not reported");
+            Assert.IsType<NotImplementedException>(failure.Task.Result.InnerException);
         }
 
         [Fact]
