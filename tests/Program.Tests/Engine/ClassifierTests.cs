@@ -5,6 +5,7 @@ using System.Linq;
 using Microsoft.ML;
 using Microsoft.ML.Data;
 using Xunit;
+using Zalbezo.CascadeProcessing;
 using Zalbezo.CascadeProcessing.Settings.SignalProcessing;
 using Zalbezo.Common.DataTypes.Eeg;
 using Zalbezo.Common.DataTypes.Enums;
@@ -74,6 +75,19 @@ namespace Program.Tests.Engine
             var output = EngineKit.RunBlock(settings, Rate, Epoch(10, 103));
             Assert.NotNull(output);
             Assert.Equal(100, output[0, 0]);
+        }
+
+        [Fact]
+        public void AveragedClassifierReportsOneOutputPerAveragingWindow()
+        {
+            // Epochs of 2 s averaged in fours: one result every 8 s.
+            var settings = new AveragedBinaryClassifierSettings { ModelPath = AlphaModel(), EpochLength = 2, NEpochs2Average = 4, TrackArtifact = false };
+            var engine = settings.FromSettingsBase(EngineKit.Services());
+            double rate = 0;
+            engine.MetaDataReady += (_, e) => rate = e.ProcMetaData.DataRate;
+            engine.AddInputPort(null);
+            engine.IncomingMetaData(0, new MetaDataEventArgs { ProcMetaData = new BlockMetaData { DataRate = Rate } });
+            Assert.Equal(1.0 / 8, rate);
         }
     }
 }

@@ -102,6 +102,14 @@ namespace Zalbezo.CascadeProcessing.Engines.SignalProcessing
 
         }
 
+        protected override MetaDataEventArgs GenerateMetaData()
+        {
+            // One result is output per NEpochs2Average epochs, not per epoch.
+            MetaDataEventArgs metaData = base.GenerateMetaData();
+            metaData.ProcMetaData.DataRate /= ((AveragedBinaryClassifierSettings)Settings).NEpochs2Average;
+            return metaData;
+        }
+
         /// <summary>
         /// Output is one column: row 0 is the percentage of clean epochs classified true, and the
         /// following rows hold the mean of each feature. For example, 3 true out of 4 clean epochs
