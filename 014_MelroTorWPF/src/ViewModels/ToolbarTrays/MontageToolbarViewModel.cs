@@ -457,8 +457,8 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
             && !force)
             return;
 
-        // The try block only covers setup. Exceptions inside Task.Run are not caught here and
-        // would leave the indicator busy.
+        // The outer try block only covers setup. A failure inside Task.Run is logged and shown
+        // there, and the indicator is freed in its finally.
         var indicator = _busyIndicatorService.InitBusyIndicator(false, false);
         try
         {
@@ -466,41 +466,53 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
 
             // The work runs on a thread-pool thread and is not awaited, so this method returns
             // before the options are applied.
-            Task.Run(() =>
+            Task.Run(async () =>
             {
-                // Applies run one at a time, so one started while another is still running
-                // waits for it instead of applying beside it.
-                lock (_applyLock)
+                try
                 {
-                    // The properties are read when the task runs, not when apply was requested, so a
-                    // later change can be picked up.
-                    var montageOptions = new MontageOptions
+                    // Applies run one at a time, so one started while another is still running
+                    // waits for it instead of applying beside it.
+                    lock (_applyLock)
                     {
-                        MontageType = MontageTypeInPopup,
-                        AverageReferenceExcludedChannels = _averageReferenceExcludedChannels,
-                        OutputSetting = new MontageOutputSetting
+                        // The properties are read when the task runs, not when apply was requested, so a
+                        // later change can be picked up.
+                        var montageOptions = new MontageOptions
                         {
-                            IncludeHR = _hrChannelExist,
-                            OutputView = ChannelViewType
-                        }
-                    };
-                    ViewManager.SetMontageOptions(montageOptions);
+                            MontageType = MontageTypeInPopup,
+                            AverageReferenceExcludedChannels = _averageReferenceExcludedChannels,
+                            OutputSetting = new MontageOutputSetting
+                            {
+                                IncludeHR = _hrChannelExist,
+                                OutputView = ChannelViewType
+                            }
+                        };
+                        ViewManager.SetMontageOptions(montageOptions);
 
-                    _busyIndicatorService.SetBusyProgress(indicator, 35, "Updating Filtering and Montage...");
-                    IsApplyEnabled = false;
-                    RaisePropertyChanged(nameof(IsApplyEnabled));
+                        _busyIndicatorService.SetBusyProgress(indicator, 35, "Updating Filtering and Montage...");
+                        IsApplyEnabled = false;
+                        RaisePropertyChanged(nameof(IsApplyEnabled));
 
-                    // Refreshes the popup value and label from the options that were just set.
-                    SetMontageType();
+                        // Refreshes the popup value and label from the options that were just set.
+                        SetMontageType();
                 
-                    ViewManager.ReApplyFilteringAndMontageOptions();
+                        ViewManager.ReApplyFilteringAndMontageOptions();
 
-                    _busyIndicatorService.SetBusyProgress(indicator, 100, "Filtering and Montage Options Applied.");
-                    NordenixLogHelper.AddUserAction($"Montage Options Changed. Montage Type: {MontageTypeInPopup}, OutputView: {ChannelViewType}.");
-                    // Published after the reapply so listeners see the updated filtering and montage.
-                    PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.FilteringAndMontageOptionsChanged, null);
+                        _busyIndicatorService.SetBusyProgress(indicator, 100, "Filtering and Montage Options Applied.");
+                        NordenixLogHelper.AddUserAction($"Montage Options Changed. Montage Type: {MontageTypeInPopup}, OutputView: {ChannelViewType}.");
+                        // Published after the reapply so listeners see the updated filtering and montage.
+                        PrismHelper.PublishCommonInterComponentEvent(EventAggregator, CommonInterComponentEventType.FilteringAndMontageOptionsChanged, null);
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Montage Options Error", false);
+                    Application.Current.Dispatcher.InvokeAsync(() =>
+                        MessageBoxService.ShowError(ex.Message, "Montage Options Error"));
+                }
+                finally
+                {
                     _busyIndicatorService.SetFree(indicator, false, true);
-                    return;
                 }
             });
         }
