@@ -206,7 +206,22 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
 
                 // _reportPath is set only after the report is generated, so Open Report Location
                 // points at a finished file.
-                await _nfReportHelper.GenerateComparisonReport(reportOptions);
+                try
+                {
+                    await _nfReportHelper.GenerateComparisonReport(reportOptions);
+                }
+                catch (Exception ex)
+                {
+                    UpdateProgress("Error in creating report: " + ex.Message);
+
+                    InProgress = false;
+                    RaisePropertyChanged(nameof(InProgress));
+                    UpdateCanRunBase();
+
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during EEG Pre-Post Report", throwInDebugMode: false);
+
+                    return;
+                }
 
                 UpdateProgress("Comparison Report Complete.");
                 // fileName may differ from dlg.FileName if the user chose a local folder above.
@@ -647,7 +662,20 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
                     TemplateCoverPath = TemplateCoverPath
                 };
 
-                await _nfReportHelper.GenerateComparisonReport(reportOptions);
+                try
+                {
+                    await _nfReportHelper.GenerateComparisonReport(reportOptions);
+                }
+                catch (Exception ex)
+                {
+                    _updateProgress("Error in creating report: " + ex.Message);
+
+                    SetInProgress(false);
+
+                    await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Exception during ERP Pre-Post Report", throwInDebugMode: false);
+
+                    return;
+                }
 
                 _updateProgress("Comparison Report Complete.");
                 // ReportPath is always the dialog's file name, because this variant offers no
