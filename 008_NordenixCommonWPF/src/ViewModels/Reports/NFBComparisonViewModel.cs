@@ -861,6 +861,9 @@ namespace Nordenix.Common.WPF.ViewModels.Reports
 
             if (exception != null)
             {
+                // The result of earlier inputs is dropped, so a later switch of session type
+                // cannot build rows from a matrix that no longer matches FeedbackFiles.
+                _latestResult = null;
                 MessageBoxService.ShowError(exception.Message);
                 return;
             }
