@@ -1,5 +1,5 @@
 /// <summary>
-/// Unlike its siblings, this element's tag name is chosen per instance.
+/// View maximum element whose value passes through to the base constructor.
 /// </summary>
 internal class AxisViewMaximumElement : ryedv {
     private string tagName;
@@ -12,8 +12,8 @@ internal class AxisViewMaximumElement : ryedv {
     /// <summary>
     /// Constructor with initial property value
     /// </summary>
-    public AxisViewMaximumElement(string value) {
-        tagName = value;
+    public AxisViewMaximumElement(string value) : base(value) {
+        tagName = ryehn.relyo(59598);
     }
 
     //Property XML-tag
