@@ -662,11 +662,11 @@ namespace Arction.Wpf.ChartingMVVM.Views.ViewRound
 		/// <returns></returns>
 		protected virtual bool SetZoomCenter(PointUnitCircle newCenter, bool emitEvents = true)
 		{
-			PointUnitCircle prevCenter = m_pucZoomCenter;
+			PointUnitCircle prevCenter = new PointUnitCircle(m_pucZoomCenter.X, m_pucZoomCenter.Y);
 
 			// Returns false without firing events when the new center is the same as the current
 			// one.
-			if (prevCenter == newCenter) return false;
+			if (m_pucZoomCenter == newCenter) return false;
 			
 			bool bAllow = true;
 

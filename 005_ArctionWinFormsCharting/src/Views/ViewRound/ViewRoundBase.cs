@@ -510,12 +510,12 @@ namespace Arction.WinForms.Charting.Views.ViewRound
         
         protected virtual bool SetZoomCenter(PointUnitCircle newCenter, bool emitEvents = true)
         {
-            // oldCenter refers to the same object that SetValues updates, so after the copy Panned
-            // receives the already-updated values as OldValue.
-            PointUnitCircle oldCenter = m_pucZoomCenter;
+            // oldCenter is a copy taken before SetValues updates the zoom center, so Panned
+            // receives the previous values as OldValue.
+            PointUnitCircle oldCenter = new PointUnitCircle(m_pucZoomCenter.X, m_pucZoomCenter.Y);
             // Only reference equality is checked. A distinct object holding the same coordinates
             // still raises events and is copied.
-            if ((object)oldCenter == (object)newCenter)
+            if ((object)m_pucZoomCenter == (object)newCenter)
             {
                 return false;
             }
