@@ -1797,7 +1797,12 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             MemoryStream mem = new MemoryStream(aCompMap);
             byte[] aSrcMap = new byte[iSrcSize];
             DeflateStream compStream = new DeflateStream(mem, CompressionMode.Decompress, true);
-            compStream.Read(aSrcMap, 0, iSrcSize);
+            int iRead = 0;
+            int iCount;
+            while (iRead < iSrcSize && (iCount = compStream.Read(aSrcMap, iRead, iSrcSize - iRead)) > 0)
+            {
+                iRead += iCount;
+            }
 
             compStream.Dispose();
 
@@ -1929,7 +1934,12 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             MemoryStream mem = new MemoryStream(aCompMap);
             byte[] aSrcMap = new byte[iSrcSize];
             DeflateStream compStream = new DeflateStream(mem, CompressionMode.Decompress, true);
-            compStream.Read(aSrcMap, 0, iSrcSize);
+            int iRead = 0;
+            int iCount;
+            while (iRead < iSrcSize && (iCount = compStream.Read(aSrcMap, iRead, iSrcSize - iRead)) > 0)
+            {
+                iRead += iCount;
+            }
 
             compStream.Dispose();
 
@@ -2044,7 +2054,12 @@ namespace Arction.Wpf.ChartingMVVM.Maps
             byte[] aSrcMap = new byte[iSrcSize];
 
             DeflateStream compStream = new DeflateStream(mem, CompressionMode.Decompress, true);
-            compStream.Read(aSrcMap, 0, iSrcSize);
+            int iRead = 0;
+            int iCount;
+            while (iRead < iSrcSize && (iCount = compStream.Read(aSrcMap, iRead, iSrcSize - iRead)) > 0)
+            {
+                iRead += iCount;
+            }
 
             mem.Dispose();
 

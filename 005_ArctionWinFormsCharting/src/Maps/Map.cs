@@ -1881,7 +1881,12 @@ namespace Arction.WinForms.Charting.Maps
             MemoryStream strmConvertedCompressRead = new MemoryStream(compressed);
             byte[] unCompressed = new byte[size];
             DeflateStream strmConvertedUncompressRead = new DeflateStream(strmConvertedCompressRead, CompressionMode.Decompress, true);
-            strmConvertedUncompressRead.Read(unCompressed, 0, size);
+            int read = 0;
+            int count;
+            while (read < size && (count = strmConvertedUncompressRead.Read(unCompressed, read, size - read)) > 0)
+            {
+                read += count;
+            }
             strmConvertedUncompressRead.Dispose();
 
             strmConvertedCompressRead = new MemoryStream(unCompressed);
@@ -1996,7 +2001,12 @@ namespace Arction.WinForms.Charting.Maps
             MemoryStream strmConvertedCompressRead = new MemoryStream(compressed);
             byte[] unCompressed = new byte[size];
             DeflateStream strmConvertedUncompressRead = new DeflateStream(strmConvertedCompressRead, CompressionMode.Decompress, true);
-            strmConvertedUncompressRead.Read(unCompressed, 0, size);
+            int read = 0;
+            int count;
+            while (read < size && (count = strmConvertedUncompressRead.Read(unCompressed, read, size - read)) > 0)
+            {
+                read += count;
+            }
             strmConvertedUncompressRead.Dispose();
 
             strmConvertedCompressRead = new MemoryStream(unCompressed);
@@ -2092,7 +2102,12 @@ namespace Arction.WinForms.Charting.Maps
             MemoryStream strmCompressRead = new MemoryStream(compressed);
             byte[] unCompressed = new byte[size];
             DeflateStream strmUncompressRead = new DeflateStream(strmCompressRead, CompressionMode.Decompress, true);
-            strmUncompressRead.Read(unCompressed, 0, size);
+            int read = 0;
+            int count;
+            while (read < size && (count = strmUncompressRead.Read(unCompressed, read, size - read)) > 0)
+            {
+                read += count;
+            }
             strmCompressRead.Dispose();
 
             strmCompressRead = new MemoryStream(unCompressed);
