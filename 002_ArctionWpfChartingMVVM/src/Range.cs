@@ -250,9 +250,9 @@ namespace Arction.Wpf.ChartingMVVM
         /// <returns>A modifiable clone of the current object. The cloned object's System.Windows.Freezable.IsFrozen property will be false even if the source's System.Windows.Freezable.IsFrozen property was true.</returns>
         protected override Freezable CreateInstanceCore()//no need to have this function hidden from public
         {
-            // The clone starts empty and unowned. Freezable cloning then copies the property
-            // values.
-            return new Range<T>();
+            // The clone is of this object's own type and starts empty and unowned. Freezable
+            // cloning then copies the property values.
+            return (Freezable)Activator.CreateInstance(GetType())!;
         }
 
         #endregion Freezable
