@@ -2147,25 +2147,25 @@ namespace Arction.WinForms.Charting.Series3D
 					}
 
 					string xSubString = headerStrings[0].Substring(3);
-					m_iSizeX = Int32.Parse(xSubString);
+					int iSizeX = Int32.Parse(xSubString);
 
 					string zSubString = headerStrings[2].Substring(3);
-					m_iSizeZ = Int32.Parse(zSubString);
+					int iSizeZ = Int32.Parse(zSubString);
 
-					// m_iSizeX and m_iSizeZ are already overwritten from the header when this
-					// check runs. A count mismatch returns false but leaves those fields changed.
-					if (m_iSizeX * m_iSizeZ != pointList.Count)
+					// The header sizes are kept apart from m_iSizeX and m_iSizeZ, so a count
+					// mismatch returns false and leaves the series as it was.
+					if (iSizeX * iSizeZ != pointList.Count)
 					{
 						return false;
 					}
 
-					SurfacePoint[,] surfaceDataPoints = new SurfacePoint[m_iSizeX, m_iSizeZ];
+					SurfacePoint[,] surfaceDataPoints = new SurfacePoint[iSizeX, iSizeZ];
 					int index = 0;
 					// Points are placed row by row, X fastest, which is the order SaveToCSV writes
 					// them. A 3x2 grid takes list items 0..2 for Z=0 and 3..5 for Z=1.
-					for (int iZ = 0; iZ < m_iSizeZ; iZ++)
+					for (int iZ = 0; iZ < iSizeZ; iZ++)
 					{
-						for (int iX = 0; iX < m_iSizeX; iX++)
+						for (int iX = 0; iX < iSizeX; iX++)
 						{
 							surfaceDataPoints[iX, iZ] = pointList[index];
 							index++;
