@@ -751,7 +751,8 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
         {
             screenCoordinates = new Arction.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             distance = 0;
-            // Stays -1 unless a line search picks a vertex. It is returned as the Z component.
+            // Stays -1 unless a marker hit or a line search picks a vertex. It is returned as the Z
+            // component.
             double nearestPointIndex = -1;
 
             if (!m_bEnableCursorTracking || !m_bVisible)
@@ -800,6 +801,7 @@ namespace Arction.Wpf.ChartingMVVM.SeriesPolar
                             screenCoordinates = new PointFloat(pos.X, pos.Y);
                             nearestPoint = new PointDouble3D(localPoints[i].m_Angle, localPoints[i].m_Amplitude, double.NaN);
                             nearestDistance = Arction.RenderingDefinitions.MathRoutines.inggy(pos, screenCoordinates);
+                            nearestPointIndex = i;
                             nearestPointObtained = true;
                         }
                     }

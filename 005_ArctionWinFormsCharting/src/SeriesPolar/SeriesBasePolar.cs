@@ -762,6 +762,7 @@ namespace Arction.WinForms.Charting.SeriesPolar {
                             screenCoordinates = new PointFloat(pos.X, pos.Y);
                             retPoint = new PointDouble3D(pointsInSeries[i].m_Angle, pointsInSeries[i].m_Amplitude, double.NaN);
                             minDistance = MathRoutines.Distance(pos, screenCoordinates);
+                            nearestIndex = i;
                             pointFound = true;
                         }
                     }
