@@ -1513,6 +1513,22 @@ namespace Arction.WinForms.Charting
                 }
                 if (false == deleted)
                     result.Add(r);
+                else
+                {
+                    // The shapes were read before the table. The shape of a deleted row is
+                    // dropped too, so the shapes stay paired with the live rows by position.
+                    // Lists of the other shape types are refilled before they are used again.
+                    if (result.Count < this.m_polygonShapes.Count)
+                        this.m_polygonShapes.RemoveAt(result.Count);
+                    if (result.Count < this.m_polylineShapes.Count)
+                        this.m_polylineShapes.RemoveAt(result.Count);
+                    if (null != this.m_points && result.Count < this.m_points.Length)
+                    {
+                        List<PointEntry> points = new List<PointEntry>(this.m_points);
+                        points.RemoveAt(result.Count);
+                        this.m_points = points.ToArray();
+                    }
+                }
             }
 
             this.m_reader.Dispose();

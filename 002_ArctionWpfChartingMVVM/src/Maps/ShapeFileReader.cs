@@ -331,6 +331,26 @@ namespace Arction.Wpf.ChartingMVVM.Maps
 				{
 					records.Add(record);
 				}
+				else
+				{
+					// The shapes were read before the table. The shape of a deleted row is
+					// dropped too, so the shapes stay paired with the live rows by position.
+					// Lists of the other shape types are refilled before they are used again.
+					if (records.Count < shapeMasterPolygonList.Count)
+					{
+						shapeMasterPolygonList.RemoveAt(records.Count);
+					}
+					if (records.Count < shapeMasterPolyLineList.Count)
+					{
+						shapeMasterPolyLineList.RemoveAt(records.Count);
+					}
+					if (shapePoints != null && records.Count < shapePoints.Length)
+					{
+						List<ShapeRecordPoint> points = new List<ShapeRecordPoint>(shapePoints);
+						points.RemoveAt(records.Count);
+						shapePoints = points.ToArray();
+					}
+				}
 			}
 			binaryReader.Dispose();
 			binaryReader = null;
