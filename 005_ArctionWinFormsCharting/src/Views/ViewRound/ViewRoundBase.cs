@@ -2443,7 +2443,7 @@ namespace Arction.WinForms.Charting.Views.ViewRound
             RightToLeftZoomActionRound rtlza = zpo.m_rightToLeftZoomAction;
             // A right-to-left drag performs the configured alternative action. If that action is
             // RectangleZoomIn, it zooms in just like a left-to-right drag.
-            if (stopX < startX && rtlza != RightToLeftZoomActionRound.RectangleZoomIn)
+            if (stopX < startX && rtlza != RightToLeftZoomActionRound.Off)
             {
                 // Right to left -> action
                 if (rtlza == RightToLeftZoomActionRound.PopFromZoomStack)
