@@ -2176,6 +2176,8 @@ namespace Arction.WinForms.Charting.Series3D
 					Data = surfaceDataPoints;
 					return true;
 				}
+				// A read that fails on a line leaves the data as it was and reports the failure.
+				result = false;
 			}
 			catch
 			{
