@@ -231,8 +231,8 @@ namespace SelbeLor.ViewModels
             (EEGPlotContainerViewModel as NordenixDockingComponentBase)?.InvalidatePage();
             
 
-            // IsSimpleTaskScheme is true whenever the scheme is not Simple. Any non-Simple scheme
-            // therefore needs the wait stimulus enabled, or the task does not start.
+            // IsSimpleTaskScheme is true whenever the scheme is not Cued. The Cued scheme needs
+            // the wait stimulus enabled, or the task does not start.
             if (!IsSimpleTaskScheme && !IsWarningStimEnabled)
             {
                 throw ExceptionHelper.CreateNFException("Please Enable Wait Stimulus to run cued scheme.");
@@ -467,8 +467,8 @@ namespace SelbeLor.ViewModels
             GoImagePaths = SettingsService.GetImagePaths(StimType.Go);
             NoGoImagePaths = SettingsService.GetImagePaths(StimType.NoGo);
 
-            // This is true for every scheme except Simple.
-            IsSimpleTaskScheme = ERPTaskScheme != ERPTaskScheme.SimpleGoNoGo;
+            // This is true for every scheme except Cued, whose stimuli come from the wait lists.
+            IsSimpleTaskScheme = ERPTaskScheme != ERPTaskScheme.CuedGoNoGo;
             // The wait stimulus counts as enabled for every scheme except SimpleGoNoGo. For SimpleGoNoGo
             // it follows the setting.
             IsWarningStimEnabled = ERPTaskScheme != ERPTaskScheme.SimpleGoNoGo || SettingsService.IsWarningStimEnabled;
