@@ -40,14 +40,14 @@ namespace Program.Tests.Maths
             double Feature(string title) => f[titles.IndexOf(title)];
 
             Assert.Equal(2.0, Feature("Average Total Power"), 4);        // bins 4..13
-            Assert.Equal(0.0, Feature("Average Theta Power"), 4);        // bins 4..7
-            Assert.Equal(2.0, Feature("Average Alpha Power"), 4);        // bins 8..12
+            Assert.Equal(0.0, Feature("Average Theta Power"), 4);        // bins 4..8
+            Assert.Equal(2.0, Feature("Average Alpha Power"), 4);        // bins 8..13
             Assert.Equal(1.0, Feature("Relative Alpha Power"), 4);
             Assert.Equal(10, Feature("Peak Frequency"), 4);
             Assert.Equal(10, Feature("Peak Alpha Frequency"), 4);
             Assert.Equal(0.0, Feature("Ratio Theta/Alpha"), 4);
             // Sample SDs from the sum of squares: all 32 bins (mean 1/16), and the six alpha slots
-            // 0, 0.46164, 1.07672, 0.46164, 0 and an unused 0 (mean 1/3).
+            // 0, 0.46164, 1.07672, 0.46164, 0 and 0 of bins 8..13 (mean 1/3).
             double squares = 2 * 0.46164 * 0.46164 + 1.07672 * 1.07672;
             Assert.Equal(Math.Sqrt((squares - 32 / 256.0) / 31), Feature("Spectral SD"), 4);
             Assert.Equal(Math.Sqrt((squares - 6 / 9.0) / 5), Feature("Spectral SD Alpha"), 4);
@@ -63,6 +63,26 @@ namespace Program.Tests.Maths
             // Ten whole cycles: g2 = (3A^4/8) / (A^2/2)^2 - 3 = -1.5, so G2 = 63/(62*61) (65 * -1.5 + 6).
             Assert.Equal(63.0 / (62 * 61) * (65 * -1.5 + 6), Feature("Raw Kurtosis"), 4);
             Assert.Equal(0.0, Feature("Skewness"), 4);
+        }
+
+        [Fact]
+        public void BandPowerHoldsTheBinAtItsUpperEdge()
+        {
+            // The 10 Hz cosine of FeaturesOfA10HzCosine: 9..11 Hz is bins 9, 10 and 11; 10..10.5 Hz is bin 10 alone.
+            var calculator = new EpochEEGFeaturesCalculator(new ImportedChannelDefinition { SamplingRate = 64 },
+                new EpochEEGClassification
+                {
+                    SamplesPerEpoch = 64, Nfft = 64, WindowType = FFTWindowType.Hamming,
+                    BandDefinitions = new List<BandDefinition> { new BandDefinition { FMinHz = 9, FMaxHz = 11, Label = "Wide" }, new BandDefinition { FMinHz = 10, FMaxHz = 10.5, Label = "Narrow" } }
+                });
+            var x = new double[64];
+            for (int n = 0; n < 64; n++)
+                x[n] = 2 * Math.Cos(2 * Math.PI * 10 * n / 64);
+
+            var f = calculator.CalculateEpochFeatures(x);
+            var titles = calculator.GetFeatureTitles();
+            Assert.Equal(2.0, f[titles.IndexOf("Average Wide Power")], 4);
+            Assert.Equal(1.07672, f[titles.IndexOf("Average Narrow Power")], 4);
         }
 
         [Fact]

@@ -204,12 +204,11 @@ namespace Zalbezo.Common.Features.SingleChannel.BatchCalculators.EEG
                 var bandpeakIndex = iBandStart;
                 var bandpeakIValue = float.NegativeInfinity;
 
-                // The array is sized for the inclusive range, but the loop below excludes
-                // iBandEnd, so the last slot stays zero and enters the band SD.
+                // Both edges are inclusive, as in the total power above, so a band whose edges
+                // fall in the same bin still holds that bin.
                 allBands[i] = new double[iBandEnd - iBandStart + 1];
 
-                // The upper bound is exclusive, so band power leaves out the bin at FMaxIndex.
-                for (var ff = iBandStart; ff < iBandEnd; ff++)
+                for (var ff = iBandStart; ff <= iBandEnd; ff++)
                 {
                     var dVal = mag[ff];
                     allBands[i][ff - iBandStart] = dVal;
