@@ -220,9 +220,9 @@ namespace Arction.WinForms.Charting
 			set
 			{
 				this.m_enumTriggerSeriesType = value;
-				// Assigning the property to itself re-resolves the stored index against the list
-				// for the new series type, so a type change throws if the index has no series of
-				// that type.
+				// Assigning the property to itself re-resolves the index against the list for the
+				// new series type. The selected series is in no other type's list, so a type change
+				// clears the selection.
 				TriggerLineSeriesIndex = TriggerLineSeriesIndex;//force update
 			}
 		}
