@@ -507,7 +507,7 @@ public class MontageToolbarViewModel : MelroTorViewComponent<FilteringAndMontage
                 catch (Exception ex)
                 {
                     await NordenixLogHelper.LogForDiagnosticsAsync(ex, "Montage Options Error", false);
-                    Application.Current.Dispatcher.InvokeAsync(() =>
+                    _ = Application.Current.Dispatcher.InvokeAsync(() =>
                         MessageBoxService.ShowError(ex.Message, "Montage Options Error"));
                 }
                 finally
