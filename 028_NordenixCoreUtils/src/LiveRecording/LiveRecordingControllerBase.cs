@@ -145,6 +145,8 @@ namespace Nordenix.CoreUtils.LiveRecording
             // All field setup happens here, before the consumer task starts, so the task sees a
             // fully built queue.
             _source = source;
+            // A source whose stream fails is reported like the controller's own faults.
+            _source.ExceptionOccurred += (_, e) => RaiseTaskException(e.Ex);
             Settings = settings;
             State = LiveRecordingState.Idle;
 

@@ -62,21 +62,6 @@ namespace Program.Tests.Devices
         }
 
         [Fact]
-        public void SimulatedAmplifierThatStopsAnsweringReportsTheFailedRead()
-        {
-            var device = new Q21SimDevice(NordenixCapConnector.A);
-            var source = new NFEEGSource(new List<INordenixApi> { device }, false);
-            var failure = new TaskCompletionSource<Exception>();
-            source.ExceptionOccurred += (_, e) => failure.TrySetResult(e.Ex);
-            source.StartEEGStream(null);
-            // The device stops mid-stream, so the stream's next read fails.
-            device.AbortReceivingEEG();
-            Assert.True(failure.Task.Wait(5000), "the failed read was not reported");
-            Assert.Equal("EEG not started.", failure.Task.Result.InnerException.Message);
-            source.Dispose();
-        }
-
-        [Fact]
         public void SimulatedConnectionsListTheirChains()
         {
             var connections = new NordenixGetSimConnections();

@@ -147,6 +147,35 @@ namespace Program.Tests.Scenarios
         }
 
         [Fact]
+        public void AnAmplifierThatStopsAnsweringIsReportedAsARecordingFault()
+        {
+            var labels = NordenixChannelLabels.GetDeviceChannelLabels(1).ToList();
+            var settings = new EEGRecordingControllerSettings
+            {
+                SamplingRate = 256,
+                ChannelLabels = labels,
+                SessionFolder = EngineKit.TempFolder(),
+                MontageOptions = new MontageOptions { MontageType = MontageType.LinkedEars, OutputSetting = new MontageOutputSetting { OutputView = ChannelViewType.ViewA, IncludeHR = false } },
+                FilteringOptions = new BasicFilteringOptions(NotchType.Notch50Hz, true, 1, 40, true, 3, false),
+                PowerMapOptions = PowerMapOptions.GetDefaultOptions(),
+                SubLoretaOptions = SubLoretaOptions.GetDefaultOptions(),
+                ChannelMapInfo = NFChannelMapInfo.FromChannelNameList(labels, false)
+            };
+            var device = new Q21SimDevice(NordenixCapConnector.A);
+            var source = new NFEEGSource(new List<INordenixApi> { device }, false);
+            var controller = new EEGRecordingController(source, settings, new ADSPService());
+            var faults = new ConcurrentQueue<Exception>();
+            controller.TaskExceptionEvt += (_, e) => faults.Enqueue(e.Ex);
+            source.StartEEGStream(null);
+            // The device stops mid-stream, so the stream's next read fails.
+            device.AbortReceivingEEG();
+            Assert.True(EngineKit.WaitFor(() => !faults.IsEmpty, 5000), "the failed read was not reported");
+            Assert.Equal("EEG not started.", Assert.Single(faults).InnerException.Message);
+            controller.Dispose();
+            source.Dispose();
+        }
+
+        [Fact]
         public void PlaysARecordingBackAndGivesTheHeartRateOfItsHeartChannel()
         {
             // 19 flat EEG channels and a heart channel with a sharp beat every 200 samples at 250 Hz: 75 beats per minute.
